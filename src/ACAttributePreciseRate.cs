@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class ACAttributePreciseRate : ACAttributeFloat
+{
+	public ACAttributePreciseRate( string name, ActionController ac )
+	{
+		_attrName = name;
+		_owner = ac;
+	}
+	
+	public override void Init()
+	{
+		base.Init();
+
+		_defaultCurValue = _attrConfig._preciseRate;
+
+		_defaultMinValue = 0;
+		// A rate kept as a fraction from 0 to 1.
+		_defaultMaxValue = 1.0f;
+		
+		ResetAllValue();
+	}
+}

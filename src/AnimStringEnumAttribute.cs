@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker attribute with no data. Any effect comes from code that checks for it.
+/// </summary>
+public class AnimStringEnumAttribute: PropertyAttribute 
+{
+}

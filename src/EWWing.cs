@@ -1,0 +1,11 @@
+using Pathfinding.Util;
+using UnityEngine;
+
+
+
+/// <summary>
+/// Adds no members; the type itself marks equipment as wings.
+/// </summary>
+public class EWWing : EWEquipmentsBase 
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Login : MonoBehaviour
+{
+    void Start()
+    {
+        UIManager.Instance.OpenUINode( "LoginMain" );
+    }
+}

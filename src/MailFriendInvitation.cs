@@ -1,0 +1,9 @@
+/// <summary>
+/// Friend invitation mail; it adds nothing beyond MailBase.
+/// </summary>
+public class MailFriendInvitation : MailBase
+{	
+	public MailFriendInvitation()
+	{
+	}
+}

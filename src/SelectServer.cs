@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SelectServer : MonoBehaviour
+{
+    void Start()
+    {
+        UIManager.Instance.OpenUINode( "UISelectServer" );
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Empty type with no members.
+/// </summary>
+public class UIChatObjects
+{
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Zenmetor.AsyncOperations.Coroutines.Internals
+{
+    /// <summary>
+    /// Empty behaviour used by CoroutineStarter as the object that runs coroutines.
+    /// </summary>
+    class CoroutineHost : MonoBehaviour { }
+}
