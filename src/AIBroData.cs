@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using EW_CONST;
+using static EW_CONST;
 
 public class AIBroData : object
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using EW_CONST;
+using static EW_CONST;
 
 public class AchievementData
 {

@@ -52,7 +52,7 @@ public class AnimationListAttribute : PropertyAttribute
 {
 	public string _input;
 
-	public AnimationListAttribute(string matchineName)
+	public AnimationListAttribute(string matchineName = "")
 	{
 		_input = matchineName;
 	}

@@ -254,7 +254,7 @@ public class AvatarController : MonoBehaviour, EWAgent {
 		}
 		// This reloads the main texture of each unit's default material through EquipTexBuilder.
 		// It then releases the builder and unloads assets no longer referenced.
-		if (this._owner.ACSpawnConfig._avatarLOD <= AC_LOD.LOD3) {
+		if (this._owner.ACSpawnConfig._avatarLOD <= AVATAR_LOD.LOD3) {
 			foreach (RenderUnitGroup renderUnitGroup in this._renderUnitGroupDict.Values) {
 				for (int i = 0; i < renderUnitGroup._renderUnitList.Count; i++) {
 					RenderUnit renderUnit = renderUnitGroup._renderUnitList[i];

@@ -106,6 +106,14 @@ public class EWEquipmentsBase : EWObject
         return nodeNames [(int)slot];
     }
 
+    /// <summary>
+    /// Kind of weapon: the main one is the one a preview shows in the hand.
+    /// </summary>
+    public enum EW_W_TYPE
+    {
+        W_MAINTYPE,
+    }
+
     [System.Serializable]
     public class EquipmentSlot
     {

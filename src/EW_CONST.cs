@@ -41,6 +41,16 @@ public class EW_CONST
         COUNT
     }
 
+    /// <summary>
+    /// A member's guild role as the server numbers it, the same numbers as GuildManager.GuildAccess.
+    /// </summary>
+    public enum Guild_role
+    {
+        ROLE_GUILD_LEADER = (int)GuildManager.GuildAccess.ROLE_GUILD_OWNER,
+        ROLE_GUILD_OFFICER = (int)GuildManager.GuildAccess.ROLE_GUILD_MANAGER,
+        ROLE_GUILD_MEMBER = (int)GuildManager.GuildAccess.ROLE_GUILD_MEMBER
+    }
+
 
     //================================================================
     // Basic

@@ -93,7 +93,7 @@ public class EquipTexBuilder : Singleton<EquipTexBuilder>
 
 	public UnityEngine.Texture2D LoadFromTexAsset(UnityEngine.Texture2D srcTex)
 	{		
-		if(GraphicQualityManager.graphicQuality == QualityType.GRAPHIC_QUALITY_LOW)
+		if(GraphicQualityManager.graphicQuality == GraphicsQuality.Low)
 		{
 			// This turns mipmaps off globally, not only for this texture.
 			LevelManager.Instance.IsOpenMip = false;

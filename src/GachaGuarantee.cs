@@ -1,5 +1,4 @@
 using UnityEngine;
-using MuGameAttributeDefine;
 
 public class GachaGuarantee
 {

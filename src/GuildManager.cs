@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using SydanoCore;
+using static SydanoCore;
 /// <summary>
 /// Client-side cache of the player's guild, role and pending applications, plus wrappers for the
 /// guild requests.

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using SydanoCore;
+using static SydanoCore;
 /// <summary>
 /// Drives the store flow: one purchase at a time, receipt check with the game server, and a player
 /// message for each outcome.

@@ -249,7 +249,7 @@ public class LevelManager : MonoBehaviour
 
         // SPT_ON_SELF uses the summoner's current position. Every other type uses the summoner's
         // spawnLocation.
-        Vector3 spawnPos = info._posType == SummonInfo.SpawnPosType.SPT_ON_SELF ? ac.ThisTransform.position : ac.spawnLocation;
+        Vector3 spawnPos = info._posType == SUMM_POS_TYPE.SPT_ON_SELF ? ac.ThisTransform.position : ac.spawnLocation;
         Vector3 offset = Vector3.zero;
         // The offset applies only when both radii are positive and max exceeds min. X and Z are
         // drawn separately within that range, so the minion always lands on the +X/+Z side.
@@ -490,7 +490,7 @@ public class LevelManager : MonoBehaviour
 
     void OnLevelWasLoaded(int level)
     {
-        if (GraphicQualityManager.graphicQuality == GraphicQualityManager.GraphicQuality.Low)
+        if (GraphicQualityManager.graphicQuality == GraphicsQuality.Low)
         {
             RenderSettings.fog = false;
         }
@@ -529,7 +529,7 @@ public class LevelManager : MonoBehaviour
         CreateTexBuilder();    
         
         // disable modern scene effect in low quality
-        if (GraphicQualityManager.graphicQuality == GraphicQualityManager.GraphicQuality.Low)
+        if (GraphicQualityManager.graphicQuality == GraphicsQuality.Low)
         {
             GameObject scene_particles = GameObject.Find("particle_effects");
             if (scene_particles) scene_particles.SetActive(false);

@@ -80,7 +80,7 @@ public class MMediaEffectInfoCemara : MMediaEffectInfoAll
         {
             GlobalEffectManager.Instance.PlayCameraEffect(this);
         }
-        else if (_cameraAnimation != CameraController.EnumCameraAnimation.None && _cameraAnimation != CameraController.EnumCameraAnimation.count)
+        else if (_cameraAnimation != CameraController.EnumCameraAnimation.empty && _cameraAnimation != CameraController.EnumCameraAnimation.count)
         {
             GlobalEffectManager.Instance.PlayShakeCameraEffect(this);
         }
@@ -117,7 +117,7 @@ public class MMediaEffectInfoCemara : MMediaEffectInfoAll
             {
                 GlobalEffectManager.Instance.StopCameraEffect(this);
             }
-            else if (_cameraAnimation != CameraController.EnumCameraAnimation.None && _cameraAnimation != CameraController.EnumCameraAnimation.count)
+            else if (_cameraAnimation != CameraController.EnumCameraAnimation.empty && _cameraAnimation != CameraController.EnumCameraAnimation.count)
             {
                 GlobalEffectManager.Instance.StopShakeCameraEffect(this);
             }

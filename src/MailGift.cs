@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using EW_CONST;
+using static EW_CONST;
 
 /// <summary>
 /// Gift mail whose items are filtered by the class of the current role.

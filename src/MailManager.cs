@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using LB;
 
 /// <summary>
 /// Holds every loaded mail plus the ids opened since the last report; those ids go to the server

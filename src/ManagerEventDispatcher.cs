@@ -9,7 +9,7 @@ public class ManagerEventDispatcher
     {
         public Logger()
         {
-            this.SetLoggerName("ManagerEventDispatcher");
+            SetLoggerName("ManagerEventDispatcher");
         }
     }
     static private Dictionary<string, DelegateCommonMsg> _deleDictCommon = new Dictionary<string, DelegateCommonMsg>();

@@ -39,7 +39,7 @@ public class Player3dStage : MonoBehaviour
         CameraController.Instance.SetTarget(0, _targetTrans);
 		_cameraBackground.PrepareBattleEndCamera();
 		
-		if (GraphicQualityManager.graphicQuality == GraphicQuality.LOW)
+		if (GraphicQualityManager.graphicQuality == GraphicsQuality.Low)
 		{
 			GameObject particleEffects = this.transform.Find("level_root/env_root/particle_effects").gameObject;
 			if (particleEffects)

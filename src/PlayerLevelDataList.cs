@@ -19,5 +19,5 @@ public class PLevelData
 
 public class PlayerLevelDataList : ScriptableObject
 {
-	public List<PlayerLevelData> _dataList = new List<PlayerLevelData>();
+	public List<PLevelData> _dataList = new List<PLevelData>();
 }

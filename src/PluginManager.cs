@@ -358,6 +358,24 @@ public class PluginManager : MonoBehaviour
     {
     }
 
+    public enum TutorialCatergory
+    {
+        PROG
+    };
+
+    public enum TutorialActionId
+    {
+        TUTORIAL_STEP_COMPLETED
+    };
+
+    /// <summary>
+    /// Tutorial step numbers, in the numbering TutorialManager reports its steps with.
+    /// </summary>
+    public enum TutorialId
+    {
+        SELECT_FIGHT_WITH_FRIEND = 43
+    };
+
     public enum IAPResult
     {
         IAP_RESULT_SUCCESS = 0,
@@ -454,7 +472,7 @@ public class PluginManager : MonoBehaviour
         isTutorialFinished = true;
     }
     
-    public void TraceOnEvent(string name, string str1, string str2, string str3, bool extraBaseData = true, int? level = null, int? val = null, string[] userData = null)
+    public void TraceOnEvent(string name, string str1, string str2, string str3 = "", bool extraBaseData = true, int? level = null, int? val = null, params string[] userData)
     {
         if (!EWCheat._enableTraceEvent) return;
 
@@ -1109,7 +1127,7 @@ public class PluginManager : MonoBehaviour
         TraceOnEvent("TC_SINK", "ECO", "TC_SINK", string.Empty, true, PluginManagerConst.MissionID, null, new string[] { "source_type", getSourceType, "source", tcSource, "cur", curCnt.ToString(), "item", itemId, "item_category", itemCategory});
     }
 
-    public void TraceCurrencyEvents(Hashtable data ,string source, string sourceType, string sinkItem, string sinkItemCotegory, string uniqueId ="", int spinNumber =0)
+    public void TraceCurrencyEvents(Hashtable data ,string source, string sourceType = "", string sinkItem = "", string sinkItemCotegory = "", string uniqueId ="", int spinNumber =0)
     {
         if (data == null) return;
         int curHcCnt = 0;
@@ -1163,7 +1181,7 @@ public class PluginManager : MonoBehaviour
     }
     public void TraceOnTutorialEvent(string name, string str1, string str2, string str3,
                                      bool extraBaseData = true, int? level = null, int? val = null,
-                                     string[] userData = null)
+                                     params string[] tutorialStep)
     {
         string ekey = "TKt";
         string recorded = string.Empty;
@@ -1181,7 +1199,7 @@ public class PluginManager : MonoBehaviour
         string tid = level.ToString();
         if (hadrecorded.IndexOf(tid) < 0)
         {
-            List<string> datalist = new List<string>(userData ?? new string[0]);
+            List<string> datalist = new List<string>(tutorialStep ?? new string[0]);
             datalist.Add("tid");
             datalist.Add(level.Value.ToString("D3") + "_" + name);
             datalist.Add("mt");

@@ -607,7 +607,7 @@ public class SydanoCore
 		// message that is not in BMS_Created holds back the whole queue.
 		if (_curStateInstance.CanSendMessage &&
 		    _sendingUserMessageBuffer.Count > 0 && 
-		   	_sendingUserMessageBuffer[0].CurrentState == BnMessage.BnMessageState.BMS_Created)
+		   	_sendingUserMessageBuffer[0].CurrentState == BnMessage.BnMessageState.BMS_NOT_SEND)
 		{
 			BnMessage message = _sendingUserMessageBuffer[0];
 			if (_openBlock != null && message.NeedBlocking)

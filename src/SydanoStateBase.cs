@@ -6,6 +6,15 @@ using System;
 /// </summary>
 public abstract class SydanoStateBase
 {
+    /// <summary>
+    /// Completion codes of a BnMessage besides the server's own error codes.
+    /// </summary>
+    public enum BatteryNetError
+    {
+        Success = SydanoErrorCode.GENERAL_NO_ERROR,
+        RequestTimeOut = SydanoErrorCode.MESSAGE_TIME_OUT,
+    }
+
     #region Delegate
     //DELEGATES:
     protected SydanoDelegateType.void_delegate_SydanoState _onStateEnter;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using SydanoDelegateType = SydanoCore.SydanoDelegateType;
 
 
 /// <summary>

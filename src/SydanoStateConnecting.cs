@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Net.Security;
 
-using SydanoDelegateType = SydanoCore.SydanoDelegateType;
 
 /// <summary>
 /// Connecting state, this is used when start connect to server
@@ -168,7 +167,7 @@ public class SydanoStateConnecting : SydanoStateBase
         SydanoCore.Instance().SendThread.Name = "SendThread";
         SydanoCore.Instance().SendThread.Start();
 
-        SydanoCore.Instance().StartHeaderRead();
+        SydanoCore.Instance().StartHeaderRead(false);
 
         _canChangeState = true;
         _nextState = SydanoCore.SydanoStates.GS_SelectServer;

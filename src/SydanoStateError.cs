@@ -1,4 +1,3 @@
-using SydanoDelegateType = SydanoCore.SydanoDelegateType;
 
 /// <summary>
 /// Error state, this is used when internal error happened

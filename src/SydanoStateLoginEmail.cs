@@ -1,6 +1,5 @@
 //http plugin
-using SydanoHttplib;
-using SydanoDelegateType = SydanoCore.SydanoDelegateType;
+using static SydanoHttplib;
 
 
 
@@ -63,7 +62,7 @@ public class SydanoStateLoginEmail : SydanoStateBase
 
 
         //Setup http request
-        _curRequest = HttpRequest.Request(url, postData, OnRequestFinished, 10);
+        _curRequest = SydanoHttplib.Request(url, postData, OnRequestFinished, 10);
     }
 
     private void OnRequestFinished(bool success, string responseStr)

@@ -1,7 +1,6 @@
 //http plugin
-using SydanoHttplib;
+using static SydanoHttplib;
 
-using SydanoDelegateType = SydanoCore.SydanoDelegateType;
 
 /// <summary>
 /// This state do the work of facebook login  
@@ -124,7 +123,7 @@ public class SydanoStateLoginFacebook : SydanoStateBase
         // endpoints.
         var postData = SydanoUtils.GenerateRegisterParam(FB.UserId,SydanoConfigs.SydaNo_Client_LoginType_Facebook,FB.AccessToken);
 
-        _curRequest = HttpRequest.Request(url, postData, OnRequestFinished, 10);
+        _curRequest = SydanoHttplib.Request(url, postData, OnRequestFinished, 10);
     }
 
     private void OnRequestFinished(bool success, string responseStr)

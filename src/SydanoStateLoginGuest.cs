@@ -1,7 +1,6 @@
 //http plugin
-using SydanoHttplib;
+using static SydanoHttplib;
 
-using SydanoDelegateType = SydanoCore.SydanoDelegateType;
 
 
 
@@ -64,7 +63,7 @@ public class SydanoStateLoginGuest : SydanoStateBase
         var postData = SydanoUtils.GenerateLoginParam(UnityEngine.SystemInfo.deviceUniqueIdentifier, SydanoConfigs.SydaNo_Client_LoginType_DeviceId, string.Empty);
 
         //Setup http request
-        _curRequest = HttpRequest.Request(url, postData, OnRequestFinished, 10);
+        _curRequest = SydanoHttplib.Request(url, postData, OnRequestFinished, 10);
     }
 
 

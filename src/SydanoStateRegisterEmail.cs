@@ -1,9 +1,8 @@
 using System.Collections;
 
 //http plugin
-using SydanoHttplib;
+using static SydanoHttplib;
 
-using SydanoDelegateType = SydanoCore.SydanoDelegateType;
 
 /// <summary>
 /// This state do the work of email registe 
@@ -65,7 +64,7 @@ public class SydanoStateRegisterEmail : SydanoStateBase
         accountInfo[SydanoConfigs.SydaNo_Client_Param_AccountInfo_Email] = SydanoConfigs.Email;
         var postData = SydanoUtils.GenerateRegisterParam(SydanoConfigs.Username, SydanoConfigs.SydaNo_Client_LoginType_Email, SydanoConfigs.Password, accountInfo);
 
-        _curRequest = HttpRequest.Request(url, postData, OnRequestFinished, 10);
+        _curRequest = SydanoHttplib.Request(url, postData, OnRequestFinished, 10);
     } 
 
     private void OnRequestFinished(bool success, string responseStr)

@@ -1,6 +1,5 @@
-using SydanoHttplib;
+using static SydanoHttplib;
 
-using SydanoDelegateType = SydanoCore.SydanoDelegateType;
 
 /// <summary>
 /// This state handle the work of facebook registration
@@ -58,7 +57,7 @@ public class SydanoStateRegisterFacebook : SydanoStateBase
         // endpoint.
         var postData = SydanoUtils.GenerateRegisterParam(FB.UserId, SydanoConfigs.SydaNo_Client_LoginType_Facebook, FB.AccessToken);
 
-        _curRequest = HttpRequest.Request(url, postData, OnRequestFinished, 10);
+        _curRequest = SydanoHttplib.Request(url, postData, OnRequestFinished, 10);
     }
 
     private void OnRequestFinished(bool success, string responseStr)

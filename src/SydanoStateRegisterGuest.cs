@@ -1,7 +1,6 @@
 //http plugin
-using SydanoHttplib;
+using static SydanoHttplib;
 
-using SydanoDelegateType = SydanoCore.SydanoDelegateType;
 
 /// <summary>
 /// This state do the work of qest registration
@@ -62,7 +61,7 @@ public class SydanoStateRegisterGuest : SydanoStateBase
         var postData = SydanoUtils.GenerateRegisterParam(UnityEngine.SystemInfo.deviceUniqueIdentifier, SydanoConfigs.SydaNo_Client_LoginType_DeviceId, string.Empty);
 
         //Setup http request
-        _curRequest = HttpRequest.Request(url, postData, OnRequestFinished, 10);
+        _curRequest = SydanoHttplib.Request(url, postData, OnRequestFinished, 10);
     } 
 
 

@@ -1,6 +1,5 @@
 using System.Collections;
 
-using SydanoDelegateType = SydanoCore.SydanoDelegateType;
 
 /// <summary>
 /// This state start server selection

@@ -1,6 +1,5 @@
 using Zenmetor.Utils;
 using LevelEditor;
-using Manager;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -243,7 +242,7 @@ public class TriggerAnalyse : MonoBehaviour
 			for (int j = 0; j < arrayList4.Count; j++)
 			{
 				Hashtable hashtable6 = arrayList4[j] as Hashtable;
-				GameObject gameObject = LevelUtils.NewGameObjectWithParent("temp", this._root).gameObject;
+				GameObject gameObject = Utils.NewGameObjectWithParent("temp", this._root).gameObject;
 				Transform transform3 = gameObject.transform;
 				transform3.position = TriggerAnalyse.ArrayListToVector3(hashtable6[TriggerAnalyse.NPPosKey] as ArrayList);
 				transform3.eulerAngles = new Vector3(0f, (float)((double)hashtable6[TriggerAnalyse.NPRotKey]), 0f);
@@ -258,11 +257,11 @@ public class TriggerAnalyse : MonoBehaviour
 		if (hashtable[TriggerAnalyse.TRPathPointDataKey] != null)
 		{
 			ArrayList arrayList5 = hashtable[TriggerAnalyse.TRPathPointDataKey] as ArrayList;
-			GameObject gameObject = LevelUtils.NewGameObjectWithParent("node_pathpoint", this._root).gameObject;
+			GameObject gameObject = Utils.NewGameObjectWithParent("node_pathpoint", this._root).gameObject;
 			for (int k = 0; k < arrayList5.Count; k++)
 			{
 				Hashtable hashtable7 = arrayList5[k] as Hashtable;
-				GameObject gameObject2 = LevelUtils.NewGameObjectWithParent("temp", gameObject.transform).gameObject;
+				GameObject gameObject2 = Utils.NewGameObjectWithParent("temp", gameObject.transform).gameObject;
 				Transform transform4 = gameObject2.transform;
 				transform4.position = TriggerAnalyse.ArrayListToVector3(hashtable7[TriggerAnalyse.PPPosKey] as ArrayList);
 				transform4.eulerAngles = new Vector3(0f, (float)((double)hashtable7[TriggerAnalyse.PPRotKey]), 0f);
@@ -332,7 +331,7 @@ public class TriggerAnalyse : MonoBehaviour
 		{
 			// Only the first camera entry is used.
 			Hashtable hashtable8 = arrayList11[0] as Hashtable;
-			GameObject gameObject = LevelUtils.NewGameObjectWithParent("camerapoint", this._root).gameObject;
+			GameObject gameObject = Utils.NewGameObjectWithParent("camerapoint", this._root).gameObject;
 			Transform transform3 = gameObject.transform;
 			transform3.position = TriggerAnalyse.ArrayListToVector3(hashtable8[TriggerAnalyse.CameraPosKey] as ArrayList);
 			// The camera keeps all three rotation axes; every other point here keeps yaw only.

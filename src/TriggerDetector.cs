@@ -1,6 +1,4 @@
-using Deprecated;
 using Zenmetor.Utils;
-using Manager;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Util;
 using IFacebook;
 
 public class UIContinueChar : UINodeDelegate

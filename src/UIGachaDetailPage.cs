@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using GARRIREL.Tracking;
-using GARRIREL.Tutorials;
 using Hashtable = System.Collections.Hashtable;
 using System;
 

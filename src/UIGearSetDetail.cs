@@ -197,8 +197,8 @@ public class UIGearSetDetail: UINodeDelegate
 	/// </summary>
 	private static int CompareGear(BuyInfoGearSetItemData x, BuyInfoGearSetItemData y)
 	{
-		ItemPart partX = x.itemDisplayData.itemPart;
-		ItemPart partY = y.itemDisplayData.itemPart;
+		RoleInfo.EquipmentPartTypes partX = x.itemDisplayData.itemPart;
+		RoleInfo.EquipmentPartTypes partY = y.itemDisplayData.itemPart;
 		int int1X = (int)partX;
 		int int2Y = (int)partY;
 		return int1X.CompareTo(int2Y);

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ZenmetorNetSerialize;
 
 /// <summary>
 /// Item tooltip. Gear gets a stat panel, compared with the equipped piece when a real inventory

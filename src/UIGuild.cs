@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using EW_CONST;
+using static EW_CONST;
 using UnityEngine;
 #pragma warning disable 0618
 /// <summary>

@@ -1,4 +1,4 @@
-using EW_CONST;
+using static EW_CONST;
 
 using UnityEngine;
 #pragma warning disable 0618

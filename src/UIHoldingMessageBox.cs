@@ -200,7 +200,7 @@ public class UIUtils
     /// Equal values return only headString, with no arrow. Outside percentage mode the delta is
     /// truncated toward zero. So 10 to 12.7 gives "▲2", and a change under 1 shows "▲0" or "▼0".
     /// </summary>
-    public static string GetCompareString(float orgValue, float targetValue, bool usePercentage, string headString = "")
+    public static string GetCompareString(float orgValue, float targetValue, bool usePercentage = false, string headString = "")
     {
         if (orgValue == targetValue)
         {

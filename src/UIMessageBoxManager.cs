@@ -95,7 +95,7 @@ public class UIMessageBoxManager : MonoBehaviour
         NGUITools.Destroy(messageBox);
     }
 
-    public GameObject ShowMessageBoxMoneyNotEnough(bool hcNotEnough, UIMessageBox.OnClickCallback clickCallback)
+    public GameObject ShowMessageBoxMoneyNotEnough(bool hcNotEnough, UIMessageBox.OnClickCallback clickCallback = null)
     {
         // A hard-currency shortage also opens the plugin window. Both cases show OK/Cancel.
         string text = "IDS_HC_NOT_ENOUGH";
@@ -111,13 +111,13 @@ public class UIMessageBoxManager : MonoBehaviour
 		return ShowMessageBox(stringText, string.Empty, MB_TYPE.MB_OKCANCEL, clickCallback);
     }
 
-    public GameObject ShowFriendCountFullMessageBox(UIMessageBox.OnClickCallback clickCallback)
+    public GameObject ShowFriendCountFullMessageBox(UIMessageBox.OnClickCallback clickCallback = null)
     {
 		string stringText = Localization.instance.Get("IDS_CGS_ERROR_5701");
 		return Instance.ShowMessageBox(stringText, null, MB_TYPE.MB_OK, clickCallback);
     }
 
-    public GameObject ShowPsNotHighEnoughMessageBox(UIMessageBox.OnClickCallback clickCallback)
+    public GameObject ShowPsNotHighEnoughMessageBox(UIMessageBox.OnClickCallback clickCallback = null)
     {
         string caption = Localization.instance.Get("IDS_REQUIRED_PS_TITLE");
         string stringText = Localization.instance.Get("IDS_REQUIRED_PS_TIPS");
@@ -137,7 +137,7 @@ public class UIMessageBoxManager : MonoBehaviour
 		   });
     }
 
-    public GameObject ShowInventoryFullMessageBox(UIMessageBox.OnClickCallback clickCallback)
+    public GameObject ShowInventoryFullMessageBox(UIMessageBox.OnClickCallback clickCallback = null)
     {
         string caption = Localization.instance.Get("IDS_INVENTORY_FULL_TITLE");
         string stringText = Localization.instance.Get("IDS_INVENTORY_FULL_TIP");
@@ -158,7 +158,7 @@ public class UIMessageBoxManager : MonoBehaviour
 		}
 	}
 
-    public GameObject ShowInventoryOverflowMessageBox(UIMessageBox.OnClickCallback clickCallback, MB_TYPE messageType = MB_TYPE.MB_OKCANCEL)
+    public GameObject ShowInventoryOverflowMessageBox(UIMessageBox.OnClickCallback clickCallback = null, MB_TYPE messageType = MB_TYPE.MB_OKCANCEL)
     {
         string caption = Localization.instance.Get("IDS_INVENTORY_OVERFLOW_TITLE");
         string stringText = Localization.instance.Get("IDS_INVENTORY_OVERFLOW_TIP");
@@ -195,12 +195,12 @@ public class UIMessageBoxManager : MonoBehaviour
         return ShowMessageBox(text, string.Empty, MB_TYPE.MB_TEXT, null);
     }
 
-    public GameObject ShowMessageBox(string text, string caption, MB_TYPE type, UIMessageBox.OnClickCallback clickCallback, bool beCenter = true)
+    public GameObject ShowMessageBox(string text, string caption, MB_TYPE type = MB_TYPE.MB_OK, UIMessageBox.OnClickCallback clickCallback = null, bool beCenter = true)
     {
         return ShowMessageBox(text, caption, null, null, type, clickCallback, beCenter);
     }
 
-    public GameObject ShowCGSErrorMessageBox(int errorCode, CGSErrorType type, BnMessage message = null, UIMessageBox.OnClickCallback callback = null)
+    public GameObject ShowCGSErrorMessageBox(int errorCode, CGSErrorType type = CGSErrorType.OK_ONLY, BnMessage message = null, UIMessageBox.OnClickCallback callback = null)
     {
         string stringText = CGSErrorCodeManager.GetString(errorCode);
         string okString = Localization.instance.Get("IDS_BUTTON_CANCEL");

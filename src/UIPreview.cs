@@ -30,7 +30,7 @@ public class UIPreview : MonoBehaviour
 		CleanAll();
 
 		ActorList actorList = EWDataManager.Instance.GetObjFromCache<ActorList>("Assets/Data/Actor/ActorList.asset");
-		int actorId = RoleInfo.GetInventoryActorID(roleType);
+		string actorId = RoleInfo.GetInventoryActorID(roleType);
 		ActorInfo actorInfo = actorList.GetActorInfo(actorId);
 
 		if (actorInfo == null || actorInfo._acConfig == null)

@@ -1,7 +1,5 @@
 using UnityEngine;
-using Util;
 
-using HDTBonus;
 public class UISelectChar : UINodeDelegate
 {
 	public UIToggle[] _classToggles;

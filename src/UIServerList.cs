@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Util;
 
 public class UIServerList : UINodeDelegate
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ServerProto;
 
 /// <summary>
 /// Screen node for training equipment slots. It keeps one InventoryStorage per open, rebuilt in

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 
 using UnityEngine;
-using EW.UI;
-using EW.Xml;
-using ServerProto;
 
 /// <summary>
 /// Scrolling strip of part items. Items are pooled across opens and reused by index.

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UI;
 
 /// <summary>
 /// World map node. It shows one view chosen by _curCategory: story chapters as swipeable pages with

@@ -83,6 +83,81 @@ namespace LZ4Sharp
             fixed (byte* dst = &decompressedBuffer[decompressedPosition])
                 return Decompress(src, dst, compressedSize, decompressedBuffer.Length);
         }
+
+        /// <summary>
+        /// Decodes exactly decompressedSize bytes; returns the compressed bytes read, or a negative
+        /// number if the block is malformed.
+        /// </summary>
+        public unsafe int DecompressKnownSize(byte* compressed, byte* decompressedBuffer, int decompressedSize)
+        {
+            int read;
+            int written = DecodeBlock(compressed, null, decompressedBuffer, decompressedSize, out read);
+            return written == decompressedSize ? read : -1;
+        }
+
+        /// <summary>
+        /// Decodes a whole raw block; returns the decoded bytes, or a negative number if the block
+        /// is malformed or does not fit in maxDecompressedSize.
+        /// </summary>
+        public unsafe int Decompress(byte* compressed, byte* decompressedBuffer, int compressedSize, int maxDecompressedSize)
+        {
+            int read;
+            return DecodeBlock(compressed, compressed + compressedSize, decompressedBuffer, maxDecompressedSize, out read);
+        }
+
+        /// <summary>
+        /// Each sequence: a token (literal count high nibble, match length - 4 low nibble), the
+        /// literals, a 2-byte little-endian offset back into the output, then the match. The last
+        /// sequence has literals only. Without srcEnd, decoding stops when dstSize bytes are out.
+        /// </summary>
+        private unsafe int DecodeBlock(byte* src, byte* srcEnd, byte* dst, int dstSize, out int read)
+        {
+            byte* ip = src;
+            byte* op = dst;
+            byte* oend = dst + dstSize;
+            read = -1;
+            while (true)
+            {
+                if (srcEnd != null && ip >= srcEnd) return -1;
+                int token = *ip++;
+                int length = token >> 4;
+                if (length == 15)
+                {
+                    int b;
+                    do
+                    {
+                        if (srcEnd != null && ip >= srcEnd) return -1;
+                        b = *ip++;
+                        length += b;
+                    } while (b == 255);
+                }
+                if (length > oend - op || (srcEnd != null && length > srcEnd - ip)) return -1;
+                for (int i = 0; i < length; i++) *op++ = *ip++;
+                if (srcEnd != null ? ip == srcEnd : op == oend) break;
+                if (srcEnd != null && srcEnd - ip < 2) return -1;
+                int offset = ip[0] | (ip[1] << 8);
+                ip += 2;
+                if (offset == 0 || offset > op - dst) return -1;
+                length = token & 0x0F;
+                if (length == 15)
+                {
+                    int b;
+                    do
+                    {
+                        if (srcEnd != null && ip >= srcEnd) return -1;
+                        b = *ip++;
+                        length += b;
+                    } while (b == 255);
+                }
+                length += 4;
+                if (length > oend - op) return -1;
+                // Byte by byte, so a match that overlaps the bytes it is writing repeats them.
+                byte* match = op - offset;
+                for (int i = 0; i < length; i++) *op++ = *match++;
+            }
+            read = (int)(ip - src);
+            return (int)(op - dst);
+        }
         #endregion
     }
 }

@@ -3,16 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// Delegate declarations
-/// </summary>
-namespace SydanoDelegateType
-{
-	public delegate void void_delegate_BnMessage(BnMessage message);
-    public delegate void void_delegate_void();
-    public delegate void void_delegate_bool_string(bool success, string responseStr);
-}
-
-/// <summary>
 /// Bn message.
 /// 
 /// other class can use the class like this

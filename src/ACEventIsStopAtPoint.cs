@@ -1,0 +1,4 @@
+/// <summary>
+/// The character stopped at the point it was moving to.
+/// </summary>
+public delegate void ACEventIsStopAtPoint();

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// AI of a normal boss.
+/// </summary>
+public class AiNormalBoss : AINormalWarrior
+{
+}

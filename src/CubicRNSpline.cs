@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Spline through points.
+/// </summary>
+public class CubicRNSpline : MonoBehaviour
+{
+}

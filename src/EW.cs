@@ -1,0 +1,6 @@
+/// <summary>
+/// Namespace that some scripts import (EW).
+/// </summary>
+namespace EW
+{
+}

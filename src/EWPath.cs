@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A path of points.
+/// </summary>
+public class EWPath : MonoBehaviour
+{
+}

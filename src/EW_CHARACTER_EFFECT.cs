@@ -1,0 +1,7 @@
+/// <summary>
+/// Character effect an attack or a charge plays. INVALID means none.
+/// </summary>
+public enum EW_CHARACTER_EFFECT
+{
+    INVALID = -1,
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Camera that keeps hero and enemy in view.
+/// </summary>
+public class KCCamera : EWCamera
+{
+}

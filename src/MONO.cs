@@ -1,0 +1,6 @@
+/// <summary>
+/// Namespace that some scripts import (MONO).
+/// </summary>
+namespace MONO
+{
+}

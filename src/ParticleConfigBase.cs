@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Config of a particle effect.
+/// </summary>
+public class ParticleConfigBase : ScriptableObject
+{
+}

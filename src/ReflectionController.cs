@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Reflection of the camera.
+/// </summary>
+public class ReflectionController : MonoBehaviour
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Namespace that some scripts import (animatorhashes).
+/// </summary>
+namespace animatorhashes
+{
+}

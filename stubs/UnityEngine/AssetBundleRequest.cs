@@ -1,0 +1,20 @@
+// Stand-in for UnityEngine.AssetBundleRequest (the Unity engine is not rebuilt): an asset loading from a
+// bundle; done once asset is set.
+namespace UnityEngine
+{
+	public class AssetBundleRequest : AsyncOperation
+	{
+		Object _asset;
+
+		public Object asset
+		{
+			get { return _asset; }
+		}
+
+		internal void SetAsset(Object asset)
+		{
+			_asset = asset;
+			Complete();
+		}
+	}
+}

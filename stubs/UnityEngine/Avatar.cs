@@ -1,0 +1,9 @@
+// Stand-in for the Unity engine's Avatar: the skeleton description an Animator uses; kept only.
+namespace UnityEngine
+{
+	public class Avatar : Object
+	{
+		public bool isValid { get; set; } = true;
+		public bool isHuman { get; set; }
+	}
+}

@@ -1,0 +1,151 @@
+// Stand-in for the Unity engine's Bounds: an axis-aligned box (center and extents), computed for real.
+using System;
+
+namespace UnityEngine
+{
+	public struct Bounds : IEquatable<Bounds>
+	{
+		private Vector3 _center;
+		private Vector3 _extents;
+
+		public Bounds(Vector3 center, Vector3 size)
+		{
+			_center = center;
+			_extents = size * 0.5f;
+		}
+
+		public Vector3 center
+		{
+			get { return _center; }
+			set { _center = value; }
+		}
+
+		public Vector3 size
+		{
+			get { return _extents * 2f; }
+			set { _extents = value * 0.5f; }
+		}
+
+		public Vector3 extents
+		{
+			get { return _extents; }
+			set { _extents = value; }
+		}
+
+		public Vector3 min
+		{
+			get { return _center - _extents; }
+			set { SetMinMax(value, max); }
+		}
+
+		public Vector3 max
+		{
+			get { return _center + _extents; }
+			set { SetMinMax(min, value); }
+		}
+
+		public void SetMinMax(Vector3 min, Vector3 max)
+		{
+			_extents = (max - min) * 0.5f;
+			_center = min + _extents;
+		}
+
+		public void Encapsulate(Vector3 point)
+		{
+			SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+		}
+
+		public void Encapsulate(Bounds bounds)
+		{
+			Encapsulate(bounds.center - bounds.extents);
+			Encapsulate(bounds.center + bounds.extents);
+		}
+
+		public void Expand(float amount)
+		{
+			amount *= 0.5f;
+			_extents += new Vector3(amount, amount, amount);
+		}
+
+		public void Expand(Vector3 amount)
+		{
+			_extents += amount * 0.5f;
+		}
+
+		public bool Contains(Vector3 point)
+		{
+			Vector3 lo = min, hi = max;
+			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
+		}
+
+		public bool Intersects(Bounds bounds)
+		{
+			Vector3 lo = min, hi = max, olo = bounds.min, ohi = bounds.max;
+			return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
+		}
+
+		public float SqrDistance(Vector3 point)
+		{
+			return (ClosestPoint(point) - point).sqrMagnitude;
+		}
+
+		public Vector3 ClosestPoint(Vector3 point)
+		{
+			return Vector3.Max(min, Vector3.Min(max, point));
+		}
+
+		/// <summary>Slab test; distance is where the ray enters (0 when it starts inside).</summary>
+		public bool IntersectRay(Ray ray, out float distance)
+		{
+			float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
+			Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
+			for (int i = 0; i < 3; i++)
+			{
+				if (Math.Abs(d[i]) < 1E-12f)
+				{
+					if (o[i] < lo[i] || o[i] > hi[i])
+					{
+						distance = 0f;
+						return false;
+					}
+					continue;
+				}
+				float t1 = (lo[i] - o[i]) / d[i];
+				float t2 = (hi[i] - o[i]) / d[i];
+				if (t1 > t2)
+				{
+					float tmp = t1;
+					t1 = t2;
+					t2 = tmp;
+				}
+				tMin = Math.Max(tMin, t1);
+				tMax = Math.Min(tMax, t2);
+			}
+			if (tMax < 0f || tMin > tMax)
+			{
+				distance = 0f;
+				return false;
+			}
+			distance = Math.Max(tMin, 0f);
+			return true;
+		}
+
+		public bool IntersectRay(Ray ray)
+		{
+			float distance;
+			return IntersectRay(ray, out distance);
+		}
+
+		public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
+		public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
+
+		public bool Equals(Bounds other) { return _center.Equals(other._center) && _extents.Equals(other._extents); }
+		public override bool Equals(object other) { return other is Bounds && Equals((Bounds)other); }
+		public override int GetHashCode() { return _center.GetHashCode() ^ (_extents.GetHashCode() << 2); }
+
+		public override string ToString()
+		{
+			return string.Format("Center: {0}, Extents: {1}", _center, _extents);
+		}
+	}
+}
