@@ -8,4 +8,9 @@ public class ACAssetData : ScriptableObject
 {
     [ObjectToPath(typeof(GameObject))]
     public string _basePrefabPath;
+    /// <summary>
+    /// What the actor's Animator plays with when the model brings none.
+    /// </summary>
+    public Avatar _avatar;
+    public RuntimeAnimatorController _animatorCtrl;
 }

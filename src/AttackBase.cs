@@ -256,7 +256,7 @@ public class AttackBase : MonoBehaviour, EWAgent
 			return;
 		}
 		_currentState = ATTACK_STATE.ALL_DONE;
-		_owner.AttackTaskChange(EWCommand.CMD.STATE_DONE);
+		_owner.AttackTaskChange(EWCommand.CMD.STATE_FINISH);
 	}
 
 	public virtual void AttackQuit()

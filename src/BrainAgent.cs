@@ -17,7 +17,7 @@ public class BrainAgent : MonoBehaviour, EWAgent
     /// <summary>
     /// Base brain picks no state and returns MAX; subclasses override these methods.
     /// </summary>
-    public virtual AIAgent.STATE GetNextStateByRun(bool findedTarget, bool inFinding)
+    public virtual AIAgent.STATE GetNextStateByRun(bool findedTarget, bool inFinding = false)
 	{
 		return AIAgent.STATE.MAX;
 	}

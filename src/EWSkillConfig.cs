@@ -18,6 +18,7 @@ public class EWSkillConfig
 	protected EWSkill _skillModule;
 	protected int _comboHitValue;
 	protected bool _finalAttackIsHitTarget;
+	protected bool _isBoomSkill;
 
 	public EWSkill SkillModule
 	{
@@ -37,6 +38,15 @@ public class EWSkillConfig
 	public bool WithDefy
 	{
 		get { return _withDefy; }
+	}
+
+	/// <summary>
+	/// Leaving this skill kills its user (PassiveBoom sets it).
+	/// </summary>
+	public bool IsBoomSkill
+	{
+		get { return _isBoomSkill; }
+		set { _isBoomSkill = value; }
 	}
 
 	/// <summary>

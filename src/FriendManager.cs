@@ -58,14 +58,14 @@ public class FriendManager : Singleton<FriendManager>
     {
         // Check service API GetRecommendedFriendList for more detailed info.
         const int maxLoginDaysThreshold = 1;
-        string payload = CGSGenerator.GetRecommendedFriendList(maxLoginDaysThreshold);
+        Hashtable payload = CGSGenerator.GetRecommendedFriendList(maxLoginDaysThreshold);
         SydanoClient.Instance().SendBnMessage(payload, onFinished, isBlock);
     }
 
     public void SendGetFriendListCGS(SydanoDelegateType.void_delegate_BnMessage onFinished, bool isBlock = true)
     {
         // Check service API GetFriendList for more detailed info.
-        string payload = CGSGenerator.GetFriendList();
+        Hashtable payload = CGSGenerator.GetFriendList();
         // A combined delegate runs its parts in order, so the list is refreshed before onFinished
         // sees the message.
         SydanoClient.Instance().SendBnMessage(payload, RefreshMyFriendListFromCGS + onFinished, isBlock);

@@ -38,7 +38,7 @@ public class GachaUtils
 		
 		ItemDisplayData itemDisplayData = itemList.GetItemDisplayData(item._itemID);
 		
-		if (itemDisplayData.itemType == ItemDisplayData.ItemType.Equiqment)
+		if (itemDisplayData.itemType == RoleInfo.ItemTypes.Gear)
 		{
 			InventoryItemGear itemCurEquiped = myStorage.GetEqiupedItem(itemDisplayData.itemPart);
 			int itemCurEquipedScore = itemCurEquiped == null ? 0 : itemCurEquiped.PowerScore;

@@ -483,7 +483,7 @@ public class TownManager : MonoBehaviour
     private void ImportTrigger()
     {
 		TextAsset textAsset = EWDataManager.Instance.LoadData(_townConfig.triggerPath) as TextAsset;
-        TriggerAnalyse.Instance.UnzipData(textAsset.text.jsonDecode() as Hashtable);
+        TriggerAnalyse.Instance.UnzipData(UtilsJson.jsonDecode(textAsset.text) as Hashtable);
     }
 
     private void GetTownUI()

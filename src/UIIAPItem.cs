@@ -160,7 +160,7 @@ public class UIIAPItem : UINodeDelegate
 
 		// First-purchase tips replace the normal tip node only for Normal packs with no time
 		// limit, and only while IsFristBuy holds.
-		if(IAPManager.Instance.IsFristBuy() && iData._limitTime == 0 && iData._type == IAPData.IAPTypes.Normal)
+		if(IAPManager.Instance.IsFristBuy() && iData._limitTime == 0 && iData._type == IAPData.IAPTypes.IAP)
 		{
 			_normalTipsNode.SetActive(false);
 			_firstTipsNode.SetActive(true);

@@ -27,11 +27,10 @@ public class UIIndicatorManager : Singleton<UIIndicatorManager>
 	private Vector3 _triggerPos;
 
 	/// <summary>
-	/// Makes sure count enemy arrows exist, all hidden and free.
+	/// Makes sure at least count enemy arrows exist; arrows in use stay as they are.
 	/// </summary>
 	public void InitIndicatorPool(int count)
 	{
-		Cleanup();
 		while (_enemyIndicators.Count < count)
 		{
 			_enemyIndicators.Add(NewIndicator(_enemyIndicatorPrefab));

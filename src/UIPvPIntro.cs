@@ -362,7 +362,7 @@ public class UIPvPIntro : UINodeDelegate
                 // Uses the opponent stored by SelectVsPlayer.
                 var player = Singleton<CommonDataManager>.Instance.pvpPlayerInfo;
                 string currentCharacterId = RoleInfo.ConvertRoleTypeFromEnumToStr(player.roleType);
-                UIWorldMap.PvPFight(player.playerId, currentCharacterId, false);
+                UIWorldMap.PvPFight(player.playerId, currentCharacterId, false, null);
             }
         }
 

@@ -1303,13 +1303,13 @@ public class UIWorldMap : UINodeDelegate
         PlayerStory playerStory = PlayerTaskManager.Instance.GetPlayerStory(storyOrLikeThisId);
 
         //Check auto fight is available
-        if (playerStory != null && playerStory._state >= PlayerStory.States.Completed_One_Star &&
+        if (playerStory != null && playerStory._state >= PlayerStory.States.RatingC &&
             playerStory._state != PlayerStory.States.Unknow)
         {
-            _autoFightButtonObj.SetActive(playerStory._state >= PlayerStory.States.Auto_Combat);
+            _autoFightButtonObj.SetActive(playerStory._state >= PlayerStory.States.RatingS);
 
             _rankTexture.gameObject.SetActive(true);
-            int rantingIndex = playerStory._state - PlayerStory.States.Completed_One_Star;
+            int rantingIndex = playerStory._state - PlayerStory.States.RatingC;
             // The rating array is read from the end. A rantingIndex of 0 (Completed_One_Star)
             // picks the last entry, rank_d, and each state above it moves one entry toward rank_a;
             // with four entries, rantingIndex 3 picks index 0. Keep _ratingTextures ordered best
@@ -1534,7 +1534,7 @@ public class UIWorldMap : UINodeDelegate
                         UISprite sprite = child.GetComponent<UISprite>();
                         sprite.spriteName = UIUtils.GetItemBgSpriteName(fakeItem.rareLevel);
                     }
-                    else if (fakeItem.itemType == InventoryItem.ItemTypes.Gear && child.name == "GSCompare")
+                    else if (fakeItem.itemType == RoleInfo.ItemTypes.Gear && child.name == "GSCompare")
                     {
                         UILabel compare = child.GetComponent<UILabel>();
 

@@ -1,0 +1,47 @@
+using UnityEngine;
+
+/// <summary>
+/// Global game state: where the player is (town, battle, inventory), whether the game is paused
+/// and whether the battle is PVP.
+/// </summary>
+public class GameManager : SingletonPtr<GameManager>
+{
+	public enum PlayerModStatus
+	{
+		PMS_TOWN = 0,
+		PMS_BATTLE,
+		PMS_INVENTORY,
+	}
+
+	private PlayerModStatus _curPlayerModeStatus = PlayerModStatus.PMS_TOWN;
+	private bool _gamePaused;
+	private bool _isPVPMode;
+
+	public PlayerModStatus CurPlayerModeStatus
+	{
+		get { return _curPlayerModeStatus; }
+		set { _curPlayerModeStatus = value; }
+	}
+
+	public bool GamePaused
+	{
+		get { return _gamePaused; }
+		set { _gamePaused = value; }
+	}
+
+	public bool IsPVPMode
+	{
+		get { return _isPVPMode; }
+		set { _isPVPMode = value; }
+	}
+
+	/// <summary>
+	/// Back to the start state (the connection was lost or the player logged out).
+	/// </summary>
+	public void ResetManager()
+	{
+		_curPlayerModeStatus = PlayerModStatus.PMS_TOWN;
+		_gamePaused = false;
+		_isPVPMode = false;
+	}
+}
