@@ -26,6 +26,7 @@ namespace Host
 			"EWDataManager",        // BundleLoader.OnDataModFinished: tables; LootManager, MaterialManager
 			"PlayerAccountManager", // BundleLoader.OnDataModFinished: Init; UILogin
 			"PluginManager",        // UISplashLoading.Start, BundleLoader: trace events
+			"TutorialManager",      // PluginManager.InitPlayHaven (from UISplashLoading.Start)
 			"SoundManager",         // BundleLoader.Start, UISplashLoading.Start, UILogin: music
 			"LootManager",          // BundleLoader.OnDownloadSuccess
 			"MaterialManager",      // BundleLoader.OnDownloadSuccess

@@ -381,6 +381,10 @@ public class AIAgent : EWObject, EWAgent
 		{
 			_agtBrain.InitAgent(this);
 		}
+		if (_agtHurt != null)
+		{
+			_agtHurt.InitAgent(this);
+		}
 		_stateDict.Clear();
 		EWStateAgent[] states = GetComponentsInChildren<EWStateAgent>(true);
 		foreach (EWStateAgent state in states)
@@ -876,6 +880,22 @@ public class AIAgent : EWObject, EWAgent
 				}
 				break;
 		}
+	}
+
+	/// <summary>
+	/// A weapon of the owner hit target (cmd is HURT_* of the body part): only while an attack
+	/// runs, with that attack's info and the reaction the owner's weapon gives now.
+	/// </summary>
+	public virtual void WeaponHitTarget(EWWeapon weapon, ActionController target, MessageReciever msgReceiver, Collider collider, EWCommand.CMD cmd)
+	{
+		if (_curAttack == null)
+		{
+			return;
+		}
+		AttackInfo attackInfo = _curAttack._attackInfo;
+		attackInfo._hitType = _owner.CurWeaponHitType;
+		attackInfo._effectTime = _owner.CurWeaponEffectTime;
+		_owner.ResolveAttack(weapon, attackInfo, target, _curAttack, msgReceiver, collider, cmd);
 	}
 
 	/// <summary>

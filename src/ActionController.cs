@@ -789,6 +789,32 @@ public class ActionController : EWObject
 	}
 
 	/// <summary>
+	/// One hit of this actor by attackUnit (its weapon or bullet) on target; cmd is HURT_* (500 plus
+	/// the EW_BODY_PART hit). Actors of one faction don't hurt each other (the physics layers keep
+	/// them apart in the scene), nor does a body part that is turned off. The damage formula
+	/// (DamageCounter) gives the damage, the target's hurt agent takes it and the attack hears of
+	/// the hit. Null when the hit was refused.
+	/// </summary>
+	public AttackResultInfo ResolveAttack(AttackUnit attackUnit, AttackInfo attackInfo, ActionController target, AttackBase attack,
+		MessageReciever msgReceiver, Collider collider, EWCommand.CMD cmd)
+	{
+		if (target == null || target == this || target.Faction == Faction || target._agtAI == null || target._agtAI.agtHurt == null
+			|| !target.ACHurtPartEnabled((EW_BODY_PART)((int)cmd - 500)))
+		{
+			return null;
+		}
+		AttackResultInfo formula = new AttackResultInfo();
+		DamageCounter.CalculateDamageFormula(attackInfo, this, target, formula);
+		AttackResultInfo result = target._agtAI.agtHurt.HandleHit(attackUnit, attackInfo, this, attack, msgReceiver, collider,
+			formula._formulaDamage, formula._resultType, cmd);
+		if (result != null && attack != null)
+		{
+			attack.IsHitTarget(target, 0, _curWeaponType);
+		}
+		return result;
+	}
+
+	/// <summary>
 	/// HP goes down by value (never below 0). showDamage sends the change to the HUD.
 	/// </summary>
 	public void ACReduceHP(int value, bool showDamage = true, bool isCritical = false, bool isDot = false, bool isParry = false, bool isDeflect = false)

@@ -1,39 +1,17 @@
 using UnityEngine;
 
 /// <summary>
-/// Something that deals a hit (a weapon swing or a bullet): who it belongs to, what kind of
-/// attacker that is and the effects over time it carries.
+/// Something that deals a hit (a weapon or a bullet): who it belongs to, what kind of attacker it
+/// is (bullets count less for rage) and the effects over time it carries. The hurt agent gets it
+/// with every hit (EWHurtAgent.HandleHit).
 /// </summary>
-public class AttackUnit : EWObject
+public interface AttackUnit
 {
-	protected ActionController _ownerAC;
-	protected Eot[] _eots;
+	EW_OBJECT_TYPE GetObjType();
 
-	public virtual EW_OBJECT_TYPE GetObjType()
-	{
-		return ObjectID.getOnlyObjectType;
-	}
+	ActionController GetOwner();
 
-	public virtual ActionController GetOwner()
-	{
-		return _ownerAC;
-	}
+	EW_OBJECT_TYPE GetAttackerType();
 
-	public virtual void SetOwner(ActionController owner)
-	{
-		_ownerAC = owner;
-	}
-
-	/// <summary>
-	/// The type of the character behind the hit.
-	/// </summary>
-	public virtual EW_OBJECT_TYPE GetAttackerType()
-	{
-		return _ownerAC != null ? _ownerAC.ObjectID.getOnlyObjectType : GetObjType();
-	}
-
-	public virtual Eot[] GetEots()
-	{
-		return _eots;
-	}
+	Eot[] GetEots();
 }

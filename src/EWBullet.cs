@@ -5,13 +5,15 @@ using System.Collections;
 /// A fired bullet. Fire starts STATE, which runs while _inState is set; the bullet dies when its
 /// life time is over or it is killed, and then goes back to its pool.
 /// </summary>
-public class EWBullet : AttackUnit
+public class EWBullet : EWObject, AttackUnit
 {
 	public BulletHitInfo[] _hitInfo = new BulletHitInfo[0];
 	public AttackInfo _attackInfo = new AttackInfo();
 	public LevitateHitConfig _hitConfig;
 	public MessageReciever _damageReceiver;
 
+	protected ActionController _ownerAC;
+	protected Eot[] _eots;
 	protected bool _inState;
 	protected bool _isDead;
 	protected float _lifeTimer;
@@ -27,9 +29,46 @@ public class EWBullet : AttackUnit
 		get { return _ownerAttack; }
 	}
 
-	public override Eot[] GetEots()
+	public EW_OBJECT_TYPE GetObjType()
+	{
+		return EW_OBJECT_TYPE.OBJ_BULLET;
+	}
+
+	public ActionController GetOwner()
+	{
+		return _ownerAC;
+	}
+
+	public void SetOwner(ActionController owner)
+	{
+		_ownerAC = owner;
+	}
+
+	public EW_OBJECT_TYPE GetAttackerType()
+	{
+		return EW_OBJECT_TYPE.OBJ_BULLET;
+	}
+
+	public Eot[] GetEots()
 	{
 		return _hitInfo.Length > 0 ? _hitInfo[0]._eots : _eots;
+	}
+
+	/// <summary>
+	/// Its damage receiver hit a body (a HURT_* command, _param1 the actor, _param2 the receiver,
+	/// _param3 the collider): the owner resolves the hit with the bullet's attack info.
+	/// </summary>
+	public override bool HandleCommand(ref EWCommand ewd)
+	{
+		if ((int)ewd._cmd > 500 && !_isDead && _ownerAC != null)
+		{
+			ActionController target = ewd._param1 as ActionController;
+			if (_ownerAC.ResolveAttack(this, _attackInfo, target, _ownerAttack, ewd._param2 as MessageReciever, ewd._param3 as Collider, ewd._cmd) != null)
+			{
+				OnHitTarget(target);
+			}
+		}
+		return true;
 	}
 
 	/// <summary>

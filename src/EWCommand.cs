@@ -22,10 +22,6 @@ public class EWCommand
 		ATTACK_HIT_WALL = 200,
 		ATTACK_HIT_GROUND,
 		ATTACK_OUT_OF_RANGE,
-		/// <summary>
-		/// A MessageReciever's trigger hit a collider (_param1 the receiver, _param2 the collider).
-		/// </summary>
-		ATTACK_HIT_TARGET,
 
 		ACTION_CHANGEFORM = 300,
 		ACTION_CHANGEFORM_START,

@@ -73,7 +73,11 @@ public class MailManager : Singleton<MailManager> {
 		foreach (string id in mailData.Keys) {
 			if (FindMailById(id) == null) {
 				var mailObj = mailData[id] as Hashtable;
-				_mailboxList.Add(CreateMail(id, mailObj));
+				// A type without a template gives null, which is logged and left out.
+				var mail = CreateMail(id, mailObj);
+				if (mail != null) {
+					_mailboxList.Add(mail);
+				}
 			}
 		}
 	}

@@ -1,9 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Trigger collider of an attack: tells its parent whom it hit. The parent (the weapon or bullet it
-/// belongs to) gets ATTACK_HIT_TARGET with this receiver as _param1 and the collider as _param2.
-/// Hits count only between ActiveLogic and DeactiveLogic.
+/// Trigger collider of an attack: tells its parent (the weapon or bullet it belongs to) whom it hit,
+/// with a HURT_* command (see OnHitSomeOne). Hits count only between ActiveLogic and DeactiveLogic.
 /// </summary>
 public class MessageReciever : MonoBehaviour
 {
@@ -89,7 +88,10 @@ public class MessageReciever : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Hands the hit to the parent, when the logic is on and the parent is enabled.
+	/// Hands the hit to the parent, when the logic is on, the parent is enabled and the collider
+	/// belongs to an actor: the command is HURT_* of the body part hit (500 plus EW_BODY_PART; a
+	/// collider of an actor is its body), _param1 the actor, _param2 this receiver, _param3 the
+	/// collider.
 	/// </summary>
 	protected virtual void OnHitSomeOne(Collider other)
 	{
@@ -97,9 +99,15 @@ public class MessageReciever : MonoBehaviour
 		{
 			return;
 		}
-		_fastCommand._cmd = EWCommand.CMD.ATTACK_HIT_TARGET;
-		_fastCommand._param1 = this;
-		_fastCommand._param2 = other;
+		ActionController ac = ActionControllerManager.Instance.GetACByCollider(other);
+		if (ac == null)
+		{
+			return;
+		}
+		_fastCommand._cmd = (EWCommand.CMD)(500 + (int)EW_BODY_PART.body);
+		_fastCommand._param1 = ac;
+		_fastCommand._param2 = this;
+		_fastCommand._param3 = other;
 		CommandManager.Instance.SendFast(ref _fastCommand, _parent);
 	}
 }

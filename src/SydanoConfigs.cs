@@ -70,7 +70,7 @@ public class SydanoConfigs
     public static string Email { get; set; }
     public static string SessionId { get; set; }
     public static string PlayerId { get; set; }
-    public static string ABGroup { get; set; }
+    public static string ABGroup { get; set; } = string.Empty;
     public static string RoleId
     {
 		// Lower-case name of the current role type; needs PlayerAccountManager.accountInfo to be
