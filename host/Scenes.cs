@@ -93,9 +93,10 @@ namespace Host
 		void BuildUI()
 		{
 			// The UI root keeps itself (UIManager.Awake: DontDestroyOnLoad), so its screens outlive
-			// the scene that loads next.
+			// the scene that loads next. The screens stand under "Camera", where LevelManager and
+			// TutorialManager look them up ("Camera/TownHUD").
 			UIManager manager = Node<UIManager>("UI Root", null);
-			Transform nodes = Node("UINodes", manager.transform).transform;
+			Transform nodes = Node("Camera", manager.transform).transform;
 			manager._uiNodeRoot = nodes;
 
 			BuildLoginMain(nodes);

@@ -359,24 +359,25 @@ public class AIAgent : EWObject, EWAgent
 	}
 
 	/// <summary>
-	/// Takes the owning ActionController and sets up the brain and the states under this object.
+	/// Takes the owning ActionController and sets up the brain and the states under this object
+	/// (also while the actor is off: the pool sets up its copies before they spawn).
 	/// </summary>
 	public virtual void InitAgent(EWObject owner)
 	{
 		_owner = owner as ActionController;
 		if (_owner != null)
 		{
-			_agtKey = _owner.GetComponentInChildren<KeyAgent>();
-			_agtAttackCount = _owner.GetComponentInChildren<CountAgent>();
-			_agtEOT = _owner.GetComponentInChildren<EotAgent>();
-			_agtRage = _owner.GetComponentInChildren<RageAgent>();
-			_agtHurt = _owner.GetComponentInChildren<EWHurtAgent>();
-			_agtTarget = _owner.GetComponentInChildren<TargetAgent>();
+			_agtKey = _owner.GetComponentInChildren<KeyAgent>(true);
+			_agtAttackCount = _owner.GetComponentInChildren<CountAgent>(true);
+			_agtEOT = _owner.GetComponentInChildren<EotAgent>(true);
+			_agtRage = _owner.GetComponentInChildren<RageAgent>(true);
+			_agtHurt = _owner.GetComponentInChildren<EWHurtAgent>(true);
+			_agtTarget = _owner.GetComponentInChildren<TargetAgent>(true);
 		}
 		_superArmor = new SuperArmor();
 		_superArmor.Init(this);
 		AniEventAniIsOver = AniIsOver;
-		_agtBrain = GetComponentInChildren<BrainAgent>();
+		_agtBrain = GetComponentInChildren<BrainAgent>(true);
 		if (_agtBrain != null)
 		{
 			_agtBrain.InitAgent(this);
@@ -385,6 +386,15 @@ public class AIAgent : EWObject, EWAgent
 		{
 			_agtHurt.InitAgent(this);
 		}
+		CollectStates();
+	}
+
+	/// <summary>
+	/// The states under this object by their ID. A state knows its ID once it has woken (Awake), so
+	/// the AI collects them again as it becomes active.
+	/// </summary>
+	protected void CollectStates()
+	{
 		_stateDict.Clear();
 		EWStateAgent[] states = GetComponentsInChildren<EWStateAgent>(true);
 		foreach (EWStateAgent state in states)
@@ -405,6 +415,7 @@ public class AIAgent : EWObject, EWAgent
 	public virtual void ActiveAI()
 	{
 		_aiActive = true;
+		CollectStates();
 		if (_hasSuperArmor)
 		{
 			_superArmor.CreateArmor(_superArmorValue, _superArmorAbsorb, _superArmorRecoverTime, _superArmorLevel, _superArmorImmortal);

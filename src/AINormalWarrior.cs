@@ -689,6 +689,17 @@ public class AINormalWarrior : AIAgent
 			{
 				ActionControllerManager.Instance.PlayerIsDead(_owner);
 			}
+			else if (LevelManager.Instance != null)
+			{
+				// An enemy of a trigger is down (the trigger counts it) and drops its loot.
+				LevelManager.Instance.EnemyDown((int)_owner.ObjectID);
+				List<LootData> loot = _owner.ACDataConfig._lootDataList;
+				if (loot.Count > 0 && LootManager.Instance != null)
+				{
+					LootManager.Instance.PrepareLootItemPrefabAll(loot);
+					LootManager.Instance.DropLoot(loot, _owner.ThisTransform.position, _owner.ThisTransform.forward, DROP_OFFSET_TYPE.RANDOM, null);
+				}
+			}
 			_playDieAnim = true;
 			_dieWithKnockback = false;
 			_dieWithFall = false;
@@ -742,6 +753,11 @@ public class AINormalWarrior : AIAgent
 			{
 				_owner.ACDeadNotDestroy();
 			}
+		}
+		else if (cmd == EWCommand.CMD.STATE_DONE && _owner.IsLocalPlayer && LevelManager.Instance != null)
+		{
+			// The player's death ends the mission as lost once the dead state has played.
+			LevelManager.Instance.EndLevel(LevelManager.EndLevelResult.Failed);
 		}
 	}
 

@@ -581,7 +581,8 @@ public class ActionController : EWObject
 	protected void CreateAttributes()
 	{
 		_attrList.Clear();
-		_attrHP = AddAttribute(new ACAttributeHP("HP", this));
+		// Assigned before Init, which tells the HUD of the HP it starts with.
+		AddAttribute(_attrHP = new ACAttributeHP("HP", this));
 		_attrEnergy = AddAttribute(new ACAttributeEnergy("Energy", this));
 		_attrAttack = AddAttribute(new ACAttributeAttack("Attack", this));
 		_attrDefense = AddAttribute(new ACAttributeDefense("Defense", this));
@@ -597,7 +598,7 @@ public class ActionController : EWObject
 		_attrPrcRate = AddAttribute(new ACAttributePreciseRate("PreciseRate", this));
 		_attrTotalBst = AddAttribute(new ACAttributeTotalBoost("TotalBoost", this));
 		_attrTotalRdc = AddAttribute(new ACAttributeTotalReduce("TotalReduce", this));
-		_attrCFP = AddAttribute(new ACAttributeChangeFormPoint("ChangeFormPoint", this));
+		AddAttribute(_attrCFP = new ACAttributeChangeFormPoint("ChangeFormPoint", this));
 
 		_elemBstArray = new ACAttributeFloat[EW_CONST.MAX_DAMAGE_TYPE];
 		_elemRdcArray = new ACAttributeFloat[EW_CONST.MAX_DAMAGE_TYPE];
@@ -649,7 +650,8 @@ public class ActionController : EWObject
 	}
 
 	/// <summary>
-	/// Asks for the spawn: at once when the actor is on and ready, else as soon as it is.
+	/// Asks for the spawn: at once when the actor is active and ready (turning it on: a pool with
+	/// no copies hands out its base object, which the pool turned off), else as soon as it is.
 	/// </summary>
 	public void ACToSpawn()
 	{
@@ -658,9 +660,9 @@ public class ActionController : EWObject
 		{
 			ACCreateCache();
 		}
-		if (enabled && gameObject.activeInHierarchy && _cacheCreated)
+		if (gameObject.activeInHierarchy && _cacheCreated)
 		{
-			ACSpawn();
+			ACEnable(true);
 		}
 	}
 
@@ -755,13 +757,16 @@ public class ActionController : EWObject
 		}
 	}
 
+	/// <summary>
+	/// Back in its pool (CacheACInfo.Reset): the config stays, as the pool copies the config of its
+	/// base object to each new copy and spawns the actor with it again.
+	/// </summary>
 	public override void ResetObject()
 	{
 		_isSpawned = false;
 		_toSpawn = false;
 		_isDead = false;
 		_cacheCreated = false;
-		base.ResetObject();
 	}
 
 	public override bool HandleCommand(ref EWCommand ewd)

@@ -53,12 +53,40 @@ public class AttackAgent : MonoBehaviour, EWAgent
 					{
 						skill._attacks.AddRange(node.GetComponentsInChildren<AttackBase>(true));
 					}
+					InitSkillData(skill);
 					_skills[config._skillName] = skill;
 				}
 				config.SkillModule = skill;
 			}
 		}
 		ResetAgent();
+	}
+
+	/// <summary>
+	/// In a level (skill data from the JSON tables), hands each attack of the skill the row of the
+	/// skill level table at the owner's level of that skill, as PassiveSkillAgent does for passives.
+	/// </summary>
+	protected void InitSkillData(EWSkill skill)
+	{
+		if (!EWSkill._initDataFromJson)
+		{
+			return;
+		}
+		SkillData skillData = EWDataManager.Instance.GetDataFromCache<SkillDataList>("JsonData/SkillData").GetSkillData(skill._skillName);
+		if (skillData == null)
+		{
+			return;
+		}
+		RoleInfo.SkillInfo skillInfo = _owner.ACDataConfig.GetSkillData(skillData._skillId);
+		if (skillInfo != null)
+		{
+			skillData.CurLevel = skillInfo.skillLv;
+		}
+		skillData.Init();
+		foreach (AttackBase attack in skill._attacks)
+		{
+			attack.InitSkillData(skillData, _owner.agtAI);
+		}
 	}
 
 	public EWSkill GetSkill(string skillName)

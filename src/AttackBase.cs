@@ -195,11 +195,12 @@ public class AttackBase : MonoBehaviour, EWAgent
 	}
 
 	/// <summary>
-	/// Takes the skill's level data; false when there is none.
+	/// Takes the skill's level data (damage scale, element, armour break, rage gain) into the
+	/// attack's info; false when there is none.
 	/// </summary>
 	public virtual bool InitSkillData(SkillData skillData, AIAgent owner)
 	{
-		if (skillData == null)
+		if (skillData == null || skillData.CurLevelConfig == null)
 		{
 			return false;
 		}
@@ -208,6 +209,13 @@ public class AttackBase : MonoBehaviour, EWAgent
 		{
 			InitAgent(owner);
 		}
+		SkillLevelData level = skillData.CurLevelConfig;
+		_attackInfo._isFromSkill = true;
+		_attackInfo._skillName = skillData._skillId;
+		_attackInfo._damageScale = level._skillDamageScale;
+		_attackInfo._elemType = level._elementType;
+		_attackInfo._superArmorDestroyScale = level._superArmorDestroyScale;
+		_attackInfo._CFPScale = level._changeFormPointScale;
 		return true;
 	}
 

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Global game state: where the player is (town, battle, inventory), whether the game is paused
-/// and whether the battle is PVP.
+/// and whether the battle is PVP (from the mission's category).
 /// </summary>
 public class GameManager : SingletonPtr<GameManager>
 {
@@ -15,7 +15,6 @@ public class GameManager : SingletonPtr<GameManager>
 
 	private PlayerModStatus _curPlayerModeStatus = PlayerModStatus.PMS_TOWN;
 	private bool _gamePaused;
-	private bool _isPVPMode;
 
 	public PlayerModStatus CurPlayerModeStatus
 	{
@@ -29,10 +28,13 @@ public class GameManager : SingletonPtr<GameManager>
 		set { _gamePaused = value; }
 	}
 
+	/// <summary>
+	/// In a battle of the PvP mission (PlayerTaskManager.InitPvPMission sets its category; the
+	/// quest's start puts the game in battle).
+	/// </summary>
 	public bool IsPVPMode
 	{
-		get { return _isPVPMode; }
-		set { _isPVPMode = value; }
+		get { return _curPlayerModeStatus == PlayerModStatus.PMS_BATTLE && LevelManager.Instance != null && LevelManager.Instance.CurrentGameCategorys == LevelManager.Categorys.PVPAsync; }
 	}
 
 	/// <summary>
@@ -42,6 +44,5 @@ public class GameManager : SingletonPtr<GameManager>
 	{
 		_curPlayerModeStatus = PlayerModStatus.PMS_TOWN;
 		_gamePaused = false;
-		_isPVPMode = false;
 	}
 }

@@ -92,7 +92,7 @@ public class UIChangeNickName : MonoBehaviour
 		if (list.ContainsKey(key))
 			maxCount = (int)list.GetPlayerBasicData(key).configVal;
 		if (minCount == 0)
-			maxCount = 6;
+			minCount = 6;
 		// A missing or zero maximum falls back to 12.
 		if (maxCount == 0)
 			maxCount = 12;

@@ -213,7 +213,8 @@ public class UIEventManager : SingletonPtr<UIEventManager>
 			List<UIEventObject> list = this._eventObjectMap[msg.eventType];
 			if (null != list && list.Count > 0)
 			{
-				list.ForEach((UIEventObject obj) => {
+				// A copy: a handler may unregister (e.g. close its screen) while the event runs.
+				new List<UIEventObject>(list).ForEach((UIEventObject obj) => {
 					if (obj.eventType == msg.eventType)
 						obj.DoCallback(msg);
 				});

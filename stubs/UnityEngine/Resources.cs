@@ -45,7 +45,7 @@ namespace UnityEngine
 			Object registered;
 			if (s_registered.TryGetValue(key, out registered) && registered != null && systemTypeInstance.IsInstanceOfType(registered))
 				return registered;
-			string cacheKey = key + "|" + systemTypeInstance.FullName;
+			string cacheKey = RootPath + "|" + key + "|" + systemTypeInstance.FullName;
 			Object loaded;
 			if (s_loaded.TryGetValue(cacheKey, out loaded) && loaded != null)
 				return loaded;

@@ -8,11 +8,15 @@ namespace Zenmetor.RuntimeDataProtection
 	/// <summary>
 	/// A value kept obscured in memory: its bytes are stored XORed with a random key drawn for each
 	/// instance, so a memory scan does not find the plain number. Converts to and from T.
+	/// Serialized, so a copy of the config that holds it (Instantiate) keeps the value.
 	/// </summary>
+	[Serializable]
 	public class Encrypted<T> where T : struct
 	{
-		private readonly byte[] _key;
-		private readonly byte[] _data;
+		[UnityEngine.SerializeField]
+		private byte[] _key;
+		[UnityEngine.SerializeField]
+		private byte[] _data;
 
 		public Encrypted(T value)
 		{

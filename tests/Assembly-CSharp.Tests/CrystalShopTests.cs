@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The crystal shop: the crystals of one socket type from the shop table, each with its price, the
+// VIP level it needs and how many the bag holds; a purchase (store.buy_gem) is checked against the
+// VIP level and HC first, and its reply refreshes the counts.
+public class CrystalShopTests
+{
+	static UICrystalShop s_shop;
+
+	static void Scene(int vip, int hc)
+	{
+		InventoryTests.InventoryScene("{\"current_role\":\"warrior\",\"hc\":" + hc + ",\"vip\":" + vip + ",\"bagsize\":40}", root =>
+		{
+			GameObject node = new GameObject("UICrystalShop");
+			node.transform.parent = root;
+			EconomyKit.Label<UILabel>(node.transform, "TitleLabel");
+			EconomyKit.Label<UIScrollView>(node.transform, "ScrollView");
+			Transform item = EconomyKit.Label<UITable>(node.transform, "ScrollView/ItemsTable").transform;
+			item = EconomyKit.Child(item, "Item").transform;
+			foreach (string path in new[] { "LevelLabel", "AttributeLabel", "OwnedCountLabel", "VIPLevelLabel", "PurchaseButton/PriceLabel" })
+				EconomyKit.Label<UILabel>(item, path);
+			EconomyKit.Label<UISprite>(item, "CrystalBG");
+			EconomyKit.Label<UITexture>(item, "CrystalBG/Icon");
+			EconomyKit.Label<UISprite>(item, "CrystalBG/ExtraSprite");
+			EconomyKit.Label<UISprite>(item, "VIPSprite");
+			item.gameObject.AddComponent<UICrystalShopItem>();
+			s_shop = node.AddComponent<UICrystalShop>();
+			VIPTests.VIPScreen(root);
+		});
+		EconomyKit.Table("ConstellationShopData", "{\"c_red_1\":{\"HCPrice\":20},\"c_red_2\":{\"HCPrice\":45,\"RequireVIP\":2},\"c_blue_1\":{\"HCPrice\":20}}");
+	}
+
+	static List<string> Shown()
+	{
+		List<string> rows = new List<string>();
+		foreach (UICrystalShopItem item in s_shop.GetComponentsInChildren<UICrystalShopItem>(false))
+			rows.Add(item.name + " " + item.transform.FindChild("OwnedCountLabel").GetComponent<UILabel>().text + " " +
+				item.transform.FindChild("PurchaseButton/PriceLabel").GetComponent<UILabel>().text);
+		return rows;
+	}
+
+	[Fact]
+	public void TheCrystalShopSellsTheSocketsCrystalsAndCountsThePurchase()
+	{
+		Scene(0, 50);
+		UICrystalShop.OpenNodeForType(2);
+		Assert.Equal(new List<string> { "c_red_1 IDS_OWNED_COUNT 20", "c_red_2 IDS_OWNED_COUNT 45" }, Shown());
+
+		s_shop.PurchaseButtonClicked(s_shop.transform.FindChild("ScrollView/ItemsTable/c_red_1").gameObject);
+		BnMessage request = EconomyKit.Request("store.buy_gem");
+		Assert.Equal("c_red_1", EconomyKit.Payload(request)["gem_id"]);
+		EconomyKit.Reply(request, "{\"account\":{\"hc\":30},\"add\":{\"items\":{\"9\":{\"id\":\"c_red_1\",\"num\":1,\"new\":1}}}}");
+		Assert.Equal(30, PlayerAccountManager.Instance.accountInfo.HCCount);
+		Assert.Equal(1, new InventoryStorage(RoleInfo.ItemTypes.Crystal).GetCrystal("c_red_1").count);
+	}
+
+	[Fact]
+	public void ACrystalAboveTheVIPLevelOrTheHcIsNotBought()
+	{
+		Scene(1, 50);
+		UICrystalShop.OpenNodeForType(2);
+		s_shop.PurchaseButtonClicked(s_shop.transform.FindChild("ScrollView/ItemsTable/c_red_2").gameObject);
+		Assert.Empty(EconomyKit.Sent());
+		Assert.Equal(new List<string> { "IDS_LEVEL_UP_VIP_BUY_CRYSTAL" }, EconomyKit.Boxes());
+		// OK there shows the VIP level the crystal needs.
+		((UIMessageBox)Object.FindObjectOfType(typeof(UIMessageBox))).OnClickOK();
+		UIVIP vip = (UIVIP)Object.FindObjectOfType(typeof(UIVIP));
+		Assert.True(vip.gameObject.activeSelf);
+		Assert.Equal("VIP 2", vip.transform.FindChild("Page/TitleLabel").GetComponent<UILabel>().text);
+
+		Scene(2, 44);
+		UICrystalShop.OpenNodeForType(2);
+		s_shop.PurchaseButtonClicked(s_shop.transform.FindChild("ScrollView/ItemsTable/c_red_2").gameObject);
+		Assert.Empty(EconomyKit.Sent());
+		Assert.Equal(new List<string> { "IDS_HC_NOT_ENOUGH" }, EconomyKit.Boxes());
+	}
+}

@@ -1,0 +1,334 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// Inventory and gear: the role's bag as the login reply gives it, the inventory screen (select, equip,
+// sell, close: the changes go to the server in one store.inventory request), and the item part of
+// the replies (RoleInfo.ParseCgsResultForItem, InventoryStorage.ReloadChangedItems).
+public class InventoryTests
+{
+	// sword_a (slot 1, worn), sword_b (slot 2, better), ore (slot 3, a stack of 5), staff (slot 4, the mage's).
+	const string Gear = "{" +
+		"\"sword_a\":{\"Type\":\"gear\",\"Filter\":\"weapons\",\"Part\":\"1stweapon\",\"Class\":\"warrior\",\"RequireLevel\":1,\"RareLevel\":1,\"ScSellPrice\":40,\"NameIds\":\"IDS_SWORD_A\",\"IconWarrior\":\"Assets/UI/Icons/sword_a.png\"}," +
+		"\"sword_b\":{\"Type\":\"gear\",\"Filter\":\"weapons\",\"Part\":\"1stweapon\",\"Class\":\"warrior\",\"RequireLevel\":1,\"RareLevel\":2,\"ScSellPrice\":60,\"NameIds\":\"IDS_SWORD_B\",\"IconWarrior\":\"Assets/UI/Icons/sword_b.png\"}," +
+		"\"set_helm_w\":{\"Type\":\"gear\",\"Filter\":\"helm\",\"Part\":\"helm\",\"Class\":\"warrior\",\"SetGear\":\"shop_a\",\"IconWarrior\":\"Assets/UI/Icons/h.png\"}," +
+		"\"set_helm_m\":{\"Type\":\"gear\",\"Filter\":\"helm\",\"Part\":\"helm\",\"Class\":\"mage\",\"SetGear\":\"shop_a\",\"IconWarrior\":\"Assets/UI/Icons/h.png\"}," +
+		"\"staff\":{\"Type\":\"gear\",\"Filter\":\"weapons\",\"Part\":\"1stweapon\",\"Class\":\"mage\",\"RequireLevel\":1,\"RareLevel\":1,\"ScSellPrice\":30,\"NameIds\":\"IDS_STAFF\",\"IconWarrior\":\"Assets/UI/Icons/staff.png\"}}";
+	const string Materials = "{\"ore\":{\"Type\":\"material\",\"Filter\":\"other\",\"RareLevel\":1,\"ScSellPrice\":10,\"HcBuyPrice\":3,\"NameIds\":\"IDS_ORE\",\"Icon\":\"Assets/UI/Icons/ore.png\"}," +
+		"\"shard_a\":{\"Type\":\"material\",\"Filter\":\"other\",\"RareLevel\":1,\"NameIds\":\"IDS_SHARD\",\"Icon\":\"Assets/UI/Icons/s.png\"}," +
+		"\"gem\":{\"Type\":\"material\",\"Filter\":\"other\",\"RareLevel\":1,\"ScSellPrice\":5,\"HcBuyPrice\":7,\"NameIds\":\"IDS_GEM\",\"Icon\":\"Assets/UI/Icons/gem.png\"}}";
+	const string Bag = "{\"item\":{" +
+		"\"1\":{\"id\":\"sword_a\",\"Part\":\"1stweapon\",\"ps\":100,\"Attrs\":{\"Attack\":50,\"Defence\":0,\"Hp\":0}}," +
+		"\"2\":{\"id\":\"sword_b\",\"Part\":\"1stweapon\",\"ps\":150,\"Attrs\":{\"Attack\":80,\"Defence\":0,\"Hp\":0}}," +
+		"\"3\":{\"id\":\"ore\",\"num\":5}," +
+		"\"4\":{\"id\":\"staff\",\"Part\":\"1stweapon\",\"ps\":300}}," +
+		"\"equipment\":{\"1stweapon\":1}}";
+
+	/// <summary>The account with a warrior whose bag is <see cref="Bag"/>, as the login reply gives it.</summary>
+	public static RoleInfo Role(string account = "{\"current_role\":\"warrior\",\"hc\":50,\"vip\":0,\"bagsize\":40}")
+	{
+		EconomyKit.Start();
+		EconomyKit.Table("GearData", Gear);
+		EconomyKit.Table("MaterialData", Materials);
+		EconomyKit.Table("CrystalData", "{" +
+			"\"c_red_1\":{\"Type\":\"crystal\",\"Filter\":\"crystal\",\"Level\":1,\"SocketType\":2,\"AttributeId\":\"Attack\",\"AttributeNumber\":5,\"Icon\":\"Assets/UI/Icons/c1.png\"}," +
+			"\"c_red_2\":{\"Type\":\"crystal\",\"Filter\":\"crystal\",\"Level\":2,\"SocketType\":2,\"AttributeId\":\"Attack\",\"AttributeNumber\":9,\"Icon\":\"Assets/UI/Icons/c2.png\"}," +
+			"\"c_blue_1\":{\"Type\":\"crystal\",\"Filter\":\"crystal\",\"Level\":1,\"SocketType\":3,\"AttributeId\":\"Hp\",\"AttributeNumber\":50,\"Icon\":\"Assets/UI/Icons/b1.png\"}}");
+		EconomyKit.Table("SetGearData", "{}");
+		EconomyKit.Table("AttributesValueData", "{\"Attack\":1}");
+		EconomyKit.Table("VIPData", "{\"0\":{\"HCCost\":0,\"MaxInventory\":40},\"1\":{\"HCCost\":100,\"MaxInventory\":40},\"2\":{\"HCCost\":300,\"MaxInventory\":60}}");
+		// The mission tables that a role's first data reloads (PlayerTaskManager.Reload).
+		foreach (string table in new[] { "StoryData", "ChapterData", "EventData" })
+			Resources.RegisterPrefab("JsonData/" + table, new TextAsset("{}"));
+		Resources.RegisterPrefab("JsonData/MissionData", new TextAsset("{\"m_daily\":{\"MissionNameIDS\":\"IDS_D\",\"EnergyCost\":1,\"chaseloot\":[]}}"));
+		Resources.RegisterPrefab("JsonData/DailyDungeonData", new TextAsset("{\"daily\":{\"Type\":\"Exp\",\"MissionId\":\"m_daily\",\"EnableLevel\":10,\"DailyLimits\":3}}"));
+		WorldKit.Tutorials();
+		EngineHost.BeginBuild();
+		EconomyKit.Add<PlayerTaskManager>();
+		EconomyKit.Add<GeneralTipsManager>();
+		EngineHost.EndBuild();
+		RoleInfo role = EconomyKit.Account(account, "{\"level\":5}");
+		role.Retrieve(SydanoJson.jsonDecode("{\"role_info\":{\"level\":5,\"sc\":1000},\"inventory\":" + Bag + "}") as Hashtable);
+		return role;
+	}
+
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+
+	static UIInventory s_inventory;
+
+	internal static T At<T>(string path) where T : Component
+	{
+		return EconomyKit.Label<T>(s_inventory.transform, path);
+	}
+
+	// The town's UI root with the inventory screen, as the town scene holds it.
+	internal static UIInventory InventoryScene(string account = "{\"current_role\":\"warrior\",\"hc\":50,\"vip\":0,\"bagsize\":40}",
+		System.Action<Transform> moreScreens = null)
+	{
+		Role(account);
+		Resources.RegisterPrefab("Assets/UI/ScriptObjects/UIAttributeOrderList.asset", ScriptableObject.CreateInstance<UIAttributeOrderList>());
+		UIAttributeList attributes = ScriptableObject.CreateInstance<UIAttributeList>();
+		attributes.items = new UIAttributeItem[0];
+		Resources.RegisterPrefab("Assets/UI/ScriptObjects/UIAttributeList.asset", attributes);
+		// No actor to preview: the screen shows the bag without the model.
+		ActorList actors = ScriptableObject.CreateInstance<ActorList>();
+		actors._actors = new ActorInfo[0];
+		Resources.RegisterPrefab("Assets/Data/Actor/ActorList.asset", actors);
+
+		EngineHost.BeginBuild();
+		EconomyKit.Add<TownManager>();
+		EconomyKit.Add<VIPManager>();
+		GameObject root = new GameObject("UIRoot");
+		UIManager ui = root.AddComponent<UIManager>();
+		ui._uiNodeRoot = root.transform;
+		GameObject tips = new GameObject("UITips");
+		EconomyKit.Label<UILabel>(tips.transform, "tips_label");
+		tips.AddComponent<UITips>();
+
+		GameObject node = new GameObject("UIInventory");
+		node.transform.parent = root.transform;
+		Transform t = node.transform;
+		EconomyKit.Child(t, "SubTypePanel");
+		foreach (string name in new[] { "All", "Weapons", "Other" })
+			EconomyKit.Label<UILabel>(t, "SubTypePanel/Container/" + name + "/Label");
+		EconomyKit.Label<UILabel>(t, "SubTypePanel/Container/Select/LabelTemplate");
+		EconomyKit.Label<UILabel>(t, "Package/InventoryCountLabel");
+		EconomyKit.Label<UIProgressBar>(t, "Package/InventoryProgress");
+		EconomyKit.Label<UILabel>(t, "Package/AllType/Label");
+		EconomyKit.Label<UIButton>(t, "Package/VIPButton");
+		foreach (string name in new[] { "Equip", "Sell", "BreakDown", "Reforge" })
+			EconomyKit.Label<UIButton>(t, "BottomButtons/" + name);
+		EconomyKit.Label<UILabel>(t, "BottomButtons/Sell/PriceLabel");
+		EconomyKit.Label<UILabel>(t, "BottomButtons/CharacterPS/Label");
+
+		// The bag's grid: a clipped scroll view with two rows of four cells.
+		GameObject scroll = EconomyKit.Child(t, "Package/ItemsPanel/ScrollView");
+		UIPanel panel = scroll.AddComponent<UIPanel>();
+		panel.baseClipRegion = new Vector4(0, 0, 400, 200);
+		UIScrollView scrollView = scroll.AddComponent<UIScrollView>();
+		scrollView.movement = UIScrollView.Movement.Vertical;
+		SpringPanel spring = scroll.AddComponent<SpringPanel>();
+		GameObject wrap = EconomyKit.Child(scroll.transform, "Wrap");
+		UIWrapContent wrapContent = wrap.AddComponent<UIWrapContent>();
+		for (int row = 0; row < 2; row++)
+		{
+			GameObject set = EconomyKit.Child(wrap.transform, "Set" + row);
+			set.AddComponent<UIWidget>().height = 100;
+			UIInventoryItem[] cells = new UIInventoryItem[4];
+			for (int i = 0; i < 4; i++)
+			{
+				Transform cell = EconomyKit.Child(set.transform, "Cell" + i).transform;
+				UIInventoryItem item = cell.gameObject.AddComponent<UIInventoryItem>();
+				Set(item, "iconTexture", EconomyKit.Label<UITexture>(cell, "Icon"));
+				Set(item, "extraSprite", EconomyKit.Label<UISprite>(cell, "Extra"));
+				Set(item, "bgSprite", EconomyKit.Label<UISprite>(cell, "Bg"));
+				Set(item, "gearStatusSprite", EconomyKit.Label<UISprite>(cell, "Status"));
+				Set(item, "newSprite", EconomyKit.Label<UISprite>(cell, "New"));
+				Set(item, "gsCompareLabel", EconomyKit.Label<UILabel>(cell, "Compare"));
+				Set(item, "itemCountLabel", EconomyKit.Label<UILabel>(cell, "Count"));
+				Set(item, "highlightSprite", EconomyKit.Label<UISprite>(cell, "Highlight"));
+				cells[i] = item;
+			}
+			set.AddComponent<UIInventoryItemsSet>().items = cells;
+		}
+		UIInventoryItemsPanel itemsPanel = EconomyKit.Label<UIInventoryItemsPanel>(t, "Package/ItemsPanel");
+		itemsPanel.scrollView = scrollView;
+		itemsPanel.springPanel = spring;
+		itemsPanel.wrapContent = wrapContent;
+
+		Transform detail = EconomyKit.Child(t, "ItemDetailPanel").transform;
+		foreach (string path in new[] { "Name", "SignGS/CurrentGS", "RequiresLevelContainer/RequiresLevel", "DesLabel" })
+			EconomyKit.Label<UILabel>(detail, path);
+		EconomyKit.Label<UIListContainer>(detail, "DescListGroup/DescList");
+		detail.gameObject.AddComponent<UIInventoryItemDetailPanel>();
+
+		Transform character = EconomyKit.Child(t, "CharacterDetailPanel").transform;
+		foreach (string path in new[] { "VIP/Label", "RoleIcon/NickNameLabel", "RoleIcon/GuildNameLabel", "BasicInfo/Level",
+			"BasicInfo/Attack/ValueLabel", "BasicInfo/Defence/ValueLabel", "BasicInfo/HP/ValueLabel", "BasicInfo/PS/Label",
+			"BasicInfo/Attack/Title", "BasicInfo/Defence/Title", "BasicInfo/HP/Title" })
+			EconomyKit.Label<UILabel>(character, path);
+		EconomyKit.Label<UISprite>(character, "RoleIcon");
+		EconomyKit.Label<UIProgressBar>(character, "BasicInfo/EXP/XPProgress");
+		EconomyKit.Label<UIListContainer>(character, "AttributeListGroup/AttributeList");
+		character.gameObject.AddComponent<UIInventoryCharacterDetailPanel>();
+
+		UICheckVIPPanel check = EconomyKit.Child(t, "CheckVIPPanel").AddComponent<UICheckVIPPanel>();
+		check.titleLabel = EconomyKit.Label<UILabel>(check.transform, "Title");
+		check.contentLabel = EconomyKit.Label<UILabel>(check.transform, "Content");
+		check.buttonLabel = EconomyKit.Label<UILabel>(check.transform, "Button/Label");
+		UIGearBreakDownPanel breakdown = EconomyKit.Child(t, "GearBreakDownPanel").AddComponent<UIGearBreakDownPanel>();
+		breakdown.itemsGrid = EconomyKit.Label<UIGrid>(breakdown.transform, "Grid");
+		EconomyKit.Label<UIPreview>(t, "PreviewAnchor/PlayerPerviewCtrl");
+
+		s_inventory = node.AddComponent<UIInventory>();
+		s_inventory._allButtons = new BoxCollider[0];
+		if (moreScreens != null)
+			moreScreens(root.transform);
+		EngineHost.EndBuild();
+		EngineHost.Step(0.02f);
+		return s_inventory;
+	}
+
+	static UIInventoryItem Cell(int slot)
+	{
+		foreach (UIInventoryItem cell in s_inventory.GetComponentsInChildren<UIInventoryItem>(true))
+			if (cell.gameObject.activeInHierarchy && cell.curItemData != null && cell.curItemData.slot == slot)
+				return cell;
+		return null;
+	}
+
+	/// <summary>The slots the first row of the grid shows, left to right.</summary>
+	static int[] Shown()
+	{
+		List<int> slots = new List<int>();
+		foreach (UIInventoryItem cell in s_inventory.transform.FindChild("Package/ItemsPanel/ScrollView/Wrap/0").GetComponentsInChildren<UIInventoryItem>(false))
+			slots.Add(cell.curItemData.slot);
+		return slots.ToArray();
+	}
+
+	static void Press(string button)
+	{
+		s_inventory.Message(s_inventory.transform.FindChild("BottomButtons/" + button).gameObject);
+	}
+
+	[Fact]
+	public void TheInventoryScreenEquipsAndSellsAndSendsTheChangesOnClose()
+	{
+		InventoryScene();
+		RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
+		UIManager.Instance.OpenUINode("UIInventory");
+		Assert.Equal("4/40", At<UILabel>("Package/InventoryCountLabel").text);
+		// The worn sword leads, then the new gear the warrior can wear.
+		Assert.Equal(new[] { 1, 2, 4, 3 }, Shown());
+		Assert.Equal("comm_icon_green_light", At<UISprite>("Package/ItemsPanel/ScrollView/Wrap/0/Cell0/Status").spriteName);
+
+		s_inventory.OnSelectItemCallback(Cell(2));
+		Assert.True(At<UIButton>("BottomButtons/Equip").isEnabled);
+		Press("Equip");
+		Assert.False(At<UIButton>("BottomButtons/Equip").isEnabled);
+		Assert.False(At<UIButton>("BottomButtons/Sell").isEnabled);
+
+		// The old sword, no longer worn, is sold: its coins show at once.
+		s_inventory.OnSelectItemCallback(Cell(1));
+		Assert.True(At<UIButton>("BottomButtons/Sell").isEnabled);
+		Assert.Equal("40", At<UILabel>("BottomButtons/Sell/PriceLabel").text);
+		Press("Sell");
+		Assert.Equal(1040, role.sc);
+		Assert.Equal("3/40", At<UILabel>("Package/InventoryCountLabel").text);
+		Assert.Empty(EconomyKit.Sent());
+
+		bool closed = false;
+		s_inventory.CloseInventoryUI(() => closed = true);
+		BnMessage request = EconomyKit.Request("store.inventory");
+		Hashtable payload = EconomyKit.Payload(request);
+		Assert.Equal(1.0, System.Convert.ToDouble((payload["item_to_sell"] as Hashtable)["1"]));
+		Assert.Equal(new ArrayList { "2" }, payload["new_equip"] as ArrayList);
+
+		EconomyKit.Reply(request, "{\"role_info\":{\"sc\":1040},\"change\":{\"1\":{\"num\":0}}}");
+		Assert.True(closed);
+		Assert.Equal(2, role.equipmentDict[RoleInfo.EquipmentPartTypes.FirstWeapon]);
+		Assert.False(role.inventoryDict.ContainsKey(1));
+		Assert.Equal(1040, role.sc);
+	}
+
+	[Fact]
+	public void ARefusedInventoryChangeClosesTheScreenWithoutTakingTheEquip()
+	{
+		InventoryScene();
+		RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
+		UIManager.Instance.OpenUINode("UIInventory");
+		// The mage's staff cannot be worn by the warrior.
+		s_inventory.OnSelectItemCallback(Cell(4));
+		Assert.False(At<UIButton>("BottomButtons/Equip").isEnabled);
+		s_inventory.OnSelectItemCallback(Cell(2));
+		Press("Equip");
+		bool closed = false;
+		s_inventory.CloseInventoryUI(() => closed = true);
+		EconomyKit.Reply(EconomyKit.Request("store.inventory"), null, 5001);
+		Assert.True(closed);
+		Assert.False(s_inventory.gameObject.activeSelf);
+		Assert.Equal(1, role.equipmentDict[RoleInfo.EquipmentPartTypes.FirstWeapon]);
+	}
+
+	// The material shop's dialog (UIBuyMaterial) on the UI root, as the town holds it.
+	static UIBuyMaterial BuyMaterialScene(int hc)
+	{
+		Role("{\"current_role\":\"warrior\",\"hc\":" + hc + ",\"vip\":0,\"bagsize\":40}");
+		// The manager keeps the item table of the data manager it first met: a new start makes a new one.
+		typeof(SingletonPtr<BuyMaterialManager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		EngineHost.BeginBuild();
+		GameObject root = new GameObject("UIRoot");
+		UIManager ui = root.AddComponent<UIManager>();
+		ui._uiNodeRoot = root.transform;
+		GameObject node = new GameObject("UIBuyMaterial");
+		node.transform.parent = root.transform;
+		Transform t = node.transform;
+		EconomyKit.Label<UIWidget>(t, "MatObtain/PanelList/MissionLocked");
+		EconomyKit.Label<UIGrid>(t, "MatObtain/PanelList/Grid");
+		EconomyKit.Label<UIButton>(t, "BuyItem/Mat/Obtain");
+		EconomyKit.Label<UIButton>(t, "BuyItem/Mat/BuyMaterialButton");
+		EconomyKit.Label<UISprite>(t, "BuyItem/Mat/MaterialBG");
+		EconomyKit.Label<UITexture>(t, "BuyItem/Mat/MaterialBG/MaterialTexture");
+		foreach (string path in new[] { "BuyItem/Mat/LabelMat", "BuyItem/Mat/LabelContent", "BuyItem/Mat/BuyMaterialButton/LabelPrice", "BuyAllMaterials/ConfirmBuyAll/Label" })
+			EconomyKit.Label<UILabel>(t, path);
+		EconomyKit.Child(t, "leftPos");
+		for (int i = 0; i < 2; i++)
+		{
+			Transform cell = EconomyKit.Label<UITexture>(t, "BuyAllMaterials/ContentBG/Mat" + i).transform;
+			EconomyKit.Label<UISprite>(cell, "BGSprite");
+			EconomyKit.Label<UILabel>(cell, "NameAndCountLabel");
+		}
+		UIBuyMaterial dialog = node.AddComponent<UIBuyMaterial>();
+		EngineHost.EndBuild();
+		EngineHost.Step(0.02f);
+		return dialog;
+	}
+
+	[Fact]
+	public void BuyingAMaterialChargesHcAndAddsToTheStackThatTheReplyNames()
+	{
+		UIBuyMaterial dialog = BuyMaterialScene(50);
+		RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
+		BuyMaterialManager.Instance.BuyOneTypeMaterial("ore", 4);
+		Assert.True(dialog.gameObject.activeSelf);
+		Assert.Equal("12", dialog.transform.FindChild("BuyItem/Mat/BuyMaterialButton/LabelPrice").GetComponent<UILabel>().text);
+
+		dialog.Message(dialog.transform.FindChild("BuyItem/Mat/BuyMaterialButton").gameObject);
+		BnMessage request = EconomyKit.Request("store.buy_material");
+		Assert.Equal(4.0, System.Convert.ToDouble((EconomyKit.Payload(request)["item_to_buy"] as Hashtable)["ore"]));
+		EconomyKit.Reply(request, "{\"account\":{\"hc\":38},\"change\":{\"3\":{\"num\":9}},\"add\":{\"items\":{\"5\":{\"id\":\"gem\",\"num\":1,\"new\":1}}}}");
+		Assert.Equal(38, PlayerAccountManager.Instance.accountInfo.HCCount);
+		Assert.Equal(9, role.inventoryDict[3].ItemCount);
+		Assert.True(role.inventoryDict[5].IsNew);
+		// The bag the screens read follows the reply, and the dialog closes.
+		InventoryStorage bag = new InventoryStorage(RoleInfo.ItemTypes.ItemMaterial);
+		Assert.Equal(9, bag.GetMat("ore").count);
+		Assert.Equal(1, bag.GetMat("gem").count);
+		Assert.False(dialog.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void AMaterialBuyBeyondTheHcOrRefusedByTheServerChangesNothing()
+	{
+		UIBuyMaterial dialog = BuyMaterialScene(11);
+		RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
+		BuyMaterialManager.Instance.BuyOneTypeMaterial("ore", 4);
+		dialog.Message(dialog.transform.FindChild("BuyItem/Mat/BuyMaterialButton").gameObject);
+		Assert.Empty(EconomyKit.Sent());
+		Assert.Equal(new List<string> { "IDS_HC_NOT_ENOUGH" }, EconomyKit.Boxes());
+
+		dialog = BuyMaterialScene(12);
+		BuyMaterialManager.Instance.BuyOneTypeMaterial("ore", 4);
+		dialog.Message(dialog.transform.FindChild("BuyItem/Mat/BuyMaterialButton").gameObject);
+		EconomyKit.Reply(EconomyKit.Request("store.buy_material"), null, 5001);
+		Assert.Equal(12, PlayerAccountManager.Instance.accountInfo.HCCount);
+		Assert.Equal(5, PlayerAccountManager.Instance.accountInfo.curRoleInfo.inventoryDict[3].ItemCount);
+		Assert.Equal(new List<string> { "IDS_CGS_ERROR_UNKNOWN" }, EconomyKit.Boxes());
+		Assert.True(dialog.gameObject.activeSelf);
+	}
+}

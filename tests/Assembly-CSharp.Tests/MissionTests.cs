@@ -1,0 +1,402 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The mission: the level's triggers (TriggerAnalyse from the mission config the server sent), enemy
+/// waves spawned from the actor pools at the trigger's born points, enemies killed by the player's
+/// bullets, the trigger counting them down, loot dropped on death and picked up, and the skill levels
+/// of an actor's attacks.
+/// </summary>
+public class MissionTests : System.IDisposable
+{
+	public void Dispose()
+	{
+		BattleKit.End();
+	}
+
+	const EW_AC_FACTIOH_TYPE Friends = (EW_AC_FACTIOH_TYPE)EW_CONST.LAYER_FRIENT;
+	const EW_AC_FACTIOH_TYPE Enemies = (EW_AC_FACTIOH_TYPE)EW_CONST.LAYER_ENEMY;
+
+	/// <summary>The managers of a battle and an actor list with the enemy "goblin" (model and logic
+	/// prefabs as the asset bundle holds them).</summary>
+	internal static void Battle()
+	{
+		WorldKit.Tutorials();
+		WorldKit.Table("JsonData/MaterialData", "{\"gem_red\":{\"Type\":\"material\",\"Filter\":\"other\",\"RareLevel\":2,\"NameIds\":\"IDS_GEM\"}}");
+		WorldMapTests.SignIn(5, WorldKit.H("story_1_1", 0));
+		GameObject global = GameObject.Find("GlobalManager");
+		global.AddComponent<CacheObjectPoolManager>();
+		global.AddComponent<InteractiveElementsManager>();
+		GraphicQualityManager.graphicQuality = GraphicsQuality.Low;
+		// the mission scene
+		EngineHost.SceneBuilder = name =>
+		{
+			new GameObject("GlobalEffectManager").AddComponent<GlobalEffectManager>();
+			new GameObject("level_root");
+			new GameObject("TriggerAnalyse").AddComponent<TriggerAnalyse>();
+		};
+
+		ActorList actors = ScriptableObject.CreateInstance<ActorList>();
+		actors._actors = new[] { Actor("goblin", Enemies) };
+		Resources.RegisterPrefab("Assets/Data/Actor/ActorList.asset", actors);
+		GameObject chest = EngineHost.CreatePrefab("lootitem_box_c");
+		chest.AddComponent<BoxCollider>();
+		chest.AddComponent<LootObject>();
+		Resources.RegisterPrefab("Assets/Prefab/LootChest/lootitem_box_c.prefab", chest);
+		EngineHost.Step(0.02f);
+		LootManager.Instance.OnBundleDownloaded();
+	}
+
+	internal static ActorInfo Actor(string id, EW_AC_FACTIOH_TYPE faction)
+	{
+		GameObject model = EngineHost.CreatePrefab(id);
+		model.AddComponent<BoxCollider>();
+		model.AddComponent<ActionController>();
+		GameObject logic = EngineHost.CreatePrefab(id + "_logic");
+		logic.AddComponent<AINormalWarrior>();
+		logic.AddComponent<HurtAgentNormal>();
+		logic.AddComponent<EotAgent>();
+		logic.AddComponent<EWStateDead_meleeNormal>();
+		Resources.RegisterPrefab("Assets/Actor/" + id + ".prefab", model);
+		Resources.RegisterPrefab("Assets/Actor/" + id + "_logic.prefab", logic);
+		ACDataConfig config = ScriptableObject.CreateInstance<ACDataConfig>();
+		config._basicConfig = new ACBasicConfig();
+		config._basicConfig._faction = faction;
+		config._basicConfig._configType = AC_BASECONF_TYPE.BATTLE_AI_ENEMY_MC;
+		config._basicConfig._modelPath = "Assets/Actor/" + id + ".prefab";
+		config._basicConfig._logicPath = "Assets/Actor/" + id + "_logic.prefab";
+		config._despawnConfig = ScriptableObject.CreateInstance<ACDespawnConfig>();
+		return new ActorInfo { _actorID = id, _acConfig = config };
+	}
+
+	/// <summary>An actor as CombatTests builds it (crits always: the 1.2 floor); the hero walks into triggers.</summary>
+	static ActionController Fighter(string name, EW_AC_FACTIOH_TYPE faction, AC_BASECONF_TYPE type, int defense)
+	{
+		EngineHost.BeginBuild();
+		GameObject go = new GameObject(name);
+		go.AddComponent<BoxCollider>();
+		ActionController ac = go.AddComponent<ActionController>();
+		GameObject logic = new GameObject(name + "_logic");
+		logic.transform.parent = go.transform;
+		logic.AddComponent<AINormalWarrior>();
+		logic.AddComponent<HurtAgentNormal>();
+		logic.AddComponent<EotAgent>();
+		ACDataConfig config = ScriptableObject.CreateInstance<ACDataConfig>();
+		config._basicConfig = new ACBasicConfig();
+		config._basicConfig._faction = faction;
+		config._basicConfig._configType = type;
+		config._attributeConfig = ScriptableObject.CreateInstance<ACAttributeConfig>();
+		config._attributeConfig.ParseData(WorldKit.H("Hp", 1000, "Attack", 100.0, "Defence", (double)defense, "CritRate", 1.0, "CritValue", 1.0));
+		ac.DataConfig = config;
+		EngineHost.EndBuild();
+		ac.ACToSpawn();
+		return ac;
+	}
+
+	static ActionController Hero()
+	{
+		return Fighter("hero", Friends, AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL, 10);
+	}
+
+	/// <summary>A bullet of the attacker whose damage receiver's trigger meets the target's collider.</summary>
+	static void Shoot(ActionController attacker, ActionController target)
+	{
+		GameObject go = new GameObject("bullet");
+		EWBullet bullet = go.AddComponent<EWBullet>();
+		GameObject trigger = new GameObject("damage");
+		trigger.transform.parent = go.transform;
+		trigger.AddComponent<BoxCollider>();
+		DamageMessageReciever receiver = trigger.AddComponent<DamageMessageReciever>();
+		receiver._parent = bullet;
+		bullet._damageReceiver = receiver;
+		bullet._hitInfo = new BulletHitInfo[] { new BulletHitInfo() };
+		bullet.Fire(attacker, null);
+		EngineHost.Step(0.02f);
+		trigger.SendMessage("OnTriggerEnter", target.GetComponent<Collider>());
+	}
+
+	static ArrayList V(double x, double y, double z)
+	{
+		return WorldKit.A(x, y, z);
+	}
+
+	/// <summary>A trigger as the level editor writes it: id, name, box, born points, next triggers.</summary>
+	static Hashtable Trigger(int id, string name, bool isDefault, int condition, ArrayList bornPoints, params object[] next)
+	{
+		return WorldKit.H("TID", id, "TName", name, "TPos", V(id * 10, 0, 0), "TBCSize", V(4, 2, 4), "TRot", 0.0,
+			"TDefault", isDefault, "TNTCondition", condition, "TBPList", bornPoints, "TNTName", WorldKit.A(next));
+	}
+
+	static Hashtable Born(double x, int level)
+	{
+		return WorldKit.H("BPPos", V(x, 0, 5), "BPRot", 180.0, "BPLevel", (double)level);
+	}
+
+	/// <summary>The mission config of a battle_start reply: one scene with these triggers and enemy waves.</summary>
+	static PlayerTaskManager.MissionConfig Mission(Hashtable triggers, Hashtable enemies)
+	{
+		Hashtable reply = WorldKit.H("return_data", WorldKit.H(
+			"quest_data", WorldKit.H("QuestID", "m_1_1", "RandomSeed", 7, "MissionConfigID", WorldKit.A(
+				WorldKit.H("SceneName", "Level_1_1", "TriggerGroupID", WorldKit.H("TriggerConfig", triggers, "EnemyTrigger", enemies, "EnableFollower", "0")))),
+			"role_profile", WorldKit.H("player_attrs", new Hashtable())));
+		return EWDataManager.Instance.GetDataFromCGS<PlayerTaskManager.MissionConfig>(SydanoJson.jsonEncode(reply));
+	}
+
+	/// <summary>What DoLoadLevel does for the enemies once the scene is in: the pools of the scene's
+	/// enemies and the level's triggers.</summary>
+	static void LoadLevel(PlayerTaskManager.MissionConfig mission)
+	{
+		LevelManager.Instance.StartQuest(mission);
+		EngineHost.Step(0.02f);
+		LevelManager.Instance.StartCoroutine(LevelManager.Instance.CreateCacheObjectPoolForEnemyCurScene(mission.Data._enemyData));
+		EngineHost.Step(0.02f);
+		EngineHost.Step(0.02f);
+		TriggerAnalyse.Instance.UnzipData(mission.Data._triggerData);
+	}
+
+	static List<ActionController> Alive(string typeName)
+	{
+		List<ActionController> list = new List<ActionController>();
+		foreach (ActionController ac in Object.FindObjectsOfType<ActionController>())
+			if (ac.ACDataConfig != null && ac.ACDataConfig.typeName == typeName && !ac.ACDataConfig._isPrefab && ac.IsAlive && ac.gameObject.activeInHierarchy)
+				list.Add(ac);
+		return list;
+	}
+
+	static void Steps(int count)
+	{
+		for (int i = 0; i < count; i++)
+			EngineHost.Step(0.1f);
+	}
+
+
+	/// <summary>A hero whose skill "fire_slash" (one hit, an AttackNormal) is learnt at the given level.</summary>
+	static ActionController SkilledHero(int level)
+	{
+		ActionController hero = Hero();
+		EngineHost.BeginBuild();
+		GameObject attacks = new GameObject("attacks");
+		attacks.transform.parent = hero.transform;
+		AttackAgent agent = attacks.AddComponent<AttackAgent>();
+		agent._skillMaps = new[] { new EWSkillMap { _skillConfigs = new[] { new EWSkillConfig { _skillName = "fire_slash", _keyBind = EW_KEY_BIND.NONE } } } };
+		GameObject skill = new GameObject("fire_slash");
+		skill.transform.parent = attacks.transform;
+		skill.AddComponent<AttackNormal>();
+		EngineHost.EndBuild();
+		hero.ACDataConfig._skillDataList.Add(new RoleInfo.SkillInfo { skillId = "fire_slash", skillLv = level });
+		hero.ACCreateCache();
+		return hero;
+	}
+
+	[Fact]
+	public void InALevelASkillsLevelScalesItsAttacksDamageAndGivesItsElement()
+	{
+		Battle();
+		WorldKit.Table("JsonData/SkillData", "{\"fire_slash\":{\"SkillType\":1}}");
+		WorldKit.Table("JsonData/SkillLevelData", "{" +
+			"\"fire_slash_level1\":{\"SkillId\":\"fire_slash\",\"Level\":1,\"DamageScale\":1.0,\"SuperArmorDestroyScale\":1.0}," +
+			"\"fire_slash_level2\":{\"SkillId\":\"fire_slash\",\"Level\":2,\"DamageScale\":1.5,\"ElementalType\":\"Fire\",\"SuperArmorDestroyScale\":3.0}}");
+		new GameObject("GlobalEffectManager").AddComponent<GlobalEffectManager>();
+		LevelManager.Instance.StartLevel();
+		try
+		{
+			ActionController hero = SkilledHero(2);
+			ActionController ogre = Fighter("ogre", Enemies, AC_BASECONF_TYPE.BATTLE_AI_ENEMY_MC, 30);
+			AttackBase slash = hero.GetComponentInChildren<AttackNormal>(true);
+			EWBullet blade = new GameObject("blade").AddComponent<EWBullet>();
+			blade._hitInfo = new BulletHitInfo[] { new BulletHitInfo() };
+
+			// the blade hits with the slash's info, as AIAgent.WeaponHitTarget does: (100 - 30) * 1.2 * 1.5
+			hero.ResolveAttack(blade, slash._attackInfo, ogre, slash, null, null, EWCommand.CMD.HURT_HEAD);
+
+			Assert.Equal(1000 - 126, ogre.HP);
+			Assert.Equal(ELEMENT_TYPE.FIRE, slash._attackInfo._elemType);
+			Assert.Equal(3f, slash._attackInfo._superArmorDestroyScale);
+		}
+		finally
+		{
+			EWSkill._initDataFromJson = false;
+		}
+	}
+
+	[Fact]
+	public void PlayerEntersTriggerEnemiesSpawnAndTheirDeathDropsLootAndOpensTheNextTrigger()
+	{
+		Battle();
+		Hashtable triggers = WorldKit.H("TRHPD", WorldKit.A(WorldKit.H("HPPos", V(0, 0, 0), "HPRot", 0.0)), "TRCT", new ArrayList(),
+			"TRTD", WorldKit.A(
+				Trigger(1, "wave1", true, (int)TriggerDetector.TriggerCallback.TheseEnemyDown, WorldKit.A(Born(1, 0), Born(2, 0)), 2),
+				Trigger(2, "gate", false, (int)TriggerDetector.TriggerCallback.GoThrough, new ArrayList())));
+		Hashtable enemies = WorldKit.H("wave1", WorldKit.A(WorldKit.H("Amount", 2, "DelayMin", 0.0, "DelayMax", 0.0, "BornPoint", 0,
+			"Attrs", WorldKit.H("ActorId", "goblin", "Hp", 50, "Attack", 10.0, "Defence", 0.0),
+			"Loot", WorldKit.A(WorldKit.H("gem_red", 2), new Hashtable()))));
+		LoadLevel(Mission(triggers, enemies));
+		ActionController hero = Hero();
+
+		Transform root = GameObject.Find("triggerRoot").transform;
+		GameObject wave1 = root.FindChild("wave1").gameObject;
+		GameObject gate = root.FindChild("gate").gameObject;
+		Assert.False(gate.activeSelf);
+		wave1.SendMessage("OnTriggerEnter", hero.GetComponent<Collider>());
+		Steps(3);
+
+		List<ActionController> goblins = Alive("goblin");
+		Assert.Equal(2, goblins.Count);
+		Assert.Equal(new[] { 1f, 2f }, new[] { goblins[0].ThisTransform.position.x, goblins[1].ThisTransform.position.x }.OrderedCopy());
+		Assert.Equal(2, wave1.GetComponent<TriggerDetector>()._totalCount);
+
+		foreach (ActionController goblin in goblins)
+			Shoot(hero, goblin);
+		Steps(5);
+
+		Assert.Equal(2, wave1.GetComponent<TriggerDetector>()._finishCount);
+		Assert.False(wave1.activeSelf);
+		Assert.True(gate.activeSelf);
+
+		// the first goblin's loot lies on the ground; once its chest has opened the player picks it up
+		LootObject loot = Object.FindObjectOfType<LootObject>();
+		Assert.NotNull(loot);
+		Assert.Equal("gem_red", loot.ItemID);
+		Steps(10);
+		loot.SendMessage("OnTriggerEnter", hero.GetComponent<Collider>());
+		Assert.Equal(2, LootManager.Instance.GetLootHashtable()["gem_red"]);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	// ---- the end of a mission ----
+
+	static readonly string[] RatingTextures = { "Assets/UI/Simple/rank_s.png", "Assets/UI/Simple/rank_a.png", "Assets/UI/Simple/rank_b.png", "Assets/UI/Simple/rank_c.png" };
+
+	/// <summary>The result screen as its prefab holds it: nine rating tweens (the last is the stamp), the
+	/// rank textures by path, a loot page of two slots.</summary>
+	static UIMissionResult ResultScreen()
+	{
+		UIMissionResult result = WorldKit.Screen<UIMissionResult>("UIMissionResult", r =>
+		{
+			foreach (System.Reflection.FieldInfo f in typeof(UIMissionResult).GetFields())
+				if (f.FieldType == typeof(UITweener))
+					f.SetValue(r, WorldKit.Child<TweenScale>(r.transform, f.Name));
+			r._ratingTextures = RatingTextures;
+			r._ratingAnimList = new UITweener[9];
+			for (int i = 0; i < 9; i++)
+				r._ratingAnimList[i] = WorldKit.Child<TweenScale>(r.transform, "rating" + i);
+			r._ratingAnimList[8].gameObject.AddComponent<UITexture>();
+			r._playerAttrubutesAnims = new UITweener[] { WorldKit.Child<TweenAlpha>(r.transform, "attr0") };
+			foreach (UILabel label in new[] { r._scLabel, r._expLabel, r._hcLabel, r._energyLabel })
+			{
+				Transform row = new GameObject(label.name + "Row").transform;
+				row.parent = r.transform;
+				label.transform.parent = row;
+			}
+			r._lootsPageObjPath = "Assets/UI/LootPage.prefab";
+		});
+		foreach (string path in RatingTextures)
+			Resources.RegisterPrefab(path, new Texture2D(2, 2));
+		GameObject page = EngineHost.CreatePrefab("LootPage");
+		page.AddComponent<UIDragScrollView>();
+		Resources.RegisterPrefab("Assets/UI/LootPage.prefab", page);
+		return result;
+	}
+
+	/// <summary>A level with one trigger, the way out (PassLevel), that the player stands before.</summary>
+	static Hashtable ExitOnly()
+	{
+		return WorldKit.H("TRHPD", WorldKit.A(WorldKit.H("HPPos", V(0, 0, 0), "HPRot", 0.0)), "TRCT", new ArrayList(),
+			"TRTD", WorldKit.A(Trigger(1, "exit", true, (int)TriggerDetector.TriggerCallback.PassLevel, new ArrayList())));
+	}
+
+	/// <summary>The story's battle_start, answered, and frames until the player stands in the level.</summary>
+	static void PlayStory(string storyId, string missionId)
+	{
+		UIWorldMap.Fight(LevelManager.Categorys.PlayerStory, "chapter_1", storyId, missionId, string.Empty, string.Empty);
+		Hashtable start = BattleKit.BattleStart(missionId, "Level_1_1");
+		((Hashtable)((ArrayList)((Hashtable)start["quest_data"])["MissionConfigID"])[0])["TriggerGroupID"] =
+			WorldKit.H("TriggerConfig", ExitOnly(), "EnemyTrigger", new Hashtable(), "EnableFollower", "0");
+		WorldKit.Reply(WorldKit.Request("mission.battle_start"), 0, start);
+		BattleKit.UntilInLevel();
+	}
+
+	/// <summary>What the server answers to battle_end: the rating, the role's new exp, the story's
+	/// progress, the mission's counts and the loot it gave.</summary>
+	static Hashtable BattleEnd(int rate, bool timeOk, int exp, string storyId, ArrayList lootItems)
+	{
+		return WorldKit.H(
+			"rating", WorldKit.H("rate", (double)rate, "succ", true, "time", timeOk, "time_limit", 125.0, "hurt", true, "hurt_limit", 300.0, "solo", true),
+			"role_info", WorldKit.H("exp", exp),
+			"mission", WorldKit.H("mission_result", WorldKit.A(1, 0, 11, "story", "chapter_1"), "mission_progress", WorldKit.H(storyId, rate)),
+			"loot_items", lootItems);
+	}
+
+	[Fact]
+	public void WalkingOutOfTheLastStageSendsTheLootAndTheResultScreenShowsTheRatingAndRewardsThenNextGoesToTheWorldMap()
+	{
+		UIMissionResult result = null;
+		BattleKit.Begin(() => new UINodeDelegate[] { result = ResultScreen() });
+		PlayStory("story_1_1", "m_1_1");
+		ActionController player = ActionControllerManager.Instance.GetSelfPlayer();
+		Assert.NotNull(player);
+
+		GameObject exit = GameObject.Find("triggerRoot").transform.FindChild("exit").gameObject;
+		exit.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+		BattleKit.Steps(5);
+
+		BnMessage end = WorldKit.Request("mission.battle_end");
+		Assert.NotNull(end);
+		Hashtable sent = WorldKit.Sent(end);
+		Assert.Equal("PlayerStory", sent["battle_type"]);
+		Assert.Equal(true, sent["succ"]);
+		Assert.Equal(LevelManager.LevelStates.OutLevel, LevelManager.Instance.LevelState);
+
+		WorldKit.Reply(end, 0, BattleEnd(4, false, 700, "story_1_1", new ArrayList()));
+		BattleKit.Steps(70);
+
+		Assert.True(result.gameObject.activeSelf);
+		Assert.Same(Resources.Load(RatingTextures[0]), result._rankTexture.mainTexture);
+		Assert.True(result._taskToggle1.value);
+		Assert.False(result._taskToggle2.value);
+		Assert.Equal("+50", result._scLabel.text);
+		Assert.Equal("+100", result._expLabel.text);
+		Assert.Equal(PlayerStory.States.RatingS, PlayerTaskManager.Instance.GetPlayerStory("story_1_1")._state);
+
+		Assert.Equal(0, EngineHost.ExceptionCount);
+
+		result.SendMessage("Message_next_button");
+		BattleKit.UntilLoaded("Town_Castle");
+		Assert.Equal(new[] { "loadinglevel", "Town_Castle" }, BattleKit.Loaded.GetRange(3, 2));
+		Assert.NotNull(WorldKit.Request("town.enter_town"));
+	}
+
+	[Fact]
+	public void QuittingEndsTheLevelOnceAndAnEndTheServerRefusesShowsTheErrorAndStaysOutOfTown()
+	{
+		UIMissionResult result = null;
+		BattleKit.Begin(() => new UINodeDelegate[] { result = ResultScreen() });
+		PlayStory("story_1_1", "m_1_1");
+
+		// the in-game menu's quit, confirmed twice before the server answers
+		BattleHudManager.Instance.SendMessage("Message_OK_Button");
+		BattleHudManager.Instance.SendMessage("Message_OK_Button");
+		Assert.Equal(1, WorldKit.Queued("mission.battle_end"));
+		BnMessage end = WorldKit.Request("mission.battle_end");
+		Assert.Equal(false, WorldKit.Sent(end)["succ"]);
+
+		WorldKit.Reply(end, 1500, null);
+		BattleKit.Steps(70);
+		Assert.Single(WorldKit.Boxes());
+		Assert.False(result.gameObject.activeSelf);
+		Assert.DoesNotContain("loadinglevel", BattleKit.Loaded);
+		Assert.Equal(PlayerStory.States.IsNew, PlayerTaskManager.Instance.GetPlayerStory("story_1_1")._state);
+	}
+}
+
+static class MissionTestExtensions
+{
+	public static float[] OrderedCopy(this float[] values)
+	{
+		float[] copy = (float[])values.Clone();
+		System.Array.Sort(copy);
+		return copy;
+	}
+}

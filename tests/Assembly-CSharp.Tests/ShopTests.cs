@@ -1,0 +1,191 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The shop: HC traded for SC on the exchange screen, VIP levels from the VIP table, and in-app
+// purchases (the store stand-in answers unpaid; a test's own store stands in for a paid one).
+public class ShopTests
+{
+	static UIHCExchangeSC s_exchange;
+
+	// The town's UI root with the exchange screen under it, as the scene holds them.
+	static void ExchangeScene(int hc, int usedTrades, int maxTrades)
+	{
+		EconomyKit.Start();
+		EconomyKit.Table("ExchangeTimesData", "{\"1\":{\"HctoSc\":10},\"2\":{\"HctoSc\":20},\"3\":{\"HctoSc\":40}}");
+		EconomyKit.Table("ExchangeLevelData", "{\"5\":{\"GetSc\":5000},\"6\":{\"GetSc\":6000}}");
+		EconomyKit.Account("{\"current_role\":\"warrior\",\"hc\":" + hc + ",\"vip\":1,\"max_buy_sc_times\":" + maxTrades + "}",
+			"{\"level\":5,\"sc\":100,\"sc_info\":{\"times\":" + usedTrades + "}}");
+
+		EngineHost.BeginBuild();
+		EconomyKit.Add<HCExchangeManager>();
+		GameObject root = new GameObject("UIRoot");
+		UIManager ui = root.AddComponent<UIManager>();
+		ui._uiNodeRoot = root.transform;
+		GameObject node = new GameObject("UIHCExchangeSC");
+		node.transform.parent = root.transform;
+		foreach (string path in new[] { "FrameBG/ContentBG/HC/Count/CountLabel", "FrameBG/ContentBG/SC/Count/CountLabel",
+			"FrameBG/BottomPart/VIPIcon/VIPLevelLabel", "FrameBG/BottomPart/ExchangeCountLabel",
+			"FrameBG/BottomPart/ExchangeButton/Label", "FloatingHintPanel/Container/SCCountLabel" })
+			EconomyKit.Label<UILabel>(node.transform, path);
+		s_exchange = node.AddComponent<UIHCExchangeSC>();
+		EngineHost.EndBuild();
+		EngineHost.Step(0.02f);
+	}
+
+	static string Text(string path)
+	{
+		return s_exchange.transform.FindChild(path).GetComponent<UILabel>().text;
+	}
+
+	[Fact]
+	public void ExchangeScreenTradesHcForTheLevelsSc()
+	{
+		ExchangeScene(100, 1, 4);
+		UIManager.Instance.OpenNodeOnTop("UIHCExchangeSC");
+		Assert.Equal("20", Text("FrameBG/ContentBG/HC/Count/CountLabel"));
+		Assert.Equal("5000", Text("FrameBG/ContentBG/SC/Count/CountLabel"));
+		Assert.EndsWith("3/4", Text("FrameBG/BottomPart/ExchangeCountLabel"));
+
+		s_exchange.SendMessage("Message_ExchangeButton");
+		BnMessage request = EconomyKit.Request("store.buy_sc");
+		EconomyKit.Reply(request, "{\"account\":{\"hc\":80},\"role_info\":{\"sc\":5100,\"sc_info\":{\"times\":2}}}");
+		EngineHost.Step(0.02f);
+
+		Assert.Equal(80, PlayerAccountManager.Instance.accountInfo.HCCount);
+		Assert.Equal(5100, PlayerAccountManager.Instance.accountInfo.curRoleInfo.sc);
+		Assert.True(s_exchange.transform.FindChild("FloatingHintPanel").gameObject.activeSelf);
+		Assert.Equal("5000", Text("FloatingHintPanel/Container/SCCountLabel"));
+		Assert.Equal("40", Text("FrameBG/ContentBG/HC/Count/CountLabel"));
+		Assert.EndsWith("2/4", Text("FrameBG/BottomPart/ExchangeCountLabel"));
+	}
+
+	[Fact]
+	public void ExchangeIsRefusedWithoutHcOrTradesLeft()
+	{
+		ExchangeScene(19, 1, 4);
+		UIManager.Instance.OpenNodeOnTop("UIHCExchangeSC");
+		s_exchange.SendMessage("Message_ExchangeButton");
+		Assert.Empty(EconomyKit.Sent());
+		Assert.Equal(new List<string> { "IDS_HC_NOT_ENOUGH" }, EconomyKit.Boxes());
+
+		ExchangeScene(500, 2, 2);
+		UIManager.Instance.OpenNodeOnTop("UIHCExchangeSC");
+		Assert.EndsWith("[ff0000]0/2[-]", Text("FrameBG/BottomPart/ExchangeCountLabel"));
+		s_exchange.SendMessage("Message_ExchangeButton");
+		Assert.Empty(EconomyKit.Sent());
+		Assert.Equal(new List<string> { "IDS_MORE_EXCHANGE_VIP_LEVEL" }, EconomyKit.Boxes());
+	}
+
+	[Fact]
+	public void AFailedExchangeShowsTheServersErrorAndChangesNothing()
+	{
+		ExchangeScene(100, 0, 4);
+		UIManager.Instance.OpenNodeOnTop("UIHCExchangeSC");
+		s_exchange.SendMessage("Message_ExchangeButton");
+		EconomyKit.Reply(EconomyKit.Request("store.buy_sc"), null, 5001);
+		EngineHost.Step(0.02f);
+		Assert.Equal(100, PlayerAccountManager.Instance.accountInfo.HCCount);
+		Assert.False(s_exchange.transform.FindChild("FloatingHintPanel").gameObject.activeSelf);
+		Assert.Equal(new List<string> { "IDS_CGS_ERROR_UNKNOWN" }, EconomyKit.Boxes());
+	}
+
+	// A store that takes the player's money: only this test sets it, in place of the unpaid stand-in.
+#pragma warning disable CS0067
+	sealed class PaidStore : Zenmetor.IAP.IIAP, Zenmetor.IAP.IIAPProduct
+	{
+		public event System.Action<bool> onProductsValidated;
+		public event System.Action<string> onTransactionCancelled;
+		public event System.Action<string, int, string, string> onTransactionCompleted;
+		public event System.Action<string, string, int> onTransactionFailed;
+		public readonly List<string> Finalized = new List<string>();
+		public int Transactions;
+
+		public bool IsEnabled() { return true; }
+		public void ValidateProducts(string[] productIds) { }
+		public int GetValidatedProductsCount() { return 1; }
+		public Zenmetor.IAP.IIAPProduct GetValidatedProduct(string productId) { return this; }
+		public void StartProcessing() { }
+		public void StartTransaction(string productId, int quantity)
+		{
+			Transactions++;
+			onTransactionCompleted(productId, quantity, "tx-" + Transactions, "receipt-" + Transactions);
+		}
+		public void FinalizeTransaction(string transactionId) { Finalized.Add(transactionId); }
+		public double price { get { return 4.99; } }
+		public string currencyCode { get { return "USD"; } }
+		public string priceAsString { get { return "$4.99"; } }
+	}
+
+#pragma warning restore CS0067
+
+	const string Product = "com.zenmetor.ewarriors4.hc_10";
+
+	static void StoreScene(Zenmetor.IAP.IIAP store)
+	{
+		EconomyKit.Start();
+		EconomyKit.Table("IAPData", "{\"" + Product + "\":{\"IAPId\":\"" + Product + "\",\"Order\":1,\"IAPType\":\"iap\",\"LimitTimes\":0," +
+			"\"UsdPrice\":499,\"IsVisible\":1,\"HcCount\":60,\"BonusHcCount\":0,\"DailyHcCount\":0,\"SubscriptionTime\":0," +
+			"\"DisplayNameIds\":\"IDS_HC_10\",\"IconName\":\"hc_10\",\"IAPIdIOS\":\"" + Product + "\"}}");
+		EconomyKit.Account("{\"current_role\":\"warrior\",\"hc\":5,\"vip\":0,\"total_iap\":0}", "{\"level\":5}");
+		typeof(IAPUtil).GetField("_iap", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, store);
+		IAPManager.Instance.ResetManager();
+		IAPManager.Instance.Init();
+	}
+
+	[Fact]
+	public void TheStoreStandInSellsNothing()
+	{
+		StoreScene(new Zenmetor.IAP.IAPCocoa());
+		try
+		{
+			IAPManager.Instance.BuyProduct(Product);
+			EngineHost.Step(1.5f);
+			Assert.False(IAPManager.Instance.IsInTransctionActive);
+			Assert.Empty(EconomyKit.Sent());
+			Assert.Equal(5, PlayerAccountManager.Instance.accountInfo.HCCount);
+		}
+		finally
+		{
+			StoreScene(new Zenmetor.IAP.IAPCocoa());
+		}
+	}
+
+	[Fact]
+	public void APaidReceiptIsGrantedOnceByTheServerAndFinalized()
+	{
+		PaidStore store = new PaidStore();
+		StoreScene(store);
+		try
+		{
+			IAPManager.Instance.BuyProduct(Product);
+			Assert.True(IAPManager.Instance.IsInTransctionActive);
+			IAPManager.Instance.BuyProduct(Product);
+			Assert.Equal(1, store.Transactions);
+			EngineHost.Step(0.5f);
+			Assert.Empty(EconomyKit.Sent());
+			EngineHost.Step(0.6f);
+			EngineHost.Step(0.02f);
+			BnMessage verify = EconomyKit.Request("iap.verify_iap");
+			Assert.Equal("receipt-1", EconomyKit.Payload(verify)["receipt"]);
+
+			EconomyKit.Reply(verify, "{\"transaction_id\":\"tx-1\",\"iap_id\":\"" + Product + "\",\"account\":{\"hc\":65,\"vip\":1,\"total_iap\":60}}");
+			EngineHost.Step(0.02f);
+			Assert.False(IAPManager.Instance.IsInTransctionActive);
+			Assert.Equal(65, PlayerAccountManager.Instance.accountInfo.HCCount);
+			Assert.Equal(1, PlayerAccountManager.Instance.accountInfo.vip);
+			Assert.Equal(new List<string> { "tx-1" }, store.Finalized);
+			Assert.Equal(new List<string> { "IDS_IAP_SUCCESS" }, EconomyKit.Boxes());
+
+			// The same transaction answered again is finalized but not granted twice.
+			EconomyKit.Reply(verify, "{\"transaction_id\":\"tx-1\",\"iap_id\":\"" + Product + "\",\"account\":{\"hc\":125}}");
+			Assert.Equal(65, PlayerAccountManager.Instance.accountInfo.HCCount);
+			Assert.Contains("IDS_IAP_DUPLICATE", EconomyKit.Boxes());
+		}
+		finally
+		{
+			StoreScene(new Zenmetor.IAP.IAPCocoa());
+		}
+	}
+}

@@ -1,0 +1,130 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// VIP: the levels, their HC thresholds and benefits come from the VIP table (VIPManager); the VIP
+// screen shows the player's progress and each level's benefits against the level below; the bag's
+// VIP button points at the next level that enlarges the bag.
+public class VIPTests
+{
+	const string Levels = "{\"0\":{\"HCCost\":0,\"MaxInventory\":40,\"MaxFriends\":20}," +
+		"\"1\":{\"HCCost\":100,\"MaxInventory\":40,\"MaxFriends\":25,\"MaxBuySC\":3}," +
+		"\"2\":{\"HCCost\":300,\"MaxInventory\":40,\"MaxFriends\":25,\"MaxBuySC\":3,\"UnlockAutoCombat\":1}," +
+		"\"3\":{\"HCCost\":600,\"MaxInventory\":60,\"MaxFriends\":25,\"MaxBuySC\":5,\"UnlockAutoCombat\":1}}";
+
+	static UIVIP s_vip;
+
+	/// <summary>The VIP screen under the UI root, as the town holds it.</summary>
+	internal static void VIPScreen(Transform root)
+	{
+		GameObject node = new GameObject("UIVIP");
+		node.transform.parent = root;
+		Transform t = node.transform;
+		foreach (string path in new[] { "Top/VipLevelLabel", "Top/TipsLabel", "Page/TitleLabel", "Page/CostLabel", "Page/ScrollView/Table/Item/Label" })
+			EconomyKit.Label<UILabel>(t, path);
+		EconomyKit.Label<UIProgressBar>(t, "Top/ProgressBar");
+		EconomyKit.Label<UITable>(t, "Page/ScrollView/Table");
+		EconomyKit.Child(t, "Page/ScrollView/Table/Item/NewSprite");
+		EconomyKit.Child(t, "Page/PreviousTip");
+		EconomyKit.Label<UIButton>(t, "Page/button_left");
+		EconomyKit.Label<UIButton>(t, "Page/button_right");
+		s_vip = node.AddComponent<UIVIP>();
+	}
+
+	static void Scene(int vip, int totalIap)
+	{
+		InventoryTests.InventoryScene("{\"current_role\":\"warrior\",\"hc\":50,\"vip\":" + vip + ",\"total_iap\":" + totalIap + ",\"bagsize\":40}", VIPScreen);
+		EconomyKit.Table("VIPData", Levels);
+		// Texts with the numbers in them, as the game's language table has them.
+		Directory.CreateDirectory(Path.Combine(Resources.RootPath, "language_resources"));
+		File.WriteAllText(Path.Combine(Resources.RootPath, "language_resources", "en.txt"),
+			"IDS_VIP_TIPS = {0} more to VIP {1}\nIDS_VIP_MAX_INVENTORY = Bag {0}\nIDS_VIP_MAX_FRIEND = Friends {0}\n" +
+			"IDS_VIP_MAX_SC = Coin trades {0}\nIDS_VIP_AUTOCOMBAT = Auto combat\n");
+		Localization.instance.Reset();
+	}
+
+	static void End()
+	{
+		File.Delete(Path.Combine(Resources.RootPath, "language_resources", "en.txt"));
+		Localization.instance.Reset();
+	}
+
+	static string Text(string path)
+	{
+		return s_vip.transform.FindChild(path).GetComponent<UILabel>().text;
+	}
+
+	static List<string> Benefits()
+	{
+		List<string> rows = new List<string>();
+		foreach (Transform row in s_vip.transform.FindChild("Page/ScrollView/Table"))
+			if (row.gameObject.activeSelf)
+				rows.Add(row.FindChild("Label").GetComponent<UILabel>().text + (row.FindChild("NewSprite").gameObject.activeSelf ? " (new)" : ""));
+		return rows;
+	}
+
+	[Fact]
+	public void TheVIPScreenShowsTheProgressAndWhatEachLevelAdds()
+	{
+		Scene(1, 160);
+		try
+		{
+			UIManager.Instance.OpenNodeOnTop("UIVIP");
+			Assert.Equal("VIP 1", Text("Top/VipLevelLabel"));
+			Assert.Equal(160f / 300f, s_vip.transform.FindChild("Top/ProgressBar").GetComponent<UIProgressBar>().value, 3);
+			Assert.Equal("140 more to VIP 2", Text("Top/TipsLabel"));
+
+			// The next level's page: only what changed from level 1, the new benefit first.
+			Assert.Equal("VIP 2", Text("Page/TitleLabel"));
+			Assert.Equal("300", Text("Page/CostLabel"));
+			Assert.Equal(new List<string> { "Auto combat (new)" }, Benefits());
+			Assert.True(s_vip.transform.FindChild("Page/PreviousTip").gameObject.activeSelf);
+
+			s_vip.SendMessage("Message_button_right");
+			Assert.Equal(new List<string> { "Bag 60", "Coin trades 5" }, Benefits());
+			Assert.False(s_vip.transform.FindChild("Page/button_right").GetComponent<UIButton>().isEnabled);
+			s_vip.SendMessage("Message_button_left");
+			s_vip.SendMessage("Message_button_left");
+			Assert.Equal("VIP 1", Text("Page/TitleLabel"));
+			Assert.Equal(new List<string> { "Coin trades 3 (new)", "Friends 25" }, Benefits());
+			Assert.False(s_vip.transform.FindChild("Page/button_left").GetComponent<UIButton>().isEnabled);
+		}
+		finally
+		{
+			End();
+		}
+	}
+
+	// The bag's VIP button: shown while a higher level enlarges the bag, it names the first such level
+	// (skipping levels with the same bag) and opens the VIP screen on it.
+	[Fact]
+	public void TheBagsVIPButtonLeadsToTheFirstLevelWithABiggerBag()
+	{
+		Scene(1, 160);
+		try
+		{
+			UIManager.Instance.OpenUINode("UIInventory");
+			Assert.True(InventoryTests.At<UIButton>("Package/VIPButton").gameObject.activeSelf);
+			UIInventory inventory = (UIInventory)Object.FindObjectOfType(typeof(UIInventory));
+			inventory.Message(InventoryTests.At<UIButton>("Package/VIPButton").gameObject);
+			UICheckVIPPanel check = InventoryTests.At<UICheckVIPPanel>("CheckVIPPanel");
+			Assert.True(check.gameObject.activeSelf);
+			Assert.Equal("VIP3: Bag 60", check.contentLabel.text);
+
+			check.CheckButtonClicked();
+			Assert.False(check.gameObject.activeSelf);
+			Assert.True(s_vip.gameObject.activeSelf);
+			Assert.Equal("VIP 3", Text("Page/TitleLabel"));
+
+			// At the level with the biggest bag there is no button.
+			Scene(3, 700);
+			UIManager.Instance.OpenUINode("UIInventory");
+			Assert.False(InventoryTests.At<UIButton>("Package/VIPButton").gameObject.activeSelf);
+		}
+		finally
+		{
+			End();
+		}
+	}
+}
