@@ -138,12 +138,13 @@ public class SydanoChat
 		{
             m_bStartCheckConn = true;
             
-			SendIdentity();
 			Sydano.StateMachine<InnerState>.SetState(InnerState._IDENTIFING);
+			SendIdentity();
 		} 
 		else if (Sydano.StateMachine<InnerState>.IsState (InnerState._IDENTIFIED)) 
 		{
             string rom = PlayerAccountManager.Instance.accountInfo.curWorldChatRoom;
+			Sydano.StateMachine<InnerState>.SetState(InnerState._JOINING_WORLD);
 			if (!string.IsNullOrEmpty(rom))
 			{					
 				WorldRoomName = rom;
@@ -155,7 +156,6 @@ public class SydanoChat
                 SendJoin("WORLD");			
 			}
 			// 1) Join World.
-			Sydano.StateMachine<InnerState>.SetState(InnerState._JOINING_WORLD);
 			
 		} 
 		else if (Sydano.StateMachine<InnerState>.IsState (InnerState._JOINING_WORLD)) 
@@ -284,8 +284,8 @@ public class SydanoChat
 	
 	public void SendJoin(string roomName)
 	{
-        SydanoChatCore.Instance.DoSendMessage(FormatSendMessage(SydanoChatMessageType.JOIN, roomName, "reason"));
         curJoin = roomName;
+        SydanoChatCore.Instance.DoSendMessage(FormatSendMessage(SydanoChatMessageType.JOIN, roomName, "reason"));
 	}
 	
 	public void SendQuit(string roomName)

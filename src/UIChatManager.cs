@@ -131,11 +131,11 @@ public class UIChatManager : Singleton<UIChatManager>
         var guildId = PlayerAccountManager.Instance.accountInfo.guildId;
         if(!string.IsNullOrEmpty(guildId))
         {
-            SydanoChat.Instance().SendJoin(guildId);
             if(isChangeState)
             {
                 curState = InnerState._CHAT_JOINING_GUILD;
             }
+            SydanoChat.Instance().SendJoin(guildId);
         }
         else
         {
@@ -247,8 +247,8 @@ public class UIChatManager : Singleton<UIChatManager>
                     // World joined: ask for the guild room, then wait for OnJoinRoom to report it.
                     case InnerState._CHAT_JOINED_WORLD:
                     // start joined guild
-                    JoinGuildRoom(true);
                     curState = InnerState._CHAT_JOINING_GUILD;
+                    JoinGuildRoom(true);
                     break;
                     // Announce this player to the guild once, then end the sequence.
                     case InnerState._CHAT_JOINED_GUILD:

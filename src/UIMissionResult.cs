@@ -827,7 +827,7 @@ public class UIMissionResult : UINodeDelegate
         {
             delta += 0.05f;
             yield return new WaitForSeconds(0.05f);
-            float v = delta / deltaDuration * interval;
+            float v = Mathf.Min( delta, deltaDuration ) / deltaDuration * interval;
             bar.value = start + v;
         }
 

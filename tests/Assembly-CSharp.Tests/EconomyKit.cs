@@ -48,6 +48,28 @@ static class EconomyKit
 		EngineHost.Step(0.02f);
 	}
 
+	/// <summary>The town's UI root: UIManager with the town HUD and the given screens under it (call between BeginBuild and EndBuild).</summary>
+	public static UIManager TownUI(params GameObject[] screens)
+	{
+		GameObject root = new GameObject("UIRoot");
+		UIManager ui = root.AddComponent<UIManager>();
+		ui._uiNodeRoot = root.transform;
+		UITownHUD hud = new GameObject("TownHUD").AddComponent<UITownHUD>();
+		hud._npcBarInfos = new UITownHUD.NpcBarInfo[0];
+		hud.transform.parent = root.transform;
+		Child(root.transform, "UIConnection").AddComponent<UIConnection>();
+		foreach (GameObject screen in screens)
+			screen.transform.parent = root.transform;
+		return ui;
+	}
+
+	/// <summary>The player touches the town's NPC of that name (the HUD's TellMe, as the NPC bar sends it).</summary>
+	public static void TellHud(string npc)
+	{
+		UIManager.Instance._uiNodeRoot.FindChild("TownHUD").GetComponent<UITownHUD>().TellMe(new GameObject(npc));
+		EngineHost.Step(0.02f);
+	}
+
 	static GameObject BoxPrefab(string name)
 	{
 		GameObject prefab = EngineHost.CreatePrefab(name);

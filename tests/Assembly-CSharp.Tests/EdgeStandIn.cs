@@ -49,6 +49,7 @@ public sealed class EdgeStandIn : IDisposable
 	readonly TcpListener _listener;
 	readonly X509Certificate2 _cert;
 	readonly Func<EdgeRequest, EdgeReply> _handler;
+	readonly Action<SslStream> _session;
 	readonly List<TcpClient> _clients = new List<TcpClient>();
 	bool _trusted;
 	volatile bool _stopped;
@@ -71,6 +72,12 @@ public sealed class EdgeStandIn : IDisposable
 		_listener = new TcpListener(IPAddress.Loopback, 0);
 		_listener.Start();
 		Task.Run(AcceptLoop);
+	}
+
+	/// <summary>A TLS server of another protocol: session runs each connection once its handshake is done.</summary>
+	public EdgeStandIn(Action<SslStream> session) : this((Func<EdgeRequest, EdgeReply>)null)
+	{
+		_session = session;
 	}
 
 	public int Port
@@ -150,6 +157,11 @@ public sealed class EdgeStandIn : IDisposable
 			using (SslStream ssl = new SslStream(client.GetStream(), false))
 			{
 				ssl.AuthenticateAsServer(_cert);
+				if (_session != null)
+				{
+					_session(ssl);
+					return;
+				}
 				while (!_stopped)
 				{
 					byte[] head = ReadExactly(ssl, 4 + 4 + 4 + 32);

@@ -26,13 +26,15 @@ public class InventoryTests
 		"\"4\":{\"id\":\"staff\",\"Part\":\"1stweapon\",\"ps\":300}}," +
 		"\"equipment\":{\"1stweapon\":1}}";
 
-	/// <summary>The account with a warrior whose bag is <see cref="Bag"/>, as the login reply gives it.</summary>
-	public static RoleInfo Role(string account = "{\"current_role\":\"warrior\",\"hc\":50,\"vip\":0,\"bagsize\":40}")
+	/// <summary>The account with a warrior whose bag is <see cref="Bag"/>, as the login reply gives it
+	/// (crystals, when given, is the crystal table instead of the three crystals here; tutorials the tutorial steps).</summary>
+	public static RoleInfo Role(string account = "{\"current_role\":\"warrior\",\"hc\":50,\"vip\":0,\"bagsize\":40}", string crystals = null,
+		TutorialData[] tutorials = null)
 	{
 		EconomyKit.Start();
 		EconomyKit.Table("GearData", Gear);
 		EconomyKit.Table("MaterialData", Materials);
-		EconomyKit.Table("CrystalData", "{" +
+		EconomyKit.Table("CrystalData", crystals ?? "{" +
 			"\"c_red_1\":{\"Type\":\"crystal\",\"Filter\":\"crystal\",\"Level\":1,\"SocketType\":2,\"AttributeId\":\"Attack\",\"AttributeNumber\":5,\"Icon\":\"Assets/UI/Icons/c1.png\"}," +
 			"\"c_red_2\":{\"Type\":\"crystal\",\"Filter\":\"crystal\",\"Level\":2,\"SocketType\":2,\"AttributeId\":\"Attack\",\"AttributeNumber\":9,\"Icon\":\"Assets/UI/Icons/c2.png\"}," +
 			"\"c_blue_1\":{\"Type\":\"crystal\",\"Filter\":\"crystal\",\"Level\":1,\"SocketType\":3,\"AttributeId\":\"Hp\",\"AttributeNumber\":50,\"Icon\":\"Assets/UI/Icons/b1.png\"}}");
@@ -44,7 +46,7 @@ public class InventoryTests
 			Resources.RegisterPrefab("JsonData/" + table, new TextAsset("{}"));
 		Resources.RegisterPrefab("JsonData/MissionData", new TextAsset("{\"m_daily\":{\"MissionNameIDS\":\"IDS_D\",\"EnergyCost\":1,\"chaseloot\":[]}}"));
 		Resources.RegisterPrefab("JsonData/DailyDungeonData", new TextAsset("{\"daily\":{\"Type\":\"Exp\",\"MissionId\":\"m_daily\",\"EnableLevel\":10,\"DailyLimits\":3}}"));
-		WorldKit.Tutorials();
+		WorldKit.Tutorials(tutorials ?? new TutorialData[0]);
 		EngineHost.BeginBuild();
 		EconomyKit.Add<PlayerTaskManager>();
 		EconomyKit.Add<GeneralTipsManager>();

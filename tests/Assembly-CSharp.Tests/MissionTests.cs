@@ -271,7 +271,7 @@ public class MissionTests : System.IDisposable
 
 	/// <summary>The result screen as its prefab holds it: nine rating tweens (the last is the stamp), the
 	/// rank textures by path, a loot page of two slots.</summary>
-	static UIMissionResult ResultScreen()
+	internal static UIMissionResult ResultScreen()
 	{
 		UIMissionResult result = WorldKit.Screen<UIMissionResult>("UIMissionResult", r =>
 		{
@@ -308,7 +308,7 @@ public class MissionTests : System.IDisposable
 	}
 
 	/// <summary>The story's battle_start, answered, and frames until the player stands in the level.</summary>
-	static void PlayStory(string storyId, string missionId)
+	internal static void PlayStory(string storyId, string missionId)
 	{
 		UIWorldMap.Fight(LevelManager.Categorys.PlayerStory, "chapter_1", storyId, missionId, string.Empty, string.Empty);
 		Hashtable start = BattleKit.BattleStart(missionId, "Level_1_1");
@@ -320,7 +320,7 @@ public class MissionTests : System.IDisposable
 
 	/// <summary>What the server answers to battle_end: the rating, the role's new exp, the story's
 	/// progress, the mission's counts and the loot it gave.</summary>
-	static Hashtable BattleEnd(int rate, bool timeOk, int exp, string storyId, ArrayList lootItems)
+	internal static Hashtable BattleEnd(int rate, bool timeOk, int exp, string storyId, ArrayList lootItems)
 	{
 		return WorldKit.H(
 			"rating", WorldKit.H("rate", (double)rate, "succ", true, "time", timeOk, "time_limit", 125.0, "hurt", true, "hurt_limit", 300.0, "solo", true),

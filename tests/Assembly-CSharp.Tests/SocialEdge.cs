@@ -18,6 +18,8 @@ internal static class SocialEdge
 		SydanoCore.Instance().InitSydanoCore();
 		SydanoCore.Instance().OpenBlock = () => { };
 		SydanoCore.Instance().CloseBlock = () => { };
+		// As at a fresh start, no mission of an earlier test is named in analytics (a failed reply is traced).
+		PluginManagerConst.MissionIDString = string.Empty;
 		ChatReset();
 	}
 
@@ -58,18 +60,7 @@ internal static class SocialEdge
 			payload["extra_data"] = extraData;
 		message.RecvPayload = SydanoJson.jsonEncode(payload);
 		message.CompleteRequest(errorCode);
-		// A failed reply is traced to analytics, whose platform query is a native iOS call that
-		// does not exist here; tracing stays off for it.
-		bool trace = EWCheat._enableTraceEvent;
-		EWCheat._enableTraceEvent = errorCode == 0 && trace;
-		try
-		{
-			typeof(SydanoCore).GetMethod("UpdateSentMessage", Private).Invoke(SydanoCore.Instance(), null);
-		}
-		finally
-		{
-			EWCheat._enableTraceEvent = trace;
-		}
+		typeof(SydanoCore).GetMethod("UpdateSentMessage", Private).Invoke(SydanoCore.Instance(), null);
 	}
 
 	/// <summary>Takes the next request and answers it.</summary>

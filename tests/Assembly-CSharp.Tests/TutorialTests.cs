@@ -1,10 +1,23 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class TutorialTests
+public class TutorialTests : System.IDisposable
 {
-	static TutorialData Step(string name, TutorialTypes type, string next, bool needTownUI = true, bool enabled = true)
+	public void Dispose()
+	{
+		BattleKit.End();
+	}
+
+	static TutorialData Step(string name, TutorialTypes type, string next, bool needTownUI = true, bool enabled = true, string storyId = "")
+	{
+		TutorialData td = Step(name, type, next, needTownUI, enabled);
+		td._storyId = storyId;
+		return td;
+	}
+
+	static TutorialData Step(string name, TutorialTypes type, string next, bool needTownUI, bool enabled)
 	{
 		TutorialData td = new TutorialData();
 		td._name = name;
@@ -75,5 +88,112 @@ public class TutorialTests
 
 		Assert.Single(WorldKit.Boxes());
 		Assert.False(TutorialManager.Instance.SaveData.ContainsKey("Welcome"));
+	}
+
+	/// <summary>Where the highlight stands and what it shows: "parent arrow tips" (null when none is shown).</summary>
+	static string Highlighted()
+	{
+		UIPanel panel = null;
+		foreach (UIPanel p in Object.FindObjectsOfType<UIPanel>())
+			if (p.name.StartsWith("TutorialHighlight"))
+				panel = p;
+		if (panel == null)
+			return null;
+		string shown = panel.transform.parent.name;
+		foreach (string part in new[] { "Arrows", "tips" })
+			foreach (Transform child in panel.transform.FindChild(part))
+				if (child.gameObject.activeSelf && child.parent.gameObject.activeSelf)
+					shown += " " + child.name;
+		return shown;
+	}
+
+	static string[] Tappable(UITownHUD hud)
+	{
+		List<string> names = new List<string>();
+		foreach (BoxCollider b in hud._allButtons)
+			if (b.enabled)
+				names.Add(b.name);
+		return names.ToArray();
+	}
+
+	[Fact]
+	public void AfterTheTutorialMissionTheTownLetsOnlyTheWorldMapButtonBeTappedAndPointsAtIt()
+	{
+		UITownHUD hud = TownTests.EnterTown(WorldKit.H("StoryTutorial", true),
+			Step("StoryTutorial", TutorialTypes.NormalType, "EnterMission1_1", false),
+			Step("EnterMission1_1", TutorialTypes.NormalType, "Equip", true, true, "story_1_1"),
+			Step("Equip", TutorialTypes.NormalType, string.Empty));
+		TownTests.Arrive();
+
+		BnMessage start = WorldKit.Request("tutorial.start_tutorial");
+		Assert.Equal("EnterMission1_1", WorldKit.Sent(start)["tutorial"]);
+		Assert.Equal(new[] { "world_map_button" }, Tappable(hud));
+		Assert.Equal("world_map_button Right EnterMission1_1_1", Highlighted());
+		Assert.False(hud._npcBarRoot.activeSelf);
+		WorldKit.Reply(start, 0, new Hashtable());
+		Assert.Equal(false, TutorialManager.Instance.SaveData["EnterMission1_1"]);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	[Fact]
+	public void WinningTheStepsStorySendsItsCompletionAndBackInTownTheEquipStepLeadsToTheInventory()
+	{
+		UITownHUD hud = TownTests.EnterTown(WorldKit.H("StoryTutorial", true),
+			Step("StoryTutorial", TutorialTypes.NormalType, "EnterMission1_3", false),
+			Step("EnterMission1_3", TutorialTypes.NormalType, "Equip", true, true, "story_1_1"),
+			Step("Equip", TutorialTypes.NormalType, string.Empty));
+		TownTests.Arrive();
+		WorldKit.Reply(WorldKit.Request("tutorial.start_tutorial"), 0, new Hashtable());
+		// This step only points at the map: every button stays usable.
+		Assert.Equal("world_map_button Right", Highlighted());
+		Assert.Contains("inventory_button", Tappable(hud));
+
+		// the battle_end reply of a won story_1_1, as LevelManager hands it on
+		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionComplete, LevelManager.Categorys.PlayerStory, "story_1_1");
+		BnMessage complete = WorldKit.Request("tutorial.complete_tutorial");
+		Assert.Equal("EnterMission1_3", WorldKit.Sent(complete)["tutorial"]);
+		EngineHost.Step(0.02f);
+		Assert.Null(Highlighted());
+		Assert.Equal("EnterMission1_3", TutorialManager.Instance.CurrentTutorialName);
+		WorldKit.Reply(complete, 0, new Hashtable());
+		Assert.Equal("Equip", TutorialManager.Instance.CurrentTutorialName);
+
+		// Back to town for the world map: the tutorial's town screen comes first.
+		LevelManager.Instance.ClearAndGoToTownForNode(LoadingLevel.LoadType.LoadTownForWorldmap);
+		BattleKit.Steps(30);
+		Assert.Equal("TownHUD", UIManager.Instance.GetCurrentOpenNodeName());
+		Assert.Equal("Equip", WorldKit.Sent(WorldKit.Request("tutorial.start_tutorial"))["tutorial"]);
+		Assert.Equal(new[] { "inventory_button" }, Tappable(hud));
+		Assert.Equal("inventory_button Down Equip_1", Highlighted());
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	[Fact]
+	public void OnlyTheStepsOwnStoryEndsItAndACompletionTheServerRefusesIsSentAgainOnTheNextWin()
+	{
+		TownTests.EnterTown(WorldKit.H("StoryTutorial", true, "EnterMission1_3", false),
+			Step("StoryTutorial", TutorialTypes.NormalType, "EnterMission1_3", false),
+			Step("EnterMission1_3", TutorialTypes.NormalType, "Equip", true, true, "story_1_1"),
+			Step("Equip", TutorialTypes.NormalType, string.Empty));
+		TownTests.Arrive();
+		// started in an earlier session: the server is not asked again
+		Assert.Equal(0, WorldKit.Queued("tutorial.start_tutorial"));
+
+		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionComplete, LevelManager.Categorys.PlayerStory, "story_1_2");
+		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionComplete, LevelManager.Categorys.DailyDungeon, "story_1_1");
+		Assert.Equal(0, WorldKit.Queued("tutorial.complete_tutorial"));
+
+		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionComplete, LevelManager.Categorys.PlayerStory, "story_1_1");
+		WorldKit.Reply(WorldKit.Request("tutorial.complete_tutorial"), 1203, null);
+		Assert.Single(WorldKit.Boxes());
+		Assert.Equal("EnterMission1_3", TutorialManager.Instance.CurrentTutorialName);
+
+		// back in town the step runs again, and the next win sends the completion again
+		LevelManager.Instance.ClearAndGoToTownForNode(LoadingLevel.LoadType.LoadTownForWorldmap);
+		BattleKit.Steps(30);
+		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionComplete, LevelManager.Categorys.PlayerStory, "story_1_1");
+		WorldKit.Reply(WorldKit.Request("tutorial.complete_tutorial"), 0, new Hashtable());
+		Assert.Equal("Equip", TutorialManager.Instance.CurrentTutorialName);
+		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 }

@@ -133,6 +133,18 @@ internal static class WorldKit
 		return screen;
 	}
 
+	/// <summary>A prefab registered under the path, its serialized references filled as Screen fills them.</summary>
+	public static T Prefab<T>(string path, System.Action<T> extra = null) where T : MonoBehaviour
+	{
+		GameObject go = EngineHost.CreatePrefab(System.IO.Path.GetFileNameWithoutExtension(path));
+		T script = go.AddComponent<T>();
+		Fill(script, 0);
+		if (extra != null)
+			extra(script);
+		Resources.RegisterPrefab(path, go);
+		return script;
+	}
+
 	static void Fill(Component owner, int depth)
 	{
 		foreach (FieldInfo f in owner.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
@@ -243,10 +255,13 @@ public class WorldMapTests
 	};
 
 	/// <summary>The managers, the tables, and a warrior signed in with the given level, story progress
-	/// (story id -> -1 unlocked, 0 new, 1..4 rating C..S) and finished tutorials.</summary>
-	internal static RoleInfo SignIn(int level, Hashtable progress, Hashtable tutorial = null)
+	/// (story id -> -1 unlocked, 0 new, 1..4 rating C..S) and finished tutorials; tables, when given,
+	/// registers further or other tables after these.</summary>
+	internal static RoleInfo SignIn(int level, Hashtable progress, Hashtable tutorial = null, System.Action tables = null)
 	{
 		StoryTables();
+		if (tables != null)
+			tables();
 		WorldKit.Begin(Managers);
 		EngineHost.Step(0.02f);
 		if (tutorial == null)
@@ -317,6 +332,8 @@ public class WorldMapTests
 			map._uiQuestDetial.AddComponent<TweenPosition>();
 			map._questFightButtonObj.AddComponent<UIButton>();
 			map._uiAiBroMenu._showAnim = WorldKit.Child<TweenPosition>(map._uiAiBroMenu.transform, "_showAnim");
+			WorldKit.Child<UILabel>(map._downloadHudPrefab.transform, "msg");
+			WorldKit.Child<UILabel>(WorldKit.Child<UIProgressBar>(map._downloadHudPrefab.transform, "progress").transform, "Label");
 		});
 	}
 

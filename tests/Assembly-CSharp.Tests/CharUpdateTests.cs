@@ -1,0 +1,117 @@
+using System.Collections;
+using UnityEngine;
+using Xunit;
+
+// The character screen (UICharUpdate): the town HUD's character button opens it; it shows the role's
+// level, VIP and power score, the star map button unlocks at level 10 and marks an empty socket,
+// and the star map opened from it goes back to it when closed.
+public class CharUpdateTests
+{
+	static UICharUpdate s_char;
+	static UIConstellation s_stars;
+
+	/// <summary>The town with the character and star map screens for a warrior of that level.</summary>
+	static void Town(int level, string starmap)
+	{
+		ConstellationTests.Role(level, starmap, new[] { "10:c_red_1:1" },
+			new[] { new TutorialData { _name = "ProficiencyUpdate", _type = TutorialTypes.TriggerType, _nextTutorialName = string.Empty } },
+			"{\"current_role\":\"warrior\",\"nickname\":\"Aria\",\"vip\":1,\"bagsize\":40}");
+		// No actor to preview: the screen shows the role without the model.
+		ActorList actors = ScriptableObject.CreateInstance<ActorList>();
+		actors._actors = new ActorInfo[0];
+		Resources.RegisterPrefab("Assets/Data/Actor/ActorList.asset", actors);
+		EconomyKit.Table("SkillData", "{}");
+		EconomyKit.Table("SkillLevelData", "{}");
+		PlayerAccountManager.Instance.accountInfo.curRoleInfo.ParseCgsResultForRole(WorldKit.H("role_info", WorldKit.H("ps", 1234)));
+
+		EngineHost.BeginBuild();
+		EconomyKit.Add<SoundManager>();
+		EconomyKit.Add<SkillUpgradeManager>();
+		EconomyKit.Add<AdvanceEffectMgr>();
+		s_char = WorldKit.Screen<UICharUpdate>("UICharUpdate", c =>
+		{
+			c._playerDetailPage.gameObject.SetActive(false);
+			c._curCharPage.name = "CurCharPage";
+			Transform page = c._curCharPage.transform;
+			c._allButtons = new[] {
+				EconomyKit.Label<BoxCollider>(page, "Close"), EconomyKit.Label<BoxCollider>(page, "LeftAnchor/all_char_button"),
+				EconomyKit.Label<BoxCollider>(page, "RightAnchor/training_button"), c._constellationButton.gameObject.AddComponent<BoxCollider>() };
+			EconomyKit.Label<UIButton>(page, "Close");
+			EconomyKit.Label<UIButton>(page, "LeftAnchor/all_char_button");
+			UIPreview preview = EconomyKit.Label<UIPreview>(page, "PreviewAnchor/PerviewCtrl");
+			preview._playerCamera = EconomyKit.Label<Camera>(preview.transform, "Camera");
+		});
+		s_stars = ConstellationTests.Screen();
+		EconomyKit.TownUI(s_char.gameObject, s_stars.gameObject);
+		EngineHost.EndBuild();
+		EngineHost.Step(0.02f);
+	}
+
+	static void Run(System.Action test)
+	{
+		QualityConfig quality = GraphicQualityManager.qualityConfig;
+		GraphicQualityManager.qualityConfig = ScriptableObject.CreateInstance<QualityConfig>();
+		GraphicQualityManager.qualityConfig._isPostEffect = false;
+		try
+		{
+			test();
+		}
+		finally
+		{
+			GraphicQualityManager.qualityConfig = quality;
+		}
+	}
+
+	/// <summary>The HUD's button handler, as its button calls it (the HUD itself is not built open here).</summary>
+	static void Hud(string button)
+	{
+		UITownHUD hud = UIManager.Instance._uiNodeRoot.FindChild("TownHUD").GetComponent<UITownHUD>();
+		typeof(UITownHUD).GetMethod(button, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(hud, null);
+		EngineHost.Step(0.02f);
+	}
+
+	[Fact]
+	public void TheCharacterScreenShowsTheRoleAndOpensTheStarMapThatReturnsToIt()
+	{
+		Run(() =>
+		{
+			Town(12, "{\"Starmap_1\":{}}");
+			Hud("Message_charinfo_button");
+			Assert.Equal("UICharUpdate", UIManager.Instance.CurrentOpenNodeName);
+			Assert.Equal("Aria", s_char._nickName.text);
+			Assert.Equal("LV.12", s_char._level.text);
+			Assert.Equal("VIP 1", s_char._vip.text);
+			Assert.Equal("1234", s_char._ps.text);
+			Assert.True(s_char._constellationButton.isEnabled);
+			Assert.False(s_char._constellationUnlockTip.gameObject.activeSelf);
+			// Starmap_1's attack socket is open and empty.
+			Assert.True(s_char._constellationTip.activeSelf);
+
+			s_char.SendMessage("Message_constellation_button");
+			EngineHost.Step(0.02f);
+			EngineHost.Step(0.02f);
+			Assert.Equal("UIConstellation", UIManager.Instance.CurrentOpenNodeName);
+			Assert.False(s_char.gameObject.activeSelf);
+			s_stars.SendMessage("Message_CloseButton");
+			Assert.True(s_char.gameObject.activeSelf);
+			Assert.False(s_stars.gameObject.activeSelf);
+			Assert.Null(EngineHost.LastException);
+		});
+	}
+
+	// Below level 10 the star map button is off and says at which level it opens; a filled socket
+	// and a locked constellation leave nothing to mark.
+	[Fact]
+	public void BelowLevelTenTheStarMapIsLockedWithItsUnlockLevel()
+	{
+		Run(() =>
+		{
+			Town(9, "{\"Starmap_1\":{\"Attack1\":\"c_red_1\"}}");
+			Hud("Message_charinfo_button");
+			Assert.False(s_char._constellationButton.isEnabled);
+			Assert.True(s_char._constellationUnlockTip.gameObject.activeSelf);
+			Assert.False(s_char._constellationTip.activeSelf);
+			Assert.Null(EngineHost.LastException);
+		});
+	}
+}

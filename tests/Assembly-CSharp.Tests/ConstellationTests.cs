@@ -1,0 +1,269 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The star map: the cabalist in town opens the constellation screen; it builds one page per
+// constellation of the ConstellationData table, the role's starmap_data unlocks them and fills
+// their sockets; a socket clicked shows the crystals of its type, embedding one sends
+// constellation.embed and the reply shows the crystal's attribute gain; three crystals of a kind
+// merge (constellation.convert) into the next level.
+public class ConstellationTests
+{
+	static UIConstellation s_screen;
+
+	// Starmap_1: an attack socket open from level 1, an hp socket from level 15. Starmap_2: one attack socket.
+	const string Stars = "{" +
+		"\"Starmap_1\":{\"NameIds\":\"IDS_SM1\",\"DescriptionIds\":\"IDS_SM1_DESC\",\"ShortDescIds\":\"IDS_SM1_SHORT\",\"Image\":\"Assets/UI/sm1.png\"," +
+		"\"StarPrefab\":\"Assets/UI/Constellations/Page.prefab\",\"LockIds\":\"IDS_SM1_LOCK\",\"Sockets\":{\"Attack1\":{\"level\":1,\"type\":2},\"Hp1\":{\"level\":15,\"type\":3}}}," +
+		"\"Starmap_2\":{\"NameIds\":\"IDS_SM2\",\"DescriptionIds\":\"IDS_SM2_DESC\",\"ShortDescIds\":\"IDS_SM2_SHORT\",\"Image\":\"Assets/UI/sm2.png\"," +
+		"\"StarPrefab\":\"Assets/UI/Constellations/Page.prefab\",\"LockIds\":\"IDS_SM2_LOCK\",\"Sockets\":{\"Attack1\":{\"level\":1,\"type\":2}}}}";
+	// Three level 1 red crystals merge into one of level 2.
+	const string Crystals = "{" +
+		"\"c_red_1\":{\"Type\":\"crystal\",\"Filter\":\"crystal\",\"Level\":1,\"SocketType\":2,\"AttributeId\":\"Attack\",\"AttributeNumber\":5,\"CompoundNum\":3,\"CompoundResult\":\"c_red_2\",\"Icon\":\"Assets/UI/Icons/c1.png\"}," +
+		"\"c_red_2\":{\"Type\":\"crystal\",\"Filter\":\"crystal\",\"Level\":2,\"SocketType\":2,\"AttributeId\":\"Attack\",\"AttributeNumber\":12.2,\"Icon\":\"Assets/UI/Icons/c2.png\"}," +
+		"\"c_blue_1\":{\"Type\":\"crystal\",\"Filter\":\"crystal\",\"Level\":1,\"SocketType\":3,\"AttributeId\":\"Hp\",\"AttributeNumber\":50,\"Icon\":\"Assets/UI/Icons/b1.png\"}}";
+
+	/// <summary>The town with the star map screen for a warrior of that level holding these crystals
+	/// (slot -> "id:count") and this starmap_data.</summary>
+	static void Town(int level, string starmap, params string[] crystals)
+	{
+		Role(level, starmap, crystals);
+		EngineHost.BeginBuild();
+		EconomyKit.Add<SoundManager>();
+		s_screen = Screen();
+		EconomyKit.TownUI(s_screen.gameObject);
+		EngineHost.EndBuild();
+		EngineHost.Step(0.02f);
+	}
+
+	/// <summary>The role, the tables and the page prefab that the star map reads.</summary>
+	internal static void Role(int level, string starmap, string[] crystals, TutorialData[] tutorials = null,
+		string account = "{\"current_role\":\"warrior\",\"hc\":50,\"vip\":0,\"bagsize\":40}")
+	{
+		RoleInfo role = InventoryTests.Role(account, Crystals, tutorials);
+		EconomyKit.Table("ConstellationData", Stars);
+		EconomyKit.Add<ConstellationManager>();
+		UIAttributeList attributes = ScriptableObject.CreateInstance<UIAttributeList>();
+		attributes.items = new[] { new UIAttributeItem { attributeName = "Attack", attributeIDS = "IDS_ATTACK" }, new UIAttributeItem { attributeName = "Hp", attributeIDS = "IDS_HP" } };
+		Resources.RegisterPrefab("Assets/UI/ScriptObjects/UIAttributeList.asset", attributes);
+		Resources.RegisterPrefab("Assets/UI/Constellations/Page.prefab", Page());
+		Hashtable items = new Hashtable();
+		foreach (string c in crystals)
+		{
+			string[] parts = c.Split(':');
+			items[parts[0]] = WorldKit.H("id", parts[1], "num", int.Parse(parts[2]));
+		}
+		role.ParseCgsResultForRole(WorldKit.H("role_info", WorldKit.H("level", level, "ps", 400)));
+		List<int> slots = null;
+		role.ParseCgsResultForItem(WorldKit.H("add", WorldKit.H("items", items)), ref slots);
+		role.ParseCgsResultForConstellation(SydanoJson.jsonDecode("{\"constellation\":{\"starmap_data\":" + starmap + "}}") as Hashtable);
+	}
+
+	/// <summary>A constellation page as its prefab holds it: the lock hint, the picture and two socket slots.</summary>
+	static GameObject Page()
+	{
+		GameObject page = EngineHost.CreatePrefab("Page");
+		Transform t = page.transform;
+		page.AddComponent<UIWidget>();
+		EconomyKit.Label<UIPanel>(t, "LockHintPanel");
+		EconomyKit.Label<UILabel>(t, "LockHintPanel/LockHintLabel");
+		EconomyKit.Label<UITexture>(t, "Texture");
+		for (int i = 0; i < 2; i++)
+		{
+			Transform socket = EconomyKit.Child(t, "Sockets/Socket" + i).transform;
+			EconomyKit.Label<UISprite>(socket, "LockSprite");
+			EconomyKit.Label<UISprite>(socket, "TypeSprite");
+			EconomyKit.Label<UITexture>(socket, "CrystalTexture");
+			EconomyKit.Label<UISprite>(socket, "CrystalTexture/Extra");
+			EconomyKit.Label<UITexture>(socket, "EffectTexture");
+			EconomyKit.Label<UISprite>(socket, "CircleSprite");
+			EconomyKit.Child(socket, "Highlight");
+			socket.gameObject.AddComponent<BoxCollider>();
+		}
+		page.AddComponent<UIConstellationSockets>();
+		return page;
+	}
+
+	// The screen as its prefab holds it: the detail panel (two socket rows), the crystals panel (a
+	// crystal cell template), the power score, the page strip and the page dots.
+	internal static UIConstellation Screen()
+	{
+		GameObject node = new GameObject("UIConstellation");
+		Transform t = node.transform;
+		Transform detail = EconomyKit.Label<UIPanel>(t, "UIConstellationDetailPanel").transform;
+		EconomyKit.Label<UIWidget>(detail, "Container");
+		foreach (string label in new[] { "NameLabel", "DescLabel", "ShortDescLabel" })
+			EconomyKit.Label<UILabel>(detail, "Container/" + label);
+		EconomyKit.Child(detail, "Container/HorizontalLine");
+		for (int i = 0; i < 2; i++)
+		{
+			Transform row = EconomyKit.Child(detail, "Container/Table/Row" + i).transform;
+			EconomyKit.Label<UISprite>(row, "LockSprite");
+			EconomyKit.Label<UISprite>(row, "TypeSprite");
+			EconomyKit.Label<UILabel>(row, "AttrLabel");
+			EconomyKit.Label<UILabel>(row, "ValueLabel");
+		}
+		Transform crystals = EconomyKit.Label<UIPanel>(t, "UIConstellationCrystals").transform;
+		EconomyKit.Label<UIWidget>(crystals, "Container");
+		foreach (string label in new[] { "BasicInfo/NameLabel", "BasicInfo/AttrLabel", "BasicInfo/UpgradeHintLabel", "Crystals/HintLabel", "UpgradeCrystalButton/CountLabel" })
+			EconomyKit.Label<UILabel>(crystals, "Container/" + label);
+		foreach (string button in new[] { "EmbedButton", "UpgradeCrystalButton", "Crystals/CrystalShopButton" })
+			EconomyKit.Label<UIButton>(crystals, "Container/" + button);
+		Transform cell = EconomyKit.Label<UISprite>(crystals, "Container/Crystals/Table/Crystal").transform;
+		cell.parent.gameObject.AddComponent<UITable>();
+		EconomyKit.Label<UITexture>(cell, "Icon");
+		EconomyKit.Label<UISprite>(cell, "Icon/Extra");
+		EconomyKit.Label<UILabel>(cell, "CountLabel");
+		EconomyKit.Label<UILabel>(cell, "UpLabel");
+		EconomyKit.Label<UISprite>(crystals, "Container/Crystals/Highlight");
+		EconomyKit.Label<UILabel>(t, "TopMask/PS/Label");
+		EconomyKit.Label<UISprite>(t, "TopMask/Dots/Dot");
+		EconomyKit.Label<UIGrid>(t, "TopMask/Dots");
+		GameObject scroll = EconomyKit.Child(t, "ScrollView");
+		scroll.AddComponent<UIPanel>().baseClipRegion = new Vector4(0, 0, 800, 400);
+		scroll.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Horizontal;
+		GameObject table = EconomyKit.Child(scroll.transform, "Table");
+		table.AddComponent<UITable>().columns = 0;
+		table.AddComponent<UICenterOnChild>();
+		return node.AddComponent<UIConstellation>();
+	}
+
+	static void Open()
+	{
+		EconomyKit.TellHud("cabalists");
+		EngineHost.Step(0.02f);
+		EngineHost.Step(0.02f);
+	}
+
+	static Transform Page(string id)
+	{
+		return s_screen.transform.FindChild("ScrollView/Table/" + id);
+	}
+
+	static void ClickSocket(string page, string socket)
+	{
+		GameObject go = Page(page).FindChild("Sockets/" + socket).gameObject;
+		UIEventListener.Get(go).onClick(go);
+	}
+
+	static string Text(string path)
+	{
+		return s_screen.transform.FindChild(path).GetComponent<UILabel>().text;
+	}
+
+	const string Detail = "UIConstellationDetailPanel/Container/";
+	const string Panel = "UIConstellationCrystals/Container/";
+
+	[Fact]
+	public void EmbeddingACrystalFromTownSendsItAndTheReplyShowsTheAttributeGained()
+	{
+		Town(10, "{\"Starmap_1\":{}}", "10:c_red_1:2");
+		Open();
+		Assert.Equal("UIConstellation", UIManager.Instance.CurrentOpenNodeName);
+		Assert.Equal("400", Text("TopMask/PS/Label"));
+		// The first page is centered: its detail lists the empty attack socket with the crystals owned
+		// of its type, and the hp socket locked until level 15.
+		Assert.Equal("IDS_SM1", Text(Detail + "NameLabel"));
+		Assert.Equal("IDS_ATTACK(2)", Text(Detail + "Table/Row0/AttrLabel"));
+		Assert.Equal("IDS_UNLOCK_LEVEL", Text(Detail + "Table/Row1/AttrLabel"));
+		Assert.True(Page("Starmap_1").FindChild("Sockets/Hp1/LockSprite").GetComponent<UISprite>().enabled);
+		Assert.Equal("socket_type_2", Page("Starmap_1").FindChild("Sockets/Attack1/TypeSprite").GetComponent<UISprite>().spriteName);
+
+		// The socket opens the crystals of its type, the first one chosen.
+		ClickSocket("Starmap_1", "Attack1");
+		Assert.Equal("2", s_screen.transform.FindChild(Panel + "Crystals/Table/c_red_1/CountLabel").GetComponent<UILabel>().text);
+		Assert.True(s_screen.transform.FindChild(Panel + "EmbedButton").GetComponent<UIButton>().isEnabled);
+		Assert.Equal("2/3", Text(Panel + "UpgradeCrystalButton/CountLabel"));
+
+		s_screen.SendMessage("Message_EmbedButton");
+		BnMessage request = EconomyKit.Request("constellation.embed");
+		Hashtable sent = EconomyKit.Payload(request);
+		Assert.Equal(new object[] { "Starmap_1", "Attack1", "c_red_1" }, new[] { sent["starmap_id"], sent["socket_id"], sent["item_id"] });
+		EconomyKit.Reply(request, "{\"role_info\":{\"ps\":450},\"constellation\":{\"starmap_data\":{\"Starmap_1\":{\"Attack1\":\"c_red_1\"}}},\"change\":{\"10\":{\"num\":1}}}");
+
+		Assert.Equal("450", Text("TopMask/PS/Label"));
+		Assert.Equal("IDS_ATTACK", Text(Detail + "Table/Row0/AttrLabel"));
+		Assert.Equal("+5", Text(Detail + "Table/Row0/ValueLabel"));
+		// The socketed crystal cannot go in again; with the one left it counts 2 of the 3 to merge.
+		Assert.False(s_screen.transform.FindChild(Panel + "EmbedButton").GetComponent<UIButton>().isEnabled);
+		Assert.Equal("2/3", Text(Panel + "UpgradeCrystalButton/CountLabel"));
+		Assert.Null(EngineHost.LastException);
+	}
+
+	static GameObject At(string path)
+	{
+		return s_screen.transform.FindChild(path).gameObject;
+	}
+
+	// Unlock rules: a constellation missing from starmap_data is locked (its page says why, its detail
+	// shows only the description); a socket above the role's level offers no crystals and tells the
+	// level it opens at.
+	[Fact]
+	public void ALockedConstellationAndASocketAboveTheRolesLevelOfferNothing()
+	{
+		Town(10, "{\"Starmap_1\":{}}", "10:c_blue_1:1");
+		Open();
+		Assert.False(Page("Starmap_1").FindChild("LockHintPanel").gameObject.activeSelf);
+		Assert.True(Page("Starmap_2").FindChild("LockHintPanel").gameObject.activeSelf);
+		Assert.Equal("IDS_SM2_LOCK", Page("Starmap_2").FindChild("LockHintPanel/LockHintLabel").GetComponent<UILabel>().text);
+
+		ClickSocket("Starmap_1", "Hp1");
+		Assert.False(At(Panel + "Crystals/CrystalShopButton").activeSelf);
+		Assert.False(At(Panel + "Crystals/Table/Crystal").activeSelf);
+		Assert.Equal("IDS_SOCKET_UNLOCK_LEVEL", Text(Panel + "Crystals/HintLabel"));
+		Assert.False(At(Panel + "EmbedButton").activeSelf);
+
+		// The second dot centers the locked constellation.
+		s_screen.OnDotToggled(s_screen.transform.FindChild("TopMask/Dots").GetChild(1).gameObject);
+		Assert.Equal("IDS_SM2", Text(Detail + "NameLabel"));
+		Assert.Equal("IDS_SM2_DESC", Text(Detail + "DescLabel"));
+		Assert.False(At(Detail + "Table/Row0").activeSelf);
+		Assert.False(At(Detail + "HorizontalLine").activeSelf);
+		Assert.Null(EngineHost.LastException);
+	}
+
+	// Three of a kind merge: the socketed crystal counts as one of them and the socket gets the
+	// result; two loose ones are too few and nothing is sent.
+	[Fact]
+	public void MergingCountsTheSocketedCrystalAndTooFewAreRefused()
+	{
+		Town(10, "{\"Starmap_1\":{\"Attack1\":\"c_red_1\"}}", "10:c_red_1:2");
+		Open();
+		Assert.Equal("+5", Text(Detail + "Table/Row0/ValueLabel"));
+		ClickSocket("Starmap_1", "Attack1");
+		Assert.Equal("3/3", Text(Panel + "UpgradeCrystalButton/CountLabel"));
+		Assert.True(At(Panel + "UpgradeCrystalButton").GetComponent<UIButton>().isEnabled);
+
+		s_screen.SendMessage("Message_UpgradeCrystalButton");
+		BnMessage request = EconomyKit.Request("constellation.convert");
+		Hashtable sent = EconomyKit.Payload(request);
+		Assert.Equal(new object[] { "c_red_1", "Starmap_1", "Attack1" }, new[] { sent["item_id"], sent["starmap_id"], sent["socket_id"] });
+		EconomyKit.Reply(request, "{\"constellation\":{\"starmap_data\":{\"Starmap_1\":{\"Attack1\":\"c_red_2\"}}},\"change\":{\"10\":{\"num\":0}}}");
+		// 12.2 attack shows rounded up.
+		Assert.Equal("+13", Text(Detail + "Table/Row0/ValueLabel"));
+		Assert.Equal("IDS_MAX", Text(Panel + "UpgradeCrystalButton/CountLabel"));
+
+		Town(10, "{\"Starmap_1\":{}}", "10:c_red_1:2");
+		Open();
+		ClickSocket("Starmap_1", "Attack1");
+		s_screen.SendMessage("Message_UpgradeCrystalButton");
+		Assert.Empty(EconomyKit.Sent());
+		Assert.Equal(new List<string> { "IDS_CRYSTAL_INSUFFICIENT" }, EconomyKit.Boxes());
+		Assert.Null(EngineHost.LastException);
+	}
+
+	[Fact]
+	public void AnEmbedTheServerRefusesShowsItsErrorAndLeavesTheSocketEmpty()
+	{
+		Town(10, "{\"Starmap_1\":{}}", "10:c_red_1:2");
+		Open();
+		ClickSocket("Starmap_1", "Attack1");
+		s_screen.SendMessage("Message_EmbedButton");
+		EconomyKit.Reply(EconomyKit.Request("constellation.embed"), null, 5001);
+		Assert.Equal(new List<string> { "IDS_CGS_ERROR_UNKNOWN" }, EconomyKit.Boxes());
+		Assert.Equal("IDS_ATTACK(2)", Text(Detail + "Table/Row0/AttrLabel"));
+		Assert.True(string.IsNullOrEmpty(ConstellationManager.Instance.configMap["Starmap_1"].GetSocket("Attack1").socketedId));
+		Assert.Null(EngineHost.LastException);
+	}
+}

@@ -1,0 +1,283 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The gacha screens: the goddess in town opens the cover page (one card per offer, its price or
+// "free"); a card opens the detail page (buy buttons, guarantee progress); a draw sends
+// gacha.buy_gacha, and the reply opens the result page, whose cards appear after the gate animation.
+public class GachaScreenTests
+{
+	const long Now = 1000000;
+	static UIGachaCoverPage s_cover;
+	static UIGachaDetailPage s_detail;
+	static UIGachaResultPage s_result;
+
+	// g_hc: 30 HC a draw, 270 for ten, three free draws a day 10 minutes apart; a gold item is
+	// guaranteed at the 10th draw.
+	static void Town(string gachaInfo = "{}", int hc = 300)
+	{
+		InventoryTests.Role("{\"current_role\":\"warrior\",\"hc\":" + hc + ",\"vip\":0,\"bagsize\":40}");
+		EconomyKit.Table("GachaGroupData", "{\"grp_gold\":{\"GroupQuality\":5}}");
+		EconomyKit.Table("GachaGuaranteeData", "{\"r1\":{\"GachaId\":\"g_hc\",\"Round\":10,\"Interval\":10,\"RewardOnce\":0,\"HitGroup\":\"grp_gold\"}}");
+		EconomyKit.Table("GachaItemData", "{\"g_hc\":{\"chaseitem_list\":[],\"NameIDS\":\"IDS_G_HC\",\"DescriptionIDS\":\"IDS_G_HC_DESC\",\"IconPath\":\"Assets/UI/Gacha/g_hc.png\"," +
+			"\"Order\":1,\"IsEnable\":1,\"IsSpecial\":0,\"VisibleLevelMin\":1,\"VisibleLevelMax\":99,\"HCPrice1\":30,\"HCPrice10\":270,\"FreeDrawMax\":3,\"FreeDrawInterval\":10}}");
+		foreach (string table in new[] { "LiveOpsData", "GachaDiscountData", "GachaWeightData" })
+			EconomyKit.Table(table, "{}");
+		Timer.TrySyncServerTime(new Hashtable { { "server_time", Now } });
+		PlayerAccountManager.Instance.accountInfo.curRoleInfo.ParseCgsResultForGacha(
+			SydanoJson.jsonDecode("{\"gacha\":{\"gacha_info\":" + gachaInfo + "}}") as Hashtable);
+		Resources.RegisterPrefab("Assets/UI/UINodes/Gacha/UIGachaAnim.prefab", AnimPrefab());
+
+		EngineHost.BeginBuild();
+		EconomyKit.Add<UIChatManager>();
+		EconomyKit.Add<SoundManager>();
+		EconomyKit.Add<GachaManager>();
+		new GameObject("level_root");
+		s_cover = Cover();
+		s_detail = Detail();
+		s_result = Result();
+		EconomyKit.TownUI(s_cover.gameObject, s_detail.gameObject, s_result.gameObject);
+		EngineHost.EndBuild();
+		EngineHost.Step(0.02f);
+		// What choosing the role does (SelectChar): the offers and the role's counters.
+		GachaManager.Instance.WriteDataFromRecord();
+	}
+
+	static GameObject AnimPrefab()
+	{
+		GameObject prefab = EngineHost.CreatePrefab("UIGachaAnim");
+		UIGachaAnim anim = prefab.AddComponent<UIGachaAnim>();
+		anim._gate = prefab.AddComponent<Animation>();
+		anim.mask = EconomyKit.Label<MeshRenderer>(prefab.transform, "Mask");
+		anim.mask.sharedMaterial = new Material("gacha_mask");
+		return prefab;
+	}
+
+	static UIGachaCoverPage Cover()
+	{
+		GameObject node = new GameObject("UIGachaCoverPage");
+		EconomyKit.Child(node.transform, "CardList/ScrollView").AddComponent<UIPanel>().baseClipRegion = new Vector4(0, 0, 900, 400);
+		Transform card = EconomyKit.Child(node.transform, "CardList/ScrollView/Grid/GachaCardItem").transform;
+		card.gameObject.AddComponent<UIWidget>().width = 200;
+		EconomyKit.Label<WebTexture>(card, "AdWebTexture");
+		EconomyKit.Label<UIWidget>(card, "Normal");
+		foreach (string path in new[] { "Normal/TypeLabel", "Normal/PromotionBGSprite/PromotionLabel", "Normal/BottomPart/PrimeCostLabel",
+			"Normal/BottomPart/FreeIndicatorLabel", "Normal/BottomPart/PriceInfo/CountLabel", "Normal/BottomPart/NowFreeLabel" })
+			EconomyKit.Label<UILabel>(card, path);
+		EconomyKit.Label<UITexture>(card, "Normal/GachaTexture");
+		EconomyKit.Label<UIWidget>(card, "Normal/BottomPart/PriceInfo");
+		EconomyKit.Label<UISprite>(card, "Normal/BottomPart/PriceInfo/CurrencySprite");
+		EconomyKit.Label<BoxCollider>(card, "ClickableCollider");
+		UIGachaCoverPage cover = node.AddComponent<UIGachaCoverPage>();
+		cover._allButtons = new BoxCollider[0];
+		return cover;
+	}
+
+	static UIGachaDetailPage Detail()
+	{
+		GameObject node = new GameObject("UIGachaDetailPage");
+		Transform t = node.transform;
+		EconomyKit.Label<UITexture>(t, "LeftPart/GachaTexture");
+		foreach (string path in new[] { "LeftPart/PromotionBGSprite/PromotionLabel", "LeftPart/GachaTitleLabel", "LeftPart/TipBG/GachaDescLabel", "LeftPart/FreeLabel" })
+			EconomyKit.Label<UILabel>(t, path);
+		// The guarantee panel.
+		Transform g = EconomyKit.Child(t, "GuaranteePanel").transform;
+		EconomyKit.Label<UIWidget>(g, "Guarantee");
+		EconomyKit.Label<UILabel>(g, "Guarantee/NTimes");
+		EconomyKit.Label<UILabel>(g, "Guarantee/ProgressLabel");
+		UIProgressBar bar = EconomyKit.Label<UIProgressBar>(g, "Guarantee/ProgressBar");
+		bar.foregroundWidget = EconomyKit.Label<UISprite>(bar.transform, "Fill");
+		EconomyKit.Label<UISprite>(g, "Guarantee/IconBGSprite");
+		EconomyKit.Label<UITexture>(g, "Guarantee/IconBGSprite/NextItemTexture");
+		EconomyKit.Label<UISprite>(g, "Guarantee/IconBGSprite/QuestionMarkSprite");
+		EconomyKit.Label<ParticleSystem>(g, "Guarantee/IconBGSprite/Box");
+		EconomyKit.Label<UIGrid>(g, "TargetPosition/Grid");
+		EconomyKit.Label<UISprite>(g, "TargetPosition/Grid/ItemTemplate").gameObject.AddComponent<TweenScale>();
+		EconomyKit.Label<UISprite>(EconomyKit.Label<UITexture>(g, "TargetPosition/Grid/ItemTemplate/Icon").transform, "Groove");
+		EconomyKit.Label<ParticleSystem>(g, "TargetPosition/ShanGuang");
+		EconomyKit.Label<UISprite>(g, "Mask");
+		EconomyKit.Child(g, "NormalPosition");
+		// The offer's rewards: four slots and the question mark (the fifth).
+		for (int i = 0; i < 5; i++)
+		{
+			Transform slot = EconomyKit.Label<UISprite>(t, "RightPart/Items/Item" + i).transform;
+			EconomyKit.Label<UISprite>(slot, "Icon/Groove");
+			slot.FindChild("Icon").gameObject.AddComponent<UITexture>();
+			EconomyKit.Label<UILabel>(slot, "Attr");
+		}
+		foreach (string button in new[] { "BatchBuyButton", "BuyButton" })
+		{
+			Transform b = EconomyKit.Label<UIButton>(t, "BottomPart/" + button).transform;
+			b.gameObject.AddComponent<UIWidget>();
+			b.gameObject.AddComponent<UIAlignChildren>();
+			foreach (string path in new[] { "CountLabelBG/CountLabel", "CostLabel", "PrimeCostLabel" })
+				EconomyKit.Label<UILabel>(b, path);
+			EconomyKit.Label<UISprite>(b, "CurrencySprite");
+		}
+		UIGachaDetailPage detail = node.AddComponent<UIGachaDetailPage>();
+		detail._allButtons = new BoxCollider[0];
+		return detail;
+	}
+
+	static UIGachaResultPage Result()
+	{
+		GameObject node = new GameObject("UIGachaResultPage");
+		Transform t = node.transform;
+		EconomyKit.Child(t, "Frame").AddComponent<Animation>();
+		EconomyKit.Label<ParticleSystem>(t, "Frame/Decorations/congratulations");
+		EconomyKit.Label<UIGrid>(t, "Frame/Items");
+		for (int i = 0; i < 10; i++)
+		{
+			Transform slot = EconomyKit.Label<UISprite>(t, "Frame/Items/Slot" + i).transform;
+			slot.gameObject.AddComponent<TweenScale>().duration = 0.2f;
+			slot.gameObject.AddComponent<BoxCollider>();
+			EconomyKit.Label<UISprite>(EconomyKit.Label<UITexture>(slot, "IconTexture").transform, "Groove");
+			EconomyKit.Label<UILabel>(slot, "AttrLabel");
+		}
+		EconomyKit.Label<UIButton>(t, "Frame/ContinueButton");
+		EconomyKit.Label<UILabel>(t, "Frame/SkipButton");
+		return node.AddComponent<UIGachaResultPage>();
+	}
+
+	static string Text(Component page, string path)
+	{
+		return page.transform.FindChild(path).GetComponent<UILabel>().text;
+	}
+
+	static void OpenOffer()
+	{
+		EconomyKit.TellHud("goddess");
+		GameObject card = s_cover.transform.FindChild("CardList/ScrollView/Grid").GetChild(1).FindChild("ClickableCollider").gameObject;
+		UIEventListener.Get(card).onClick(card);
+		EngineHost.Step(0.02f);
+	}
+
+	static string Drawn(string itemId, int slot)
+	{
+		return "{\"item_id\":\"" + itemId + "\",\"count\":1,\"item_pos\":" + slot + "}";
+	}
+
+	[Fact]
+	public void AFreeDrawFromTownShowsTheDrawnCardAndThenThePrice()
+	{
+		Town();
+		EconomyKit.TellHud("goddess");
+		Assert.Equal("UIGachaCoverPage", UIManager.Instance.CurrentOpenNodeName);
+		Transform card = s_cover.transform.FindChild("CardList/ScrollView/Grid").GetChild(1);
+		Assert.Equal("IDS_G_HC", Text(card, "Normal/TypeLabel"));
+		Assert.True(card.FindChild("Normal/BottomPart/NowFreeLabel").GetComponent<UILabel>().enabled);
+
+		OpenOffer();
+		Assert.Equal("UIGachaDetailPage", UIManager.Instance.CurrentOpenNodeName);
+		Assert.Equal("IDS_BUTTON_FREE", Text(s_detail, "BottomPart/BuyButton/CostLabel"));
+		Assert.Equal("270", Text(s_detail, "BottomPart/BatchBuyButton/CostLabel"));
+		Assert.Equal("10", Text(s_detail, "GuaranteePanel/Guarantee/NTimes"));
+
+		s_detail.SendMessage("Message_BuyButton");
+		BnMessage request = EconomyKit.Request("gacha.buy_gacha");
+		Hashtable sent = EconomyKit.Payload(request);
+		Assert.Equal("g_hc", sent["gacha_id"]);
+		Assert.Equal("free", sent["cost_type"]);
+		EconomyKit.Reply(request, "{\"gacha_items\":[" + Drawn("sword_b", 5) + "]," +
+			"\"add\":{\"items\":{\"5\":{\"id\":\"sword_b\",\"Part\":\"1stweapon\",\"ps\":150}}}," +
+			"\"gacha\":{\"gacha_info\":{\"g_hc\":{\"reward_info\":1,\"total_count\":1,\"free_count\":[" + Now + ",1]}}}}");
+
+		// The result page opens over the detail page and plays the gate; the card shows when it ends.
+		Assert.True(s_result.gameObject.activeSelf);
+		UIGachaAnim anim = Object.FindObjectOfType<UIGachaAnim>();
+		Assert.NotNull(anim);
+		Assert.False(s_result.transform.FindChild("Frame/Items").gameObject.activeSelf);
+		anim.SendMessage("OnTimeLineFinish");
+		for (int i = 0; i < 30; i++)
+			EngineHost.Step(0.05f);
+		Transform slot = s_result.transform.FindChild("Frame/Items/Slot0");
+		Assert.True(slot.gameObject.activeSelf);
+		Assert.Equal(UIUtils.GetItemBgSpriteName(2), slot.GetComponent<UISprite>().spriteName);
+		Assert.False(s_result.transform.FindChild("Frame/Items/Slot1").gameObject.activeSelf);
+		Assert.True(s_result.transform.FindChild("Frame/ContinueButton").gameObject.activeSelf);
+		Assert.Null(EngineHost.LastException);
+
+		// Back on the detail page: the next free draw is 10 minutes away, so the draw costs 30 HC.
+		s_result.SendMessage("Message_ContinueButton");
+		Assert.False(s_result.gameObject.activeSelf);
+		Assert.Equal("30", Text(s_detail, "BottomPart/BuyButton/CostLabel"));
+		Assert.Equal("9", Text(s_detail, "GuaranteePanel/Guarantee/NTimes"));
+		Assert.Equal("1/10", Text(s_detail, "GuaranteePanel/Guarantee/ProgressLabel"));
+	}
+
+	// A used free draw counts down on the cover card (FreeDrawInterval minutes) and then shows "free" again.
+	[Fact]
+	public void TheCoverCardCountsDownToTheNextFreeDraw()
+	{
+		EngineHost.RealtimeFromSteps = true;
+		try
+		{
+			Town("{\"g_hc\":{\"free_count\":[" + (Now - 570) + ",1]}}");
+			EconomyKit.TellHud("goddess");
+			Transform card = s_cover.transform.FindChild("CardList/ScrollView/Grid").GetChild(1);
+			Assert.False(card.FindChild("Normal/BottomPart/NowFreeLabel").GetComponent<UILabel>().enabled);
+			Assert.Equal("X30", Text(card, "Normal/BottomPart/PriceInfo/CountLabel"));
+			Assert.StartsWith("IDS_NEXT_FREE", Text(card, "Normal/BottomPart/FreeIndicatorLabel"));
+
+			for (int i = 0; i < 32; i++)
+				EngineHost.Step(1f);
+			Assert.True(card.FindChild("Normal/BottomPart/NowFreeLabel").GetComponent<UILabel>().enabled);
+			Assert.False(card.FindChild("Normal/BottomPart/PriceInfo").gameObject.activeSelf);
+			Assert.EndsWith("2/3", Text(card, "Normal/BottomPart/FreeIndicatorLabel"));
+		}
+		finally
+		{
+			EngineHost.RealtimeFromSteps = false;
+		}
+	}
+
+	[Fact]
+	public void ADrawShortOfHcOrRefusedByTheServerShowsNoResult()
+	{
+		Town("{\"g_hc\":{\"free_count\":[" + Now + ",3]}}", 29);
+		OpenOffer();
+		Assert.Equal("30", Text(s_detail, "BottomPart/BuyButton/CostLabel"));
+		s_detail.SendMessage("Message_BuyButton");
+		s_detail.SendMessage("Message_BatchBuyButton");
+		Assert.Empty(EconomyKit.Sent());
+		Assert.Equal(new List<string> { "IDS_HC_NOT_ENOUGH", "IDS_HC_NOT_ENOUGH" }, EconomyKit.Boxes());
+
+		Town("{\"g_hc\":{\"free_count\":[" + Now + ",3]}}", 270);
+		OpenOffer();
+		s_detail.SendMessage("Message_BatchBuyButton");
+		BnMessage request = EconomyKit.Request("gacha.buy_gacha");
+		Assert.Equal(10, System.Convert.ToInt32(EconomyKit.Payload(request)["count"]));
+		Assert.Equal("hc", EconomyKit.Payload(request)["cost_type"]);
+		EconomyKit.Reply(request, null, 5001);
+		Assert.False(s_result.gameObject.activeSelf);
+		Assert.Equal(270, PlayerAccountManager.Instance.accountInfo.HCCount);
+		Assert.Equal(new List<string> { "IDS_CGS_ERROR_UNKNOWN" }, EconomyKit.Boxes());
+	}
+
+	// The draw that reaches the guarantee round: the guaranteed item is kept off the result cards and
+	// shown by the guarantee panel when the player comes back, which then starts the next cycle.
+	[Fact]
+	public void TheGuaranteedItemIsShownByTheGuaranteePanelNotAmongTheDrawnCards()
+	{
+		Town("{\"g_hc\":{\"reward_info\":9,\"total_count\":9,\"free_count\":[" + Now + ",3]}}");
+		OpenOffer();
+		Assert.Equal("1", Text(s_detail, "GuaranteePanel/Guarantee/NTimes"));
+		s_detail.SendMessage("Message_BuyButton");
+		EconomyKit.Reply(EconomyKit.Request("gacha.buy_gacha"), "{\"account\":{\"hc\":270},\"gacha_items\":[" + Drawn("ore", 3) + "," +
+			"{\"item_id\":\"sword_b\",\"count\":1,\"item_pos\":6,\"is_reward\":1}]," +
+			"\"gacha\":{\"gacha_info\":{\"g_hc\":{\"reward_info\":10,\"total_count\":10,\"free_count\":[" + Now + ",3]}}}}");
+		s_result.SendMessage("Message_SkipButton");
+		Assert.True(s_result.transform.FindChild("Frame/Items/Slot0").gameObject.activeSelf);
+		Assert.False(s_result.transform.FindChild("Frame/Items/Slot1").gameObject.activeSelf);
+
+		s_result.SendMessage("Message_ContinueButton");
+		for (int i = 0; i < 200; i++)
+			EngineHost.Step(0.05f);
+		Transform gift = s_detail.transform.FindChild("GuaranteePanel/TargetPosition/Grid").GetChild(0);
+		Assert.Equal(UIUtils.GetItemBgSpriteName(2), gift.GetComponent<UISprite>().spriteName);
+		Assert.Equal("10", Text(s_detail, "GuaranteePanel/Guarantee/NTimes"));
+		Assert.Equal("0/10", Text(s_detail, "GuaranteePanel/Guarantee/ProgressLabel"));
+		Assert.Null(EngineHost.LastException);
+	}
+}

@@ -1,0 +1,90 @@
+using System.Collections;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Level up at the end of a mission: the battle_end reply's role_info raises the role's level, the
+/// mission result screen opens the level up screen over itself, fills the XP bar to the top, shows
+/// the level up and the new level, and fills the bar again against the next level's XP
+/// (PlayerLevelAttributesData: level 5 needs 1000, level 6 needs 2000); the level up screen closes
+/// when its tween ends.
+/// </summary>
+public class LevelUpTests : System.IDisposable
+{
+	public void Dispose()
+	{
+		BattleKit.End();
+		// The language table registered here would outlive the test.
+		Resources.RegisterPrefab("language_resources/en", null);
+		Localization.instance.Reset();
+	}
+
+	static UIMissionResult s_result;
+	static UILevelUp s_levelUp;
+
+	/// <summary>The level up screen as its prefab holds it: the frame with the sprite and its three tweens, the last of which closes it.</summary>
+	static UILevelUp LevelUpScreen()
+	{
+		return WorldKit.Screen<UILevelUp>("UILevelUp", l =>
+		{
+			GameObject sprite = WorldKit.Child<UISprite>(WorldKit.Child<UIWidget>(l.transform, "Frame").transform, "sprite").gameObject;
+			sprite.AddComponent<TweenAlpha>();
+			sprite.AddComponent<TweenPosition>();
+			sprite.AddComponent<TweenScale>().AddOnFinished(l.OnTweenFinished);
+		});
+	}
+
+	/// <summary>A story mission played to its exit and ended; the server answers with this role_info.</summary>
+	static void EndMission(Hashtable roleInfo)
+	{
+		UIMissionResult.PreExpProgValue = 0;
+		BattleKit.Begin(() => new UINodeDelegate[] { s_result = MissionTests.ResultScreen(), s_levelUp = LevelUpScreen() });
+		WorldKit.Table("language_resources/en", "IDS_LV = Lv.{0}");
+		Localization.instance.Reset();
+		MissionTests.PlayStory("story_1_1", "m_1_1");
+		ActionController player = ActionControllerManager.Instance.GetSelfPlayer();
+		GameObject.Find("triggerRoot").transform.FindChild("exit").gameObject.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+		BattleKit.Steps(5);
+		Hashtable end = MissionTests.BattleEnd(4, true, 0, "story_1_1", new ArrayList());
+		end["role_info"] = roleInfo;
+		WorldKit.Reply(WorldKit.Request("mission.battle_end"), 0, end);
+		BattleKit.Steps(65);
+	}
+
+	[Fact]
+	public void AMissionThatRaisesTheLevelShowsTheLevelUpAndTheBarAgainstTheNextLevel()
+	{
+		EndMission(WorldKit.H("exp", 300, "level", 6));
+		Assert.Equal(6, PlayerAccountManager.Instance.accountInfo.curRoleInfo.level);
+		Assert.True(s_result.gameObject.activeSelf);
+		Assert.True(s_levelUp.gameObject.activeSelf);
+		Assert.False(s_levelUp.transform.FindChild("Frame").gameObject.activeSelf);
+		Assert.Equal("Lv.5", s_result._levelLabel.text);
+
+		for (int i = 0; i < 100 && !s_levelUp.transform.FindChild("Frame").gameObject.activeSelf; i++)
+			EngineHost.Step(0.1f);
+		Assert.True(s_levelUp.transform.FindChild("Frame").gameObject.activeSelf);
+		Assert.Equal("Lv.6", s_result._levelLabel.text);
+		BattleKit.Steps(20);
+		Assert.Equal(0.15f, s_result._expProgressBar.value, 3);
+		// The tween has ended: the level up screen is closed, the result stays.
+		Assert.False(s_levelUp.gameObject.activeSelf);
+		Assert.True(s_result.gameObject.activeSelf);
+		Assert.Null(EngineHost.LastException);
+	}
+
+	// Without a level in role_info the bar runs from before the mission's XP (700 - 100 of 1000) to
+	// the role's XP against its own level's threshold, and no level up shows.
+	[Fact]
+	public void WithoutALevelTheBarFillsAgainstTheRolesLevelAndNoLevelUpShows()
+	{
+		EndMission(WorldKit.H("exp", 700));
+		Assert.False(s_levelUp.gameObject.activeSelf);
+		Assert.Equal("Lv.5", s_result._levelLabel.text);
+		Assert.Equal(0.6f, s_result._expProgressBar.value, 3);
+		BattleKit.Steps(60);
+		Assert.Equal(0.7f, s_result._expProgressBar.value, 3);
+		Assert.False(s_levelUp.gameObject.activeSelf);
+		Assert.Null(EngineHost.LastException);
+	}
+}

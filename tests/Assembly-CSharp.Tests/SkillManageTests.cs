@@ -1,0 +1,175 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// Skill upgrade screen: the skill trainer in town opens it; the centered skill shows its level, the
+// coins and material the next level costs and the tab arrows; the upgrade button sends skill.upgrade
+// and the reply raises the level, the cost and the arrows shown.
+public class SkillManageTests
+{
+	static UISkillManage s_screen;
+
+	// s_slash: 0 -> 1 costs 300 coins, 1 -> 2 costs 900 and 7 ore; s_guard (passive) unlocks at 12.
+	static void Town(int level, int sc, string skills = "{}")
+	{
+		InventoryTests.Role();
+		EconomyKit.Table("SkillData", "{\"s_slash\":{\"Class\":\"warrior\",\"SkillType\":1,\"IsVisible\":1,\"Order\":1,\"NameIds\":\"IDS_SLASH\",\"Icon\":\"Assets/UI/Icons/slash.png\"}," +
+			"\"s_guard\":{\"Class\":\"warrior\",\"SkillType\":2,\"IsVisible\":1,\"Order\":2,\"NameIds\":\"IDS_GUARD\",\"Icon\":\"Assets/UI/Icons/guard.png\"}}");
+		EconomyKit.Table("SkillLevelData", "{" +
+			"\"s_slash_0\":{\"SkillLevelId\":\"s_slash_0\",\"SkillId\":\"s_slash\",\"Level\":0,\"CostSc\":300,\"CostItemCount\":0,\"UnlockLevel\":5,\"DescriptionIds\":\"IDS_SLASH_0\"}," +
+			"\"s_slash_1\":{\"SkillLevelId\":\"s_slash_1\",\"SkillId\":\"s_slash\",\"Level\":1,\"CostSc\":900,\"CostItem\":\"ore\",\"CostItemCount\":7,\"UnlockLevel\":10,\"DescriptionIds\":\"IDS_SLASH_1\"}," +
+			"\"s_slash_2\":{\"SkillLevelId\":\"s_slash_2\",\"SkillId\":\"s_slash\",\"Level\":2,\"CostSc\":0,\"CostItemCount\":0,\"UnlockLevel\":10,\"DescriptionIds\":\"IDS_SLASH_2\"}," +
+			"\"s_guard_0\":{\"SkillLevelId\":\"s_guard_0\",\"SkillId\":\"s_guard\",\"Level\":0,\"CostSc\":100,\"CostItemCount\":0,\"UnlockLevel\":12,\"DescriptionIds\":\"IDS_GUARD_0\"}," +
+			"\"s_guard_1\":{\"SkillLevelId\":\"s_guard_1\",\"SkillId\":\"s_guard\",\"Level\":1,\"CostSc\":0,\"CostItemCount\":0,\"UnlockLevel\":12,\"DescriptionIds\":\"IDS_GUARD_1\"}}");
+		RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
+		role.ParseCgsResultForRole(SydanoJson.jsonDecode("{\"role_info\":{\"level\":" + level + ",\"sc\":" + sc + "}}") as Hashtable);
+		role.ParseCgsSkillData(SydanoJson.jsonDecode("{\"skill\":{\"skill_data\":" + skills + "}}") as Hashtable);
+
+		EngineHost.BeginBuild();
+		EconomyKit.Add<UIChatManager>();
+		EconomyKit.Add<SoundManager>();
+		EconomyKit.Add<SkillUpgradeManager>();
+		EconomyKit.Add<LevelManager>();
+		s_screen = Screen();
+		EconomyKit.TownUI(s_screen.gameObject);
+		EngineHost.EndBuild();
+		EngineHost.Step(0.02f);
+	}
+
+	static GameObject ItemPrefab()
+	{
+		GameObject prefab = EngineHost.CreatePrefab("SkillItem");
+		foreach (string name in new[] { "Name", "Level" })
+			EconomyKit.Label<UILabel>(prefab.transform, name);
+		EconomyKit.Label<UITexture>(prefab.transform, "Icon");
+		EconomyKit.Label<UISprite>(prefab.transform, "bg/selected").gameObject.AddComponent<TweenAlpha>();
+		EconomyKit.Label<UISprite>(prefab.transform, "Red");
+		EconomyKit.Label<UISprite>(prefab.transform, "Green");
+		prefab.AddComponent<BoxCollider>();
+		prefab.AddComponent<UISkillDisplayItemTemplate>();
+		return prefab;
+	}
+
+	// The screen as its prefab holds it: the tabs, the description, the cost and the skill list.
+	static UISkillManage Screen()
+	{
+		GameObject node = new GameObject("UISkillManage");
+		Transform t = node.transform;
+		foreach (string tab in new[] { "Active", "Passive" })
+		{
+			EconomyKit.Label<UIToggle>(t, "Frame/Tabs/" + tab);
+			EconomyKit.Label<TweenScale>(t, "Frame/Tabs/" + tab + "/Select");
+			EconomyKit.Label<UISprite>(t, "Frame/Tabs/" + tab + "/Select/Red").spriteName = "arrow_red";
+			EconomyKit.Label<UISprite>(t, "Frame/Tabs/" + tab + "/UnSelect/Red");
+		}
+		EconomyKit.Label<UISprite>(t, "Frame/Tabs/Green").spriteName = "arrow_green";
+		foreach (string path in new[] { "Frame/Desc/SkillLvSpec", "Frame/Desc/SkillDesc", "Frame/Desc/RequireLevel",
+			"Frame/Desc/ReachMaxLevel", "Frame/Material/count", "Frame/Upgrade/count", "Frame/PS/Label" })
+			EconomyKit.Label<UILabel>(t, path);
+		EconomyKit.Label<UITexture>(t, "Frame/Material/icon");
+		EconomyKit.Label<UISprite>(t, "Frame/Material/icon/bg");
+		EconomyKit.Label<UISprite>(t, "Frame/Material/icon/AddSprite");
+		EconomyKit.Label<UIButton>(t, "Frame/Upgrade");
+		GameObject list = EconomyKit.Child(t, "Frame/ListPanel");
+		list.AddComponent<UIPanel>().baseClipRegion = new Vector4(0, 0, 200, 600);
+		list.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+		GameObject grid = EconomyKit.Child(list.transform, "grid");
+		grid.AddComponent<UIGrid>().cellHeight = 120;
+		grid.AddComponent<UICenterOnChild>();
+		list.AddComponent<UIListContainer>().template = ItemPrefab();
+		UISkillManage screen = node.AddComponent<UISkillManage>();
+		screen._allButtons = new BoxCollider[0];
+		return screen;
+	}
+
+	static string Text(string path)
+	{
+		return s_screen.transform.FindChild(path).GetComponent<UILabel>().text;
+	}
+
+	static Transform Item(int index)
+	{
+		return s_screen.transform.FindChild("Frame/ListPanel/grid").GetChild(index);
+	}
+
+	[Fact]
+	public void UpgradingASkillFromTownRaisesItsLevelCostAndArrows()
+	{
+		Town(10, 500);
+		EconomyKit.TellHud("skilltrianer");
+		Assert.Equal("UISkillManage", UIManager.Instance.CurrentOpenNodeName);
+		// The active tab: the slash at 0 of 2, 300 coins, affordable (a green arrow on the tab and the item).
+		Assert.EndsWith("0/2", Item(0).FindChild("Level").GetComponent<UILabel>().text);
+		Assert.Equal("IDS_SLASH_0", Text("Frame/Desc/SkillDesc"));
+		Assert.Equal("300", Text("Frame/Upgrade/count"));
+		Assert.Equal("arrow_green", s_screen.transform.FindChild("Frame/Tabs/Active/Select/Red").GetComponent<UISprite>().spriteName);
+		Assert.True(Item(0).FindChild("Green").gameObject.activeSelf);
+
+		s_screen.SendMessage("Message_Upgrade");
+		BnMessage request = EconomyKit.Request("skill.upgrade");
+		Assert.Equal("s_slash", EconomyKit.Payload(request)["skill_id"]);
+		EconomyKit.Reply(request, "{\"role_info\":{\"sc\":200},\"skill\":{\"skill_data\":{\"s_slash\":1}}}");
+
+		Assert.Equal(1, PlayerAccountManager.Instance.accountInfo.curRoleInfo.skillsDict["s_slash"].skillLv);
+		Assert.Equal("IDS_SLASH_1", Text("Frame/Desc/SkillDesc"));
+		Assert.EndsWith("1/2", Item(0).FindChild("Level").GetComponent<UILabel>().text);
+		// The next level costs 900 coins and 7 ore: the role has 200 coins and 5 ore, so red now.
+		Assert.Equal("900", Text("Frame/Upgrade/count"));
+		Assert.Equal(Color.red, s_screen.transform.FindChild("Frame/Upgrade/count").GetComponent<UILabel>().color);
+		Assert.Equal("5/7", Text("Frame/Material/count"));
+		Assert.Equal("arrow_red", s_screen.transform.FindChild("Frame/Tabs/Active/Select/Red").GetComponent<UISprite>().spriteName);
+		Assert.True(Item(0).FindChild("Red").gameObject.activeSelf);
+		Assert.Null(EngineHost.LastException);
+	}
+
+	// Coins are checked first, then the material (its shortfall is offered for sale instead).
+	[Fact]
+	public void AnUpgradeShortOfCoinsOrMaterialSendsNothing()
+	{
+		Town(10, 800, "{\"s_slash\":1}");
+		EconomyKit.TellHud("skilltrianer");
+		s_screen.SendMessage("Message_Upgrade");
+		Assert.Empty(EconomyKit.Sent());
+		Assert.Equal(new List<string> { "IDS_SC_NOT_ENOUGH" }, EconomyKit.Boxes());
+
+		Town(10, 900, "{\"s_slash\":1}");
+		EconomyKit.TellHud("skilltrianer");
+		s_screen.SendMessage("Message_Upgrade");
+		Assert.Empty(EconomyKit.Sent());
+		Assert.Empty(EconomyKit.Boxes());
+		BuyMaterialManager.MaterialBuyInfo missing = (BuyMaterialManager.MaterialBuyInfo)Assert.Single(SingletonPtr<BuyMaterialManager>.Instance.toBuyList);
+		Assert.Equal("ore", missing.matId);
+		Assert.Equal(2, missing.needBuyMatCount);
+	}
+
+	// A skill at its last level hides the upgrade button; one above the role's level disables it.
+	[Fact]
+	public void AMaxedSkillHidesTheUpgradeAndALockedOneDisablesIt()
+	{
+		Town(10, 5000, "{\"s_slash\":2}");
+		EconomyKit.TellHud("skilltrianer");
+		Assert.Equal("IDS_SKILL_UPGRADE_LEARNED", Text("Frame/Desc/ReachMaxLevel"));
+		Assert.False(s_screen.transform.FindChild("Frame/Upgrade").gameObject.activeSelf);
+
+		s_screen.SendMessage("Message_Passive");
+		EngineHost.Step(0.02f);
+		EngineHost.Step(0.02f);
+		Assert.Equal("IDS_GUARD_0", Text("Frame/Desc/SkillDesc"));
+		Assert.True(s_screen.transform.FindChild("Frame/Upgrade").gameObject.activeSelf);
+		Assert.False(s_screen.transform.FindChild("Frame/Upgrade").GetComponent<UIButton>().isEnabled);
+		Assert.Equal("IDS_SKILL_CONDITION_LEARN", Text("Frame/Desc/RequireLevel"));
+	}
+
+	[Fact]
+	public void AFailedUpgradeShowsTheServersErrorAndKeepsTheLevel()
+	{
+		Town(10, 500);
+		EconomyKit.TellHud("skilltrianer");
+		s_screen.SendMessage("Message_Upgrade");
+		EconomyKit.Reply(EconomyKit.Request("skill.upgrade"), null, 5001);
+		Assert.False(PlayerAccountManager.Instance.accountInfo.curRoleInfo.skillsDict.ContainsKey("s_slash"));
+		Assert.Equal("300", Text("Frame/Upgrade/count"));
+		Assert.Equal(new List<string> { "IDS_CGS_ERROR_UNKNOWN" }, EconomyKit.Boxes());
+	}
+}

@@ -1,0 +1,185 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// Training: the enchantress in town opens the training screen; the centered part shows its level
+// against the role's, the attribute it gains, the coins and materials the next level costs (the
+// training cost table), and the training button sends training.upgrade; the reply raises the part.
+public class TrainingTests
+{
+	static UITraining s_training;
+
+	// Level 2 -> 3 costs 200 coins and 3 ore; level 4 -> 5 costs 400 coins and 6 ore (the role has 5 ore).
+	const string Costs = "{\"2\":{\"CostSc\":200,\"Items\":[{\"item_id\":\"ore\",\"count\":3}]}," +
+		"\"3\":{\"CostSc\":300,\"Items\":[]},\"4\":{\"CostSc\":400,\"Items\":[{\"item_id\":\"ore\",\"count\":6}]},\"5\":{\"CostSc\":0,\"Items\":[]}}";
+	const string Attributes = "{" +
+		"\"a2\":{\"TrainingLevel\":2,\"1stweapon\":{\"Attack\":20,\"Defence\":0,\"Hp\":0},\"helm\":{\"Attack\":0,\"Defence\":8,\"Hp\":40}}," +
+		"\"a3\":{\"TrainingLevel\":3,\"1stweapon\":{\"Attack\":30,\"Defence\":0,\"Hp\":0},\"helm\":{\"Attack\":0,\"Defence\":12,\"Hp\":60}}," +
+		"\"a4\":{\"TrainingLevel\":4,\"1stweapon\":{\"Attack\":40,\"Defence\":0,\"Hp\":0},\"helm\":{\"Attack\":0,\"Defence\":16,\"Hp\":80}}," +
+		"\"a5\":{\"TrainingLevel\":5,\"1stweapon\":{\"Attack\":50,\"Defence\":0,\"Hp\":0},\"helm\":{\"Attack\":0,\"Defence\":20,\"Hp\":100}}}";
+
+	/// <summary>The town (HUD and training screen under the UI root) for a level 5 warrior with 5 ore,
+	/// whose weapon is trained to level 2 and helm to 4.</summary>
+	static void Town(int sc = 1000, string trainingLevels = "{\"1stweapon\":2,\"helm\":4}", int levelLimit = 30)
+	{
+		InventoryTests.Role();
+		EconomyKit.Table("TrainingCostData", Costs);
+		EconomyKit.Table("TrainingAttributesData", Attributes);
+		EconomyKit.Table("PlayerBasicData", "{\"level_limit\":{\"Value\":" + levelLimit + "}}");
+		PlayerAccountManager.Instance.accountInfo.curRoleInfo.ParseCgsResultForRole(
+			SydanoJson.jsonDecode("{\"role_info\":{\"sc\":" + sc + ",\"training_level\":" + trainingLevels + "}}") as Hashtable);
+		Resources.RegisterPrefab("Assets/UI/UINodes/UITrainingItem.prefab", ItemPrefab());
+
+		EngineHost.BeginBuild();
+		EconomyKit.Add<UIChatManager>();
+		EconomyKit.Add<SoundManager>();
+		s_training = Screen();
+		EconomyKit.TownUI(s_training.gameObject);
+		EngineHost.EndBuild();
+		EngineHost.Step(0.02f);
+	}
+
+	static GameObject ItemPrefab()
+	{
+		GameObject prefab = EngineHost.CreatePrefab("UITrainingItem");
+		EconomyKit.Label<UISprite>(prefab.transform, "Texture");
+		EconomyKit.Label<UISprite>(prefab.transform, "Label/Green");
+		prefab.transform.FindChild("Label").gameObject.AddComponent<UILabel>();
+		prefab.AddComponent<BoxCollider>();
+		prefab.AddComponent<UITrainingItem>();
+		return prefab;
+	}
+
+	// The screen as its prefab holds it: the labels Awake finds, three material slots and the part strip.
+	static UITraining Screen()
+	{
+		GameObject node = new GameObject("UITraining");
+		Transform t = node.transform;
+		foreach (string path in new[] { "Content/ButtonBottom/TrainingButton/PriceLabel", "Content/Decorations/BgMid/PartName",
+			"Content/Progress/ProgressLabel", "Content/DescLabel", "Content/PS/Label" })
+			EconomyKit.Label<UILabel>(t, path);
+		UIProgressBar bar = EconomyKit.Label<UIProgressBar>(t, "Content/Progress/ProgressBar");
+		bar.foregroundWidget = EconomyKit.Label<UISprite>(bar.transform, "Fill");
+		EconomyKit.Child(t, "Content/Progress/ProgressMaxLabel");
+		BoxCollider trainButton = EconomyKit.Label<BoxCollider>(t, "Content/ButtonBottom/TrainingButton");
+		EconomyKit.Child(t, "Content/ButtonBottom/BuyAllMaterialsButton");
+		foreach (string attr in new[] { "Attribute1", "Attribute2" })
+			foreach (string label in new[] { "CurAttr", "NextAttr", "TypeLabel" })
+				EconomyKit.Label<UILabel>(t, "Content/TrainingAttributes/" + attr + "/" + label);
+		for (int i = 1; i <= 3; i++)
+		{
+			Transform mat = EconomyKit.Label<UITexture>(t, "Content/Materials/Mat" + i).transform;
+			EconomyKit.Label<UILabel>(mat, "Count");
+			EconomyKit.Label<UISprite>(mat, "BGSprite");
+			EconomyKit.Label<TweenAlpha>(mat, "AddSprite");
+		}
+		GameObject strip = EconomyKit.Child(t, "EquipmentParts/ItemCenter");
+		strip.AddComponent<UIPanel>().baseClipRegion = new Vector4(0, 0, 600, 200);
+		strip.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Horizontal;
+		GameObject grid = EconomyKit.Child(strip.transform, "Grid");
+		grid.AddComponent<UIGrid>().cellWidth = 150;
+		grid.AddComponent<UICenterOnChild>();
+		node.AddComponent<UITrainingFlowViewer>();
+		UITraining training = node.AddComponent<UITraining>();
+		training._allButtons = new[] { trainButton };
+		return training;
+	}
+
+	static string Text(string path)
+	{
+		return s_training.transform.FindChild(path).GetComponent<UILabel>().text;
+	}
+
+	static Transform Part(string name)
+	{
+		return s_training.transform.FindChild("EquipmentParts/ItemCenter/Grid/" + name);
+	}
+
+	[Fact]
+	public void TrainingAPartFromTownPaysTheCostTableAndRaisesTheAttributeShown()
+	{
+		Town();
+		EconomyKit.TellHud("enchantress");
+		Assert.Equal("UITraining", UIManager.Instance.CurrentOpenNodeName);
+		// The strip holds the trained parts, the first centered; its cost and gain are shown.
+		Assert.Equal("2/5", Part("1stweapon").FindChild("Label").GetComponent<UILabel>().text);
+		Assert.Equal("4/5", Part("helm").FindChild("Label").GetComponent<UILabel>().text);
+		Assert.Equal("comm_btn_arrow_red", Part("helm").FindChild("Label/Green").GetComponent<UISprite>().spriteName);
+		Assert.EndsWith("2/5", Text("Content/Progress/ProgressLabel"));
+		Assert.Equal("200", Text("Content/ButtonBottom/TrainingButton/PriceLabel"));
+		Assert.Equal("20", Text("Content/TrainingAttributes/Attribute1/CurAttr"));
+		Assert.Equal("30", Text("Content/TrainingAttributes/Attribute1/NextAttr"));
+		Assert.False(s_training.transform.FindChild("Content/TrainingAttributes/Attribute2").gameObject.activeSelf);
+		Assert.Equal("5/3", Text("Content/Materials/Mat1/Count"));
+		Assert.False(s_training.transform.FindChild("Content/Materials/Mat2").gameObject.activeSelf);
+
+		s_training.SendMessage("Message_TrainingButton");
+		BnMessage request = EconomyKit.Request("training.upgrade");
+		Assert.Equal("1stweapon", EconomyKit.Payload(request)["equipment_part"]);
+		EconomyKit.Reply(request, "{\"role_info\":{\"sc\":800,\"training_level\":{\"1stweapon\":3}},\"change\":{\"3\":{\"num\":2}}}");
+
+		Assert.Equal(3, PlayerAccountManager.Instance.accountInfo.curRoleInfo.trainingLevel[RoleInfo.EquipmentPartTypes.FirstWeapon]);
+		Assert.Equal("3/5", Part("1stweapon").FindChild("Label").GetComponent<UILabel>().text);
+		Assert.Equal("30", Text("Content/TrainingAttributes/Attribute1/CurAttr"));
+		Assert.Equal("40", Text("Content/TrainingAttributes/Attribute1/NextAttr"));
+		Assert.Equal("300", Text("Content/ButtonBottom/TrainingButton/PriceLabel"));
+		// Level 3 needs no material: the slots hide and the description shows.
+		Assert.False(s_training.transform.FindChild("Content/Materials/Mat1").gameObject.activeSelf);
+		Assert.True(s_training.transform.FindChild("Content/DescLabel").GetComponent<UILabel>().enabled);
+		Assert.Null(EngineHost.LastException);
+	}
+
+	static void Train(string part)
+	{
+		GameObject item = Part(part).gameObject;
+		UIEventListener.Get(item).onClick(item);
+		s_training.SendMessage("Message_TrainingButton");
+	}
+
+	// The checks before a request: the training cap, the role's level, the coins, then the materials
+	// (a shortage opens the buy-all offer for what is missing instead).
+	[Fact]
+	public void TrainingIsRefusedAtTheCapAtTheRolesLevelOrShortOfCoinsAndMaterialsAreOffered()
+	{
+		Town();
+		EconomyKit.TellHud("enchantress");
+		Train("helm");
+		Assert.Empty(EconomyKit.Sent());
+		Assert.Empty(EconomyKit.Boxes());
+		BuyMaterialManager.MaterialBuyInfo missing = (BuyMaterialManager.MaterialBuyInfo)Assert.Single(SingletonPtr<BuyMaterialManager>.Instance.toBuyList);
+		Assert.Equal("ore", missing.matId);
+		Assert.Equal(1, missing.needBuyMatCount);
+
+		Town(sc: 199);
+		EconomyKit.TellHud("enchantress");
+		Train("1stweapon");
+		Assert.Empty(EconomyKit.Sent());
+		Assert.Equal(new List<string> { "IDS_SC_NOT_ENOUGH" }, EconomyKit.Boxes());
+
+		Town(trainingLevels: "{\"1stweapon\":5}");
+		EconomyKit.TellHud("enchantress");
+		Train("1stweapon");
+		Assert.Empty(EconomyKit.Sent());
+		Assert.Equal(new List<string> { "IDS_CGS_ERROR_5000" }, EconomyKit.Boxes());
+
+		Town(levelLimit: 4);
+		EconomyKit.TellHud("enchantress");
+		Train("helm");
+		Assert.Equal("IDS_MAX", Text("Content/TrainingAttributes/Attribute1/NextAttr"));
+		Assert.Empty(EconomyKit.Sent());
+		Assert.Equal(new List<string> { "IDS_TRAINING_REACHED_MAX_LEVEL" }, EconomyKit.Boxes());
+	}
+
+	[Fact]
+	public void AFailedTrainingShowsTheServersErrorAndKeepsTheLevel()
+	{
+		Town();
+		EconomyKit.TellHud("enchantress");
+		Train("1stweapon");
+		EconomyKit.Reply(EconomyKit.Request("training.upgrade"), null, 5001);
+		Assert.Equal(2, PlayerAccountManager.Instance.accountInfo.curRoleInfo.trainingLevel[RoleInfo.EquipmentPartTypes.FirstWeapon]);
+		Assert.Equal("2/5", Part("1stweapon").FindChild("Label").GetComponent<UILabel>().text);
+		Assert.Equal(new List<string> { "IDS_CGS_ERROR_UNKNOWN" }, EconomyKit.Boxes());
+	}
+}
