@@ -64,7 +64,7 @@ internal static class SocialEdge
 	}
 
 	/// <summary>Takes the next request and answers it.</summary>
-	public static Hashtable Answer(Hashtable returnData, Hashtable extraData = null, int errorCode = 0)
+	public static Hashtable Answer(object returnData, Hashtable extraData = null, int errorCode = 0)
 	{
 		BnMessage message = Take();
 		Hashtable body = Body(message);

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -250,5 +251,133 @@ internal static class SocialScreens
 	public static string FriendName(GameObject row)
 	{
 		return row.transform.FindChild("Names/Player").GetComponent<UILabel>().text;
+	}
+
+	// ---- UIGuild, UIGuildInfo, UIPlayerDetail ----
+
+	/// <summary>A script's empty serialized references as its prefab holds them: a child named after the
+	/// field (capitalized, e.g. applyButton -> "ApplyButton", so a button sends Message_ApplyButton) with
+	/// that component, or the child itself for a GameObject field.</summary>
+	public static void Parts(MonoBehaviour owner, params string[] skip)
+	{
+		foreach (FieldInfo f in owner.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+		{
+			object value = f.GetValue(owner);
+			if (System.Array.IndexOf(skip, f.Name) >= 0 || (value is Object && (Object)value))
+				continue;
+			string name = char.ToUpper(f.Name[0]) + f.Name.Substring(1);
+			if (f.FieldType == typeof(GameObject))
+				f.SetValue(owner, Child(owner.transform, name));
+			else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
+			{
+				GameObject part = Child(owner.transform, name);
+				f.SetValue(owner, part.GetComponent(f.FieldType) ?? part.AddComponent(f.FieldType));
+			}
+		}
+	}
+
+	/// <summary>A button whose click calls method(its argument) on the target, as an NGUI On Click entry.</summary>
+	public static void OnClick(UIButton button, MonoBehaviour target, string method, Object argument)
+	{
+		EventDelegate call = new EventDelegate(target, method);
+		call.parameters[0].obj = argument;
+		button.onClick.Add(call);
+	}
+
+	/// <summary>The guild screen (no guild yet): the apply and create tabs (each calls TabButtonClicked
+	/// with itself), the search field, the guild list with its row prefab, the create form.</summary>
+	public static GameObject Guild()
+	{
+		GameObject go = new GameObject("UIGuild");
+		UIGuild guild = go.AddComponent<UIGuild>();
+		GameObject row = EngineHost.CreatePrefab("GuildItem");
+		UIGuildItem item = row.AddComponent<UIGuildItem>();
+		Parts(item);
+		item.guildIntroContainer.width = 1000;
+		Add<UILabel>(item.applyButton.transform, "ApplyButtonLabel");
+		guild.guildItemPrefab = row;
+		guild.addGuildScrollView = Add<UIScrollView>(go.transform, "ApplyGuildContainer/ScrollView");
+		guild.addGuildScrollView.gameObject.AddComponent<UIPanel>();
+		guild.addGuildGrid = Add<UIGrid>(guild.addGuildScrollView.transform, "Grid");
+		Parts(guild);
+		guild.searchInput.label = Add<UILabel>(guild.searchInput.transform, "Label");
+		foreach (UIButton tab in new[] { guild.applyGuildTabButton, guild.createGuildTabButton })
+		{
+			Child(tab.transform, "Select");
+			Child(tab.transform, "UnSelect");
+			OnClick(tab, guild, "TabButtonClicked", tab);
+		}
+		guild.guildIntroInput.onChange.Add(new EventDelegate(guild, "GuildIntroChangedCallBack"));
+		return go;
+	}
+
+	/// <summary>The guild's page: info, applications and members panels, the row templates (inactive
+	/// children, cloned into their grids), the background and contents hidden under a player's details.</summary>
+	public static GameObject GuildInfo()
+	{
+		GameObject go = new GameObject("UIGuildInfo");
+		UIGuildInfoPage page = go.AddComponent<UIGuildInfoPage>();
+		page.guildApplicationScrollView = Add<UIScrollView>(go.transform, "ApplicationContainer/ScrollView");
+		page.guildApplicationGrid = Add<UIGrid>(page.guildApplicationScrollView.transform, "Grid");
+		page.guildMemberScrollView = Add<UIScrollView>(go.transform, "MemberContainer/ScrollView");
+		page.guildMemberGrid = Add<UIGrid>(page.guildMemberScrollView.transform, "Grid");
+		Parts(page, "lastSelectedItem", "selfItem");
+		Parts(page.guildApplicationPrefab.AddComponent<UIGuildApplicationItem>());
+		UIGuildMemberItem member = page.guildMemberPrefab.AddComponent<UIGuildMemberItem>();
+		Parts(member);
+		// The kick button's sprite, whose anchors UpdateBtn moves.
+		member.kickButton.gameObject.AddComponent<UISprite>();
+		return go;
+	}
+
+	/// <summary>The player-details page's prefab (UIPlayerDetail.CreateInstance loads it): the roles panel
+	/// with its labels, friend and guild buttons and character list, the gears panel with its detail panel,
+	/// the preview with its camera; no actor to show, so the preview stays empty.</summary>
+	public static void PlayerDetailPrefab()
+	{
+		ActorList actors = ScriptableObject.CreateInstance<ActorList>();
+		actors._actors = new ActorInfo[0];
+		Resources.RegisterPrefab("Assets/Data/Actor/ActorList.asset", actors);
+		UICharacterAttributeList attributes = ScriptableObject.CreateInstance<UICharacterAttributeList>();
+		attributes.groups = new UICharacterAttributeGroup[0];
+		Resources.RegisterPrefab("Assets/UI/ScriptObjects/CharacterAttributeList.asset", attributes);
+		foreach (string table in new[] { "GearData", "MaterialData", "CrystalData" })
+			WorldKit.Table("JsonData/" + table, "{}");
+
+		GameObject prefab = EngineHost.CreatePrefab("UIPlayerDetail");
+		prefab.AddComponent<UIPanel>();
+		Transform roles = Add<UIPanel>(prefab.transform, "RolesPanel").transform;
+		Add<UIWidget>(roles, "Container");
+		foreach (string label in new[] { "VIPLabel", "PlayerNameLabel", "GuildNameLabel" })
+			Add<UILabel>(roles, "Container/BG/Top/" + label);
+		foreach (string button in new[] { "AddFriendButton", "DeleteFriendButton", "InviteToGuildButton" })
+			Add<UIButton>(roles, "Container/Buttons/" + button);
+		Transform item = Child(Add<UITable>(roles, "Container/ScrollView/Table").transform, "Item").transform;
+		Add<UILabel>(item, "LevelLabel");
+		Add<UILabel>(item, "GSLabel");
+		Add<UISprite>(item, "RoleIcon");
+		Child(item, "Highlight");
+		roles.gameObject.AddComponent<UIPlayerRolesPanel>();
+		Transform gears = Add<UIPanel>(prefab.transform, "GearsPanel").transform;
+		Add<UIWidget>(gears, "Container");
+		Child(gears, "Container/ContentBG/Grid");
+		Add<UIPanel>(gears, "Container/GearDetailPanel");
+		Add<UIWidget>(gears, "Container/GearDetailPanel/Container");
+		Add<UILabel>(gears, "Container/GearDetailPanel/Container/NameLabel");
+		Add<UILabel>(gears, "Container/GearDetailPanel/Container/PSLabel");
+		Add<UIPanel>(gears, "Container/GearDetailPanel/Container/DescList").gameObject.AddComponent<UIListContainer>();
+		gears.gameObject.AddComponent<UIPlayerGearsPanel>();
+		UIPreview preview = Add<UIPreview>(prefab.transform, "PreviewAnchor/PreviewCtrl");
+		preview.gameObject.AddComponent<BoxCollider>();
+		preview._playerCamera = Add<Camera>(preview.transform, "Camera");
+		prefab.AddComponent<UIPlayerDetail>();
+		Resources.RegisterPrefab("Assets/UI/UINodes/PlayerDetail/UIPlayerDetail.prefab", prefab);
+	}
+
+	/// <summary>A player's details as the server's account.get_player_info returns them: one role.</summary>
+	public static Hashtable PlayerInfo(string nickname, string role, int level)
+	{
+		return SocialEdge.Table("account", SocialEdge.Table("nickname", nickname, "vip", 0, "guild_name", ""),
+			"role_data", SocialEdge.Table(role, SocialEdge.Table("level", level, "ps", 900, "attrs", SocialEdge.Table("Attack", 10, "Defence", 5, "Hp", 100))));
 	}
 }

@@ -114,7 +114,8 @@ public class TownTests : System.IDisposable
 				hud._avatars[i] = EconomyKit.Child(hud.transform, "avatar" + i);
 			Transform rename = hud.changeNickname.transform;
 			EconomyKit.Child(rename, "Frame/CharacterCountLabel").AddComponent<UILabel>();
-			EconomyKit.Child(rename, "Frame/Input").AddComponent<UIInput>();
+			UIInput input = EconomyKit.Child(rename, "Frame/Input").AddComponent<UIInput>();
+			input.label = EconomyKit.Child(input.transform, "Label").AddComponent<UILabel>();
 			EconomyKit.Child(rename, "Frame/Input/ErrorSprite").AddComponent<UISprite>();
 			EconomyKit.Child(rename, "Frame/Input/ErrorSprite/ErrorHintLabel").AddComponent<UILabel>();
 			EconomyKit.Child(rename, "Hint");
@@ -129,8 +130,9 @@ public class TownTests : System.IDisposable
 
 	/// <summary>
 	/// A signed-in warrior entering the town from the loading scene, as after the character select:
-	/// the town's assets (config, actors, camera, trigger table with the hero point, an NPC point and
-	/// two path points, the NPC table) and the Town_Castle scene (TriggerAnalyse, level_root).
+	/// the town's assets (config showing one other player at a time, the actors, camera, trigger table,
+	/// NPC table, tutorial highlight), the UI root with the currency bar and the town HUD, and the
+	/// Town_Castle scene (TriggerAnalyse, level_root, StoryManager, the message boxes' camera).
 	/// </summary>
 	internal static UITownHUD EnterTown(Hashtable tutorial, params TutorialData[] steps)
 	{
@@ -138,7 +140,7 @@ public class TownTests : System.IDisposable
 	}
 
 	/// <summary>The town's trigger table: the hero point, an NPC point (gacha_npc) and a path point.</summary>
-	static Hashtable TownTriggers()
+	internal static Hashtable TownTriggers()
 	{
 		return WorldKit.H(
 			"TRHPD", WorldKit.A(WorldKit.H("HPPos", WorldKit.A(5.0, 0.0, 7.0), "HPRot", 90.0)),
@@ -152,17 +154,21 @@ public class TownTests : System.IDisposable
 		return EnterTown(triggers, tutorial, LoadingLevel.LoadType.LoadTown, null, steps);
 	}
 
-	/// <summary>load: what the loading scene is asked to do; screen: one more screen of the UI root.</summary>
-	static UITownHUD EnterTown(Hashtable triggers, Hashtable tutorial, LoadingLevel.LoadType load, System.Func<UINodeDelegate> screen, TutorialData[] steps)
+	/// <summary>load: what the loading scene is asked to do; screen: one more screen of the UI root;
+	/// tables: further tables, registered as the sign-in registers them.</summary>
+	internal static UITownHUD EnterTown(Hashtable triggers, Hashtable tutorial, LoadingLevel.LoadType load, System.Func<UINodeDelegate> screen, TutorialData[] steps,
+		System.Action tables = null, Hashtable progress = null)
 	{
 		WorldKit.Tutorials(steps);
-		WorldMapTests.SignIn(12, new Hashtable(), tutorial);
+		WorldMapTests.SignIn(12, progress ?? new Hashtable(), tutorial, tables);
 		WorldKit.Table("JsonData/PlayerLevelAttributesData", "{\"12\":{\"XP\":1000}}");
 		WorldKit.Table("JsonData/PlayerBasicData", "{\"pvp_unlock_level\":{\"Value\":15}}");
 		WorldKit.Table("JsonData/SkillData", "{}");
 		WorldKit.Table("JsonData/SkillLevelData", "{}");
 		WorldKit.Table("JsonData/ConstellationData", "{}");
-		WorldKit.Table("JsonData/GlobalConfigData", "{\"time_break_point\":{\"type\":\"int\",\"value\":300}}");
+		foreach (string table in new[] { "SetGearShopData", "LiveOpsData", "EventSetGearShopData" })
+			WorldKit.Table("JsonData/" + table, "{}");
+		WorldKit.Table("JsonData/GlobalConfigData", "{\"time_break_point\":{\"type\":\"int\",\"value\":300},\"unlock_daily_dungeon_level\":{\"type\":\"int\",\"value\":10}}");
 		GameObject global = GameObject.Find("GlobalManager");
 		global.AddComponent<TownManager>();
 		global.AddComponent<CacheObjectPoolManager>();
@@ -175,6 +181,8 @@ public class TownTests : System.IDisposable
 		global.AddComponent<ConstellationManager>();
 		global.AddComponent<AssetBundlesManager>();
 		global.AddComponent<MailManager>();
+		global.AddComponent<GearSetDataManager>();
+		global.AddComponent<GeneralTipsManager>();
 
 		TownConfig config = ScriptableObject.CreateInstance<TownConfig>();
 		config.cameraPrefabPath = "Assets/Camera/TownCamera.prefab";
@@ -292,6 +300,8 @@ public class TownTests : System.IDisposable
 		Assert.True(npc.GetComponent<Collider>().enabled);
 		Assert.Same(CameraController.Instance._coreCamera, Object.FindObjectOfType<CameraController>()._coreCamera);
 		Assert.True(hud.SelectPlayerEnabled);
+		// in town the camera follows without smoothing
+		Assert.Equal(0f, CameraController._smoothFactorPos);
 		Assert.Equal(0, EngineHost.ErrorCount);
 	}
 
@@ -382,5 +392,24 @@ public class TownTests : System.IDisposable
 		Arrive();
 		Assert.Equal("TownHUD", UIManager.Instance.GetCurrentOpenNodeName());
 		Assert.True(hud.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void AnNpcsBarShowsWhileTheLocalPlayerStandsByItAndNotForOthers()
+	{
+		UITownHUD hud = InTown(Player("p7", "Ann", "mage", 3));
+		GameObject bar = hud._npcBarInfos[0]._npcBar;
+		ActorTown npc = Object.FindObjectOfType<ActorTown>();
+		Assert.False(bar.activeSelf);
+
+		npc.SendMessage("OnTriggerEnter", TownManager.Inst.GetPlayerInfo("p7")._ac.GetComponent<Collider>());
+		Assert.False(bar.activeSelf);
+		Collider self = ActionControllerManager.Instance.GetSelfPlayer().GetComponent<Collider>();
+		npc.SendMessage("OnTriggerEnter", self);
+		Assert.True(bar.activeSelf);
+		EngineHost.Step(0.02f);
+		npc.SendMessage("OnTriggerExit", self);
+		Assert.False(bar.activeSelf);
+		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 }

@@ -117,12 +117,25 @@ public class TutorialTests : System.IDisposable
 	}
 
 	[Fact]
-	public void AfterTheTutorialMissionTheTownLetsOnlyTheWorldMapButtonBeTappedAndPointsAtIt()
+	public void AfterTheTutorialMissionTheTownAndThenTheMapLetOnlyTheWayToTheNextStoryBeTappedAndPointAtIt()
 	{
-		UITownHUD hud = TownTests.EnterTown(WorldKit.H("StoryTutorial", true),
-			Step("StoryTutorial", TutorialTypes.NormalType, "EnterMission1_1", false),
-			Step("EnterMission1_1", TutorialTypes.NormalType, "Equip", true, true, "story_1_1"),
-			Step("Equip", TutorialTypes.NormalType, string.Empty));
+		UIWorldMap map = null;
+		UITownHUD hud = TownTests.EnterTown(TownTests.TownTriggers(), WorldKit.H("StoryTutorial", true), LoadingLevel.LoadType.LoadTown,
+			() =>
+			{
+				Timer.TrySyncServerTime(WorldKit.H("server_time", (double)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds()));
+				map = WorldMapOpenTests.MapScreen();
+				map._dailyDungeonButtonObj.AddComponent<BoxCollider>();
+				map._closeButtonObj.AddComponent<BoxCollider>();
+				foreach (string button in new[] { "quest_next_button", "quest_close_button" })
+					WorldKit.Child<BoxCollider>(map._uiQuestDetial.transform, button).gameObject.AddComponent<UIButton>();
+				return map;
+			},
+			new[] {
+				Step("StoryTutorial", TutorialTypes.NormalType, "EnterMission1_1", false),
+				Step("EnterMission1_1", TutorialTypes.NormalType, "Equip", true, true, "chapter_1_1"),
+				Step("Equip", TutorialTypes.NormalType, string.Empty) },
+			WorldMapOpenTests.Tables, WorldKit.H("chapter_1_1", 0));
 		TownTests.Arrive();
 
 		BnMessage start = WorldKit.Request("tutorial.start_tutorial");
@@ -132,6 +145,20 @@ public class TutorialTests : System.IDisposable
 		Assert.False(hud._npcBarRoot.activeSelf);
 		WorldKit.Reply(start, 0, new Hashtable());
 		Assert.Equal(false, TutorialManager.Instance.SaveData["EnterMission1_1"]);
+
+		hud.Message(hud.transform.FindChild("world_map_button").gameObject);
+		WorldKit.Reply(WorldKit.Request("raidboss.get_event"), 0, new Hashtable());
+		EngineHost.Step(0.02f);
+		Assert.True(map.gameObject.activeSelf);
+		Assert.Contains("inventory_button", Tappable(hud));
+		Assert.Equal("1 Left", Highlighted());
+		Assert.False(map._closeButtonObj.GetComponent<BoxCollider>().enabled);
+
+		UIWorldMapItem chapter = map._uiQuestGrid.GetComponentInChildren<UIWorldMapItem>();
+		chapter.OnClickButton(chapter.transform.FindChild("1").gameObject);
+		Assert.True(map._uiQuestDetial.activeSelf);
+		Assert.Equal("quest_next_button Down", Highlighted());
+		Assert.False(map._uiQuestDetial.transform.FindChild("quest_close_button").GetComponent<BoxCollider>().enabled);
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 
@@ -194,6 +221,27 @@ public class TutorialTests : System.IDisposable
 		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionComplete, LevelManager.Categorys.PlayerStory, "story_1_1");
 		WorldKit.Reply(WorldKit.Request("tutorial.complete_tutorial"), 0, new Hashtable());
 		Assert.Equal("Equip", TutorialManager.Instance.CurrentTutorialName);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	[Fact]
+	public void AfterTheGachaStepTheTownAsksForANicknameAndTheServerRecordsThatStepAsDone()
+	{
+		UITownHUD hud = TownTests.EnterTown(WorldKit.H("Gacha", true), Step("Gacha", TutorialTypes.NormalType, string.Empty));
+		TownTests.Arrive();
+		Assert.True(hud.changeNickname.gameObject.activeSelf);
+
+		BnMessage start = WorldKit.Request("tutorial.start_tutorial");
+		Assert.Equal("NickName", WorldKit.Sent(start)["tutorial"]);
+		WorldKit.Reply(start, 0, new Hashtable());
+		// done as soon as it has started: the dialog stays until a name is given
+		WorldKit.Reply(WorldKit.Request("tutorial.complete_tutorial"), 0, new Hashtable());
+		Assert.True(TutorialManager.Instance.IsCompleteTutorial("NickName"));
+
+		hud.changeNickname.Close();
+		UIManager.Instance.OpenTownhudUINode("UIWorldMap");
+		Assert.False(hud.changeNickname.gameObject.activeSelf);
+		Assert.Equal(0, WorldKit.Queued("tutorial.start_tutorial"));
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 }

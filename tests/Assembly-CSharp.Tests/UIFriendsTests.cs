@@ -27,6 +27,8 @@ public class UIFriendsTests
 		hud.SetActive(true);
 		hud.SendMessage("Message_friends_button");
 		Assert.Equal("friend.get_friends", Answer(friendList)["messageType"]);
+		// The HUD (opened here outside UIManager's stack) closes under the screen, as in town.
+		hud.SetActive(false);
 		return ui._uiNodeRoot.FindChild("UIFriends").GetComponent<UIFriends>();
 	}
 
@@ -74,5 +76,40 @@ public class UIFriendsTests
 		Assert.Equal(2, SocialScreens.Boxes().Count);
 		Assert.False(FriendManager.Instance.AlreadyAdded("p9"));
 		Assert.True(nine.transform.FindChild("AddButton").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void AFriendDeletedFromTheirDetailsLeavesTheListWhenTheDetailsClose()
+	{
+		UIFriends friends = Open(FriendList("f1", Friend("Ann", "mage", 30), "f2", Friend("Bob", "warrior", 20)));
+		SocialScreens.PlayerDetailPrefab();
+		GameObject ann = SocialScreens.FriendRows(friends, "MyFriendsContainer").Find(r => SocialScreens.FriendName(r) == "Ann");
+		friends.FriendItemClicked(ann);
+		Hashtable body = Answer(SocialScreens.PlayerInfo("Ann", "mage", 30));
+		Assert.Equal("account.get_player_info", body["messageType"]);
+		Assert.Equal("f1", body["user_player_id"]);
+		EngineHost.Step(0.02f);
+		UIPlayerDetail detail = friends.GetComponentInChildren<UIPlayerDetail>();
+		Assert.True(detail.gameObject.activeSelf);
+		Assert.False(friends.transform.FindChild("Container").gameObject.activeSelf);
+		Transform buttons = detail.transform.FindChild("RolesPanel/Container/Buttons");
+		Assert.Equal("Ann", detail.transform.FindChild("RolesPanel/Container/BG/Top/PlayerNameLabel").GetComponent<UILabel>().text);
+		Assert.True(buttons.FindChild("DeleteFriendButton").gameObject.activeSelf);
+		Assert.False(buttons.FindChild("AddFriendButton").gameObject.activeSelf);
+
+		detail.Message(buttons.FindChild("DeleteFriendButton").gameObject);
+		body = Answer(Table());
+		Assert.Equal("friend.del_friend", body["messageType"]);
+		Assert.Equal("f1", body["friend_id"]);
+		Assert.False(buttons.FindChild("DeleteFriendButton").gameObject.activeSelf);
+		Assert.True(buttons.FindChild("AddFriendButton").gameObject.activeSelf);
+
+		SocialScreens.Press(detail, "Close");
+		Assert.False(detail.gameObject.activeSelf);
+		Assert.True(friends.transform.FindChild("Container").gameObject.activeSelf);
+		Assert.Equal(new[] { "Bob" }, SocialScreens.FriendRows(friends, "MyFriendsContainer").ConvertAll(SocialScreens.FriendName).ToArray());
+		Assert.Equal(string.Format(Localization.instance.Get("IDS_FRIEND_COUNT"), 1, 2),
+			friends.transform.FindChild("Container/FriendsCountLabel").GetComponent<UILabel>().text);
+		Assert.Null(EngineHost.LastException);
 	}
 }
