@@ -141,11 +141,6 @@ public class AIAgent : EWObject, EWAgent
 		get { return _state; }
 	}
 
-	public BrainAgent agtBrain
-	{
-		get { return _agtBrain; }
-	}
-
 	public bool AIActive
 	{
 		get { return _aiActive; }
@@ -197,11 +192,6 @@ public class AIAgent : EWObject, EWAgent
 	public EWSkillConfig CurSkill
 	{
 		get { return GetSkillConfig(CurSkillID, _aiSkillLevel); }
-	}
-
-	public int AISkillLevel
-	{
-		get { return _aiSkillLevel; }
 	}
 
 	public SuperArmor SuperArmor
@@ -537,10 +527,7 @@ public class AIAgent : EWObject, EWAgent
 	#region task change
 	public virtual void BornTaskChange(EWCommand.CMD cmd)
 	{
-		if (cmd == EWCommand.CMD.STATE_DONE)
-		{
-			SetNextState(STATE.IDLE);
-		}
+		IdleWhenDone(cmd);
 	}
 
 	public virtual void IdleTaskChange(EWCommand.CMD cmd)
@@ -561,10 +548,12 @@ public class AIAgent : EWObject, EWAgent
 
 	public virtual void HurtTaskChange(EWCommand.CMD cmd)
 	{
-		if (cmd == EWCommand.CMD.STATE_DONE)
+		// The hurt state starts by taking the queued reaction, whose animation it then plays.
+		if (cmd == EWCommand.CMD.STATE_ENTER)
 		{
-			SetNextState(STATE.IDLE);
+			_agtHurt.ApplyNextHitType();
 		}
+		IdleWhenDone(cmd);
 	}
 
 	public virtual void DeadTaskChange(EWCommand.CMD cmd)
@@ -573,18 +562,12 @@ public class AIAgent : EWObject, EWAgent
 
 	public virtual void StandTaskChange(EWCommand.CMD cmd)
 	{
-		if (cmd == EWCommand.CMD.STATE_DONE)
-		{
-			SetNextState(STATE.IDLE);
-		}
+		IdleWhenDone(cmd);
 	}
 
 	public virtual void DefyTaskChange(EWCommand.CMD cmd)
 	{
-		if (cmd == EWCommand.CMD.STATE_DONE)
-		{
-			SetNextState(STATE.IDLE);
-		}
+		IdleWhenDone(cmd);
 	}
 
 	public virtual void AvoidAndShootTaskChange(EWCommand.CMD cmd)
@@ -593,42 +576,27 @@ public class AIAgent : EWObject, EWAgent
 
 	public virtual void BeCatchTaskChange(EWCommand.CMD cmd)
 	{
-		if (cmd == EWCommand.CMD.STATE_DONE)
-		{
-			SetNextState(STATE.IDLE);
-		}
+		IdleWhenDone(cmd);
 	}
 
 	public virtual void BeCatchProTaskChange(EWCommand.CMD cmd)
 	{
-		if (cmd == EWCommand.CMD.STATE_DONE)
-		{
-			SetNextState(STATE.IDLE);
-		}
+		IdleWhenDone(cmd);
 	}
 
 	public virtual void HesitateTaskChange(EWCommand.CMD cmd)
 	{
-		if (cmd == EWCommand.CMD.STATE_DONE)
-		{
-			SetNextState(STATE.IDLE);
-		}
+		IdleWhenDone(cmd);
 	}
 
 	public virtual void AwayTaskChange(EWCommand.CMD cmd)
 	{
-		if (cmd == EWCommand.CMD.STATE_DONE)
-		{
-			SetNextState(STATE.IDLE);
-		}
+		IdleWhenDone(cmd);
 	}
 
 	public virtual void LevelUpTaskChange(EWCommand.CMD cmd)
 	{
-		if (cmd == EWCommand.CMD.STATE_DONE)
-		{
-			SetNextState(STATE.IDLE);
-		}
+		IdleWhenDone(cmd);
 	}
 
 	public virtual void RespondBossTaskChange(EWCommand.CMD cmd)
@@ -641,29 +609,28 @@ public class AIAgent : EWObject, EWAgent
 
 	public virtual void TurnTaskChange(EWCommand.CMD cmd)
 	{
-		if (cmd == EWCommand.CMD.STATE_DONE)
-		{
-			SetNextState(STATE.IDLE);
-		}
+		IdleWhenDone(cmd);
 	}
 
 	public virtual void Armor1BrokenTaskChange(EWCommand.CMD cmd)
 	{
-		if (cmd == EWCommand.CMD.STATE_DONE)
-		{
-			SetNextState(STATE.IDLE);
-		}
+		IdleWhenDone(cmd);
 	}
 
 	public virtual void Armor2BrokenTaskChange(EWCommand.CMD cmd)
 	{
-		if (cmd == EWCommand.CMD.STATE_DONE)
-		{
-			SetNextState(STATE.IDLE);
-		}
+		IdleWhenDone(cmd);
 	}
 
 	public virtual void ReviveTaskChange(EWCommand.CMD cmd)
+	{
+		IdleWhenDone(cmd);
+	}
+
+	/// <summary>
+	/// A state that is done goes back to IDLE.
+	/// </summary>
+	private void IdleWhenDone(EWCommand.CMD cmd)
 	{
 		if (cmd == EWCommand.CMD.STATE_DONE)
 		{

@@ -102,12 +102,6 @@ public class AINormalWarrior : AIAgent
 		set { _changingForm = value; }
 	}
 
-	public bool WithinAttackRange
-	{
-		get { return _withinAttackRange; }
-		set { _withinAttackRange = value; }
-	}
-
 	public NetSkillInfo NetSkillInfo
 	{
 		get { return _netSkillInfo; }

@@ -22,11 +22,6 @@ public class AniSpeedAgent : MonoBehaviour, EWAgent
 	protected float _minPlaySpeed;
 	protected float _holdTimer;
 
-	public bool InEffect
-	{
-		get { return _phase != PHASE.NONE; }
-	}
-
 	public void ResetAgent()
 	{
 		StopEffect(false);

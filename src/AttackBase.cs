@@ -121,11 +121,6 @@ public class AttackBase : MonoBehaviour, EWAgent
 		set { _isInDefy = value; }
 	}
 
-	public int HitTargetCount
-	{
-		get { return _hitTargetCount; }
-	}
-
 	public int NextAttackIdx
 	{
 		get { return _nextAttackIdx; }
@@ -163,13 +158,16 @@ public class AttackBase : MonoBehaviour, EWAgent
 		get { return _ownerAC.ACGetFirePortIndex(_firePortName); }
 	}
 
-	public EW_KEY_BIND CurrentBindKey
+	public virtual void ResetAgent()
 	{
-		get { return _currentBindKey; }
-		set { _currentBindKey = value; }
+		ResetSteps();
+		_isInDefy = false;
 	}
 
-	public virtual void ResetAgent()
+	/// <summary>
+	/// Back to the first step, with no hit, key or switch kept from the last run.
+	/// </summary>
+	private void ResetSteps()
 	{
 		_currentState = ATTACK_STATE.STEP_1;
 		_currentAnimationCount = 0;
@@ -178,7 +176,6 @@ public class AttackBase : MonoBehaviour, EWAgent
 		_attackCanSwitch = false;
 		_shouldGotoNextHit = false;
 		_cacheKeyPress = false;
-		_isInDefy = false;
 		_timeCounter = 0f;
 		_baseTimeCounter = 0f;
 		_canSwitchToOtherState = false;
@@ -221,18 +218,9 @@ public class AttackBase : MonoBehaviour, EWAgent
 
 	public virtual void AttackEnter()
 	{
-		_currentState = ATTACK_STATE.STEP_1;
-		_currentAnimationCount = 0;
-		_hitTargetCount = 0;
-		_nextAttackIdx = -1;
-		_attackCanSwitch = false;
-		_shouldGotoNextHit = false;
-		_cacheKeyPress = false;
+		ResetSteps();
 		_endByAnimationOverThisTime = _endByAnimationOver;
 		_attackLastTime = _attackLastTimeDefault;
-		_timeCounter = 0f;
-		_baseTimeCounter = 0f;
-		_canSwitchToOtherState = false;
 		if (_mmEffectMap != null)
 		{
 			_mmEffectMap.PlayEffect(EW_EFFECT_EVENT_POS.AT_BEGIN, _ownerAC, 0f);

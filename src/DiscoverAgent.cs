@@ -17,11 +17,6 @@ public class DiscoverAgent : MonoBehaviour, EWAgent
 	protected bool _searching;
 	protected float _timer;
 
-	public bool Searching
-	{
-		get { return _searching; }
-	}
-
 	public void ResetAgent()
 	{
 		_searching = false;
@@ -45,11 +40,6 @@ public class DiscoverAgent : MonoBehaviour, EWAgent
 		{
 			_owner.TargetAC = Search();
 		}
-	}
-
-	public void StopSearch()
-	{
-		_searching = false;
 	}
 
 	/// <summary>

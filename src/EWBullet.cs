@@ -24,11 +24,6 @@ public class EWBullet : EWObject, AttackUnit
 		get { return _isDead; }
 	}
 
-	public AttackBase OwnerAttack
-	{
-		get { return _ownerAttack; }
-	}
-
 	public EW_OBJECT_TYPE GetObjType()
 	{
 		return EW_OBJECT_TYPE.OBJ_BULLET;

@@ -80,11 +80,6 @@ public class EWHurtAgent : MonoBehaviour, EWAgent
 		set { _alreadyDeadWhenHurt = value; }
 	}
 
-	public ActionController InflictorAC
-	{
-		get { return _inflictorAC; }
-	}
-
 	public virtual void ResetAgent()
 	{
 		_curHitType = EW_HIT_TYPE.NONE;

@@ -36,11 +36,6 @@ public class EWSkill
 		get { return _coolDownTimer > 0f; }
 	}
 
-	public float CoolDownTimer
-	{
-		get { return _coolDownTimer; }
-	}
-
 	public void StartCoolDown()
 	{
 		_coolDownTimer = _coolDownTimeMax;

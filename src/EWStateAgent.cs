@@ -40,16 +40,6 @@ public class EWStateAgent : MonoBehaviour
 		get { return _inState; }
 	}
 
-	public float LifeTime
-	{
-		get { return _lifeTime; }
-	}
-
-	public AIAgent StateOwner
-	{
-		get { return _stateOwner; }
-	}
-
 	public virtual void Init(AIAgent owner)
 	{
 		_stateOwner = owner;

@@ -34,17 +34,8 @@ public class LiveOpsManager : SingletonPtr<LiveOpsManager>
 	public DailyDungeonBonusData GetCurDailyDungeonDataByDungeonType(PlayerDailyDungeon.DungeonTypes dungeonType)
 	{
 		DailyDungeonBonusDataObject table = EWDataManager.Instance.GetDataFromCache<DailyDungeonBonusDataObject>(EWDataManagerConfig.CACHE_KEY_DailyDungeonBonusData);
-		foreach (LiveOpData op in GetCurLiveOps(LiveOpData.LiveOpTypes.DailyDungeon))
-		{
-			foreach (DailyDungeonBonusData data in table.GetDailyDungeonBonusDataByLiveOpId(op._liveOpId))
-			{
-				if (data._dungeonType == dungeonType)
-				{
-					return data;
-				}
-			}
-		}
-		return null;
+		LiveOpData curOp;
+		return FindCur<DailyDungeonBonusData>(LiveOpData.LiveOpTypes.DailyDungeon, id => table.GetDailyDungeonBonusDataByLiveOpId(id), data => data._dungeonType == dungeonType, out curOp);
 	}
 
 	public IAPSalesData GetCurIAPSalesDataByIAPId(string iapId)
@@ -92,17 +83,8 @@ public class LiveOpsManager : SingletonPtr<LiveOpsManager>
 	public EventSetGearShopData GetCurEventSetGearShopDataByShopId(string shopId)
 	{
 		EventSetGearShopDataObject table = EWDataManager.Instance.GetDataFromCache<EventSetGearShopDataObject>(EWDataManagerConfig.CACHE_KEY_EventSetGearShopData);
-		foreach (LiveOpData op in GetCurLiveOps(LiveOpData.LiveOpTypes.Event))
-		{
-			foreach (EventSetGearShopData data in table.GetEventSetGearShopDataByEventId(op._liveOpId))
-			{
-				if (data._shopId == shopId)
-				{
-					return data;
-				}
-			}
-		}
-		return null;
+		LiveOpData curOp;
+		return FindCur<EventSetGearShopData>(LiveOpData.LiveOpTypes.Event, id => table.GetEventSetGearShopDataByEventId(id), data => data._shopId == shopId, out curOp);
 	}
 
 	/// <summary>
@@ -117,47 +99,32 @@ public class LiveOpsManager : SingletonPtr<LiveOpsManager>
 	private IAPSalesData FindCurIAPSales(string iapId, out LiveOpData curOp)
 	{
 		IAPSalesDataObject table = EWDataManager.Instance.GetDataFromCache<IAPSalesDataObject>(EWDataManagerConfig.CACHE_KEY_IAPSalesData);
-		foreach (LiveOpData op in GetCurLiveOps(LiveOpData.LiveOpTypes.IAPSales))
-		{
-			foreach (IAPSalesData data in table.GetIapSalesDataByLiveOpId(op._liveOpId))
-			{
-				if (data._iapId == iapId)
-				{
-					curOp = op;
-					return data;
-				}
-			}
-		}
-		curOp = null;
-		return null;
+		return FindCur<IAPSalesData>(LiveOpData.LiveOpTypes.IAPSales, id => table.GetIapSalesDataByLiveOpId(id), data => data._iapId == iapId, out curOp);
 	}
 
 	private GachaDiscountData FindCurGachaDiscount(string gachaId, out LiveOpData curOp)
 	{
 		GachaDiscountDataObject table = EWDataManager.Instance.GetDataFromCache<GachaDiscountDataObject>(EWDataManagerConfig.CACHE_KEY_GachaDiscountData);
-		foreach (LiveOpData op in GetCurLiveOps(LiveOpData.LiveOpTypes.GachaDiscount))
-		{
-			foreach (GachaDiscountData data in table.GetGachaDiscountDataByLiveOpId(op._liveOpId))
-			{
-				if (data._gachaId == gachaId)
-				{
-					curOp = op;
-					return data;
-				}
-			}
-		}
-		curOp = null;
-		return null;
+		return FindCur<GachaDiscountData>(LiveOpData.LiveOpTypes.GachaDiscount, id => table.GetGachaDiscountDataByLiveOpId(id), data => data._gachaId == gachaId, out curOp);
 	}
 
 	private GachaWeightData FindCurGachaWeight(string gachaId, out LiveOpData curOp)
 	{
 		GachaWeightDataObject table = EWDataManager.Instance.GetDataFromCache<GachaWeightDataObject>(EWDataManagerConfig.CACHE_KEY_GachaWeightData);
-		foreach (LiveOpData op in GetCurLiveOps(LiveOpData.LiveOpTypes.GachaWeight))
+		return FindCur<GachaWeightData>(LiveOpData.LiveOpTypes.GachaWeight, id => table.GetGachaWeightDataByLiveOpId(id), data => data._gachaId == gachaId, out curOp);
+	}
+
+	/// <summary>
+	/// The first entry of the current ops of the type that matches, with its op; null (and no op)
+	/// when none does.
+	/// </summary>
+	private T FindCur<T>(LiveOpData.LiveOpTypes type, Func<string, List<T>> byOpId, Predicate<T> match, out LiveOpData curOp) where T : class
+	{
+		foreach (LiveOpData op in GetCurLiveOps(type))
 		{
-			foreach (GachaWeightData data in table.GetGachaWeightDataByLiveOpId(op._liveOpId))
+			foreach (T data in byOpId(op._liveOpId))
 			{
-				if (data._gachaId == gachaId)
+				if (match(data))
 				{
 					curOp = op;
 					return data;

@@ -47,11 +47,6 @@ public class MessageReciever : MonoBehaviour
 		}
 	}
 
-	public bool LogicActive
-	{
-		get { return _logicActive; }
-	}
-
 	protected virtual void Awake()
 	{
 		_fastCommand = new EWCommand();

@@ -25,12 +25,6 @@ public class ObjectManager : SingletonPtr<ObjectManager>
 		}
 	}
 
-	public EWObject GetObject(int id)
-	{
-		OBJECT_ID objectID;
-		return _objects.TryGetValue(id, out objectID) ? objectID.Owner : null;
-	}
-
 	/// <summary>
 	/// The spawned actor of the local player; null when there is none (pool templates and previews
 	/// are never spawned).

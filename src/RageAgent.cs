@@ -10,7 +10,6 @@ public class RageAgent : MonoBehaviour, EWAgent
 	{
 		BE_HIT = 0,
 		ATTACK_OVER_WITH_NOHIT,
-		TARGET_FAR,
 	}
 
 	public bool _enabled = true;
@@ -34,11 +33,6 @@ public class RageAgent : MonoBehaviour, EWAgent
 	protected AIAgent _ownerAI;
 	protected float _rage;
 	protected float _lastDistanceTime = -1f;
-
-	public float Rage
-	{
-		get { return _rage; }
-	}
 
 	public void ResetAgent()
 	{

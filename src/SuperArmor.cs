@@ -24,14 +24,6 @@ public class SuperArmor
 		get { return _owner; }
 	}
 
-	/// <summary>
-	/// Wear taken since the armor last stood up again.
-	/// </summary>
-	public float BrokenValue
-	{
-		get { return _brokenValue; }
-	}
-
 	public void Init(AIAgent owner)
 	{
 		_owner = owner;

@@ -12,11 +12,6 @@ public abstract class UIItemSlot : MonoBehaviour
 	/// </summary>
 	static InvGameItem mHeldItem;
 
-	public static InvGameItem heldItem
-	{
-		get { return mHeldItem; }
-	}
-
 	/// <summary>
 	/// The item the slot is observing, or null when the slot is empty.
 	/// </summary>

@@ -70,61 +70,48 @@ public abstract class UIPlayerBaseAnimPanel : MonoBehaviour {
     public virtual void Show(float animLength) {
         int serial = ++animSerial;
         SetPanelsShownDepth();
-
-        if (animLength > 0f) {
-            isAnimating = true;
-            TweenPosition t = UITweener.Begin<TweenPosition>(container.gameObject, animLength);
-            t.from = container.transform.localPosition;
-            t.to = shownPos;
-            t.method = UITweener.Method.EaseIn;
-            t.PlayForward();
-            t.SetOnFinished(() => {
-                if (serial != animSerial) {
-                    return;
-                }
-                isAnimating = false;
-                isShown = true;
-                SetDirty();
-            });
-        } else {
-            StopTween();
-            isAnimating = false;
-            isShown = true;
-            container.transform.localPosition = shownPos;
-            SetDirty();
-        }
+        Slide(serial, shownPos, true, animLength);
     }
 
     /// <summary>
     /// The panel is lowered only once it is out of sight.
     /// </summary>
     public virtual void Hide(float animLength) {
-        int serial = ++animSerial;
+        Slide(++animSerial, hiddenPos, false, animLength);
+    }
 
+    /// <summary>
+    /// Moves the container to pos, over animLength seconds or at once, and then marks it shown or
+    /// hidden; a hidden panel is lowered at the end.
+    /// </summary>
+    private void Slide(int serial, Vector3 pos, bool shown, float animLength) {
         if (animLength > 0f) {
             isAnimating = true;
             TweenPosition t = UITweener.Begin<TweenPosition>(container.gameObject, animLength);
             t.from = container.transform.localPosition;
-            t.to = hiddenPos;
+            t.to = pos;
             t.method = UITweener.Method.EaseIn;
             t.PlayForward();
             t.SetOnFinished(() => {
                 if (serial != animSerial) {
                     return;
                 }
-                isAnimating = false;
-                isShown = false;
-                SetPanelsHiddenDepth();
-                SetDirty();
+                SlideEnded(shown);
             });
         } else {
             StopTween();
-            isAnimating = false;
-            isShown = false;
-            container.transform.localPosition = hiddenPos;
-            SetPanelsHiddenDepth();
-            SetDirty();
+            container.transform.localPosition = pos;
+            SlideEnded(shown);
         }
+    }
+
+    private void SlideEnded(bool shown) {
+        isAnimating = false;
+        isShown = shown;
+        if (!shown) {
+            SetPanelsHiddenDepth();
+        }
+        SetDirty();
     }
 
     /// <summary>

@@ -23,12 +23,6 @@ namespace StandInServer
 		public Dictionary<string, string> Headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		public byte[] Body = new byte[0];
 
-		/// <summary>Form fields of an application/x-www-form-urlencoded body (what WWWForm sends).</summary>
-		public Dictionary<string, string> Form()
-		{
-			return ParseQuery(Encoding.UTF8.GetString(Body));
-		}
-
 		internal static Dictionary<string, string> ParseQuery(string text)
 		{
 			Dictionary<string, string> result = new Dictionary<string, string>();

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's AnimationClip: a named clip with a length, frame rate, wrap mode and
-// events; it holds no curves.
+// Stand-in for the Unity engine's AnimationClip: a named clip with a length, wrap mode and events; it
+// holds no curves.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,10 +9,7 @@ namespace UnityEngine
 		private readonly List<AnimationEvent> _events = new List<AnimationEvent>();
 
 		public float length { get; set; } = 1f;
-		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; } = WrapMode.Default;
-		public bool legacy { get; set; }
-		public Bounds localBounds { get; set; }
 
 		public AnimationClip()
 		{
@@ -22,24 +19,6 @@ namespace UnityEngine
 		public bool isLooping
 		{
 			get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong; }
-		}
-
-		public AnimationEvent[] events
-		{
-			get { return _events.ToArray(); }
-			set
-			{
-				_events.Clear();
-				if (value != null) _events.AddRange(value);
-				_events.Sort((a, b) => a.time.CompareTo(b.time));
-			}
-		}
-
-		public void AddEvent(AnimationEvent evt)
-		{
-			if (evt == null) return;
-			_events.Add(evt);
-			_events.Sort((a, b) => a.time.CompareTo(b.time));
 		}
 
 		/// <summary>Sends the events whose time lies in (fromTime, toTime] of an unwrapped play time to the object.</summary>

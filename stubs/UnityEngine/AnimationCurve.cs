@@ -32,16 +32,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int length
-		{
-			get { return _keys.Count; }
-		}
-
-		public Keyframe this[int index]
-		{
-			get { return _keys[index]; }
-		}
-
 		private void SortKeys()
 		{
 			// Stable by time.
@@ -55,63 +45,6 @@ namespace UnityEngine
 			});
 			_keys = new List<Keyframe>(sorted.Count);
 			foreach (int i in order) _keys.Add(sorted[i]);
-		}
-
-		/// <summary>Adds a key; -1 when a key already stands at that time. Index of the new key otherwise.</summary>
-		public int AddKey(Keyframe key)
-		{
-			int i = 0;
-			while (i < _keys.Count && _keys[i].time < key.time) i++;
-			if (i < _keys.Count && _keys[i].time == key.time) return -1;
-			_keys.Insert(i, key);
-			return i;
-		}
-
-		/// <summary>Adds a key with smooth tangents (the slope between its neighbours).</summary>
-		public int AddKey(float time, float value)
-		{
-			int index = AddKey(new Keyframe(time, value));
-			if (index >= 0) SmoothTangents(index, 0f);
-			return index;
-		}
-
-		public int MoveKey(int index, Keyframe key)
-		{
-			_keys.RemoveAt(index);
-			int i = AddKey(key);
-			return i >= 0 ? i : index;
-		}
-
-		public void RemoveKey(int index)
-		{
-			_keys.RemoveAt(index);
-		}
-
-		/// <summary>Sets the key's tangents to the slope between its neighbours, scaled by (1 - weight).</summary>
-		public void SmoothTangents(int index, float weight)
-		{
-			if (index < 0 || index >= _keys.Count) return;
-			float slope = 0f;
-			Keyframe k = _keys[index];
-			if (index > 0 && index < _keys.Count - 1)
-			{
-				Keyframe a = _keys[index - 1], b = _keys[index + 1];
-				if (b.time != a.time) slope = (b.value - a.value) / (b.time - a.time);
-			}
-			else if (index > 0)
-			{
-				Keyframe a = _keys[index - 1];
-				if (k.time != a.time) slope = (k.value - a.value) / (k.time - a.time);
-			}
-			else if (index < _keys.Count - 1)
-			{
-				Keyframe b = _keys[index + 1];
-				if (b.time != k.time) slope = (b.value - k.value) / (b.time - k.time);
-			}
-			slope *= 1f - weight;
-			k.inTangent = slope;
-			k.outTangent = slope;
-			_keys[index] = k;
 		}
 
 		public float Evaluate(float time)
@@ -165,12 +98,6 @@ namespace UnityEngine
 		{
 			float slope = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-		}
-
-		/// <summary>An S curve with flat tangents at both ends.</summary>
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 	}
 }

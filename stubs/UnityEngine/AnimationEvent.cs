@@ -7,7 +7,6 @@ namespace UnityEngine
 		public string stringParameter { get; set; } = string.Empty;
 		public float floatParameter { get; set; }
 		public int intParameter { get; set; }
-		public Object objectReferenceParameter { get; set; }
 		public float time { get; set; }
 		public SendMessageOptions messageOptions { get; set; } = SendMessageOptions.DontRequireReceiver;
 

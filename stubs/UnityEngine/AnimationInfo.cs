@@ -7,6 +7,5 @@ namespace UnityEngine
 		internal float _weight;
 
 		public AnimationClip clip { get { return _clip; } }
-		public float weight { get { return _weight; } }
 	}
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
 		public string name { get; set; }
 		public float weight { get; set; }
 		public int layer { get; set; }
-		public AnimationBlendMode blendMode { get; set; }
 
 		internal AnimationState(Animation owner, AnimationClip clip, string name)
 		{
@@ -81,16 +80,6 @@ namespace UnityEngine
 			}
 		}
 
-		public float speed
-		{
-			get { return _speed; }
-			set
-			{
-				Sync();
-				_speed = value;
-			}
-		}
-
 		public WrapMode wrapMode
 		{
 			get { return _wrapMode; }
@@ -104,27 +93,6 @@ namespace UnityEngine
 		public float length
 		{
 			get { return clip != null ? clip.length : 0f; }
-		}
-
-		/// <summary>time / length; wrapped for Loop and PingPong, as played.</summary>
-		public float normalizedTime
-		{
-			get
-			{
-				float len = length;
-				return len > 0f ? time / len : 0f;
-			}
-			set { time = value * length; }
-		}
-
-		public float normalizedSpeed
-		{
-			get
-			{
-				float len = length;
-				return len > 0f ? _speed / len : 0f;
-			}
-			set { speed = value * length; }
 		}
 
 		internal bool playing

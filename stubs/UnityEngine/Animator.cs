@@ -27,15 +27,11 @@ namespace UnityEngine
 			public LayerState next;
 			public float transitionDuration;
 			public float transitionElapsed;
-			public float weight = 1f;
 		}
 
 		private static readonly uint[] s_crcTable = MakeCrcTable();
 
 		private readonly Dictionary<int, Layer> _layers = new Dictionary<int, Layer>();
-		private readonly Dictionary<int, float> _floats = new Dictionary<int, float>();
-		private readonly Dictionary<int, int> _ints = new Dictionary<int, int>();
-		private readonly Dictionary<int, bool> _bools = new Dictionary<int, bool>();
 		private RuntimeAnimatorController _controller;
 		private float _speed = 1f;
 		private bool _playback;
@@ -43,17 +39,9 @@ namespace UnityEngine
 		private float _syncedAt;
 
 		public Avatar avatar { get; set; }
-		public bool applyRootMotion { get; set; }
-		public AnimatorCullingMode cullingMode { get; set; }
-		public float playbackTime { get; set; }
 
 		public Vector3 deltaPosition { get { return Vector3.zero; } }
 		public Quaternion deltaRotation { get { return Quaternion.identity; } }
-		public Vector3 rootPosition { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rootRotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public bool isHuman { get { return avatar != null && avatar.isHuman; } }
-		public bool hasRootMotion { get { return false; } }
-		public int layerCount { get { return 1; } }
 
 		/// <summary>Hash of a state or parameter name (CRC-32 of its UTF-8 bytes).</summary>
 		public static int StringToHash(string name)
@@ -250,26 +238,6 @@ namespace UnityEngine
 			CrossFade(stateNameHash, transitionDuration, layer, float.NegativeInfinity);
 		}
 
-		public void CrossFade(int stateNameHash, float transitionDuration)
-		{
-			CrossFade(stateNameHash, transitionDuration, -1, float.NegativeInfinity);
-		}
-
-		public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime)
-		{
-			CrossFade(StringToHash(stateName), transitionDuration, layer, normalizedTime);
-		}
-
-		public void CrossFade(string stateName, float transitionDuration, int layer)
-		{
-			CrossFade(StringToHash(stateName), transitionDuration, layer, float.NegativeInfinity);
-		}
-
-		public void CrossFade(string stateName, float transitionDuration)
-		{
-			CrossFade(StringToHash(stateName), transitionDuration, -1, float.NegativeInfinity);
-		}
-
 		private AnimatorStateInfo Info(LayerState state)
 		{
 			AnimatorStateInfo info = new AnimatorStateInfo();
@@ -302,15 +270,6 @@ namespace UnityEngine
 			return GetLayer(layerIndex).next != null;
 		}
 
-		public AnimationInfo[] GetCurrentAnimationClipState(int layerIndex)
-		{
-			Sync();
-			Layer l = GetLayer(layerIndex);
-			if (l.current.clip == null) return new AnimationInfo[0];
-			float w = l.next != null && l.transitionDuration > 0f ? 1f - Mathf.Clamp01(l.transitionElapsed / l.transitionDuration) : 1f;
-			return new AnimationInfo[] { new AnimationInfo { _clip = l.current.clip, _weight = w } };
-		}
-
 		public AnimationInfo[] GetNextAnimationClipState(int layerIndex)
 		{
 			Sync();
@@ -320,79 +279,11 @@ namespace UnityEngine
 			return new AnimationInfo[] { new AnimationInfo { _clip = l.next.clip, _weight = w } };
 		}
 
-		public float GetLayerWeight(int layerIndex)
-		{
-			return GetLayer(layerIndex).weight;
-		}
-
-		public void SetLayerWeight(int layerIndex, float weight)
-		{
-			GetLayer(layerIndex).weight = weight;
-		}
-
 		/// <summary>Freezes the state where it is (there is no recording to play back).</summary>
 		public void StartPlayback()
 		{
 			Sync();
 			_playback = true;
 		}
-
-		public void StopPlayback()
-		{
-			Sync();
-			_playback = false;
-		}
-
-		public void SetFloat(int id, float value) { _floats[id] = value; }
-		public void SetFloat(string name, float value) { _floats[StringToHash(name)] = value; }
-
-		/// <summary>Moves the parameter toward value by deltaTime / dampTime of the way.</summary>
-		public void SetFloat(int id, float value, float dampTime, float deltaTime)
-		{
-			float current = GetFloat(id);
-			float t = dampTime > 0f ? Mathf.Clamp01(deltaTime / dampTime) : 1f;
-			_floats[id] = current + (value - current) * t;
-		}
-
-		public void SetFloat(string name, float value, float dampTime, float deltaTime)
-		{
-			SetFloat(StringToHash(name), value, dampTime, deltaTime);
-		}
-
-		public float GetFloat(int id)
-		{
-			float v;
-			return _floats.TryGetValue(id, out v) ? v : 0f;
-		}
-
-		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-
-		public void SetInteger(int id, int value) { _ints[id] = value; }
-		public void SetInteger(string name, int value) { _ints[StringToHash(name)] = value; }
-
-		public int GetInteger(int id)
-		{
-			int v;
-			return _ints.TryGetValue(id, out v) ? v : 0;
-		}
-
-		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-
-		public void SetBool(int id, bool value) { _bools[id] = value; }
-		public void SetBool(string name, bool value) { _bools[StringToHash(name)] = value; }
-
-		public bool GetBool(int id)
-		{
-			bool v;
-			return _bools.TryGetValue(id, out v) && v;
-		}
-
-		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-
-		/// <summary>A trigger is a bool parameter that stays set until reset.</summary>
-		public void SetTrigger(int id) { _bools[id] = true; }
-		public void SetTrigger(string name) { _bools[StringToHash(name)] = true; }
-		public void ResetTrigger(int id) { _bools[id] = false; }
-		public void ResetTrigger(string name) { _bools[StringToHash(name)] = false; }
 	}
 }

@@ -24,23 +24,9 @@ namespace UnityEngine
 			get { return false; }
 		}
 
-		public static bool isPlaying
-		{
-			get { return true; }
-		}
-
-		public static bool isMobilePlatform
-		{
-			get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; }
-		}
-
 		public static int targetFrameRate { get; set; } = -1;
 
-		public static bool runInBackground { get; set; }
-
 		public static string version { get; set; } = "1.0";
-
-		public static string bundleIdentifier { get; set; } = "com.example.game";
 
 		public static string dataPath
 		{
@@ -76,25 +62,10 @@ namespace UnityEngine
 			get { return s_loadedLevelName; }
 		}
 
-		public static int loadedLevel
-		{
-			get { return s_loadedLevel; }
-		}
-
-		public static bool isLoadingLevel
-		{
-			get { return EngineHost.IsLoading; }
-		}
-
 		/// <summary>Loads the level at the end of this frame; the old scene's objects are destroyed first.</summary>
 		public static void LoadLevel(string name)
 		{
 			EngineHost.RequestLoad(name, false, false);
-		}
-
-		public static void LoadLevel(int index)
-		{
-			EngineHost.RequestLoad(LevelName(index), false, false);
 		}
 
 		/// <summary>Adds the level's objects to the current scene at the end of this frame.</summary>
@@ -103,34 +74,14 @@ namespace UnityEngine
 			EngineHost.RequestLoad(name, true, false);
 		}
 
-		public static void LoadLevelAdditive(int index)
-		{
-			EngineHost.RequestLoad(LevelName(index), true, false);
-		}
-
 		public static AsyncOperation LoadLevelAsync(string name)
 		{
 			return EngineHost.RequestLoad(name, false, true);
 		}
 
-		public static AsyncOperation LoadLevelAsync(int index)
-		{
-			return EngineHost.RequestLoad(LevelName(index), false, true);
-		}
-
 		public static AsyncOperation LoadLevelAdditiveAsync(string name)
 		{
 			return EngineHost.RequestLoad(name, true, true);
-		}
-
-		public static AsyncOperation LoadLevelAdditiveAsync(int index)
-		{
-			return EngineHost.RequestLoad(LevelName(index), true, true);
-		}
-
-		static string LevelName(int index)
-		{
-			return index >= 0 && index < EngineHost.SceneNames.Count ? EngineHost.SceneNames[index] : index.ToString();
 		}
 
 		/// <summary>No browser here: the address is written to the log.</summary>

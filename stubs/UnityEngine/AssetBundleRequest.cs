@@ -10,11 +10,5 @@ namespace UnityEngine
 		{
 			get { return _asset; }
 		}
-
-		internal void SetAsset(Object asset)
-		{
-			_asset = asset;
-			Complete();
-		}
 	}
 }

@@ -17,8 +17,6 @@ namespace UnityEngine
 			get { return _progress; }
 		}
 
-		public int priority { get; set; }
-
 		/// <summary>While false, a level load waits at progress 0.9 without switching scenes.</summary>
 		public bool allowSceneActivation { get; set; } = true;
 

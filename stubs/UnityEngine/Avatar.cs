@@ -3,7 +3,5 @@ namespace UnityEngine
 {
 	public class Avatar : Object
 	{
-		public bool isValid { get; set; } = true;
-		public bool isHuman { get; set; }
 	}
 }

@@ -51,26 +51,6 @@ namespace UnityEngine
 			set { _aspect = value; }
 		}
 
-		public void ResetAspect()
-		{
-			_aspect = null;
-		}
-
-		/// <summary>The camera with tag MainCamera that is active and enabled (first found), or null.</summary>
-		public static Camera main
-		{
-			get
-			{
-				Camera best = null;
-				foreach (Camera cam in FindObjectsOfType<Camera>())
-				{
-					if (cam.isActiveAndEnabled && cam.CompareTag("MainCamera") && (best == null || cam.depth < best.depth))
-						best = cam;
-				}
-				return best;
-			}
-		}
-
 		/// <summary>Active and enabled cameras.</summary>
 		public static Camera[] allCameras
 		{
@@ -85,11 +65,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static int allCamerasCount
-		{
-			get { return allCameras.Length; }
-		}
-
 		/// <summary>The viewport rect in pixels of the target texture, or else of the screen.</summary>
 		public Rect pixelRect
 		{
@@ -100,9 +75,6 @@ namespace UnityEngine
 				return new Rect(rect.x * w, rect.y * h, rect.width * w, rect.height * h);
 			}
 		}
-
-		public int pixelWidth { get { return (int)pixelRect.width; } }
-		public int pixelHeight { get { return (int)pixelRect.height; } }
 
 		public Matrix4x4 projectionMatrix
 		{
@@ -117,11 +89,6 @@ namespace UnityEngine
 				return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
 			}
 			set { _projectionMatrix = value; }
-		}
-
-		public void ResetProjectionMatrix()
-		{
-			_projectionMatrix = null;
 		}
 
 		/// <summary>World to view space; view space looks down -z, as in Unity.</summary>
@@ -139,16 +106,6 @@ namespace UnityEngine
 		public Matrix4x4 cameraToWorldMatrix
 		{
 			get { return worldToCameraMatrix.inverse; }
-		}
-
-		public void ResetWorldToCameraMatrix()
-		{
-			_worldToCameraMatrix = null;
-		}
-
-		public Vector3 velocity
-		{
-			get { return Vector3.zero; }
 		}
 
 		/// <summary>Viewport point (0..1, z = distance along the view) of a world point.</summary>
@@ -235,12 +192,6 @@ namespace UnityEngine
 		{
 			replacementShader = shader;
 			this.replacementTag = replacementTag;
-		}
-
-		public void ResetReplacementShader()
-		{
-			replacementShader = null;
-			replacementTag = null;
 		}
 
 		/// <summary>Takes over the other camera's settings and its transform's placement.</summary>

@@ -7,12 +7,6 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
 		public PhysicMaterial material { get; set; }
-		public PhysicMaterial sharedMaterial { get; set; }
-
-		public Rigidbody attachedRigidbody
-		{
-			get { return gameObject != null ? gameObject.GetComponentInParent<Rigidbody>() : null; }
-		}
 
 		/// <summary>World-space box around the shape.</summary>
 		public virtual Bounds bounds
@@ -25,11 +19,6 @@ namespace UnityEngine
 		{
 			hitInfo = default(RaycastHit);
 			return false;
-		}
-
-		public Vector3 ClosestPointOnBounds(Vector3 position)
-		{
-			return bounds.ClosestPoint(position);
 		}
 
 		/// <summary>World-space box around a local box given by center and size under this transform.</summary>

@@ -53,34 +53,14 @@ namespace UnityEngine
 			set { _gameObject.tag = value; }
 		}
 
-		public bool CompareTag(string tag)
-		{
-			return _gameObject.CompareTag(tag);
-		}
-
 		public T GetComponent<T>()
 		{
 			return _gameObject.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return _gameObject.GetComponent(type);
-		}
-
 		public Component GetComponent(string type)
 		{
 			return _gameObject.GetComponent(type);
-		}
-
-		public T[] GetComponents<T>()
-		{
-			return _gameObject.GetComponents<T>();
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			return _gameObject.GetComponents(type);
 		}
 
 		public T GetComponentInChildren<T>()
@@ -93,11 +73,6 @@ namespace UnityEngine
 			return _gameObject.GetComponentInChildren<T>(includeInactive);
 		}
 
-		public Component GetComponentInChildren(Type type)
-		{
-			return _gameObject.GetComponentInChildren(type);
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			return _gameObject.GetComponentsInChildren<T>();
@@ -108,24 +83,9 @@ namespace UnityEngine
 			return _gameObject.GetComponentsInChildren<T>(includeInactive);
 		}
 
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return _gameObject.GetComponentsInChildren(type);
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			return _gameObject.GetComponentsInChildren(type, includeInactive);
-		}
-
 		public T GetComponentInParent<T>()
 		{
 			return _gameObject.GetComponentInParent<T>();
-		}
-
-		public Component GetComponentInParent(Type type)
-		{
-			return _gameObject.GetComponentInParent(type);
 		}
 
 		public void SendMessage(string methodName)

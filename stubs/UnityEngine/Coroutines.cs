@@ -166,12 +166,6 @@ namespace UnityEngine
 					Kill(co);
 		}
 
-		internal static void Stop(MonoBehaviour owner, Coroutine routine)
-		{
-			if (routine != null && ReferenceEquals(routine._owner, owner))
-				Kill(routine);
-		}
-
 		internal static void Stop(MonoBehaviour owner, string methodName)
 		{
 			foreach (Coroutine co in s_running.ToArray())

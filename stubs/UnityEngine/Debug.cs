@@ -8,11 +8,6 @@ namespace UnityEngine
 	{
 		static readonly object s_lock = new object();
 
-		public static bool isDebugBuild
-		{
-			get { return true; }
-		}
-
 		static void Write(string kind, object message, bool error)
 		{
 			string text = message == null ? "Null" : message.ToString();
@@ -30,16 +25,6 @@ namespace UnityEngine
 			Write("", message, false);
 		}
 
-		public static void Log(object message, Object context)
-		{
-			Write("", message, false);
-		}
-
-		public static void LogFormat(string format, params object[] args)
-		{
-			Write("", string.Format(format, args), false);
-		}
-
 		public static void LogWarning(object message)
 		{
 			Write("Warning: ", message, true);
@@ -50,25 +35,10 @@ namespace UnityEngine
 			Write("Warning: ", message, true);
 		}
 
-		public static void LogWarningFormat(string format, params object[] args)
-		{
-			Write("Warning: ", string.Format(format, args), true);
-		}
-
 		public static void LogError(object message)
 		{
 			EngineHost.ErrorCount++;
 			Write("Error: ", message, true);
-		}
-
-		public static void LogError(object message, Object context)
-		{
-			LogError(message);
-		}
-
-		public static void LogErrorFormat(string format, params object[] args)
-		{
-			LogError(string.Format(format, args));
 		}
 
 		public static void LogException(Exception exception)
@@ -76,39 +46,6 @@ namespace UnityEngine
 			EngineHost.ExceptionCount++;
 			EngineHost.LastException = exception;
 			Write("Exception: ", exception, true);
-		}
-
-		public static void LogException(Exception exception, Object context)
-		{
-			LogException(exception);
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration)
-		{
-		}
-
-		public static void Break()
-		{
 		}
 	}
 }

@@ -61,18 +61,6 @@ namespace UnityEngine
 			get { return Time.frameCount; }
 		}
 
-		/// <summary>The root objects of the scene, in creation order.</summary>
-		public static IList<GameObject> Roots
-		{
-			get { return s_roots.AsReadOnly(); }
-		}
-
-		/// <summary>Coroutines that are running.</summary>
-		public static int CoroutineCount
-		{
-			get { return Coroutines.Count; }
-		}
-
 		/// <summary>A GameObject kept outside the scene, as a prefab asset: its scripts get no messages; Instantiate copies it into the scene.</summary>
 		public static GameObject CreatePrefab(string name)
 		{
@@ -147,14 +135,6 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Sends OnApplicationPause(paused) to every running script, as when the app goes to the background.</summary>
-		public static void Pause(bool paused)
-		{
-			foreach (MonoBehaviour mb in s_behaviours.ToArray())
-				if (!mb._destroyed && mb._gameObject.IsLive)
-					Messages.CallWith(mb, "OnApplicationPause", paused, true);
-		}
-
 		/// <summary>Forgets the whole scene and all engine state (for tests): no messages are sent.</summary>
 		public static void Reset()
 		{
@@ -226,11 +206,6 @@ namespace UnityEngine
 		internal static void RemoveRoot(GameObject go)
 		{
 			RefList.Remove(s_roots, go);
-		}
-
-		internal static int RootIndex(GameObject go)
-		{
-			return RefList.IndexOf(s_roots, go);
 		}
 
 		internal static IEnumerable<GameObject> SceneRoots()
@@ -541,11 +516,6 @@ namespace UnityEngine
 			AsyncOperation op = async ? new AsyncOperation() : null;
 			s_loads.Add(new LoadRequest { Name = name, Additive = additive, Operation = op });
 			return op;
-		}
-
-		internal static bool IsLoading
-		{
-			get { return s_loads.Count > 0; }
 		}
 
 		static void RunLoads()

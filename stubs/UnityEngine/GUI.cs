@@ -10,9 +10,6 @@ namespace UnityEngine
 		private static readonly Stack<Rect> s_groups = new Stack<Rect>();
 
 		public static Color color { get; set; } = Color.white;
-		public static Color backgroundColor { get; set; } = Color.white;
-		public static Color contentColor { get; set; } = Color.white;
-		public static bool enabled { get; set; } = true;
 		public static int depth { get; set; }
 		public static bool changed { get; set; }
 		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
@@ -35,24 +32,12 @@ namespace UnityEngine
 		public static void Box(Rect position, string text) { }
 		public static void Box(Rect position, string text, GUIStyle style) { }
 		public static void Box(Rect position, GUIContent content, GUIStyle style) { }
-		public static void DrawTexture(Rect position, Texture image) { }
 
 		public static bool Button(Rect position, string text) { return false; }
 		public static bool Button(Rect position, string text, GUIStyle style) { return false; }
 		public static bool Button(Rect position, GUIContent content) { return false; }
-		public static bool RepeatButton(Rect position, string text) { return false; }
-		public static bool RepeatButton(Rect position, string text, GUIStyle style) { return false; }
-		public static bool Toggle(Rect position, bool value, string text) { return value; }
-		public static string TextField(Rect position, string text) { return text; }
-		public static string TextField(Rect position, string text, int maxLength) { return text; }
-		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return value; }
 
 		public static void BeginGroup(Rect position)
-		{
-			s_groups.Push(position);
-		}
-
-		public static void BeginGroup(Rect position, GUIStyle style)
 		{
 			s_groups.Push(position);
 		}

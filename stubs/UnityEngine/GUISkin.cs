@@ -32,11 +32,5 @@ namespace UnityEngine
 			}
 			return style;
 		}
-
-		public GUIStyle FindStyle(string styleName)
-		{
-			GUIStyle style;
-			return _styles.TryGetValue(styleName ?? string.Empty, out style) ? style : null;
-		}
 	}
 }

@@ -23,12 +23,6 @@ namespace UnityEngine
 		{
 		}
 
-		public GameObject(string name, params Type[] components) : this(name, true)
-		{
-			foreach (Type t in components)
-				AddComponent(t);
-		}
-
 		internal GameObject(string name, bool inScene)
 		{
 			this.name = name;
@@ -61,22 +55,12 @@ namespace UnityEngine
 			get { return GetComponent<Camera>(); }
 		}
 
-		public Animation animation
-		{
-			get { return GetComponent<Animation>(); }
-		}
-
 		public int layer { get; set; }
 
 		public string tag
 		{
 			get { return _tag; }
 			set { _tag = string.IsNullOrEmpty(value) ? "Untagged" : value; }
-		}
-
-		public bool CompareTag(string tag)
-		{
-			return _tag == tag;
 		}
 
 		public bool activeSelf
@@ -93,13 +77,6 @@ namespace UnityEngine
 						return false;
 				return true;
 			}
-		}
-
-		/// <summary>Old (Unity 3) form: reads activeInHierarchy, writes as SetActive.</summary>
-		public bool active
-		{
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
 		}
 
 		/// <summary>True while the object is in the scene, active, and not destroyed: its scripts run.</summary>
@@ -186,15 +163,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> list = new List<Component>();
-			foreach (Component c in _components)
-				if (type.IsInstanceOfType(c))
-					list.Add(c);
-			return list.ToArray();
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return (T)(object)GetComponentInChildren(typeof(T), false);
@@ -203,11 +171,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			return GetComponentInChildren(type, false);
 		}
 
 		public Component GetComponentInChildren(Type type, bool includeInactive)
@@ -380,19 +343,6 @@ namespace UnityEngine
 			}
 			foreach (GameObject go in EngineHost.SceneObjects(false))
 				if (go.name == name)
-					return go;
-			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in EngineHost.SceneObjects(false))
-				if (go._tag == tag)
 					return go;
 			return null;
 		}

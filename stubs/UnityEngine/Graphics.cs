@@ -23,10 +23,6 @@ namespace UnityEngine
 		{
 		}
 
-		public static void Blit(Texture source, Material mat, int pass)
-		{
-		}
-
 		public static void BlitMultiTap(Texture source, RenderTexture dest, Material mat, params Vector2[] offsets)
 		{
 			Blit(source, dest);

@@ -31,32 +31,9 @@ namespace UnityEngine
 			return button >= 0 && button < s_buttons.Length && s_buttons[button];
 		}
 
-		public static bool GetMouseButtonDown(int button)
-		{
-			return button >= 0 && button < s_buttons.Length && s_downFrame[button] == Time.frameCount;
-		}
-
 		public static bool GetMouseButtonUp(int button)
 		{
 			return button >= 0 && button < s_buttons.Length && s_upFrame[button] == Time.frameCount;
-		}
-
-		/// <summary>Host: the touches the next frames see.</summary>
-		public static void SetTouches(params Touch[] touches)
-		{
-			s_touches = touches == null ? new Touch[0] : (Touch[])touches.Clone();
-		}
-
-		/// <summary>Host: presses or releases a mouse button; Down/Up read true during the next frame.</summary>
-		public static void SetMouseButton(int button, bool pressed)
-		{
-			if (s_buttons[button] == pressed)
-				return;
-			s_buttons[button] = pressed;
-			if (pressed)
-				s_downFrame[button] = Time.frameCount + 1;
-			else
-				s_upFrame[button] = Time.frameCount + 1;
 		}
 
 		internal static void ResetState()

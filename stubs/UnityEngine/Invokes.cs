@@ -35,14 +35,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-		{
-			foreach (Entry e in s_entries)
-				if (ReferenceEquals(e.Owner, owner) && (methodName == null || e.Method == methodName))
-					return true;
-			return false;
-		}
-
 		/// <summary>Makes the calls that are due (called by the frame loop).</summary>
 		internal static void Run()
 		{

@@ -9,15 +9,6 @@ namespace UnityEngine
 		public float outTangent { get; set; }
 		public int tangentMode { get; set; }
 
-		public Keyframe(float time, float value)
-		{
-			this.time = time;
-			this.value = value;
-			inTangent = 0f;
-			outTangent = 0f;
-			tangentMode = 0;
-		}
-
 		public Keyframe(float time, float value, float inTangent, float outTangent)
 		{
 			this.time = time;

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's LayerMask: a bit mask of layers, and the table of layer names.
-// Unity reads user layer names from the project's settings; here they start empty, beside Unity's built-in
-// layers, and the host names them with SetLayerName.
+// Unity reads user layer names from the project's settings; here only Unity's built-in layers are named.
 namespace UnityEngine
 {
 	public struct LayerMask
@@ -27,25 +26,6 @@ namespace UnityEngine
 		public static implicit operator int(LayerMask mask)
 		{
 			return mask._mask;
-		}
-
-		public static implicit operator LayerMask(int intVal)
-		{
-			LayerMask mask;
-			mask._mask = intVal;
-			return mask;
-		}
-
-		/// <summary>Names a user layer (what Unity's Tags and Layers settings hold).</summary>
-		public static void SetLayerName(int layer, string layerName)
-		{
-			if (layer >= 0 && layer < 32) s_names[layer] = layerName;
-		}
-
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= 32) return string.Empty;
-			return s_names[layer] ?? string.Empty;
 		}
 
 		/// <summary>Index of the named layer, or -1.</summary>

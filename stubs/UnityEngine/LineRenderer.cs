@@ -7,22 +7,8 @@ namespace UnityEngine
 	{
 		private Vector3[] _positions = new Vector3[2];
 
-		public bool useWorldSpace { get; set; } = true;
 		public float startWidth { get; set; } = 1f;
 		public float endWidth { get; set; } = 1f;
-		public Color startColor { get; set; } = Color.white;
-		public Color endColor { get; set; } = Color.white;
-
-		public int positionCount
-		{
-			get { return _positions.Length; }
-			set { Array.Resize(ref _positions, Math.Max(0, value)); }
-		}
-
-		public void SetVertexCount(int count)
-		{
-			positionCount = count;
-		}
 
 		public void SetPosition(int index, Vector3 position)
 		{
@@ -36,21 +22,10 @@ namespace UnityEngine
 			return _positions[index];
 		}
 
-		public void SetPositions(Vector3[] positions)
-		{
-			_positions = positions != null ? (Vector3[])positions.Clone() : new Vector3[0];
-		}
-
 		public void SetWidth(float start, float end)
 		{
 			startWidth = start;
 			endWidth = end;
-		}
-
-		public void SetColors(Color start, Color end)
-		{
-			startColor = start;
-			endColor = end;
 		}
 	}
 }

@@ -47,19 +47,6 @@ namespace UnityEngine
 			name = string.Empty;
 		}
 
-		/// <summary>The material's queue, or the shader's when not set.</summary>
-		public int renderQueue
-		{
-			get { return _renderQueue >= 0 ? _renderQueue : (shader != null ? shader.renderQueue : 2000); }
-			set { _renderQueue = value; }
-		}
-
-		public Color color
-		{
-			get { return GetColor("_Color"); }
-			set { SetColor("_Color", value); }
-		}
-
 		public Texture mainTexture
 		{
 			get { return GetTexture("_MainTex"); }
@@ -72,37 +59,11 @@ namespace UnityEngine
 			set { SetTextureScale("_MainTex", value); }
 		}
 
-		public Vector2 mainTextureOffset
-		{
-			get { return GetTextureOffset("_MainTex"); }
-			set { SetTextureOffset("_MainTex", value); }
-		}
-
-		public string[] shaderKeywords
-		{
-			get
-			{
-				string[] result = new string[_keywords.Count];
-				_keywords.CopyTo(result);
-				return result;
-			}
-			set
-			{
-				_keywords.Clear();
-				if (value != null)
-				{
-					foreach (string k in value) _keywords.Add(k);
-				}
-			}
-		}
-
 		public void EnableKeyword(string keyword) { _keywords.Add(keyword); }
 		public void DisableKeyword(string keyword) { _keywords.Remove(keyword); }
-		public bool IsKeywordEnabled(string keyword) { return _keywords.Contains(keyword); }
 
 		/// <summary>A stand-in shader lists no properties, so every name is taken.</summary>
 		public bool HasProperty(string propertyName) { return propertyName != null; }
-		public bool HasProperty(int nameID) { return true; }
 
 		public void CopyPropertiesFromMaterial(Material mat)
 		{
@@ -122,50 +83,13 @@ namespace UnityEngine
 		}
 
 		public void SetFloat(string propertyName, float value) { _properties[Shader.PropertyToID(propertyName)] = value; }
-		public void SetFloat(int nameID, float value) { _properties[nameID] = value; }
-		public float GetFloat(string propertyName) { return Get<float>(Shader.PropertyToID(propertyName)); }
-		public float GetFloat(int nameID) { return Get<float>(nameID); }
 
 		public void SetInt(string propertyName, int value) { SetFloat(propertyName, value); }
-		public void SetInt(int nameID, int value) { SetFloat(nameID, value); }
-		public int GetInt(string propertyName) { return (int)GetFloat(propertyName); }
-		public int GetInt(int nameID) { return (int)GetFloat(nameID); }
 
 		/// <summary>White when never set, as the usual _Color default.</summary>
 		public void SetColor(string propertyName, Color value) { _properties[Shader.PropertyToID(propertyName)] = value; }
-		public void SetColor(int nameID, Color value) { _properties[nameID] = value; }
-		public Color GetColor(string propertyName) { return GetColor(Shader.PropertyToID(propertyName)); }
-
-		public Color GetColor(int nameID)
-		{
-			object value;
-			if (_properties.TryGetValue(nameID, out value))
-			{
-				if (value is Color) return (Color)value;
-				if (value is Vector4) return (Vector4)value;
-			}
-			return Color.white;
-		}
 
 		public void SetVector(string propertyName, Vector4 value) { _properties[Shader.PropertyToID(propertyName)] = value; }
-		public void SetVector(int nameID, Vector4 value) { _properties[nameID] = value; }
-		public Vector4 GetVector(string propertyName) { return GetVector(Shader.PropertyToID(propertyName)); }
-
-		public Vector4 GetVector(int nameID)
-		{
-			object value;
-			if (_properties.TryGetValue(nameID, out value))
-			{
-				if (value is Vector4) return (Vector4)value;
-				if (value is Color) return (Color)value;
-			}
-			return Vector4.zero;
-		}
-
-		public void SetMatrix(string propertyName, Matrix4x4 value) { _properties[Shader.PropertyToID(propertyName)] = value; }
-		public void SetMatrix(int nameID, Matrix4x4 value) { _properties[nameID] = value; }
-		public Matrix4x4 GetMatrix(string propertyName) { return Get<Matrix4x4>(Shader.PropertyToID(propertyName)); }
-		public Matrix4x4 GetMatrix(int nameID) { return Get<Matrix4x4>(nameID); }
 
 		public void SetTexture(string propertyName, Texture value) { SetTexture(Shader.PropertyToID(propertyName), value); }
 
@@ -176,7 +100,6 @@ namespace UnityEngine
 		}
 
 		public Texture GetTexture(string propertyName) { return Get<Texture>(Shader.PropertyToID(propertyName)); }
-		public Texture GetTexture(int nameID) { return Get<Texture>(nameID); }
 
 		public void SetTextureScale(string propertyName, Vector2 scale) { _textureScales[Shader.PropertyToID(propertyName)] = scale; }
 
@@ -187,11 +110,5 @@ namespace UnityEngine
 		}
 
 		public void SetTextureOffset(string propertyName, Vector2 offset) { _textureOffsets[Shader.PropertyToID(propertyName)] = offset; }
-
-		public Vector2 GetTextureOffset(string propertyName)
-		{
-			Vector2 offset;
-			return _textureOffsets.TryGetValue(Shader.PropertyToID(propertyName), out offset) ? offset : Vector2.zero;
-		}
 	}
 }

@@ -10,14 +10,6 @@ namespace UnityEngine
 		public float m02, m12, m22, m32;
 		public float m03, m13, m23, m33;
 
-		public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-		{
-			m00 = column0.x; m10 = column0.y; m20 = column0.z; m30 = column0.w;
-			m01 = column1.x; m11 = column1.y; m21 = column1.z; m31 = column1.w;
-			m02 = column2.x; m12 = column2.y; m22 = column2.z; m32 = column2.w;
-			m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
-		}
-
 		/// <summary>Element at index row + column * 4.</summary>
 		public float this[int index]
 		{
@@ -75,8 +67,6 @@ namespace UnityEngine
 			set { this[row + column * 4] = value; }
 		}
 
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
-
 		public static Matrix4x4 identity
 		{
 			get
@@ -90,16 +80,9 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isIdentity { get { return this == identity; } }
-
 		public Vector4 GetColumn(int index)
 		{
 			return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-		}
-
-		public Vector4 GetRow(int index)
-		{
-			return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
 		}
 
 		public void SetColumn(int index, Vector4 column)
@@ -108,14 +91,6 @@ namespace UnityEngine
 			this[1, index] = column.y;
 			this[2, index] = column.z;
 			this[3, index] = column.w;
-		}
-
-		public void SetRow(int index, Vector4 row)
-		{
-			this[index, 0] = row.x;
-			this[index, 1] = row.y;
-			this[index, 2] = row.z;
-			this[index, 3] = row.w;
 		}
 
 		public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
@@ -165,18 +140,7 @@ namespace UnityEngine
 				m20 * v.x + m21 * v.y + m22 * v.z);
 		}
 
-		public Matrix4x4 transpose { get { return Transpose(this); } }
 		public Matrix4x4 inverse { get { return Inverse(this); } }
-
-		public static Matrix4x4 Transpose(Matrix4x4 m)
-		{
-			Matrix4x4 res = new Matrix4x4();
-			for (int r = 0; r < 4; r++)
-			{
-				for (int c = 0; c < 4; c++) res[r, c] = m[c, r];
-			}
-			return res;
-		}
 
 		/// <summary>Inverse by cofactors; zero when the matrix is singular.</summary>
 		public static Matrix4x4 Inverse(Matrix4x4 m)
@@ -206,15 +170,6 @@ namespace UnityEngine
 			float invDet = 1f / det;
 			for (int i = 0; i < 16; i++) res[i] = inv[i] * invDet;
 			return res;
-		}
-
-		public static Matrix4x4 Translate(Vector3 v)
-		{
-			Matrix4x4 m = identity;
-			m.m03 = v.x;
-			m.m13 = v.y;
-			m.m23 = v.z;
-			return m;
 		}
 
 		public static Matrix4x4 Scale(Vector3 v)
@@ -252,11 +207,6 @@ namespace UnityEngine
 			m.m13 = pos.y;
 			m.m23 = pos.z;
 			return m;
-		}
-
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
-		{
-			this = TRS(pos, q, s);
 		}
 
 		/// <summary>OpenGL-style orthographic projection.</summary>

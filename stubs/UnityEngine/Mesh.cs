@@ -36,11 +36,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int vertexCount
-		{
-			get { return _vertices.Length; }
-		}
-
 		public int subMeshCount
 		{
 			get { return _subMeshes.Count; }
@@ -84,18 +79,6 @@ namespace UnityEngine
 			return (int[])_subMeshes[submesh].Clone();
 		}
 
-		public int[] GetIndices(int submesh)
-		{
-			return GetTriangles(submesh);
-		}
-
-		public void SetTriangles(int[] triangles, int submesh)
-		{
-			CheckIndices(triangles);
-			if (submesh >= _subMeshes.Count) subMeshCount = submesh + 1;
-			_subMeshes[submesh] = triangles != null ? (int[])triangles.Clone() : new int[0];
-		}
-
 		public void Clear()
 		{
 			_vertices = new Vector3[0];
@@ -134,25 +117,6 @@ namespace UnityEngine
 			bounds = b;
 		}
 
-		/// <summary>Face normals averaged at each vertex.</summary>
-		public void RecalculateNormals()
-		{
-			Vector3[] result = new Vector3[_vertices.Length];
-			foreach (int[] sub in _subMeshes)
-			{
-				for (int i = 0; i + 2 < sub.Length; i += 3)
-				{
-					Vector3 a = _vertices[sub[i]], b = _vertices[sub[i + 1]], c = _vertices[sub[i + 2]];
-					Vector3 n = Vector3.Cross(b - a, c - a);
-					result[sub[i]] += n;
-					result[sub[i + 1]] += n;
-					result[sub[i + 2]] += n;
-				}
-			}
-			for (int i = 0; i < result.Length; i++) result[i] = result[i].normalized;
-			normals = result;
-		}
-
 		/// <summary>A separate copy of all of this mesh's data.</summary>
 		internal Mesh Copy()
 		{
@@ -161,14 +125,6 @@ namespace UnityEngine
 			copy._subMeshes = new List<int[]>();
 			foreach (int[] sub in _subMeshes) copy._subMeshes.Add((int[])sub.Clone());
 			return copy;
-		}
-
-		public void MarkDynamic()
-		{
-		}
-
-		public void Optimize()
-		{
 		}
 
 		/// <summary>
@@ -237,16 +193,6 @@ namespace UnityEngine
 			bindposes = poses.ToArray();
 			if (mergeSubMeshes) _subMeshes = new List<int[]> { merged.ToArray() };
 			else _subMeshes = subs.Count > 0 ? subs : new List<int[]> { new int[0] };
-		}
-
-		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes)
-		{
-			CombineMeshes(combine, mergeSubMeshes, true);
-		}
-
-		public void CombineMeshes(CombineInstance[] combine)
-		{
-			CombineMeshes(combine, true, true);
 		}
 	}
 }

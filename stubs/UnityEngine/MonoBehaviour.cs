@@ -42,17 +42,7 @@ namespace UnityEngine
 			return Coroutines.Start(this, routine, methodName);
 		}
 
-		public Coroutine StartCoroutine_Auto(IEnumerator routine)
-		{
-			return StartCoroutine(routine);
-		}
-
 		public void StopCoroutine(IEnumerator routine)
-		{
-			Coroutines.Stop(this, routine);
-		}
-
-		public void StopCoroutine(Coroutine routine)
 		{
 			Coroutines.Stop(this, routine);
 		}
@@ -73,29 +63,9 @@ namespace UnityEngine
 			Invokes.Add(this, methodName, time, -1f);
 		}
 
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			Invokes.Add(this, methodName, time, repeatRate);
-		}
-
-		public void CancelInvoke()
-		{
-			Invokes.Cancel(this, null);
-		}
-
 		public void CancelInvoke(string methodName)
 		{
 			Invokes.Cancel(this, methodName);
-		}
-
-		public bool IsInvoking()
-		{
-			return Invokes.IsInvoking(this, null);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return Invokes.IsInvoking(this, methodName);
 		}
 	}
 }

@@ -4,10 +4,8 @@ namespace UnityEngine
 	public class NavMeshObstacle : Behaviour
 	{
 		public bool carving { get; set; }
-		public float radius { get; set; } = 0.5f;
 		public float height { get; set; } = 2f;
 		public Vector3 size { get; set; } = Vector3.one;
 		public Vector3 center { get; set; }
-		public Vector3 velocity { get; set; }
 	}
 }

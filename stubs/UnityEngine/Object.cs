@@ -137,11 +137,6 @@ namespace UnityEngine
 			return ObjectCloner.Clone(original, position, rotation, null);
 		}
 
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return ObjectCloner.Clone(original, null, null, parent);
-		}
-
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return (T)ObjectCloner.Clone(original, null, null, null);

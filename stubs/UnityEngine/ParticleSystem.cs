@@ -19,19 +19,10 @@ namespace UnityEngine
 
 		public float duration { get; set; } = 5f;
 		public bool loop { get; set; } = true;
-		public bool playOnAwake { get; set; } = true;
 		public float startDelay { get; set; }
 		public float startLifetime { get; set; } = 5f;
-		public float startSpeed { get; set; } = 5f;
-		public float startSize { get; set; } = 1f;
-		public float startRotation { get; set; }
-		public Color startColor { get; set; } = Color.white;
-		public float gravityModifier { get; set; }
 		public float playbackSpeed { get; set; } = 1f;
 		public bool enableEmission { get; set; } = true;
-		public float emissionRate { get; set; } = 10f;
-		public int maxParticles { get; set; } = 1000;
-		public uint randomSeed { get; set; }
 
 		private void Sync()
 		{
@@ -70,15 +61,6 @@ namespace UnityEngine
 			{
 				Sync();
 				return _state == State.Playing;
-			}
-		}
-
-		public bool isPaused
-		{
-			get
-			{
-				Sync();
-				return _state == State.Paused;
 			}
 		}
 
@@ -172,16 +154,6 @@ namespace UnityEngine
 					ps._time = 0f;
 				}
 			}
-		}
-
-		public void Simulate(float t, bool withChildren)
-		{
-			Simulate(t, withChildren, true);
-		}
-
-		public void Simulate(float t)
-		{
-			Simulate(t, true, true);
 		}
 
 		/// <summary>True while playing or paused, or while particles emitted before a stop still live.</summary>

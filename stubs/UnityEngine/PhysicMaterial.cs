@@ -1,19 +1,10 @@
-// Stand-in for the Unity engine's PhysicMaterial: friction and bounce, kept only.
+// Stand-in for the Unity engine's PhysicMaterial: an asset a collider refers to; nothing is simulated.
 namespace UnityEngine
 {
 	public class PhysicMaterial : Object
 	{
-		public float dynamicFriction { get; set; } = 0.6f;
-		public float staticFriction { get; set; } = 0.6f;
-		public float bounciness { get; set; }
-
 		public PhysicMaterial()
 		{
-		}
-
-		public PhysicMaterial(string name)
-		{
-			this.name = name;
 		}
 	}
 }

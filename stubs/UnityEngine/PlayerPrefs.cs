@@ -11,7 +11,6 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		const string IntType = "int";
-		const string FloatType = "float";
 		const string StringType = "string";
 
 		static readonly object s_lock = new object();
@@ -79,23 +78,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int value)
 		{
 			Set(key, IntType, value.ToString(CultureInfo.InvariantCulture));
-		}
-
-		public static float GetFloat(string key)
-		{
-			return GetFloat(key, 0f);
-		}
-
-		public static float GetFloat(string key, float defaultValue)
-		{
-			string v = Get(key, FloatType);
-			float result;
-			return v != null && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
-		}
-
-		public static void SetFloat(string key, float value)
-		{
-			Set(key, FloatType, value.ToString("R", CultureInfo.InvariantCulture));
 		}
 
 		public static string GetString(string key)

@@ -6,10 +6,6 @@ namespace UnityEngine
 		public float nearClipPlane { get; set; } = 0.1f;
 		public float farClipPlane { get; set; } = 100f;
 		public float fieldOfView { get; set; } = 60f;
-		public float aspectRatio { get; set; } = 1f;
-		public bool orthographic { get; set; }
-		public float orthographicSize { get; set; } = 2f;
-		public int ignoreLayers { get; set; }
 		public Material material { get; set; }
 	}
 }

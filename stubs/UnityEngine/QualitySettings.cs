@@ -17,19 +17,5 @@ namespace UnityEngine
 		{
 			s_level = Mathf.Clamp(index, 0, names.Length - 1);
 		}
-
-		public static void SetQualityLevel(int index)
-		{
-			SetQualityLevel(index, true);
-		}
-
-		public static int vSyncCount { get; set; } = 1;
-		public static int antiAliasing { get; set; }
-		public static int masterTextureLimit { get; set; }
-		public static int pixelLightCount { get; set; } = 4;
-		public static ShadowQuality shadows { get; set; } = ShadowQuality.All;
-		public static float shadowDistance { get; set; } = 40f;
-		public static float lodBias { get; set; } = 1f;
-		public static AnisotropicFiltering anisotropicFiltering { get; set; } = AnisotropicFiltering.Enable;
 	}
 }

@@ -5,8 +5,6 @@ namespace UnityEngine
 {
 	public struct Quaternion : IEquatable<Quaternion>
 	{
-		public const float kEpsilon = 1E-06f;
-
 		public float x;
 		public float y;
 		public float z;
@@ -18,32 +16,6 @@ namespace UnityEngine
 			this.y = y;
 			this.z = z;
 			this.w = w;
-		}
-
-		public float this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return x;
-					case 1: return y;
-					case 2: return z;
-					case 3: return w;
-					default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-				}
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: x = value; break;
-					case 1: y = value; break;
-					case 2: z = value; break;
-					case 3: w = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-				}
-			}
 		}
 
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
@@ -62,8 +34,6 @@ namespace UnityEngine
 			get { return ToEuler(this); }
 			set { this = Euler(value); }
 		}
-
-		public Quaternion normalized { get { return Normalize(this); } }
 
 		public static Quaternion Normalize(Quaternion q)
 		{
@@ -84,16 +54,6 @@ namespace UnityEngine
 			float half = angle * Mathf.Deg2Rad * 0.5f;
 			float s = (float)Math.Sin(half);
 			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
-		}
-
-		public void ToAngleAxis(out float angle, out Vector3 axis)
-		{
-			Quaternion q = Normalize(this);
-			if (q.w < 0f) q = new Quaternion(-q.x, -q.y, -q.z, -q.w);
-			angle = 2f * (float)Math.Acos(Mathf.Clamp(q.w, -1f, 1f)) * Mathf.Rad2Deg;
-			float s = (float)Math.Sqrt(1f - q.w * q.w);
-			if (s < 0.0001f) axis = Vector3.right;
-			else axis = new Vector3(q.x / s, q.y / s, q.z / s);
 		}
 
 		/// <summary>Rotation of z degrees about z, then x about x, then y about y.</summary>
@@ -194,16 +154,6 @@ namespace UnityEngine
 			return LookRotation(forward, Vector3.up);
 		}
 
-		public void SetLookRotation(Vector3 view)
-		{
-			this = LookRotation(view);
-		}
-
-		public void SetLookRotation(Vector3 view, Vector3 up)
-		{
-			this = LookRotation(view, up);
-		}
-
 		public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
 		{
 			Vector3 a = fromDirection.normalized;
@@ -220,11 +170,6 @@ namespace UnityEngine
 			return AngleAxis((float)Math.Acos(dot) * Mathf.Rad2Deg, Vector3.Cross(a, b));
 		}
 
-		public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection)
-		{
-			this = FromToRotation(fromDirection, toDirection);
-		}
-
 		public static Quaternion Inverse(Quaternion rotation)
 		{
 			float sqr = Dot(rotation, rotation);
@@ -237,11 +182,6 @@ namespace UnityEngine
 		{
 			float dot = Math.Min(Math.Abs(Dot(Normalize(a), Normalize(b))), 1f);
 			return dot > 0.999999f ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			return SlerpUnclamped(a, b, Mathf.Clamp01(t));
 		}
 
 		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
@@ -260,11 +200,6 @@ namespace UnityEngine
 			float wa = (float)Math.Sin((1f - t) * theta) / sinTheta;
 			float wb = (float)Math.Sin(t * theta) / sinTheta;
 			return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
-		}
-
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			return LerpUnclamped(a, b, Mathf.Clamp01(t));
 		}
 
 		public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)

@@ -6,17 +6,11 @@ namespace UnityEngine
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
-		public Vector2 textureCoord { get; set; }
 		public Collider collider { get; set; }
 
 		public Transform transform
 		{
 			get { return collider != null ? collider.transform : null; }
-		}
-
-		public Rigidbody rigidbody
-		{
-			get { return collider != null ? collider.attachedRigidbody : null; }
 		}
 	}
 }

@@ -15,10 +15,7 @@ namespace UnityEngine
 
 		public int depth { get; set; }
 		public RenderTextureFormat format { get; set; }
-		public bool useMipMap { get; set; }
 		public bool generateMips { get; set; } = true;
-		public int antiAliasing { get; set; } = 1;
-		public bool isPowerOfTwo { get; set; }
 
 		/// <summary>The current render target; null is the screen.</summary>
 		public static RenderTexture active { get; set; }
@@ -30,10 +27,6 @@ namespace UnityEngine
 			this.depth = depth;
 			this.format = format;
 			name = string.Empty;
-		}
-
-		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default)
-		{
 		}
 
 		public override int width
@@ -54,24 +47,6 @@ namespace UnityEngine
 				_height = value;
 				_pixels = null;
 			}
-		}
-
-		public bool Create()
-		{
-			_created = true;
-			EnsurePixels();
-			return true;
-		}
-
-		public bool IsCreated()
-		{
-			return _created;
-		}
-
-		public void Release()
-		{
-			_created = false;
-			_pixels = null;
 		}
 
 		/// <summary>The contents become undefined; here they are dropped.</summary>
@@ -147,11 +122,6 @@ namespace UnityEngine
 		public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
 		{
 			return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default);
-		}
-
-		public static RenderTexture GetTemporary(int width, int height)
-		{
-			return GetTemporary(width, height, 0, RenderTextureFormat.Default);
 		}
 
 		public static void ReleaseTemporary(RenderTexture temp)

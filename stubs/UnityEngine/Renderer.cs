@@ -9,14 +9,6 @@ namespace UnityEngine
 		private bool[] _instanced = new bool[0];
 
 		public bool enabled { get; set; } = true;
-		public bool castShadows { get; set; } = true;
-		public bool receiveShadows { get; set; } = true;
-		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public int sortingLayerID { get; set; }
-		public int lightmapIndex { get; set; } = -1;
-		public Vector4 lightmapScaleOffset { get; set; } = new Vector4(1f, 1f, 0f, 0f);
-		public bool useLightProbes { get; set; }
 
 		public Material sharedMaterial
 		{
@@ -47,16 +39,6 @@ namespace UnityEngine
 				return _sharedMaterials[0];
 			}
 			set { sharedMaterial = value; }
-		}
-
-		public Material[] materials
-		{
-			get
-			{
-				for (int i = 0; i < _sharedMaterials.Length; i++) Instance(i);
-				return (Material[])_sharedMaterials.Clone();
-			}
-			set { SetMaterials(value); }
 		}
 
 		private void SetMaterials(Material[] value)

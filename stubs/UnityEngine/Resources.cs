@@ -82,45 +82,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static Object[] LoadAll(string path)
-		{
-			return LoadAll(path, typeof(Object));
-		}
-
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			List<T> list = new List<T>();
-			foreach (Object o in LoadAll(path, typeof(T)))
-				list.Add((T)o);
-			return list.ToArray();
-		}
-
-		/// <summary>Everything under the folder (registered objects and files) that fits the type.</summary>
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			string key = Normalize(path);
-			List<Object> list = new List<Object>();
-			foreach (KeyValuePair<string, Object> pair in s_registered)
-				if ((key.Length == 0 || pair.Key.StartsWith(key + "/", StringComparison.OrdinalIgnoreCase) || string.Equals(pair.Key, key, StringComparison.OrdinalIgnoreCase)) && systemTypeInstance.IsInstanceOfType(pair.Value))
-					list.Add(pair.Value);
-			string dir = Path.Combine(RootPath, key);
-			if (Directory.Exists(dir))
-			{
-				HashSet<string> seen = new HashSet<string>();
-				foreach (string file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
-				{
-					string rel = Path.GetRelativePath(RootPath, file).Replace('\\', '/');
-					string noExt = rel.Substring(0, rel.Length - Path.GetExtension(rel).Length);
-					if (!seen.Add(noExt))
-						continue;
-					Object o = Load(noExt, systemTypeInstance);
-					if (o != null)
-						list.Add(o);
-				}
-			}
-			return list.ToArray();
-		}
-
 		/// <summary>Forgets the cached loads (the files are read again on the next Load).</summary>
 		public static AsyncOperation UnloadUnusedAssets()
 		{

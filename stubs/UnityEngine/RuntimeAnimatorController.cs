@@ -7,13 +7,6 @@ namespace UnityEngine
 	{
 		private AnimationClip[] _clips = new AnimationClip[0];
 
-		/// <summary>The clips (the host gives them, where Unity reads them from the controller asset).</summary>
-		public AnimationClip[] animationClips
-		{
-			get { return (AnimationClip[])_clips.Clone(); }
-			set { _clips = value != null ? (AnimationClip[])value.Clone() : new AnimationClip[0]; }
-		}
-
 		internal const string LayerName = "Base";
 
 		/// <summary>The clip of the state with that hash, or null.</summary>

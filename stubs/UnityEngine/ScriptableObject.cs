@@ -8,20 +8,6 @@ namespace UnityEngine
 	{
 		internal bool _enabled;
 
-		public static ScriptableObject CreateInstance(string className)
-		{
-			Type t = null;
-			foreach (System.Reflection.Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				foreach (Type c in asm.GetTypes())
-					if (c.Name == className && typeof(ScriptableObject).IsAssignableFrom(c))
-						t = c;
-				if (t != null)
-					break;
-			}
-			return t == null ? null : CreateInstance(t);
-		}
-
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);

@@ -13,9 +13,6 @@ namespace UnityEngine
 
 		public static int globalMaximumLOD { get; set; } = int.MaxValue;
 
-		public int maximumLOD { get; set; } = int.MaxValue;
-		public int renderQueue { get; set; } = 2000;
-
 		/// <summary>Every shader runs here: nothing is drawn.</summary>
 		public bool isSupported
 		{
@@ -67,35 +64,10 @@ namespace UnityEngine
 			s_keywords.Remove(keyword);
 		}
 
-		public static bool IsKeywordEnabled(string keyword)
-		{
-			return s_keywords.Contains(keyword);
-		}
-
 		public static void SetGlobalFloat(string propertyName, float value) { s_globals[PropertyToID(propertyName)] = value; }
-		public static void SetGlobalFloat(int nameID, float value) { s_globals[nameID] = value; }
-		public static void SetGlobalInt(string propertyName, int value) { s_globals[PropertyToID(propertyName)] = (float)value; }
 		public static void SetGlobalColor(string propertyName, Color value) { s_globals[PropertyToID(propertyName)] = value; }
-		public static void SetGlobalColor(int nameID, Color value) { s_globals[nameID] = value; }
 		public static void SetGlobalVector(string propertyName, Vector4 value) { s_globals[PropertyToID(propertyName)] = value; }
-		public static void SetGlobalVector(int nameID, Vector4 value) { s_globals[nameID] = value; }
 		public static void SetGlobalMatrix(string propertyName, Matrix4x4 value) { s_globals[PropertyToID(propertyName)] = value; }
-		public static void SetGlobalMatrix(int nameID, Matrix4x4 value) { s_globals[nameID] = value; }
 		public static void SetGlobalTexture(string propertyName, Texture value) { s_globals[PropertyToID(propertyName)] = value; }
-		public static void SetGlobalTexture(int nameID, Texture value) { s_globals[nameID] = value; }
-
-		private static T GetGlobal<T>(string propertyName)
-		{
-			object value;
-			if (s_globals.TryGetValue(PropertyToID(propertyName), out value) && value is T) return (T)value;
-			return default(T);
-		}
-
-		public static float GetGlobalFloat(string propertyName) { return GetGlobal<float>(propertyName); }
-		public static int GetGlobalInt(string propertyName) { return (int)GetGlobal<float>(propertyName); }
-		public static Color GetGlobalColor(string propertyName) { return GetGlobal<Color>(propertyName); }
-		public static Vector4 GetGlobalVector(string propertyName) { return GetGlobal<Vector4>(propertyName); }
-		public static Matrix4x4 GetGlobalMatrix(string propertyName) { return GetGlobal<Matrix4x4>(propertyName); }
-		public static Texture GetGlobalTexture(string propertyName) { return GetGlobal<Texture>(propertyName); }
 	}
 }

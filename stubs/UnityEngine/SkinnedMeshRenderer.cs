@@ -8,9 +8,6 @@ namespace UnityEngine
 		private Bounds? _localBounds;
 
 		public Transform[] bones { get; set; } = new Transform[0];
-		public Transform rootBone { get; set; }
-		public SkinQuality quality { get; set; } = SkinQuality.Auto;
-		public bool updateWhenOffscreen { get; set; }
 
 		public Mesh sharedMesh
 		{
@@ -31,14 +28,6 @@ namespace UnityEngine
 		public override Bounds bounds
 		{
 			get { return WorldBounds(localBounds); }
-		}
-
-		/// <summary>Copies the mesh as it stands (no bones move here).</summary>
-		public void BakeMesh(Mesh mesh)
-		{
-			if (mesh == null || _sharedMesh == null) return;
-			mesh.Clear();
-			mesh.CombineMeshes(new[] { new CombineInstance { mesh = _sharedMesh, transform = Matrix4x4.identity } }, true, false);
 		}
 	}
 }

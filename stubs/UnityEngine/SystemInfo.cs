@@ -39,26 +39,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static string deviceModel
-		{
-			get { return "PC"; }
-		}
-
-		public static string deviceName
-		{
-			get { return Environment.MachineName; }
-		}
-
-		public static string operatingSystem
-		{
-			get { return Environment.OSVersion.ToString(); }
-		}
-
-		public static int processorCount
-		{
-			get { return Environment.ProcessorCount; }
-		}
-
 		public static int systemMemorySize
 		{
 			get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); }

@@ -21,11 +21,5 @@ namespace UnityEngine
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
 		public int anisoLevel { get; set; } = 1;
-		public float mipMapBias { get; set; }
-
-		public Vector2 texelSize
-		{
-			get { return new Vector2(_width > 0 ? 1f / _width : 0f, _height > 0 ? 1f / _height : 0f); }
-		}
 	}
 }

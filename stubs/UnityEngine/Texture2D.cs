@@ -66,36 +66,11 @@ namespace UnityEngine
 			_pixels[y * _width + x] = color;
 		}
 
-		public Color GetPixelBilinear(float u, float v)
-		{
-			CheckReadable();
-			if (_width == 0 || _height == 0) return Color.clear;
-			float fx = Mathf.Clamp(u * _width - 0.5f, 0f, _width - 1);
-			float fy = Mathf.Clamp(v * _height - 0.5f, 0f, _height - 1);
-			int x0 = (int)fx, y0 = (int)fy;
-			int x1 = Math.Min(x0 + 1, _width - 1), y1 = Math.Min(y0 + 1, _height - 1);
-			float tx = fx - x0, ty = fy - y0;
-			Color a = Color.LerpUnclamped(_pixels[y0 * _width + x0], _pixels[y0 * _width + x1], tx);
-			Color b = Color.LerpUnclamped(_pixels[y1 * _width + x0], _pixels[y1 * _width + x1], tx);
-			return Color.LerpUnclamped(a, b, ty);
-		}
-
 		/// <summary>All pixels, row by row from the bottom.</summary>
 		public Color[] GetPixels()
 		{
 			CheckReadable();
 			return (Color[])_pixels.Clone();
-		}
-
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-		{
-			CheckReadable();
-			Color[] result = new Color[blockWidth * blockHeight];
-			for (int j = 0; j < blockHeight; j++)
-			{
-				for (int i = 0; i < blockWidth; i++) result[j * blockWidth + i] = GetPixel(x + i, y + j);
-			}
-			return result;
 		}
 
 		public void SetPixels(Color[] colors)
@@ -106,43 +81,11 @@ namespace UnityEngine
 			Array.Copy(colors, _pixels, _pixels.Length);
 		}
 
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-		{
-			CheckReadable();
-			if (colors == null || colors.Length < blockWidth * blockHeight)
-				throw new ArgumentException("Array size must be at least width*height");
-			for (int j = 0; j < blockHeight; j++)
-			{
-				for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
-			}
-		}
-
-		public Color32[] GetPixels32()
-		{
-			CheckReadable();
-			Color32[] result = new Color32[_pixels.Length];
-			for (int i = 0; i < _pixels.Length; i++) result[i] = _pixels[i];
-			return result;
-		}
-
-		public void SetPixels32(Color32[] colors)
-		{
-			CheckReadable();
-			if (colors == null || colors.Length < _pixels.Length)
-				throw new ArgumentException("Array size must be at least width*height");
-			for (int i = 0; i < _pixels.Length; i++) _pixels[i] = colors[i];
-		}
-
 		/// <summary>Nothing to upload; makeNoLongerReadable drops script access to the pixels.</summary>
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
 		{
 			CheckReadable();
 			if (makeNoLongerReadable) _readable = false;
-		}
-
-		public void Apply(bool updateMipmaps)
-		{
-			Apply(updateMipmaps, false);
 		}
 
 		public void Apply()
@@ -272,21 +215,6 @@ namespace UnityEngine
 				usedH = Math.Max(usedH, py[i] + h[i]);
 			}
 			return true;
-		}
-
-		public static Texture2D whiteTexture
-		{
-			get { return new Texture2D(4, 4, TextureFormat.RGBA32, false); }
-		}
-
-		public static Texture2D blackTexture
-		{
-			get
-			{
-				Texture2D t = new Texture2D(4, 4, TextureFormat.RGBA32, false);
-				for (int i = 0; i < t._pixels.Length; i++) t._pixels[i] = new Color(0f, 0f, 0f, 0f);
-				return t;
-			}
 		}
 	}
 }

@@ -35,11 +35,6 @@ namespace UnityEngine
 			get { return EngineHost.RealtimeFromSteps ? unscaledTime : (float)s_clock.Elapsed.TotalSeconds; }
 		}
 
-		public static float smoothDeltaTime
-		{
-			get { return deltaTime; }
-		}
-
 		internal static void Reset()
 		{
 			time = deltaTime = unscaledTime = unscaledDeltaTime = fixedTime = 0f;

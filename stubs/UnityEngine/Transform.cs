@@ -103,30 +103,10 @@ namespace UnityEngine
 			return _parent == null ? p : _parent.TransformPoint(p);
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z)
-		{
-			return TransformPoint(new Vector3(x, y, z));
-		}
-
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
 			Vector3 p = _parent == null ? position : _parent.InverseTransformPoint(position);
 			return DivideScale(Quaternion.Inverse(_localRotation) * (p - _localPosition));
-		}
-
-		public Vector3 InverseTransformPoint(float x, float y, float z)
-		{
-			return InverseTransformPoint(new Vector3(x, y, z));
-		}
-
-		public Vector3 TransformDirection(Vector3 direction)
-		{
-			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
 		}
 
 		public Vector3 TransformVector(Vector3 vector)
@@ -149,36 +129,6 @@ namespace UnityEngine
 				_localScale.z == 0f ? 0f : v.z / _localScale.z);
 		}
 
-		public void Translate(Vector3 translation)
-		{
-			Translate(translation, Space.Self);
-		}
-
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			position += relativeTo == Space.World ? translation : TransformDirection(translation);
-		}
-
-		public void Translate(float x, float y, float z)
-		{
-			Translate(new Vector3(x, y, z), Space.Self);
-		}
-
-		public void Translate(float x, float y, float z, Space relativeTo)
-		{
-			Translate(new Vector3(x, y, z), relativeTo);
-		}
-
-		public void Translate(Vector3 translation, Transform relativeTo)
-		{
-			position += relativeTo == null ? translation : relativeTo.TransformDirection(translation);
-		}
-
-		public void Rotate(Vector3 eulerAngles)
-		{
-			Rotate(eulerAngles, Space.Self);
-		}
-
 		public void Rotate(Vector3 eulerAngles, Space relativeTo)
 		{
 			Quaternion q = Quaternion.Euler(eulerAngles);
@@ -186,21 +136,6 @@ namespace UnityEngine
 				_localRotation = _localRotation * q;
 			else
 				rotation = q * rotation;
-		}
-
-		public void Rotate(float xAngle, float yAngle, float zAngle)
-		{
-			Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-		}
-
-		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
-		{
-			Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-		}
-
-		public void Rotate(Vector3 axis, float angle)
-		{
-			Rotate(axis, angle, Space.Self);
 		}
 
 		public void Rotate(Vector3 axis, float angle, Space relativeTo)
@@ -212,21 +147,9 @@ namespace UnityEngine
 				rotation = q * rotation;
 		}
 
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-
 		public void LookAt(Transform target)
 		{
 			LookAt(target.position, Vector3.up);
-		}
-
-		public void LookAt(Transform target, Vector3 worldUp)
-		{
-			LookAt(target.position, worldUp);
 		}
 
 		public void LookAt(Vector3 worldPosition)
@@ -345,17 +268,6 @@ namespace UnityEngine
 			return Find(name);
 		}
 
-		public void DetachChildren()
-		{
-			foreach (Transform child in _children.ToArray())
-				child.SetParent(null, true);
-		}
-
-		public int GetSiblingIndex()
-		{
-			return _parent == null ? EngineHost.RootIndex(_gameObject) : RefList.IndexOf(_parent._children, this);
-		}
-
 		public void SetSiblingIndex(int index)
 		{
 			if (_parent == null)
@@ -366,24 +278,6 @@ namespace UnityEngine
 			if (index > _parent._children.Count)
 				index = _parent._children.Count;
 			_parent._children.Insert(index, this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
-		}
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; t != null; t = t._parent)
-				if (t == parent)
-					return true;
-			return false;
 		}
 
 		public IEnumerator GetEnumerator()

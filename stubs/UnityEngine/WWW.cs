@@ -31,10 +31,6 @@ namespace UnityEngine
 		{
 		}
 
-		public WWW(string url, byte[] postData) : this(url, postData, null)
-		{
-		}
-
 		/// <summary>POST when postData is given, else GET.</summary>
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
@@ -130,11 +126,6 @@ namespace UnityEngine
 			get { return _done ? 1f : 0f; }
 		}
 
-		public float uploadProgress
-		{
-			get { return _done ? 1f : 0f; }
-		}
-
 		public string error
 		{
 			get
@@ -168,15 +159,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Dictionary<string, string> responseHeaders
-		{
-			get
-			{
-				lock (_lock)
-					return new Dictionary<string, string>(_responseHeaders);
-			}
-		}
-
 		/// <summary>The downloaded image as a plain texture (nothing is decoded or drawn).</summary>
 		public Texture2D texture
 		{
@@ -192,16 +174,6 @@ namespace UnityEngine
 		{
 			if (!_done)
 				_cancel.Cancel();
-		}
-
-		public static string EscapeURL(string s)
-		{
-			return s == null ? null : Uri.EscapeDataString(s).Replace("%20", "+");
-		}
-
-		public static string UnEscapeURL(string s)
-		{
-			return s == null ? null : Uri.UnescapeDataString(s.Replace("+", " "));
 		}
 	}
 }

@@ -26,22 +26,6 @@ namespace UnityEngine
 			_fields.Add(new Field { Name = fieldName, Data = Encoding.UTF8.GetBytes(value ?? "") });
 		}
 
-		public void AddField(string fieldName, int i)
-		{
-			AddField(fieldName, i.ToString());
-		}
-
-		public void AddBinaryData(string fieldName, byte[] contents)
-		{
-			AddBinaryData(fieldName, contents, null, null);
-		}
-
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
-		{
-			_multipart = true;
-			_fields.Add(new Field { Name = fieldName, Data = contents ?? new byte[0], FileName = fileName ?? fieldName + ".dat", MimeType = mimeType ?? "application/octet-stream" });
-		}
-
 		public Dictionary<string, string> headers
 		{
 			get

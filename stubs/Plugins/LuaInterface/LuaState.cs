@@ -23,11 +23,6 @@ namespace LuaInterface
 			return mLua.DoString(chunk);
 		}
 
-		public object[] DoString(string chunk, string chunkName)
-		{
-			return mLua.DoString(chunk, chunkName);
-		}
-
 		/// <summary>
 		/// The global function of that name (dotted paths reach into tables), or null.
 		/// </summary>
@@ -35,15 +30,6 @@ namespace LuaInterface
 		{
 			NLua.LuaFunction f = mLua.GetFunction(name);
 			return f != null ? new LuaFunction(f) : null;
-		}
-
-		/// <summary>
-		/// A global (dotted paths reach into tables).
-		/// </summary>
-		public object this[string fullPath]
-		{
-			get { return mLua[fullPath]; }
-			set { mLua[fullPath] = value; }
 		}
 
 		public void Dispose()

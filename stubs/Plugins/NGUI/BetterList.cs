@@ -19,12 +19,7 @@ public class BetterList<T> : IEnumerable<T>
 
 	public void Add(T item) { mList.Add(item); }
 	public void Clear() { mList.Clear(); }
-	public bool Contains(T item) { return mList.Contains(item); }
 	public int IndexOf(T item) { return mList.IndexOf(item); }
-	public bool Remove(T item) { return mList.Remove(item); }
-	public void RemoveAt(int index) { mList.RemoveAt(index); }
-	public T[] ToArray() { return mList.ToArray(); }
-	public void Sort(System.Comparison<T> comparer) { mList.Sort(comparer); }
 
 	public IEnumerator<T> GetEnumerator() { return mList.GetEnumerator(); }
 	IEnumerator IEnumerable.GetEnumerator() { return mList.GetEnumerator(); }

@@ -25,7 +25,6 @@ public class EventDelegate
 
 		public Parameter() { }
 		public Parameter(UnityEngine.Object obj, string field) { this.obj = obj; this.field = field; }
-		public Parameter(object val) { mValue = val; }
 
 		/// <summary>
 		/// The named member of obj when it has one, else obj itself, else the fixed value.
@@ -70,11 +69,6 @@ public class EventDelegate
 	public static implicit operator EventDelegate(Callback callback)
 	{
 		return callback != null ? new EventDelegate(callback) : null;
-	}
-
-	public bool isValid
-	{
-		get { return mCachedCallback != null || ((object)target != null && target && !string.IsNullOrEmpty(methodName)); }
 	}
 
 	public void Set(Callback call)
@@ -199,14 +193,6 @@ public class EventDelegate
 		}
 	}
 
-	public static bool IsValid(List<EventDelegate> list)
-	{
-		if (list == null) return false;
-		foreach (EventDelegate del in list)
-			if (del != null && del.isValid) return true;
-		return false;
-	}
-
 	/// <summary>
 	/// Makes the callback the list's only delegate (a null callback just empties the list).
 	/// </summary>
@@ -248,24 +234,5 @@ public class EventDelegate
 		if (list.Contains(ev)) return;
 		ev.oneShot = oneShot;
 		list.Add(ev);
-	}
-
-	public static bool Remove(List<EventDelegate> list, Callback callback)
-	{
-		if (list == null) return false;
-		for (int i = 0; i < list.Count; ++i)
-		{
-			if (list[i] != null && list[i].mCachedCallback == callback)
-			{
-				list.RemoveAt(i);
-				return true;
-			}
-		}
-		return false;
-	}
-
-	public static bool Remove(List<EventDelegate> list, EventDelegate ev)
-	{
-		return list != null && list.Remove(ev);
 	}
 }

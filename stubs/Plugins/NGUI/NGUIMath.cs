@@ -46,9 +46,4 @@ internal static class NGUIMath
 		b.Encapsulate(max);
 		return b;
 	}
-
-	public static Bounds CalculateRelativeWidgetBounds(Transform content)
-	{
-		return CalculateRelativeWidgetBounds(content, content);
-	}
 }

@@ -60,11 +60,6 @@ public static class NGUITools
 		if (go != null) go.SetActive(state);
 	}
 
-	public static void SetActive(GameObject go, bool state, bool compatibilityMode)
-	{
-		SetActive(go, state);
-	}
-
 	/// <summary>
 	/// Puts the object and all below it on the layer.
 	/// </summary>
@@ -100,10 +95,5 @@ public static class NGUITools
 			if (comp != null) return comp;
 		}
 		return null;
-	}
-
-	public static T FindInParents<T>(Transform trans) where T : Component
-	{
-		return trans != null ? FindInParents<T>(trans.gameObject) : null;
 	}
 }

@@ -28,23 +28,6 @@ public class UIButtonColor : UIWidgetContainer
 		set { SetState(value, false); }
 	}
 
-	/// <summary>
-	/// The target widget's color in the normal state.
-	/// </summary>
-	public Color defaultColor
-	{
-		get
-		{
-			if (!mInitDone) OnInit();
-			return mDefaultColor;
-		}
-		set
-		{
-			if (!mInitDone) OnInit();
-			mDefaultColor = value;
-		}
-	}
-
 	public virtual bool isEnabled
 	{
 		get { return enabled; }

@@ -1,5 +1,5 @@
 // Stand-in for NGUI's UICamera (small working replacement): the UI camera's event settings and the
-// last touches. Events reach widgets as messages (OnClick, OnPress, ...) sent by Notify.
+// last touches. Events reach widgets as messages (OnClick, OnPress, ...).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,10 +11,8 @@ public class UICamera : MonoBehaviour
 	public class MouseOrTouch
 	{
 		public Vector2 pos;
-		public Vector2 lastPos;
 		public Vector2 delta;
 		public GameObject current;
-		public GameObject pressed;
 	}
 
 	static List<UICamera> mList = new List<UICamera>();
@@ -29,7 +27,6 @@ public class UICamera : MonoBehaviour
 	public static int currentTouchID = -1;
 	public static MouseOrTouch currentTouch = null;
 	public static Vector2 lastTouchPosition = Vector2.zero;
-	public static GameObject hoveredObject;
 
 	/// <summary>
 	/// The camera of the first enabled UICamera.
@@ -56,25 +53,6 @@ public class UICamera : MonoBehaviour
 			mTouches.Add(id, touch);
 		}
 		return touch;
-	}
-
-	/// <summary>
-	/// Sends an event message to go as a touch at pos would: OnPress(true/false), OnClick, ...
-	/// </summary>
-	public static void Notify(GameObject go, string funcName, object obj, int touchId, Vector2 pos)
-	{
-		if (go == null) return;
-		MouseOrTouch touch = GetTouch(touchId);
-		touch.delta = pos - touch.pos;
-		touch.lastPos = touch.pos;
-		touch.pos = pos;
-		touch.current = go;
-		currentTouchID = touchId;
-		currentTouch = touch;
-		lastTouchPosition = pos;
-		if (obj == null) go.SendMessage(funcName, SendMessageOptions.DontRequireReceiver);
-		else go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
-		currentTouch = null;
 	}
 
 	void OnEnable()

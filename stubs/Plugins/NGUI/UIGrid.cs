@@ -56,21 +56,22 @@ public class UIGrid : UIWidgetContainer
 	/// </summary>
 	public BetterList<Transform> GetChildList()
 	{
-		Transform myTrans = transform;
-		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < myTrans.childCount; ++i)
-		{
-			Transform t = myTrans.GetChild(i);
-			if (!hideInactive || (t != null && t.gameObject.activeSelf)) list.Add(t);
-		}
-		Comparison(list);
 		BetterList<Transform> result = new BetterList<Transform>();
-		foreach (Transform t in list) result.Add(t);
+		foreach (Transform t in ChildList(transform, hideInactive, sorting, onCustomSort)) result.Add(t);
 		return result;
 	}
 
-	void Comparison(List<Transform> list)
+	/// <summary>
+	/// The children of parent in layout order (active ones only when hideInactive); UITable's too.
+	/// </summary>
+	internal static List<Transform> ChildList(Transform parent, bool hideInactive, Sorting sorting, System.Comparison<Transform> onCustomSort)
 	{
+		List<Transform> list = new List<Transform>();
+		for (int i = 0; i < parent.childCount; ++i)
+		{
+			Transform t = parent.GetChild(i);
+			if (!hideInactive || (t != null && t.gameObject.activeSelf)) list.Add(t);
+		}
 		// A stable sort keeps the hierarchy order among equals.
 		System.Comparison<Transform> cmp = null;
 		switch (sorting)
@@ -80,7 +81,7 @@ public class UIGrid : UIWidgetContainer
 			case Sorting.Vertical: cmp = (a, b) => b.localPosition.y.CompareTo(a.localPosition.y); break;
 			case Sorting.Custom: cmp = onCustomSort; break;
 		}
-		if (cmp == null) return;
+		if (cmp == null) return list;
 		List<KeyValuePair<int, Transform>> keyed = new List<KeyValuePair<int, Transform>>();
 		for (int i = 0; i < list.Count; ++i) keyed.Add(new KeyValuePair<int, Transform>(i, list[i]));
 		keyed.Sort((a, b) =>
@@ -89,6 +90,7 @@ public class UIGrid : UIWidgetContainer
 			return c != 0 ? c : a.Key.CompareTo(b.Key);
 		});
 		for (int i = 0; i < list.Count; ++i) list[i] = keyed[i].Value;
+		return list;
 	}
 
 	public Transform GetChild(int index)

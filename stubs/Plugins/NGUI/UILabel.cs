@@ -37,12 +37,6 @@ public class UILabel : UIWidget
 		}
 	}
 
-	public int fontSize
-	{
-		get { return mFontSize; }
-		set { mFontSize = Mathf.Max(value, 1); ProcessText(); }
-	}
-
 	/// <summary>
 	/// Most lines shown, 0 for no limit.
 	/// </summary>
@@ -50,24 +44,6 @@ public class UILabel : UIWidget
 	{
 		get { return mMaxLineCount; }
 		set { mMaxLineCount = Mathf.Max(value, 0); ProcessText(); }
-	}
-
-	public Overflow overflowMethod
-	{
-		get { return mOverflow; }
-		set { mOverflow = value; ProcessText(); }
-	}
-
-	public int spacingX
-	{
-		get { return mSpacingX; }
-		set { mSpacingX = value; ProcessText(); }
-	}
-
-	public int spacingY
-	{
-		get { return mSpacingY; }
-		set { mSpacingY = value; ProcessText(); }
 	}
 
 	public override int width
@@ -80,18 +56,6 @@ public class UILabel : UIWidget
 	{
 		get { return base.height; }
 		set { base.height = value; ProcessText(); }
-	}
-
-	/// <summary>
-	/// The text as shown: wrapped, and cut to the lines that fit.
-	/// </summary>
-	public string processedText
-	{
-		get
-		{
-			if (mProcessedText == null) ProcessText();
-			return mProcessedText;
-		}
 	}
 
 	/// <summary>

@@ -52,12 +52,6 @@ public class UIPanel : UIRect
 		set { mClipping = value; }
 	}
 
-	public Vector2 clipSoftness
-	{
-		get { return mClipSoftness; }
-		set { mClipSoftness = value; }
-	}
-
 	/// <summary>
 	/// Clip region before the offset: center x, y and size z, w, in the panel's space.
 	/// </summary>

@@ -13,7 +13,6 @@ public abstract class UIRect : MonoBehaviour
 		public Transform target;
 		public float relative = 0f;
 		public int absolute = 0;
-		[System.NonSerialized] public UIRect rect;
 
 		public AnchorPoint() { }
 		public AnchorPoint(float relative) { this.relative = relative; }
@@ -40,7 +39,6 @@ public abstract class UIRect : MonoBehaviour
 	public abstract float alpha { get; set; }
 
 	public GameObject cachedGameObject { get { return gameObject; } }
-	public Transform cachedTransform { get { return transform; } }
 
 	public UIRoot root { get { return NGUITools.FindInParents<UIRoot>(gameObject); } }
 

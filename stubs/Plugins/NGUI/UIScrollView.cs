@@ -32,8 +32,6 @@ public class UIScrollView : MonoBehaviour
 		}
 	}
 
-	public bool isDragging { get { return mPressed && mDragStarted; } }
-
 	/// <summary>
 	/// Bounds of the content's widgets in the scroll view's space.
 	/// </summary>
@@ -59,14 +57,6 @@ public class UIScrollView : MonoBehaviour
 			co.y -= relative.y;
 			p.clipOffset = co;
 		}
-	}
-
-	public void MoveAbsolute(Vector3 absolute)
-	{
-		Transform t = transform;
-		Vector3 a = t.InverseTransformPoint(absolute);
-		Vector3 b = t.InverseTransformPoint(Vector3.zero);
-		MoveRelative(a - b);
 	}
 
 	/// <summary>

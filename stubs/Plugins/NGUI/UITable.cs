@@ -44,31 +44,7 @@ public class UITable : UIWidgetContainer
 	/// </summary>
 	public List<Transform> GetChildList()
 	{
-		Transform myTrans = transform;
-		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < myTrans.childCount; ++i)
-		{
-			Transform t = myTrans.GetChild(i);
-			if (!hideInactive || (t != null && t.gameObject.activeSelf)) list.Add(t);
-		}
-		System.Comparison<Transform> cmp = null;
-		switch (sorting)
-		{
-			case UIGrid.Sorting.Alphabetic: cmp = (a, b) => string.CompareOrdinal(a.name, b.name); break;
-			case UIGrid.Sorting.Horizontal: cmp = (a, b) => a.localPosition.x.CompareTo(b.localPosition.x); break;
-			case UIGrid.Sorting.Vertical: cmp = (a, b) => b.localPosition.y.CompareTo(a.localPosition.y); break;
-			case UIGrid.Sorting.Custom: cmp = onCustomSort; break;
-		}
-		if (cmp != null)
-		{
-			List<Transform> order = new List<Transform>(list);
-			list.Sort((a, b) =>
-			{
-				int c = cmp(a, b);
-				return c != 0 ? c : order.IndexOf(a).CompareTo(order.IndexOf(b));
-			});
-		}
-		return list;
+		return UIGrid.ChildList(transform, hideInactive, sorting, onCustomSort);
 	}
 
 	/// <summary>

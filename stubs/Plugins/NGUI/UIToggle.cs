@@ -35,16 +35,6 @@ public class UIToggle : UIWidgetContainer
 		}
 	}
 
-	/// <summary>
-	/// The active toggle of the group, or null.
-	/// </summary>
-	public static UIToggle GetActiveToggle(int group)
-	{
-		foreach (UIToggle t in list)
-			if (t != null && t.group == group && t.mIsActive) return t;
-		return null;
-	}
-
 	void OnEnable()
 	{
 		if (!list.Contains(this)) list.Add(this);

@@ -55,12 +55,6 @@ public abstract class UITweener : MonoBehaviour
 		}
 	}
 
-	public float tweenFactor
-	{
-		get { return mFactor; }
-		set { mFactor = Mathf.Clamp01(value); }
-	}
-
 	public Direction direction { get { return mAmountPerDelta < 0f ? Direction.Reverse : Direction.Forward; } }
 
 	protected virtual void Update()
@@ -141,8 +135,6 @@ public abstract class UITweener : MonoBehaviour
 	public void SetOnFinished(EventDelegate.Callback del) { EventDelegate.Set(onFinished, del); }
 	public void SetOnFinished(EventDelegate del) { EventDelegate.Set(onFinished, del); }
 	public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
-	public void AddOnFinished(EventDelegate del) { EventDelegate.Add(onFinished, del); }
-	public void RemoveOnFinished(EventDelegate del) { EventDelegate.Remove(onFinished, del); }
 
 	public void PlayForward() { Play(true); }
 	public void PlayReverse() { Play(false); }

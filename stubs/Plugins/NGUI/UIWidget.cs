@@ -40,18 +40,6 @@ public class UIWidget : UIRect
 		set { mColor.a = value; }
 	}
 
-	/// <summary>
-	/// Alpha times the alpha of the panel that holds the widget.
-	/// </summary>
-	public float finalAlpha
-	{
-		get
-		{
-			UIPanel p = panel;
-			return p != null ? alpha * p.finalAlpha : alpha;
-		}
-	}
-
 	public int depth
 	{
 		get { return mDepth; }
@@ -69,8 +57,6 @@ public class UIWidget : UIRect
 		get { return mHeight; }
 		set { SetDimensions(mWidth, value); }
 	}
-
-	public Vector2 localSize { get { return new Vector2(mWidth, mHeight); } }
 
 	public Pivot pivot
 	{
@@ -95,8 +81,6 @@ public class UIWidget : UIRect
 	/// The pivot as a fraction of the size: x 0 left, 1 right; y 0 bottom, 1 top.
 	/// </summary>
 	public Vector2 pivotOffset { get { return NGUIMath.GetPivotOffset(mPivot); } }
-
-	public UIPanel panel { get { return NGUITools.FindInParents<UIPanel>(gameObject); } }
 
 	public virtual Texture mainTexture { get { return null; } set { } }
 	public virtual Material material { get; set; }

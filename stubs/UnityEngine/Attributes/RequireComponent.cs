@@ -13,15 +13,5 @@ namespace UnityEngine
 		{
 			_types = new Type[] { requiredComponent };
 		}
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2)
-		{
-			_types = new Type[] { requiredComponent, requiredComponent2 };
-		}
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-		{
-			_types = new Type[] { requiredComponent, requiredComponent2, requiredComponent3 };
-		}
 	}
 }

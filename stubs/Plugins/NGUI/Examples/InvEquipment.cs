@@ -8,8 +8,6 @@ public class InvEquipment : MonoBehaviour
 {
 	InvGameItem[] mItems = new InvGameItem[(int)InvBaseItem.Slot._LastDoNotUse];
 
-	public InvGameItem[] equippedItems { get { return mItems; } }
-
 	/// <summary>
 	/// Wears the item in its own slot; returns the item taken off, or the item itself if it has no slot.
 	/// </summary>

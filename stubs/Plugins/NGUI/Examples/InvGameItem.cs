@@ -22,15 +22,11 @@ public class InvGameItem
 	public Quality quality = Quality.Sturdy;
 	public int itemLevel = 1;
 
-	public InvGameItem(int id) { mBaseItemID = id; }
-
 	public InvGameItem(int id, InvBaseItem bi)
 	{
 		mBaseItemID = id;
 		mBaseItem = bi;
 	}
-
-	public int baseItemID { get { return mBaseItemID; } }
 
 	public InvBaseItem baseItem
 	{
