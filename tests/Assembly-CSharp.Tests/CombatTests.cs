@@ -28,6 +28,7 @@ public class CombatTests
 		AINormalWarrior ai = logic.AddComponent<AINormalWarrior>();
 		logic.AddComponent<HurtAgentNormal>();
 		logic.AddComponent<EotAgent>();
+		logic.AddComponent<EWStateHurt_meleeNormal>();
 		if (superArmor)
 		{
 			ai._hasSuperArmor = true;
@@ -59,7 +60,7 @@ public class CombatTests
 	}
 
 	/// <summary>A bullet of the attacker whose damage receiver's trigger meets the target's collider.</summary>
-	static EWBullet Shoot(ActionController attacker, ActionController target, ELEMENT_TYPE element = ELEMENT_TYPE.NONE)
+	static EWBullet Shoot(ActionController attacker, ActionController target, ELEMENT_TYPE element = ELEMENT_TYPE.NONE, EW_HIT_TYPE hitType = EW_HIT_TYPE.NONE)
 	{
 		GameObject go = new GameObject("bullet");
 		EWBullet bullet = go.AddComponent<EWBullet>();
@@ -71,6 +72,7 @@ public class CombatTests
 		bullet._damageReceiver = receiver;
 		bullet._hitInfo = new BulletHitInfo[] { new BulletHitInfo() };
 		bullet._attackInfo._elemType = element;
+		bullet._attackInfo._hitType = hitType;
 		bullet.Fire(attacker, null);
 		EngineHost.Step(0.02f);
 		trigger.SendMessage("OnTriggerEnter", target.GetComponent<Collider>());
@@ -157,5 +159,24 @@ public class CombatTests
 
 		Assert.Equal(1000 - 42, knight.HP);
 		Assert.Equal(1, knight.SuperArmor.ActiveArmor());
+	}
+
+	[Fact]
+	public void AHitPutsTheTargetInItsHurtStatePlayingTheHitsReaction()
+	{
+		MakeScene();
+		ActionController hero = MakeActor("hero", Friends, Row(1000, 100, 10));
+		ActionController goblin = MakeActor("goblin", Enemies, Row(1000, 50, 30));
+		AIAgent ai = goblin.GetComponentInChildren<AIAgent>();
+		ai.ActiveAI();
+
+		Shoot(hero, goblin, ELEMENT_TYPE.NONE, EW_HIT_TYPE.NORMAL);
+		EngineHost.Step(0.02f);
+		EngineHost.Step(0.02f);
+
+		Assert.Equal(AIAgent.STATE.HURT, ai.AIStateAgent.CurrentStateID);
+		Assert.NotEqual(EW_HIT_TYPE.NONE, ai.agtHurt.CurHitType);
+		Assert.Equal(AnimHash.HURT_NOMAL, ai.agtHurt.CurHurtAnimHash);
+		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 }
