@@ -60,7 +60,7 @@ public class CombatTests
 	}
 
 	/// <summary>A bullet of the attacker whose damage receiver's trigger meets the target's collider.</summary>
-	static EWBullet Shoot(ActionController attacker, ActionController target, ELEMENT_TYPE element = ELEMENT_TYPE.NONE, EW_HIT_TYPE hitType = EW_HIT_TYPE.NONE)
+	internal static EWBullet Shoot(ActionController attacker, ActionController target, ELEMENT_TYPE element = ELEMENT_TYPE.NONE, EW_HIT_TYPE hitType = EW_HIT_TYPE.NONE)
 	{
 		GameObject go = new GameObject("bullet");
 		EWBullet bullet = go.AddComponent<EWBullet>();

@@ -100,23 +100,6 @@ public class MissionTests : System.IDisposable
 		return Fighter("hero", Friends, AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL, 10);
 	}
 
-	/// <summary>A bullet of the attacker whose damage receiver's trigger meets the target's collider.</summary>
-	static void Shoot(ActionController attacker, ActionController target)
-	{
-		GameObject go = new GameObject("bullet");
-		EWBullet bullet = go.AddComponent<EWBullet>();
-		GameObject trigger = new GameObject("damage");
-		trigger.transform.parent = go.transform;
-		trigger.AddComponent<BoxCollider>();
-		DamageMessageReciever receiver = trigger.AddComponent<DamageMessageReciever>();
-		receiver._parent = bullet;
-		bullet._damageReceiver = receiver;
-		bullet._hitInfo = new BulletHitInfo[] { new BulletHitInfo() };
-		bullet.Fire(attacker, null);
-		EngineHost.Step(0.02f);
-		trigger.SendMessage("OnTriggerEnter", target.GetComponent<Collider>());
-	}
-
 	static ArrayList V(double x, double y, double z)
 	{
 		return WorldKit.A(x, y, z);
@@ -248,7 +231,7 @@ public class MissionTests : System.IDisposable
 		Assert.Equal(2, wave1.GetComponent<TriggerDetector>()._totalCount);
 
 		foreach (ActionController goblin in goblins)
-			Shoot(hero, goblin);
+			CombatTests.Shoot(hero, goblin);
 		Steps(5);
 
 		Assert.Equal(2, wave1.GetComponent<TriggerDetector>()._finishCount);
