@@ -8,7 +8,7 @@
 //     frames=N     stop after N frames at most (default 3000)
 //     dt=SECONDS   game time of one frame (default 0.033)
 //     port=P       port of the stand-in server (default: a free one)
-//     fresh        start with no saved data (PlayerPrefs, cache) from an earlier run
+//     fresh        start with no saved data (PlayerPrefs, cache, the servers' accounts) from an earlier run
 using System;
 using System.IO;
 using System.Net;
@@ -44,9 +44,11 @@ namespace Host
 				}
 			}
 
-			// Saved data lives beside the build output (the engine stand-in's default folders).
+			// Saved data lives beside the build output (the engine stand-in's default folders, the
+			// servers' store).
 			if (fresh)
 			{
+				File.Delete(StandIns.DefaultStateFile);
 				foreach (string dir in new[] { Application.persistentDataPath, Application.temporaryCachePath })
 				{
 					Directory.Delete(dir, true);
@@ -54,10 +56,12 @@ namespace Host
 				}
 			}
 
-			GameServer server = new GameServer(GameServer.DefaultContentRoot);
-			server.Log = line => Console.WriteLine("[server] " + line);
-			server.Start(port);
-			Console.WriteLine("[host] stand-in server on http://" + server.Authority + "/");
+			StandIns servers = new StandIns(GameServer.DefaultContentRoot, StandIns.DefaultStateFile, port, line => Console.WriteLine("[server] " + line));
+			GameServer server = servers.Bundle;
+			// The game's TLS client checks the edge and chat certificates: trusted for this run only.
+			servers.Trust();
+			Console.WriteLine("[host] stand-in servers on 127.0.0.1: bundle host and login http://" + server.Authority + "/, edge port "
+				+ servers.Edge.Port + ", chat port " + servers.Chat.Port);
 
 			// The one setting that points the game at this machine: every HTTP request goes to the
 			// stand-in server as its proxy (it answers by path and never connects out). The first
@@ -95,7 +99,7 @@ namespace Host
 			Console.WriteLine("[host] stopped after " + frame + " frames, scene \"" + Application.loadedLevelName + "\""
 				+ (reached ? ", login screen open" : string.Empty)
 				+ ", " + EngineHost.ErrorCount + " errors, " + EngineHost.ExceptionCount + " exceptions");
-			server.Stop();
+			servers.Dispose();
 			return until == "login" && !reached ? 1 : 0;
 		}
 	}

@@ -1,5 +1,5 @@
-// Stand-in for the game's bundle host (the login, edge and chat servers are not on the way to the
-// login screen and are not stood in for here). Every reply is computed from the request and from what
+// Stand-in for the game's bundle host (the login, edge and chat servers are LoginStandIn, EdgeStandIn and
+// ChatStandIn, started beside it by StandIns; serverpost points the game at their ports). Every reply is computed from the request and from what
 // lies under its content folder:
 //   server.json         its settings (stack name, game servers, default download groups, flags)
 //   bundles/<group>/<bundle>/...   the files of each bundle; a bundle is served as a zip of them
@@ -67,6 +67,10 @@ namespace StandInServer
 
 		/// <summary>Address of this server as the game writes a server root: "127.0.0.1:port".</summary>
 		public string Authority { get { return "127.0.0.1:" + Port; } }
+
+		/// <summary>Ports of the login and chat stand-ins that serverpost names (0: this server / the settings').</summary>
+		public int LoginPort;
+		public int ChatPort;
 
 		public Action<string> Log
 		{
@@ -180,14 +184,15 @@ namespace StandInServer
 			{
 				["bundle_address"] = Authority,
 				["login_server_address"] = "http://127.0.0.1",
-				["login_server_port"] = Port.ToString(),
+				["login_server_port"] = (LoginPort > 0 ? LoginPort : Port).ToString(),
 				["edge_server_address"] = "127.0.0.1",
 				["edge_server_port"] = Int(settings, "edgePort") > 0 ? Int(settings, "edgePort").ToString() : string.Empty,
 			};
-			if (Int(settings, "chatPort") > 0)
+			int chatPort = ChatPort > 0 ? ChatPort : Int(settings, "chatPort");
+			if (chatPort > 0)
 			{
 				config["chat_server_address"] = "127.0.0.1";
-				config["chat_server_port"] = Int(settings, "chatPort").ToString();
+				config["chat_server_port"] = chatPort.ToString();
 			}
 
 			JsonObject post = new JsonObject

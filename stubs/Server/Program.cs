@@ -1,6 +1,7 @@
-// Stand-in server, run on its own: dotnet run --project stubs/Server -- [port=8123] [content=<folder>]
+// Stand-in servers, run on their own: dotnet run --project stubs/Server -- [port=8123] [content=<folder>] [state=<file>] [fresh]
 // Listens on 127.0.0.1 only and prints each request it serves until stopped.
 using System;
+using System.IO;
 using System.Threading;
 
 namespace StandInServer
@@ -11,23 +12,29 @@ namespace StandInServer
 		{
 			int port = 8123;
 			string content = GameServer.DefaultContentRoot;
+			string state = StandIns.DefaultStateFile;
 			foreach (string arg in args)
 			{
 				if (arg.StartsWith("port=", StringComparison.Ordinal))
 					port = int.Parse(arg.Substring(5));
 				else if (arg.StartsWith("content=", StringComparison.Ordinal))
 					content = arg.Substring(8);
+				else if (arg.StartsWith("state=", StringComparison.Ordinal))
+					state = arg.Substring(6);
+				else if (arg == "fresh")
+					File.Delete(state);
 			}
 
-			GameServer server = new GameServer(content);
-			server.Log = line => Console.WriteLine("[server] " + line);
-			server.Start(port);
-			Console.WriteLine("[server] listening on http://" + server.Authority + "/ (content " + content + ")");
+			using (StandIns servers = new StandIns(content, state, port, line => Console.WriteLine("[server] " + line)))
+			{
+				servers.Trust();
+				Console.WriteLine("[server] bundle host on http://" + servers.Bundle.Authority + "/ (content " + content + "), login on port "
+					+ servers.Login.Port + ", edge on " + servers.Edge.Port + ", chat on " + servers.Chat.Port + " (state " + state + ")");
 
-			ManualResetEvent quit = new ManualResetEvent(false);
-			Console.CancelKeyPress += (s, e) => { e.Cancel = true; quit.Set(); };
-			quit.WaitOne();
-			server.Stop();
+				ManualResetEvent quit = new ManualResetEvent(false);
+				Console.CancelKeyPress += (s, e) => { e.Cancel = true; quit.Set(); };
+				quit.WaitOne();
+			}
 			return 0;
 		}
 	}

@@ -1,0 +1,185 @@
+// Stand-in for the game's edge server logic (the server itself is not this project's): it answers the
+// frames that SydanoCore sends (ssre select server, hbre heartbeat, bnre a route named by the payload's
+// "messageType") from the store of GameData, computing each reply from the request and that state.
+// The routes are grouped by the part of the game that sends them, one file each (Routes*.cs).
+using System;
+using System.Collections.Generic;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace StandInServer
+{
+	public partial class EdgeGame
+	{
+		/// <summary>One bnre request: its body, and the account, player and role that its header names.</summary>
+		public class Call
+		{
+			public JsonObject Body;
+			public JsonObject Account;
+			/// <summary>The account's player on the game server named in the header (sname); null before one exists.</summary>
+			public JsonObject Player;
+			public string Server;
+			public string Role;
+			/// <summary>The reply's extra_data, if a route adds to it.</summary>
+			public JsonObject Extra;
+
+			public string Str(string key)
+			{
+				JsonNode node = Body[key];
+				return node == null ? null : node.GetValueKind() == JsonValueKind.String ? (string)node : node.ToJsonString();
+			}
+
+			public long Long(string key)
+			{
+				JsonNode node = Body[key];
+				if (node == null)
+					return 0;
+				return node.GetValueKind() == JsonValueKind.String ? long.Parse((string)node) : (long)node.GetValue<double>();
+			}
+		}
+
+		/// <summary>Thrown by a route to answer with an error status (the client's error codes).</summary>
+		public class Refused : Exception
+		{
+			public readonly int Status;
+
+			public Refused(int status) : base("refused with " + status)
+			{
+				Status = status;
+			}
+		}
+
+		/// <summary>A route: the reply's return_data (null for none), from the call.</summary>
+		public delegate JsonNode Route(Call call);
+
+		/// <summary>The status of a route that this stand-in does not know.</summary>
+		public const int UnknownRoute = 5000;
+
+		readonly Dictionary<string, Route> _routes = new Dictionary<string, Route>();
+
+		public readonly GameData Data;
+		public Action<string> Log;
+
+		public EdgeGame(GameData data)
+		{
+			Data = data;
+			AddAccountRoutes();
+			AddStoreRoutes();
+			AddSocialRoutes();
+			AddBattleRoutes();
+			AddTestRoutes();
+		}
+
+		partial void AddAccountRoutes();
+		partial void AddStoreRoutes();
+		partial void AddSocialRoutes();
+		partial void AddBattleRoutes();
+		partial void AddTestRoutes();
+
+		void On(string messageType, Route route)
+		{
+			_routes[messageType] = route;
+		}
+
+		public EdgeReply Handle(EdgeRequest request)
+		{
+			JsonObject body = JsonNode.Parse(string.IsNullOrEmpty(request.Payload) ? "{}" : request.Payload) as JsonObject ?? new JsonObject();
+			lock (Data.Lock)
+			{
+				JsonObject account = Data.AccountOfSession((string)body["session_id"]);
+				switch (request.Type)
+				{
+					case "hbre":
+						return new EdgeReply { Type = "hbrp", Payload = "{}" };
+					case "ssre":
+						return SelectServer(account, (string)body["sname"]);
+				}
+
+				string messageType = (string)body["messageType"];
+				Route route;
+				if (account == null || messageType == null || !_routes.TryGetValue(messageType, out route))
+				{
+					if (Log != null)
+						Log("edge: " + (account == null ? "no session for " : "no route ") + messageType);
+					return new EdgeReply { Type = "bnrp", Status = UnknownRoute, Payload = "{}" };
+				}
+
+				string server = (string)body["sname"] ?? string.Empty;
+				Call call = new Call
+				{
+					Body = body,
+					Account = account,
+					Server = server,
+					Player = account["players"]?[server] as JsonObject,
+					Role = (string)body["role_id"],
+				};
+				JsonObject reply = new JsonObject();
+				try
+				{
+					JsonNode data = route(call);
+					if (data != null)
+						reply["return_data"] = data;
+				}
+				catch (Refused refused)
+				{
+					if (Log != null)
+						Log("edge: " + messageType + " refused " + refused.Status);
+					return new EdgeReply { Type = "bnrp", Status = refused.Status, Payload = "{}" };
+				}
+				if (call.Extra != null)
+					reply["extra_data"] = call.Extra;
+				Data.Save();
+				if (Log != null)
+					Log("edge: " + messageType);
+				return new EdgeReply { Type = "bnrp", Payload = reply.ToJsonString(), Compress = true };
+			}
+		}
+
+		/// <summary>ssre: the account enters a game server; its player there is made on the first visit.</summary>
+		EdgeReply SelectServer(JsonObject account, string server)
+		{
+			if (account == null || string.IsNullOrEmpty(server))
+				return new EdgeReply { Type = "ssrp", Status = UnknownRoute, Payload = "{}" };
+			JsonObject players = account["players"] as JsonObject;
+			if (players == null)
+				account["players"] = players = new JsonObject();
+			if (players[server] == null)
+				players[server] = NewPlayer(account);
+			JsonArray visited = account["servers"] as JsonArray;
+			if (visited == null)
+				account["servers"] = visited = new JsonArray();
+			if (!visited.Contains(server))
+				visited.Add(server);
+			Data.Save();
+			return new EdgeReply { Type = "ssrp", Payload = new JsonObject { ["return_data"] = new JsonObject { ["sname"] = server } }.ToJsonString() };
+		}
+
+		/// <summary>A new player: the values of Content/server.json's "newPlayer", and its own id.</summary>
+		JsonObject NewPlayer(JsonObject account)
+		{
+			JsonObject player = NewPlayerTemplate != null ? (JsonObject)NewPlayerTemplate.DeepClone() : new JsonObject();
+			player["player_id"] = "p" + Data.NextId();
+			player["account_id"] = (string)account["id"];
+			return player;
+		}
+
+		/// <summary>
+		/// The chat server's IDENTITY: (device id, session id) -> the player id of that session's account
+		/// on the game server it last entered, or null to refuse.
+		/// </summary>
+		public string ChatIdentity(string device, string session)
+		{
+			lock (Data.Lock)
+			{
+				JsonObject account = Data.AccountOfSession(session);
+				JsonArray servers = account?["servers"] as JsonArray;
+				if (servers == null || servers.Count == 0)
+					return null;
+				return (string)account["players"]?[(string)servers[servers.Count - 1]]?["player_id"];
+			}
+		}
+
+		/// <summary>The starting values of a new player (server.json "newPlayer").</summary>
+		public JsonObject NewPlayerTemplate;
+	}
+}
