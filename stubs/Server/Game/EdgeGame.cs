@@ -31,10 +31,7 @@ namespace StandInServer
 
 			public long Long(string key)
 			{
-				JsonNode node = Body[key];
-				if (node == null)
-					return 0;
-				return node.GetValueKind() == JsonValueKind.String ? long.Parse((string)node) : (long)node.GetValue<double>();
+				return Num(Body, key);
 			}
 		}
 
@@ -161,6 +158,44 @@ namespace StandInServer
 			player["player_id"] = "p" + Data.NextId();
 			player["account_id"] = (string)account["id"];
 			return player;
+		}
+
+		/// <summary>
+		/// The player's account data as the client reads it in user_profile.game_info (hc, nickname,
+		/// current_role, roles, player_id ...); made on first use.
+		/// </summary>
+		public static JsonObject GameInfo(Call call)
+		{
+			return Section(call.Player, "game_info");
+		}
+
+		/// <summary>
+		/// A role's data as the client reads it in role_profile (role_info, inventory, equipment,
+		/// mission_progress, skill ...); the header's role unless one is named; made on first use.
+		/// </summary>
+		public static JsonObject RoleProfile(Call call, string role = null)
+		{
+			return Section(Section(call.Player, "roles"), role ?? call.Role);
+		}
+
+		/// <summary>o[key] as an object, made empty where it is missing.</summary>
+		public static JsonObject Section(JsonObject o, string key)
+		{
+			if (o == null)
+				throw new Refused(UnknownRoute);
+			JsonObject section = o[key] as JsonObject;
+			if (section == null)
+				o[key] = section = new JsonObject();
+			return section;
+		}
+
+		/// <summary>A number of o (0 where missing), as JSON numbers and numeric strings both come.</summary>
+		public static long Num(JsonObject o, string key)
+		{
+			JsonNode node = o?[key];
+			if (node == null)
+				return 0;
+			return node.GetValueKind() == JsonValueKind.String ? long.Parse((string)node) : (long)node.GetValue<double>();
 		}
 
 		/// <summary>
