@@ -4,6 +4,7 @@
 // The routes are grouped by the part of the game that sends them, one file each (Routes*.cs).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
@@ -195,7 +196,9 @@ namespace StandInServer
 			JsonNode node = o?[key];
 			if (node == null)
 				return 0;
-			return node.GetValueKind() == JsonValueKind.String ? long.Parse((string)node) : (long)node.GetValue<double>();
+			// Read from the text: a number made in code keeps its own type, one parsed from JSON does not.
+			string text = node.GetValueKind() == JsonValueKind.String ? (string)node : node.ToJsonString();
+			return (long)decimal.Parse(text, CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>

@@ -48,7 +48,7 @@ namespace StandInServer
 		/// <summary>A new number, unique in this store (ids of accounts, players, items, mails, guilds).</summary>
 		public long NextId()
 		{
-			long id = (long)_root["next_id"];
+			long id = EdgeGame.Num(_root, "next_id");
 			_root["next_id"] = id + 1;
 			return id;
 		}
