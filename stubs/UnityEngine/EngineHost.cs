@@ -92,7 +92,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>One frame: advances Time, runs pending Starts, FixedUpdate, Update, Invokes and
-		/// coroutines, LateUpdate, end-of-frame coroutines, then the destroys and level loads asked for.</summary>
+		/// coroutines, LateUpdate, OnGUI, end-of-frame coroutines, then the destroys and level loads asked for.</summary>
 		public static void Step(float deltaTime)
 		{
 			if (deltaTime < 0f)
@@ -124,6 +124,9 @@ namespace UnityEngine
 			Invokes.Run();
 			Coroutines.Run(Coroutines.Phase.Update);
 			SendToAll("LateUpdate", true);
+			GUI.BeginFrame();
+			SendToAll("OnGUI", true);
+			GUI.EndFrame();
 			Coroutines.Run(Coroutines.Phase.EndOfFrame);
 
 			RunDestroys();
@@ -133,6 +136,14 @@ namespace UnityEngine
 				s_quitSent = true;
 				SendToAll("OnApplicationQuit", false);
 			}
+		}
+
+		/// <summary>OnApplicationPause(paused) to every active script, as when the app goes to the background and back.</summary>
+		public static void SendApplicationPause(bool paused)
+		{
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+				if (!mb._destroyed && mb._onEnabled)
+					Messages.CallWith(mb, "OnApplicationPause", paused, true);
 		}
 
 		/// <summary>Forgets the whole scene and all engine state (for tests): no messages are sent.</summary>

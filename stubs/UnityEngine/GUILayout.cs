@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's GUILayout (immediate mode, automatic layout): there is no screen and no
-// pointer, so buttons report no press, fields return the text given and scroll views keep their position.
+// pointer; buttons press as GUI's do (the host's clicks by caption), fields return the text given and
+// scroll views keep their position.
 
 namespace UnityEngine
 {
@@ -18,10 +19,10 @@ namespace UnityEngine
 		public static void Label(GUIContent content, params GUILayoutOption[] options) { }
 		public static void Box(string text, params GUILayoutOption[] options) { }
 
-		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
+		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Drawn(text); }
+		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Drawn(text); }
 		public static bool Button(Texture image, params GUILayoutOption[] options) { return false; }
-		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return false; }
+		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return GUI.Drawn(content == null ? null : content.text); }
 		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
 
 		public static void BeginArea(Rect screenRect) { }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Input (the Unity engine is not rebuilt): there is no screen or keyboard, so
-// nothing is pressed and nothing touches unless the host sets it with the Set* methods.
+// nothing is pressed and nothing touches unless the host sets it: SetTouch puts one finger (which is
+// also mouse button 0) on the screen for the coming frame, ClearTouch lifts it.
 namespace UnityEngine
 {
 	public static class Input
@@ -31,9 +32,38 @@ namespace UnityEngine
 			return button >= 0 && button < s_buttons.Length && s_buttons[button];
 		}
 
+		public static bool GetMouseButtonDown(int button)
+		{
+			return button >= 0 && button < s_buttons.Length && s_downFrame[button] == Time.frameCount;
+		}
+
 		public static bool GetMouseButtonUp(int button)
 		{
 			return button >= 0 && button < s_buttons.Length && s_upFrame[button] == Time.frameCount;
+		}
+
+		/// <summary>The finger of the coming frame at a screen point (pixels, y from the bottom) in that phase;
+		/// mouse button 0 follows it: down from Began, up on the frame it is Ended or Canceled.</summary>
+		public static void SetTouch(Vector2 position, TouchPhase phase)
+		{
+			s_touches = new[] { new Touch { position = position, phase = phase } };
+			mousePosition = position;
+			bool down = phase != TouchPhase.Ended && phase != TouchPhase.Canceled;
+			if (down != s_buttons[0])
+			{
+				if (down)
+					s_downFrame[0] = Time.frameCount + 1;
+				else
+					s_upFrame[0] = Time.frameCount + 1;
+			}
+			s_buttons[0] = down;
+		}
+
+		/// <summary>No finger on the screen from the coming frame on.</summary>
+		public static void ClearTouch()
+		{
+			s_touches = new Touch[0];
+			s_buttons[0] = false;
 		}
 
 		internal static void ResetState()
