@@ -2,14 +2,19 @@
 // (stubs/Server) on 127.0.0.1, has every HTTP request of the game go to it, builds the boot scene (a
 // GameObject carrying Boot), then steps the engine stand-in's frame loop; each scene the code loads
 // with Application.LoadLevel is built by Scenes. It prints the scenes entered and the screens opened.
+// With input (standard input redirected, or the argument input) it then plays the player's typed
+// commands (TypedInput), stepping frames between them and while none is typed, until the end of input.
 //
-//   dotnet run --project host [-- until=login|none] [frames=N] [dt=SECONDS] [port=P] [fresh]
-//     until=login  stop once the login screen is open (default); none: run all frames
-//     frames=N     stop after N frames at most (default 3000)
+//   dotnet run --project host [-- until=login|none] [frames=N] [dt=SECONDS] [port=P] [fresh] [input]
+//     until=login  stop (or, with input, start the commands) once the login screen is open (default);
+//                  none: run all frames (with input: start the commands at once)
+//     frames=N     stop after N frames at most before the commands (default 3000)
 //     dt=SECONDS   game time of one frame (default 0.033)
 //     port=P       port of the stand-in server (default: a free one)
 //     fresh        start with no saved data (PlayerPrefs, cache) from an earlier run
+//     input        read commands from standard input even from a terminal (e.g. printf 'show\n' | dotnet run --project host)
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -28,6 +33,7 @@ namespace Host
 			float dt = 0.033f;
 			int port = 0;
 			bool fresh = false;
+			bool typed = Console.IsInputRedirected;
 			foreach (string arg in args)
 			{
 				string[] kv = arg.Split('=', 2);
@@ -38,6 +44,7 @@ namespace Host
 					case "dt": dt = float.Parse(kv[1], System.Globalization.CultureInfo.InvariantCulture); break;
 					case "port": port = int.Parse(kv[1]); break;
 					case "fresh": fresh = true; break;
+					case "input": typed = true; break;
 					default:
 						Console.Error.WriteLine("unknown argument: " + arg);
 						return 2;
@@ -75,21 +82,63 @@ namespace Host
 
 			EngineHost.LoadScene(Scenes.BootScene);
 
+			TypedInput input = typed ? new TypedInput(dt) : null;
 			int frame = 0;
 			bool reached = false;
-			for (; frame < maxFrames; frame++)
+			bool stopped = false;
+			// One frame of the game; false once the game quits or enters a scene the host does not build.
+			Func<bool> step = () =>
 			{
+				if (input != null)
+					input.BeforeFrame();
 				EngineHost.Step(dt);
+				frame++;
+				if (input != null)
+					input.AfterFrame();
 				scenes.ReportScreens();
+				stopped = EngineHost.QuitRequested || scenes.StoppedAtUnknownScene;
+				return !stopped;
+			};
+			// The start-up (all frames without input and until=none; with input and until=none, none).
+			bool startUp = input == null || until == "login";
+			while (startUp && frame < maxFrames)
+			{
+				if (!step())
+					break;
 				if (until == "login" && scenes.LoginScreenOpen)
 				{
 					reached = true;
 					break;
 				}
-				if (EngineHost.QuitRequested || scenes.StoppedAtUnknownScene)
-					break;
 				// Gives the requests in flight (other threads) time to finish, as frames would.
 				Thread.Sleep(2);
+			}
+
+			if (input != null && !stopped && (reached || until != "login"))
+			{
+				BlockingCollection<string> lines = new BlockingCollection<string>();
+				new Thread(() =>
+				{
+					string line;
+					while ((line = Console.In.ReadLine()) != null)
+						lines.Add(line);
+					lines.CompleteAdding();
+				}) { IsBackground = true }.Start();
+				while (true)
+				{
+					string line;
+					if (input.FramesDue == 0 && lines.TryTake(out line))
+					{
+						input.Run(line);
+						continue;
+					}
+					if (input.FramesDue == 0 && !input.Pending && lines.IsCompleted)
+						break;
+					if (!step())
+						break;
+					// While nothing is typed the game runs in real time.
+					Thread.Sleep(input.FramesDue > 0 ? 2 : (int)(dt * 1000));
+				}
 			}
 
 			Console.WriteLine("[host] stopped after " + frame + " frames, scene \"" + Application.loadedLevelName + "\""
