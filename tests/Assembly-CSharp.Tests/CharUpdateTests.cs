@@ -4,28 +4,32 @@ using Xunit;
 
 // The character screen (UICharUpdate): the town HUD's character button opens it; it shows the role's
 // level, VIP and power score, the star map button unlocks at level 10 and marks an empty socket,
-// and the star map opened from it goes back to it when closed.
-public class CharUpdateTests
+// and the star map opened from it goes back to it when closed; the role as the edge stand-in gives it.
+public class CharUpdateTests : System.IDisposable
 {
+	public void Dispose()
+	{
+		EconomyKit.End();
+	}
+
 	static UICharUpdate s_char;
 	static UIConstellation s_stars;
 
 	/// <summary>The town with the character and star map screens for a warrior of that level.</summary>
 	static void Town(int level, string starmap)
 	{
-		ConstellationTests.Role(level, starmap, new[] { "10:c_red_1:1" },
-			new[] { new TutorialData { _name = "ProficiencyUpdate", _type = TutorialTypes.TriggerType, _nextTutorialName = string.Empty } },
-			"{\"current_role\":\"warrior\",\"nickname\":\"Aria\",\"vip\":1,\"bagsize\":40}");
 		// No actor to preview: the screen shows the role without the model.
 		ActorList actors = ScriptableObject.CreateInstance<ActorList>();
 		actors._actors = new ActorInfo[0];
 		Resources.RegisterPrefab("Assets/Data/Actor/ActorList.asset", actors);
-		EconomyKit.Table("SkillData", "{}");
-		EconomyKit.Table("SkillLevelData", "{}");
-		PlayerAccountManager.Instance.accountInfo.curRoleInfo.ParseCgsResultForRole(WorldKit.H("role_info", WorldKit.H("ps", 1234)));
+		ConstellationTests.Role(level, starmap, new[] { "10:c_red_1:1" },
+			new[] { new TutorialData { _name = "ProficiencyUpdate", _type = TutorialTypes.TriggerType, _nextTutorialName = string.Empty } },
+			"{\"nickname\":\"Aria\",\"vip\":1,\"bagsize\":40}", Screens);
+		EngineHost.Step(0.02f);
+	}
 
-		EngineHost.BeginBuild();
-		EconomyKit.Add<SoundManager>();
+	static void Screens(Transform root)
+	{
 		EconomyKit.Add<SkillUpgradeManager>();
 		EconomyKit.Add<AdvanceEffectMgr>();
 		s_char = WorldKit.Screen<UICharUpdate>("UICharUpdate", c =>
@@ -42,9 +46,7 @@ public class CharUpdateTests
 			preview._playerCamera = EconomyKit.Label<Camera>(preview.transform, "Camera");
 		});
 		s_stars = ConstellationTests.Screen();
-		EconomyKit.TownUI(s_char.gameObject, s_stars.gameObject);
-		EngineHost.EndBuild();
-		EngineHost.Step(0.02f);
+		EconomyKit.Town(root, s_char.gameObject, s_stars.gameObject);
 	}
 
 	static void Run(System.Action test)
@@ -81,7 +83,8 @@ public class CharUpdateTests
 			Assert.Equal("Aria", s_char._nickName.text);
 			Assert.Equal("LV.12", s_char._level.text);
 			Assert.Equal("VIP 1", s_char._vip.text);
-			Assert.Equal("1234", s_char._ps.text);
+			// The role's power score: its worn sword's.
+			Assert.Equal("100", s_char._ps.text);
 			Assert.True(s_char._constellationButton.isEnabled);
 			Assert.False(s_char._constellationUnlockTip.gameObject.activeSelf);
 			// Starmap_1's attack socket is open and empty.

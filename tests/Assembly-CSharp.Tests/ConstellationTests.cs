@@ -6,10 +6,15 @@ using Xunit;
 // The star map: the cabalist in town opens the constellation screen; it builds one page per
 // constellation of the ConstellationData table, the role's starmap_data unlocks them and fills
 // their sockets; a socket clicked shows the crystals of its type, embedding one sends
-// constellation.embed and the reply shows the crystal's attribute gain; three crystals of a kind
-// merge (constellation.convert) into the next level.
-public class ConstellationTests
+// constellation.embed and the edge stand-in's reply shows the crystal's attribute gain; three
+// crystals of a kind merge (constellation.convert) into the next level.
+public class ConstellationTests : System.IDisposable
 {
+	public void Dispose()
+	{
+		EconomyKit.End();
+	}
+
 	static UIConstellation s_screen;
 
 	// Starmap_1: an attack socket open from level 1, an hp socket from level 15. Starmap_2: one attack socket.
@@ -28,36 +33,31 @@ public class ConstellationTests
 	/// (slot -> "id:count") and this starmap_data.</summary>
 	static void Town(int level, string starmap, params string[] crystals)
 	{
-		Role(level, starmap, crystals);
-		EngineHost.BeginBuild();
-		EconomyKit.Add<SoundManager>();
-		s_screen = Screen();
-		EconomyKit.TownUI(s_screen.gameObject);
-		EngineHost.EndBuild();
+		Role(level, starmap, crystals, screens: root =>
+		{
+			s_screen = Screen();
+			EconomyKit.Town(root, s_screen.gameObject);
+		});
 		EngineHost.Step(0.02f);
 	}
 
-	/// <summary>The role, the tables and the page prefab that the star map reads.</summary>
+	/// <summary>The role, the tables and the page prefab that the star map reads; the screens as EconomyKit.SignIn builds them.</summary>
 	internal static void Role(int level, string starmap, string[] crystals, TutorialData[] tutorials = null,
-		string account = "{\"current_role\":\"warrior\",\"hc\":50,\"vip\":0,\"bagsize\":40}")
+		string account = "{\"hc\":50,\"vip\":0,\"bagsize\":40}", System.Action<Transform> screens = null)
 	{
-		RoleInfo role = InventoryTests.Role(account, Crystals, tutorials);
+		InventoryTests.Tables(Crystals, tutorials);
 		EconomyKit.Table("ConstellationData", Stars);
-		EconomyKit.Add<ConstellationManager>();
 		UIAttributeList attributes = ScriptableObject.CreateInstance<UIAttributeList>();
 		attributes.items = new[] { new UIAttributeItem { attributeName = "Attack", attributeIDS = "IDS_ATTACK" }, new UIAttributeItem { attributeName = "Hp", attributeIDS = "IDS_HP" } };
 		Resources.RegisterPrefab("Assets/UI/ScriptObjects/UIAttributeList.asset", attributes);
 		Resources.RegisterPrefab("Assets/UI/Constellations/Page.prefab", Page());
-		Hashtable items = new Hashtable();
+		EconomyKit.SignIn(account, InventoryTests.Warrior(",\"constellation\":{\"starmap_data\":" + starmap + "}", level), screens);
 		foreach (string c in crystals)
 		{
 			string[] parts = c.Split(':');
-			items[parts[0]] = WorldKit.H("id", parts[1], "num", int.Parse(parts[2]));
+			EconomyKit.Merge(EconomyKit.Profile(), "{\"inventory\":{\"item\":{\"" + parts[0] + "\":{\"id\":\"" + parts[1] + "\",\"num\":" + parts[2] + "}}}}");
 		}
-		role.ParseCgsResultForRole(WorldKit.H("role_info", WorldKit.H("level", level, "ps", 400)));
-		List<int> slots = null;
-		role.ParseCgsResultForItem(WorldKit.H("add", WorldKit.H("items", items)), ref slots);
-		role.ParseCgsResultForConstellation(SydanoJson.jsonDecode("{\"constellation\":{\"starmap_data\":" + starmap + "}}") as Hashtable);
+		EconomyKit.Reload();
 	}
 
 	/// <summary>A constellation page as its prefab holds it: the lock hint, the picture and two socket slots.</summary>
@@ -161,7 +161,8 @@ public class ConstellationTests
 		Town(10, "{\"Starmap_1\":{}}", "10:c_red_1:2");
 		Open();
 		Assert.Equal("UIConstellation", UIManager.Instance.CurrentOpenNodeName);
-		Assert.Equal("400", Text("TopMask/PS/Label"));
+		// The role's power score: its worn sword's.
+		Assert.Equal("100", Text("TopMask/PS/Label"));
 		// The first page is centered: its detail lists the empty attack socket with the crystals owned
 		// of its type, and the hp socket locked until level 15.
 		Assert.Equal("IDS_SM1", Text(Detail + "NameLabel"));
@@ -177,12 +178,9 @@ public class ConstellationTests
 		Assert.Equal("2/3", Text(Panel + "UpgradeCrystalButton/CountLabel"));
 
 		s_screen.SendMessage("Message_EmbedButton");
-		BnMessage request = EconomyKit.Request("constellation.embed");
-		Hashtable sent = EconomyKit.Payload(request);
+		Hashtable sent = Assert.Single(EconomyKit.Requests("constellation.embed"));
 		Assert.Equal(new object[] { "Starmap_1", "Attack1", "c_red_1" }, new[] { sent["starmap_id"], sent["socket_id"], sent["item_id"] });
-		EconomyKit.Reply(request, "{\"role_info\":{\"ps\":450},\"constellation\":{\"starmap_data\":{\"Starmap_1\":{\"Attack1\":\"c_red_1\"}}},\"change\":{\"10\":{\"num\":1}}}");
 
-		Assert.Equal("450", Text("TopMask/PS/Label"));
 		Assert.Equal("IDS_ATTACK", Text(Detail + "Table/Row0/AttrLabel"));
 		Assert.Equal("+5", Text(Detail + "Table/Row0/ValueLabel"));
 		// The socketed crystal cannot go in again; with the one left it counts 2 of the 3 to merge.
@@ -236,10 +234,8 @@ public class ConstellationTests
 		Assert.True(At(Panel + "UpgradeCrystalButton").GetComponent<UIButton>().isEnabled);
 
 		s_screen.SendMessage("Message_UpgradeCrystalButton");
-		BnMessage request = EconomyKit.Request("constellation.convert");
-		Hashtable sent = EconomyKit.Payload(request);
+		Hashtable sent = Assert.Single(EconomyKit.Requests("constellation.convert"));
 		Assert.Equal(new object[] { "c_red_1", "Starmap_1", "Attack1" }, new[] { sent["item_id"], sent["starmap_id"], sent["socket_id"] });
-		EconomyKit.Reply(request, "{\"constellation\":{\"starmap_data\":{\"Starmap_1\":{\"Attack1\":\"c_red_2\"}}},\"change\":{\"10\":{\"num\":0}}}");
 		// 12.2 attack shows rounded up.
 		Assert.Equal("+13", Text(Detail + "Table/Row0/ValueLabel"));
 		Assert.Equal("IDS_MAX", Text(Panel + "UpgradeCrystalButton/CountLabel"));
@@ -248,19 +244,21 @@ public class ConstellationTests
 		Open();
 		ClickSocket("Starmap_1", "Attack1");
 		s_screen.SendMessage("Message_UpgradeCrystalButton");
-		Assert.Empty(EconomyKit.Sent());
+		Assert.Empty(EconomyKit.Requests("constellation.convert"));
 		Assert.Equal(new List<string> { "IDS_CRYSTAL_INSUFFICIENT" }, EconomyKit.Boxes());
 		Assert.Null(EngineHost.LastException);
 	}
 
+	// The crystals went elsewhere meanwhile: the server refuses the embed the screen allowed.
 	[Fact]
 	public void AnEmbedTheServerRefusesShowsItsErrorAndLeavesTheSocketEmpty()
 	{
 		Town(10, "{\"Starmap_1\":{}}", "10:c_red_1:2");
+		((System.Text.Json.Nodes.JsonObject)EconomyKit.Profile()["inventory"]["item"]).Remove("10");
 		Open();
 		ClickSocket("Starmap_1", "Attack1");
 		s_screen.SendMessage("Message_EmbedButton");
-		EconomyKit.Reply(EconomyKit.Request("constellation.embed"), null, 5001);
+		EconomyKit.Settle();
 		Assert.Equal(new List<string> { "IDS_CGS_ERROR_UNKNOWN" }, EconomyKit.Boxes());
 		Assert.Equal("IDS_ATTACK(2)", Text(Detail + "Table/Row0/AttrLabel"));
 		Assert.True(string.IsNullOrEmpty(ConstellationManager.Instance.configMap["Starmap_1"].GetSocket("Attack1").socketedId));

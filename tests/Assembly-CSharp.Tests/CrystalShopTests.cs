@@ -4,14 +4,19 @@ using Xunit;
 
 // The crystal shop: the crystals of one socket type from the shop table, each with its price, the
 // VIP level it needs and how many the bag holds; a purchase (store.buy_gem) is checked against the
-// VIP level and HC first, and its reply refreshes the counts.
-public class CrystalShopTests
+// VIP level and HC first, and its reply (from the edge stand-in) refreshes the counts.
+public class CrystalShopTests : System.IDisposable
 {
+	public void Dispose()
+	{
+		EconomyKit.End();
+	}
+
 	static UICrystalShop s_shop;
 
 	static void Scene(int vip, int hc)
 	{
-		InventoryTests.InventoryScene("{\"current_role\":\"warrior\",\"hc\":" + hc + ",\"vip\":" + vip + ",\"bagsize\":40}", root =>
+		InventoryTests.InventoryScene("{\"hc\":" + hc + ",\"vip\":" + vip + ",\"bagsize\":40}", root =>
 		{
 			GameObject node = new GameObject("UICrystalShop");
 			node.transform.parent = root;
@@ -49,9 +54,7 @@ public class CrystalShopTests
 		Assert.Equal(new List<string> { "c_red_1 IDS_OWNED_COUNT 20", "c_red_2 IDS_OWNED_COUNT 45" }, Shown());
 
 		s_shop.PurchaseButtonClicked(s_shop.transform.FindChild("ScrollView/ItemsTable/c_red_1").gameObject);
-		BnMessage request = EconomyKit.Request("store.buy_gem");
-		Assert.Equal("c_red_1", EconomyKit.Payload(request)["gem_id"]);
-		EconomyKit.Reply(request, "{\"account\":{\"hc\":30},\"add\":{\"items\":{\"9\":{\"id\":\"c_red_1\",\"num\":1,\"new\":1}}}}");
+		Assert.Equal("c_red_1", Assert.Single(EconomyKit.Requests("store.buy_gem"))["gem_id"]);
 		Assert.Equal(30, PlayerAccountManager.Instance.accountInfo.HCCount);
 		Assert.Equal(1, new InventoryStorage(RoleInfo.ItemTypes.Crystal).GetCrystal("c_red_1").count);
 	}
@@ -62,7 +65,7 @@ public class CrystalShopTests
 		Scene(1, 50);
 		UICrystalShop.OpenNodeForType(2);
 		s_shop.PurchaseButtonClicked(s_shop.transform.FindChild("ScrollView/ItemsTable/c_red_2").gameObject);
-		Assert.Empty(EconomyKit.Sent());
+		Assert.Empty(EconomyKit.Requests("store.buy_gem"));
 		Assert.Equal(new List<string> { "IDS_LEVEL_UP_VIP_BUY_CRYSTAL" }, EconomyKit.Boxes());
 		// OK there shows the VIP level the crystal needs.
 		((UIMessageBox)Object.FindObjectOfType(typeof(UIMessageBox))).OnClickOK();
@@ -73,7 +76,7 @@ public class CrystalShopTests
 		Scene(2, 44);
 		UICrystalShop.OpenNodeForType(2);
 		s_shop.PurchaseButtonClicked(s_shop.transform.FindChild("ScrollView/ItemsTable/c_red_2").gameObject);
-		Assert.Empty(EconomyKit.Sent());
+		Assert.Empty(EconomyKit.Requests("store.buy_gem"));
 		Assert.Equal(new List<string> { "IDS_HC_NOT_ENOUGH" }, EconomyKit.Boxes());
 	}
 }

@@ -2,22 +2,27 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using UnityEngine;
 
-// What the economy tests (inventory, growth, gacha, shop) share: a fresh scene with the managers that
-// the screens reach, data tables written as the test needs them, and the edge server's side of a
-// request (the test reads what the program queued on SydanoCore and answers it through the reply
-// handler that the program gave, as SydanoCore does when a reply comes in).
+// What the economy tests (inventory, growth, gacha, shop) share: the game's data tables as the test
+// writes them, in a new folder that the client and the edge stand-in both read; the stand-ins of
+// stubs/Server with a player signed in through the client (ServerWorld) whose starting state the test
+// names; the managers that the screens reach; and the requests and replies over the client's socket.
 static class EconomyKit
 {
 	static readonly FieldInfo s_userQueue = typeof(SydanoCore).GetField("_sendingUserMessageBuffer", BindingFlags.NonPublic | BindingFlags.Instance);
+	static readonly FieldInfo s_sentQueue = typeof(SydanoCore).GetField("_sentMessageBuff", BindingFlags.NonPublic | BindingFlags.Instance);
 
-	/// <summary>A fresh scene: data tables in a new folder, the managers that the jobs use, an account with a current role.</summary>
+	static ServerWorld s_world;
+
+	/// <summary>A fresh folder of data tables with the ones every role's data needs (the test writes its own next); no world yet.</summary>
 	public static void Start()
 	{
+		End();
 		EngineHost.Reset();
-		Queue().Clear();
 		// A new start: no screen of an earlier scene still listens for UI events.
 		typeof(SingletonPtr<UIEventManager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		string root = Path.Combine(Path.GetTempPath(), "economy-" + Guid.NewGuid().ToString("N"));
@@ -27,25 +32,135 @@ static class EconomyKit
 		Table("GearData", "{}");
 		Table("MaterialData", "{}");
 		Table("CrystalData", "{}");
-		Table("EnergyData", "{}");
 		Table("ErrorCodeData", "{}");
+		Table("ConstellationData", "{}");
+		Table("SkillData", "{}");
+		Table("SkillLevelData", "{}");
+		Table("EnergyData", "{\"stamina\":{\"RecoverAmount\":1,\"RecoverInterval\":5},\"bp\":{\"RecoverAmount\":1,\"RecoverInterval\":30},\"ap\":{\"RecoverAmount\":1,\"RecoverInterval\":30}}");
+		// The mission tables that a role's first data reloads (PlayerTaskManager.Reload).
+		foreach (string table in new[] { "StoryData", "ChapterData", "EventData" })
+			Resources.RegisterPrefab("JsonData/" + table, new TextAsset("{}"));
+		Resources.RegisterPrefab("JsonData/MissionData", new TextAsset("{\"m_daily\":{\"MissionNameIDS\":\"IDS_D\",\"EnergyCost\":1,\"chaseloot\":[]}}"));
+		Resources.RegisterPrefab("JsonData/DailyDungeonData", new TextAsset("{\"daily\":{\"Type\":\"Exp\",\"MissionId\":\"m_daily\",\"EnableLevel\":10,\"DailyLimits\":3}}"));
+		WorldKit.Tutorials();
+	}
 
-		EngineHost.BeginBuild();
-		Add<EWDataManager>();
-		Add<PlayerAccountManager>();
-		Add<PluginManager>();
-		Add<IAPManager>();
-		Add<TutorialManager>();
-		GameObject cam = new GameObject("UICamera");
-		Camera camera = cam.AddComponent<Camera>();
-		MessageBoxCamera boxCamera = cam.AddComponent<MessageBoxCamera>();
-		boxCamera._uiCamera = camera;
-		UIMessageBoxManager boxes = Add<UIMessageBoxManager>();
-		boxes._MB_OK = BoxPrefab("MB_OK");
-		boxes._MB_OKCANCEL = BoxPrefab("MB_OKCANCEL");
-		boxes._MB_Waiting = BoxPrefab("MB_Waiting");
-		EngineHost.EndBuild();
+	/// <summary>After a test: the chat stopped (its state machine back at the start, as a new run has it), the world's stand-ins stopped and the client disconnected.</summary>
+	public static void End()
+	{
+		if (s_world == null)
+			return;
+		SydanoChatCore.Instance.StopChatService();
+		s_chatState.SetValue(null, Enum.ToObject(s_chatState.FieldType, 0));
+		s_world.Dispose();
+		s_world = null;
+	}
+
+	/// <summary>The chat's state (SydanoChat's InnerState in its StateMachine).</summary>
+	static readonly FieldInfo s_chatState = typeof(Sydano.StateMachine<>).MakeGenericType(typeof(SydanoChat).GetNestedType("InnerState", BindingFlags.NonPublic))
+		.GetField("curState", BindingFlags.NonPublic | BindingFlags.Static);
+
+	/// <summary>
+	/// The stand-ins up and a player signed in through the client: a new player's values with gameInfo
+	/// (keys of game_info) and role (sections of role_profile) merged in, loaded by the client as a login
+	/// loads them. The managers the screens reach are built with the world, and the screens (under the UI
+	/// root's nodes, where UIManager finds them as it wakes). Returns the role as the client has it.
+	/// </summary>
+	public static RoleInfo SignIn(string gameInfo = null, string role = null, Action<Transform> screens = null)
+	{
+		// The chat checks its connection every 300 frames (seconds in the game) and drops one still in its
+		// handshake, whose callback then fails on a pool thread. Frames here run far faster than the sockets:
+		// the check waits for longer than a test runs.
+		typeof(SydanoChat).GetField("MinTickCnt", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(SydanoChat.Instance(), 1000000000);
+		s_world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, nodes =>
+		{
+			Add<EWDataManager>();
+			Add<TutorialManager>();
+			Add<PlayerTaskManager>();
+			Add<GeneralTipsManager>();
+			Add<ConstellationManager>();
+			if (screens != null)
+				screens(nodes);
+		});
+		// The login started the chat: it is in the world's room before anything may close it.
+		Xunit.Assert.True(ServerWorld.StepUntil(() => s_chatState.GetValue(null).ToString() == "_JOINED_WORLD"), "chat");
+		s_world.Servers.Game.TableText = path =>
+		{
+			string file = Path.Combine(Resources.RootPath, path + ".json");
+			return File.Exists(file) ? File.ReadAllText(file) : null;
+		};
+		Merge(s_world.Player["game_info"] as JsonObject, gameInfo);
+		Merge(Profile(), role);
+		Reload();
+		return PlayerAccountManager.Instance.accountInfo.curRoleInfo;
+	}
+
+	/// <summary>Sets a key of the store's object to json (whatever it held).</summary>
+	public static void Set(JsonObject into, string key, string json)
+	{
+		into[key] = JsonNode.Parse(json);
+	}
+
+	/// <summary>Merges json (an object) into the store's object: objects key by key, other values replaced.</summary>
+	public static void Merge(JsonObject into, string json)
+	{
+		if (json != null)
+			Merge(into, (JsonObject)JsonNode.Parse(json));
+	}
+
+	static void Merge(JsonObject into, JsonObject from)
+	{
+		foreach (KeyValuePair<string, JsonNode> pair in from.ToList())
+		{
+			if (pair.Value is JsonObject part && into[pair.Key] is JsonObject old)
+				Merge(old, part);
+			else
+				into[pair.Key] = pair.Value?.DeepClone();
+		}
+	}
+
+	/// <summary>The signed-in player as the edge stand-in keeps it.</summary>
+	public static JsonObject Player
+	{
+		get { return s_world.Player; }
+	}
+
+	/// <summary>The current role as the edge stand-in keeps it (role_profile).</summary>
+	public static JsonObject Profile()
+	{
+		return (JsonObject)s_world.Player["roles"]["warrior"];
+	}
+
+	/// <summary>The client asks for the account and the role again (after the test changed them on the server).</summary>
+	public static void Reload()
+	{
+		// As PlayerAccountManager.RequestAccountInfo, without starting the chat again.
+		BnMessage account = s_world.Send(new Hashtable { { "messageType", "account.get_user_info" } });
+		PlayerAccountManager.Instance.TryRetrieveAccountRoleData(account.GetRecvReturnData());
+		s_world.SignInAs(EW_CONST.ROLETYPE.WARRIOR);
+	}
+
+	/// <summary>Sends a request (a CGSGenerator builder's) as a manager does and steps frames until its reply is handled.</summary>
+	public static BnMessage Send(Hashtable payload)
+	{
+		return s_world.Send(payload);
+	}
+
+	/// <summary>Steps frames until every request the client made is answered and its reply handled.</summary>
+	public static void Settle()
+	{
+		SydanoCore core = SydanoCore.Instance();
+		Xunit.Assert.True(ServerWorld.StepUntil(() => ((List<BnMessage>)s_userQueue.GetValue(core)).Count == 0
+			&& ((List<BnMessage>)s_sentQueue.GetValue(core)).TrueForAll(m => m.Type != BnMessage.BnMessageType.BNRE)), "unanswered requests");
 		EngineHost.Step(0.02f);
+	}
+
+	/// <summary>The payloads of the requests of a type that reached the edge stand-in, oldest first.</summary>
+	public static List<Hashtable> Requests(string messageType)
+	{
+		Settle();
+		return s_world.Servers.Edge.Received.ToArray().Select(r => SydanoJson.jsonDecode(r.Payload) as Hashtable)
+			.Where(p => p != null && (string)p["messageType"] == messageType).ToList();
 	}
 
 	/// <summary>The town's UI root: UIManager with the town HUD and the given screens under it (call between BeginBuild and EndBuild).</summary>
@@ -54,13 +169,19 @@ static class EconomyKit
 		GameObject root = new GameObject("UIRoot");
 		UIManager ui = root.AddComponent<UIManager>();
 		ui._uiNodeRoot = root.transform;
+		Child(root.transform, "UIConnection").AddComponent<UIConnection>();
+		Town(root.transform, screens);
+		return ui;
+	}
+
+	/// <summary>The town HUD and the given screens under a UI root's nodes.</summary>
+	public static void Town(Transform nodes, params GameObject[] screens)
+	{
 		UITownHUD hud = new GameObject("TownHUD").AddComponent<UITownHUD>();
 		hud._npcBarInfos = new UITownHUD.NpcBarInfo[0];
-		hud.transform.parent = root.transform;
-		Child(root.transform, "UIConnection").AddComponent<UIConnection>();
+		hud.transform.parent = nodes;
 		foreach (GameObject screen in screens)
-			screen.transform.parent = root.transform;
-		return ui;
+			screen.transform.parent = nodes;
 	}
 
 	/// <summary>The player touches the town's NPC of that name (the HUD's TellMe, as the NPC bar sends it).</summary>
@@ -68,16 +189,6 @@ static class EconomyKit
 	{
 		UIManager.Instance._uiNodeRoot.FindChild("TownHUD").GetComponent<UITownHUD>().TellMe(new GameObject(npc));
 		EngineHost.Step(0.02f);
-	}
-
-	static GameObject BoxPrefab(string name)
-	{
-		GameObject prefab = EngineHost.CreatePrefab(name);
-		prefab.AddComponent<UIPanel>();
-		UIMessageBox box = prefab.AddComponent<UIMessageBox>();
-		box._caption = Child(prefab.transform, "Caption").AddComponent<UILabel>();
-		box._text = Child(prefab.transform, "Text").AddComponent<UILabel>();
-		return prefab;
 	}
 
 	public static T Add<T>() where T : Component
@@ -115,59 +226,6 @@ static class EconomyKit
 		File.WriteAllText(Path.Combine(Resources.RootPath, "JsonData", name + ".json"), json);
 		// Also over a table that an earlier test registered under the same path (registered ones are read first).
 		Resources.RegisterPrefab("JsonData/" + name, new TextAsset(json));
-	}
-
-	/// <summary>Gives the account the state the login reply gives it, with the current role's data.</summary>
-	public static RoleInfo Account(string accountJson, string roleJson)
-	{
-		AccountInfo account = PlayerAccountManager.Instance.accountInfo;
-		account.Init(SydanoJson.jsonDecode(accountJson) as Hashtable);
-		RoleInfo role = account.curRoleInfo;
-		role.ParseCgsResultForRole(SydanoJson.jsonDecode("{\"role_info\":" + roleJson + "}") as Hashtable);
-		return role;
-	}
-
-	static List<BnMessage> Queue()
-	{
-		return (List<BnMessage>)s_userQueue.GetValue(SydanoCore.Instance());
-	}
-
-	/// <summary>The requests the program queued for the edge server, oldest first.</summary>
-	public static List<BnMessage> Sent()
-	{
-		return new List<BnMessage>(Queue());
-	}
-
-	/// <summary>The request's payload as the server reads it.</summary>
-	public static Hashtable Payload(BnMessage message)
-	{
-		return SydanoJson.jsonDecode(message.SendPayload) as Hashtable;
-	}
-
-	/// <summary>The one queued request of the given type; fails when there is none or several.</summary>
-	public static BnMessage Request(string messageType)
-	{
-		BnMessage found = null;
-		foreach (BnMessage m in Queue())
-		{
-			if ((string)Payload(m)["messageType"] == messageType)
-			{
-				Xunit.Assert.Null(found);
-				found = m;
-			}
-		}
-		Xunit.Assert.NotNull(found);
-		return found;
-	}
-
-	/// <summary>Answers a request as SydanoCore does: the reply completes it and its handler runs.</summary>
-	public static void Reply(BnMessage message, string returnDataJson, int errorCode = 0)
-	{
-		Queue().Remove(message);
-		message.RecvPayload = returnDataJson == null ? "{}" : "{\"return_data\":" + returnDataJson + "}";
-		message.OnMessageResponse(errorCode);
-		if (message.OnResponseDelegate != null)
-			message.OnResponseDelegate(message);
 	}
 
 	/// <summary>The texts of the message boxes on screen.</summary>

@@ -5,41 +5,43 @@ using Xunit;
 
 // The gacha screens: the goddess in town opens the cover page (one card per offer, its price or
 // "free"); a card opens the detail page (buy buttons, guarantee progress); a draw sends
-// gacha.buy_gacha, and the reply opens the result page, whose cards appear after the gate animation.
-public class GachaScreenTests
+// gacha.buy_gacha, answered by the edge stand-in, and the reply opens the result page, whose cards
+// appear after the gate animation.
+public class GachaScreenTests : System.IDisposable
 {
-	const long Now = 1000000;
+	public void Dispose()
+	{
+		EconomyKit.End();
+	}
+
+	static readonly long Now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 	static UIGachaCoverPage s_cover;
 	static UIGachaDetailPage s_detail;
 	static UIGachaResultPage s_result;
 
-	// g_hc: 30 HC a draw, 270 for ten, three free draws a day 10 minutes apart; a gold item is
-	// guaranteed at the 10th draw.
+	// g_hc: 30 HC a draw, 270 for ten, three free draws a day 10 minutes apart, the warrior's sword
+	// drawn; a gold item is guaranteed at the 10th draw. The role's counters are gachaInfo.
 	static void Town(string gachaInfo = "{}", int hc = 300)
 	{
-		InventoryTests.Role("{\"current_role\":\"warrior\",\"hc\":" + hc + ",\"vip\":0,\"bagsize\":40}");
+		InventoryTests.Tables();
 		EconomyKit.Table("GachaGroupData", "{\"grp_gold\":{\"GroupQuality\":5}}");
 		EconomyKit.Table("GachaGuaranteeData", "{\"r1\":{\"GachaId\":\"g_hc\",\"Round\":10,\"Interval\":10,\"RewardOnce\":0,\"HitGroup\":\"grp_gold\"}}");
-		EconomyKit.Table("GachaItemData", "{\"g_hc\":{\"chaseitem_list\":[],\"NameIDS\":\"IDS_G_HC\",\"DescriptionIDS\":\"IDS_G_HC_DESC\",\"IconPath\":\"Assets/UI/Gacha/g_hc.png\"," +
+		EconomyKit.Table("GachaItemData", "{\"g_hc\":{\"chaseitem_list\":[{\"item\":\"sword_b\",\"class\":\"warrior\"}],\"NameIDS\":\"IDS_G_HC\",\"DescriptionIDS\":\"IDS_G_HC_DESC\",\"IconPath\":\"Assets/UI/Gacha/g_hc.png\"," +
 			"\"Order\":1,\"IsEnable\":1,\"IsSpecial\":0,\"VisibleLevelMin\":1,\"VisibleLevelMax\":99,\"HCPrice1\":30,\"HCPrice10\":270,\"FreeDrawMax\":3,\"FreeDrawInterval\":10}}");
 		foreach (string table in new[] { "LiveOpsData", "GachaDiscountData", "GachaWeightData" })
 			EconomyKit.Table(table, "{}");
-		Timer.TrySyncServerTime(new Hashtable { { "server_time", Now } });
-		PlayerAccountManager.Instance.accountInfo.curRoleInfo.ParseCgsResultForGacha(
-			SydanoJson.jsonDecode("{\"gacha\":{\"gacha_info\":" + gachaInfo + "}}") as Hashtable);
 		Resources.RegisterPrefab("Assets/UI/UINodes/Gacha/UIGachaAnim.prefab", AnimPrefab());
-
-		EngineHost.BeginBuild();
-		EconomyKit.Add<UIChatManager>();
-		EconomyKit.Add<SoundManager>();
-		EconomyKit.Add<GachaManager>();
-		new GameObject("level_root");
-		s_cover = Cover();
-		s_detail = Detail();
-		s_result = Result();
-		EconomyKit.TownUI(s_cover.gameObject, s_detail.gameObject, s_result.gameObject);
-		EngineHost.EndBuild();
-		EngineHost.Step(0.02f);
+		EconomyKit.SignIn("{\"hc\":" + hc + ",\"vip\":0,\"bagsize\":40}", InventoryTests.Warrior(",\"gacha\":{\"gacha_info\":" + gachaInfo + "}"), root =>
+		{
+			EconomyKit.Add<UIChatManager>();
+			EconomyKit.Add<GachaManager>();
+			new GameObject("level_root");
+			s_cover = Cover();
+			s_detail = Detail();
+			s_result = Result();
+			EconomyKit.Town(root, s_cover.gameObject, s_detail.gameObject, s_result.gameObject);
+		});
+		Timer.TrySyncServerTime(new Hashtable { { "server_time", Now } });
 		// What choosing the role does (SelectChar): the offers and the role's counters.
 		GachaManager.Instance.WriteDataFromRecord();
 	}
@@ -153,11 +155,6 @@ public class GachaScreenTests
 		EngineHost.Step(0.02f);
 	}
 
-	static string Drawn(string itemId, int slot)
-	{
-		return "{\"item_id\":\"" + itemId + "\",\"count\":1,\"item_pos\":" + slot + "}";
-	}
-
 	[Fact]
 	public void AFreeDrawFromTownShowsTheDrawnCardAndThenThePrice()
 	{
@@ -175,13 +172,11 @@ public class GachaScreenTests
 		Assert.Equal("10", Text(s_detail, "GuaranteePanel/Guarantee/NTimes"));
 
 		s_detail.SendMessage("Message_BuyButton");
-		BnMessage request = EconomyKit.Request("gacha.buy_gacha");
-		Hashtable sent = EconomyKit.Payload(request);
+		Hashtable sent = Assert.Single(EconomyKit.Requests("gacha.buy_gacha"));
 		Assert.Equal("g_hc", sent["gacha_id"]);
 		Assert.Equal("free", sent["cost_type"]);
-		EconomyKit.Reply(request, "{\"gacha_items\":[" + Drawn("sword_b", 5) + "]," +
-			"\"add\":{\"items\":{\"5\":{\"id\":\"sword_b\",\"Part\":\"1stweapon\",\"ps\":150}}}," +
-			"\"gacha\":{\"gacha_info\":{\"g_hc\":{\"reward_info\":1,\"total_count\":1,\"free_count\":[" + Now + ",1]}}}}");
+		// The drawn sword lands in the bag.
+		Assert.Equal(2, new InventoryStorage(RoleInfo.ItemTypes.Gear).GetAllItemsByType(RoleInfo.ItemTypes.Gear).FindAll(i => i.itemID == "sword_b").Count);
 
 		// The result page opens over the detail page and plays the gate; the card shows when it ends.
 		Assert.True(s_result.gameObject.activeSelf);
@@ -240,16 +235,17 @@ public class GachaScreenTests
 		Assert.Equal("30", Text(s_detail, "BottomPart/BuyButton/CostLabel"));
 		s_detail.SendMessage("Message_BuyButton");
 		s_detail.SendMessage("Message_BatchBuyButton");
-		Assert.Empty(EconomyKit.Sent());
+		Assert.Empty(EconomyKit.Requests("gacha.buy_gacha"));
 		Assert.Equal(new List<string> { "IDS_HC_NOT_ENOUGH", "IDS_HC_NOT_ENOUGH" }, EconomyKit.Boxes());
 
+		// The client counts 270 HC, the server (spent elsewhere) less: it refuses.
 		Town("{\"g_hc\":{\"free_count\":[" + Now + ",3]}}", 270);
+		EconomyKit.Player["game_info"]["hc"] = 269;
 		OpenOffer();
 		s_detail.SendMessage("Message_BatchBuyButton");
-		BnMessage request = EconomyKit.Request("gacha.buy_gacha");
-		Assert.Equal(10, System.Convert.ToInt32(EconomyKit.Payload(request)["count"]));
-		Assert.Equal("hc", EconomyKit.Payload(request)["cost_type"]);
-		EconomyKit.Reply(request, null, 5001);
+		Hashtable request = Assert.Single(EconomyKit.Requests("gacha.buy_gacha"));
+		Assert.Equal(10, System.Convert.ToInt32(request["count"]));
+		Assert.Equal("hc", request["cost_type"]);
 		Assert.False(s_result.gameObject.activeSelf);
 		Assert.Equal(270, PlayerAccountManager.Instance.accountInfo.HCCount);
 		Assert.Equal(new List<string> { "IDS_CGS_ERROR_UNKNOWN" }, EconomyKit.Boxes());
@@ -264,9 +260,8 @@ public class GachaScreenTests
 		OpenOffer();
 		Assert.Equal("1", Text(s_detail, "GuaranteePanel/Guarantee/NTimes"));
 		s_detail.SendMessage("Message_BuyButton");
-		EconomyKit.Reply(EconomyKit.Request("gacha.buy_gacha"), "{\"account\":{\"hc\":270},\"gacha_items\":[" + Drawn("ore", 3) + "," +
-			"{\"item_id\":\"sword_b\",\"count\":1,\"item_pos\":6,\"is_reward\":1}]," +
-			"\"gacha\":{\"gacha_info\":{\"g_hc\":{\"reward_info\":10,\"total_count\":10,\"free_count\":[" + Now + ",3]}}}}");
+		EconomyKit.Settle();
+		Assert.Equal(270, PlayerAccountManager.Instance.accountInfo.HCCount);
 		s_result.SendMessage("Message_SkipButton");
 		Assert.True(s_result.transform.FindChild("Frame/Items/Slot0").gameObject.activeSelf);
 		Assert.False(s_result.transform.FindChild("Frame/Items/Slot1").gameObject.activeSelf);

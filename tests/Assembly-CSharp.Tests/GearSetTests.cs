@@ -5,17 +5,27 @@ using Xunit;
 
 // Gear sets: a set shop is buyable when the bag holds the shards for a piece of the role's class not
 // bought yet (GearSetDataManager, asked by the town's gear set button after an inventory update);
-// a running live-op event can show a shop the table hides (LiveOpsManager.IsShopInCurEvent).
-public class GearSetTests
+// a running live-op event can show a shop the table hides (LiveOpsManager.IsShopInCurEvent). The
+// purchase (store.buy_gear_set) is the edge stand-in's.
+public class GearSetTests : System.IDisposable
 {
-	static void Scene()
+	public void Dispose()
 	{
-		InventoryTests.Role();
+		EconomyKit.End();
+	}
+
+	/// <summary>The warrior with shards of shop_a's kind in the bag (slot 7).</summary>
+	static void Scene(int shards)
+	{
+		InventoryTests.Tables();
 		EconomyKit.Table("SetGearShopData", "{" +
 			"\"shop_a\":{\"ShopId\":\"shop_a\",\"SetAttribId\":\"shop_a\",\"IsVisible\":1,\"VisibleLevel\":1,\"RareLevel\":3,\"ShardType\":\"shard_a\",\"gearsets\":{\"set_helm_w\":10,\"set_helm_m\":2}}," +
 			"\"shop_event\":{\"ShopId\":\"shop_event\",\"IsVisible\":0,\"VisibleLevel\":1,\"RareLevel\":3,\"ShardType\":\"shard_a\",\"gearsets\":{\"set_helm_w\":3}}}");
 		EconomyKit.Table("LiveOpsData", "{\"ev1\":{\"LiveOpId\":\"ev1\",\"LiveOpType\":\"Event\",\"StartTime\":\"2030,1,1,0,0,0\",\"EndTime\":\"2030,2,1,0,0,0\",\"IsEnable\":1}}");
 		EconomyKit.Table("EventSetGearShopData", "{\"e1\":{\"EventId\":\"ev1\",\"ShopId\":\"shop_event\",\"IsVisible\":1}}");
+		EconomyKit.SignIn(null, InventoryTests.Warrior());
+		EconomyKit.Merge(EconomyKit.Profile(), "{\"inventory\":{\"item\":{\"7\":{\"id\":\"shard_a\",\"num\":" + shards + "}}}}");
+		EconomyKit.Reload();
 		EngineHost.BeginBuild();
 		EconomyKit.Add<GearSetDataManager>();
 		EngineHost.EndBuild();
@@ -31,38 +41,30 @@ public class GearSetTests
 		return shops;
 	}
 
-	static void Reply(string json)
-	{
-		Hashtable reply = SydanoJson.jsonDecode(json) as Hashtable;
-		List<int> slots = new List<int>();
-		PlayerAccountManager.Instance.accountInfo.curRoleInfo.ParseCgsResultForItem(reply, ref slots);
-		PlayerAccountManager.Instance.accountInfo.curRoleInfo.ParseCgsResultForRole(reply);
-	}
-
 	[Fact]
 	public void ASetPieceIsBuyableWithEnoughShardsUntilItIsBought()
 	{
-		Scene();
 		// A day before the event (2030-01-01).
 		Timer.TrySyncServerTime(new Hashtable { { "server_time", 1893456000.0 - 86400 } });
 		// The mage's piece is cheap, but the warrior can only buy the warrior's.
-		Reply("{\"add\":{\"items\":{\"7\":{\"id\":\"shard_a\",\"num\":9}}}}");
+		Scene(9);
 		Assert.Empty(Buyable());
 
-		Reply("{\"change\":{\"7\":{\"num\":10}}}");
+		Scene(10);
 		Assert.Equal(new List<string> { "shop_a:set_helm_w" }, Buyable());
 
-		// The buy reply records the piece: nothing is left to buy.
-		Reply("{\"add\":{\"items\":{\"8\":{\"id\":\"set_helm_w\",\"Part\":\"helm\"}}},\"change\":{\"7\":{\"num\":0}},\"role_info\":{\"gear_set_info\":{\"shop_a\":{\"set_helm_w\":1}}}}");
+		// The purchase takes the shards and records the piece: nothing is left to buy.
+		EconomyKit.Send(CGSGenerator.BuyGearSet("shop_a", "set_helm_w"));
+		EconomyKit.Reload();
 		Assert.Empty(Buyable());
 		Assert.Equal(1, GearSetDataManager.Instance.GetGearSetPartCnt(GearSetDataManager.Instance.GetGearShopDataList()[0].GearShopData));
+		Assert.Null(new InventoryStorage(RoleInfo.ItemTypes.ItemMaterial).GetMat("shard_a"));
 	}
 
 	[Fact]
 	public void AnEventShopOpensOnlyWhileItsLiveOpRuns()
 	{
-		Scene();
-		Reply("{\"add\":{\"items\":{\"7\":{\"id\":\"shard_a\",\"num\":5}}}}");
+		Scene(5);
 		Timer.TrySyncServerTime(new Hashtable { { "server_time", 1893456000.0 - 60 } });
 		Assert.False(LiveOpsManager.Instance.IsShopInCurEvent("shop_event"));
 		Assert.Empty(Buyable());

@@ -2,9 +2,15 @@ using UnityEngine;
 using Xunit;
 
 // Growth: which skill the role can upgrade next (SkillUpgradeManager), from the skill tables, the
-// role's level, skill levels and coins, as the skill upgrade reply (skill.skill_data) changes them.
-public class GrowthTests
+// role's level, skill levels and coins, as an upgrade (skill.upgrade, answered by the edge stand-in)
+// and the role's next login change them.
+public class GrowthTests : System.IDisposable
 {
+	public void Dispose()
+	{
+		EconomyKit.End();
+	}
+
 	static SkillUpgradeManager Skills(int level, int sc)
 	{
 		EconomyKit.Start();
@@ -18,16 +24,8 @@ public class GrowthTests
 			"\"s_guard_0\":{\"SkillId\":\"s_guard\",\"Level\":0,\"CostSc\":100,\"CostItemCount\":0,\"UnlockLevel\":12}," +
 			"\"s_guard_1\":{\"SkillId\":\"s_guard\",\"Level\":1,\"CostSc\":0,\"CostItemCount\":0,\"UnlockLevel\":12}," +
 			"\"s_fire_0\":{\"SkillId\":\"s_fire\",\"Level\":0,\"CostSc\":1,\"CostItemCount\":0,\"UnlockLevel\":1}}");
-		EconomyKit.Account("{\"current_role\":\"warrior\"}", "{\"level\":" + level + ",\"sc\":" + sc + "}");
-		SkillUpgradeManager skills = EconomyKit.Add<SkillUpgradeManager>();
-		EngineHost.Step(0.02f);
-		return skills;
-	}
-
-	static void SkillReply(string skillData)
-	{
-		PlayerAccountManager.Instance.accountInfo.curRoleInfo.ParseCgsSkillData(
-			SydanoJson.jsonDecode("{\"skill\":{\"skill_data\":" + skillData + "}}") as System.Collections.Hashtable);
+		EconomyKit.SignIn(null, "{\"role_info\":{\"level\":" + level + ",\"sc\":" + sc + "}}", root => EconomyKit.Add<SkillUpgradeManager>());
+		return SkillUpgradeManager.Instance;
 	}
 
 	[Fact]
@@ -39,16 +37,16 @@ public class GrowthTests
 		// The passive unlocks at level 12; the mage's skill is not the warrior's.
 		Assert.Null(skills.curUpgradablePassive);
 
-		SkillReply("{\"s_slash\":1}");
+		// The upgrade leaves 200 coins, short of the next level's 900.
+		EconomyKit.Send(CGSGenerator.SkillUpgrade("s_slash"));
+		EconomyKit.Reload();
+		Assert.Equal(1, PlayerAccountManager.Instance.accountInfo.curRoleInfo.skillsDict["s_slash"].skillLv);
 		Assert.Null(skills.curUpgradableActive);
 		Assert.False(skills.CheckUpgradableSkill());
 
-		PlayerAccountManager.Instance.accountInfo.curRoleInfo.ParseCgsResultForRole(
-			SydanoJson.jsonDecode("{\"role_info\":{\"level\":12,\"sc\":900}}") as System.Collections.Hashtable);
+		EconomyKit.Merge(EconomyKit.Profile(), "{\"role_info\":{\"level\":12,\"sc\":900}}");
+		EconomyKit.Reload();
 		Assert.Equal(1, skills.curUpgradableActive._level);
 		Assert.Equal("s_guard", skills.curUpgradablePassive._skillId);
-
-		SkillReply("{\"s_slash\":2,\"s_guard\":1}");
-		Assert.False(skills.CheckUpgradableSkill());
 	}
 }

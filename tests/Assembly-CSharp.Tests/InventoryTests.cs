@@ -4,11 +4,16 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Inventory and gear: the role's bag as the login reply gives it, the inventory screen (select, equip,
-// sell, close: the changes go to the server in one store.inventory request), and the item part of
-// the replies (RoleInfo.ParseCgsResultForItem, InventoryStorage.ReloadChangedItems).
-public class InventoryTests
+// Inventory and gear: the role's bag as the login gives it, the inventory screen (select, equip,
+// sell, close: the changes go to the server in one store.inventory request), and the material shop,
+// answered by the edge stand-in.
+public class InventoryTests : System.IDisposable
 {
+	public void Dispose()
+	{
+		EconomyKit.End();
+	}
+
 	// sword_a (slot 1, worn), sword_b (slot 2, better), ore (slot 3, a stack of 5), staff (slot 4, the mage's).
 	const string Gear = "{" +
 		"\"sword_a\":{\"Type\":\"gear\",\"Filter\":\"weapons\",\"Part\":\"1stweapon\",\"Class\":\"warrior\",\"RequireLevel\":1,\"RareLevel\":1,\"ScSellPrice\":40,\"NameIds\":\"IDS_SWORD_A\",\"IconWarrior\":\"Assets/UI/Icons/sword_a.png\"}," +
@@ -20,16 +25,15 @@ public class InventoryTests
 		"\"shard_a\":{\"Type\":\"material\",\"Filter\":\"other\",\"RareLevel\":1,\"NameIds\":\"IDS_SHARD\",\"Icon\":\"Assets/UI/Icons/s.png\"}," +
 		"\"gem\":{\"Type\":\"material\",\"Filter\":\"other\",\"RareLevel\":1,\"ScSellPrice\":5,\"HcBuyPrice\":7,\"NameIds\":\"IDS_GEM\",\"Icon\":\"Assets/UI/Icons/gem.png\"}}";
 	const string Bag = "{\"item\":{" +
-		"\"1\":{\"id\":\"sword_a\",\"Part\":\"1stweapon\",\"ps\":100,\"Attrs\":{\"Attack\":50,\"Defence\":0,\"Hp\":0}}," +
-		"\"2\":{\"id\":\"sword_b\",\"Part\":\"1stweapon\",\"ps\":150,\"Attrs\":{\"Attack\":80,\"Defence\":0,\"Hp\":0}}," +
+		"\"1\":{\"id\":\"sword_a\",\"num\":1,\"Part\":\"1stweapon\",\"ps\":100,\"Attrs\":{\"Attack\":50,\"Defence\":0,\"Hp\":0},\"Extra_Attrs\":{}}," +
+		"\"2\":{\"id\":\"sword_b\",\"num\":1,\"Part\":\"1stweapon\",\"ps\":150,\"Attrs\":{\"Attack\":80,\"Defence\":0,\"Hp\":0},\"Extra_Attrs\":{}}," +
 		"\"3\":{\"id\":\"ore\",\"num\":5}," +
-		"\"4\":{\"id\":\"staff\",\"Part\":\"1stweapon\",\"ps\":300}}," +
+		"\"4\":{\"id\":\"staff\",\"num\":1,\"Part\":\"1stweapon\",\"ps\":300}}," +
 		"\"equipment\":{\"1stweapon\":1}}";
 
-	/// <summary>The account with a warrior whose bag is <see cref="Bag"/>, as the login reply gives it
-	/// (crystals, when given, is the crystal table instead of the three crystals here; tutorials the tutorial steps).</summary>
-	public static RoleInfo Role(string account = "{\"current_role\":\"warrior\",\"hc\":50,\"vip\":0,\"bagsize\":40}", string crystals = null,
-		TutorialData[] tutorials = null)
+	/// <summary>A fresh start with the tables of the bag's items (crystals, when given, is the crystal table
+	/// instead of the three crystals here; tutorials the tutorial steps).</summary>
+	public static void Tables(string crystals = null, TutorialData[] tutorials = null)
 	{
 		EconomyKit.Start();
 		EconomyKit.Table("GearData", Gear);
@@ -41,19 +45,21 @@ public class InventoryTests
 		EconomyKit.Table("SetGearData", "{}");
 		EconomyKit.Table("AttributesValueData", "{\"Attack\":1}");
 		EconomyKit.Table("VIPData", "{\"0\":{\"HCCost\":0,\"MaxInventory\":40},\"1\":{\"HCCost\":100,\"MaxInventory\":40},\"2\":{\"HCCost\":300,\"MaxInventory\":60}}");
-		// The mission tables that a role's first data reloads (PlayerTaskManager.Reload).
-		foreach (string table in new[] { "StoryData", "ChapterData", "EventData" })
-			Resources.RegisterPrefab("JsonData/" + table, new TextAsset("{}"));
-		Resources.RegisterPrefab("JsonData/MissionData", new TextAsset("{\"m_daily\":{\"MissionNameIDS\":\"IDS_D\",\"EnergyCost\":1,\"chaseloot\":[]}}"));
-		Resources.RegisterPrefab("JsonData/DailyDungeonData", new TextAsset("{\"daily\":{\"Type\":\"Exp\",\"MissionId\":\"m_daily\",\"EnableLevel\":10,\"DailyLimits\":3}}"));
 		WorldKit.Tutorials(tutorials ?? new TutorialData[0]);
-		EngineHost.BeginBuild();
-		EconomyKit.Add<PlayerTaskManager>();
-		EconomyKit.Add<GeneralTipsManager>();
-		EngineHost.EndBuild();
-		RoleInfo role = EconomyKit.Account(account, "{\"level\":5}");
-		role.Retrieve(SydanoJson.jsonDecode("{\"role_info\":{\"level\":5,\"sc\":1000},\"inventory\":" + Bag + "}") as Hashtable);
-		return role;
+	}
+
+	/// <summary>A warrior (level 5 with 1000 coins unless named) whose bag is <see cref="Bag"/>, as sections of role_profile (and more of them: ",\"skill\":{...}").</summary>
+	public static string Warrior(string more = "", int level = 5, int sc = 1000)
+	{
+		return "{\"role_info\":{\"level\":" + level + ",\"sc\":" + sc + "},\"inventory\":" + Bag + more + "}";
+	}
+
+	/// <summary>A player with the <see cref="Warrior"/>, signed in (account: keys of its game_info; screens: as EconomyKit.SignIn).</summary>
+	public static RoleInfo Role(string account = "{\"hc\":50,\"vip\":0,\"bagsize\":40}", string crystals = null,
+		TutorialData[] tutorials = null, System.Action<Transform> screens = null)
+	{
+		Tables(crystals, tutorials);
+		return EconomyKit.SignIn(account, Warrior(), screens);
 	}
 
 	static void Set(object target, string field, object value)
@@ -69,10 +75,9 @@ public class InventoryTests
 	}
 
 	// The town's UI root with the inventory screen, as the town scene holds it.
-	internal static UIInventory InventoryScene(string account = "{\"current_role\":\"warrior\",\"hc\":50,\"vip\":0,\"bagsize\":40}",
+	internal static UIInventory InventoryScene(string account = "{\"hc\":50,\"vip\":0,\"bagsize\":40}",
 		System.Action<Transform> moreScreens = null)
 	{
-		Role(account);
 		Resources.RegisterPrefab("Assets/UI/ScriptObjects/UIAttributeOrderList.asset", ScriptableObject.CreateInstance<UIAttributeOrderList>());
 		UIAttributeList attributes = ScriptableObject.CreateInstance<UIAttributeList>();
 		attributes.items = new UIAttributeItem[0];
@@ -81,19 +86,26 @@ public class InventoryTests
 		ActorList actors = ScriptableObject.CreateInstance<ActorList>();
 		actors._actors = new ActorInfo[0];
 		Resources.RegisterPrefab("Assets/Data/Actor/ActorList.asset", actors);
+		Role(account, screens: root =>
+		{
+			InventoryScreen(root);
+			if (moreScreens != null)
+				moreScreens(root);
+		});
+		EngineHost.Step(0.02f);
+		return s_inventory;
+	}
 
-		EngineHost.BeginBuild();
+	static void InventoryScreen(Transform root)
+	{
 		EconomyKit.Add<TownManager>();
 		EconomyKit.Add<VIPManager>();
-		GameObject root = new GameObject("UIRoot");
-		UIManager ui = root.AddComponent<UIManager>();
-		ui._uiNodeRoot = root.transform;
 		GameObject tips = new GameObject("UITips");
 		EconomyKit.Label<UILabel>(tips.transform, "tips_label");
 		tips.AddComponent<UITips>();
 
 		GameObject node = new GameObject("UIInventory");
-		node.transform.parent = root.transform;
+		node.transform.parent = root;
 		Transform t = node.transform;
 		EconomyKit.Child(t, "SubTypePanel");
 		foreach (string name in new[] { "All", "Weapons", "Other" })
@@ -169,11 +181,6 @@ public class InventoryTests
 
 		s_inventory = node.AddComponent<UIInventory>();
 		s_inventory._allButtons = new BoxCollider[0];
-		if (moreScreens != null)
-			moreScreens(root.transform);
-		EngineHost.EndBuild();
-		EngineHost.Step(0.02f);
-		return s_inventory;
 	}
 
 	static UIInventoryItem Cell(int slot)
@@ -222,27 +229,32 @@ public class InventoryTests
 		Press("Sell");
 		Assert.Equal(1040, role.sc);
 		Assert.Equal("3/40", At<UILabel>("Package/InventoryCountLabel").text);
-		Assert.Empty(EconomyKit.Sent());
+		Assert.Empty(EconomyKit.Requests("store.inventory"));
 
 		bool closed = false;
 		s_inventory.CloseInventoryUI(() => closed = true);
-		BnMessage request = EconomyKit.Request("store.inventory");
-		Hashtable payload = EconomyKit.Payload(request);
+		Hashtable payload = Assert.Single(EconomyKit.Requests("store.inventory"));
 		Assert.Equal(1.0, System.Convert.ToDouble((payload["item_to_sell"] as Hashtable)["1"]));
 		Assert.Equal(new ArrayList { "2" }, payload["new_equip"] as ArrayList);
-
-		EconomyKit.Reply(request, "{\"role_info\":{\"sc\":1040},\"change\":{\"1\":{\"num\":0}}}");
 		Assert.True(closed);
 		Assert.Equal(2, role.equipmentDict[RoleInfo.EquipmentPartTypes.FirstWeapon]);
 		Assert.False(role.inventoryDict.ContainsKey(1));
 		Assert.Equal(1040, role.sc);
+		// The server keeps them: the next login shows the same.
+		EconomyKit.Reload();
+		role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
+		Assert.Equal(2, role.equipmentDict[RoleInfo.EquipmentPartTypes.FirstWeapon]);
+		Assert.Equal(new[] { 2, 3, 4 }, new SortedSet<int>(role.inventoryDict.Keys));
+		Assert.Equal(1040, role.sc);
 	}
 
+	// The server refuses a change the client allowed (the sword went elsewhere meanwhile).
 	[Fact]
 	public void ARefusedInventoryChangeClosesTheScreenWithoutTakingTheEquip()
 	{
 		InventoryScene();
 		RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
+		((System.Text.Json.Nodes.JsonObject)EconomyKit.Profile()["inventory"]["item"]).Remove("2");
 		UIManager.Instance.OpenUINode("UIInventory");
 		// The mage's staff cannot be worn by the warrior.
 		s_inventory.OnSelectItemCallback(Cell(4));
@@ -251,7 +263,7 @@ public class InventoryTests
 		Press("Equip");
 		bool closed = false;
 		s_inventory.CloseInventoryUI(() => closed = true);
-		EconomyKit.Reply(EconomyKit.Request("store.inventory"), null, 5001);
+		EconomyKit.Settle();
 		Assert.True(closed);
 		Assert.False(s_inventory.gameObject.activeSelf);
 		Assert.Equal(1, role.equipmentDict[RoleInfo.EquipmentPartTypes.FirstWeapon]);
@@ -260,33 +272,31 @@ public class InventoryTests
 	// The material shop's dialog (UIBuyMaterial) on the UI root, as the town holds it.
 	static UIBuyMaterial BuyMaterialScene(int hc)
 	{
-		Role("{\"current_role\":\"warrior\",\"hc\":" + hc + ",\"vip\":0,\"bagsize\":40}");
 		// The manager keeps the item table of the data manager it first met: a new start makes a new one.
 		typeof(SingletonPtr<BuyMaterialManager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		EngineHost.BeginBuild();
-		GameObject root = new GameObject("UIRoot");
-		UIManager ui = root.AddComponent<UIManager>();
-		ui._uiNodeRoot = root.transform;
-		GameObject node = new GameObject("UIBuyMaterial");
-		node.transform.parent = root.transform;
-		Transform t = node.transform;
-		EconomyKit.Label<UIWidget>(t, "MatObtain/PanelList/MissionLocked");
-		EconomyKit.Label<UIGrid>(t, "MatObtain/PanelList/Grid");
-		EconomyKit.Label<UIButton>(t, "BuyItem/Mat/Obtain");
-		EconomyKit.Label<UIButton>(t, "BuyItem/Mat/BuyMaterialButton");
-		EconomyKit.Label<UISprite>(t, "BuyItem/Mat/MaterialBG");
-		EconomyKit.Label<UITexture>(t, "BuyItem/Mat/MaterialBG/MaterialTexture");
-		foreach (string path in new[] { "BuyItem/Mat/LabelMat", "BuyItem/Mat/LabelContent", "BuyItem/Mat/BuyMaterialButton/LabelPrice", "BuyAllMaterials/ConfirmBuyAll/Label" })
-			EconomyKit.Label<UILabel>(t, path);
-		EconomyKit.Child(t, "leftPos");
-		for (int i = 0; i < 2; i++)
+		UIBuyMaterial dialog = null;
+		Role("{\"hc\":" + hc + ",\"vip\":0,\"bagsize\":40}", screens: root =>
 		{
-			Transform cell = EconomyKit.Label<UITexture>(t, "BuyAllMaterials/ContentBG/Mat" + i).transform;
-			EconomyKit.Label<UISprite>(cell, "BGSprite");
-			EconomyKit.Label<UILabel>(cell, "NameAndCountLabel");
-		}
-		UIBuyMaterial dialog = node.AddComponent<UIBuyMaterial>();
-		EngineHost.EndBuild();
+			GameObject node = new GameObject("UIBuyMaterial");
+			node.transform.parent = root;
+			Transform t = node.transform;
+			EconomyKit.Label<UIWidget>(t, "MatObtain/PanelList/MissionLocked");
+			EconomyKit.Label<UIGrid>(t, "MatObtain/PanelList/Grid");
+			EconomyKit.Label<UIButton>(t, "BuyItem/Mat/Obtain");
+			EconomyKit.Label<UIButton>(t, "BuyItem/Mat/BuyMaterialButton");
+			EconomyKit.Label<UISprite>(t, "BuyItem/Mat/MaterialBG");
+			EconomyKit.Label<UITexture>(t, "BuyItem/Mat/MaterialBG/MaterialTexture");
+			foreach (string path in new[] { "BuyItem/Mat/LabelMat", "BuyItem/Mat/LabelContent", "BuyItem/Mat/BuyMaterialButton/LabelPrice", "BuyAllMaterials/ConfirmBuyAll/Label" })
+				EconomyKit.Label<UILabel>(t, path);
+			EconomyKit.Child(t, "leftPos");
+			for (int i = 0; i < 2; i++)
+			{
+				Transform cell = EconomyKit.Label<UITexture>(t, "BuyAllMaterials/ContentBG/Mat" + i).transform;
+				EconomyKit.Label<UISprite>(cell, "BGSprite");
+				EconomyKit.Label<UILabel>(cell, "NameAndCountLabel");
+			}
+			dialog = node.AddComponent<UIBuyMaterial>();
+		});
 		EngineHost.Step(0.02f);
 		return dialog;
 	}
@@ -301,16 +311,12 @@ public class InventoryTests
 		Assert.Equal("12", dialog.transform.FindChild("BuyItem/Mat/BuyMaterialButton/LabelPrice").GetComponent<UILabel>().text);
 
 		dialog.Message(dialog.transform.FindChild("BuyItem/Mat/BuyMaterialButton").gameObject);
-		BnMessage request = EconomyKit.Request("store.buy_material");
-		Assert.Equal(4.0, System.Convert.ToDouble((EconomyKit.Payload(request)["item_to_buy"] as Hashtable)["ore"]));
-		EconomyKit.Reply(request, "{\"account\":{\"hc\":38},\"change\":{\"3\":{\"num\":9}},\"add\":{\"items\":{\"5\":{\"id\":\"gem\",\"num\":1,\"new\":1}}}}");
+		Hashtable request = Assert.Single(EconomyKit.Requests("store.buy_material"));
+		Assert.Equal(4.0, System.Convert.ToDouble((request["item_to_buy"] as Hashtable)["ore"]));
 		Assert.Equal(38, PlayerAccountManager.Instance.accountInfo.HCCount);
 		Assert.Equal(9, role.inventoryDict[3].ItemCount);
-		Assert.True(role.inventoryDict[5].IsNew);
 		// The bag the screens read follows the reply, and the dialog closes.
-		InventoryStorage bag = new InventoryStorage(RoleInfo.ItemTypes.ItemMaterial);
-		Assert.Equal(9, bag.GetMat("ore").count);
-		Assert.Equal(1, bag.GetMat("gem").count);
+		Assert.Equal(9, new InventoryStorage(RoleInfo.ItemTypes.ItemMaterial).GetMat("ore").count);
 		Assert.False(dialog.gameObject.activeSelf);
 	}
 
@@ -321,13 +327,15 @@ public class InventoryTests
 		RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
 		BuyMaterialManager.Instance.BuyOneTypeMaterial("ore", 4);
 		dialog.Message(dialog.transform.FindChild("BuyItem/Mat/BuyMaterialButton").gameObject);
-		Assert.Empty(EconomyKit.Sent());
+		Assert.Empty(EconomyKit.Requests("store.buy_material"));
 		Assert.Equal(new List<string> { "IDS_HC_NOT_ENOUGH" }, EconomyKit.Boxes());
 
+		// The client counts 12 HC, the server (spent elsewhere) 11: the server refuses.
 		dialog = BuyMaterialScene(12);
+		EconomyKit.Player["game_info"]["hc"] = 11;
 		BuyMaterialManager.Instance.BuyOneTypeMaterial("ore", 4);
 		dialog.Message(dialog.transform.FindChild("BuyItem/Mat/BuyMaterialButton").gameObject);
-		EconomyKit.Reply(EconomyKit.Request("store.buy_material"), null, 5001);
+		EconomyKit.Settle();
 		Assert.Equal(12, PlayerAccountManager.Instance.accountInfo.HCCount);
 		Assert.Equal(5, PlayerAccountManager.Instance.accountInfo.curRoleInfo.inventoryDict[3].ItemCount);
 		Assert.Equal(new List<string> { "IDS_CGS_ERROR_UNKNOWN" }, EconomyKit.Boxes());

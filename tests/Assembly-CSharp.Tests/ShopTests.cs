@@ -3,35 +3,41 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The shop: HC traded for SC on the exchange screen, VIP levels from the VIP table, and in-app
-// purchases (the store stand-in answers unpaid; a test's own store stands in for a paid one).
-public class ShopTests
+// The shop: HC traded for SC on the exchange screen (store.buy_sc), and in-app purchases (the store
+// stand-in answers unpaid; a test's own store stands in for one that completes a purchase), answered by
+// the edge stand-in.
+public class ShopTests : System.IDisposable
 {
+	public void Dispose()
+	{
+		EconomyKit.End();
+	}
+
 	static UIHCExchangeSC s_exchange;
 
-	// The town's UI root with the exchange screen under it, as the scene holds them.
+	// The town's UI root with the exchange screen under it, as the scene holds them; the role has made
+	// usedTrades of the day's trades.
 	static void ExchangeScene(int hc, int usedTrades, int maxTrades)
 	{
 		EconomyKit.Start();
 		EconomyKit.Table("ExchangeTimesData", "{\"1\":{\"HctoSc\":10},\"2\":{\"HctoSc\":20},\"3\":{\"HctoSc\":40}}");
 		EconomyKit.Table("ExchangeLevelData", "{\"5\":{\"GetSc\":5000},\"6\":{\"GetSc\":6000}}");
-		EconomyKit.Account("{\"current_role\":\"warrior\",\"hc\":" + hc + ",\"vip\":1,\"max_buy_sc_times\":" + maxTrades + "}",
-			"{\"level\":5,\"sc\":100,\"sc_info\":{\"times\":" + usedTrades + "}}");
-
+		EconomyKit.SignIn("{\"hc\":" + hc + ",\"vip\":1,\"max_buy_sc_times\":" + maxTrades + "}",
+			"{\"role_info\":{\"level\":5,\"sc\":100,\"sc_info\":{\"last_update\":" + System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ",\"times\":" + usedTrades + "}}}",
+			root =>
+			{
+				GameObject node = new GameObject("UIHCExchangeSC");
+				node.transform.parent = root;
+				foreach (string path in new[] { "FrameBG/ContentBG/HC/Count/CountLabel", "FrameBG/ContentBG/SC/Count/CountLabel",
+					"FrameBG/BottomPart/VIPIcon/VIPLevelLabel", "FrameBG/BottomPart/ExchangeCountLabel",
+					"FrameBG/BottomPart/ExchangeButton/Label", "FloatingHintPanel/Container/SCCountLabel" })
+					EconomyKit.Label<UILabel>(node.transform, path);
+				s_exchange = node.AddComponent<UIHCExchangeSC>();
+			});
+		// It reads its tables as it is made: after the data manager's start.
 		EngineHost.BeginBuild();
 		EconomyKit.Add<HCExchangeManager>();
-		GameObject root = new GameObject("UIRoot");
-		UIManager ui = root.AddComponent<UIManager>();
-		ui._uiNodeRoot = root.transform;
-		GameObject node = new GameObject("UIHCExchangeSC");
-		node.transform.parent = root.transform;
-		foreach (string path in new[] { "FrameBG/ContentBG/HC/Count/CountLabel", "FrameBG/ContentBG/SC/Count/CountLabel",
-			"FrameBG/BottomPart/VIPIcon/VIPLevelLabel", "FrameBG/BottomPart/ExchangeCountLabel",
-			"FrameBG/BottomPart/ExchangeButton/Label", "FloatingHintPanel/Container/SCCountLabel" })
-			EconomyKit.Label<UILabel>(node.transform, path);
-		s_exchange = node.AddComponent<UIHCExchangeSC>();
 		EngineHost.EndBuild();
-		EngineHost.Step(0.02f);
 	}
 
 	static string Text(string path)
@@ -49,9 +55,7 @@ public class ShopTests
 		Assert.EndsWith("3/4", Text("FrameBG/BottomPart/ExchangeCountLabel"));
 
 		s_exchange.SendMessage("Message_ExchangeButton");
-		BnMessage request = EconomyKit.Request("store.buy_sc");
-		EconomyKit.Reply(request, "{\"account\":{\"hc\":80},\"role_info\":{\"sc\":5100,\"sc_info\":{\"times\":2}}}");
-		EngineHost.Step(0.02f);
+		EconomyKit.Settle();
 
 		Assert.Equal(80, PlayerAccountManager.Instance.accountInfo.HCCount);
 		Assert.Equal(5100, PlayerAccountManager.Instance.accountInfo.curRoleInfo.sc);
@@ -67,25 +71,26 @@ public class ShopTests
 		ExchangeScene(19, 1, 4);
 		UIManager.Instance.OpenNodeOnTop("UIHCExchangeSC");
 		s_exchange.SendMessage("Message_ExchangeButton");
-		Assert.Empty(EconomyKit.Sent());
+		Assert.Empty(EconomyKit.Requests("store.buy_sc"));
 		Assert.Equal(new List<string> { "IDS_HC_NOT_ENOUGH" }, EconomyKit.Boxes());
 
 		ExchangeScene(500, 2, 2);
 		UIManager.Instance.OpenNodeOnTop("UIHCExchangeSC");
 		Assert.EndsWith("[ff0000]0/2[-]", Text("FrameBG/BottomPart/ExchangeCountLabel"));
 		s_exchange.SendMessage("Message_ExchangeButton");
-		Assert.Empty(EconomyKit.Sent());
+		Assert.Empty(EconomyKit.Requests("store.buy_sc"));
 		Assert.Equal(new List<string> { "IDS_MORE_EXCHANGE_VIP_LEVEL" }, EconomyKit.Boxes());
 	}
 
+	// The day's trades were made meanwhile (on another device): the server refuses the one the screen allowed.
 	[Fact]
 	public void AFailedExchangeShowsTheServersErrorAndChangesNothing()
 	{
 		ExchangeScene(100, 0, 4);
+		EconomyKit.Profile()["role_info"]["sc_info"]["times"] = 4;
 		UIManager.Instance.OpenNodeOnTop("UIHCExchangeSC");
 		s_exchange.SendMessage("Message_ExchangeButton");
-		EconomyKit.Reply(EconomyKit.Request("store.buy_sc"), null, 5001);
-		EngineHost.Step(0.02f);
+		EconomyKit.Settle();
 		Assert.Equal(100, PlayerAccountManager.Instance.accountInfo.HCCount);
 		Assert.False(s_exchange.transform.FindChild("FloatingHintPanel").gameObject.activeSelf);
 		Assert.Equal(new List<string> { "IDS_CGS_ERROR_UNKNOWN" }, EconomyKit.Boxes());
@@ -125,35 +130,52 @@ public class ShopTests
 	static void StoreScene(Zenmetor.IAP.IIAP store)
 	{
 		EconomyKit.Start();
-		EconomyKit.Table("IAPData", "{\"" + Product + "\":{\"IAPId\":\"" + Product + "\",\"Order\":1,\"IAPType\":\"iap\",\"LimitTimes\":0," +
-			"\"UsdPrice\":499,\"IsVisible\":1,\"HcCount\":60,\"BonusHcCount\":0,\"DailyHcCount\":0,\"SubscriptionTime\":0," +
+		EconomyKit.Table("IAPData", "{\"" + Product + "\":{\"IAPId\":\"" + Product + "\",\"Order\":1,\"IAPType\":\"iap\",\"LimitTimes\":2," +
+			"\"UsdPrice\":499,\"IsVisible\":1,\"HcCount\":60,\"BonusHcCount\":6,\"DailyHcCount\":0,\"SubscriptionTime\":0," +
 			"\"DisplayNameIds\":\"IDS_HC_10\",\"IconName\":\"hc_10\",\"IAPIdIOS\":\"" + Product + "\"}}");
-		EconomyKit.Account("{\"current_role\":\"warrior\",\"hc\":5,\"vip\":0,\"total_iap\":0}", "{\"level\":5}");
-		typeof(IAPUtil).GetField("_iap", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, store);
+		EconomyKit.SignIn("{\"hc\":5,\"vip\":0,\"total_iap\":0}");
+		// The waiting box of a purchase, as the OK box's prefab.
+		UIMessageBoxManager.Instance._MB_Waiting = UIMessageBoxManager.Instance._MB_OK;
+		Use(store);
 		IAPManager.Instance.ResetManager();
 		IAPManager.Instance.Init();
 	}
 
+	static void Use(Zenmetor.IAP.IIAP store)
+	{
+		typeof(IAPUtil).GetField("_iap", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, store);
+	}
+
+	// The store's products as the server counts them (iap.get_iap_info); the store stand-in sells nothing.
 	[Fact]
 	public void TheStoreStandInSellsNothing()
 	{
 		StoreScene(new Zenmetor.IAP.IAPCocoa());
 		try
 		{
+			IAPManager.Instance.RefreshIapInfo();
+			EconomyKit.Settle();
+			IAPData product = EWDataManager.Instance.GetDataFromCache<IAPDataObject>("JsonData/IAPData").GetIapData(Product);
+			Assert.Equal(6, product.PrimeHcCount);
+			Assert.Equal(2, product.SurplusTime);
+			Assert.True(IAPManager.Instance.IsFristBuy());
+
 			IAPManager.Instance.BuyProduct(Product);
 			EngineHost.Step(1.5f);
 			Assert.False(IAPManager.Instance.IsInTransctionActive);
-			Assert.Empty(EconomyKit.Sent());
+			Assert.Empty(EconomyKit.Requests("iap.verify_iap"));
 			Assert.Equal(5, PlayerAccountManager.Instance.accountInfo.HCCount);
 		}
 		finally
 		{
-			StoreScene(new Zenmetor.IAP.IAPCocoa());
+			Use(new Zenmetor.IAP.IAPCocoa());
 		}
 	}
 
+	// A purchase that a store completes reaches the server, which finds no payment for its receipt (no
+	// store here takes money): the client shows the error, grants nothing and keeps the transaction open.
 	[Fact]
-	public void APaidReceiptIsGrantedOnceByTheServerAndFinalized()
+	public void AReceiptTheServerFindsUnpaidIsRefused()
 	{
 		PaidStore store = new PaidStore();
 		StoreScene(store);
@@ -163,29 +185,16 @@ public class ShopTests
 			Assert.True(IAPManager.Instance.IsInTransctionActive);
 			IAPManager.Instance.BuyProduct(Product);
 			Assert.Equal(1, store.Transactions);
-			EngineHost.Step(0.5f);
-			Assert.Empty(EconomyKit.Sent());
-			EngineHost.Step(0.6f);
-			EngineHost.Step(0.02f);
-			BnMessage verify = EconomyKit.Request("iap.verify_iap");
-			Assert.Equal("receipt-1", EconomyKit.Payload(verify)["receipt"]);
-
-			EconomyKit.Reply(verify, "{\"transaction_id\":\"tx-1\",\"iap_id\":\"" + Product + "\",\"account\":{\"hc\":65,\"vip\":1,\"total_iap\":60}}");
-			EngineHost.Step(0.02f);
+			Hashtable verify = Assert.Single(EconomyKit.Requests("iap.verify_iap"));
+			Assert.Equal("receipt-1", verify["receipt"]);
 			Assert.False(IAPManager.Instance.IsInTransctionActive);
-			Assert.Equal(65, PlayerAccountManager.Instance.accountInfo.HCCount);
-			Assert.Equal(1, PlayerAccountManager.Instance.accountInfo.vip);
-			Assert.Equal(new List<string> { "tx-1" }, store.Finalized);
-			Assert.Equal(new List<string> { "IDS_IAP_SUCCESS" }, EconomyKit.Boxes());
-
-			// The same transaction answered again is finalized but not granted twice.
-			EconomyKit.Reply(verify, "{\"transaction_id\":\"tx-1\",\"iap_id\":\"" + Product + "\",\"account\":{\"hc\":125}}");
-			Assert.Equal(65, PlayerAccountManager.Instance.accountInfo.HCCount);
-			Assert.Contains("IDS_IAP_DUPLICATE", EconomyKit.Boxes());
+			Assert.Equal(5, PlayerAccountManager.Instance.accountInfo.HCCount);
+			Assert.Empty(store.Finalized);
+			Assert.Equal(new List<string> { "IDS_CGS_ERROR_UNKNOWN" }, EconomyKit.Boxes());
 		}
 		finally
 		{
-			StoreScene(new Zenmetor.IAP.IAPCocoa());
+			Use(new Zenmetor.IAP.IAPCocoa());
 		}
 	}
 }

@@ -5,15 +5,20 @@ using Xunit;
 
 // Skill upgrade screen: the skill trainer in town opens it; the centered skill shows its level, the
 // coins and material the next level costs and the tab arrows; the upgrade button sends skill.upgrade
-// and the reply raises the level, the cost and the arrows shown.
-public class SkillManageTests
+// and the reply (from the edge stand-in) raises the level, the cost and the arrows shown.
+public class SkillManageTests : System.IDisposable
 {
+	public void Dispose()
+	{
+		EconomyKit.End();
+	}
+
 	static UISkillManage s_screen;
 
 	// s_slash: 0 -> 1 costs 300 coins, 1 -> 2 costs 900 and 7 ore; s_guard (passive) unlocks at 12.
 	static void Town(int level, int sc, string skills = "{}")
 	{
-		InventoryTests.Role();
+		InventoryTests.Tables();
 		EconomyKit.Table("SkillData", "{\"s_slash\":{\"Class\":\"warrior\",\"SkillType\":1,\"IsVisible\":1,\"Order\":1,\"NameIds\":\"IDS_SLASH\",\"Icon\":\"Assets/UI/Icons/slash.png\"}," +
 			"\"s_guard\":{\"Class\":\"warrior\",\"SkillType\":2,\"IsVisible\":1,\"Order\":2,\"NameIds\":\"IDS_GUARD\",\"Icon\":\"Assets/UI/Icons/guard.png\"}}");
 		EconomyKit.Table("SkillLevelData", "{" +
@@ -22,18 +27,14 @@ public class SkillManageTests
 			"\"s_slash_2\":{\"SkillLevelId\":\"s_slash_2\",\"SkillId\":\"s_slash\",\"Level\":2,\"CostSc\":0,\"CostItemCount\":0,\"UnlockLevel\":10,\"DescriptionIds\":\"IDS_SLASH_2\"}," +
 			"\"s_guard_0\":{\"SkillLevelId\":\"s_guard_0\",\"SkillId\":\"s_guard\",\"Level\":0,\"CostSc\":100,\"CostItemCount\":0,\"UnlockLevel\":12,\"DescriptionIds\":\"IDS_GUARD_0\"}," +
 			"\"s_guard_1\":{\"SkillLevelId\":\"s_guard_1\",\"SkillId\":\"s_guard\",\"Level\":1,\"CostSc\":0,\"CostItemCount\":0,\"UnlockLevel\":12,\"DescriptionIds\":\"IDS_GUARD_1\"}}");
-		RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
-		role.ParseCgsResultForRole(SydanoJson.jsonDecode("{\"role_info\":{\"level\":" + level + ",\"sc\":" + sc + "}}") as Hashtable);
-		role.ParseCgsSkillData(SydanoJson.jsonDecode("{\"skill\":{\"skill_data\":" + skills + "}}") as Hashtable);
-
-		EngineHost.BeginBuild();
-		EconomyKit.Add<UIChatManager>();
-		EconomyKit.Add<SoundManager>();
-		EconomyKit.Add<SkillUpgradeManager>();
-		EconomyKit.Add<LevelManager>();
-		s_screen = Screen();
-		EconomyKit.TownUI(s_screen.gameObject);
-		EngineHost.EndBuild();
+		EconomyKit.SignIn(null, InventoryTests.Warrior(",\"skill\":{\"skill_data\":" + skills + "}", level, sc), root =>
+		{
+			EconomyKit.Add<UIChatManager>();
+			EconomyKit.Add<SkillUpgradeManager>();
+			EconomyKit.Add<LevelManager>();
+			s_screen = Screen();
+			EconomyKit.Town(root, s_screen.gameObject);
+		});
 		EngineHost.Step(0.02f);
 	}
 
@@ -107,9 +108,7 @@ public class SkillManageTests
 		Assert.True(Item(0).FindChild("Green").gameObject.activeSelf);
 
 		s_screen.SendMessage("Message_Upgrade");
-		BnMessage request = EconomyKit.Request("skill.upgrade");
-		Assert.Equal("s_slash", EconomyKit.Payload(request)["skill_id"]);
-		EconomyKit.Reply(request, "{\"role_info\":{\"sc\":200},\"skill\":{\"skill_data\":{\"s_slash\":1}}}");
+		Assert.Equal("s_slash", Assert.Single(EconomyKit.Requests("skill.upgrade"))["skill_id"]);
 
 		Assert.Equal(1, PlayerAccountManager.Instance.accountInfo.curRoleInfo.skillsDict["s_slash"].skillLv);
 		Assert.Equal("IDS_SLASH_1", Text("Frame/Desc/SkillDesc"));
@@ -130,13 +129,13 @@ public class SkillManageTests
 		Town(10, 800, "{\"s_slash\":1}");
 		EconomyKit.TellHud("skilltrianer");
 		s_screen.SendMessage("Message_Upgrade");
-		Assert.Empty(EconomyKit.Sent());
+		Assert.Empty(EconomyKit.Requests("skill.upgrade"));
 		Assert.Equal(new List<string> { "IDS_SC_NOT_ENOUGH" }, EconomyKit.Boxes());
 
 		Town(10, 900, "{\"s_slash\":1}");
 		EconomyKit.TellHud("skilltrianer");
 		s_screen.SendMessage("Message_Upgrade");
-		Assert.Empty(EconomyKit.Sent());
+		Assert.Empty(EconomyKit.Requests("skill.upgrade"));
 		Assert.Empty(EconomyKit.Boxes());
 		BuyMaterialManager.MaterialBuyInfo missing = (BuyMaterialManager.MaterialBuyInfo)Assert.Single(SingletonPtr<BuyMaterialManager>.Instance.toBuyList);
 		Assert.Equal("ore", missing.matId);
@@ -161,13 +160,15 @@ public class SkillManageTests
 		Assert.Equal("IDS_SKILL_CONDITION_LEARN", Text("Frame/Desc/RequireLevel"));
 	}
 
+	// The coins went elsewhere meanwhile: the server refuses the upgrade the screen allowed.
 	[Fact]
 	public void AFailedUpgradeShowsTheServersErrorAndKeepsTheLevel()
 	{
 		Town(10, 500);
+		EconomyKit.Profile()["role_info"]["sc"] = 299;
 		EconomyKit.TellHud("skilltrianer");
 		s_screen.SendMessage("Message_Upgrade");
-		EconomyKit.Reply(EconomyKit.Request("skill.upgrade"), null, 5001);
+		EconomyKit.Settle();
 		Assert.False(PlayerAccountManager.Instance.accountInfo.curRoleInfo.skillsDict.ContainsKey("s_slash"));
 		Assert.Equal("300", Text("Frame/Upgrade/count"));
 		Assert.Equal(new List<string> { "IDS_CGS_ERROR_UNKNOWN" }, EconomyKit.Boxes());

@@ -5,9 +5,15 @@ using Xunit;
 
 // Training: the enchantress in town opens the training screen; the centered part shows its level
 // against the role's, the attribute it gains, the coins and materials the next level costs (the
-// training cost table), and the training button sends training.upgrade; the reply raises the part.
-public class TrainingTests
+// training cost table), and the training button sends training.upgrade; the edge stand-in's reply
+// raises the part.
+public class TrainingTests : System.IDisposable
 {
+	public void Dispose()
+	{
+		EconomyKit.End();
+	}
+
 	static UITraining s_training;
 
 	// Level 2 -> 3 costs 200 coins and 3 ore; level 4 -> 5 costs 400 coins and 6 ore (the role has 5 ore).
@@ -23,20 +29,20 @@ public class TrainingTests
 	/// whose weapon is trained to level 2 and helm to 4.</summary>
 	static void Town(int sc = 1000, string trainingLevels = "{\"1stweapon\":2,\"helm\":4}", int levelLimit = 30)
 	{
-		InventoryTests.Role();
+		InventoryTests.Tables();
 		EconomyKit.Table("TrainingCostData", Costs);
 		EconomyKit.Table("TrainingAttributesData", Attributes);
 		EconomyKit.Table("PlayerBasicData", "{\"level_limit\":{\"Value\":" + levelLimit + "}}");
-		PlayerAccountManager.Instance.accountInfo.curRoleInfo.ParseCgsResultForRole(
-			SydanoJson.jsonDecode("{\"role_info\":{\"sc\":" + sc + ",\"training_level\":" + trainingLevels + "}}") as Hashtable);
 		Resources.RegisterPrefab("Assets/UI/UINodes/UITrainingItem.prefab", ItemPrefab());
-
-		EngineHost.BeginBuild();
-		EconomyKit.Add<UIChatManager>();
-		EconomyKit.Add<SoundManager>();
-		s_training = Screen();
-		EconomyKit.TownUI(s_training.gameObject);
-		EngineHost.EndBuild();
+		EconomyKit.SignIn(null, InventoryTests.Warrior(sc: sc), root =>
+		{
+			EconomyKit.Add<UIChatManager>();
+			s_training = Screen();
+			EconomyKit.Town(root, s_training.gameObject);
+		});
+		// Only these parts trained so far.
+		EconomyKit.Set((System.Text.Json.Nodes.JsonObject)EconomyKit.Profile()["role_info"], "training_level", trainingLevels);
+		EconomyKit.Reload();
 		EngineHost.Step(0.02f);
 	}
 
@@ -115,9 +121,9 @@ public class TrainingTests
 		Assert.False(s_training.transform.FindChild("Content/Materials/Mat2").gameObject.activeSelf);
 
 		s_training.SendMessage("Message_TrainingButton");
-		BnMessage request = EconomyKit.Request("training.upgrade");
-		Assert.Equal("1stweapon", EconomyKit.Payload(request)["equipment_part"]);
-		EconomyKit.Reply(request, "{\"role_info\":{\"sc\":800,\"training_level\":{\"1stweapon\":3}},\"change\":{\"3\":{\"num\":2}}}");
+		Assert.Equal("1stweapon", Assert.Single(EconomyKit.Requests("training.upgrade"))["equipment_part"]);
+		Assert.Equal(800, PlayerAccountManager.Instance.accountInfo.curRoleInfo.sc);
+		Assert.Equal(2, new InventoryStorage(RoleInfo.ItemTypes.ItemMaterial).GetMat("ore").count);
 
 		Assert.Equal(3, PlayerAccountManager.Instance.accountInfo.curRoleInfo.trainingLevel[RoleInfo.EquipmentPartTypes.FirstWeapon]);
 		Assert.Equal("3/5", Part("1stweapon").FindChild("Label").GetComponent<UILabel>().text);
@@ -145,7 +151,7 @@ public class TrainingTests
 		Town();
 		EconomyKit.TellHud("enchantress");
 		Train("helm");
-		Assert.Empty(EconomyKit.Sent());
+		Assert.Empty(EconomyKit.Requests("training.upgrade"));
 		Assert.Empty(EconomyKit.Boxes());
 		BuyMaterialManager.MaterialBuyInfo missing = (BuyMaterialManager.MaterialBuyInfo)Assert.Single(SingletonPtr<BuyMaterialManager>.Instance.toBuyList);
 		Assert.Equal("ore", missing.matId);
@@ -154,30 +160,32 @@ public class TrainingTests
 		Town(sc: 199);
 		EconomyKit.TellHud("enchantress");
 		Train("1stweapon");
-		Assert.Empty(EconomyKit.Sent());
+		Assert.Empty(EconomyKit.Requests("training.upgrade"));
 		Assert.Equal(new List<string> { "IDS_SC_NOT_ENOUGH" }, EconomyKit.Boxes());
 
 		Town(trainingLevels: "{\"1stweapon\":5}");
 		EconomyKit.TellHud("enchantress");
 		Train("1stweapon");
-		Assert.Empty(EconomyKit.Sent());
+		Assert.Empty(EconomyKit.Requests("training.upgrade"));
 		Assert.Equal(new List<string> { "IDS_CGS_ERROR_5000" }, EconomyKit.Boxes());
 
 		Town(levelLimit: 4);
 		EconomyKit.TellHud("enchantress");
 		Train("helm");
 		Assert.Equal("IDS_MAX", Text("Content/TrainingAttributes/Attribute1/NextAttr"));
-		Assert.Empty(EconomyKit.Sent());
+		Assert.Empty(EconomyKit.Requests("training.upgrade"));
 		Assert.Equal(new List<string> { "IDS_TRAINING_REACHED_MAX_LEVEL" }, EconomyKit.Boxes());
 	}
 
+	// The ore went elsewhere meanwhile: the server refuses the training the screen allowed.
 	[Fact]
 	public void AFailedTrainingShowsTheServersErrorAndKeepsTheLevel()
 	{
 		Town();
+		EconomyKit.Profile()["inventory"]["item"]["3"]["num"] = 2;
 		EconomyKit.TellHud("enchantress");
 		Train("1stweapon");
-		EconomyKit.Reply(EconomyKit.Request("training.upgrade"), null, 5001);
+		EconomyKit.Settle();
 		Assert.Equal(2, PlayerAccountManager.Instance.accountInfo.curRoleInfo.trainingLevel[RoleInfo.EquipmentPartTypes.FirstWeapon]);
 		Assert.Equal("2/5", Part("1stweapon").FindChild("Label").GetComponent<UILabel>().text);
 		Assert.Equal(new List<string> { "IDS_CGS_ERROR_UNKNOWN" }, EconomyKit.Boxes());

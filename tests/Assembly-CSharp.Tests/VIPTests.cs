@@ -34,7 +34,7 @@ public class VIPTests
 
 	static void Scene(int vip, int totalIap)
 	{
-		InventoryTests.InventoryScene("{\"current_role\":\"warrior\",\"hc\":50,\"vip\":" + vip + ",\"total_iap\":" + totalIap + ",\"bagsize\":40}", VIPScreen);
+		InventoryTests.InventoryScene("{\"hc\":50,\"vip\":" + vip + ",\"total_iap\":" + totalIap + ",\"bagsize\":40}", VIPScreen);
 		EconomyKit.Table("VIPData", Levels);
 		// Texts with the numbers in them, as the game's language table has them.
 		Directory.CreateDirectory(Path.Combine(Resources.RootPath, "language_resources"));
@@ -46,6 +46,7 @@ public class VIPTests
 
 	static void End()
 	{
+		EconomyKit.End();
 		File.Delete(Path.Combine(Resources.RootPath, "language_resources", "en.txt"));
 		Localization.instance.Reset();
 	}

@@ -1,6 +1,6 @@
 // Stand-in for the game's edge server: the routes store.*, gacha.*, equipment.*, training.*, skill.*, constellation.*, iap.*.
 // Each pays from and grants to the player as the store keeps it (game_info.hc, the role's role_info.sc,
-// inventory, energy ...), at the prices, costs and drops of the game's tables (Tables), and answers with
+// inventory, energy ...), at the prices, costs and drops of the game's tables (Table), and answers with
 // the sections that the client's handler reads: "account" (ParseCgsResultForAccount), "role_info"
 // (ParseCgsResultForRole), "energy", "gacha", "skill", "constellation", and the items as
 // ParseCgsResultForItem reads them: add.items {slot: item} for new slots, change {slot: {num ...}}, a
@@ -8,6 +8,7 @@
 // Attrs, Extra_Attrs, ps}} and equipment {part: slot}. A refused route leaves the player as it was.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -22,9 +23,6 @@ namespace StandInServer
 		static readonly string[] BaseAttributes = { "Attack", "Defence", "Hp" };
 
 		static readonly Random s_random = new Random();
-
-		/// <summary>The game's data tables that the routes read.</summary>
-		public readonly Tables Tables = new Tables();
 
 		partial void AddStoreRoutes()
 		{
@@ -85,6 +83,43 @@ namespace StandInServer
 			return Section(role, "role_info");
 		}
 
+		/// <summary>A row of a data table (JsonData/&lt;table&gt;) by its key, or null.</summary>
+		JsonObject Row(string table, string key)
+		{
+			return key == null ? null : Table("JsonData/" + table)[key] as JsonObject;
+		}
+
+		/// <summary>An item's row: the client joins GearData, MaterialData and CrystalData into one item list.</summary>
+		JsonObject ItemRow(string itemId)
+		{
+			return Row("GearData", itemId) ?? Row("MaterialData", itemId) ?? Row("CrystalData", itemId);
+		}
+
+		/// <summary>A row's column, its name matched in any case as the client's parsers do; null where missing.</summary>
+		static JsonNode Column(JsonObject row, string name)
+		{
+			return row?.FirstOrDefault(c => string.Equals(c.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
+		}
+
+		/// <summary>A numeric column (numbers and numeric text both), 0 where missing.</summary>
+		static double Number(JsonObject row, string name)
+		{
+			JsonNode node = Column(row, name);
+			return node == null ? 0 : double.Parse(node.ToString(), CultureInfo.InvariantCulture);
+		}
+
+		static string Text(JsonObject row, string name)
+		{
+			return Column(row, name)?.ToString();
+		}
+
+		/// <summary>PlayerBasicData's Value of a setting ("level_limit", "energy_limit" ...), or fallback where it has none.</summary>
+		double Setting(string key, double fallback)
+		{
+			JsonObject row = Row("PlayerBasicData", key);
+			return row == null ? fallback : Number(row, "Value");
+		}
+
 		#region currencies
 
 		/// <summary>Takes HC from the account (game_info.hc), refused where short; the reply's account shows the rest.</summary>
@@ -120,8 +155,8 @@ namespace StandInServer
 		/// <summary>A limit of the player's VIP level (a column of VIPData), or the account's own value (a key of game_info).</summary>
 		long VipLimit(Call call, string column, string key)
 		{
-			JsonObject row = Tables.Row("VIPData", Num(GameInfo(call), "vip").ToString());
-			return Tables.Field(row, column) != null ? (long)Tables.Number(row, column) : Num(GameInfo(call), key);
+			JsonObject row = Row("VIPData", Num(GameInfo(call), "vip").ToString());
+			return Column(row, column) != null ? (long)Number(row, column) : Num(GameInfo(call), key);
 		}
 
 		#endregion
@@ -129,21 +164,21 @@ namespace StandInServer
 		#region items
 
 		/// <summary>
-		/// A role's items (role_profile.inventory.item) and what a route does to them, written into its reply
-		/// as ParseCgsResultForItem reads it: slots made by the route under add.items (flagged new), slots it
-		/// changed under change with their count (0 once emptied) and the fields it changed.
+		/// A role's items (role_profile.inventory.item) as a route takes and gives them, writing into its reply
+		/// what ParseCgsResultForItem reads (as AddItem does): slots it made under add.items, slots it changed
+		/// under change with their count (0 once emptied) and the fields it changed.
 		/// </summary>
 		class Items
 		{
 			readonly EdgeGame _game;
-			readonly JsonObject _items;
-			readonly HashSet<string> _made = new HashSet<string>();
-			readonly Dictionary<string, HashSet<string>> _changed = new Dictionary<string, HashSet<string>>();
+			readonly JsonObject _role, _items, _reply;
 
-			public Items(EdgeGame game, JsonObject role)
+			public Items(EdgeGame game, JsonObject role, JsonObject reply)
 			{
 				_game = game;
+				_role = role;
 				_items = Section(Section(role, "inventory"), "item");
+				_reply = reply;
 			}
 
 			public JsonObject Slot(string slot)
@@ -156,13 +191,23 @@ namespace StandInServer
 				return _items.Where(s => (string)s.Value["id"] == itemId).Sum(s => Num((JsonObject)s.Value, "num"));
 			}
 
-			/// <summary>Notes a field of a slot as changed (its count always goes with it).</summary>
-			public void Changed(string slot, string field = "num")
+			/// <summary>Shows a slot as it is now in the reply: its count and the fields named.</summary>
+			public void Show(string slot, params string[] fields)
 			{
-				HashSet<string> fields;
-				if (!_changed.TryGetValue(slot, out fields))
-					_changed[slot] = fields = new HashSet<string> { "num" };
-				fields.Add(field);
+				JsonObject item = Slot(slot);
+				JsonObject made = _reply["add"]?["items"] as JsonObject;
+				if (made?[slot] != null)
+				{
+					if (item == null)
+						made.Remove(slot);
+					else
+						made[slot] = item.DeepClone();
+					return;
+				}
+				JsonObject change = Section(Section(_reply, "change"), slot);
+				change["num"] = Num(item, "num");
+				foreach (string field in fields)
+					change[field] = item?[field]?.DeepClone();
 			}
 
 			/// <summary>Takes count of a slot's item, refused where short; the slot goes once empty.</summary>
@@ -173,7 +218,7 @@ namespace StandInServer
 				item["num"] = Num(item, "num") - count;
 				if (Num(item, "num") == 0)
 					_items.Remove(slot);
-				Changed(slot);
+				Show(slot);
 			}
 
 			/// <summary>Takes count of an item from its stacks, refused where short.</summary>
@@ -192,62 +237,29 @@ namespace StandInServer
 				}
 			}
 
-			/// <summary>Gives count of an item (a table's item): stacked on its slot, or a new slot; each piece of gear a slot of its own. Returns the last slot.</summary>
+			/// <summary>Gives count of an item (AddItem), each new piece of gear with its attributes rolled; returns its (last) slot.</summary>
 			public string Give(string itemId, long count)
 			{
-				JsonObject row = _game.Tables.Item(itemId);
-				Require(row != null && count > 0);
-				bool gear = string.Equals(Tables.Text(row, "Type"), "gear", StringComparison.OrdinalIgnoreCase);
-				string slot = gear ? null : _items.Where(s => (string)s.Value["id"] == itemId).Select(s => s.Key).FirstOrDefault();
-				if (slot != null)
+				HashSet<string> before = new HashSet<string>(_items.Select(s => s.Key));
+				_game.AddItem(_role, itemId, count, _reply);
+				string slot = null;
+				foreach (string made in _items.Select(s => s.Key).Where(s => !before.Contains(s)).ToList())
 				{
-					Slot(slot)["num"] = Num(Slot(slot), "num") + count;
-					Changed(slot);
-					return slot;
-				}
-				for (long i = 0; i < (gear ? count : 1); i++)
-				{
-					slot = (_items.Select(s => long.Parse(s.Key)).DefaultIfEmpty(0).Max() + 1).ToString();
-					JsonObject item = new JsonObject { ["id"] = itemId, ["num"] = gear ? 1 : count };
-					if (gear)
+					slot = made;
+					if (Column(_game.ItemRow(itemId), "Type")?.ToString().ToLowerInvariant() == "gear")
 					{
-						item["Part"] = Tables.Text(row, "Part");
-						_game.Roll(row, item);
+						_game.Roll(_game.ItemRow(itemId), Slot(made));
+						Show(made);
 					}
-					_items[slot] = item;
-					_made.Add(slot);
 				}
-				return slot;
-			}
-
-			public void Write(JsonObject reply)
-			{
-				JsonObject added = new JsonObject();
-				foreach (string slot in _made.Where(s => _items[s] != null))
-				{
-					JsonObject item = (JsonObject)Slot(slot).DeepClone();
-					item["new"] = 1;
-					added[slot] = item;
-				}
-				if (added.Count > 0)
-					reply["add"] = new JsonObject { ["items"] = added };
-				JsonObject change = new JsonObject();
-				foreach (KeyValuePair<string, HashSet<string>> slot in _changed.Where(s => !_made.Contains(s.Key)))
-				{
-					JsonObject fields = new JsonObject();
-					foreach (string field in slot.Value)
-						fields[field] = field == "num" ? Num(Slot(slot.Key), "num") : Slot(slot.Key)?[field]?.DeepClone();
-					change[slot.Key] = fields;
-				}
-				if (change.Count > 0)
-					reply["change"] = change;
+				return slot ?? _items.First(s => (string)s.Value["id"] == itemId).Key;
 			}
 		}
 
 		/// <summary>An attribute's weight in the power score (AttributesValueData), 0 for one it does not list.</summary>
 		double Weight(string attribute)
 		{
-			return Tables.Number(Tables.Get("AttributesValueData"), attribute);
+			return Number(Table("JsonData/AttributesValueData"), attribute);
 		}
 
 		/// <summary>
@@ -261,17 +273,17 @@ namespace StandInServer
 			double score = 0, best = 0;
 			foreach (string name in BaseAttributes)
 			{
-				double max = Tables.Number(row, "Max" + name);
+				double max = Number(row, "Max" + name);
 				double value = Math.Round(max * (0.5 + s_random.NextDouble() / 2));
 				attrs[name] = value;
 				score += value * Weight(name);
 				best += max * Weight(name);
 			}
 			JsonObject extras = new JsonObject();
-			List<string> names = Tables.Get("AttributesValueData").Select(a => a.Key)
+			List<string> names = Table("JsonData/AttributesValueData").Select(a => a.Key)
 				.Where(a => !BaseAttributes.Contains(a) && Weight(a) > 0).OrderBy(a => s_random.Next()).ToList();
-			int count = Math.Min(names.Count, (int)Tables.Number(row, "AdditionalAttributesNumber"));
-			double share = Math.Max(0, Tables.Number(row, "MaxPs") - best) / Math.Max(1, count);
+			int count = Math.Min(names.Count, (int)Number(row, "AdditionalAttributesNumber"));
+			double share = Math.Max(0, Number(row, "MaxPs") - best) / Math.Max(1, count);
 			foreach (string name in names.Take(count))
 			{
 				double value = Math.Round(share * (0.5 + s_random.NextDouble() / 2) / Weight(name), 2);
@@ -294,32 +306,11 @@ namespace StandInServer
 			return Equipment(role).Any(e => e.Value != null && e.Value.ToString() == slot);
 		}
 
-		/// <summary>
-		/// The role's power score as the client adds it up (InventoryStorage.GetCurTotalPowerScore): its combat
-		/// attributes by their weights, its equipped gear's scores, and the crystals in its star maps.
-		/// </summary>
-		public long PowerScore(JsonObject role)
+		/// <summary>Shows in the reply's role_info the role's power score and attributes as account.get_role_info gives them.</summary>
+		void ShowWorn(Call call, JsonObject role, JsonObject reply)
 		{
-			double score = 0;
-			if (RoleInfo(role)["combat_attrs"] is JsonObject attrs)
-				score += attrs.Where(a => Tables.Number(attrs, a.Key) > 0).Sum(a => Tables.Number(attrs, a.Key) * Weight(a.Key));
-			JsonObject items = Section(Section(role, "inventory"), "item");
-			foreach (KeyValuePair<string, JsonNode> part in Equipment(role))
-				score += Num(items[part.Value?.ToString() ?? string.Empty] as JsonObject, "ps");
-			foreach (JsonObject starmap in Section(Section(role, "constellation"), "starmap_data").Select(s => s.Value).OfType<JsonObject>())
-				foreach (KeyValuePair<string, JsonNode> socket in starmap)
-				{
-					JsonObject crystal = Tables.Item(socket.Value?.ToString());
-					score += Tables.Number(crystal, "AttributeNumber") * Weight(Tables.Text(crystal, "AttributeId") ?? string.Empty);
-				}
-			return (long)score;
-		}
-
-		/// <summary>Sets the role's power score anew and shows it in the reply's role_info.</summary>
-		void ScorePower(JsonObject role, JsonObject reply)
-		{
-			RoleInfo(role)["ps"] = PowerScore(role);
 			Section(reply, "role_info")["ps"] = PowerScore(role);
+			Section(reply, "role_info")["combat_attrs"] = CombatAttrs(role, call.Role);
 		}
 
 		#endregion
@@ -330,18 +321,17 @@ namespace StandInServer
 		JsonNode BuyMaterial(Call call)
 		{
 			JsonObject reply = new JsonObject();
-			Items items = new Items(this, RoleProfile(call));
+			Items items = new Items(this, RoleProfile(call), reply);
 			long price = 0;
 			foreach (KeyValuePair<string, JsonNode> buy in call.Body["item_to_buy"] as JsonObject ?? new JsonObject())
 			{
 				long count = Num((JsonObject)call.Body["item_to_buy"], buy.Key);
-				long each = (long)Tables.Number(Tables.Item(buy.Key), "HCBuyPrice");
+				long each = (long)Number(ItemRow(buy.Key), "HCBuyPrice");
 				Require(count > 0 && each > 0);
 				price += each * count;
 				items.Give(buy.Key, count);
 			}
 			PayHc(call, price, reply);
-			items.Write(reply);
 			return reply;
 		}
 
@@ -349,18 +339,17 @@ namespace StandInServer
 		JsonNode BuyGearSet(Call call)
 		{
 			string setId = call.Str("set_id"), itemId = call.Str("item_id");
-			JsonObject shop = Tables.Row("SetGearShopData", setId)
-				?? Tables.Get("SetGearShopData").Select(s => s.Value as JsonObject).FirstOrDefault(s => Tables.Text(s, "ShopId") == setId);
-			JsonObject prices = Tables.Field(shop, "gearsets") as JsonObject;
+			JsonObject shop = Row("SetGearShopData", setId)
+				?? Table("JsonData/SetGearShopData").Select(s => s.Value as JsonObject).FirstOrDefault(s => Text(s, "ShopId") == setId);
+			JsonObject prices = Column(shop, "gearsets") as JsonObject;
 			Require(prices != null && prices[itemId] != null);
 			JsonObject role = RoleProfile(call);
-			Items items = new Items(this, role);
-			items.Take(Tables.Text(shop, "ShardType"), (long)Tables.Number(prices, itemId));
+			JsonObject reply = new JsonObject();
+			Items items = new Items(this, role, reply);
+			items.Take(Text(shop, "ShardType"), (long)Number(prices, itemId));
 			items.Give(itemId, 1);
 			JsonObject bought = Section(Section(RoleInfo(role), "gear_set_info"), setId);
 			bought[itemId] = Num(bought, itemId) + 1;
-			JsonObject reply = new JsonObject();
-			items.Write(reply);
 			Section(Section(reply, "role_info"), "gear_set_info")[setId] = bought.DeepClone();
 			return reply;
 		}
@@ -369,52 +358,49 @@ namespace StandInServer
 		JsonNode BuyGem(Call call)
 		{
 			string gemId = call.Str("gem_id");
-			JsonObject offer = Tables.Row("ConstellationShopData", gemId);
-			Require(offer != null && Tables.Number(offer, "RequireVIP") <= Num(GameInfo(call), "vip"));
+			JsonObject offer = Row("ConstellationShopData", gemId);
+			Require(offer != null && Number(offer, "RequireVIP") <= Num(GameInfo(call), "vip"));
 			JsonObject reply = new JsonObject();
-			PayHc(call, (long)Tables.Number(offer, "HCPrice"), reply);
-			Items items = new Items(this, RoleProfile(call));
-			items.Give(gemId, 1);
-			items.Write(reply);
+			PayHc(call, (long)Number(offer, "HCPrice"), reply);
+			new Items(this, RoleProfile(call), reply).Give(gemId, 1);
 			return reply;
 		}
 
 		/// <summary>
-		/// The inventory screen's changes (store.inventory, and before a breakdown): item_to_sell {slot: count}
-		/// sold at ScSellPrice (gear that is worn is not sold), new_equip [slot] worn on the gear's part.
+		/// The inventory screen's changes (store.inventory, and before a breakdown): new_equip [slot] worn on the
+		/// gear's part (what it replaces comes off), then item_to_sell {slot: count} sold at ScSellPrice (gear
+		/// still worn is not sold).
 		/// </summary>
 		void ChangeInventory(Call call, JsonObject role, Items items, JsonObject reply)
 		{
+			foreach (JsonNode worn in call.Body["new_equip"] as JsonArray ?? new JsonArray())
+			{
+				string slot = worn?.ToString();
+				JsonObject item = items.Slot(slot);
+				string part = (string)item?["Part"] ?? Text(ItemRow((string)item?["id"]), "Part");
+				Require(item != null && !string.IsNullOrEmpty(part) && part != "none");
+				Equipment(role)[part.ToLowerInvariant()] = long.Parse(slot);
+			}
 			JsonObject sold = call.Body["item_to_sell"] as JsonObject ?? new JsonObject();
 			long coins = 0;
 			foreach (KeyValuePair<string, JsonNode> sale in sold)
 			{
 				JsonObject item = items.Slot(sale.Key);
 				Require(item != null && !IsEquipped(role, sale.Key));
-				coins += (long)Tables.Number(Tables.Item((string)item["id"]), "ScSellPrice") * Num(sold, sale.Key);
+				coins += (long)Number(ItemRow((string)item["id"]), "ScSellPrice") * Num(sold, sale.Key);
 				items.TakeSlot(sale.Key, Num(sold, sale.Key));
 			}
 			if (sold.Count > 0)
 				AddSc(role, coins, reply);
-			foreach (JsonNode worn in call.Body["new_equip"] as JsonArray ?? new JsonArray())
-			{
-				string slot = worn?.ToString();
-				JsonObject item = items.Slot(slot);
-				string part = (string)item?["Part"] ?? Tables.Text(Tables.Item((string)item?["id"]), "Part");
-				Require(item != null && !string.IsNullOrEmpty(part) && part != "none");
-				Equipment(role)[part.ToLowerInvariant()] = long.Parse(slot);
-			}
-			ScorePower(role, reply);
+			ShowWorn(call, role, reply);
 		}
 
 		/// <summary>store.inventory: the inventory screen's sales and equipment.</summary>
 		JsonNode InventoryChange(Call call)
 		{
 			JsonObject role = RoleProfile(call);
-			Items items = new Items(this, role);
 			JsonObject reply = new JsonObject();
-			ChangeInventory(call, role, items, reply);
-			items.Write(reply);
+			ChangeInventory(call, role, new Items(this, role, reply), reply);
 			return reply;
 		}
 
@@ -424,8 +410,8 @@ namespace StandInServer
 		/// </summary>
 		void NextTrade(Call call, JsonObject role, long times, string column, string key, out JsonObject cost, out JsonObject gain)
 		{
-			cost = Tables.Row("ExchangeTimesData", (times + 1).ToString());
-			gain = Tables.Row("ExchangeLevelData", Num(RoleInfo(role), "level").ToString());
+			cost = Row("ExchangeTimesData", (times + 1).ToString());
+			gain = Row("ExchangeLevelData", Num(RoleInfo(role), "level").ToString());
 			Require(cost != null && gain != null && times < VipLimit(call, column, key));
 		}
 
@@ -437,8 +423,8 @@ namespace StandInServer
 			JsonObject cost, gain;
 			NextTrade(call, role, times, "MaxBuySC", "max_buy_sc_times", out cost, out gain);
 			JsonObject reply = new JsonObject();
-			PayHc(call, (long)Tables.Number(cost, "HctoSc"), reply);
-			AddSc(role, (long)Tables.Number(gain, "GetSc"), reply);
+			PayHc(call, (long)Number(cost, "HctoSc"), reply);
+			AddSc(role, (long)Number(gain, "GetSc"), reply);
 			RoleInfo(role)["sc_info"] = Counted(times + 1);
 			Section(reply, "role_info")["sc_info"] = Counted(times + 1);
 			return reply;
@@ -452,10 +438,10 @@ namespace StandInServer
 			long times = TimesToday(energy["buy_energy_info"] as JsonObject);
 			JsonObject cost, gain;
 			NextTrade(call, role, times, "MaxBuyEnergy", "max_buy_energy_times", out cost, out gain);
-			long stamina = Num(energy, "_stamina") + (long)Tables.Number(gain, "GetEnergy");
-			Require(stamina <= Tables.Setting("energy_limit", stamina));
+			long stamina = Num(energy, "_stamina") + (long)Number(gain, "GetEnergy");
+			Require(stamina <= Setting("energy_limit", stamina));
 			JsonObject reply = new JsonObject();
-			PayHc(call, (long)Tables.Number(cost, "HCtoenergy"), reply);
+			PayHc(call, (long)Number(cost, "HCtoenergy"), reply);
 			energy["_stamina"] = stamina;
 			energy["buy_energy_info"] = Counted(times + 1);
 			reply["energy"] = new JsonObject { ["_stamina"] = stamina, ["buy_energy_info"] = Counted(times + 1) };
@@ -468,7 +454,7 @@ namespace StandInServer
 			JsonObject energy = Section(RoleProfile(call), "energy");
 			Require(Num(energy, "_" + kind) < Num(energy, "max_" + kind));
 			JsonObject reply = new JsonObject();
-			PayHc(call, (long)Tables.Number(Tables.Row("EnergyData", kind), "EnergyHCPrice"), reply);
+			PayHc(call, (long)Number(Row("EnergyData", kind), "EnergyHCPrice"), reply);
 			energy["_" + kind] = Num(energy, "max_" + kind);
 			// Full: no recovery to wait for.
 			energy[kind + "_recover_time"] = 0;
@@ -521,11 +507,11 @@ namespace StandInServer
 		{
 			string gachaId = call.Str("gacha_id"), costType = call.Str("cost_type");
 			long count = call.Long("count");
-			JsonObject gacha = Tables.Row("GachaItemData", gachaId);
+			JsonObject gacha = Row("GachaItemData", gachaId);
 			JsonObject role = RoleProfile(call);
 			long level = Num(RoleInfo(role), "level");
-			Require(gacha != null && (count == 1 || count == 10) && Tables.Number(gacha, "IsEnable") != 0
-				&& Tables.Number(gacha, "VisibleLevelMin") <= level && level <= Tables.Number(gacha, "VisibleLevelMax"));
+			Require(gacha != null && (count == 1 || count == 10) && Number(gacha, "IsEnable") != 0
+				&& Number(gacha, "VisibleLevelMin") <= level && level <= Number(gacha, "VisibleLevelMax"));
 			JsonObject info = Section(Section(Section(role, "gacha"), "gacha_info"), gachaId);
 			JsonObject reply = new JsonObject();
 			JsonObject roleReply = Section(reply, "role_info");
@@ -535,41 +521,41 @@ namespace StandInServer
 			long lastFree = free != null ? (long)free[0] : 0, usedFree = free != null && lastFree / 86400 == Now() / 86400 ? (long)free[1] : 0;
 			if (costType == "free")
 			{
-				Require(count == 1 && Tables.Number(gacha, "IsSpecial") == 0 && usedFree < Tables.Number(gacha, "FreeDrawMax")
-					&& Now() >= lastFree + (long)Tables.Number(gacha, "FreeDrawInterval") * 60);
+				Require(count == 1 && Number(gacha, "IsSpecial") == 0 && usedFree < Number(gacha, "FreeDrawMax")
+					&& Now() >= lastFree + (long)Number(gacha, "FreeDrawInterval") * 60);
 				info["free_count"] = new JsonArray(Now(), usedFree + 1);
 			}
 			else if (costType == "hc")
 			{
-				long price = (long)Tables.Number(gacha, "HCPrice" + suffix);
+				long price = (long)Number(gacha, "HCPrice" + suffix);
 				Require(price > 0);
 				PayHc(call, price, reply);
 			}
 			else if (costType == "sc")
 			{
-				long price = (long)Tables.Number(gacha, "SCPrice" + suffix);
+				long price = (long)Number(gacha, "SCPrice" + suffix);
 				Require(price > 0);
 				AddSc(role, -price, reply);
 			}
 			else
 			{
-				string tokenId = Tables.Text(gacha, "TokenId");
-				long price = (long)Tables.Number(gacha, "TokenPrice" + suffix);
+				string tokenId = Text(gacha, "TokenId");
+				long price = (long)Number(gacha, "TokenPrice" + suffix);
 				JsonObject tokens = Section(RoleInfo(role), "token");
 				Require(costType == "token" && !string.IsNullOrEmpty(tokenId) && price > 0 && Num(tokens, tokenId) >= price);
 				tokens[tokenId] = Num(tokens, tokenId) - price;
 				Section(roleReply, "token")[tokenId] = tokens[tokenId].DeepClone();
 			}
 
-			List<string> pool = (Tables.Field(gacha, "chaseitem_list") as JsonArray ?? new JsonArray()).OfType<JsonObject>()
-				.Where(c => Tables.Item((string)c["item"]) != null && ClassMatches((string)c["class"], call.Role))
+			List<string> pool = (Column(gacha, "chaseitem_list") as JsonArray ?? new JsonArray()).OfType<JsonObject>()
+				.Where(c => ItemRow((string)c["item"]) != null && ClassMatches((string)c["class"], call.Role))
 				.Select(c => (string)c["item"]).ToList();
 			Require(pool.Count > 0);
-			List<JsonObject> guarantees = Tables.Get("GachaGuaranteeData").Select(g => g.Value as JsonObject)
-				.Where(g => Tables.Text(g, "GachaId") == gachaId).ToList();
-			long cycle = guarantees.Select(g => (long)Tables.Number(g, "Round")).DefaultIfEmpty(0).Max();
+			List<JsonObject> guarantees = Table("JsonData/GachaGuaranteeData").Select(g => g.Value as JsonObject)
+				.Where(g => Text(g, "GachaId") == gachaId).ToList();
+			long cycle = guarantees.Select(g => (long)Number(g, "Round")).DefaultIfEmpty(0).Max();
 
-			Items items = new Items(this, role);
+			Items items = new Items(this, role, reply);
 			JsonArray drawn = new JsonArray();
 			for (long i = 0; i < count; i++)
 			{
@@ -581,14 +567,13 @@ namespace StandInServer
 					continue;
 				long round = (Num(info, "reward_info") - 1) % cycle + 1;
 				bool firstCycle = Num(info, "total_count") <= cycle;
-				foreach (JsonObject hit in guarantees.Where(g => (long)Tables.Number(g, "Round") == round && (firstCycle || Tables.Number(g, "RewardOnce") == 0)))
+				foreach (JsonObject hit in guarantees.Where(g => (long)Number(g, "Round") == round && (firstCycle || Number(g, "RewardOnce") == 0)))
 				{
-					string rewardId = (Tables.Field(hit, "items") as JsonArray ?? new JsonArray()).Select(x => x?.ToString()).FirstOrDefault(x => ClassMatches(Tables.Text(Tables.Item(x), "Class"), call.Role))
-						?? Tables.Text(hit, "HitItem") ?? pool[s_random.Next(pool.Count)];
+					string rewardId = (Column(hit, "items") as JsonArray ?? new JsonArray()).Select(x => x?.ToString()).FirstOrDefault(x => ClassMatches(Text(ItemRow(x), "Class"), call.Role))
+						?? Text(hit, "HitItem") ?? pool[s_random.Next(pool.Count)];
 					drawn.Add(new JsonObject { ["item_id"] = rewardId, ["count"] = 1, ["item_pos"] = long.Parse(items.Give(rewardId, 1)), ["is_reward"] = 1 });
 				}
 			}
-			items.Write(reply);
 			if (roleReply.Count == 0)
 				reply.Remove("role_info");
 			reply["gacha_items"] = drawn;
@@ -609,9 +594,9 @@ namespace StandInServer
 		{
 			string slot = call.Str("item_pos"), action = call.Str("action");
 			JsonObject role = RoleProfile(call);
-			Items items = new Items(this, role);
-			JsonObject gear = items.Slot(slot);
 			JsonObject reply = new JsonObject();
+			Items items = new Items(this, role, reply);
+			JsonObject gear = items.Slot(slot);
 			JsonObject pending = call.Player["reforge"] as JsonObject;
 			call.Player.Remove("reforge");
 			if (action == "cancel")
@@ -620,25 +605,22 @@ namespace StandInServer
 			if (action == "save")
 			{
 				Require(pending != null && (string)pending["role"] == call.Role && (string)pending["slot"] == slot);
-				foreach (KeyValuePair<string, JsonNode> field in (JsonObject)pending["item"])
-				{
+				JsonObject rolled = (JsonObject)pending["item"];
+				foreach (KeyValuePair<string, JsonNode> field in rolled)
 					gear[field.Key] = field.Value.DeepClone();
-					items.Changed(slot, field.Key);
-				}
+				items.Show(slot, rolled.Select(f => f.Key).ToArray());
 				if (IsEquipped(role, slot))
-					ScorePower(role, reply);
-				items.Write(reply);
+					ShowWorn(call, role, reply);
 				return reply;
 			}
-			JsonObject row = Tables.Item((string)gear["id"]);
-			Require(action == "preview" && Tables.Number(row, "CanBeReforge") > 0 && string.IsNullOrEmpty(Tables.Text(row, "SetGear")));
-			AddSc(role, -(long)Tables.Number(row, "ReforgeCostSc"), reply);
-			items.Take(Tables.Text(row, "ReforgeCostItem"), (long)Tables.Number(row, "Count"));
-			JsonObject rolled = new JsonObject();
-			Roll(row, rolled);
-			call.Player["reforge"] = new JsonObject { ["role"] = call.Role, ["slot"] = slot, ["item"] = rolled };
-			items.Write(reply);
-			reply["new_item"] = new JsonObject { ["item"] = rolled.DeepClone() };
+			JsonObject row = ItemRow((string)gear["id"]);
+			Require(action == "preview" && Number(row, "CanBeReforge") > 0 && string.IsNullOrEmpty(Text(row, "SetGear")));
+			AddSc(role, -(long)Number(row, "ReforgeCostSc"), reply);
+			items.Take(Text(row, "ReforgeCostItem"), (long)Number(row, "Count"));
+			JsonObject preview = new JsonObject();
+			Roll(row, preview);
+			call.Player["reforge"] = new JsonObject { ["role"] = call.Role, ["slot"] = slot, ["item"] = preview };
+			reply["new_item"] = new JsonObject { ["item"] = preview.DeepClone() };
 			return reply;
 		}
 
@@ -650,26 +632,25 @@ namespace StandInServer
 		JsonNode Breakdown(Call call)
 		{
 			JsonObject role = RoleProfile(call);
-			Items items = new Items(this, role);
 			JsonObject reply = new JsonObject();
+			Items items = new Items(this, role, reply);
 			ChangeInventory(call, role, items, reply);
 			string slot = call.Str("item_pos");
 			JsonObject gear = items.Slot(slot);
-			JsonObject rule = Tables.Row("BreakDownRuleData", Tables.Text(Tables.Item((string)gear?["id"]), "BreakDownRule"));
+			JsonObject rule = Row("BreakDownRuleData", Text(ItemRow((string)gear?["id"]), "BreakDownRule"));
 			Require(gear != null && rule != null && !IsEquipped(role, slot));
 			items.TakeSlot(slot, 1);
 			JsonArray given = new JsonArray();
 			foreach (JsonObject drop in (rule["item"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
 			{
-				if (s_random.NextDouble() >= Tables.Number(drop, "Rate"))
+				if (s_random.NextDouble() >= Number(drop, "Rate"))
 					continue;
-				long count = s_random.Next((int)Tables.Number(drop, "CountMin"), (int)Tables.Number(drop, "CountMax") + 1);
+				long count = s_random.Next((int)Number(drop, "CountMin"), (int)Number(drop, "CountMax") + 1);
 				if (count <= 0)
 					continue;
 				items.Give((string)drop["Item"], count);
 				given.Add(new JsonObject { ["item_id"] = (string)drop["Item"], ["count"] = count });
 			}
-			items.Write(reply);
 			reply["new_item"] = given;
 			return reply;
 		}
@@ -681,7 +662,7 @@ namespace StandInServer
 		/// <summary>
 		/// training.upgrade: raises a part's training level (equipment_part) by one, up to the role's level and
 		/// PlayerBasicData's level_limit (30 without it, as the client), for TrainingCostData's CostSc and Items at
-		/// the current level; the role's combat attributes gain what TrainingAttributesData adds for the part.
+		/// the current level.
 		/// </summary>
 		JsonNode Train(Call call)
 		{
@@ -690,30 +671,17 @@ namespace StandInServer
 			JsonObject info = RoleInfo(role);
 			JsonObject levels = Section(info, "training_level");
 			long level = Num(levels, part);
-			JsonObject cost = Tables.Row("TrainingCostData", level.ToString());
-			Require(levels[part] != null && cost != null && level < Num(info, "level") && level < Tables.Setting("level_limit", 30));
+			JsonObject cost = Row("TrainingCostData", level.ToString());
+			Require(levels[part] != null && cost != null && level < Num(info, "level") && level < Setting("level_limit", 30));
 			JsonObject reply = new JsonObject();
-			AddSc(role, -(long)Tables.Number(cost, "CostSc"), reply);
-			Items items = new Items(this, role);
-			foreach (JsonObject need in (Tables.Field(cost, "Items") as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+			AddSc(role, -(long)Number(cost, "CostSc"), reply);
+			Items items = new Items(this, role, reply);
+			foreach (JsonObject need in (Column(cost, "Items") as JsonArray ?? new JsonArray()).OfType<JsonObject>())
 				items.Take((string)need["item_id"], Num(need, "count"));
 			levels[part] = level + 1;
-			JsonObject attrs = Section(info, "combat_attrs");
-			foreach (string name in BaseAttributes)
-				attrs[name] = Tables.Number(attrs, name) + TrainingAttribute(level + 1, part, name) - TrainingAttribute(level, part, name);
-			JsonObject infoReply = Section(reply, "role_info");
-			infoReply["training_level"] = new JsonObject { [part] = level + 1 };
-			infoReply["combat_attrs"] = attrs.DeepClone();
-			ScorePower(role, reply);
-			items.Write(reply);
+			Section(reply, "role_info")["training_level"] = new JsonObject { [part] = level + 1 };
+			ShowWorn(call, role, reply);
 			return reply;
-		}
-
-		/// <summary>What a part trained to a level adds to an attribute (TrainingAttributesData), 0 where not listed.</summary>
-		double TrainingAttribute(long level, string part, string attribute)
-		{
-			JsonObject row = Tables.Get("TrainingAttributesData").Select(r => r.Value as JsonObject).FirstOrDefault(r => (long)Tables.Number(r, "TrainingLevel") == level);
-			return Tables.Number(Tables.Field(row, part) as JsonObject, attribute);
 		}
 
 		/// <summary>
@@ -726,18 +694,16 @@ namespace StandInServer
 			JsonObject role = RoleProfile(call);
 			JsonObject skills = Section(Section(role, "skill"), "skill_data");
 			long level = Num(skills, skillId);
-			List<JsonObject> rows = Tables.Get("SkillLevelData").Select(r => r.Value as JsonObject).Where(r => Tables.Text(r, "SkillId") == skillId).ToList();
-			JsonObject row = rows.FirstOrDefault(r => (long)Tables.Number(r, "Level") == level);
-			string skillClass = Tables.Text(Tables.Row("SkillData", skillId), "Class");
-			Require(row != null && rows.Any(r => Tables.Number(r, "Level") > level) && Tables.Number(row, "UnlockLevel") <= Num(RoleInfo(role), "level")
+			List<JsonObject> rows = Table("JsonData/SkillLevelData").Select(r => r.Value as JsonObject).Where(r => Text(r, "SkillId") == skillId).ToList();
+			JsonObject row = rows.FirstOrDefault(r => (long)Number(r, "Level") == level);
+			string skillClass = Text(Row("SkillData", skillId), "Class");
+			Require(row != null && rows.Any(r => Number(r, "Level") > level) && Number(row, "UnlockLevel") <= Num(RoleInfo(role), "level")
 				&& (skillClass == null || skillClass == call.Role));
 			JsonObject reply = new JsonObject();
-			AddSc(role, -(long)Tables.Number(row, "CostSc"), reply);
-			Items items = new Items(this, role);
-			items.Take(Tables.Text(row, "CostItem"), (long)Tables.Number(row, "CostItemCount"));
+			AddSc(role, -(long)Number(row, "CostSc"), reply);
+			new Items(this, role, reply).Take(Text(row, "CostItem"), (long)Number(row, "CostItemCount"));
 			skills[skillId] = level + 1;
 			reply["skill"] = new JsonObject { ["skill_data"] = new JsonObject { [skillId] = level + 1 } };
-			items.Write(reply);
 			return reply;
 		}
 
@@ -762,19 +728,18 @@ namespace StandInServer
 			string mapId = call.Str("starmap_id"), socketId = call.Str("socket_id"), crystalId = call.Str("item_id");
 			JsonObject role = RoleProfile(call);
 			JsonObject map = StarMaps(role)[mapId] as JsonObject;
-			JsonObject socket = (Tables.Field(Tables.Row("ConstellationData", mapId), "sockets") as JsonObject)?[socketId] as JsonObject;
+			JsonObject socket = (Column(Row("ConstellationData", mapId), "sockets") as JsonObject)?[socketId] as JsonObject;
 			Require(map != null && socket != null && Num(socket, "level") <= Num(RoleInfo(role), "level")
-				&& Tables.Number(Tables.Item(crystalId), "SocketType") == Num(socket, "type"));
-			Items items = new Items(this, role);
+				&& Number(ItemRow(crystalId), "SocketType") == Num(socket, "type"));
+			JsonObject reply = new JsonObject();
+			Items items = new Items(this, role, reply);
 			items.Take(crystalId, 1);
 			string held = (string)map[socketId];
 			if (!string.IsNullOrEmpty(held))
 				items.Give(held, 1);
 			map[socketId] = crystalId;
-			JsonObject reply = new JsonObject();
-			ScorePower(role, reply);
 			ShowStarMaps(role, reply);
-			items.Write(reply);
+			ShowWorn(call, role, reply);
 			return reply;
 		}
 
@@ -786,20 +751,20 @@ namespace StandInServer
 		JsonNode Convert(Call call)
 		{
 			string crystalId = call.Str("item_id"), mapId = call.Str("starmap_id"), socketId = call.Str("socket_id");
-			JsonObject row = Tables.Item(crystalId);
-			long needed = (long)Tables.Number(row, "CompoundNum");
-			string result = Tables.Text(row, "CompoundResult");
-			Require(needed > 0 && Tables.Item(result) != null);
+			JsonObject row = ItemRow(crystalId);
+			long needed = (long)Number(row, "CompoundNum");
+			string result = Text(row, "CompoundResult");
+			Require(needed > 0 && ItemRow(result) != null);
 			JsonObject role = RoleProfile(call);
-			Items items = new Items(this, role);
 			JsonObject reply = new JsonObject();
+			Items items = new Items(this, role, reply);
 			if (mapId != null)
 			{
 				JsonObject map = StarMaps(role)[mapId] as JsonObject;
 				Require(map != null && socketId != null && (string)map[socketId] == crystalId);
 				items.Take(crystalId, needed - 1);
 				map[socketId] = result;
-				ScorePower(role, reply);
+				ShowWorn(call, role, reply);
 			}
 			else
 			{
@@ -807,7 +772,6 @@ namespace StandInServer
 				items.Give(result, 1);
 			}
 			ShowStarMaps(role, reply);
-			items.Write(reply);
 			return reply;
 		}
 
@@ -825,14 +789,14 @@ namespace StandInServer
 			JsonObject info = GameInfo(call);
 			JsonObject bought = Section(info, "iap_info");
 			JsonArray products = new JsonArray();
-			foreach (JsonObject product in Tables.Get("IAPData").Select(p => p.Value).OfType<JsonObject>())
+			foreach (JsonObject product in Table("JsonData/IAPData").Select(p => p.Value).OfType<JsonObject>())
 			{
-				string id = Tables.Text(product, "IAPId");
-				long limit = (long)Tables.Number(product, "LimitTimes");
+				string id = Text(product, "IAPId");
+				long limit = (long)Number(product, "LimitTimes");
 				products.Add(new JsonObject
 				{
 					["id"] = id,
-					["prime_hc"] = Tables.Number(product, "BonusHcCount"),
+					["prime_hc"] = Number(product, "BonusHcCount"),
 					["limit_time"] = limit > 0 ? Math.Max(0, limit - Num(bought, id)) : 0,
 				});
 			}
