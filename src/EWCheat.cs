@@ -1272,6 +1272,7 @@ public class EWCheat : MonoBehaviour
 	
 	private void Update()
 	{
+		ProcessCheatMenuVisibility();
 	}
 	
 	private void OnGUI()
