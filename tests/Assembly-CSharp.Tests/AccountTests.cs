@@ -62,13 +62,13 @@ public class AccountTests : IDisposable
 			LoginWorld.AddServer("s1", "normal");
 			LoginWorld.AddServer("s2", "normal");
 			LoginWorld.AddServer("s3", "new");
-			LoginWorld.Build(LoginWorld.AddLoginMain);
+			LoginWorld.Build();
 			UILogin ui = LoginWorld.OpenLogin();
 
-			ui.SendMessage("Message_Account");
+			LoginWorld.Tap(ui, "ButtonGroup/Account");
 			Input(ui, "LoginContent/Account").value = "knight01";
 			Input(ui, "LoginContent/Password").value = "secret";
-			ui.SendMessage("Message_EmailSignIn");
+			LoginWorld.Tap(ui, "LoginSignUpContainer/SignUpOrLogin/Tab/LoginContent/EmailSignIn");
 
 			Assert.True(LoginWorld.StepUntil(() => LoginWorld.LoadedScenes.Contains("selectChar")));
 			Assert.Equal("tok-knight01", PlayerPrefs.GetString(SydanoConfigs.SydaNo_Client_LoginToken));
@@ -105,12 +105,12 @@ public class AccountTests : IDisposable
 			LoginWorld.Reset(login.Port);
 			LoginWorld.AddServer("s1", "normal");
 			LoginWorld.AddServer("s9", "new");
-			LoginWorld.Build(LoginWorld.AddLoginMain);
+			LoginWorld.Build();
 			UILogin ui = LoginWorld.OpenLogin();
 
 			// "Play as guest" asks first; "later" goes in as a guest.
-			ui.SendMessage("Message_PlayAsGuest");
-			LoginWorld.OpenBox().OnClickCancel();
+			LoginWorld.Tap(ui, "ButtonGroup/PlayAsGuest");
+			LoginWorld.Tap(LoginWorld.OpenBox(), "Panel/Button(Cancel)");
 
 			Assert.True(LoginWorld.StepUntil(() => SydanoClient.Instance().CurrentSydanoState == SydanoCore.SydanoStates.GS_Connected));
 			Assert.Equal(new[] { "/login", "/register" }, login.Received.Select(r => r.Path).ToArray());
@@ -126,7 +126,7 @@ public class AccountTests : IDisposable
 		using (LoginStandIn login = new LoginStandIn(r => Tuple.Create(200, "{}")))
 		{
 			LoginWorld.Reset(login.Port);
-			LoginWorld.Build(null);
+			LoginWorld.Build();
 			List<string> results = new List<string>();
 			SydanoClient.Instance().StartSydanoByFacebook((ok, info) => results.Add(ok + ":" + info), () => results.Add("select"));
 
@@ -145,7 +145,7 @@ public class AccountTests : IDisposable
 		using (LoginStandIn login = new LoginStandIn(r => Tuple.Create(r.Form["access_token"] == "right" ? 200 : 441, string.Empty)))
 		{
 			LoginWorld.Reset(login.Port);
-			LoginWorld.Build(null);
+			LoginWorld.Build();
 			List<string> results = new List<string>();
 			SydanoClient.Instance().StartSydanoByEmailLogin((ok, info) => results.Add(ok + ":" + info), "knight01", "wrong");
 

@@ -26,11 +26,20 @@ public class ByNameOrderer : ITestCollectionOrderer, ITestCaseOrderer
 	}
 }
 
-/// <summary>Clears what a test's mission leaves in the game's statics for the next test.</summary>
+/// <summary>Clears what a test's mission leaves in the game's statics for the next test; after a test,
+/// what it loads by path is the program's own again (the Resources beside the build, no test's tables
+/// or prefabs).</summary>
 public class StartFromTheSameStateAttribute : BeforeAfterTestAttribute
 {
 	public override void Before(MethodInfo methodUnderTest)
 	{
 		PluginManagerConst.MissionIDString = string.Empty;
+	}
+
+	public override void After(MethodInfo methodUnderTest)
+	{
+		UnityEngine.Resources.RootPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
+		foreach (string field in new[] { "s_registered", "s_loaded" })
+			((System.Collections.IDictionary)typeof(UnityEngine.Resources).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 	}
 }

@@ -65,133 +65,18 @@ public class CharacterSelectTests : IDisposable
 		}
 	}
 
-	static T Child<T>(Transform parent, string name) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go.AddComponent<T>();
-	}
-
-	static Transform Node(Transform parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go.transform;
-	}
-
-	static readonly string[] Classes = { "warrior", "assassin", "mage", "paladin" };
-
-	/// <summary>The class choice screen as its prefab holds it: a toggle per class (one group) that sends
-	/// its name to the screen when it changes, a level label per class, the title and the details.</summary>
-	static void AddSelectChar(Transform nodes)
-	{
-		UISelectChar screen = Child<UISelectChar>(nodes, "SelectChar");
-		screen._classToggles = new UIToggle[4];
-		screen._playerLevelLabels = new UILabel[4];
-		for (int i = 0; i < 4; i++)
-		{
-			UIToggle toggle = Child<UIToggle>(screen.transform, Classes[i]);
-			toggle.group = 1;
-			toggle.onChange.Add(new EventDelegate(screen, "Message") { parameters = new[] { new EventDelegate.Parameter(toggle.gameObject, null) } });
-			screen._classToggles[i] = toggle;
-			screen._playerLevelLabels[i] = Child<UILabel>(toggle.transform, "Level");
-		}
-		screen._classTitle = Child<UILabel>(screen.transform, "Title");
-		screen._classDetail = Child<UILabel>(screen.transform, "Detail");
-		Child<UIButton>(screen.transform, "next button");
-	}
-
-	static void AddContinueChar(Transform nodes)
-	{
-		UIContinueChar screen = Child<UIContinueChar>(nodes, "ContinueChar");
-		screen._classTitleLabel = Child<UILabel>(screen.transform, "Class");
-		screen._playerNameLabel = Child<UILabel>(screen.transform, "Name");
-		screen._guildNameLabel = Child<UILabel>(screen.transform, "Guild");
-		screen._vipIconSprite = Child<UISprite>(screen.transform, "VipIcon");
-		screen._vipLabel = Child<UILabel>(screen.transform, "Vip");
-		screen._levelLabel = Child<UILabel>(screen.transform, "Level");
-		screen._xpProgressBar = Child<UIProgressBar>(screen.transform, "Xp");
-		screen._gsLabel = Child<UILabel>(screen.transform, "Gs");
-		UILabel server = Child<UILabel>(Node(screen.transform, "ServerTip"), "Label");
-		Child<UISprite>(server.transform, "ServerStatus");
-		Child<UIButton>(screen.transform, "select hero");
-		Child<UIButton>(screen.transform, "next button");
-	}
-
-	/// <summary>The selectChar scene: the 3d stage that shows the chosen class (a model per class) and SelectChar.</summary>
-	static void BuildSelectChar()
-	{
-		GameObject camera = EngineHost.CreatePrefab("CameraController");
-		Transform focus = Node(camera.transform, "Focus");
-		CameraController controller = camera.AddComponent<CameraController>();
-		controller._focusPoint = focus;
-		controller._cameraSpeedCurve = AnimationCurve.Linear(0f, 0f, 100f, 100f);
-		controller._targetSpeedCurve = AnimationCurve.Linear(0f, 0f, 100f, 100f);
-		controller._coreCamera = Child<Camera>(focus, "Camera");
-		Resources.RegisterPrefab("Assets/Camera/CameraController.prefab", camera);
-
-		Player3dStage stage = new GameObject("Player3dStage").AddComponent<Player3dStage>();
-		stage._targetTrans = Node(stage.transform, "Target");
-		Transform parent = stage.transform;
-		foreach (string name in new[] { "level_root", "env_root", "particle_effects" })
-			parent = Node(parent, name);
-		stage._cameraBackground = Child<CameraBackground>(stage.transform, "Background");
-		stage._cameraBackground._battleEndCamera = stage._cameraBackground.gameObject.AddComponent<EW2Camera>();
-		stage._player3dModelsPath = Classes.Select(c => "Assets/Characters/" + c + "_preview.prefab").ToArray();
-		stage._player3dRotationY = new float[] { 180f, 170f, 160f, 150f };
-		foreach (string path in stage._player3dModelsPath)
-		{
-			GameObject model = EngineHost.CreatePrefab(path);
-			model.AddComponent<Animator>();
-			Resources.RegisterPrefab(path, model);
-		}
-		new GameObject("SelectChar").AddComponent<SelectChar>();
-	}
-
-	static void Tables()
-	{
-		WorldMapTests.StoryTables();
-		WorldKit.Table("JsonData/PlayerLevelAttributesData", "{\"1\":{\"xp\":500},\"12\":{\"xp\":1000}}");
-		foreach (string table in new[] { "GachaGuaranteeData", "GachaGroupData", "GachaItemData" })
-			WorldKit.Table("JsonData/" + table, "{}");
-		WorldKit.Tutorials();
-		Resources.RegisterPrefab("Assets/UI/UINodes/LoadingPref.prefab", EngineHost.CreatePrefab("LoadingPref"));
-		Resources.RegisterPrefab("Assets/Town/town_config.asset", ScriptableObject.CreateInstance<TownConfig>());
-	}
-
+	/// <summary>The account signs in by e-mail on the login screen: the selectChar scene follows.</summary>
 	static void SignIn(EdgeStandIn edge, LoginStandIn login)
 	{
 		edge.Trust();
 		LoginWorld.Reset(login.Port);
 		LoginWorld.AddServer("s1", "normal");
-		Tables();
-		LoginWorld.Build(nodes =>
-		{
-			LoginWorld.AddLoginMain(nodes);
-			AddSelectChar(nodes);
-			AddContinueChar(nodes);
-		});
-		GameObject managers = GameObject.Find("GlobalManager");
-		EngineHost.BeginBuild();
-		foreach (string name in new[] { "EWDataManager", "LevelManager", "TutorialManager", "PlayerTaskManager", "GachaManager", "TownManager" })
-			managers.AddComponent(name);
-		EngineHost.EndBuild();
-		LoginWorld.BuildScene = name =>
-		{
-			if (name == "selectChar")
-			{
-				BuildSelectChar();
-				MessageBoxCamera boxCamera = new GameObject("MessageBoxCamera").AddComponent<MessageBoxCamera>();
-				boxCamera._uiCamera = boxCamera.gameObject.AddComponent<Camera>();
-			}
-			else if (name == "loadinglevel")
-				new GameObject("LoadingLevel").AddComponent<LoadingLevel>();
-		};
+		LoginWorld.Build();
 		UILogin ui = LoginWorld.OpenLogin();
-		ui.SendMessage("Message_Account");
+		LoginWorld.Tap(ui, "ButtonGroup/Account");
 		ui.transform.Find("LoginSignUpContainer/SignUpOrLogin/Tab/LoginContent/Account").GetComponent<UIInput>().value = "knight01";
 		ui.transform.Find("LoginSignUpContainer/SignUpOrLogin/Tab/LoginContent/Password").GetComponent<UIInput>().value = "secret";
-		ui.SendMessage("Message_EmailSignIn");
+		LoginWorld.Tap(ui, "LoginSignUpContainer/SignUpOrLogin/Tab/LoginContent/EmailSignIn");
 	}
 
 	static LoginStandIn Login(EdgeStandIn edge)
@@ -243,8 +128,8 @@ public class CharacterSelectTests : IDisposable
 			UISelectChar screen = Screen<UISelectChar>("SelectChar");
 			Assert.True(screen._classToggles[0].value);
 
-			screen._classToggles[1].SendMessage("OnClick");
-			screen.Message(screen.transform.Find("next button").gameObject);
+			LoginWorld.Tap(screen, "assassin");
+			LoginWorld.Tap(screen, "next button");
 
 			Assert.True(InTown());
 			Assert.Equal(new[] { "loadinglevel", "Town_Castle" }, LoginWorld.LoadedScenes.Skip(1).ToArray());
@@ -260,7 +145,7 @@ public class CharacterSelectTests : IDisposable
 	{
 		Account account = new Account { Current = "assassin" };
 		account.Roles["warrior"] = 3;
-		account.Roles["assassin"] = 12;
+		account.Roles["assassin"] = 2;
 		using (EdgeStandIn edge = new EdgeStandIn(account.Edge))
 		using (LoginStandIn login = Login(edge))
 		{
@@ -269,11 +154,11 @@ public class CharacterSelectTests : IDisposable
 			UIContinueChar cont = Screen<UIContinueChar>("ContinueChar");
 			Assert.Equal("knight01", cont._playerNameLabel.text);
 			Assert.Equal("IDS_ASSASSIN", cont._classTitleLabel.text);
-			Assert.Equal("1200", cont._gsLabel.text);
+			Assert.Equal("200", cont._gsLabel.text);
 			Assert.Equal(0.25f, cont._xpProgressBar.value);
 			Assert.Equal(new[] { "assassin" }, RoleRequests(edge).ToArray());
 
-			cont.Message(cont.transform.Find("select hero").gameObject);
+			LoginWorld.Tap(cont, "select hero");
 			Assert.True(Opened("SelectChar"));
 			UISelectChar screen = Screen<UISelectChar>("SelectChar");
 			Assert.True(screen._classToggles[1].value);
@@ -281,8 +166,8 @@ public class CharacterSelectTests : IDisposable
 			Assert.Equal(new[] { "IDS_LV", "IDS_LV", "IDS_NEW_MC", "IDS_NEW_MC" }, screen._playerLevelLabels.Select(l => l.text).ToArray());
 
 			// A role played before goes on to the town as well, when chosen from the continue screen.
-			screen._classToggles[0].SendMessage("OnClick");
-			screen.Message(screen.transform.Find("next button").gameObject);
+			LoginWorld.Tap(screen, "warrior");
+			LoginWorld.Tap(screen, "next button");
 			Assert.True(InTown());
 			Assert.Equal(new[] { "warrior" }, RoleRequests(edge).ToArray());
 			Assert.Equal(2, account.Roles.Count);
@@ -300,7 +185,7 @@ public class CharacterSelectTests : IDisposable
 			SignIn(edge, login);
 			Assert.True(Opened("SelectChar"));
 			UISelectChar screen = Screen<UISelectChar>("SelectChar");
-			screen.Message(screen.transform.Find("next button").gameObject);
+			LoginWorld.Tap(screen, "next button");
 
 			Assert.True(LoginWorld.StepUntil(() => LoginWorld.OpenBox() != null));
 			Assert.Equal(CGSErrorCodeManager.GetString(1105), LoginWorld.OpenBox()._text.text);
@@ -308,34 +193,113 @@ public class CharacterSelectTests : IDisposable
 			Assert.DoesNotContain("loadinglevel", LoginWorld.LoadedScenes);
 
 			account.RefuseRolesWith = 0;
-			LoginWorld.OpenBox().OnClickOK();
+			LoginWorld.Tap(LoginWorld.OpenBox(), "Panel/Button(OK)");
 			Assert.True(InTown());
 			Assert.Equal(new[] { "warrior", "warrior" }, RoleRequests(edge).ToArray());
 			Assert.Equal(new[] { "warrior" }, account.Roles.Keys.ToArray());
 		}
 	}
 
-	/// <summary>The rename panel as the town HUD holds it, opened, for an account named knight01; the player
-	/// data table as given and a bad-word list.</summary>
+	/// <summary>Frames until the town has loaded and its HUD is open, then a few more.</summary>
+	static UITownHUD Arrived()
+	{
+		UITownHUD hud = Screen<UITownHUD>("TownHUD");
+		Assert.True(LoginWorld.StepUntil(() => LevelManager.Instance.IsTownLoaded && hud.gameObject.activeSelf, 15000));
+		LoginWorld.StepUntil(() => false, 200);
+		return hud;
+	}
+
+	[Fact]
+	public void InTownTheHudShowsThePlayerAndItsSettingsChangeTheCharacterOrLogOutToTheLoginScreen()
+	{
+		Account account = new Account();
+		using (EdgeStandIn edge = new EdgeStandIn(account.Edge))
+		using (LoginStandIn login = Login(edge))
+		{
+			SignIn(edge, login);
+			Assert.True(Opened("SelectChar"));
+			LoginWorld.Tap(Screen<UISelectChar>("SelectChar"), "next button");
+			UITownHUD hud = Arrived();
+			Assert.Equal("knight01", hud._nickName.text);
+			Assert.Equal("1", hud._playerLevelLabel.text);
+			Assert.True(hud._avatars[0].activeSelf);
+			Assert.Equal("30", Screen<UICurrencyBar>("CurrencyBar").transform.Find("AnchorTop/HardCurrency/HardCurrencyLabel").GetComponent<UILabel>().text);
+			// An e-mail account links nothing more.
+			LoginWorld.Tap(hud, "setting_button");
+			Assert.False(hud._accountButton.isEnabled);
+
+			// Change of character: back to the class choice, then into the town as another class.
+			LoginWorld.Tap(hud, "SettingMenu/change_role_button");
+			Assert.True(Opened("SelectChar"));
+			Assert.Equal(new[] { "loadinglevel", "Town_Castle", "selectChar" }, LoginWorld.LoadedScenes.Skip(1).ToArray());
+			LoginWorld.Tap(Screen<UISelectChar>("SelectChar"), "assassin");
+			LoginWorld.Tap(Screen<UISelectChar>("SelectChar"), "next button");
+			hud = Arrived();
+			Assert.Equal(new[] { "warrior", "assassin" }, RoleRequests(edge).ToArray());
+			Assert.True(hud._avatars[1].activeSelf);
+
+			// Log out, once confirmed: the login screen again.
+			LoginWorld.Tap(hud, "setting_button");
+			LoginWorld.Tap(hud, "SettingMenu/logout_button");
+			LoginWorld.Tap(LoginWorld.OpenBox(), "Panel/Button(OK)");
+			Assert.True(Opened("LoginMain"));
+			Assert.Equal("login", LoginWorld.LoadedScenes.Last());
+			Assert.False(hud.gameObject.activeSelf);
+			Assert.Equal(0, EngineHost.ExceptionCount);
+		}
+	}
+
+	[Fact]
+	public void AGuestLinksAnEmailFromTheTownsSettingsAndAnEmptyNameIsRefused()
+	{
+		Account account = new Account();
+		using (EdgeStandIn edge = new EdgeStandIn(account.Edge))
+		using (LoginStandIn login = new LoginStandIn(r => Tuple.Create(200, LoginWorld.LoginReply("tok", "sess", "guest", new[] { "s1" }, edge.Port))))
+		{
+			edge.Trust();
+			LoginWorld.Reset(login.Port);
+			LoginWorld.AddServer("s1", "normal");
+			LoginWorld.Build();
+			UILogin ui = LoginWorld.OpenLogin();
+			LoginWorld.Tap(ui, "ButtonGroup/PlayAsGuest");
+			LoginWorld.Tap(LoginWorld.OpenBox(), "Panel/Button(Cancel)");
+			Assert.True(Opened("SelectChar"));
+			LoginWorld.Tap(Screen<UISelectChar>("SelectChar"), "next button");
+			UITownHUD hud = Arrived();
+
+			LoginWorld.Tap(hud, "setting_button");
+			LoginWorld.Tap(hud, "SettingMenu/account_button");
+			UILinkAccount link = Screen<UILinkAccount>("UILinkAccount");
+			Assert.True(link.gameObject.activeSelf);
+			Assert.False(hud._settingMenu.activeSelf);
+
+			LoginWorld.Tap(link, "Frame/EmailSignUp");
+			Assert.Equal("IDS_CGS_ERROR_703", LoginWorld.OpenBox()._text.text);
+			LoginWorld.Tap(LoginWorld.OpenBox(), "Panel/Button(OK)");
+
+			foreach (string[] field in new[] { new[] { "Account", "knight77" }, new[] { "Email", "knight77@example.com" }, new[] { "Password", "pw" }, new[] { "PasswordConfirm", "pw" } })
+				link.transform.Find("Frame/ContentList/" + field[0]).GetComponent<UIInput>().value = field[1];
+			LoginWorld.Tap(link, "Frame/EmailSignUp");
+			Assert.True(LoginWorld.StepUntil(() => login.Received.Any(r => r.Path == "/bind")));
+			LoginRequest bind = login.Received.Last(r => r.Path == "/bind");
+			Assert.Equal("knight77", bind.Form["login_id"]);
+			Assert.Equal("knight77@example.com", ((Hashtable)SydanoJson.jsonDecode(bind.Form["account_info"]))["email"]);
+			Assert.Equal(0, EngineHost.ExceptionCount);
+		}
+	}
+
+	/// <summary>The town HUD's rename dialog, as the host builds it, opened, for an account named knight01;
+	/// the player data table as given.</summary>
 	static UIChangeNickName NicknamePanel(string playerBasicData)
 	{
 		WorldKit.Table("JsonData/PlayerBasicData", playerBasicData);
-		WorldKit.Table("Assets/Data/WordChecker/BadWords.txt", "ass,damn");
-		WorldKit.Table("Assets/Data/WordChecker/BadCharactors.txt", "");
 		WorldKit.Begin("EWDataManager", "PlayerAccountManager", "PluginManager", "IAPManager");
 		EngineHost.Step(0.02f);
 		PlayerAccountManager.Instance.accountInfo.Retrieve(WorldKit.H("nickname", "knight01"));
 		WorldKit.UIRoot();
 
 		EngineHost.BeginBuild();
-		GameObject go = new GameObject("ChangeNickName");
-		Transform frame = Node(go.transform, "Frame");
-		Child<UILabel>(frame, "CharacterCountLabel");
-		UIInput input = Child<UIInput>(frame, "Input");
-		input.label = Child<UILabel>(input.transform, "Label");
-		Child<UILabel>(Child<UISprite>(input.transform, "ErrorSprite").transform, "ErrorHintLabel");
-		Child<TweenAlpha>(go.transform, "Hint");
-		UIChangeNickName panel = go.AddComponent<UIChangeNickName>();
+		UIChangeNickName panel = Host.Scenes.BuildChangeNickName(null);
 		EngineHost.EndBuild();
 		panel.Open(null);
 		return panel;
@@ -352,14 +316,14 @@ public class CharacterSelectTests : IDisposable
 	{
 		UIChangeNickName panel = NicknamePanel("{\"name_max_length\":{\"Value\":12}}");
 
-		foreach (string bad in new[] { "abc", "Ass123", "knight_01", "knight0123456" })
+		foreach (string bad in new[] { "abc", "Idiot123", "knight_01", "knight0123456" })
 			Rename(panel, bad);
 		Assert.Equal(4, WorldKit.Boxes().Count);
 		Assert.Equal(0, WorldKit.Queued("account.change_nickname"));
 
-		// "ass" inside a word is no bad word; ten letters are within the table's twelve.
-		Rename(panel, " Classic123 ");
-		Assert.Equal("Classic123", WorldKit.Sent(WorldKit.Request("account.change_nickname"))["nickname"]);
+		// "idiot" (of the bad-word list) inside a word is no bad word; ten letters are within the table's twelve.
+		Rename(panel, " Idiotic123 ");
+		Assert.Equal("Idiotic123", WorldKit.Sent(WorldKit.Request("account.change_nickname"))["nickname"]);
 		Assert.Equal(4, WorldKit.Boxes().Count);
 	}
 

@@ -36,31 +36,20 @@ static class EconomyKit
 		Add<PluginManager>();
 		Add<IAPManager>();
 		Add<TutorialManager>();
-		GameObject cam = new GameObject("UICamera");
-		Camera camera = cam.AddComponent<Camera>();
-		MessageBoxCamera boxCamera = cam.AddComponent<MessageBoxCamera>();
-		boxCamera._uiCamera = camera;
-		UIMessageBoxManager boxes = Add<UIMessageBoxManager>();
-		boxes._MB_OK = BoxPrefab("MB_OK");
-		boxes._MB_OKCANCEL = BoxPrefab("MB_OKCANCEL");
-		boxes._MB_Waiting = BoxPrefab("MB_Waiting");
+		Host.Scenes.BuildMessageBoxManager();
+		Host.Scenes.BuildMessageBoxCamera(null);
 		EngineHost.EndBuild();
 		EngineHost.Step(0.02f);
 	}
 
-	/// <summary>The town's UI root: UIManager with the town HUD and the given screens under it (call between BeginBuild and EndBuild).</summary>
+	/// <summary>The town's UI root, as the host builds it (its screens, the town HUD among them), with the
+	/// given screens under its node root (call between BeginBuild and EndBuild).</summary>
 	public static UIManager TownUI(params GameObject[] screens)
 	{
-		GameObject root = new GameObject("UIRoot");
-		UIManager ui = root.AddComponent<UIManager>();
-		ui._uiNodeRoot = root.transform;
-		UITownHUD hud = new GameObject("TownHUD").AddComponent<UITownHUD>();
-		hud._npcBarInfos = new UITownHUD.NpcBarInfo[0];
-		hud.transform.parent = root.transform;
-		Child(root.transform, "UIConnection").AddComponent<UIConnection>();
+		Transform nodes = Host.Scenes.BuildUIRoot();
 		foreach (GameObject screen in screens)
-			screen.transform.parent = root.transform;
-		return ui;
+			screen.transform.parent = nodes;
+		return nodes.GetComponentInParent<UIManager>();
 	}
 
 	/// <summary>The player touches the town's NPC of that name (the HUD's TellMe, as the NPC bar sends it).</summary>
@@ -68,16 +57,6 @@ static class EconomyKit
 	{
 		UIManager.Instance._uiNodeRoot.FindChild("TownHUD").GetComponent<UITownHUD>().TellMe(new GameObject(npc));
 		EngineHost.Step(0.02f);
-	}
-
-	static GameObject BoxPrefab(string name)
-	{
-		GameObject prefab = EngineHost.CreatePrefab(name);
-		prefab.AddComponent<UIPanel>();
-		UIMessageBox box = prefab.AddComponent<UIMessageBox>();
-		box._caption = Child(prefab.transform, "Caption").AddComponent<UILabel>();
-		box._text = Child(prefab.transform, "Text").AddComponent<UILabel>();
-		return prefab;
 	}
 
 	public static T Add<T>() where T : Component

@@ -6,29 +6,26 @@ using System.Threading;
 using UnityEngine;
 
 /// <summary>
-/// What the login path needs, built as the scenes would build it: the managers that GlobalManager adds
+/// What the login path needs, built by the host's scenes: the managers that GlobalManager adds
 /// (SydanoManager runs the network client each frame), the UI root with its screens, the message box
-/// manager with its prefabs; settings that point the client at the test's loopback servers; and the
-/// frame loop, stepped in real time since replies come over real sockets.
+/// manager with its prefabs, and each scene the code loads; settings that point the client at the
+/// test's loopback servers; and the frame loop, stepped in real time since replies come over real sockets.
 /// </summary>
 public static class LoginWorld
 {
+	/// <summary>The scenes the code loaded after the login scene, in order.</summary>
 	public static readonly List<string> LoadedScenes = new List<string>();
-
-	/// <summary>Set per test: builds a scene that the code loads (after LoadedScenes records it).</summary>
-	public static Action<string> BuildScene;
 
 	/// <summary>A fresh engine and network client, the client pointed at the login server on loopback.</summary>
 	public static void Reset(int loginPort)
 	{
 		EngineHost.Reset();
 		LoadedScenes.Clear();
-		BuildScene = null;
+		Host.Scenes scenes = new Host.Scenes();
 		EngineHost.SceneBuilder = name =>
 		{
 			LoadedScenes.Add(name);
-			if (BuildScene != null)
-				BuildScene(name);
+			scenes.Build(name);
 		};
 
 		// The client is one static object per process, as in the game: the old one is disconnected
@@ -53,6 +50,7 @@ public static class LoginWorld
 		ServerpostUtil.LoggedInServers.Clear();
 		ServerpostUtil.LastTimeServerName = string.Empty;
 		UISelectServer.CurSelectedServerInfo = new ServerpostUtil.ServerNameInfo();
+		SelectChar.NeedShowSelectChar = false;
 	}
 
 	/// <summary>After a test: the client disconnected and no login token kept for the next one.</summary>
@@ -70,91 +68,37 @@ public static class LoginWorld
 		ServerpostUtil.ServerNameInfoList.Add(new ServerpostUtil.ServerNameInfo { serverName = name, serverNameIDS = "IDS_SERVER_NAME_" + name.ToUpperInvariant(), serverStats = status });
 	}
 
-	static GameObject Node(string name, Transform parent)
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null)
-			go.transform.parent = parent;
-		return go;
-	}
-
-	static T Node<T>(string name, Transform parent) where T : Component
-	{
-		return Node(name, parent).AddComponent<T>();
-	}
-
 	/// <summary>
-	/// The kept objects of the splash and ui scenes: the managers, the UI root (screens built by
-	/// addScreens under its node root, plus UIConnection), the message boxes. Returns the node root.
+	/// The kept objects of the splash and ui scenes, as the host builds them (with the assets the
+	/// scenes load): GlobalManager with its managers, the UI root with its screens, the message boxes.
+	/// Returns the UI root's node root.
 	/// </summary>
-	public static Transform Build(Action<Transform> addScreens)
+	public static Transform Build()
 	{
 		EngineHost.BeginBuild();
-		GameObject managers = Node("GlobalManager", null);
-		foreach (string name in new[] { "PlayerAccountManager", "PluginManager", "IAPManager", "SoundManager", "MailManager", "SydanoManager" })
-			managers.AddComponent(name);
-
-		UIManager manager = Node<UIManager>("UI Root", null);
-		Transform nodes = Node("UINodes", manager.transform).transform;
-		manager._uiNodeRoot = nodes;
-		if (addScreens != null)
-			addScreens(nodes);
-		Node<UIConnection>("UIConnection", nodes);
-
-		MessageBoxCamera camera = Node<MessageBoxCamera>("MessageBoxCamera", null);
-		camera._uiCamera = camera.gameObject.AddComponent<Camera>();
-		UIMessageBoxManager boxes = Node<UIMessageBoxManager>("UIMessageBoxManager", null);
-		boxes._MB_OK = BoxPrefab("MB_OK", "Button(OK)");
-		boxes._MB_OKCANCEL = BoxPrefab("MB_OKCANCEL", "Button(OK)", "Button(Cancel)");
+		Host.Scenes.RegisterAssets();
+		Host.Scenes.BuildGlobalManager();
+		Transform nodes = Host.Scenes.BuildUIRoot();
+		Host.Scenes.BuildMessageBoxManager();
 		EngineHost.EndBuild();
 		return nodes;
 	}
 
-	static GameObject BoxPrefab(string name, params string[] buttons)
-	{
-		GameObject box = EngineHost.CreatePrefab(name);
-		box.AddComponent<UIPanel>();
-		UIMessageBox mb = box.AddComponent<UIMessageBox>();
-		Transform panel = Node("Panel", box.transform).transform;
-		mb._caption = Node<UILabel>("Caption", panel);
-		mb._text = Node<UILabel>("Text", panel);
-		foreach (string b in buttons)
-			Node<UILabel>("Label", Node(b, panel).transform);
-		return box;
-	}
-
-	/// <summary>The login screen: the children UILogin.Awake finds by path.</summary>
-	public static void AddLoginMain(Transform nodes)
-	{
-		GameObject main = Node("LoginMain", nodes);
-		main.AddComponent<UILogin>();
-		Node<UITexture>("Texture", Node("ButtonGroup", main.transform).transform);
-		GameObject signUpOrLogin = Node("SignUpOrLogin", Node("LoginSignUpContainer", main.transform).transform);
-		signUpOrLogin.AddComponent<UIScrollView>();
-		signUpOrLogin.AddComponent<UICenterOnChild>();
-		Node("CustomService", signUpOrLogin.transform);
-		Transform tab = Node("Tab", signUpOrLogin.transform).transform;
-		foreach (string name in new[] { "SignUpTab", "LoginTab" })
-		{
-			UIButton button = Node<UIButton>(name, tab);
-			Node("Select", button.transform);
-			Node("UnSelect", button.transform);
-		}
-		Node("FacebookSignIn", tab);
-		Transform signUp = Node("SignUpContent", tab).transform;
-		foreach (string input in new[] { "Account", "Email", "Password", "PasswordConfirm" })
-			Node<UIInput>(input, signUp);
-		Transform login = Node("LoginContent", tab).transform;
-		foreach (string input in new[] { "Account", "Password" })
-			Node<UIInput>(input, login);
-	}
-
-	/// <summary>The login scene: Login opens LoginMain on its Start.</summary>
+	/// <summary>The login scene (Login opens LoginMain on its Start); the scenes loaded from here on are recorded.</summary>
 	public static UILogin OpenLogin()
 	{
-		new GameObject("Login").AddComponent<Login>();
+		Application.LoadLevel("login");
 		EngineHost.Step(0.033f);
+		EngineHost.Step(0.033f);
+		LoadedScenes.Clear();
 		return UIManager.Instance._uiNodeRoot.Find("LoginMain").GetComponent<UILogin>();
+	}
+
+	/// <summary>A tap on the button (or toggle) at the path under the screen: the click it gets, then a frame.</summary>
+	public static void Tap(Component screen, string path)
+	{
+		screen.transform.Find(path).SendMessage("OnClick");
+		EngineHost.Step(0.033f);
 	}
 
 	/// <summary>Steps frames (in real time, for the sockets) until done() holds; false after the time limit.</summary>
@@ -171,10 +115,11 @@ public static class LoginWorld
 		return true;
 	}
 
-	/// <summary>The message box on screen (under the message box camera), or null.</summary>
+	/// <summary>The newest message box on screen (under the message box camera), or null.</summary>
 	public static UIMessageBox OpenBox()
 	{
-		return MessageBoxCamera.Instance.GetComponentInChildren<UIMessageBox>();
+		UIMessageBox[] boxes = MessageBoxCamera.Instance.GetComponentsInChildren<UIMessageBox>();
+		return boxes.Length == 0 ? null : boxes[boxes.Length - 1];
 	}
 
 	/// <summary>A login reply as the login server writes it.</summary>

@@ -5,8 +5,9 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Server selection: after email sign-up the selectServer scene opens UISelectServer; its start button
-// names the server that the select-server message carries. The default choice follows the server group.
+// Server selection: after email sign-up the selectServer scene opens UISelectServer, whose list
+// (UIServerList) offers the server group's servers; its start button names the server that the
+// select-server message carries. The default choice follows the server group.
 public class SelectServerTests : IDisposable
 {
 	public void Dispose()
@@ -14,21 +15,9 @@ public class SelectServerTests : IDisposable
 		LoginWorld.Clean();
 	}
 
-	static void AddSelectServer(Transform nodes)
+	static UIInput Input(Transform signUp, string name)
 	{
-		GameObject node = new GameObject("UISelectServer");
-		node.transform.parent = nodes;
-		node.AddComponent<UISelectServer>();
-		GameObject button = new GameObject("ChangeServerButton");
-		button.transform.parent = node.transform;
-		foreach (string name in new[] { "ServerNameLabel", "ServerStatusSprite", "Texture" })
-		{
-			GameObject child = new GameObject(name);
-			child.transform.parent = name == "Texture" ? node.transform : button.transform;
-			if (name == "ServerNameLabel") child.AddComponent<UILabel>();
-			else if (name == "ServerStatusSprite") child.AddComponent<UISprite>();
-			else child.AddComponent<UITexture>();
-		}
+		return signUp.Find(name).GetComponent<UIInput>();
 	}
 
 	[Fact]
@@ -43,28 +32,42 @@ public class SelectServerTests : IDisposable
 			LoginWorld.Reset(login.Port);
 			LoginWorld.AddServer("north", "normal");
 			LoginWorld.AddServer("south", "new");
-			LoginWorld.Build(nodes => { LoginWorld.AddLoginMain(nodes); AddSelectServer(nodes); });
-			LoginWorld.BuildScene = name => { if (name == "selectServer") new GameObject("SelectServer").AddComponent<SelectServer>(); };
+			LoginWorld.Build();
 			UILogin ui = LoginWorld.OpenLogin();
 
-			// Message_EmailSignUp's call once its checks pass (they read the bad-word lists from the data
-			// bundles): UILogin's OnShowSelectServer is the server-selection input.
-			List<bool> loggedIn = new List<bool>();
-			SydanoClient.Instance().StartSydanoByEmailRegister((ok, info) => loggedIn.Add(ok), () => ui.SendMessage("OnShowSelectServer"),
-				"newbie7", "pw", "newbie7@example.com");
+			// Sign-up: its checks pass (a new name of 6 to 12 letters and digits, no bad word).
+			LoginWorld.Tap(ui, "ButtonGroup/Account");
+			LoginWorld.Tap(ui, "LoginSignUpContainer/SignUpOrLogin/Tab/SignUpTab");
+			Transform signUp = ui.transform.Find("LoginSignUpContainer/SignUpOrLogin/Tab/SignUpContent");
+			Input(signUp, "Account").value = "newbie7";
+			Input(signUp, "Email").value = "newbie7@example.com";
+			Input(signUp, "Password").value = "pw";
+			Input(signUp, "PasswordConfirm").value = "pw";
+			LoginWorld.Tap(signUp, "EmailSignUp");
 
 			Transform selectServer = UIManager.Instance._uiNodeRoot.Find("UISelectServer");
 			Assert.True(LoginWorld.StepUntil(() => selectServer.gameObject.activeSelf));
 			Assert.Equal(new[] { "selectServer" }, LoginWorld.LoadedScenes.ToArray());
 			Assert.Equal(SydanoCore.SydanoStates.GS_SelectServer, SydanoClient.Instance().CurrentSydanoState);
 			Assert.Equal("newbie7@example.com", ((Hashtable)SydanoJson.jsonDecode(login.Received.Single().Form["account_info"]))["email"]);
+			// No server used before: the newest is chosen.
+			UILabel chosen = selectServer.Find("ChangeServerButton/ServerNameLabel").GetComponent<UILabel>();
+			Assert.Equal("IDS_SERVER_NAME_SOUTH", chosen.text);
 
-			// The player picks the first server and presses start.
-			UISelectServer.CurSelectedServerInfo = ServerpostUtil.GetServerNameInfoByName("north");
-			selectServer.SendMessage("Message_StartButton");
+			// The player opens the list (a button per server, and the recent and newest ones) and picks the first server.
+			LoginWorld.Tap(selectServer, "ChangeServerButton");
+			Transform list = UIManager.Instance._uiNodeRoot.Find("UIServerList");
+			Assert.True(list.gameObject.activeSelf);
+			UIButton[] pageButtons = list.Find("ServerList/ContentPanel/ServerPagesGrid").GetComponentsInChildren<UIButton>();
+			Assert.Equal(new[] { "IDS_SERVER_NAME_NORTH", "IDS_SERVER_NAME_SOUTH" }, pageButtons.Select(b => b.GetComponentInChildren<UILabel>().text).ToArray());
+			pageButtons[0].SendMessage("OnClick");
+			EngineHost.Step(0.033f);
+			Assert.False(list.gameObject.activeSelf);
+			Assert.Equal("IDS_SERVER_NAME_NORTH", chosen.text);
 
-			Assert.True(LoginWorld.StepUntil(() => loggedIn.Count > 0));
-			Assert.Equal(new[] { true }, loggedIn.ToArray());
+			// Start: the select-server message names it; the account's info then leads on to character selection.
+			LoginWorld.Tap(selectServer, "StartButton");
+			Assert.True(LoginWorld.StepUntil(() => LoginWorld.LoadedScenes.Contains("selectChar")));
 			EdgeRequest select = edge.Next();
 			Assert.Equal("ssre", select.Type);
 			Assert.Equal("north", ((Hashtable)SydanoJson.jsonDecode(select.Payload))["sname"]);
@@ -80,7 +83,7 @@ public class SelectServerTests : IDisposable
 			edge.Trust();
 			LoginWorld.Reset(login.Port);
 			LoginWorld.AddServer("east", "normal");
-			LoginWorld.Build(null);
+			LoginWorld.Build();
 			List<string> results = new List<string>();
 			SydanoClient.Instance().StartSydanoByEmailLogin((ok, info) => results.Add(ok + ":" + info), "knight01", "pw");
 

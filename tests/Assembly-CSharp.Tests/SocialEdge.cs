@@ -72,18 +72,18 @@ internal static class SocialEdge
 		return body;
 	}
 
-	/// <summary>The managers that replies touch, as GlobalManager adds them at boot.</summary>
+	/// <summary>The managers that replies touch, as GlobalManager adds them at boot, and the message box manager of the ui scene.</summary>
 	public static GameObject Managers(EW_CONST.ROLETYPE role = EW_CONST.ROLETYPE.WARRIOR, string playerId = "p1")
 	{
 		GameObject go = new GameObject("GlobalManager");
 		go.AddComponent<PluginManager>();
 		go.AddComponent<EWDataManager>();
 		go.AddComponent<PlayerAccountManager>();
-		go.AddComponent<UIMessageBoxManager>();
 		go.AddComponent<MailManager>();
 		go.AddComponent<FriendManager>();
 		go.AddComponent<GuildManager>();
 		go.AddComponent<UIChatManager>();
+		Host.Scenes.BuildMessageBoxManager();
 		AccountInfo account = PlayerAccountManager.Instance.accountInfo;
 		account.curRoleType = role;
 		account.curPlayerID = playerId;

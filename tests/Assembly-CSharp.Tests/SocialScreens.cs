@@ -7,44 +7,24 @@ using UnityEngine;
 // the town's UI root, with the managers of SocialEdge and message boxes that show.
 internal static class SocialScreens
 {
-	/// <summary>A fresh engine and edge/chat client; the managers; a UI root with the screens (made by the given builders), the town HUD and the currency bar.</summary>
+	/// <summary>A fresh engine and edge/chat client; the managers; the host's UI root (the town HUD, the currency bar) with the screens made by the given builders.</summary>
 	public static UIManager World(params System.Func<GameObject>[] screens)
 	{
 		EngineHost.Reset();
 		SocialEdge.Reset();
 		typeof(SingletonPtr<UIEventManager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(SingletonPtr<ReceiveItemsManager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		// The word checker's lists (an asset bundle of the game's) as small ones of the tests.
-		WorldKit.Table("Assets/Data/WordChecker/BadWords.txt", "damn");
-		WorldKit.Table("Assets/Data/WordChecker/BadCharactors.txt", "");
 		GameObject managers = SocialEdge.Managers();
 		managers.AddComponent<IAPManager>();
 		managers.AddComponent<SoundManager>();
 		managers.AddComponent<GeneralTipsManager>();
 		EngineHost.BeginBuild();
-		UIMessageBoxManager boxes = managers.GetComponent<UIMessageBoxManager>();
-		MessageBoxCamera camera = new GameObject("MessageBoxCamera").AddComponent<MessageBoxCamera>();
-		camera._uiCamera = camera.gameObject.AddComponent<Camera>();
-		boxes._MB_OK = Box("MB_OK");
-		boxes._MB_OKCANCEL = Box("MB_OKCANCEL");
-		boxes._MB_Text = Box("MB_Text");
 		UIManager ui = EconomyKit.TownUI(System.Array.ConvertAll(screens, make => make()));
-		WorldKit.CurrencyBar().transform.parent = ui.transform;
 		EngineHost.EndBuild();
 		SydanoCore.Instance().OpenBlock = () => { };
 		SydanoCore.Instance().CloseBlock = () => { };
 		EngineHost.Step(0.02f);
 		return ui;
-	}
-
-	static GameObject Box(string name)
-	{
-		GameObject prefab = EngineHost.CreatePrefab(name);
-		prefab.AddComponent<UIPanel>();
-		UIMessageBox box = prefab.AddComponent<UIMessageBox>();
-		box._caption = EconomyKit.Label<UILabel>(prefab.transform, "Panel/Caption");
-		box._text = EconomyKit.Label<UILabel>(prefab.transform, "Panel/Text");
-		return prefab;
 	}
 
 	/// <summary>The texts of the message boxes on screen.</summary>

@@ -24,7 +24,7 @@ public class SydanoCoreTests : IDisposable
 		LoginWorld.Reset(0);
 		SydanoCore core = SydanoCore.Instance();
 		core.InitSydanoCore(code => _coreErrors.Add(code));
-		LoginWorld.Build(null);
+		LoginWorld.Build();
 		LoginWorld.StepUntil(() => UnityEngine.EngineHost.FrameCount > 2);
 		core.Socket = new TcpClient();
 		core.Stream = edge.Connect(core.Socket);

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -11,17 +12,27 @@ public class TownTests : System.IDisposable
 		BattleKit.End();
 	}
 
+	/// <summary>A signed-in warrior with the town's manager (and the town's config: players asked for every 120 s).</summary>
 	static TownManager Town()
 	{
+		Host.Scenes.RegisterAssets();
 		WorldKit.Tutorials();
 		WorldMapTests.SignIn(12, new Hashtable());
-		TownConfig config = ScriptableObject.CreateInstance<TownConfig>();
-		config._updatePlayerInterval = 120f;
-		Resources.RegisterPrefab("Assets/Town/town_config.asset", config);
+		HostManagers();
 		WorldKit.UIRoot(WorldKit.CurrencyBar());
-		TownManager town = new GameObject("TownManager").AddComponent<TownManager>();
 		EngineHost.Step(0.02f);
-		return town;
+		return TownManager.Inst;
+	}
+
+	/// <summary>The rest of the managers GlobalManager adds in the host (TownManager among them).</summary>
+	static void HostManagers()
+	{
+		GameObject global = GameObject.Find("GlobalManager");
+		EngineHost.BeginBuild();
+		foreach (string manager in Host.Scenes.ManagerNames)
+			if (global.GetComponent(manager) == null)
+				global.AddComponent(manager);
+		EngineHost.EndBuild();
 	}
 
 	static Hashtable Player(string id, string nickname, string role, int vip, params object[] gear)
@@ -69,171 +80,56 @@ public class TownTests : System.IDisposable
 		Assert.Equal(0, WorldKit.Queued("town.enter_town"));
 	}
 
-	/// <summary>An actor of the town as the actor list holds it: model (with collider and nav agent) and logic prefabs.</summary>
-	static ActorInfo TownActor(string id, AC_BASECONF_TYPE type)
-	{
-		ActorInfo info = MissionTests.Actor(id, (EW_AC_FACTIOH_TYPE)EW_CONST.LAYER_FRIENT);
-		info._acConfig._basicConfig._configType = type;
-		info._acConfig._debugConfig = new ACDebugConfig();
-		info._acConfig._spawnConfig = ScriptableObject.CreateInstance<ACSpawnConfig>();
-		info._acConfig._attributeConfig = ScriptableObject.CreateInstance<ACAttributeConfig>();
-		info._acConfig._attributeConfig.ParseData(WorldKit.H("Hp", 100));
-		((GameObject)Resources.Load("Assets/Actor/" + id + ".prefab")).AddComponent<NavMeshAgent>();
-		GameObject logic = (GameObject)Resources.Load("Assets/Actor/" + id + "_logic.prefab");
-		logic.AddComponent<MoveAgent>();
-		if (type == AC_BASECONF_TYPE.TOWN_AI_PLAYER)
-		{
-			Object.DestroyImmediate(logic.GetComponent<AINormalWarrior>());
-			logic.AddComponent<AITownPlayer>();
-		}
-		return info;
-	}
-
-	/// <summary>The town HUD as its prefab holds it, under the UI root's "Camera": its buttons and one NPC bar ("gacha").</summary>
-	static UITownHUD TownHud()
-	{
-		return WorldKit.Screen<UITownHUD>("TownHUD", hud =>
-		{
-			List<BoxCollider> buttons = new List<BoxCollider>();
-			foreach (string name in new[] { "world_map_button", "inventory_button", "gacha_button", "friends_button", "foldout_button" })
-			{
-				BoxCollider b = WorldKit.Child<BoxCollider>(hud.transform, name);
-				b.gameObject.AddComponent<UIButton>();
-				buttons.Add(b);
-			}
-			hud._allButtons = buttons.ToArray();
-			UITownHUD.NpcBarInfo bar = new UITownHUD.NpcBarInfo();
-			bar._npcHUD = WorldKit.Child<UIWidget>(hud.transform, "npcHud").gameObject;
-			bar._npcBar = WorldKit.Child<UIWidget>(bar._npcHUD.transform, "gacha").gameObject;
-			bar._name = WorldKit.Child<UIWidget>(bar._npcHUD.transform, "name");
-			bar._occupation = WorldKit.Child<UIWidget>(bar._npcHUD.transform, "occupation");
-			hud._npcBarInfos = new[] { bar };
-			hud._aboutContent = WorldKit.Child<UILabel>(hud._aboutSV.transform, "AboutLabel");
-			hud._avatars = new GameObject[4];
-			for (int i = 0; i < 4; i++)
-				hud._avatars[i] = EconomyKit.Child(hud.transform, "avatar" + i);
-			Transform rename = hud.changeNickname.transform;
-			EconomyKit.Child(rename, "Frame/CharacterCountLabel").AddComponent<UILabel>();
-			UIInput input = EconomyKit.Child(rename, "Frame/Input").AddComponent<UIInput>();
-			input.label = EconomyKit.Child(input.transform, "Label").AddComponent<UILabel>();
-			EconomyKit.Child(rename, "Frame/Input/ErrorSprite").AddComponent<UISprite>();
-			EconomyKit.Child(rename, "Frame/Input/ErrorSprite/ErrorHintLabel").AddComponent<UILabel>();
-			EconomyKit.Child(rename, "Hint");
-			PadManager pad = hud._townPadManager;
-			pad._buttons = new UIEventTrigger[7];
-			for (int i = 0; i < 7; i++)
-				pad._buttons[i] = WorldKit.Child<UIEventTrigger>(pad.transform, "button" + i);
-			pad._skillButtonCdAgents = new PadManager.SkillButtonCdAgent[0];
-			pad._skillButtonCdAgents2 = new PadManager.SkillButtonCdAgent[0];
-		});
-	}
-
 	/// <summary>
-	/// A signed-in warrior entering the town from the loading scene, as after the character select:
-	/// the town's assets (config showing one other player at a time, the actors, camera, trigger table,
-	/// NPC table, tutorial highlight), the UI root with the currency bar and the town HUD, and the
-	/// Town_Castle scene (TriggerAnalyse, level_root, StoryManager, the message boxes' camera).
+	/// A signed-in warrior entering the town from the loading scene, as after the character select, in
+	/// the host's world: the managers GlobalManager adds, the assets the town loads (config, actors,
+	/// camera, NPCs, tutorial highlight), the UI root with its screens (the currency bar, the town HUD),
+	/// and the scenes loadinglevel and Town_Castle. The trigger table is the town's own (TownTriggers).
 	/// </summary>
 	internal static UITownHUD EnterTown(Hashtable tutorial, params TutorialData[] steps)
 	{
 		return EnterTown(TownTriggers(), tutorial, steps);
 	}
 
-	/// <summary>The town's trigger table: the hero point, an NPC point (gacha_npc) and a path point.</summary>
+	/// <summary>The town's trigger table (src/Resources/Assets/Town/town_trigger.txt): the hero point, the
+	/// NPC point (goddess) and a path point.</summary>
 	internal static Hashtable TownTriggers()
 	{
-		return WorldKit.H(
-			"TRHPD", WorldKit.A(WorldKit.H("HPPos", WorldKit.A(5.0, 0.0, 7.0), "HPRot", 90.0)),
-			"TRTD", new ArrayList(), "TRCT", new ArrayList(),
-			"TRNPD", WorldKit.A(WorldKit.H("NPKey", "gacha_npc", "NPPos", WorldKit.A(1.0, 0.0, 1.0), "NPRot", 0.0)),
-			"TRPPD", WorldKit.A(WorldKit.H("PPName", "p1", "PPPos", WorldKit.A(10.0, 0.0, 0.0), "PPRot", 0.0)));
+		return (Hashtable)SydanoJson.jsonDecode(File.ReadAllText(Path.Combine(Resources.RootPath, TriggerPath)));
 	}
+
+	const string TriggerPath = "Assets/Town/town_trigger.txt";
 
 	static UITownHUD EnterTown(Hashtable triggers, Hashtable tutorial, params TutorialData[] steps)
 	{
 		return EnterTown(triggers, tutorial, LoadingLevel.LoadType.LoadTown, null, steps);
 	}
 
-	/// <summary>load: what the loading scene is asked to do; screen: one more screen of the UI root;
-	/// tables: further tables, registered as the sign-in registers them.</summary>
+	/// <summary>triggers: the trigger table the town loads (the town's own, or with more triggers);
+	/// load: what the loading scene is asked to do; screen: one more screen of the UI root; steps: the
+	/// tutorial's steps; tables: further tables, registered as the sign-in registers them.</summary>
 	internal static UITownHUD EnterTown(Hashtable triggers, Hashtable tutorial, LoadingLevel.LoadType load, System.Func<UINodeDelegate> screen, TutorialData[] steps,
 		System.Action tables = null, Hashtable progress = null)
 	{
+		Host.Scenes.RegisterAssets();
 		WorldKit.Tutorials(steps);
 		WorldMapTests.SignIn(12, progress ?? new Hashtable(), tutorial, tables);
-		WorldKit.Table("JsonData/PlayerLevelAttributesData", "{\"12\":{\"XP\":1000}}");
-		WorldKit.Table("JsonData/PlayerBasicData", "{\"pvp_unlock_level\":{\"Value\":15}}");
-		WorldKit.Table("JsonData/SkillData", "{}");
-		WorldKit.Table("JsonData/SkillLevelData", "{}");
-		WorldKit.Table("JsonData/ConstellationData", "{}");
-		foreach (string table in new[] { "SetGearShopData", "LiveOpsData", "EventSetGearShopData" })
-			WorldKit.Table("JsonData/" + table, "{}");
-		WorldKit.Table("JsonData/GlobalConfigData", "{\"time_break_point\":{\"type\":\"int\",\"value\":300},\"unlock_daily_dungeon_level\":{\"type\":\"int\",\"value\":10}}");
-		GameObject global = GameObject.Find("GlobalManager");
-		global.AddComponent<TownManager>();
-		global.AddComponent<CacheObjectPoolManager>();
-		global.AddComponent<MaterialManager>();
-		global.AddComponent<InteractiveElementsManager>();
-		global.AddComponent<UIChatManager>();
-		global.AddComponent<UILoginRewardManager>();
-		global.AddComponent<SkillUpgradeManager>();
-		global.AddComponent<GlobalConfigManager>();
-		global.AddComponent<ConstellationManager>();
-		global.AddComponent<AssetBundlesManager>();
-		global.AddComponent<MailManager>();
-		global.AddComponent<GearSetDataManager>();
-		global.AddComponent<GeneralTipsManager>();
+		HostManagers();
+		WorldKit.Table(TriggerPath, SydanoJson.jsonEncode(triggers));
 
-		TownConfig config = ScriptableObject.CreateInstance<TownConfig>();
-		config.cameraPrefabPath = "Assets/Camera/TownCamera.prefab";
-		config.texBuilderPrefabPath = "TexBuilder/TexBuilder2";
-		config.triggerPath = "Assets/Town/town_trigger.txt";
-		config.npcDataPath = "Assets/Town/town_npc.asset";
-		config._playerMaxCount = 1;
-		Resources.RegisterPrefab("Assets/Town/town_config.asset", config);
-		ActorList actors = ScriptableObject.CreateInstance<ActorList>();
-		actors._actors = new[] { TownActor("warrior_town", AC_BASECONF_TYPE.TOWN_PLAYER_LOCAL), TownActor("mage_townai", AC_BASECONF_TYPE.TOWN_AI_PLAYER) };
-		Resources.RegisterPrefab("Assets/Data/Actor/ActorList.asset", actors);
-		GameObject camera = EngineHost.CreatePrefab("TownCamera");
-		CameraController cameraController = camera.AddComponent<CameraController>();
-		cameraController._coreCamera = camera.AddComponent<Camera>();
-		cameraController._focusPoint = new GameObject("focus").transform;
-		cameraController._focusPoint.parent = camera.transform;
-		cameraController._cameraSpeedCurve = AnimationCurve.Linear(0f, 0f, 100f, 100f);
-		cameraController._targetSpeedCurve = AnimationCurve.Linear(0f, 0f, 100f, 100f);
-		Resources.RegisterPrefab(config.cameraPrefabPath, camera);
-		Resources.RegisterPrefab(config.texBuilderPrefabPath, EngineHost.CreatePrefab("TexBuilder"));
-		Resources.RegisterPrefab("Assets/UI/UINodes/LoadingPref.prefab", EngineHost.CreatePrefab("LoadingPref"));
-		HighlightPrefab();
-		WorldKit.Table(config.triggerPath, SydanoJson.jsonEncode(triggers));
-		NpcConfig npcs = ScriptableObject.CreateInstance<NpcConfig>();
-		npcs._configs = new[] { new NpcConfig.NpcConfigDetail { _nameID = "gacha_npc", _modelPath = "Assets/Town/npc_gacha.prefab", _action = "gacha" } };
-		Resources.RegisterPrefab(config.npcDataPath, npcs);
-		GameObject npc = EngineHost.CreatePrefab("npc_gacha");
-		npc.AddComponent<BoxCollider>();
-		npc.AddComponent<NavMeshAgent>().height = 2.5f;
-		Resources.RegisterPrefab(config.npcDataPath.Replace("town_npc.asset", "npc_gacha.prefab"), npc);
-
-		UITownHUD hud = TownHud();
-		Transform ui = screen == null ? WorldKit.UIRoot(WorldKit.CurrencyBar(), hud) : WorldKit.UIRoot(WorldKit.CurrencyBar(), hud, screen());
-		ui.parent.gameObject.AddComponent<UIRoot>();
-		ui.gameObject.AddComponent<Camera>();
-		ui.gameObject.AddComponent<UICamera>();
+		EngineHost.BeginBuild();
+		Transform nodes = Host.Scenes.BuildUIRoot();
+		if (screen != null)
+			screen().transform.parent = nodes;
+		EngineHost.EndBuild();
+		UITownHUD hud = nodes.Find("TownHUD").GetComponent<UITownHUD>();
 
 		Loaded.Clear();
+		Host.Scenes scenes = new Host.Scenes();
 		EngineHost.SceneBuilder = name =>
 		{
 			Loaded.Add(name);
-			if (name == "loadinglevel")
-				new GameObject("LoadingLevel").AddComponent<LoadingLevel>();
-			else if (name == "Town_Castle")
-			{
-				new GameObject("level_root");
-				new GameObject("TriggerAnalyse").AddComponent<TriggerAnalyse>();
-				new GameObject("StoryManager").AddComponent<StoryManager>();
-				MessageBoxCamera boxes = new GameObject("MessageBoxCamera").AddComponent<MessageBoxCamera>();
-				boxes._uiCamera = boxes.gameObject.AddComponent<Camera>();
-			}
+			scenes.Build(name);
 		};
 		LoadingLevel.NextLoadType = load;
 		Application.LoadLevel("loadinglevel");
@@ -243,25 +139,21 @@ public class TownTests : System.IDisposable
 		return hud;
 	}
 
-	/// <summary>The highlight prefab: arrows of four sides, the glow, and the tips the steps name.</summary>
-	static void HighlightPrefab()
-	{
-		GameObject highlight = EngineHost.CreatePrefab("TutorialHighlight");
-		highlight.AddComponent<UIPanel>();
-		foreach (string arrow in new[] { "Down", "Up", "Left", "Right" })
-			EconomyKit.Child(highlight.transform, "Arrows/" + arrow);
-		EconomyKit.Child(highlight.transform, "Highlight");
-		foreach (string tips in new[] { "EnterMission1_1_1", "Equip_1", "Gacha_1" })
-			EconomyKit.Child(highlight.transform, "tips/" + tips);
-		Resources.RegisterPrefab("Assets/UI/UINodes/TutorialHighlight.prefab", highlight);
-	}
-
 	static readonly List<string> Loaded = new List<string>();
 
 	/// <summary>EnterTown with no tutorial left, the server naming these players around, and frames until the town is loaded.</summary>
 	static UITownHUD InTown(params Hashtable[] players)
 	{
 		UITownHUD hud = EnterTown(WorldKit.H());
+		Arrive(players);
+		return hud;
+	}
+
+	/// <summary>EnterTown with the town config showing one other player at a time, and frames until the town is loaded.</summary>
+	static UITownHUD InTownOneShown(params Hashtable[] players)
+	{
+		UITownHUD hud = EnterTown(WorldKit.H());
+		((TownConfig)Resources.Load("Assets/Town/town_config.asset"))._playerMaxCount = 1;
 		Arrive(players);
 		return hud;
 	}
@@ -278,7 +170,7 @@ public class TownTests : System.IDisposable
 	[Fact]
 	public void EnteringTownPlacesThePlayerAtTheHeroPointTheOthersOnThePathsAndTheNpcsAndOpensTheHud()
 	{
-		UITownHUD hud = InTown(Player("p7", "Ann", "mage", 3), Player("p9", "Bo", "mage", 0));
+		UITownHUD hud = InTownOneShown(Player("p7", "Ann", "mage", 3), Player("p9", "Bo", "mage", 0));
 
 		Assert.True(LevelManager.Instance.IsTownLoaded);
 		Assert.Equal(new[] { "loadinglevel", "Town_Castle" }, Loaded);
@@ -308,7 +200,7 @@ public class TownTests : System.IDisposable
 	[Fact]
 	public void WithMorePlayersAroundThanShownTheShownOneMakesWayForTheNextInTurn()
 	{
-		InTown(Player("p7", "Ann", "mage", 3), Player("p9", "Bo", "mage", 0));
+		InTownOneShown(Player("p7", "Ann", "mage", 3), Player("p9", "Bo", "mage", 0));
 		ActionController ann = TownManager.Inst.GetPlayerInfo("p7")._ac;
 
 		EngineHost.Step(30.5f);

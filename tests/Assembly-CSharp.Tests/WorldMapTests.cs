@@ -33,27 +33,11 @@ internal static class WorldKit
 		return global.gameObject;
 	}
 
-	/// <summary>The message box manager with its box prefabs and the camera the boxes open under.</summary>
+	/// <summary>The message box manager with its box prefabs and the camera the boxes open under, as the host builds them.</summary>
 	static void MessageBoxes()
 	{
-		UIMessageBoxManager boxes = new GameObject("UIMessageBoxManager").AddComponent<UIMessageBoxManager>();
-		foreach (FieldInfo f in typeof(UIMessageBoxManager).GetFields(BindingFlags.Public | BindingFlags.Instance))
-		{
-			if (f.FieldType != typeof(GameObject))
-				continue;
-			GameObject prefab = EngineHost.CreatePrefab(f.Name);
-			prefab.AddComponent<UIPanel>();
-			UIMessageBox box = prefab.AddComponent<UIMessageBox>();
-			box._caption = Child<UILabel>(prefab.transform, "Caption");
-			box._text = Child<UILabel>(prefab.transform, "Text");
-			Transform panel = new GameObject("Panel").transform;
-			panel.parent = prefab.transform;
-			foreach (string button in new[] { "Button(OK)", "Button(Cancel)", "OPTION1", "OPTION2" })
-				Child<UILocalize>(Child<UIButton>(panel, button).transform, "Label");
-			f.SetValue(boxes, prefab);
-		}
-		MessageBoxCamera camera = new GameObject("MessageBoxCamera").AddComponent<MessageBoxCamera>();
-		camera._uiCamera = camera.gameObject.AddComponent<Camera>();
+		Host.Scenes.BuildMessageBoxManager();
+		Host.Scenes.BuildMessageBoxCamera(null);
 	}
 
 	/// <summary>The text of the message boxes open now, oldest first.</summary>
@@ -91,31 +75,13 @@ internal static class WorldKit
 		return camera.transform;
 	}
 
-	/// <summary>The currency bar screen with the children UICurrencyBar.Awake finds by path.</summary>
+	/// <summary>The currency bar screen, as the host builds it.</summary>
 	public static UICurrencyBar CurrencyBar()
 	{
-		GameObject bar = new GameObject("CurrencyBar");
-		bar.AddComponent<UIPanel>();
-		Transform top = new GameObject("AnchorTop").transform;
-		top.parent = bar.transform;
-		foreach (string energy in new[] { "Stamina", "Bp", "Ap" })
-		{
-			UIWidget hud = Child<UIWidget>(top, energy);
-			UIPanel labels = Child<UIPanel>(hud.transform, "LabelPanel");
-			Child<UILabel>(labels.transform, "CountLabel");
-			Child<UILabel>(labels.transform, "RecoverTimeLabel");
-			Child<UIButton>(hud.transform, "AddButton");
-		}
-		foreach (string currency in new[] { "SoftCurrency", "HardCurrency" })
-		{
-			Transform t = new GameObject(currency).transform;
-			t.parent = top;
-			Child<UILabel>(t, currency + "Label");
-			Child<UIButton>(t, currency + "Button");
-		}
-		UICurrencyBar script = bar.AddComponent<UICurrencyBar>();
-		script._allButtons = new BoxCollider[0];
-		return script;
+		EngineHost.BeginBuild();
+		UICurrencyBar bar = Host.Scenes.BuildCurrencyBar(null);
+		EngineHost.EndBuild();
+		return bar;
 	}
 
 	/// <summary>A screen as its prefab holds it: each serialized reference (a GameObject or a widget)
