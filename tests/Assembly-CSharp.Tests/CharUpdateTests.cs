@@ -30,7 +30,6 @@ public class CharUpdateTests : System.IDisposable
 
 	static void Screens(Transform root)
 	{
-		EconomyKit.Add<SkillUpgradeManager>();
 		EconomyKit.Add<AdvanceEffectMgr>();
 		s_char = WorldKit.Screen<UICharUpdate>("UICharUpdate", c =>
 		{

@@ -61,10 +61,10 @@ static class EconomyKit
 		.GetField("curState", BindingFlags.NonPublic | BindingFlags.Static);
 
 	/// <summary>
-	/// The stand-ins up and a player signed in through the client: a new player's values with gameInfo
-	/// (keys of game_info) and role (sections of role_profile) merged in, loaded by the client as a login
-	/// loads them. The managers the screens reach are built with the world, and the screens (under the UI
-	/// root's nodes, where UIManager finds them as it wakes). Returns the role as the client has it.
+	/// The stand-ins up and a player signed in through the client (the host's scenes, managers and UI
+	/// root): a new player's values with gameInfo (keys of game_info) and role (sections of role_profile)
+	/// merged in, loaded by the client as a login loads them; the screens built under the UI root's nodes
+	/// (see AddScreens). Returns the role as the client has it.
 	/// </summary>
 	public static RoleInfo SignIn(string gameInfo = null, string role = null, Action<Transform> screens = null)
 	{
@@ -72,16 +72,7 @@ static class EconomyKit
 		// handshake, whose callback then fails on a pool thread. Frames here run far faster than the sockets:
 		// the check waits for longer than a test runs.
 		typeof(SydanoChat).GetField("MinTickCnt", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(SydanoChat.Instance(), 1000000000);
-		s_world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, nodes =>
-		{
-			Add<EWDataManager>();
-			Add<TutorialManager>();
-			Add<PlayerTaskManager>();
-			Add<GeneralTipsManager>();
-			Add<ConstellationManager>();
-			if (screens != null)
-				screens(nodes);
-		});
+		s_world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR);
 		// The login started the chat: it is in the world's room before anything may close it.
 		Xunit.Assert.True(ServerWorld.StepUntil(() => s_chatState.GetValue(null).ToString() == "_JOINED_WORLD"), "chat");
 		s_world.Servers.Game.TableText = path =>
@@ -92,7 +83,34 @@ static class EconomyKit
 		Merge(s_world.Player["game_info"] as JsonObject, gameInfo);
 		Merge(Profile(), role);
 		Reload();
+		if (screens != null)
+			AddScreens(screens);
 		return PlayerAccountManager.Instance.accountInfo.curRoleInfo;
+	}
+
+	static readonly FieldInfo s_nodeMap = typeof(UIManager).GetField("UINodeMap", BindingFlags.NonPublic | BindingFlags.Instance);
+
+	/// <summary>
+	/// Screens that the host's UI root does not hold yet, built under its nodes and known to UIManager as
+	/// the ones it found there when it woke (closed until opened).
+	/// </summary>
+	public static void AddScreens(Action<Transform> screens)
+	{
+		Transform nodes = UIManager.Instance._uiNodeRoot;
+		EngineHost.BeginBuild();
+		screens(nodes);
+		EngineHost.EndBuild();
+		Dictionary<string, UINodeDelegate> map = (Dictionary<string, UINodeDelegate>)s_nodeMap.GetValue(UIManager.Instance);
+		foreach (Transform child in nodes)
+		{
+			UINodeDelegate node = child.GetComponent<UINodeDelegate>();
+			if (node != null && !map.ContainsKey(child.name))
+			{
+				map.Add(child.name, node);
+				child.gameObject.SetActive(false);
+			}
+		}
+		EngineHost.Step(0.02f);
 	}
 
 	/// <summary>Sets a key of the store's object to json (whatever it held).</summary>
@@ -163,23 +181,18 @@ static class EconomyKit
 			.Where(p => p != null && (string)p["messageType"] == messageType).ToList();
 	}
 
-	/// <summary>The town's UI root: UIManager with the town HUD and the given screens under it (call between BeginBuild and EndBuild).</summary>
+	/// <summary>The town's UI root, as the host builds it (its screens, the town HUD among them), with the
+	/// given screens under its node root (call between BeginBuild and EndBuild).</summary>
 	public static UIManager TownUI(params GameObject[] screens)
 	{
-		GameObject root = new GameObject("UIRoot");
-		UIManager ui = root.AddComponent<UIManager>();
-		ui._uiNodeRoot = root.transform;
-		Child(root.transform, "UIConnection").AddComponent<UIConnection>();
-		Town(root.transform, screens);
-		return ui;
+		Transform nodes = Host.Scenes.BuildUIRoot();
+		Town(nodes, screens);
+		return nodes.GetComponentInParent<UIManager>();
 	}
 
-	/// <summary>The town HUD and the given screens under a UI root's nodes.</summary>
+	/// <summary>Screens put under a UI root's nodes.</summary>
 	public static void Town(Transform nodes, params GameObject[] screens)
 	{
-		UITownHUD hud = new GameObject("TownHUD").AddComponent<UITownHUD>();
-		hud._npcBarInfos = new UITownHUD.NpcBarInfo[0];
-		hud.transform.parent = nodes;
 		foreach (GameObject screen in screens)
 			screen.transform.parent = nodes;
 	}

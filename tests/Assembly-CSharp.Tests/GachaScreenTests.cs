@@ -33,8 +33,6 @@ public class GachaScreenTests : System.IDisposable
 		Resources.RegisterPrefab("Assets/UI/UINodes/Gacha/UIGachaAnim.prefab", AnimPrefab());
 		EconomyKit.SignIn("{\"hc\":" + hc + ",\"vip\":0,\"bagsize\":40}", InventoryTests.Warrior(",\"gacha\":{\"gacha_info\":" + gachaInfo + "}"), root =>
 		{
-			EconomyKit.Add<UIChatManager>();
-			EconomyKit.Add<GachaManager>();
 			new GameObject("level_root");
 			s_cover = Cover();
 			s_detail = Detail();

@@ -25,10 +25,7 @@ public class GachaTests : System.IDisposable
 			"\"g_off\":{\"chaseitem_list\":[],\"NameIDS\":\"IDS_G_OFF\",\"Order\":0,\"IsEnable\":0,\"VisibleLevelMin\":1,\"VisibleLevelMax\":99}}");
 		EconomyKit.SignIn("{\"hc\":300}", "{\"role_info\":{\"level\":12},\"gacha\":{\"gacha_info\":{\"g_hc\":" + gachaInfo + "}}}");
 		Timer.TrySyncServerTime(new System.Collections.Hashtable { { "server_time", Now } });
-		EngineHost.BeginBuild();
-		GachaManager gacha = EconomyKit.Add<GachaManager>();
-		EngineHost.EndBuild();
-		EngineHost.Step(0.02f);
+		GachaManager gacha = GachaManager.Instance;
 		gacha.WriteDataFromRecord();
 		return gacha;
 	}

@@ -26,10 +26,6 @@ public class GearSetTests : System.IDisposable
 		EconomyKit.SignIn(null, InventoryTests.Warrior());
 		EconomyKit.Merge(EconomyKit.Profile(), "{\"inventory\":{\"item\":{\"7\":{\"id\":\"shard_a\",\"num\":" + shards + "}}}}");
 		EconomyKit.Reload();
-		EngineHost.BeginBuild();
-		EconomyKit.Add<GearSetDataManager>();
-		EngineHost.EndBuild();
-		EngineHost.Step(0.02f);
 	}
 
 	static List<string> Buyable()

@@ -24,7 +24,7 @@ public class GrowthTests : System.IDisposable
 			"\"s_guard_0\":{\"SkillId\":\"s_guard\",\"Level\":0,\"CostSc\":100,\"CostItemCount\":0,\"UnlockLevel\":12}," +
 			"\"s_guard_1\":{\"SkillId\":\"s_guard\",\"Level\":1,\"CostSc\":0,\"CostItemCount\":0,\"UnlockLevel\":12}," +
 			"\"s_fire_0\":{\"SkillId\":\"s_fire\",\"Level\":0,\"CostSc\":1,\"CostItemCount\":0,\"UnlockLevel\":1}}");
-		EconomyKit.SignIn(null, "{\"role_info\":{\"level\":" + level + ",\"sc\":" + sc + "}}", root => EconomyKit.Add<SkillUpgradeManager>());
+		EconomyKit.SignIn(null, "{\"role_info\":{\"level\":" + level + ",\"sc\":" + sc + "}}");
 		return SkillUpgradeManager.Instance;
 	}
 

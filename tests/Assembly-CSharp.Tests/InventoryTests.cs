@@ -98,7 +98,6 @@ public class InventoryTests : System.IDisposable
 
 	static void InventoryScreen(Transform root)
 	{
-		EconomyKit.Add<TownManager>();
 		EconomyKit.Add<VIPManager>();
 		GameObject tips = new GameObject("UITips");
 		EconomyKit.Label<UILabel>(tips.transform, "tips_label");

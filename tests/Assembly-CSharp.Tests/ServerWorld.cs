@@ -17,7 +17,7 @@ public sealed class ServerWorld : IDisposable
 
 	public readonly StandIns Servers;
 
-	public ServerWorld(EW_CONST.ROLETYPE role = EW_CONST.ROLETYPE.WARRIOR, Action<Transform> addScreens = null)
+	public ServerWorld(EW_CONST.ROLETYPE role = EW_CONST.ROLETYPE.WARRIOR)
 	{
 		Servers = new StandIns(GameServer.DefaultContentRoot, null, 0, null);
 		Servers.Trust();
@@ -25,7 +25,7 @@ public sealed class ServerWorld : IDisposable
 		SydanoChatConfigs.SydaNoChatHostDefault = "127.0.0.1";
 		SydanoChatConfigs.SydaNoChatPortDefault = Servers.Chat.Port;
 		LoginWorld.AddServer(ServerName, "normal");
-		LoginWorld.Build(addScreens);
+		LoginWorld.Build();
 		// SydanoManager.Start sets the client up on the first frame.
 		EngineHost.Step(0.033f);
 

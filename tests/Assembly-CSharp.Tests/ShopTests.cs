@@ -134,8 +134,6 @@ public class ShopTests : System.IDisposable
 			"\"UsdPrice\":499,\"IsVisible\":1,\"HcCount\":60,\"BonusHcCount\":6,\"DailyHcCount\":0,\"SubscriptionTime\":0," +
 			"\"DisplayNameIds\":\"IDS_HC_10\",\"IconName\":\"hc_10\",\"IAPIdIOS\":\"" + Product + "\"}}");
 		EconomyKit.SignIn("{\"hc\":5,\"vip\":0,\"total_iap\":0}");
-		// The waiting box of a purchase, as the OK box's prefab.
-		UIMessageBoxManager.Instance._MB_Waiting = UIMessageBoxManager.Instance._MB_OK;
 		Use(store);
 		IAPManager.Instance.ResetManager();
 		IAPManager.Instance.Init();

@@ -29,9 +29,6 @@ public class SkillManageTests : System.IDisposable
 			"\"s_guard_1\":{\"SkillLevelId\":\"s_guard_1\",\"SkillId\":\"s_guard\",\"Level\":1,\"CostSc\":0,\"CostItemCount\":0,\"UnlockLevel\":12,\"DescriptionIds\":\"IDS_GUARD_1\"}}");
 		EconomyKit.SignIn(null, InventoryTests.Warrior(",\"skill\":{\"skill_data\":" + skills + "}", level, sc), root =>
 		{
-			EconomyKit.Add<UIChatManager>();
-			EconomyKit.Add<SkillUpgradeManager>();
-			EconomyKit.Add<LevelManager>();
 			s_screen = Screen();
 			EconomyKit.Town(root, s_screen.gameObject);
 		});

@@ -36,7 +36,6 @@ public class TrainingTests : System.IDisposable
 		Resources.RegisterPrefab("Assets/UI/UINodes/UITrainingItem.prefab", ItemPrefab());
 		EconomyKit.SignIn(null, InventoryTests.Warrior(sc: sc), root =>
 		{
-			EconomyKit.Add<UIChatManager>();
 			s_training = Screen();
 			EconomyKit.Town(root, s_training.gameObject);
 		});
