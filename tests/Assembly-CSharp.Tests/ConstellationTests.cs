@@ -240,7 +240,8 @@ public class ConstellationTests : System.IDisposable
 		Assert.Equal("+13", Text(Detail + "Table/Row0/ValueLabel"));
 		Assert.Equal("IDS_MAX", Text(Panel + "UpgradeCrystalButton/CountLabel"));
 
-		Town(10, "{\"Starmap_1\":{}}", "10:c_red_1:2");
+		EconomyKit.Set((System.Text.Json.Nodes.JsonObject)EconomyKit.Profile()["constellation"], "starmap_data", "{\"Starmap_1\":{}}");
+		EconomyKit.Restate(null, "{\"inventory\":{\"item\":{\"10\":{\"id\":\"c_red_1\",\"num\":2}}}}");
 		Open();
 		ClickSocket("Starmap_1", "Attack1");
 		s_screen.SendMessage("Message_UpgradeCrystalButton");

@@ -73,7 +73,7 @@ public class CrystalShopTests : System.IDisposable
 		Assert.True(vip.gameObject.activeSelf);
 		Assert.Equal("VIP 2", vip.transform.FindChild("Page/TitleLabel").GetComponent<UILabel>().text);
 
-		Scene(2, 44);
+		EconomyKit.Restate("{\"hc\":44,\"vip\":2}");
 		UICrystalShop.OpenNodeForType(2);
 		s_shop.PurchaseButtonClicked(s_shop.transform.FindChild("ScrollView/ItemsTable/c_red_2").gameObject);
 		Assert.Empty(EconomyKit.Requests("store.buy_gem"));

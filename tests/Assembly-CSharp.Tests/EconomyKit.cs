@@ -18,32 +18,34 @@ static class EconomyKit
 
 	static ServerWorld s_world;
 
-	/// <summary>A fresh folder of data tables with the ones every role's data needs (the test writes its own next); no world yet.</summary>
+	/// <summary>How many requests had reached the edge stand-in at the last sign-in or Restate.</summary>
+	static int s_seen;
+
+	/// <summary>
+	/// A fresh folder of data tables: a copy of the program's (the Resources beside the build), with the
+	/// ones the role's data needs that it lacks; the test writes its own next. No world yet.
+	/// </summary>
 	public static void Start()
 	{
 		End();
 		EngineHost.Reset();
 		// A new start: no screen of an earlier scene still listens for UI events.
 		typeof(SingletonPtr<UIEventManager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		string shipped = Path.Combine(AppContext.BaseDirectory, "Resources");
 		string root = Path.Combine(Path.GetTempPath(), "economy-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(Path.Combine(root, "JsonData"));
+		foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+		{
+			string copy = Path.Combine(root, Path.GetRelativePath(shipped, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(copy));
+			File.Copy(file, copy);
+		}
 		Resources.RootPath = root;
-		Table("CurrencyData", "{}");
-		Table("GearData", "{}");
-		Table("MaterialData", "{}");
-		Table("CrystalData", "{}");
-		Table("ErrorCodeData", "{}");
-		Table("ConstellationData", "{}");
-		Table("SkillData", "{}");
-		Table("SkillLevelData", "{}");
 		Table("EnergyData", "{\"stamina\":{\"RecoverAmount\":1,\"RecoverInterval\":5},\"bp\":{\"RecoverAmount\":1,\"RecoverInterval\":30},\"ap\":{\"RecoverAmount\":1,\"RecoverInterval\":30}}");
-		// The mission tables that a role's first data reloads (PlayerTaskManager.Reload).
-		foreach (string table in new[] { "StoryData", "ChapterData", "EventData" })
-			Resources.RegisterPrefab("JsonData/" + table, new TextAsset("{}"));
-		Resources.RegisterPrefab("JsonData/MissionData", new TextAsset("{\"m_daily\":{\"MissionNameIDS\":\"IDS_D\",\"EnergyCost\":1,\"chaseloot\":[]}}"));
-		Resources.RegisterPrefab("JsonData/DailyDungeonData", new TextAsset("{\"daily\":{\"Type\":\"Exp\",\"MissionId\":\"m_daily\",\"EnableLevel\":10,\"DailyLimits\":3}}"));
-		WorldKit.Tutorials();
+		Tutorials = new TutorialData[0];
 	}
+
+	/// <summary>The steps of the tutorial for the next sign-in (none unless the test names them).</summary>
+	public static TutorialData[] Tutorials;
 
 	/// <summary>After a test: the chat stopped (its state machine back at the start, as a new run has it), the world's stand-ins stopped and the client disconnected.</summary>
 	public static void End()
@@ -74,17 +76,21 @@ static class EconomyKit
 		typeof(SydanoChat).GetField("MinTickCnt", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(SydanoChat.Instance(), 1000000000);
 		s_world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR);
 		// The login started the chat: it is in the world's room before anything may close it.
-		Xunit.Assert.True(ServerWorld.StepUntil(() => s_chatState.GetValue(null).ToString() == "_JOINED_WORLD"), "chat");
+		Xunit.Assert.True(ServerWorld.StepUntil(() => s_chatState.GetValue(null).ToString() == "_JOINED_WORLD"), "chat: " + s_chatState.GetValue(null));
 		s_world.Servers.Game.TableText = path =>
 		{
 			string file = Path.Combine(Resources.RootPath, path + ".json");
 			return File.Exists(file) ? File.ReadAllText(file) : null;
 		};
+		// The test's tutorial steps in place of the host's, before the role's tutorials are read again.
+		TutorialManager.Instance.Data._dataList.Clear();
+		TutorialManager.Instance.Data._dataList.AddRange(Tutorials);
 		Merge(s_world.Player["game_info"] as JsonObject, gameInfo);
 		Merge(Profile(), role);
 		Reload();
 		if (screens != null)
 			AddScreens(screens);
+		s_seen = s_world.Servers.Edge.Received.Count;
 		return PlayerAccountManager.Instance.accountInfo.curRoleInfo;
 	}
 
@@ -158,6 +164,21 @@ static class EconomyKit
 		s_world.SignInAs(EW_CONST.ROLETYPE.WARRIOR);
 	}
 
+	/// <summary>
+	/// The same world again with the player changed on the server (gameInfo: keys of game_info; role:
+	/// sections of role_profile, merged in) and loaded by the client again; no message box left open.
+	/// </summary>
+	public static RoleInfo Restate(string gameInfo, string role = null)
+	{
+		UIMessageBoxManager.Instance.CloseAllMessageBox();
+		Merge(s_world.Player["game_info"] as JsonObject, gameInfo);
+		Merge(Profile(), role);
+		Reload();
+		EngineHost.Step(0.02f);
+		s_seen = s_world.Servers.Edge.Received.Count;
+		return PlayerAccountManager.Instance.accountInfo.curRoleInfo;
+	}
+
 	/// <summary>Sends a request (a CGSGenerator builder's) as a manager does and steps frames until its reply is handled.</summary>
 	public static BnMessage Send(Hashtable payload)
 	{
@@ -173,11 +194,11 @@ static class EconomyKit
 		EngineHost.Step(0.02f);
 	}
 
-	/// <summary>The payloads of the requests of a type that reached the edge stand-in, oldest first.</summary>
+	/// <summary>The payloads of the requests of a type that reached the edge stand-in since the sign-in or the last Restate, oldest first.</summary>
 	public static List<Hashtable> Requests(string messageType)
 	{
 		Settle();
-		return s_world.Servers.Edge.Received.ToArray().Select(r => SydanoJson.jsonDecode(r.Payload) as Hashtable)
+		return s_world.Servers.Edge.Received.ToArray().Skip(s_seen).Select(r => SydanoJson.jsonDecode(r.Payload) as Hashtable)
 			.Where(p => p != null && (string)p["messageType"] == messageType).ToList();
 	}
 

@@ -237,7 +237,7 @@ public class GachaScreenTests : System.IDisposable
 		Assert.Equal(new List<string> { "IDS_HC_NOT_ENOUGH", "IDS_HC_NOT_ENOUGH" }, EconomyKit.Boxes());
 
 		// The client counts 270 HC, the server (spent elsewhere) less: it refuses.
-		Town("{\"g_hc\":{\"free_count\":[" + Now + ",3]}}", 270);
+		EconomyKit.Restate("{\"hc\":270}");
 		EconomyKit.Player["game_info"]["hc"] = 269;
 		OpenOffer();
 		s_detail.SendMessage("Message_BatchBuyButton");

@@ -46,7 +46,7 @@ public class GearSetTests : System.IDisposable
 		Scene(9);
 		Assert.Empty(Buyable());
 
-		Scene(10);
+		EconomyKit.Restate(null, "{\"inventory\":{\"item\":{\"7\":{\"num\":10}}}}");
 		Assert.Equal(new List<string> { "shop_a:set_helm_w" }, Buyable());
 
 		// The purchase takes the shards and records the piece: nothing is left to buy.

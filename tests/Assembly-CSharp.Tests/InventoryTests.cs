@@ -14,10 +14,12 @@ public class InventoryTests : System.IDisposable
 		EconomyKit.End();
 	}
 
-	// sword_a (slot 1, worn), sword_b (slot 2, better), ore (slot 3, a stack of 5), staff (slot 4, the mage's).
+	// sword_a (slot 1, worn), sword_b (slot 2, better: reforged for 100 coins and 2 ore, broken down into
+	// 2 ore), ore (slot 3, a stack of 5), staff (slot 4, the mage's).
 	const string Gear = "{" +
 		"\"sword_a\":{\"Type\":\"gear\",\"Filter\":\"weapons\",\"Part\":\"1stweapon\",\"Class\":\"warrior\",\"RequireLevel\":1,\"RareLevel\":1,\"ScSellPrice\":40,\"NameIds\":\"IDS_SWORD_A\",\"IconWarrior\":\"Assets/UI/Icons/sword_a.png\"}," +
-		"\"sword_b\":{\"Type\":\"gear\",\"Filter\":\"weapons\",\"Part\":\"1stweapon\",\"Class\":\"warrior\",\"RequireLevel\":1,\"RareLevel\":2,\"ScSellPrice\":60,\"NameIds\":\"IDS_SWORD_B\",\"IconWarrior\":\"Assets/UI/Icons/sword_b.png\"}," +
+		"\"sword_b\":{\"Type\":\"gear\",\"Filter\":\"weapons\",\"Part\":\"1stweapon\",\"Class\":\"warrior\",\"RequireLevel\":1,\"RareLevel\":2,\"ScSellPrice\":60,\"NameIds\":\"IDS_SWORD_B\",\"IconWarrior\":\"Assets/UI/Icons/sword_b.png\"," +
+		"\"BreakDownRule\":\"rule_sword\",\"CanBeReforge\":1,\"ReforgeCostItem\":\"ore\",\"Count\":2,\"ReforgeCostSc\":100,\"MaxAttack\":100,\"MaxPs\":120}," +
 		"\"set_helm_w\":{\"Type\":\"gear\",\"Filter\":\"helm\",\"Part\":\"helm\",\"Class\":\"warrior\",\"SetGear\":\"shop_a\",\"IconWarrior\":\"Assets/UI/Icons/h.png\"}," +
 		"\"set_helm_m\":{\"Type\":\"gear\",\"Filter\":\"helm\",\"Part\":\"helm\",\"Class\":\"mage\",\"SetGear\":\"shop_a\",\"IconWarrior\":\"Assets/UI/Icons/h.png\"}," +
 		"\"staff\":{\"Type\":\"gear\",\"Filter\":\"weapons\",\"Part\":\"1stweapon\",\"Class\":\"mage\",\"RequireLevel\":1,\"RareLevel\":1,\"ScSellPrice\":30,\"NameIds\":\"IDS_STAFF\",\"IconWarrior\":\"Assets/UI/Icons/staff.png\"}}";
@@ -43,9 +45,10 @@ public class InventoryTests : System.IDisposable
 			"\"c_red_2\":{\"Type\":\"crystal\",\"Filter\":\"crystal\",\"Level\":2,\"SocketType\":2,\"AttributeId\":\"Attack\",\"AttributeNumber\":9,\"Icon\":\"Assets/UI/Icons/c2.png\"}," +
 			"\"c_blue_1\":{\"Type\":\"crystal\",\"Filter\":\"crystal\",\"Level\":1,\"SocketType\":3,\"AttributeId\":\"Hp\",\"AttributeNumber\":50,\"Icon\":\"Assets/UI/Icons/b1.png\"}}");
 		EconomyKit.Table("SetGearData", "{}");
+		EconomyKit.Table("BreakDownRuleData", "{\"rule_sword\":{\"item\":[{\"Item\":\"ore\",\"Rate\":1,\"CountMin\":2,\"CountMax\":2}]}}");
 		EconomyKit.Table("AttributesValueData", "{\"Attack\":1}");
 		EconomyKit.Table("VIPData", "{\"0\":{\"HCCost\":0,\"MaxInventory\":40},\"1\":{\"HCCost\":100,\"MaxInventory\":40},\"2\":{\"HCCost\":300,\"MaxInventory\":60}}");
-		WorldKit.Tutorials(tutorials ?? new TutorialData[0]);
+		EconomyKit.Tutorials = tutorials ?? new TutorialData[0];
 	}
 
 	/// <summary>A warrior (level 5 with 1000 coins unless named) whose bag is <see cref="Bag"/>, as sections of role_profile (and more of them: ",\"skill\":{...}").</summary>
@@ -176,6 +179,10 @@ public class InventoryTests : System.IDisposable
 		check.buttonLabel = EconomyKit.Label<UILabel>(check.transform, "Button/Label");
 		UIGearBreakDownPanel breakdown = EconomyKit.Child(t, "GearBreakDownPanel").AddComponent<UIGearBreakDownPanel>();
 		breakdown.itemsGrid = EconomyKit.Label<UIGrid>(breakdown.transform, "Grid");
+		Transform result = EconomyKit.Label<UISprite>(breakdown.itemsGrid.transform, "Cell").transform;
+		EconomyKit.Label<UISprite>(EconomyKit.Label<UITexture>(result, "Texture").transform, "Sprite");
+		EconomyKit.Label<UILabel>(result, "ItemNameLabel");
+		EconomyKit.Label<UILabel>(result, "ItemCountLabel");
 		EconomyKit.Label<UIPreview>(t, "PreviewAnchor/PlayerPerviewCtrl");
 
 		s_inventory = node.AddComponent<UIInventory>();
@@ -268,6 +275,56 @@ public class InventoryTests : System.IDisposable
 		Assert.Equal(1, role.equipmentDict[RoleInfo.EquipmentPartTypes.FirstWeapon]);
 	}
 
+	// Breaking down gear (equipment.equipment_breakdown): the box names what the rule guarantees, OK
+	// sends it, and the reply's items show on the breakdown panel and land in the bag.
+	[Fact]
+	public void BreakingDownGearGivesWhatItsRuleGives()
+	{
+		InventoryScene();
+		RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
+		UIManager.Instance.OpenUINode("UIInventory");
+		s_inventory.OnSelectItemCallback(Cell(2));
+		Press("BreakDown");
+		LoginWorld.OpenBox().OnClickOK();
+		Assert.Equal("2", Assert.Single(EconomyKit.Requests("equipment.equipment_breakdown"))["item_pos"]);
+		Assert.False(role.inventoryDict.ContainsKey(2));
+		Assert.Equal(7, role.inventoryDict[3].ItemCount);
+		Assert.True(At<UIGearBreakDownPanel>("GearBreakDownPanel").gameObject.activeSelf);
+		Assert.Equal("2", At<UILabel>("GearBreakDownPanel/Grid/Cell/ItemCountLabel").text);
+		Assert.Null(EngineHost.LastException);
+	}
+
+	// Reforging (equipment.equipment_reforge): a preview costs the gear's price and shows the new
+	// attributes beside the current ones; saving puts them on the gear.
+	[Fact]
+	public void AReforgePreviewCostsItsPriceAndSavingPutsItOnTheGear()
+	{
+		Resources.RegisterPrefab("Assets/UI/ScriptObjects/UIAttributeOrderList.asset", ScriptableObject.CreateInstance<UIAttributeOrderList>());
+		UIReforge reforge = null;
+		RoleInfo role = Role(screens: root =>
+		{
+			reforge = WorldKit.Screen<UIReforge>("UIReforge");
+			reforge.transform.parent = root;
+		});
+		UIReforge.OpenNode(2);
+		Assert.Equal("5/2", reforge.costItemCountLabel.text);
+		reforge.SendMessage("Message_ReforgeButton");
+		Hashtable sent = Assert.Single(EconomyKit.Requests("equipment.equipment_reforge"));
+		Assert.Equal("preview", sent["action"]);
+		Assert.Equal(900, role.sc);
+		Assert.Equal("3/2", reforge.costItemCountLabel.text);
+		Assert.True(reforge.saveButton.gameObject.activeSelf);
+		int preview = int.Parse(reforge.newStatBoard.psLabel.text);
+		Assert.InRange(preview, 50, 120);
+
+		reforge.SendMessage("Message_SaveButton");
+		EconomyKit.Settle();
+		Assert.Equal(preview, role.inventoryDict[2].powerScore);
+		Assert.Equal(preview.ToString(), reforge.currentStatBoard.psLabel.text);
+		Assert.False(reforge.saveButton.gameObject.activeSelf);
+		Assert.Null(EngineHost.LastException);
+	}
+
 	// The material shop's dialog (UIBuyMaterial) on the UI root, as the town holds it.
 	static UIBuyMaterial BuyMaterialScene(int hc)
 	{
@@ -330,7 +387,7 @@ public class InventoryTests : System.IDisposable
 		Assert.Equal(new List<string> { "IDS_HC_NOT_ENOUGH" }, EconomyKit.Boxes());
 
 		// The client counts 12 HC, the server (spent elsewhere) 11: the server refuses.
-		dialog = BuyMaterialScene(12);
+		EconomyKit.Restate("{\"hc\":12}");
 		EconomyKit.Player["game_info"]["hc"] = 11;
 		BuyMaterialManager.Instance.BuyOneTypeMaterial("ore", 4);
 		dialog.Message(dialog.transform.FindChild("BuyItem/Mat/BuyMaterialButton").gameObject);

@@ -65,6 +65,8 @@ public class ShopTests : System.IDisposable
 		Assert.EndsWith("2/4", Text("FrameBG/BottomPart/ExchangeCountLabel"));
 	}
 
+	// The screen refuses a trade without the HC or past the day's trades; the server refuses one that
+	// the screen allowed when the trades were made meanwhile (on another device).
 	[Fact]
 	public void ExchangeIsRefusedWithoutHcOrTradesLeft()
 	{
@@ -74,26 +76,80 @@ public class ShopTests : System.IDisposable
 		Assert.Empty(EconomyKit.Requests("store.buy_sc"));
 		Assert.Equal(new List<string> { "IDS_HC_NOT_ENOUGH" }, EconomyKit.Boxes());
 
-		ExchangeScene(500, 2, 2);
-		UIManager.Instance.OpenNodeOnTop("UIHCExchangeSC");
+		Reopen("{\"hc\":500,\"max_buy_sc_times\":2}", 2);
 		Assert.EndsWith("[ff0000]0/2[-]", Text("FrameBG/BottomPart/ExchangeCountLabel"));
 		s_exchange.SendMessage("Message_ExchangeButton");
 		Assert.Empty(EconomyKit.Requests("store.buy_sc"));
 		Assert.Equal(new List<string> { "IDS_MORE_EXCHANGE_VIP_LEVEL" }, EconomyKit.Boxes());
-	}
 
-	// The day's trades were made meanwhile (on another device): the server refuses the one the screen allowed.
-	[Fact]
-	public void AFailedExchangeShowsTheServersErrorAndChangesNothing()
-	{
-		ExchangeScene(100, 0, 4);
+		Reopen("{\"hc\":100,\"max_buy_sc_times\":4}", 0);
 		EconomyKit.Profile()["role_info"]["sc_info"]["times"] = 4;
-		UIManager.Instance.OpenNodeOnTop("UIHCExchangeSC");
 		s_exchange.SendMessage("Message_ExchangeButton");
 		EconomyKit.Settle();
 		Assert.Equal(100, PlayerAccountManager.Instance.accountInfo.HCCount);
 		Assert.False(s_exchange.transform.FindChild("FloatingHintPanel").gameObject.activeSelf);
 		Assert.Equal(new List<string> { "IDS_CGS_ERROR_UNKNOWN" }, EconomyKit.Boxes());
+	}
+
+	/// <summary>The exchange screen opened again for the account and the day's trades made as given.</summary>
+	static void Reopen(string account, int usedTrades)
+	{
+		UIManager.Instance.CloseTopNode("UIHCExchangeSC");
+		EconomyKit.Restate(account, "{\"role_info\":{\"sc_info\":{\"times\":" + usedTrades + "}}}");
+		UIManager.Instance.OpenNodeOnTop("UIHCExchangeSC");
+	}
+
+	// HC for energy (store.buy_energy): the level's energy for the day's next trade; a new day's refresh
+	// (store.refresh_energy_info) starts the trades again; HC refills the AP (store.buy_ap_energy).
+	[Fact]
+	public void HcBuysTheLevelsEnergyAndRefillsTheAp()
+	{
+		EconomyKit.Start();
+		EconomyKit.Table("ExchangeTimesData", "{\"1\":{\"HctoSc\":10,\"HCtoenergy\":15},\"2\":{\"HctoSc\":20,\"HCtoenergy\":30}}");
+		EconomyKit.Table("ExchangeLevelData", "{\"5\":{\"GetSc\":5000,\"GetEnergy\":20}}");
+		EconomyKit.Table("EnergyData", "{\"stamina\":{\"RecoverAmount\":1,\"RecoverInterval\":5},\"bp\":{\"RecoverAmount\":1,\"RecoverInterval\":30}," +
+			"\"ap\":{\"RecoverAmount\":1,\"RecoverInterval\":30,\"EnergyHCPrice\":10}}");
+		UIHC2Energy energy = null;
+		UIHC2AP ap = null;
+		RoleInfo role = EconomyKit.SignIn("{\"hc\":100,\"max_buy_energy_times\":3}", "{\"role_info\":{\"level\":5},\"energy\":{\"_ap\":2}}", root =>
+		{
+			GameObject node = new GameObject("UIHC2Energy");
+			node.transform.parent = root;
+			foreach (string path in new[] { "FrameBG/ContentBG/HC/Count/CountLabel", "FrameBG/ContentBG/Energy/Count/CountLabel",
+				"FrameBG/BottomPart/VIPIcon/VIPLevelLabel", "FrameBG/BottomPart/ExchangeCountLabel", "FrameBG/BottomPart/ExchangeButton/Label" })
+				EconomyKit.Label<UILabel>(node.transform, path);
+			EconomyKit.Child(node.transform, "FloatingHintPanel");
+			energy = node.AddComponent<UIHC2Energy>();
+			ap = WorldKit.Screen<UIHC2AP>("UIHC2AP");
+			ap.transform.parent = root;
+		});
+		EngineHost.BeginBuild();
+		EconomyKit.Add<HCExchangeManager>();
+		EngineHost.EndBuild();
+
+		UIManager.Instance.OpenNodeOnTop("UIHC2Energy");
+		energy.SendMessage("Message_ExchangeButton");
+		Assert.Single(EconomyKit.Requests("store.buy_energy"));
+		Assert.Equal(85, PlayerAccountManager.Instance.accountInfo.HCCount);
+		Assert.Equal(50, role.stamina.curCount);
+		Assert.Equal(1, role.exchangeToEnergy.exchangedCount);
+
+		// The next day (the last trade a day ago), the refresh counts none.
+		EconomyKit.Profile()["energy"]["buy_energy_info"]["last_update"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 86400;
+		HCExchangeManager.Instance.RefreshEnergyExchInfo(null);
+		EconomyKit.Settle();
+		Assert.Equal(0, role.exchangeToEnergy.exchangedCount);
+		Assert.Equal(3, PlayerAccountManager.Instance.accountInfo.maxHcExchangeEnergyCount);
+
+		UIManager.Instance.OpenNodeOnTop("UIHC2AP");
+		Assert.Equal("2/5", ap.countLabel.text);
+		ap.SendMessage("Message_BuyButton");
+		Assert.Single(EconomyKit.Requests("store.buy_ap_energy"));
+		Assert.Equal(75, PlayerAccountManager.Instance.accountInfo.HCCount);
+		Assert.Equal(5, role.ap.curCount);
+		Assert.Equal("5/5", ap.countLabel.text);
+		Assert.False(ap.buyButton.isEnabled);
+		Assert.Null(EngineHost.LastException);
 	}
 
 	// A store that takes the player's money: only this test sets it, in place of the unpaid stand-in.

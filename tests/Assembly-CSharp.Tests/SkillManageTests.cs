@@ -129,7 +129,7 @@ public class SkillManageTests : System.IDisposable
 		Assert.Empty(EconomyKit.Requests("skill.upgrade"));
 		Assert.Equal(new List<string> { "IDS_SC_NOT_ENOUGH" }, EconomyKit.Boxes());
 
-		Town(10, 900, "{\"s_slash\":1}");
+		EconomyKit.Restate(null, "{\"role_info\":{\"sc\":900}}");
 		EconomyKit.TellHud("skilltrianer");
 		s_screen.SendMessage("Message_Upgrade");
 		Assert.Empty(EconomyKit.Requests("skill.upgrade"));

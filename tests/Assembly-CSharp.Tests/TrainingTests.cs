@@ -16,31 +16,32 @@ public class TrainingTests : System.IDisposable
 
 	static UITraining s_training;
 
-	// Level 2 -> 3 costs 200 coins and 3 ore; level 4 -> 5 costs 400 coins and 6 ore (the role has 5 ore).
+	// Level 2 -> 3 costs 200 coins and 3 ore; level 4 -> 5 costs 400 coins and 6 ore (the role has 5 ore); 6 is the cap.
 	const string Costs = "{\"2\":{\"CostSc\":200,\"Items\":[{\"item_id\":\"ore\",\"count\":3}]}," +
-		"\"3\":{\"CostSc\":300,\"Items\":[]},\"4\":{\"CostSc\":400,\"Items\":[{\"item_id\":\"ore\",\"count\":6}]},\"5\":{\"CostSc\":0,\"Items\":[]}}";
+		"\"3\":{\"CostSc\":300,\"Items\":[]},\"4\":{\"CostSc\":400,\"Items\":[{\"item_id\":\"ore\",\"count\":6}]},\"5\":{\"CostSc\":0,\"Items\":[]},\"6\":{\"CostSc\":0,\"Items\":[]}}";
 	const string Attributes = "{" +
 		"\"a2\":{\"TrainingLevel\":2,\"1stweapon\":{\"Attack\":20,\"Defence\":0,\"Hp\":0},\"helm\":{\"Attack\":0,\"Defence\":8,\"Hp\":40}}," +
 		"\"a3\":{\"TrainingLevel\":3,\"1stweapon\":{\"Attack\":30,\"Defence\":0,\"Hp\":0},\"helm\":{\"Attack\":0,\"Defence\":12,\"Hp\":60}}," +
 		"\"a4\":{\"TrainingLevel\":4,\"1stweapon\":{\"Attack\":40,\"Defence\":0,\"Hp\":0},\"helm\":{\"Attack\":0,\"Defence\":16,\"Hp\":80}}," +
-		"\"a5\":{\"TrainingLevel\":5,\"1stweapon\":{\"Attack\":50,\"Defence\":0,\"Hp\":0},\"helm\":{\"Attack\":0,\"Defence\":20,\"Hp\":100}}}";
+		"\"a5\":{\"TrainingLevel\":5,\"1stweapon\":{\"Attack\":50,\"Defence\":0,\"Hp\":0},\"helm\":{\"Attack\":0,\"Defence\":20,\"Hp\":100}}," +
+		"\"a6\":{\"TrainingLevel\":6,\"1stweapon\":{\"Attack\":60,\"Defence\":0,\"Hp\":0},\"helm\":{\"Attack\":0,\"Defence\":24,\"Hp\":120}}}";
 
 	/// <summary>The town (HUD and training screen under the UI root) for a level 5 warrior with 5 ore,
-	/// whose weapon is trained to level 2 and helm to 4.</summary>
-	static void Town(int sc = 1000, string trainingLevels = "{\"1stweapon\":2,\"helm\":4}", int levelLimit = 30)
+	/// whose weapon is trained to level 2 and helm to 4; parts train up to level 6.</summary>
+	static void Town()
 	{
 		InventoryTests.Tables();
 		EconomyKit.Table("TrainingCostData", Costs);
 		EconomyKit.Table("TrainingAttributesData", Attributes);
-		EconomyKit.Table("PlayerBasicData", "{\"level_limit\":{\"Value\":" + levelLimit + "}}");
+		EconomyKit.Table("PlayerBasicData", "{\"level_limit\":{\"Value\":6}}");
 		Resources.RegisterPrefab("Assets/UI/UINodes/UITrainingItem.prefab", ItemPrefab());
-		EconomyKit.SignIn(null, InventoryTests.Warrior(sc: sc), root =>
+		EconomyKit.SignIn(null, InventoryTests.Warrior(), root =>
 		{
 			s_training = Screen();
 			EconomyKit.Town(root, s_training.gameObject);
 		});
 		// Only these parts trained so far.
-		EconomyKit.Set((System.Text.Json.Nodes.JsonObject)EconomyKit.Profile()["role_info"], "training_level", trainingLevels);
+		EconomyKit.Set((System.Text.Json.Nodes.JsonObject)EconomyKit.Profile()["role_info"], "training_level", "{\"1stweapon\":2,\"helm\":4}");
 		EconomyKit.Reload();
 		EngineHost.Step(0.02f);
 	}
@@ -142,6 +143,14 @@ public class TrainingTests : System.IDisposable
 		s_training.SendMessage("Message_TrainingButton");
 	}
 
+	/// <summary>The screen closed, the role changed on the server (sections of role_profile) and the screen opened again.</summary>
+	static void Again(string role)
+	{
+		s_training.SendMessage("Message_Close");
+		EconomyKit.Restate(null, role);
+		EconomyKit.TellHud("enchantress");
+	}
+
 	// The checks before a request: the training cap, the role's level, the coins, then the materials
 	// (a shortage opens the buy-all offer for what is missing instead).
 	[Fact]
@@ -156,20 +165,17 @@ public class TrainingTests : System.IDisposable
 		Assert.Equal("ore", missing.matId);
 		Assert.Equal(1, missing.needBuyMatCount);
 
-		Town(sc: 199);
-		EconomyKit.TellHud("enchantress");
+		Again("{\"role_info\":{\"sc\":199}}");
 		Train("1stweapon");
 		Assert.Empty(EconomyKit.Requests("training.upgrade"));
 		Assert.Equal(new List<string> { "IDS_SC_NOT_ENOUGH" }, EconomyKit.Boxes());
 
-		Town(trainingLevels: "{\"1stweapon\":5}");
-		EconomyKit.TellHud("enchantress");
+		Again("{\"role_info\":{\"sc\":1000,\"training_level\":{\"1stweapon\":5}}}");
 		Train("1stweapon");
 		Assert.Empty(EconomyKit.Requests("training.upgrade"));
 		Assert.Equal(new List<string> { "IDS_CGS_ERROR_5000" }, EconomyKit.Boxes());
 
-		Town(levelLimit: 4);
-		EconomyKit.TellHud("enchantress");
+		Again("{\"role_info\":{\"training_level\":{\"helm\":6}}}");
 		Train("helm");
 		Assert.Equal("IDS_MAX", Text("Content/TrainingAttributes/Attribute1/NextAttr"));
 		Assert.Empty(EconomyKit.Requests("training.upgrade"));

@@ -119,7 +119,7 @@ public class VIPTests
 			Assert.Equal("VIP 3", Text("Page/TitleLabel"));
 
 			// At the level with the biggest bag there is no button.
-			Scene(3, 700);
+			EconomyKit.Restate("{\"vip\":3,\"total_iap\":700}");
 			UIManager.Instance.OpenUINode("UIInventory");
 			Assert.False(InventoryTests.At<UIButton>("Package/VIPButton").gameObject.activeSelf);
 		}
