@@ -70,11 +70,12 @@ namespace Host
 			Console.WriteLine("[host] stand-in servers on 127.0.0.1: bundle host and login http://" + server.Authority + "/, edge port "
 				+ servers.Edge.Port + ", chat port " + servers.Chat.Port);
 
-			// The one setting that points the game at this machine: every HTTP request goes to the
-			// stand-in server as its proxy (it answers by path and never connects out). The first
+			// The one setting that points the game at this machine: every HTTP request to another
+			// machine goes to the stand-in server as its proxy (it answers by path and never connects
+			// out); those to 127.0.0.1 (the login stand-in) go straight. The first
 			// address, that of serverpost.json, is fixed in the code; the stand-in's reply then gives
 			// 127.0.0.1:port for bundles and login.
-			WebProxy proxy = new WebProxy("http://" + server.Authority + "/") { BypassProxyOnLocal = false };
+			WebProxy proxy = new WebProxy("http://" + server.Authority + "/") { BypassProxyOnLocal = true };
 			HttpClient.DefaultProxy = proxy;
 #pragma warning disable SYSLIB0014
 			WebRequest.DefaultWebProxy = proxy;
