@@ -155,6 +155,8 @@ namespace StandInServer
 		JsonObject NewPlayer(JsonObject account)
 		{
 			JsonObject player = NewPlayerTemplate != null ? (JsonObject)NewPlayerTemplate.DeepClone() : new JsonObject();
+			// "role" is what each new role of the player starts with (account.get_role_info)
+			player.Remove("role");
 			player["player_id"] = "p" + Data.NextId();
 			player["account_id"] = (string)account["id"];
 			return player;

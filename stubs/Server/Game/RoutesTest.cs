@@ -1,4 +1,10 @@
-// Stand-in for the game's edge server: the routes test.* (the cheats of EWCheat and LogicCheatManager).
+// Stand-in for the game's edge server: the routes test.* (the cheats of EWCheat's panel, PlayerAccountManager's
+// and CGSGenerator's builders), each answered with what its handler reads (EWCheat.OnCGSResponse: hc, sc, exp,
+// level, role_profile; OnCGSAddItem: add/change of items).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace StandInServer
@@ -7,6 +13,167 @@ namespace StandInServer
 	{
 		partial void AddTestRoutes()
 		{
+			On("test.buy_hc", call =>
+			{
+				JsonObject info = GameInfo(call);
+				info["hc"] = Math.Max(0, Num(info, "hc") + call.Long("num"));
+				return new JsonObject { ["hc"] = Num(info, "hc") };
+			});
+			On("test.buy_sc", call =>
+			{
+				JsonObject roleInfo = Section(RoleProfile(call), "role_info");
+				roleInfo["sc"] = Math.Max(0, Num(roleInfo, "sc") + call.Long("num"));
+				return new JsonObject { ["sc"] = Num(roleInfo, "sc") };
+			});
+			On("test.add_exp", call =>
+			{
+				JsonObject roleInfo = Section(RoleProfile(call), "role_info");
+				AddExp(roleInfo, call.Long("num"));
+				return new JsonObject { ["exp"] = Num(roleInfo, "exp"), ["level"] = Num(roleInfo, "level") };
+			});
+			On("test.change_stamina", call => ChangeEnergy(call, "_stamina", call.Long("num")));
+			On("test.reduce_bp", call => ChangeEnergy(call, "_bp", -call.Long("num")));
+			On("test.reduce_ap", call => ChangeEnergy(call, "_ap", -call.Long("num")));
+			On("test.unlock_constellation", call => Starmap(call, true));
+			On("test.lock_constellation", call => Starmap(call, false));
+			On("test.unset_training_level", call =>
+			{
+				// back to the level a new role starts the part with
+				string part = call.Str("part");
+				JsonObject levels = Section(Section(RoleProfile(call), "role_info"), "training_level");
+				levels[part] = Num(NewPlayerTemplate?["role"]?["role_info"]?["training_level"] as JsonObject, part);
+				return RoleReply(new JsonObject { ["role_info"] = new JsonObject { ["training_level"] = new JsonObject { [part] = levels[part].DeepClone() } } });
+			});
+			On("test.add_friend_by_num", AddFriends);
+			On("test.add_item", call =>
+			{
+				JsonObject reply = new JsonObject();
+				AddItem(RoleProfile(call), call.Str("item_id"), call.Body["num"] == null ? 1 : call.Long("num"), reply);
+				return reply;
+			});
+			On("test.clear_login_reward", call =>
+			{
+				call.Player.Remove("login_reward");
+				return new JsonObject();
+			});
+			On("test.login_reward_cheat", call =>
+			{
+				// the time the login rewards take for now, in the cheat panel's form
+				string time = call.Str("cheat_time");
+				DateTime parsed;
+				if (!DateTime.TryParseExact(time, "yyyy/MM/dd/HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.None, out parsed))
+					throw new Refused(UnknownRoute);
+				Section(call.Player, "login_reward")["cheat_time"] = time;
+				return new JsonObject();
+			});
+			On("test.clear_mails", call =>
+			{
+				call.Player.Remove("mails");
+				return new JsonObject();
+			});
+			On("test.complete_all_tutorials", call =>
+			{
+				JsonObject tutorials = Tutorials(call);
+				foreach (JsonNode name in call.Body["tutorials"] as JsonArray ?? new JsonArray())
+					tutorials[(string)name] = true;
+				return new JsonObject();
+			});
+			On("test.complete_tutorial", call =>
+			{
+				Tutorials(call)[call.Str("tutorial")] = true;
+				return new JsonObject();
+			});
+			On("test.get_player_id", call => new JsonObject { ["player_id"] = (string)call.Player["player_id"] });
+			On("test.kill_eventboss", KillEventBoss);
+			On("test.unlock_story", call =>
+			{
+				// every story of StoryData not played yet becomes unlocked (-1)
+				JsonObject progress = Section(Section(RoleProfile(call), "mission"), "mission_progress");
+				foreach (KeyValuePair<string, JsonNode> story in Table("JsonData/StoryData"))
+					if (progress[story.Key] == null)
+						progress[story.Key] = -1;
+				return new JsonObject { ["mission"] = new JsonObject { ["mission_progress"] = progress.DeepClone() } };
+			});
+		}
+
+		/// <summary>A reply that the cheat panel hands to the role (role_profile).</summary>
+		static JsonObject RoleReply(JsonObject profile)
+		{
+			return new JsonObject { ["role_profile"] = profile };
+		}
+
+		/// <summary>An energy of the role (energy._stamina, _bp, _ap) changed by delta, not below 0.</summary>
+		static JsonNode ChangeEnergy(Call call, string key, long delta)
+		{
+			JsonObject energy = Section(RoleProfile(call), "energy");
+			energy[key] = Math.Max(0, Num(energy, key) + delta);
+			return RoleReply(new JsonObject { ["energy"] = new JsonObject { [key] = Num(energy, key) } });
+		}
+
+		/// <summary>A star map unlocked (its sockets empty) or locked (constellation.starmap_data: star map -> socket -> crystal).</summary>
+		static JsonNode Starmap(Call call, bool unlocked)
+		{
+			JsonObject starmaps = Section(Section(RoleProfile(call), "constellation"), "starmap_data");
+			string id = call.Str("starmap_id");
+			if (!unlocked)
+				starmaps.Remove(id);
+			else if (starmaps[id] == null)
+				starmaps[id] = new JsonObject();
+			return RoleReply(new JsonObject { ["constellation"] = new JsonObject { ["starmap_data"] = starmaps.DeepClone() } });
+		}
+
+		/// <summary>
+		/// num new players of this game server (accounts of their own, each with a role of a class in turn
+		/// and its nickname), made the player's friends on both sides (player.friends: player ids).
+		/// </summary>
+		JsonNode AddFriends(Call call)
+		{
+			long count = call.Long("num");
+			JsonArray friends = call.Player["friends"] as JsonArray ?? (JsonArray)(call.Player["friends"] = new JsonArray());
+			for (long i = 0; i < count; i++)
+			{
+				JsonObject account = new JsonObject { ["id"] = "a" + Data.NextId() };
+				JsonObject player = NewPlayer(account);
+				string role = Classes[i % Classes.Length];
+				Section(player, "roles")[role] = NewPlayerTemplate?["role"]?.DeepClone() ?? new JsonObject();
+				JsonObject info = Section(player, "game_info");
+				info["player_id"] = (string)player["player_id"];
+				info["nickname"] = "friend" + player["player_id"];
+				info["current_role"] = role;
+				player["friends"] = new JsonArray((string)call.Player["player_id"]);
+				account["players"] = new JsonObject { [call.Server] = player };
+				account["servers"] = new JsonArray(call.Server);
+				Data.Accounts.Add(account);
+				friends.Add((string)player["player_id"]);
+			}
+			return new JsonObject { ["friends"] = friends.DeepClone() };
+		}
+
+		/// <summary>
+		/// The boss the role fights now in its boss event (eventboss: the last unlocked of the event's bosses
+		/// in EventData's order) counts as beaten: its VPReward goes to the event's total_vp, and the boss it
+		/// unlocks (UnlockEventID) is unlocked.
+		/// </summary>
+		JsonNode KillEventBoss(Call call)
+		{
+			JsonObject eventboss = Section(RoleProfile(call), "eventboss");
+			string eventId = (string)eventboss["event_id"];
+			JsonObject current = eventboss["event_list"]?[eventId ?? string.Empty] as JsonObject;
+			if (current == null)
+				throw new Refused(UnknownRoute);
+			JsonObject bosses = Section(current, "boss_list");
+			List<KeyValuePair<string, JsonNode>> ofEvent = Table("JsonData/EventData")
+				.Where(e => (string)e.Value["EventId"] == eventId).OrderBy(e => Num((JsonObject)e.Value, "Order")).ToList();
+			KeyValuePair<string, JsonNode> boss = ofEvent.LastOrDefault(e => bosses[e.Key] != null);
+			if (boss.Key == null)
+				boss = ofEvent.FirstOrDefault();
+			if (boss.Key == null)
+				throw new Refused(UnknownRoute);
+			bosses[boss.Key] = Num(bosses, boss.Key) + 1;
+			current["total_vp"] = Num(current, "total_vp") + Num((JsonObject)boss.Value, "VPReward");
+			foreach (KeyValuePair<string, JsonNode> next in ofEvent.Where(e => (string)e.Value["UnlockEventID"] == boss.Key && bosses[e.Key] == null))
+				bosses[next.Key] = 0;
+			return RoleReply(new JsonObject { ["eventboss"] = eventboss.DeepClone() });
 		}
 	}
 }
