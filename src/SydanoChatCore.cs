@@ -206,7 +206,8 @@ public class SydanoChatCore
    
     void ConnectedAndTLS(IAsyncResult ar)
     {    	
-        _socket.EndConnect(ar);
+        try { _socket.EndConnect(ar); }
+        catch (Exception e) { LoggerSingleton<Logger>.Error(e.ToString()); return; }
       
         SydanoLogger.SydanoLogInfo("ChatCore", "TLS Connect is complete!");
         try
@@ -226,7 +227,9 @@ public class SydanoChatCore
 
     void ConnectCallback(IAsyncResult ar)
     {
-        _sslStream.EndAuthenticateAsClient(ar);
+        // The service may have been stopped (stream closed and dropped) while the handshake ran.
+        try { _sslStream.EndAuthenticateAsClient(ar); }
+        catch (Exception e) { LoggerSingleton<Logger>.Error(e.ToString()); return; }
         // start our send thread
         _sendThread = new Thread(new ThreadStart(SendThreadProc));
         _sendThread.Name = "ChatSendThread";

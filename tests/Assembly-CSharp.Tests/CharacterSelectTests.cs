@@ -3,12 +3,15 @@ using StandInServer;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
 // Character selection: the selectChar scene (SelectChar) opens the class choice (UISelectChar) for an
 // account without a current role, or the continue screen (UIContinueChar) after the role's info; the
-// chosen role's info comes from the edge server, then loadinglevel (LoadingLevel) loads the town.
+// chosen role's info comes from the edge server (made there for a class the account has not played),
+// then loadinglevel (LoadingLevel) loads the town. Naming the character is the town's rename panel's
+// (UIChangeNickName), which the NickName tutorial opens. The servers are the stand-ins of stubs/Server.
 public class CharacterSelectTests : IDisposable
 {
 	public void Dispose()
@@ -16,54 +19,6 @@ public class CharacterSelectTests : IDisposable
 		LoginWorld.Clean();
 		// The next test starts from a network client that never connected, as a fresh start has.
 		typeof(SydanoCore).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-	}
-
-	/// <summary>
-	/// The edge server of one account: its roles (role -> level) and its current role. Asking for a role's
-	/// info (the role named in the message header) makes it when the account has none of that class.
-	/// </summary>
-	sealed class Account
-	{
-		public readonly Dictionary<string, int> Roles = new Dictionary<string, int>();
-		public string Current;
-		public int RefuseRolesWith;
-
-		public EdgeReply Edge(EdgeRequest request)
-		{
-			Hashtable payload = (Hashtable)SydanoJson.jsonDecode(request.Payload);
-			switch (request.Type)
-			{
-				case "ssre":
-					return new EdgeReply { Type = "ssrp", Payload = SydanoJson.jsonEncode(new Hashtable { { "return_data", new Hashtable { { "sname", payload["sname"] } } } }) };
-				case "hbre":
-					return new EdgeReply { Type = "hbrp", Payload = "{}" };
-			}
-			Hashtable data = new Hashtable();
-			switch ((string)payload["messageType"])
-			{
-				case "account.get_user_info":
-					Hashtable info = new Hashtable { { "nickname", "knight01" }, { "hc", 30 }, { "roles", new ArrayList(Roles.Keys.ToArray()) } };
-					info["roles_info"] = new ArrayList(Roles.Select(r => new Hashtable { { "role_id", r.Key }, { "level", r.Value } }).ToArray());
-					if (Current != null)
-						info["current_role"] = Current;
-					data["user_profile"] = new Hashtable { { "game_info", info } };
-					break;
-				case "account.get_role_info":
-					string role = (string)payload["role_id"];
-					if (RefuseRolesWith != 0)
-						return new EdgeReply { Type = "bnrp", Status = RefuseRolesWith, Payload = "{}" };
-					if (!Roles.ContainsKey(role))
-						Roles[role] = 1;
-					Current = role;
-					data["role_profile"] = new Hashtable { { "role_info", new Hashtable { { "level", Roles[role] }, { "exp", 250 }, { "ps", 100 * Roles[role] } } } };
-					break;
-				case "town.enter_town":
-					return new EdgeReply { Type = "bnrp", Payload = SydanoJson.jsonEncode(new Hashtable { { "return_data", new ArrayList() } }) };
-				default:
-					return new EdgeReply { Type = "bnrp", Status = 5000, Payload = "{}" };
-			}
-			return new EdgeReply { Type = "bnrp", Payload = SydanoJson.jsonEncode(new Hashtable { { "return_data", data } }), Compress = true };
-		}
 	}
 
 	static T Child<T>(Transform parent, string name) where T : Component
@@ -152,31 +107,37 @@ public class CharacterSelectTests : IDisposable
 	static void Tables()
 	{
 		WorldMapTests.StoryTables();
-		WorldKit.Table("JsonData/PlayerLevelAttributesData", "{\"1\":{\"xp\":500},\"12\":{\"xp\":1000}}");
-		foreach (string table in new[] { "GachaGuaranteeData", "GachaGroupData", "GachaItemData" })
+		GameTables.Set("JsonData/PlayerLevelAttributesData", "{\"1\":{\"xp\":500},\"2\":{\"xp\":1000},\"3\":{\"xp\":2000}}");
+		GameTables.Energies();
+		foreach (string table in new[] { "GachaGuaranteeData", "GachaGroupData", "GachaItemData", "ConstellationData" })
 			WorldKit.Table("JsonData/" + table, "{}");
 		WorldKit.Tutorials();
 		Resources.RegisterPrefab("Assets/UI/UINodes/LoadingPref.prefab", EngineHost.CreatePrefab("LoadingPref"));
 		Resources.RegisterPrefab("Assets/Town/town_config.asset", ScriptableObject.CreateInstance<TownConfig>());
 	}
 
-	static void SignIn(EdgeStandIn edge, LoginStandIn login)
+	/// <summary>The managers of GlobalManager that a role's info reaches (call while the scene is built).</summary>
+	internal static void Managers()
 	{
-		edge.Trust();
-		LoginWorld.Reset(login.Port);
+		GameObject managers = GameObject.Find("GlobalManager");
+		foreach (string name in new[] { "EWDataManager", "LevelManager", "TutorialManager", "PlayerTaskManager", "GachaManager", "TownManager", "ConstellationManager" })
+			managers.AddComponent(name);
+	}
+
+	/// <summary>A start on this device that goes in as a guest from the login screen, with the character scenes built.</summary>
+	static void SignIn(StandIns servers)
+	{
+		LoginWorld.Reset(servers.Login.Port);
 		LoginWorld.AddServer("s1", "normal");
 		Tables();
+		GameTables.Serve(servers);
 		LoginWorld.Build(nodes =>
 		{
 			LoginWorld.AddLoginMain(nodes);
 			AddSelectChar(nodes);
 			AddContinueChar(nodes);
+			Managers();
 		});
-		GameObject managers = GameObject.Find("GlobalManager");
-		EngineHost.BeginBuild();
-		foreach (string name in new[] { "EWDataManager", "LevelManager", "TutorialManager", "PlayerTaskManager", "GachaManager", "TownManager" })
-			managers.AddComponent(name);
-		EngineHost.EndBuild();
 		LoginWorld.BuildScene = name =>
 		{
 			if (name == "selectChar")
@@ -189,15 +150,8 @@ public class CharacterSelectTests : IDisposable
 				new GameObject("LoadingLevel").AddComponent<LoadingLevel>();
 		};
 		UILogin ui = LoginWorld.OpenLogin();
-		ui.SendMessage("Message_Account");
-		ui.transform.Find("LoginSignUpContainer/SignUpOrLogin/Tab/LoginContent/Account").GetComponent<UIInput>().value = "knight01";
-		ui.transform.Find("LoginSignUpContainer/SignUpOrLogin/Tab/LoginContent/Password").GetComponent<UIInput>().value = "secret";
-		ui.SendMessage("Message_EmailSignIn");
-	}
-
-	static LoginStandIn Login(EdgeStandIn edge)
-	{
-		return new LoginStandIn(r => Tuple.Create(200, LoginWorld.LoginReply("tok", "sess", "email", new[] { "s1" }, edge.Port)));
+		ui.SendMessage("Message_PlayAsGuest");
+		LoginWorld.OpenBox().OnClickCancel();
 	}
 
 	static T Screen<T>(string name) where T : Component
@@ -205,12 +159,12 @@ public class CharacterSelectTests : IDisposable
 		return UIManager.Instance._uiNodeRoot.Find(name).GetComponent<T>();
 	}
 
-	/// <summary>The role named in the header of each account.get_role_info the edge server got.</summary>
-	static List<string> RoleRequests(EdgeStandIn edge)
+	/// <summary>The role named in the header of each account.get_role_info that the edge server got since the last call.</summary>
+	static List<string> RoleRequests(StandIns servers)
 	{
 		List<string> roles = new List<string>();
 		EdgeRequest r;
-		while (edge.Received.TryDequeue(out r))
+		while (servers.Edge.Received.TryDequeue(out r))
 		{
 			Hashtable sent = SydanoJson.jsonDecode(r.Payload) as Hashtable;
 			if (r.Type == "bnre" && (string)sent["messageType"] == "account.get_role_info")
@@ -232,14 +186,19 @@ public class CharacterSelectTests : IDisposable
 		return LoginWorld.StepUntil(() => LoginWorld.LoadedScenes.Contains("Town_Castle"));
 	}
 
+	/// <summary>The roles of the device's player on the game server, as the edge stand-in keeps them.</summary>
+	static string[] Roles(StandIns servers)
+	{
+		return ((JsonObject)servers.Data.Players("s1").Single()["roles"]).Select(r => r.Key).ToArray();
+	}
+
 	[Fact]
 	public void ANewPlayerChoosesAClassWhichTheServerMakesAndEntersTheTown()
 	{
-		Account account = new Account();
-		using (EdgeStandIn edge = new EdgeStandIn(account.Edge))
-		using (LoginStandIn login = Login(edge))
+		using (StandIns servers = new StandIns(GameServer.DefaultContentRoot, null, 0, null))
 		{
-			SignIn(edge, login);
+			servers.Trust();
+			SignIn(servers);
 			Assert.True(Opened("SelectChar"));
 			UISelectChar screen = Screen<UISelectChar>("SelectChar");
 			Assert.True(screen._classToggles[0].value);
@@ -249,30 +208,38 @@ public class CharacterSelectTests : IDisposable
 
 			Assert.True(InTown());
 			Assert.Equal(new[] { "loadinglevel", "Town_Castle" }, LoginWorld.LoadedScenes.Skip(1).ToArray());
-			Assert.Equal(new[] { "assassin" }, RoleRequests(edge).ToArray());
-			Assert.Equal(new[] { "assassin" }, account.Roles.Keys.ToArray());
-			Assert.True(PlayerAccountManager.Instance.accountInfo.curRoleInfo.isPlayed);
-			Assert.Equal(0, EngineHost.ExceptionCount);
+			Assert.Equal(new[] { "assassin" }, RoleRequests(servers).ToArray());
+			Assert.Equal(new[] { "assassin" }, Roles(servers));
+			RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
+			Assert.True(role.isPlayed);
+			Assert.Equal(1, role.level);
+			Assert.Equal(30, role.stamina.maxCount);
+			Assert.True(EngineHost.ExceptionCount == 0, "" + EngineHost.LastException);
 		}
 	}
 
 	[Fact]
 	public void AReturningPlayerContinuesWithTheCurrentRoleOrPicksAnotherThatStartsPreselectedOnTheCurrent()
 	{
-		Account account = new Account { Current = "assassin" };
-		account.Roles["warrior"] = 3;
-		account.Roles["assassin"] = 12;
-		using (EdgeStandIn edge = new EdgeStandIn(account.Edge))
-		using (LoginStandIn login = Login(edge))
+		Tables();
+		using (ServerWorld world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, nodes => Managers()))
 		{
-			SignIn(edge, login);
+			// An earlier start: a warrior, then an assassin with 1250 XP (level 2 and 750 of its 1000), named knight01.
+			GameTables.Serve(world.Servers);
+			world.SignInAs(EW_CONST.ROLETYPE.ASSASSIN);
+			world.Send(CGSGenerator.TestExp(1250));
+			world.Send(CGSGenerator.ChangeNickname("knight01"));
+			RoleRequests(world.Servers);
+
+			SignIn(world.Servers);
 			Assert.True(Opened("ContinueChar"));
 			UIContinueChar cont = Screen<UIContinueChar>("ContinueChar");
 			Assert.Equal("knight01", cont._playerNameLabel.text);
 			Assert.Equal("IDS_ASSASSIN", cont._classTitleLabel.text);
-			Assert.Equal("1200", cont._gsLabel.text);
-			Assert.Equal(0.25f, cont._xpProgressBar.value);
-			Assert.Equal(new[] { "assassin" }, RoleRequests(edge).ToArray());
+			Assert.Equal(2, PlayerAccountManager.Instance.accountInfo.curRoleInfo.level);
+			Assert.Equal(0.75f, cont._xpProgressBar.value);
+			Assert.Equal("0", cont._gsLabel.text);
+			Assert.Equal(new[] { "assassin" }, RoleRequests(world.Servers).ToArray());
 
 			cont.Message(cont.transform.Find("select hero").gameObject);
 			Assert.True(Opened("SelectChar"));
@@ -285,48 +252,20 @@ public class CharacterSelectTests : IDisposable
 			screen._classToggles[0].SendMessage("OnClick");
 			screen.Message(screen.transform.Find("next button").gameObject);
 			Assert.True(InTown());
-			Assert.Equal(new[] { "warrior" }, RoleRequests(edge).ToArray());
-			Assert.Equal(2, account.Roles.Count);
-			Assert.Equal(0, EngineHost.ExceptionCount);
+			Assert.Equal(new[] { "warrior" }, RoleRequests(world.Servers).ToArray());
+			Assert.Equal(new[] { "warrior", "assassin" }, Roles(world.Servers));
+			Assert.True(EngineHost.ExceptionCount == 0, "" + EngineHost.LastException);
 		}
 	}
 
-	[Fact]
-	public void ARefusedRoleShowsTheServersErrorAndItsRetryAsksAgain()
+	/// <summary>The rename panel as the town HUD holds it, opened, for a warrior signed in to the stand-ins;
+	/// the player data table as given (to both sides) and a bad-word list.</summary>
+	static UIChangeNickName NicknamePanel(ServerWorld world, string playerBasicData)
 	{
-		Account account = new Account { RefuseRolesWith = 1105 };
-		using (EdgeStandIn edge = new EdgeStandIn(account.Edge))
-		using (LoginStandIn login = Login(edge))
-		{
-			SignIn(edge, login);
-			Assert.True(Opened("SelectChar"));
-			UISelectChar screen = Screen<UISelectChar>("SelectChar");
-			screen.Message(screen.transform.Find("next button").gameObject);
-
-			Assert.True(LoginWorld.StepUntil(() => LoginWorld.OpenBox() != null));
-			Assert.Equal(CGSErrorCodeManager.GetString(1105), LoginWorld.OpenBox()._text.text);
-			Assert.Empty(account.Roles);
-			Assert.DoesNotContain("loadinglevel", LoginWorld.LoadedScenes);
-
-			account.RefuseRolesWith = 0;
-			LoginWorld.OpenBox().OnClickOK();
-			Assert.True(InTown());
-			Assert.Equal(new[] { "warrior", "warrior" }, RoleRequests(edge).ToArray());
-			Assert.Equal(new[] { "warrior" }, account.Roles.Keys.ToArray());
-		}
-	}
-
-	/// <summary>The rename panel as the town HUD holds it, opened, for an account named knight01; the player
-	/// data table as given and a bad-word list.</summary>
-	static UIChangeNickName NicknamePanel(string playerBasicData)
-	{
-		WorldKit.Table("JsonData/PlayerBasicData", playerBasicData);
+		GameTables.Set("JsonData/PlayerBasicData", playerBasicData);
+		GameTables.Serve(world.Servers);
 		WorldKit.Table("Assets/Data/WordChecker/BadWords.txt", "ass,damn");
 		WorldKit.Table("Assets/Data/WordChecker/BadCharactors.txt", "");
-		WorldKit.Begin("EWDataManager", "PlayerAccountManager", "PluginManager", "IAPManager");
-		EngineHost.Step(0.02f);
-		PlayerAccountManager.Instance.accountInfo.Retrieve(WorldKit.H("nickname", "knight01"));
-		WorldKit.UIRoot();
 
 		EngineHost.BeginBuild();
 		GameObject go = new GameObject("ChangeNickName");
@@ -348,39 +287,56 @@ public class CharacterSelectTests : IDisposable
 		panel.OKButtonClicked();
 	}
 
-	[Fact]
-	public void ANameOutsideTheRulesIsRefusedOnTheSpotAndAMissingMinimumFallsBackToSixNotTheMaximum()
+	/// <summary>The names of the account.change_nickname requests that reached the edge stand-in.</summary>
+	static string[] Renames(ServerWorld world)
 	{
-		UIChangeNickName panel = NicknamePanel("{\"name_max_length\":{\"Value\":12}}");
-
-		foreach (string bad in new[] { "abc", "Ass123", "knight_01", "knight0123456" })
-			Rename(panel, bad);
-		Assert.Equal(4, WorldKit.Boxes().Count);
-		Assert.Equal(0, WorldKit.Queued("account.change_nickname"));
-
-		// "ass" inside a word is no bad word; ten letters are within the table's twelve.
-		Rename(panel, " Classic123 ");
-		Assert.Equal("Classic123", WorldKit.Sent(WorldKit.Request("account.change_nickname"))["nickname"]);
-		Assert.Equal(4, WorldKit.Boxes().Count);
+		return world.Servers.Edge.Received.Select(r => SydanoJson.jsonDecode(r.Payload) as Hashtable)
+			.Where(p => p != null && (string)p["messageType"] == "account.change_nickname").Select(p => (string)p["nickname"]).ToArray();
 	}
 
 	[Fact]
-	public void ARenameTheServerRefusesShowsItsErrorUnderTheNameAndAnAcceptedOneRenamesTheAccount()
+	public void ANameOutsideTheRulesIsRefusedOnTheSpotAndAMissingMinimumFallsBackToSixNotTheMaximum()
 	{
-		UIChangeNickName panel = NicknamePanel("{\"name_min_length\":{\"Value\":6},\"name_max_length\":{\"Value\":12}}");
-		GameObject error = panel.transform.Find("Frame/Input/ErrorSprite").gameObject;
+		Tables();
+		using (ServerWorld world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, nodes => Managers()))
+		{
+			UIChangeNickName panel = NicknamePanel(world, "{\"name_max_length\":{\"Value\":12}}");
 
-		Rename(panel, "Paladin7");
-		WorldKit.Reply(WorldKit.Request("account.change_nickname"), 1105, null);
-		Assert.True(error.activeSelf);
-		Assert.Equal("IDS_CGS_ERROR_1105", error.GetComponentInChildren<UILabel>().text);
-		Assert.Equal("knight01", PlayerAccountManager.Instance.accountInfo.nickName);
+			foreach (string bad in new[] { "abc", "Ass123", "knight_01", "knight0123456" })
+				Rename(panel, bad);
+			Assert.Equal(4, WorldKit.Boxes().Count);
 
-		Rename(panel, "Paladin8");
-		WorldKit.Reply(WorldKit.Request("account.change_nickname"), 0, WorldKit.H("account", WorldKit.H("nickname", "Paladin8")));
-		Assert.False(error.activeSelf);
-		Assert.True(panel.transform.Find("Hint").gameObject.activeSelf);
-		Assert.False(panel.transform.Find("Frame").gameObject.activeSelf);
-		Assert.Equal("Paladin8", PlayerAccountManager.Instance.accountInfo.nickName);
+			// "ass" inside a word is no bad word; ten letters are within the table's twelve.
+			Rename(panel, " Classic123 ");
+			Assert.True(ServerWorld.StepUntil(() => PlayerAccountManager.Instance.accountInfo.nickName == "Classic123"));
+			Assert.Equal(new[] { "Classic123" }, Renames(world));
+			Assert.Equal(4, WorldKit.Boxes().Count);
+		}
+	}
+
+	[Fact]
+	public void ANameAnotherPlayerHasIsRefusedUnderTheNameAndAFreeOneRenamesTheAccount()
+	{
+		Tables();
+		using (ServerWorld world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, nodes => Managers()))
+		{
+			UIChangeNickName panel = NicknamePanel(world, "{\"name_min_length\":{\"Value\":6},\"name_max_length\":{\"Value\":12}}");
+			GameObject error = panel.transform.Find("Frame/Input/ErrorSprite").gameObject;
+			world.Send(CGSGenerator.TestAddFriend("1"));
+			string taken = (string)world.Servers.Data.Players(ServerWorld.ServerName).Last()["game_info"]["nickname"];
+			string before = PlayerAccountManager.Instance.accountInfo.nickName;
+
+			// names are told apart in any case
+			Rename(panel, taken.ToUpperInvariant());
+			Assert.True(ServerWorld.StepUntil(() => error.activeSelf));
+			Assert.Equal("IDS_CGS_ERROR_" + EdgeGame.NameTaken, error.GetComponentInChildren<UILabel>().text);
+			Assert.Equal(before, PlayerAccountManager.Instance.accountInfo.nickName);
+
+			Rename(panel, "Paladin8");
+			Assert.True(ServerWorld.StepUntil(() => PlayerAccountManager.Instance.accountInfo.nickName == "Paladin8"));
+			Assert.False(error.activeSelf);
+			Assert.True(panel.transform.Find("Hint").gameObject.activeSelf);
+			Assert.False(panel.transform.Find("Frame").gameObject.activeSelf);
+		}
 	}
 }

@@ -35,13 +35,10 @@ public class SelectServerTests : IDisposable
 	[Fact]
 	public void SignUpOpensServerSelectionAndStartSendsTheChosenServer()
 	{
-		using (EdgeStandIn edge = new EdgeStandIn(AccountTests.Edge))
-		using (LoginStandIn login = new LoginStandIn(r => r.Path == "/register" && r.Form["type"] == "email"
-			? Tuple.Create(200, LoginWorld.LoginReply("tok-n", "sess-" + r.Form["login_id"], "email", new string[0], edge.Port))
-			: Tuple.Create(441, string.Empty)))
+		using (StandIns servers = new StandIns(GameServer.DefaultContentRoot, null, 0, null))
 		{
-			edge.Trust();
-			LoginWorld.Reset(login.Port);
+			servers.Trust();
+			LoginWorld.Reset(servers.Login.Port);
 			LoginWorld.AddServer("north", "normal");
 			LoginWorld.AddServer("south", "new");
 			LoginWorld.Build(nodes => { LoginWorld.AddLoginMain(nodes); AddSelectServer(nodes); });
@@ -58,7 +55,7 @@ public class SelectServerTests : IDisposable
 			Assert.True(LoginWorld.StepUntil(() => selectServer.gameObject.activeSelf));
 			Assert.Equal(new[] { "selectServer" }, LoginWorld.LoadedScenes.ToArray());
 			Assert.Equal(SydanoCore.SydanoStates.GS_SelectServer, SydanoClient.Instance().CurrentSydanoState);
-			Assert.Equal("newbie7@example.com", ((Hashtable)SydanoJson.jsonDecode(login.Received.Single().Form["account_info"]))["email"]);
+			Assert.Equal("newbie7@example.com", ((Hashtable)SydanoJson.jsonDecode(servers.Login.Received.Single().Form["account_info"]))["email"]);
 
 			// The player picks the first server and presses start.
 			UISelectServer.CurSelectedServerInfo = ServerpostUtil.GetServerNameInfoByName("north");
@@ -66,7 +63,7 @@ public class SelectServerTests : IDisposable
 
 			Assert.True(LoginWorld.StepUntil(() => loggedIn.Count > 0));
 			Assert.Equal(new[] { true }, loggedIn.ToArray());
-			EdgeRequest select = edge.Next();
+			EdgeRequest select = servers.Edge.Next();
 			Assert.Equal("ssre", select.Type);
 			Assert.Equal("north", ((Hashtable)SydanoJson.jsonDecode(select.Payload))["sname"]);
 		}
