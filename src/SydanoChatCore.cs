@@ -207,7 +207,7 @@ public class SydanoChatCore
     void ConnectedAndTLS(IAsyncResult ar)
     {    	
         try { _socket.EndConnect(ar); }
-        catch (Exception e) { LoggerSingleton<Logger>.Error(e.ToString()); return; }
+        catch (Exception e) { SydanoLogger.SydanoLogInfo("ChatCore", "TLS Connect is stopped: " + e.Message); return; }
       
         SydanoLogger.SydanoLogInfo("ChatCore", "TLS Connect is complete!");
         try
@@ -229,7 +229,7 @@ public class SydanoChatCore
     {
         // The service may have been stopped (stream closed and dropped) while the handshake ran.
         try { _sslStream.EndAuthenticateAsClient(ar); }
-        catch (Exception e) { LoggerSingleton<Logger>.Error(e.ToString()); return; }
+        catch (Exception e) { SydanoLogger.SydanoLogInfo("ChatCore", "SSL Stream is stopped: " + e.Message); return; }
         // start our send thread
         _sendThread = new Thread(new ThreadStart(SendThreadProc));
         _sendThread.Name = "ChatSendThread";

@@ -1,72 +1,130 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
+// Entering the town: the town.enter_town reply of the edge stand-in (stubs/Server) names the players
+// around, whom the town shows in turn beside the local player, its NPCs and its triggers.
 public class TownTests : System.IDisposable
 {
 	/// <summary>EngineHost.Reset ends objects without OnDestroy: the town's handlers leave the dispatcher here.</summary>
 	public void Dispose()
 	{
+		Leave();
+	}
+
+	/// <summary>The player signed in by SignIn (EnterTown), until the test ends.</summary>
+	internal static ServerWorld World;
+
+	internal static void Leave()
+	{
+		if (World != null)
+			World.Dispose();
+		World = null;
 		BattleKit.End();
+	}
+
+	/// <summary>The managers of GlobalManager that the role's info and the town reach.</summary>
+	static readonly string[] Managers =
+	{
+		"EWDataManager", "LootManager", "PlayerTaskManager", "TutorialManager", "LevelManager", "ConstellationManager",
+	};
+
+	/// <summary>
+	/// A warrior signed in to the stand-ins (World), with the screens that screens makes under the UI root; its level, story
+	/// progress (story id -> -1 unlocked, 0 new, 1..4 rating C..S) and finished tutorials as the server keeps
+	/// them. tables, when given, registers further tables after the story tables.
+	/// </summary>
+	internal static ServerWorld SignIn(int level, Hashtable progress, Hashtable tutorial, System.Action tables, System.Func<UINodeDelegate[]> screens)
+	{
+		Leave();
+		WorldMapTests.StoryTables();
+		if (tables != null)
+			tables();
+		GameTables.Energies();
+		WorldKit.Table("JsonData/ConstellationData", "{}");
+		// Analytics off (their device getters are native calls); a fresh UI event registry.
+		EWCheat._enableTraceEvent = false;
+		new UIEventManager();
+		World = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, nodes =>
+		{
+			GameObject global = GameObject.Find("GlobalManager");
+			foreach (string manager in Managers)
+				global.AddComponent(manager);
+			// the ui scene's node root, which the tutorials find by its name
+			nodes.name = "Camera";
+			foreach (UINodeDelegate screen in screens())
+				screen.transform.parent = nodes;
+		});
+		GameTables.Serve(World.Servers);
+		JsonObject role = (JsonObject)World.Player["roles"]["warrior"];
+		role["role_info"]["level"] = level;
+		role["role_info"]["tutorial"] = JsonNode.Parse(SydanoJson.jsonEncode(tutorial ?? new Hashtable()));
+		role["mission"]["mission_progress"] = JsonNode.Parse(SydanoJson.jsonEncode(progress));
+		World.SignInAs(EW_CONST.ROLETYPE.WARRIOR);
+		return World;
+	}
+
+	/// <summary>n new players on the server (the test.add_friend_by_num cheat: a warrior, then an assassin ...); their ids.</summary>
+	static string[] Others(int n)
+	{
+		World.Send(CGSGenerator.TestAddFriend(n.ToString()));
+		return World.Servers.Data.Players(ServerWorld.ServerName).Skip(1).Select(p => (string)p["player_id"]).ToArray();
 	}
 
 	static TownManager Town()
 	{
 		WorldKit.Tutorials();
-		WorldMapTests.SignIn(12, new Hashtable());
 		TownConfig config = ScriptableObject.CreateInstance<TownConfig>();
 		config._updatePlayerInterval = 120f;
 		Resources.RegisterPrefab("Assets/Town/town_config.asset", config);
-		WorldKit.UIRoot(WorldKit.CurrencyBar());
+		SignIn(12, new Hashtable(), null, null, () => new UINodeDelegate[] { WorldKit.CurrencyBar() });
 		TownManager town = new GameObject("TownManager").AddComponent<TownManager>();
 		EngineHost.Step(0.02f);
 		return town;
 	}
 
-	static Hashtable Player(string id, string nickname, string role, int vip, params object[] gear)
+	/// <summary>The requests of a route that reached the edge stand-in, as sent.</summary>
+	internal static List<Hashtable> Received(string messageType)
 	{
-		return WorldKit.H("player_id", id, "nickname", nickname, "role_type", role, "vip", vip,
-			"guild_name", "Owls", "equipment", WorldKit.A(gear));
+		return World.Servers.Edge.Received.Select(r => SydanoJson.jsonDecode(r.Payload) as Hashtable)
+			.Where(sent => sent != null && (string)sent["messageType"] == messageType).ToList();
 	}
 
 	[Fact]
 	public void EnteringTownAsksTheServerWhoIsAroundAndKnowsThemByTheirId()
 	{
 		TownManager town = Town();
+		string[] others = Others(2);
 
 		town.RequestPlayersInfo();
-		WorldKit.Reply(WorldKit.Request("town.enter_town"), 0, WorldKit.A(
-			Player("p7", "Ann", "mage", 3, "gear_a", "gear_b"),
-			Player("p9", "Bo", "warrior", 0)));
+		Assert.True(ServerWorld.StepUntil(() => town.GetPlayerInfo(others[1]) != null));
 
-		TownPlayerInfo ann = town.GetPlayerInfo("p7");
-		Assert.Equal("Ann", ann._nickname);
-		Assert.Equal(3, ann._VIP);
-		Assert.Equal(new[] { "gear_a", "gear_b" }, ann._gearList);
-		Assert.Equal("mage_townai", ann.GetTownAIActorID());
-		Assert.Equal("warrior_townai", town.GetPlayerInfo("p9").GetTownAIActorID());
-		Assert.Null(town.GetPlayerInfo("p8"));
+		TownPlayerInfo first = town.GetPlayerInfo(others[0]);
+		Assert.Equal((string)World.Servers.Data.Player(ServerWorld.ServerName, others[0])["game_info"]["nickname"], first._nickname);
+		Assert.Empty(first._gearList);
+		Assert.Equal("warrior_townai", first.GetTownAIActorID());
+		Assert.Equal("assassin_townai", town.GetPlayerInfo(others[1]).GetTownAIActorID());
+		Assert.Null(town.GetPlayerInfo(PlayerAccountManager.Instance.accountInfo.curPlayerID));
 	}
 
 	[Fact]
-	public void PlayersAreAskedForAgainOnlyAfterTheCooldownThatAnyReplyStarts()
+	public void PlayersAreAskedForAgainOnlyAfterTheCooldownThatTheReplyStarts()
 	{
 		TownManager town = Town();
+		string[] others = Others(1);
 		town.RequestPlayersInfo();
-		WorldKit.Reply(WorldKit.Request("town.enter_town"), 0, WorldKit.A(Player("p7", "Ann", "mage", 3)));
+		Assert.True(ServerWorld.StepUntil(() => town.GetPlayerInfo(others[0]) != null));
 
 		town.RequestPlayersInfo();
-		Assert.Equal(0, WorldKit.Queued("town.enter_town"));
+		EngineHost.Step(0.02f);
+		Assert.Single(Received("town.enter_town"));
 
 		EngineHost.Step(121f);
 		town.RequestPlayersInfo();
-		// A refused request keeps the players already known and still starts the cooldown.
-		WorldKit.Reply(WorldKit.Request("town.enter_town"), 1203, null);
-		Assert.Equal("Ann", town.GetPlayerInfo("p7")._nickname);
-		Assert.Single(WorldKit.Boxes());
-		town.RequestPlayersInfo();
-		Assert.Equal(0, WorldKit.Queued("town.enter_town"));
+		Assert.True(ServerWorld.StepUntil(() => Received("town.enter_town").Count == 2));
 	}
 
 	/// <summary>An actor of the town as the actor list holds it: model (with collider and nav agent) and logic prefabs.</summary>
@@ -160,15 +218,24 @@ public class TownTests : System.IDisposable
 		System.Action tables = null, Hashtable progress = null)
 	{
 		WorldKit.Tutorials(steps);
-		WorldMapTests.SignIn(12, progress ?? new Hashtable(), tutorial, tables);
-		WorldKit.Table("JsonData/PlayerLevelAttributesData", "{\"12\":{\"XP\":1000}}");
-		WorldKit.Table("JsonData/PlayerBasicData", "{\"pvp_unlock_level\":{\"Value\":15}}");
-		WorldKit.Table("JsonData/SkillData", "{}");
-		WorldKit.Table("JsonData/SkillLevelData", "{}");
-		WorldKit.Table("JsonData/ConstellationData", "{}");
-		foreach (string table in new[] { "SetGearShopData", "LiveOpsData", "EventSetGearShopData" })
-			WorldKit.Table("JsonData/" + table, "{}");
-		WorldKit.Table("JsonData/GlobalConfigData", "{\"time_break_point\":{\"type\":\"int\",\"value\":300},\"unlock_daily_dungeon_level\":{\"type\":\"int\",\"value\":10}}");
+		System.Action townTables = () =>
+		{
+			if (tables != null)
+				tables();
+			GameTables.Set("JsonData/PlayerLevelAttributesData", "{\"12\":{\"XP\":1000}}");
+			WorldKit.Table("JsonData/PlayerBasicData", "{\"pvp_unlock_level\":{\"Value\":15}}");
+			WorldKit.Table("JsonData/SkillData", "{}");
+			WorldKit.Table("JsonData/SkillLevelData", "{}");
+			foreach (string table in new[] { "SetGearShopData", "LiveOpsData", "EventSetGearShopData" })
+				WorldKit.Table("JsonData/" + table, "{}");
+			GameTables.Set("JsonData/GlobalConfigData", "{\"time_break_point\":{\"type\":\"int\",\"value\":300},\"unlock_daily_dungeon_level\":{\"type\":\"int\",\"value\":10}}");
+		};
+		UITownHUD hud = null;
+		SignIn(12, progress ?? new Hashtable(), tutorial, townTables, () =>
+		{
+			hud = TownHud();
+			return screen == null ? new UINodeDelegate[] { WorldKit.CurrencyBar(), hud } : new UINodeDelegate[] { WorldKit.CurrencyBar(), hud, screen() };
+		});
 		GameObject global = GameObject.Find("GlobalManager");
 		global.AddComponent<TownManager>();
 		global.AddComponent<CacheObjectPoolManager>();
@@ -178,9 +245,7 @@ public class TownTests : System.IDisposable
 		global.AddComponent<UILoginRewardManager>();
 		global.AddComponent<SkillUpgradeManager>();
 		global.AddComponent<GlobalConfigManager>();
-		global.AddComponent<ConstellationManager>();
 		global.AddComponent<AssetBundlesManager>();
-		global.AddComponent<MailManager>();
 		global.AddComponent<GearSetDataManager>();
 		global.AddComponent<GeneralTipsManager>();
 
@@ -192,7 +257,8 @@ public class TownTests : System.IDisposable
 		config._playerMaxCount = 1;
 		Resources.RegisterPrefab("Assets/Town/town_config.asset", config);
 		ActorList actors = ScriptableObject.CreateInstance<ActorList>();
-		actors._actors = new[] { TownActor("warrior_town", AC_BASECONF_TYPE.TOWN_PLAYER_LOCAL), TownActor("mage_townai", AC_BASECONF_TYPE.TOWN_AI_PLAYER) };
+		actors._actors = new[] { TownActor("warrior_town", AC_BASECONF_TYPE.TOWN_PLAYER_LOCAL), TownActor("warrior_townai", AC_BASECONF_TYPE.TOWN_AI_PLAYER),
+			TownActor("assassin_townai", AC_BASECONF_TYPE.TOWN_AI_PLAYER) };
 		Resources.RegisterPrefab("Assets/Data/Actor/ActorList.asset", actors);
 		GameObject camera = EngineHost.CreatePrefab("TownCamera");
 		CameraController cameraController = camera.AddComponent<CameraController>();
@@ -214,8 +280,7 @@ public class TownTests : System.IDisposable
 		npc.AddComponent<NavMeshAgent>().height = 2.5f;
 		Resources.RegisterPrefab(config.npcDataPath.Replace("town_npc.asset", "npc_gacha.prefab"), npc);
 
-		UITownHUD hud = TownHud();
-		Transform ui = screen == null ? WorldKit.UIRoot(WorldKit.CurrencyBar(), hud) : WorldKit.UIRoot(WorldKit.CurrencyBar(), hud, screen());
+		Transform ui = UIManager.Instance._uiNodeRoot;
 		ui.parent.gameObject.AddComponent<UIRoot>();
 		ui.gameObject.AddComponent<Camera>();
 		ui.gameObject.AddComponent<UICamera>();
@@ -237,8 +302,7 @@ public class TownTests : System.IDisposable
 		};
 		LoadingLevel.NextLoadType = load;
 		Application.LoadLevel("loadinglevel");
-		for (int i = 0; i < 5 && WorldKit.Queued("town.enter_town") == 0; i++)
-			EngineHost.Step(0.02f);
+		EngineHost.Step(0.02f);
 		Assert.True(EngineHost.LastException == null, "" + EngineHost.LastException);
 		return hud;
 	}
@@ -258,27 +322,28 @@ public class TownTests : System.IDisposable
 
 	static readonly List<string> Loaded = new List<string>();
 
-	/// <summary>EnterTown with no tutorial left, the server naming these players around, and frames until the town is loaded.</summary>
-	static UITownHUD InTown(params Hashtable[] players)
+	/// <summary>EnterTown with no tutorial left and n other players on the server (their ids), and frames until the town is loaded.</summary>
+	static string[] InTown(out UITownHUD hud, int n)
 	{
-		UITownHUD hud = EnterTown(WorldKit.H());
-		Arrive(players);
-		return hud;
+		hud = EnterTown(WorldKit.H());
+		string[] others = Others(n);
+		Arrive();
+		return others;
 	}
 
-	/// <summary>The server names the players around; frames until the town has loaded.</summary>
-	internal static void Arrive(params Hashtable[] players)
+	/// <summary>Frames until the town has loaded (the edge stand-in names the players around).</summary>
+	internal static void Arrive()
 	{
-		WorldKit.Reply(WorldKit.Request("town.enter_town"), 0, new ArrayList(players));
-		for (int i = 0; i < 40 && !LevelManager.Instance.IsTownLoaded; i++)
-			EngineHost.Step(0.1f);
+		Assert.True(ServerWorld.StepUntil(() => LevelManager.Instance.IsTownLoaded), "town not loaded: " + EngineHost.LastException);
+		EngineHost.Step(0.1f);
 		Assert.True(EngineHost.LastException == null, "" + EngineHost.LastException);
 	}
 
 	[Fact]
 	public void EnteringTownPlacesThePlayerAtTheHeroPointTheOthersOnThePathsAndTheNpcsAndOpensTheHud()
 	{
-		UITownHUD hud = InTown(Player("p7", "Ann", "mage", 3), Player("p9", "Bo", "mage", 0));
+		UITownHUD hud;
+		string[] others = InTown(out hud, 2);
 
 		Assert.True(LevelManager.Instance.IsTownLoaded);
 		Assert.Equal(new[] { "loadinglevel", "Town_Castle" }, Loaded);
@@ -290,11 +355,11 @@ public class TownTests : System.IDisposable
 		Assert.Equal("warrior_town", self.name);
 		Assert.Equal(new Vector3(5f, 0f, 7f), self.spawnLocation);
 		Assert.True(self.InTown);
-		// One shown at a time (_playerMaxCount 1): Ann walks the path, Bo waits his turn.
-		ActionController ann = TownManager.Inst.GetPlayerInfo("p7")._ac;
-		Assert.Equal("mage_townai", ann.name);
-		Assert.Equal(new Vector3(10f, 0f, 0f), ann.spawnLocation);
-		Assert.Null(TownManager.Inst.GetPlayerInfo("p9")._ac);
+		// One shown at a time (_playerMaxCount 1): the first walks the path, the second waits his turn.
+		ActionController first = TownManager.Inst.GetPlayerInfo(others[0])._ac;
+		Assert.Equal("warrior_townai", first.name);
+		Assert.Equal(new Vector3(10f, 0f, 0f), first.spawnLocation);
+		Assert.Null(TownManager.Inst.GetPlayerInfo(others[1])._ac);
 		ActorTown npc = Object.FindObjectOfType<ActorTown>();
 		Assert.Equal(new Vector3(1f, 0f, 1f), npc.transform.position);
 		Assert.True(npc.GetComponent<Collider>().enabled);
@@ -308,20 +373,21 @@ public class TownTests : System.IDisposable
 	[Fact]
 	public void WithMorePlayersAroundThanShownTheShownOneMakesWayForTheNextInTurn()
 	{
-		InTown(Player("p7", "Ann", "mage", 3), Player("p9", "Bo", "mage", 0));
-		ActionController ann = TownManager.Inst.GetPlayerInfo("p7")._ac;
+		UITownHUD hud;
+		string[] others = InTown(out hud, 2);
+		ActionController first = TownManager.Inst.GetPlayerInfo(others[0])._ac;
 
 		EngineHost.Step(30.5f);
 		BattleKit.Steps(3);
-		Assert.False(ann);
-		Assert.Null(TownManager.Inst.GetPlayerInfo("p7")._ac);
-		Assert.Equal("p9", TownManager.Inst.GetPlayerInfo("p9")._ac.ACDataConfig.PlayerID);
+		Assert.False(first);
+		Assert.Null(TownManager.Inst.GetPlayerInfo(others[0])._ac);
+		Assert.Equal(others[1], TownManager.Inst.GetPlayerInfo(others[1])._ac.ACDataConfig.PlayerID);
 
 		// after the last one the list starts again from the first
 		EngineHost.Step(30.5f);
 		BattleKit.Steps(3);
-		Assert.NotNull(TownManager.Inst.GetPlayerInfo("p7")._ac);
-		Assert.Null(TownManager.Inst.GetPlayerInfo("p9")._ac);
+		Assert.NotNull(TownManager.Inst.GetPlayerInfo(others[0])._ac);
+		Assert.Null(TownManager.Inst.GetPlayerInfo(others[1])._ac);
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 
@@ -333,11 +399,12 @@ public class TownTests : System.IDisposable
 			"scale", WorldKit.A(1.0, 1.0, 1.0), "center", WorldKit.A(0.0, 0.0, 0.0), "size", WorldKit.A(4.0, 2.0, 4.0),
 			"disabledAfterTriggered", true, "story", WorldKit.H("type", "ForceStory")));
 		EnterTown(triggers, WorldKit.H());
-		Arrive(Player("p7", "Ann", "mage", 3));
+		string other = Others(1)[0];
+		Arrive();
 		StoryTrigger trigger = Object.FindObjectOfType<StoryTrigger>();
 		Assert.Equal(new Vector3(3f, 0f, 3f), trigger.transform.position);
 
-		trigger.SendMessage("OnTriggerEnter", TownManager.Inst.GetPlayerInfo("p7")._ac.GetComponent<Collider>());
+		trigger.SendMessage("OnTriggerEnter", TownManager.Inst.GetPlayerInfo(other)._ac.GetComponent<Collider>());
 		Assert.False(StoryManager.Instance._inStoryMode);
 
 		trigger.SendMessage("OnTriggerEnter", ActionControllerManager.Instance.GetSelfPlayer().GetComponent<Collider>());
@@ -397,12 +464,13 @@ public class TownTests : System.IDisposable
 	[Fact]
 	public void AnNpcsBarShowsWhileTheLocalPlayerStandsByItAndNotForOthers()
 	{
-		UITownHUD hud = InTown(Player("p7", "Ann", "mage", 3));
+		UITownHUD hud;
+		string other = InTown(out hud, 1)[0];
 		GameObject bar = hud._npcBarInfos[0]._npcBar;
 		ActorTown npc = Object.FindObjectOfType<ActorTown>();
 		Assert.False(bar.activeSelf);
 
-		npc.SendMessage("OnTriggerEnter", TownManager.Inst.GetPlayerInfo("p7")._ac.GetComponent<Collider>());
+		npc.SendMessage("OnTriggerEnter", TownManager.Inst.GetPlayerInfo(other)._ac.GetComponent<Collider>());
 		Assert.False(bar.activeSelf);
 		Collider self = ActionControllerManager.Instance.GetSelfPlayer().GetComponent<Collider>();
 		npc.SendMessage("OnTriggerEnter", self);

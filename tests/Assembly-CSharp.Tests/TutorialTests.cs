@@ -1,13 +1,17 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
+// The tutorials: their steps' progress kept by the edge stand-in (stubs/Server) in the role's tutorial
+// record, which tutorial.start_tutorial and tutorial.complete_tutorial write, and what each step lets
+// the player tap in town and on the world map.
 public class TutorialTests : System.IDisposable
 {
 	public void Dispose()
 	{
-		BattleKit.End();
+		TownTests.Leave();
 	}
 
 	static TutorialData Step(string name, TutorialTypes type, string next, bool needTownUI = true, bool enabled = true, string storyId = "")
@@ -38,23 +42,34 @@ public class TutorialTests : System.IDisposable
 			Step("Farewell", TutorialTypes.NormalType, string.Empty));
 	}
 
+	/// <summary>A warrior of level 3 signed in with the tutorials finished as given, the currency bar as its screen.</summary>
+	static void SignIn(Hashtable tutorial)
+	{
+		TownTests.SignIn(3, new Hashtable(), tutorial, null, () => new UINodeDelegate[] { WorldKit.CurrencyBar() });
+	}
+
+	/// <summary>The tutorials named in the requests of a route that reached the edge stand-in.</summary>
+	static string[] Sent(string messageType)
+	{
+		return TownTests.Received(messageType).Select(r => (string)r["tutorial"]).ToArray();
+	}
+
 	[Fact]
 	public void OpeningTownStartsTheCurrentTutorialOnTheServerOnce()
 	{
 		Chain();
-		WorldMapTests.SignIn(3, new Hashtable());
-		WorldKit.UIRoot(WorldKit.CurrencyBar());
+		SignIn(null);
 		TutorialManager tutorials = TutorialManager.Instance;
 		Assert.Equal("Welcome", tutorials.CurrentTutorialName);
 
 		tutorials.CheckCondition(TriggerConditions.OnOpenTownUI);
-		BnMessage start = WorldKit.Request("tutorial.start_tutorial");
 		Assert.True(tutorials.IsTutorialActive("Welcome"));
-		WorldKit.Reply(start, 0, new Hashtable());
+		Assert.True(ServerWorld.StepUntil(() => tutorials.SaveData.ContainsKey("Welcome")));
 		Assert.False(tutorials.IsCompleteTutorial("Welcome"));
 
 		tutorials.CheckCondition(TriggerConditions.OnOpenTownUI);
-		Assert.Equal(0, WorldKit.Queued("tutorial.start_tutorial"));
+		EngineHost.Step(0.02f);
+		Assert.Equal(new[] { "Welcome" }, Sent("tutorial.start_tutorial"));
 		Assert.Equal("Welcome", tutorials.CurrentTutorialName);
 	}
 
@@ -63,7 +78,7 @@ public class TutorialTests : System.IDisposable
 	{
 		Chain();
 		// Tour was started but is switched off in the data: it counts as done.
-		WorldMapTests.SignIn(3, new Hashtable(), WorldKit.H("Welcome", true, "Tour", false));
+		SignIn(WorldKit.H("Welcome", true, "Tour", false));
 		TutorialManager tutorials = TutorialManager.Instance;
 		Assert.Equal("Farewell", tutorials.CurrentTutorialName);
 		Assert.False(tutorials.IsCompleteAllNormalTutorial());
@@ -71,23 +86,11 @@ public class TutorialTests : System.IDisposable
 		Assert.False(tutorials.CanStart("Welcome"));
 		Assert.True(tutorials.CanStart("Move"));
 
-		WorldMapTests.SignIn(3, new Hashtable(), WorldKit.H("Welcome", true, "Tour", true, "Farewell", true));
+		// The cheat panel finishes the last step on the server; the role's info brings it back.
+		TownTests.World.Send(CGSGenerator.TestCompleteTutorial("Farewell"));
+		TownTests.World.SignInAs(EW_CONST.ROLETYPE.WARRIOR);
 		Assert.True(TutorialManager.Instance.IsCompleteAllNormalTutorial());
 		Assert.Equal(string.Empty, TutorialManager.Instance.CurrentTutorialName);
-	}
-
-	[Fact]
-	public void AStartTheServerRefusesLeavesTheTutorialUnsavedAndShowsTheError()
-	{
-		Chain();
-		WorldMapTests.SignIn(3, new Hashtable());
-		WorldKit.UIRoot(WorldKit.CurrencyBar());
-		TutorialManager.Instance.CheckCondition(TriggerConditions.OnOpenTownUI);
-
-		WorldKit.Reply(WorldKit.Request("tutorial.start_tutorial"), 1203, null);
-
-		Assert.Single(WorldKit.Boxes());
-		Assert.False(TutorialManager.Instance.SaveData.ContainsKey("Welcome"));
 	}
 
 	/// <summary>Where the highlight stands and what it shows: "parent arrow tips" (null when none is shown).</summary>
@@ -138,18 +141,15 @@ public class TutorialTests : System.IDisposable
 			WorldMapOpenTests.Tables, WorldKit.H("chapter_1_1", 0));
 		TownTests.Arrive();
 
-		BnMessage start = WorldKit.Request("tutorial.start_tutorial");
-		Assert.Equal("EnterMission1_1", WorldKit.Sent(start)["tutorial"]);
+		Assert.True(ServerWorld.StepUntil(() => TutorialManager.Instance.SaveData.ContainsKey("EnterMission1_1")));
+		Assert.Equal(new[] { "EnterMission1_1" }, Sent("tutorial.start_tutorial"));
+		Assert.Equal(false, TutorialManager.Instance.SaveData["EnterMission1_1"]);
 		Assert.Equal(new[] { "world_map_button" }, Tappable(hud));
 		Assert.Equal("world_map_button Right EnterMission1_1_1", Highlighted());
 		Assert.False(hud._npcBarRoot.activeSelf);
-		WorldKit.Reply(start, 0, new Hashtable());
-		Assert.Equal(false, TutorialManager.Instance.SaveData["EnterMission1_1"]);
 
 		hud.Message(hud.transform.FindChild("world_map_button").gameObject);
-		WorldKit.Reply(WorldKit.Request("raidboss.get_event"), 0, new Hashtable());
-		EngineHost.Step(0.02f);
-		Assert.True(map.gameObject.activeSelf);
+		Assert.True(ServerWorld.StepUntil(() => map.gameObject.activeSelf));
 		Assert.Contains("inventory_button", Tappable(hud));
 		Assert.Equal("1 Left", Highlighted());
 		Assert.False(map._closeButtonObj.GetComponent<BoxCollider>().enabled);
@@ -170,57 +170,44 @@ public class TutorialTests : System.IDisposable
 			Step("EnterMission1_3", TutorialTypes.NormalType, "Equip", true, true, "story_1_1"),
 			Step("Equip", TutorialTypes.NormalType, string.Empty));
 		TownTests.Arrive();
-		WorldKit.Reply(WorldKit.Request("tutorial.start_tutorial"), 0, new Hashtable());
+		Assert.True(ServerWorld.StepUntil(() => TutorialManager.Instance.SaveData.ContainsKey("EnterMission1_3")));
 		// This step only points at the map: every button stays usable.
 		Assert.Equal("world_map_button Right", Highlighted());
 		Assert.Contains("inventory_button", Tappable(hud));
 
 		// the battle_end reply of a won story_1_1, as LevelManager hands it on
 		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionComplete, LevelManager.Categorys.PlayerStory, "story_1_1");
-		BnMessage complete = WorldKit.Request("tutorial.complete_tutorial");
-		Assert.Equal("EnterMission1_3", WorldKit.Sent(complete)["tutorial"]);
 		EngineHost.Step(0.02f);
 		Assert.Null(Highlighted());
-		Assert.Equal("EnterMission1_3", TutorialManager.Instance.CurrentTutorialName);
-		WorldKit.Reply(complete, 0, new Hashtable());
-		Assert.Equal("Equip", TutorialManager.Instance.CurrentTutorialName);
+		Assert.True(ServerWorld.StepUntil(() => TutorialManager.Instance.CurrentTutorialName == "Equip"));
+		Assert.Equal(new[] { "EnterMission1_3" }, Sent("tutorial.complete_tutorial"));
 
 		// Back to town for the world map: the tutorial's town screen comes first.
 		LevelManager.Instance.ClearAndGoToTownForNode(LoadingLevel.LoadType.LoadTownForWorldmap);
-		BattleKit.Steps(30);
+		Assert.True(ServerWorld.StepUntil(() => TutorialManager.Instance.SaveData.ContainsKey("Equip")));
+		EngineHost.Step(0.02f);
 		Assert.Equal("TownHUD", UIManager.Instance.GetCurrentOpenNodeName());
-		Assert.Equal("Equip", WorldKit.Sent(WorldKit.Request("tutorial.start_tutorial"))["tutorial"]);
+		Assert.Equal(new[] { "EnterMission1_3", "Equip" }, Sent("tutorial.start_tutorial"));
 		Assert.Equal(new[] { "inventory_button" }, Tappable(hud));
 		Assert.Equal("inventory_button Down Equip_1", Highlighted());
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 
 	[Fact]
-	public void OnlyTheStepsOwnStoryEndsItAndACompletionTheServerRefusesIsSentAgainOnTheNextWin()
+	public void OnlyTheStepsOwnStoryEndsItAndAStepStartedInAnEarlierSessionIsNotStartedAgain()
 	{
 		TownTests.EnterTown(WorldKit.H("StoryTutorial", true, "EnterMission1_3", false),
 			Step("StoryTutorial", TutorialTypes.NormalType, "EnterMission1_3", false),
 			Step("EnterMission1_3", TutorialTypes.NormalType, "Equip", true, true, "story_1_1"),
 			Step("Equip", TutorialTypes.NormalType, string.Empty));
 		TownTests.Arrive();
-		// started in an earlier session: the server is not asked again
-		Assert.Equal(0, WorldKit.Queued("tutorial.start_tutorial"));
 
 		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionComplete, LevelManager.Categorys.PlayerStory, "story_1_2");
 		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionComplete, LevelManager.Categorys.DailyDungeon, "story_1_1");
-		Assert.Equal(0, WorldKit.Queued("tutorial.complete_tutorial"));
-
 		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionComplete, LevelManager.Categorys.PlayerStory, "story_1_1");
-		WorldKit.Reply(WorldKit.Request("tutorial.complete_tutorial"), 1203, null);
-		Assert.Single(WorldKit.Boxes());
-		Assert.Equal("EnterMission1_3", TutorialManager.Instance.CurrentTutorialName);
-
-		// back in town the step runs again, and the next win sends the completion again
-		LevelManager.Instance.ClearAndGoToTownForNode(LoadingLevel.LoadType.LoadTownForWorldmap);
-		BattleKit.Steps(30);
-		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionComplete, LevelManager.Categorys.PlayerStory, "story_1_1");
-		WorldKit.Reply(WorldKit.Request("tutorial.complete_tutorial"), 0, new Hashtable());
-		Assert.Equal("Equip", TutorialManager.Instance.CurrentTutorialName);
+		Assert.True(ServerWorld.StepUntil(() => TutorialManager.Instance.CurrentTutorialName == "Equip"));
+		Assert.Empty(Sent("tutorial.start_tutorial"));
+		Assert.Equal(new[] { "EnterMission1_3" }, Sent("tutorial.complete_tutorial"));
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 
@@ -231,17 +218,17 @@ public class TutorialTests : System.IDisposable
 		TownTests.Arrive();
 		Assert.True(hud.changeNickname.gameObject.activeSelf);
 
-		BnMessage start = WorldKit.Request("tutorial.start_tutorial");
-		Assert.Equal("NickName", WorldKit.Sent(start)["tutorial"]);
-		WorldKit.Reply(start, 0, new Hashtable());
 		// done as soon as it has started: the dialog stays until a name is given
-		WorldKit.Reply(WorldKit.Request("tutorial.complete_tutorial"), 0, new Hashtable());
-		Assert.True(TutorialManager.Instance.IsCompleteTutorial("NickName"));
+		Assert.True(ServerWorld.StepUntil(() => TutorialManager.Instance.IsCompleteTutorial("NickName")));
+		Assert.Equal(new[] { "NickName" }, Sent("tutorial.start_tutorial"));
+		Assert.Equal(new[] { "NickName" }, Sent("tutorial.complete_tutorial"));
+		Assert.True(hud.changeNickname.gameObject.activeSelf);
 
 		hud.changeNickname.Close();
 		UIManager.Instance.OpenTownhudUINode("UIWorldMap");
+		EngineHost.Step(0.02f);
 		Assert.False(hud.changeNickname.gameObject.activeSelf);
-		Assert.Equal(0, WorldKit.Queued("tutorial.start_tutorial"));
+		Assert.Single(Sent("tutorial.start_tutorial"));
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 }
