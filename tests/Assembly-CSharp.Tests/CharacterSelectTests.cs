@@ -120,7 +120,7 @@ public class CharacterSelectTests : IDisposable
 	internal static void Managers()
 	{
 		GameObject managers = GameObject.Find("GlobalManager");
-		foreach (string name in new[] { "EWDataManager", "LevelManager", "TutorialManager", "PlayerTaskManager", "GachaManager", "TownManager", "ConstellationManager" })
+		foreach (string name in new[] { "LevelManager", "TutorialManager", "PlayerTaskManager", "GachaManager", "TownManager", "ConstellationManager" })
 			managers.AddComponent(name);
 	}
 

@@ -91,7 +91,7 @@ public static class LoginWorld
 	{
 		EngineHost.BeginBuild();
 		GameObject managers = Node("GlobalManager", null);
-		foreach (string name in new[] { "PlayerAccountManager", "PluginManager", "IAPManager", "SoundManager", "MailManager", "SydanoManager" })
+		foreach (string name in new[] { "EWDataManager", "PlayerAccountManager", "PluginManager", "IAPManager", "SoundManager", "MailManager", "GuildManager", "SydanoManager" })
 			managers.AddComponent(name);
 
 		UIManager manager = Node<UIManager>("UI Root", null);

@@ -29,7 +29,7 @@ public class TownTests : System.IDisposable
 	/// <summary>The managers of GlobalManager that the role's info and the town reach.</summary>
 	static readonly string[] Managers =
 	{
-		"EWDataManager", "LootManager", "PlayerTaskManager", "TutorialManager", "LevelManager", "ConstellationManager",
+		"LootManager", "PlayerTaskManager", "TutorialManager", "LevelManager", "ConstellationManager",
 	};
 
 	/// <summary>
@@ -479,5 +479,41 @@ public class TownTests : System.IDisposable
 		npc.SendMessage("OnTriggerExit", self);
 		Assert.False(bar.activeSelf);
 		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	/// <summary>The login rewards' screen as its prefab holds it, and the prefab of its day cells.</summary>
+	static UILoginRewards LoginRewards()
+	{
+		WorldKit.Prefab<UILoginRewardItem>("Assets/UI/UINodes/LoginReward/UILoginRewardItem.prefab", cell => cell.gameObject.AddComponent<UISprite>());
+		return WorldKit.Screen<UILoginRewards>("UILoginRewards", screen => screen._uiScrollView.gameObject.AddComponent<UIPanel>());
+	}
+
+	[Fact]
+	public void WithEveryTutorialDoneTheTownShowsTheDaysLoginRewardWhichIsClaimedOnce()
+	{
+		// the reward of the month's first day of login: the month of now moved on by a day less the
+		// break point's 300 minutes, as the login rewards move it
+		System.DateTime day = System.DateTime.UtcNow.AddMinutes(24 * 60 - 300);
+		UILoginRewards screen = null;
+		EnterTown(TownTriggers(), WorldKit.H(), LoadingLevel.LoadType.LoadTown, () => screen = LoginRewards(), new TutorialData[0],
+			() => GameTables.Set("JsonData/LoginRewardData", "{\"" + day.Year + "-" + day.Month + "-1\":{\"Reward\":\"hc\",\"Count\":20}}"));
+		Arrive();
+		Assert.True(ServerWorld.StepUntil(() => screen.gameObject.activeSelf));
+		Assert.True(screen._uiClaimButton.isEnabled);
+		AccountInfo account = PlayerAccountManager.Instance.accountInfo;
+		int hc = account.HCCount;
+
+		screen.SendMessage("Message_Claim_Button");
+		Assert.True(ServerWorld.StepUntil(() => account.HCCount == hc + 20));
+		Assert.False(screen.gameObject.activeSelf);
+
+		// claimed for today: shown again, the screen says so and asks nothing more
+		UILoginRewardManager.Instance.PopLoginRewards();
+		Assert.True(screen.gameObject.activeSelf);
+		Assert.False(screen._uiClaimButton.isEnabled);
+		screen.SendMessage("Message_Claim_Button");
+		EngineHost.Step(0.02f);
+		Assert.Single(Received("login.get_reward"));
+		Assert.True(EngineHost.ExceptionCount == 0, "" + EngineHost.LastException);
 	}
 }

@@ -124,8 +124,10 @@ namespace StandInServer
 						Log("edge: " + messageType + " refused " + refused.Status);
 					return new EdgeReply { Type = "bnrp", Status = refused.Status, Payload = "{}" };
 				}
-				if (call.Extra != null)
-					reply["extra_data"] = call.Extra;
+				// the server's clock, by which the client keeps its timers and days (Timer.TrySyncServerTime)
+				call.Extra = call.Extra ?? new JsonObject();
+				call.Extra["server_time"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0;
+				reply["extra_data"] = call.Extra;
 				Data.Save();
 				if (Log != null)
 					Log("edge: " + messageType);

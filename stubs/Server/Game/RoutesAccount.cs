@@ -261,7 +261,7 @@ namespace StandInServer
 
 		/// <summary>
 		/// Today's place in the month's rewards (index: the day to claim, 1-based; or the last claimed) and
-		/// whether it is claimed and was shown already; the client shows the calendar of the server's day.
+		/// whether it is claimed and was shown already.
 		/// </summary>
 		JsonNode LoginReward(Call call)
 		{
@@ -270,7 +270,6 @@ namespace StandInServer
 			bool claimed = (string)state["claimed_on"] == today;
 			bool popped = (string)state["popped_on"] == today;
 			state["popped_on"] = today;
-			call.Extra = new JsonObject { ["server_time"] = (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0) };
 			return new JsonObject { ["index"] = Num(state, "days") + (claimed ? 0 : 1), ["is_claimed"] = claimed, ["is_popped"] = popped };
 		}
 

@@ -32,8 +32,8 @@ namespace StandInServer
 				return new JsonObject { ["exp"] = Num(roleInfo, "exp"), ["level"] = Num(roleInfo, "level") };
 			});
 			On("test.change_stamina", call => ChangeEnergy(call, "_stamina", call.Long("num")));
-			On("test.reduce_bp", call => ChangeEnergy(call, "_bp", -call.Long("num")));
-			On("test.reduce_ap", call => ChangeEnergy(call, "_ap", -call.Long("num")));
+			On("test.reduce_bp", call => ChangeEnergy(call, "_bp", call.Long("num")));
+			On("test.reduce_ap", call => ChangeEnergy(call, "_ap", call.Long("num")));
 			On("test.unlock_constellation", call => Starmap(call, true));
 			On("test.lock_constellation", call => Starmap(call, false));
 			On("test.unset_training_level", call =>
@@ -102,7 +102,10 @@ namespace StandInServer
 			return new JsonObject { ["role_profile"] = profile };
 		}
 
-		/// <summary>An energy of the role (energy._stamina, _bp, _ap) changed by delta, not below 0.</summary>
+		/// <summary>
+		/// An energy of the role (energy._stamina, _bp, _ap) changed by num, not below 0: the cheat panel sends
+		/// the change itself, also to its "Reduce" buttons (-1 by default).
+		/// </summary>
 		static JsonNode ChangeEnergy(Call call, string key, long delta)
 		{
 			JsonObject energy = Section(RoleProfile(call), "energy");

@@ -1,0 +1,55 @@
+using System;
+using System.Collections;
+using UnityEngine;
+using Xunit;
+
+// The cheat menu (EWCheat, held open by a touch in the top-left corner): its player panel's buttons send
+// the test.* routes with the amounts in their fields, and the edge stand-in (stubs/Server) answers with
+// what the panel hands to the account and the role.
+public class CheatTests : IDisposable
+{
+	public void Dispose()
+	{
+		TownTests.Leave();
+	}
+
+	static bool Press(string button, Func<bool> done)
+	{
+		GUI.Click(button);
+		return ServerWorld.StepUntil(done);
+	}
+
+	[Fact]
+	public void ThePlayerPanelsExpRaisesTheLevelByTheLevelTableAndItsHcAndEnergyComeFromTheServer()
+	{
+		WorldKit.Tutorials();
+		GameTables.Set("JsonData/PlayerLevelAttributesData", "{\"1\":{\"xp\":60},\"2\":{\"xp\":100},\"3\":{\"xp\":200}}");
+		WorldKit.Table("JsonData/SetGearData", "{}");
+		TownTests.SignIn(1, new Hashtable(), null, null, () => new UINodeDelegate[0]);
+		// the UI's camera, whose input the open menu holds back
+		UIManager.Instance._uiNodeRoot.gameObject.AddComponent<Camera>();
+		UIManager.Instance._uiNodeRoot.gameObject.AddComponent<UICamera>();
+		GameObject global = GameObject.Find("GlobalManager");
+		EWCheat cheats = global.AddComponent<EWCheat>();
+		RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
+		int hc = PlayerAccountManager.Instance.accountInfo.HCCount;
+		int stamina = role.stamina.curCount;
+
+		// a finger held a second in the corner opens the menu on its first panel
+		Input.SetTouch(new Vector2(10f, Screen.height - 10f), TouchPhase.Stationary);
+		for (int i = 0; i < 40; i++)
+			EngineHost.Step(0.033f);
+		Input.SetTouch(Vector2.zero, TouchPhase.Ended);
+		EngineHost.Step(0.033f);
+		Assert.Contains("Show Me Exp", GUI.drawnButtons);
+
+		// 100 XP at level 1 (60 to go): level 2 and 40 of its 100
+		Assert.True(Press("Show Me Exp", () => role.level == 2));
+		Assert.Equal(40, role.exp);
+		Assert.True(Press("Show Me HC", () => PlayerAccountManager.Instance.accountInfo.HCCount == hc + 10000));
+		Assert.True(Press("Change Energy", () => role.stamina.curCount == stamina + 1));
+		Assert.True(Press("Reduce Bp", () => role.bp.curCount == role.bp.maxCount - 1));
+		Assert.True(Press("Close Cheats", () => !GameManager.Instance.GamePaused));
+		Assert.True(EngineHost.ExceptionCount == 0, "" + EngineHost.LastException);
+	}
+}
