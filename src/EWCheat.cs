@@ -1096,7 +1096,7 @@ public class EWCheat : MonoBehaviour
 
         if (msg.IsMessageSuccess())
         {
-            rspContent = msg.GetRecvPayloadHash();
+            rspContent = msg.GetRecvReturnData();
             PlayerAccountManager.Instance.accountInfo.curRoleInfo.Retrieve(rspContent);
         }
     }

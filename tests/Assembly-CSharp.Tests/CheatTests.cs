@@ -49,6 +49,11 @@ public class CheatTests : IDisposable
 		Assert.True(Press("Show Me HC", () => PlayerAccountManager.Instance.accountInfo.HCCount == hc + 10000));
 		Assert.True(Press("Change Energy", () => role.stamina.curCount == stamina + 1));
 		Assert.True(Press("Reduce Bp", () => role.bp.curCount == role.bp.maxCount - 1));
+
+		// the battle panel's "Unlock all": every story of the story table the server has is unlocked
+		GameTables.Set("JsonData/StoryData", ((TextAsset)Resources.Load("JsonData/StoryData")).text);
+		GUI.Click("cheat 3\n\nBattle Info");
+		Assert.True(Press("Unlock all", () => PlayerTaskManager.Instance.GetPlayerStory("story_2_2")._state == PlayerStory.States.Unlock));
 		Assert.True(Press("Close Cheats", () => !GameManager.Instance.GamePaused));
 		Assert.True(EngineHost.ExceptionCount == 0, "" + EngineHost.LastException);
 	}
