@@ -30,7 +30,7 @@ public class AccountTests : IDisposable
 		LoginWorld.Reset(_servers.Login.Port);
 		foreach (string server in servers)
 			LoginWorld.AddServer(server, server.EndsWith("new") ? "new" : "normal");
-		LoginWorld.Build(LoginWorld.AddLoginMain);
+		LoginWorld.Build();
 		return LoginWorld.OpenLogin();
 	}
 
@@ -45,8 +45,8 @@ public class AccountTests : IDisposable
 		UILogin ui = OpenLogin("s1", "s2new");
 
 		// "Play as guest" asks first; "later" goes in as a guest.
-		ui.SendMessage("Message_PlayAsGuest");
-		LoginWorld.OpenBox().OnClickCancel();
+		LoginWorld.Tap(ui, "ButtonGroup/PlayAsGuest");
+		LoginWorld.Tap(LoginWorld.OpenBox(), "Panel/Button(Cancel)");
 
 		Assert.True(LoginWorld.StepUntil(() => LoginWorld.LoadedScenes.Contains("selectChar")));
 		Assert.Equal(new[] { "/login", "/register" }, _servers.Login.Received.Select(r => r.Path).ToArray());
@@ -70,10 +70,10 @@ public class AccountTests : IDisposable
 		LoginWorld.Clean();
 
 		UILogin ui = OpenLogin("s1", "s2new", "s3new");
-		ui.SendMessage("Message_Account");
+		LoginWorld.Tap(ui, "ButtonGroup/Account");
 		Input(ui, "LoginContent/Account").value = "knight01";
 		Input(ui, "LoginContent/Password").value = "secret";
-		ui.SendMessage("Message_EmailSignIn");
+		LoginWorld.Tap(ui, "LoginSignUpContainer/SignUpOrLogin/Tab/LoginContent/EmailSignIn");
 
 		Assert.True(LoginWorld.StepUntil(() => LoginWorld.LoadedScenes.Contains("selectChar")));
 		Assert.Equal(SydanoCore.SydanoStates.GS_Connected, SydanoClient.Instance().CurrentSydanoState);

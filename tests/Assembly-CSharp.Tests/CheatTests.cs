@@ -22,13 +22,12 @@ public class CheatTests : IDisposable
 	[Fact]
 	public void ThePlayerPanelsExpRaisesTheLevelByTheLevelTableAndItsHcAndEnergyComeFromTheServer()
 	{
-		WorldKit.Tutorials();
-		GameTables.Set("JsonData/PlayerLevelAttributesData", "{\"1\":{\"xp\":60},\"2\":{\"xp\":100},\"3\":{\"xp\":200}}");
-		WorldKit.Table("JsonData/SetGearData", "{}");
-		TownTests.SignIn(1, new Hashtable(), null, null, () => new UINodeDelegate[0]);
-		// the UI's camera, whose input the open menu holds back
-		UIManager.Instance._uiNodeRoot.gameObject.AddComponent<Camera>();
-		UIManager.Instance._uiNodeRoot.gameObject.AddComponent<UICamera>();
+		TownTests.SignIn(1, new Hashtable(), null, () =>
+		{
+			WorldKit.Tutorials();
+			GameTables.Set("JsonData/PlayerLevelAttributesData", "{\"1\":{\"xp\":60},\"2\":{\"xp\":100},\"3\":{\"xp\":200}}");
+			WorldKit.Table("JsonData/SetGearData", "{}");
+		});
 		GameObject global = GameObject.Find("GlobalManager");
 		EWCheat cheats = global.AddComponent<EWCheat>();
 		RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
@@ -50,10 +49,9 @@ public class CheatTests : IDisposable
 		Assert.True(Press("Change Energy", () => role.stamina.curCount == stamina + 1));
 		Assert.True(Press("Reduce Bp", () => role.bp.curCount == role.bp.maxCount - 1));
 
-		// the battle panel's "Unlock all": every story of the story table the server has is unlocked
-		GameTables.Set("JsonData/StoryData", ((TextAsset)Resources.Load("JsonData/StoryData")).text);
+		// the battle panel's "Unlock all": every story of the story table is unlocked
 		GUI.Click("cheat 3\n\nBattle Info");
-		Assert.True(Press("Unlock all", () => PlayerTaskManager.Instance.GetPlayerStory("story_2_2")._state == PlayerStory.States.Unlock));
+		Assert.True(Press("Unlock all", () => PlayerTaskManager.Instance.GetPlayerStory("story_2_1")._state == PlayerStory.States.Unlock));
 		Assert.True(Press("Close Cheats", () => !GameManager.Instance.GamePaused));
 		Assert.True(EngineHost.ExceptionCount == 0, "" + EngineHost.LastException);
 	}

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -23,41 +24,22 @@ public class TownTests : System.IDisposable
 		if (World != null)
 			World.Dispose();
 		World = null;
+		GameTables.Clear();
 		BattleKit.End();
 	}
 
-	/// <summary>The managers of GlobalManager that the role's info and the town reach.</summary>
-	static readonly string[] Managers =
-	{
-		"LootManager", "PlayerTaskManager", "TutorialManager", "LevelManager", "ConstellationManager",
-	};
-
 	/// <summary>
-	/// A warrior signed in to the stand-ins (World), with the screens that screens makes under the UI root; its level, story
-	/// progress (story id -> -1 unlocked, 0 new, 1..4 rating C..S) and finished tutorials as the server keeps
-	/// them. tables, when given, registers further tables after the story tables.
+	/// A warrior signed in to the stand-ins (World) in the host's world; its level, story progress (story
+	/// id -> -1 unlocked, 0 new, 1..4 rating C..S) and finished tutorials as the server keeps them.
+	/// prepare: what the test puts over the host's world before the sign-in (tables, tutorial steps, screens).
 	/// </summary>
-	internal static ServerWorld SignIn(int level, Hashtable progress, Hashtable tutorial, System.Action tables, System.Func<UINodeDelegate[]> screens)
+	internal static ServerWorld SignIn(int level, Hashtable progress, Hashtable tutorial, System.Action prepare)
 	{
 		Leave();
-		WorldMapTests.StoryTables();
-		if (tables != null)
-			tables();
-		GameTables.Energies();
-		WorldKit.Table("JsonData/ConstellationData", "{}");
 		// Analytics off (their device getters are native calls); a fresh UI event registry.
 		EWCheat._enableTraceEvent = false;
 		new UIEventManager();
-		World = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, nodes =>
-		{
-			GameObject global = GameObject.Find("GlobalManager");
-			foreach (string manager in Managers)
-				global.AddComponent(manager);
-			// the ui scene's node root, which the tutorials find by its name
-			nodes.name = "Camera";
-			foreach (UINodeDelegate screen in screens())
-				screen.transform.parent = nodes;
-		});
+		World = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, prepare);
 		GameTables.Serve(World.Servers);
 		JsonObject role = (JsonObject)World.Player["roles"]["warrior"];
 		role["role_info"]["level"] = level;
@@ -74,23 +56,19 @@ public class TownTests : System.IDisposable
 		return World.Servers.Data.Players(ServerWorld.ServerName).Skip(1).Select(p => (string)p["player_id"]).ToArray();
 	}
 
-	static TownManager Town()
-	{
-		WorldKit.Tutorials();
-		TownConfig config = ScriptableObject.CreateInstance<TownConfig>();
-		config._updatePlayerInterval = 120f;
-		Resources.RegisterPrefab("Assets/Town/town_config.asset", config);
-		SignIn(12, new Hashtable(), null, null, () => new UINodeDelegate[] { WorldKit.CurrencyBar() });
-		TownManager town = new GameObject("TownManager").AddComponent<TownManager>();
-		EngineHost.Step(0.02f);
-		return town;
-	}
-
 	/// <summary>The requests of a route that reached the edge stand-in, as sent.</summary>
 	internal static List<Hashtable> Received(string messageType)
 	{
 		return World.Servers.Edge.Received.Select(r => SydanoJson.jsonDecode(r.Payload) as Hashtable)
 			.Where(sent => sent != null && (string)sent["messageType"] == messageType).ToList();
+	}
+
+	/// <summary>A signed-in warrior of level 12 with the town's manager (and the town's config: players asked for every 120 s).</summary>
+	static TownManager Town()
+	{
+		SignIn(12, new Hashtable(), null, null);
+		EngineHost.Step(0.02f);
+		return TownManager.Inst;
 	}
 
 	[Fact]
@@ -127,206 +105,82 @@ public class TownTests : System.IDisposable
 		Assert.True(ServerWorld.StepUntil(() => Received("town.enter_town").Count == 2));
 	}
 
-	/// <summary>An actor of the town as the actor list holds it: model (with collider and nav agent) and logic prefabs.</summary>
-	static ActorInfo TownActor(string id, AC_BASECONF_TYPE type)
-	{
-		ActorInfo info = MissionTests.Actor(id, (EW_AC_FACTIOH_TYPE)EW_CONST.LAYER_FRIENT);
-		info._acConfig._basicConfig._configType = type;
-		info._acConfig._debugConfig = new ACDebugConfig();
-		info._acConfig._spawnConfig = ScriptableObject.CreateInstance<ACSpawnConfig>();
-		info._acConfig._attributeConfig = ScriptableObject.CreateInstance<ACAttributeConfig>();
-		info._acConfig._attributeConfig.ParseData(WorldKit.H("Hp", 100));
-		((GameObject)Resources.Load("Assets/Actor/" + id + ".prefab")).AddComponent<NavMeshAgent>();
-		GameObject logic = (GameObject)Resources.Load("Assets/Actor/" + id + "_logic.prefab");
-		logic.AddComponent<MoveAgent>();
-		if (type == AC_BASECONF_TYPE.TOWN_AI_PLAYER)
-		{
-			Object.DestroyImmediate(logic.GetComponent<AINormalWarrior>());
-			logic.AddComponent<AITownPlayer>();
-		}
-		return info;
-	}
-
-	/// <summary>The town HUD as its prefab holds it, under the UI root's "Camera": its buttons and one NPC bar ("gacha").</summary>
-	static UITownHUD TownHud()
-	{
-		return WorldKit.Screen<UITownHUD>("TownHUD", hud =>
-		{
-			List<BoxCollider> buttons = new List<BoxCollider>();
-			foreach (string name in new[] { "world_map_button", "inventory_button", "gacha_button", "friends_button", "foldout_button" })
-			{
-				BoxCollider b = WorldKit.Child<BoxCollider>(hud.transform, name);
-				b.gameObject.AddComponent<UIButton>();
-				buttons.Add(b);
-			}
-			hud._allButtons = buttons.ToArray();
-			UITownHUD.NpcBarInfo bar = new UITownHUD.NpcBarInfo();
-			bar._npcHUD = WorldKit.Child<UIWidget>(hud.transform, "npcHud").gameObject;
-			bar._npcBar = WorldKit.Child<UIWidget>(bar._npcHUD.transform, "gacha").gameObject;
-			bar._name = WorldKit.Child<UIWidget>(bar._npcHUD.transform, "name");
-			bar._occupation = WorldKit.Child<UIWidget>(bar._npcHUD.transform, "occupation");
-			hud._npcBarInfos = new[] { bar };
-			hud._aboutContent = WorldKit.Child<UILabel>(hud._aboutSV.transform, "AboutLabel");
-			hud._avatars = new GameObject[4];
-			for (int i = 0; i < 4; i++)
-				hud._avatars[i] = EconomyKit.Child(hud.transform, "avatar" + i);
-			Transform rename = hud.changeNickname.transform;
-			EconomyKit.Child(rename, "Frame/CharacterCountLabel").AddComponent<UILabel>();
-			UIInput input = EconomyKit.Child(rename, "Frame/Input").AddComponent<UIInput>();
-			input.label = EconomyKit.Child(input.transform, "Label").AddComponent<UILabel>();
-			EconomyKit.Child(rename, "Frame/Input/ErrorSprite").AddComponent<UISprite>();
-			EconomyKit.Child(rename, "Frame/Input/ErrorSprite/ErrorHintLabel").AddComponent<UILabel>();
-			EconomyKit.Child(rename, "Hint");
-			PadManager pad = hud._townPadManager;
-			pad._buttons = new UIEventTrigger[7];
-			for (int i = 0; i < 7; i++)
-				pad._buttons[i] = WorldKit.Child<UIEventTrigger>(pad.transform, "button" + i);
-			pad._skillButtonCdAgents = new PadManager.SkillButtonCdAgent[0];
-			pad._skillButtonCdAgents2 = new PadManager.SkillButtonCdAgent[0];
-		});
-	}
-
 	/// <summary>
-	/// A signed-in warrior entering the town from the loading scene, as after the character select:
-	/// the town's assets (config showing one other player at a time, the actors, camera, trigger table,
-	/// NPC table, tutorial highlight), the UI root with the currency bar and the town HUD, and the
-	/// Town_Castle scene (TriggerAnalyse, level_root, StoryManager, the message boxes' camera).
+	/// A signed-in warrior entering the town from the loading scene, as after the character select, in
+	/// the host's world: the managers GlobalManager adds, the assets the town loads (config, actors,
+	/// camera, NPCs, tutorial highlight), the UI root with its screens (the currency bar, the town HUD),
+	/// and the scenes loadinglevel and Town_Castle. The trigger table is the town's own (TownTriggers).
 	/// </summary>
 	internal static UITownHUD EnterTown(Hashtable tutorial, params TutorialData[] steps)
 	{
 		return EnterTown(TownTriggers(), tutorial, steps);
 	}
 
-	/// <summary>The town's trigger table: the hero point, an NPC point (gacha_npc) and a path point.</summary>
+	/// <summary>The town's trigger table (src/Resources/Assets/Town/town_trigger.txt): the hero point, the
+	/// NPC point (goddess) and a path point.</summary>
 	internal static Hashtable TownTriggers()
 	{
-		return WorldKit.H(
-			"TRHPD", WorldKit.A(WorldKit.H("HPPos", WorldKit.A(5.0, 0.0, 7.0), "HPRot", 90.0)),
-			"TRTD", new ArrayList(), "TRCT", new ArrayList(),
-			"TRNPD", WorldKit.A(WorldKit.H("NPKey", "gacha_npc", "NPPos", WorldKit.A(1.0, 0.0, 1.0), "NPRot", 0.0)),
-			"TRPPD", WorldKit.A(WorldKit.H("PPName", "p1", "PPPos", WorldKit.A(10.0, 0.0, 0.0), "PPRot", 0.0)));
+		return (Hashtable)SydanoJson.jsonDecode(File.ReadAllText(Path.Combine(Resources.RootPath, TriggerPath)));
 	}
+
+	const string TriggerPath = "Assets/Town/town_trigger.txt";
 
 	static UITownHUD EnterTown(Hashtable triggers, Hashtable tutorial, params TutorialData[] steps)
 	{
 		return EnterTown(triggers, tutorial, LoadingLevel.LoadType.LoadTown, null, steps);
 	}
 
-	/// <summary>load: what the loading scene is asked to do; screen: one more screen of the UI root;
-	/// tables: further tables, registered as the sign-in registers them.</summary>
+	/// <summary>triggers: the trigger table the town loads (the town's own, or with more triggers);
+	/// load: what the loading scene is asked to do; screen: one more screen of the UI root; steps: the
+	/// tutorial's steps; tables: further tables, registered over the program's own.</summary>
 	internal static UITownHUD EnterTown(Hashtable triggers, Hashtable tutorial, LoadingLevel.LoadType load, System.Func<UINodeDelegate> screen, TutorialData[] steps,
 		System.Action tables = null, Hashtable progress = null)
 	{
-		WorldKit.Tutorials(steps);
-		System.Action townTables = () =>
+		UITownHUD hud = SignInForTown(triggers, tutorial, screen, steps, tables, progress);
+		Load(load);
+		return hud;
+	}
+
+	/// <summary>EnterTown up to the loading scene: the sign-in, with the town's trigger table, the steps
+	/// and tables, and the UI root again with the extra screen.</summary>
+	static UITownHUD SignInForTown(Hashtable triggers, Hashtable tutorial, System.Func<UINodeDelegate> screen, TutorialData[] steps, System.Action tables, Hashtable progress)
+	{
+		SignIn(12, progress ?? new Hashtable(), tutorial, () =>
 		{
+			WorldKit.Tutorials(steps);
 			if (tables != null)
 				tables();
-			GameTables.Set("JsonData/PlayerLevelAttributesData", "{\"12\":{\"XP\":1000}}");
-			WorldKit.Table("JsonData/PlayerBasicData", "{\"pvp_unlock_level\":{\"Value\":15}}");
-			WorldKit.Table("JsonData/SkillData", "{}");
-			WorldKit.Table("JsonData/SkillLevelData", "{}");
-			foreach (string table in new[] { "SetGearShopData", "LiveOpsData", "EventSetGearShopData" })
-				WorldKit.Table("JsonData/" + table, "{}");
-			GameTables.Set("JsonData/GlobalConfigData", "{\"time_break_point\":{\"type\":\"int\",\"value\":300},\"unlock_daily_dungeon_level\":{\"type\":\"int\",\"value\":10}}");
-		};
-		UITownHUD hud = null;
-		SignIn(12, progress ?? new Hashtable(), tutorial, townTables, () =>
-		{
-			hud = TownHud();
-			return screen == null ? new UINodeDelegate[] { WorldKit.CurrencyBar(), hud } : new UINodeDelegate[] { WorldKit.CurrencyBar(), hud, screen() };
-		});
-		GameObject global = GameObject.Find("GlobalManager");
-		global.AddComponent<TownManager>();
-		global.AddComponent<CacheObjectPoolManager>();
-		global.AddComponent<MaterialManager>();
-		global.AddComponent<InteractiveElementsManager>();
-		global.AddComponent<UIChatManager>();
-		global.AddComponent<UILoginRewardManager>();
-		global.AddComponent<SkillUpgradeManager>();
-		global.AddComponent<GlobalConfigManager>();
-		global.AddComponent<AssetBundlesManager>();
-		global.AddComponent<GearSetDataManager>();
-		global.AddComponent<GeneralTipsManager>();
-
-		TownConfig config = ScriptableObject.CreateInstance<TownConfig>();
-		config.cameraPrefabPath = "Assets/Camera/TownCamera.prefab";
-		config.texBuilderPrefabPath = "TexBuilder/TexBuilder2";
-		config.triggerPath = "Assets/Town/town_trigger.txt";
-		config.npcDataPath = "Assets/Town/town_npc.asset";
-		config._playerMaxCount = 1;
-		Resources.RegisterPrefab("Assets/Town/town_config.asset", config);
-		ActorList actors = ScriptableObject.CreateInstance<ActorList>();
-		actors._actors = new[] { TownActor("warrior_town", AC_BASECONF_TYPE.TOWN_PLAYER_LOCAL), TownActor("warrior_townai", AC_BASECONF_TYPE.TOWN_AI_PLAYER),
-			TownActor("assassin_townai", AC_BASECONF_TYPE.TOWN_AI_PLAYER) };
-		Resources.RegisterPrefab("Assets/Data/Actor/ActorList.asset", actors);
-		GameObject camera = EngineHost.CreatePrefab("TownCamera");
-		CameraController cameraController = camera.AddComponent<CameraController>();
-		cameraController._coreCamera = camera.AddComponent<Camera>();
-		cameraController._focusPoint = new GameObject("focus").transform;
-		cameraController._focusPoint.parent = camera.transform;
-		cameraController._cameraSpeedCurve = AnimationCurve.Linear(0f, 0f, 100f, 100f);
-		cameraController._targetSpeedCurve = AnimationCurve.Linear(0f, 0f, 100f, 100f);
-		Resources.RegisterPrefab(config.cameraPrefabPath, camera);
-		Resources.RegisterPrefab(config.texBuilderPrefabPath, EngineHost.CreatePrefab("TexBuilder"));
-		Resources.RegisterPrefab("Assets/UI/UINodes/LoadingPref.prefab", EngineHost.CreatePrefab("LoadingPref"));
-		HighlightPrefab();
-		WorldKit.Table(config.triggerPath, SydanoJson.jsonEncode(triggers));
-		NpcConfig npcs = ScriptableObject.CreateInstance<NpcConfig>();
-		npcs._configs = new[] { new NpcConfig.NpcConfigDetail { _nameID = "gacha_npc", _modelPath = "Assets/Town/npc_gacha.prefab", _action = "gacha" } };
-		Resources.RegisterPrefab(config.npcDataPath, npcs);
-		GameObject npc = EngineHost.CreatePrefab("npc_gacha");
-		npc.AddComponent<BoxCollider>();
-		npc.AddComponent<NavMeshAgent>().height = 2.5f;
-		Resources.RegisterPrefab(config.npcDataPath.Replace("town_npc.asset", "npc_gacha.prefab"), npc);
-
-		Transform ui = UIManager.Instance._uiNodeRoot;
-		ui.parent.gameObject.AddComponent<UIRoot>();
-		ui.gameObject.AddComponent<Camera>();
-		ui.gameObject.AddComponent<UICamera>();
-
-		Loaded.Clear();
-		EngineHost.SceneBuilder = name =>
-		{
-			Loaded.Add(name);
-			if (name == "loadinglevel")
-				new GameObject("LoadingLevel").AddComponent<LoadingLevel>();
-			else if (name == "Town_Castle")
+			WorldKit.Table(TriggerPath, SydanoJson.jsonEncode(triggers));
+			if (screen != null)
 			{
-				new GameObject("level_root");
-				new GameObject("TriggerAnalyse").AddComponent<TriggerAnalyse>();
-				new GameObject("StoryManager").AddComponent<StoryManager>();
-				MessageBoxCamera boxes = new GameObject("MessageBoxCamera").AddComponent<MessageBoxCamera>();
-				boxes._uiCamera = boxes.gameObject.AddComponent<Camera>();
+				Object.DestroyImmediate(UIManager.Instance.gameObject);
+				EngineHost.BeginBuild();
+				screen().transform.parent = Host.Scenes.BuildUIRoot();
+				EngineHost.EndBuild();
 			}
-		};
+		});
+		return UIManager.Instance._uiNodeRoot.Find("TownHUD").GetComponent<UITownHUD>();
+	}
+
+	/// <summary>The loading scene, asked to do load; a frame of it.</summary>
+	static void Load(LoadingLevel.LoadType load)
+	{
+		LoginWorld.LoadedScenes.Clear();
 		LoadingLevel.NextLoadType = load;
 		Application.LoadLevel("loadinglevel");
 		EngineHost.Step(0.02f);
 		Assert.True(EngineHost.LastException == null, "" + EngineHost.LastException);
-		return hud;
 	}
 
-	/// <summary>The highlight prefab: arrows of four sides, the glow, and the tips the steps name.</summary>
-	static void HighlightPrefab()
+	/// <summary>EnterTown with no tutorial left and n other players on the server (their ids), of whom the
+	/// town shows shown at a time (0: as many as the town's config), and frames until the town is loaded.</summary>
+	static string[] InTown(out UITownHUD hud, int n, int shown = 0)
 	{
-		GameObject highlight = EngineHost.CreatePrefab("TutorialHighlight");
-		highlight.AddComponent<UIPanel>();
-		foreach (string arrow in new[] { "Down", "Up", "Left", "Right" })
-			EconomyKit.Child(highlight.transform, "Arrows/" + arrow);
-		EconomyKit.Child(highlight.transform, "Highlight");
-		foreach (string tips in new[] { "EnterMission1_1_1", "Equip_1", "Gacha_1" })
-			EconomyKit.Child(highlight.transform, "tips/" + tips);
-		Resources.RegisterPrefab("Assets/UI/UINodes/TutorialHighlight.prefab", highlight);
-	}
-
-	static readonly List<string> Loaded = new List<string>();
-
-	/// <summary>EnterTown with no tutorial left and n other players on the server (their ids), and frames until the town is loaded.</summary>
-	static string[] InTown(out UITownHUD hud, int n)
-	{
-		hud = EnterTown(WorldKit.H());
+		hud = SignInForTown(TownTriggers(), WorldKit.H(), null, new TutorialData[0], null, null);
 		string[] others = Others(n);
+		if (shown > 0)
+			((TownConfig)Resources.Load("Assets/Town/town_config.asset"))._playerMaxCount = shown;
+		Load(LoadingLevel.LoadType.LoadTown);
 		Arrive();
 		return others;
 	}
@@ -343,10 +197,10 @@ public class TownTests : System.IDisposable
 	public void EnteringTownPlacesThePlayerAtTheHeroPointTheOthersOnThePathsAndTheNpcsAndOpensTheHud()
 	{
 		UITownHUD hud;
-		string[] others = InTown(out hud, 2);
+		string[] others = InTown(out hud, 2, 1);
 
 		Assert.True(LevelManager.Instance.IsTownLoaded);
-		Assert.Equal(new[] { "loadinglevel", "Town_Castle" }, Loaded);
+		Assert.Equal(new[] { "loadinglevel", "Town_Castle" }, LoginWorld.LoadedScenes);
 		Assert.True(hud.gameObject.activeSelf);
 		Assert.Equal("TownHUD", UIManager.Instance.GetCurrentOpenNodeName());
 		Assert.Null(GameObject.Find("LoadingLevel"));
@@ -374,7 +228,7 @@ public class TownTests : System.IDisposable
 	public void WithMorePlayersAroundThanShownTheShownOneMakesWayForTheNextInTurn()
 	{
 		UITownHUD hud;
-		string[] others = InTown(out hud, 2);
+		string[] others = InTown(out hud, 2, 1);
 		ActionController first = TownManager.Inst.GetPlayerInfo(others[0])._ac;
 
 		EngineHost.Step(30.5f);
@@ -398,8 +252,9 @@ public class TownTests : System.IDisposable
 		triggers["TRST"] = WorldKit.A(WorldKit.H("name", "intro", "pos", WorldKit.A(3.0, 0.0, 3.0), "rot", WorldKit.A(0.0, 0.0, 0.0, 1.0),
 			"scale", WorldKit.A(1.0, 1.0, 1.0), "center", WorldKit.A(0.0, 0.0, 0.0), "size", WorldKit.A(4.0, 2.0, 4.0),
 			"disabledAfterTriggered", true, "story", WorldKit.H("type", "ForceStory")));
-		EnterTown(triggers, WorldKit.H());
+		SignInForTown(triggers, WorldKit.H(), null, new TutorialData[0], null, null);
 		string other = Others(1)[0];
+		Load(LoadingLevel.LoadType.LoadTown);
 		Arrive();
 		StoryTrigger trigger = Object.FindObjectOfType<StoryTrigger>();
 		Assert.Equal(new Vector3(3f, 0f, 3f), trigger.transform.position);

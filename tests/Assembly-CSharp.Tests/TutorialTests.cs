@@ -42,10 +42,10 @@ public class TutorialTests : System.IDisposable
 			Step("Farewell", TutorialTypes.NormalType, string.Empty));
 	}
 
-	/// <summary>A warrior of level 3 signed in with the tutorials finished as given, the currency bar as its screen.</summary>
+	/// <summary>A warrior of level 3 signed in with the chain's tutorials finished as given.</summary>
 	static void SignIn(Hashtable tutorial)
 	{
-		TownTests.SignIn(3, new Hashtable(), tutorial, null, () => new UINodeDelegate[] { WorldKit.CurrencyBar() });
+		TownTests.SignIn(3, new Hashtable(), tutorial, Chain);
 	}
 
 	/// <summary>The tutorials named in the requests of a route that reached the edge stand-in.</summary>
@@ -57,7 +57,6 @@ public class TutorialTests : System.IDisposable
 	[Fact]
 	public void OpeningTownStartsTheCurrentTutorialOnTheServerOnce()
 	{
-		Chain();
 		SignIn(null);
 		TutorialManager tutorials = TutorialManager.Instance;
 		Assert.Equal("Welcome", tutorials.CurrentTutorialName);
@@ -76,7 +75,6 @@ public class TutorialTests : System.IDisposable
 	[Fact]
 	public void SavedProgressMovesTheChainPastDoneAndSwitchedOffSteps()
 	{
-		Chain();
 		// Tour was started but is switched off in the data: it counts as done.
 		SignIn(WorldKit.H("Welcome", true, "Tour", false));
 		TutorialManager tutorials = TutorialManager.Instance;
