@@ -216,8 +216,8 @@ public class TutorialTests : System.IDisposable
 		TownTests.Arrive();
 		Assert.True(hud.changeNickname.gameObject.activeSelf);
 
-		// done as soon as it has started: the dialog stays until a name is given
-		Assert.True(ServerWorld.StepUntil(() => TutorialManager.Instance.IsCompleteTutorial("NickName")));
+		// done as soon as it has started (kept as done once the server has it): the dialog stays until a name is given
+		Assert.True(ServerWorld.StepUntil(() => TutorialManager.Instance.SaveData["NickName"] as bool? == true));
 		Assert.Equal(new[] { "NickName" }, Sent("tutorial.start_tutorial"));
 		Assert.Equal(new[] { "NickName" }, Sent("tutorial.complete_tutorial"));
 		Assert.True(hud.changeNickname.gameObject.activeSelf);
