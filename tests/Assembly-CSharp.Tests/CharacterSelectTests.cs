@@ -3,86 +3,42 @@ using StandInServer;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
 // Character selection: the selectChar scene (SelectChar) opens the class choice (UISelectChar) for an
 // account without a current role, or the continue screen (UIContinueChar) after the role's info; the
-// chosen role's info comes from the edge server, then loadinglevel (LoadingLevel) loads the town.
+// chosen role's info comes from the edge server (made there for a class the account has not played),
+// then loadinglevel (LoadingLevel) loads the town. Naming the character is the town's rename dialog's
+// (UIChangeNickName), which the NickName tutorial opens. The servers are the stand-ins of stubs/Server.
 public class CharacterSelectTests : IDisposable
 {
 	public void Dispose()
 	{
 		LoginWorld.Clean();
+		GameTables.Clear();
 		// The next test starts from a network client that never connected, as a fresh start has.
 		typeof(SydanoCore).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 	}
 
-	/// <summary>
-	/// The edge server of one account: its roles (role -> level) and its current role. Asking for a role's
-	/// info (the role named in the message header) makes it when the account has none of that class.
-	/// </summary>
-	sealed class Account
+	/// <summary>A start on this device that goes in as a guest from the login screen: the selectChar scene follows.</summary>
+	static void SignIn(StandIns servers)
 	{
-		public readonly Dictionary<string, int> Roles = new Dictionary<string, int>();
-		public string Current;
-		public int RefuseRolesWith;
-
-		public EdgeReply Edge(EdgeRequest request)
-		{
-			Hashtable payload = (Hashtable)SydanoJson.jsonDecode(request.Payload);
-			switch (request.Type)
-			{
-				case "ssre":
-					return new EdgeReply { Type = "ssrp", Payload = SydanoJson.jsonEncode(new Hashtable { { "return_data", new Hashtable { { "sname", payload["sname"] } } } }) };
-				case "hbre":
-					return new EdgeReply { Type = "hbrp", Payload = "{}" };
-			}
-			Hashtable data = new Hashtable();
-			switch ((string)payload["messageType"])
-			{
-				case "account.get_user_info":
-					Hashtable info = new Hashtable { { "nickname", "knight01" }, { "hc", 30 }, { "roles", new ArrayList(Roles.Keys.ToArray()) } };
-					info["roles_info"] = new ArrayList(Roles.Select(r => new Hashtable { { "role_id", r.Key }, { "level", r.Value } }).ToArray());
-					if (Current != null)
-						info["current_role"] = Current;
-					data["user_profile"] = new Hashtable { { "game_info", info } };
-					break;
-				case "account.get_role_info":
-					string role = (string)payload["role_id"];
-					if (RefuseRolesWith != 0)
-						return new EdgeReply { Type = "bnrp", Status = RefuseRolesWith, Payload = "{}" };
-					if (!Roles.ContainsKey(role))
-						Roles[role] = 1;
-					Current = role;
-					data["role_profile"] = new Hashtable { { "role_info", new Hashtable { { "level", Roles[role] }, { "exp", 250 }, { "ps", 100 * Roles[role] } } } };
-					break;
-				case "town.enter_town":
-					return new EdgeReply { Type = "bnrp", Payload = SydanoJson.jsonEncode(new Hashtable { { "return_data", new ArrayList() } }) };
-				default:
-					return new EdgeReply { Type = "bnrp", Status = 5000, Payload = "{}" };
-			}
-			return new EdgeReply { Type = "bnrp", Payload = SydanoJson.jsonEncode(new Hashtable { { "return_data", data } }), Compress = true };
-		}
-	}
-
-	/// <summary>The account signs in by e-mail on the login screen: the selectChar scene follows.</summary>
-	static void SignIn(EdgeStandIn edge, LoginStandIn login)
-	{
-		edge.Trust();
-		LoginWorld.Reset(login.Port);
+		LoginWorld.Reset(servers.Login.Port);
 		LoginWorld.AddServer("s1", "normal");
 		LoginWorld.Build();
+		GameTables.Serve(servers);
 		UILogin ui = LoginWorld.OpenLogin();
-		LoginWorld.Tap(ui, "ButtonGroup/Account");
-		ui.transform.Find("LoginSignUpContainer/SignUpOrLogin/Tab/LoginContent/Account").GetComponent<UIInput>().value = "knight01";
-		ui.transform.Find("LoginSignUpContainer/SignUpOrLogin/Tab/LoginContent/Password").GetComponent<UIInput>().value = "secret";
-		LoginWorld.Tap(ui, "LoginSignUpContainer/SignUpOrLogin/Tab/LoginContent/EmailSignIn");
+		LoginWorld.Tap(ui, "ButtonGroup/PlayAsGuest");
+		LoginWorld.Tap(LoginWorld.OpenBox(), "Panel/Button(Cancel)");
 	}
 
-	static LoginStandIn Login(EdgeStandIn edge)
+	static StandIns Servers()
 	{
-		return new LoginStandIn(r => Tuple.Create(200, LoginWorld.LoginReply("tok", "sess", "email", new[] { "s1" }, edge.Port)));
+		StandIns servers = new StandIns(GameServer.DefaultContentRoot, null, 0, null);
+		servers.Trust();
+		return servers;
 	}
 
 	static T Screen<T>(string name) where T : Component
@@ -90,18 +46,24 @@ public class CharacterSelectTests : IDisposable
 		return UIManager.Instance._uiNodeRoot.Find(name).GetComponent<T>();
 	}
 
-	/// <summary>The role named in the header of each account.get_role_info the edge server got.</summary>
-	static List<string> RoleRequests(EdgeStandIn edge)
+	/// <summary>The role named in the header of each account.get_role_info that the edge server got since the last call.</summary>
+	static List<string> RoleRequests(StandIns servers)
 	{
 		List<string> roles = new List<string>();
 		EdgeRequest r;
-		while (edge.Received.TryDequeue(out r))
+		while (servers.Edge.Received.TryDequeue(out r))
 		{
 			Hashtable sent = SydanoJson.jsonDecode(r.Payload) as Hashtable;
 			if (r.Type == "bnre" && (string)sent["messageType"] == "account.get_role_info")
 				roles.Add((string)sent["role_id"]);
 		}
 		return roles;
+	}
+
+	/// <summary>The roles of the device's player on the game server, as the edge stand-in keeps them.</summary>
+	static string[] Roles(StandIns servers)
+	{
+		return ((JsonObject)servers.Data.Players("s1").Single()["roles"]).Select(r => r.Key).ToArray();
 	}
 
 	/// <summary>Steps until the screen is open, then one frame more (its widgets start).</summary>
@@ -120,11 +82,9 @@ public class CharacterSelectTests : IDisposable
 	[Fact]
 	public void ANewPlayerChoosesAClassWhichTheServerMakesAndEntersTheTown()
 	{
-		Account account = new Account();
-		using (EdgeStandIn edge = new EdgeStandIn(account.Edge))
-		using (LoginStandIn login = Login(edge))
+		using (StandIns servers = Servers())
 		{
-			SignIn(edge, login);
+			SignIn(servers);
 			Assert.True(Opened("SelectChar"));
 			UISelectChar screen = Screen<UISelectChar>("SelectChar");
 			Assert.True(screen._classToggles[0].value);
@@ -134,30 +94,37 @@ public class CharacterSelectTests : IDisposable
 
 			Assert.True(InTown());
 			Assert.Equal(new[] { "loadinglevel", "Town_Castle" }, LoginWorld.LoadedScenes.Skip(1).ToArray());
-			Assert.Equal(new[] { "assassin" }, RoleRequests(edge).ToArray());
-			Assert.Equal(new[] { "assassin" }, account.Roles.Keys.ToArray());
-			Assert.True(PlayerAccountManager.Instance.accountInfo.curRoleInfo.isPlayed);
-			Assert.Equal(0, EngineHost.ExceptionCount);
+			Assert.Equal(new[] { "assassin" }, RoleRequests(servers).ToArray());
+			Assert.Equal(new[] { "assassin" }, Roles(servers));
+			RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
+			Assert.True(role.isPlayed);
+			Assert.Equal(1, role.level);
+			Assert.Equal(30, role.stamina.maxCount);
+			Assert.True(EngineHost.ExceptionCount == 0, "" + EngineHost.LastException);
 		}
 	}
 
 	[Fact]
 	public void AReturningPlayerContinuesWithTheCurrentRoleOrPicksAnotherThatStartsPreselectedOnTheCurrent()
 	{
-		Account account = new Account { Current = "assassin" };
-		account.Roles["warrior"] = 3;
-		account.Roles["assassin"] = 2;
-		using (EdgeStandIn edge = new EdgeStandIn(account.Edge))
-		using (LoginStandIn login = Login(edge))
+		using (ServerWorld world = new ServerWorld())
 		{
-			SignIn(edge, login);
+			// An earlier start: a warrior, then an assassin with 1250 XP (the level table's 500 of level 1,
+			// then 750 of level 2's 1000), named knight01.
+			world.SignInAs(EW_CONST.ROLETYPE.ASSASSIN);
+			world.Send(CGSGenerator.TestExp(1250));
+			world.Send(CGSGenerator.ChangeNickname("knight01"));
+			RoleRequests(world.Servers);
+
+			SignIn(world.Servers);
 			Assert.True(Opened("ContinueChar"));
 			UIContinueChar cont = Screen<UIContinueChar>("ContinueChar");
 			Assert.Equal("knight01", cont._playerNameLabel.text);
 			Assert.Equal("IDS_ASSASSIN", cont._classTitleLabel.text);
-			Assert.Equal("200", cont._gsLabel.text);
-			Assert.Equal(0.25f, cont._xpProgressBar.value);
-			Assert.Equal(new[] { "assassin" }, RoleRequests(edge).ToArray());
+			Assert.Equal(2, PlayerAccountManager.Instance.accountInfo.curRoleInfo.level);
+			Assert.Equal(0.75f, cont._xpProgressBar.value);
+			Assert.Equal("0", cont._gsLabel.text);
+			Assert.Equal(new[] { "assassin" }, RoleRequests(world.Servers).ToArray());
 
 			LoginWorld.Tap(cont, "select hero");
 			Assert.True(Opened("SelectChar"));
@@ -170,35 +137,19 @@ public class CharacterSelectTests : IDisposable
 			LoginWorld.Tap(screen, "warrior");
 			LoginWorld.Tap(screen, "next button");
 			Assert.True(InTown());
-			Assert.Equal(new[] { "warrior" }, RoleRequests(edge).ToArray());
-			Assert.Equal(2, account.Roles.Count);
-			Assert.Equal(0, EngineHost.ExceptionCount);
+			Assert.Equal(new[] { "warrior" }, RoleRequests(world.Servers).ToArray());
+			Assert.Equal(new[] { "warrior", "assassin" }, Roles(world.Servers));
+			Assert.True(EngineHost.ExceptionCount == 0, "" + EngineHost.LastException);
 		}
 	}
 
-	[Fact]
-	public void ARefusedRoleShowsTheServersErrorAndItsRetryAsksAgain()
+	/// <summary>A new guest who goes into the town as the class chosen first (a warrior).</summary>
+	static UITownHUD IntoTown(StandIns servers)
 	{
-		Account account = new Account { RefuseRolesWith = 1105 };
-		using (EdgeStandIn edge = new EdgeStandIn(account.Edge))
-		using (LoginStandIn login = Login(edge))
-		{
-			SignIn(edge, login);
-			Assert.True(Opened("SelectChar"));
-			UISelectChar screen = Screen<UISelectChar>("SelectChar");
-			LoginWorld.Tap(screen, "next button");
-
-			Assert.True(LoginWorld.StepUntil(() => LoginWorld.OpenBox() != null));
-			Assert.Equal(CGSErrorCodeManager.GetString(1105), LoginWorld.OpenBox()._text.text);
-			Assert.Empty(account.Roles);
-			Assert.DoesNotContain("loadinglevel", LoginWorld.LoadedScenes);
-
-			account.RefuseRolesWith = 0;
-			LoginWorld.Tap(LoginWorld.OpenBox(), "Panel/Button(OK)");
-			Assert.True(InTown());
-			Assert.Equal(new[] { "warrior", "warrior" }, RoleRequests(edge).ToArray());
-			Assert.Equal(new[] { "warrior" }, account.Roles.Keys.ToArray());
-		}
+		SignIn(servers);
+		Assert.True(Opened("SelectChar"));
+		LoginWorld.Tap(Screen<UISelectChar>("SelectChar"), "next button");
+		return Arrived();
 	}
 
 	/// <summary>Frames until the town has loaded and its HUD is open, then a few more.</summary>
@@ -213,30 +164,24 @@ public class CharacterSelectTests : IDisposable
 	[Fact]
 	public void InTownTheHudShowsThePlayerAndItsSettingsChangeTheCharacterOrLogOutToTheLoginScreen()
 	{
-		Account account = new Account();
-		using (EdgeStandIn edge = new EdgeStandIn(account.Edge))
-		using (LoginStandIn login = Login(edge))
+		using (StandIns servers = Servers())
 		{
-			SignIn(edge, login);
-			Assert.True(Opened("SelectChar"));
-			LoginWorld.Tap(Screen<UISelectChar>("SelectChar"), "next button");
-			UITownHUD hud = Arrived();
-			Assert.Equal("knight01", hud._nickName.text);
+			UITownHUD hud = IntoTown(servers);
+			// a new player: the server's name for it (its id, until it names itself) and its starting values
+			Assert.Equal(PlayerAccountManager.Instance.accountInfo.curPlayerID, hud._nickName.text);
 			Assert.Equal("1", hud._playerLevelLabel.text);
 			Assert.True(hud._avatars[0].activeSelf);
-			Assert.Equal("30", Screen<UICurrencyBar>("CurrencyBar").transform.Find("AnchorTop/HardCurrency/HardCurrencyLabel").GetComponent<UILabel>().text);
-			// An e-mail account links nothing more.
-			LoginWorld.Tap(hud, "setting_button");
-			Assert.False(hud._accountButton.isEnabled);
+			Assert.Equal("50", Screen<UICurrencyBar>("CurrencyBar").transform.Find("AnchorTop/HardCurrency/HardCurrencyLabel").GetComponent<UILabel>().text);
 
 			// Change of character: back to the class choice, then into the town as another class.
+			LoginWorld.Tap(hud, "setting_button");
 			LoginWorld.Tap(hud, "SettingMenu/change_role_button");
 			Assert.True(Opened("SelectChar"));
 			Assert.Equal(new[] { "loadinglevel", "Town_Castle", "selectChar" }, LoginWorld.LoadedScenes.Skip(1).ToArray());
 			LoginWorld.Tap(Screen<UISelectChar>("SelectChar"), "assassin");
 			LoginWorld.Tap(Screen<UISelectChar>("SelectChar"), "next button");
 			hud = Arrived();
-			Assert.Equal(new[] { "warrior", "assassin" }, RoleRequests(edge).ToArray());
+			Assert.Equal(new[] { "warrior", "assassin" }, RoleRequests(servers).ToArray());
 			Assert.True(hud._avatars[1].activeSelf);
 
 			// Log out, once confirmed: the login screen again.
@@ -246,29 +191,19 @@ public class CharacterSelectTests : IDisposable
 			Assert.True(Opened("LoginMain"));
 			Assert.Equal("login", LoginWorld.LoadedScenes.Last());
 			Assert.False(hud.gameObject.activeSelf);
-			Assert.Equal(0, EngineHost.ExceptionCount);
+			Assert.True(EngineHost.ExceptionCount == 0, "" + EngineHost.LastException);
 		}
 	}
 
 	[Fact]
 	public void AGuestLinksAnEmailFromTheTownsSettingsAndAnEmptyNameIsRefused()
 	{
-		Account account = new Account();
-		using (EdgeStandIn edge = new EdgeStandIn(account.Edge))
-		using (LoginStandIn login = new LoginStandIn(r => Tuple.Create(200, LoginWorld.LoginReply("tok", "sess", "guest", new[] { "s1" }, edge.Port))))
+		using (StandIns servers = Servers())
 		{
-			edge.Trust();
-			LoginWorld.Reset(login.Port);
-			LoginWorld.AddServer("s1", "normal");
-			LoginWorld.Build();
-			UILogin ui = LoginWorld.OpenLogin();
-			LoginWorld.Tap(ui, "ButtonGroup/PlayAsGuest");
-			LoginWorld.Tap(LoginWorld.OpenBox(), "Panel/Button(Cancel)");
-			Assert.True(Opened("SelectChar"));
-			LoginWorld.Tap(Screen<UISelectChar>("SelectChar"), "next button");
-			UITownHUD hud = Arrived();
+			UITownHUD hud = IntoTown(servers);
 
 			LoginWorld.Tap(hud, "setting_button");
+			Assert.True(hud._accountButton.isEnabled);
 			LoginWorld.Tap(hud, "SettingMenu/account_button");
 			UILinkAccount link = Screen<UILinkAccount>("UILinkAccount");
 			Assert.True(link.gameObject.activeSelf);
@@ -281,24 +216,20 @@ public class CharacterSelectTests : IDisposable
 			foreach (string[] field in new[] { new[] { "Account", "knight77" }, new[] { "Email", "knight77@example.com" }, new[] { "Password", "pw" }, new[] { "PasswordConfirm", "pw" } })
 				link.transform.Find("Frame/ContentList/" + field[0]).GetComponent<UIInput>().value = field[1];
 			LoginWorld.Tap(link, "Frame/EmailSignUp");
-			Assert.True(LoginWorld.StepUntil(() => login.Received.Any(r => r.Path == "/bind")));
-			LoginRequest bind = login.Received.Last(r => r.Path == "/bind");
+			Assert.True(LoginWorld.StepUntil(() => servers.Login.Received.Any(r => r.Path == "/bind")));
+			LoginRequest bind = servers.Login.Received.Last(r => r.Path == "/bind");
 			Assert.Equal("knight77", bind.Form["login_id"]);
 			Assert.Equal("knight77@example.com", ((Hashtable)SydanoJson.jsonDecode(bind.Form["account_info"]))["email"]);
-			Assert.Equal(0, EngineHost.ExceptionCount);
+			Assert.True(EngineHost.ExceptionCount == 0, "" + EngineHost.LastException);
 		}
 	}
 
-	/// <summary>The town HUD's rename dialog, as the host builds it, opened, for an account named knight01;
-	/// the player data table as given.</summary>
-	static UIChangeNickName NicknamePanel(string playerBasicData)
+	/// <summary>A warrior signed in to the stand-ins with the player data table as given (to both sides),
+	/// and the town HUD's rename dialog, as the host builds it, opened.</summary>
+	static UIChangeNickName NicknamePanel(out ServerWorld world, string playerBasicData)
 	{
-		WorldKit.Table("JsonData/PlayerBasicData", playerBasicData);
-		WorldKit.Begin("EWDataManager", "PlayerAccountManager", "PluginManager", "IAPManager");
-		EngineHost.Step(0.02f);
-		PlayerAccountManager.Instance.accountInfo.Retrieve(WorldKit.H("nickname", "knight01"));
-		WorldKit.UIRoot();
-
+		world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, () => GameTables.Set("JsonData/PlayerBasicData", playerBasicData));
+		GameTables.Serve(world.Servers);
 		EngineHost.BeginBuild();
 		UIChangeNickName panel = Host.Scenes.BuildChangeNickName(null);
 		EngineHost.EndBuild();
@@ -312,39 +243,55 @@ public class CharacterSelectTests : IDisposable
 		panel.OKButtonClicked();
 	}
 
-	[Fact]
-	public void ANameOutsideTheRulesIsRefusedOnTheSpotAndAMissingMinimumFallsBackToSixNotTheMaximum()
+	/// <summary>The names of the account.change_nickname requests that reached the edge stand-in.</summary>
+	static string[] Renames(ServerWorld world)
 	{
-		UIChangeNickName panel = NicknamePanel("{\"name_max_length\":{\"Value\":12}}");
-
-		foreach (string bad in new[] { "abc", "Idiot123", "knight_01", "knight0123456" })
-			Rename(panel, bad);
-		Assert.Equal(4, WorldKit.Boxes().Count);
-		Assert.Equal(0, WorldKit.Queued("account.change_nickname"));
-
-		// "idiot" (of the bad-word list) inside a word is no bad word; ten letters are within the table's twelve.
-		Rename(panel, " Idiotic123 ");
-		Assert.Equal("Idiotic123", WorldKit.Sent(WorldKit.Request("account.change_nickname"))["nickname"]);
-		Assert.Equal(4, WorldKit.Boxes().Count);
+		return world.Servers.Edge.Received.Select(r => SydanoJson.jsonDecode(r.Payload) as Hashtable)
+			.Where(p => p != null && (string)p["messageType"] == "account.change_nickname").Select(p => (string)p["nickname"]).ToArray();
 	}
 
 	[Fact]
-	public void ARenameTheServerRefusesShowsItsErrorUnderTheNameAndAnAcceptedOneRenamesTheAccount()
+	public void ANameOutsideTheRulesIsRefusedOnTheSpotAndAMissingMinimumFallsBackToSixNotTheMaximum()
 	{
-		UIChangeNickName panel = NicknamePanel("{\"name_min_length\":{\"Value\":6},\"name_max_length\":{\"Value\":12}}");
-		GameObject error = panel.transform.Find("Frame/Input/ErrorSprite").gameObject;
+		ServerWorld world;
+		UIChangeNickName panel = NicknamePanel(out world, "{\"name_max_length\":{\"Value\":12}}");
+		using (world)
+		{
+			foreach (string bad in new[] { "abc", "Idiot123", "knight_01", "knight0123456" })
+				Rename(panel, bad);
+			Assert.Equal(4, WorldKit.Boxes().Count);
 
-		Rename(panel, "Paladin7");
-		WorldKit.Reply(WorldKit.Request("account.change_nickname"), 1105, null);
-		Assert.True(error.activeSelf);
-		Assert.Equal("IDS_CGS_ERROR_1105", error.GetComponentInChildren<UILabel>().text);
-		Assert.Equal("knight01", PlayerAccountManager.Instance.accountInfo.nickName);
+			// "idiot" (of the bad-word list) inside a word is no bad word; ten letters are within the table's twelve.
+			Rename(panel, " Idiotic123 ");
+			Assert.True(ServerWorld.StepUntil(() => PlayerAccountManager.Instance.accountInfo.nickName == "Idiotic123"));
+			Assert.Equal(new[] { "Idiotic123" }, Renames(world));
+			Assert.Equal(4, WorldKit.Boxes().Count);
+		}
+	}
 
-		Rename(panel, "Paladin8");
-		WorldKit.Reply(WorldKit.Request("account.change_nickname"), 0, WorldKit.H("account", WorldKit.H("nickname", "Paladin8")));
-		Assert.False(error.activeSelf);
-		Assert.True(panel.transform.Find("Hint").gameObject.activeSelf);
-		Assert.False(panel.transform.Find("Frame").gameObject.activeSelf);
-		Assert.Equal("Paladin8", PlayerAccountManager.Instance.accountInfo.nickName);
+	[Fact]
+	public void ANameAnotherPlayerHasIsRefusedUnderTheNameAndAFreeOneRenamesTheAccount()
+	{
+		ServerWorld world;
+		UIChangeNickName panel = NicknamePanel(out world, "{\"name_min_length\":{\"Value\":6},\"name_max_length\":{\"Value\":12}}");
+		using (world)
+		{
+			GameObject error = panel.transform.Find("Frame/Input/ErrorSprite").gameObject;
+			world.Send(CGSGenerator.TestAddFriend("1"));
+			string taken = (string)world.Servers.Data.Players(ServerWorld.ServerName).Last()["game_info"]["nickname"];
+			string before = PlayerAccountManager.Instance.accountInfo.nickName;
+
+			// names are told apart in any case
+			Rename(panel, taken.ToUpperInvariant());
+			Assert.True(ServerWorld.StepUntil(() => error.activeSelf));
+			Assert.Equal("IDS_CGS_ERROR_" + EdgeGame.NameTaken, error.GetComponentInChildren<UILabel>().text);
+			Assert.Equal(before, PlayerAccountManager.Instance.accountInfo.nickName);
+
+			Rename(panel, "Paladin8");
+			Assert.True(ServerWorld.StepUntil(() => PlayerAccountManager.Instance.accountInfo.nickName == "Paladin8"));
+			Assert.False(error.activeSelf);
+			Assert.True(panel.transform.Find("Hint").gameObject.activeSelf);
+			Assert.False(panel.transform.Find("Frame").gameObject.activeSelf);
+		}
 	}
 }

@@ -17,7 +17,8 @@ public sealed class ServerWorld : IDisposable
 
 	public readonly StandIns Servers;
 
-	public ServerWorld(EW_CONST.ROLETYPE role = EW_CONST.ROLETYPE.WARRIOR)
+	/// <summary>prepare: what the test puts over the host's world (its tables and assets, more screens) before the sign-in.</summary>
+	public ServerWorld(EW_CONST.ROLETYPE role = EW_CONST.ROLETYPE.WARRIOR, Action prepare = null)
 	{
 		Servers = new StandIns(GameServer.DefaultContentRoot, null, 0, null);
 		Servers.Trust();
@@ -26,6 +27,8 @@ public sealed class ServerWorld : IDisposable
 		SydanoChatConfigs.SydaNoChatPortDefault = Servers.Chat.Port;
 		LoginWorld.AddServer(ServerName, "normal");
 		LoginWorld.Build();
+		if (prepare != null)
+			prepare();
 		// SydanoManager.Start sets the client up on the first frame.
 		EngineHost.Step(0.033f);
 

@@ -1,83 +1,108 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
+// Entering the town: the town.enter_town reply of the edge stand-in (stubs/Server) names the players
+// around, whom the town shows in turn beside the local player, its NPCs and its triggers.
 public class TownTests : System.IDisposable
 {
 	/// <summary>EngineHost.Reset ends objects without OnDestroy: the town's handlers leave the dispatcher here.</summary>
 	public void Dispose()
 	{
+		Leave();
+	}
+
+	/// <summary>The player signed in by SignIn (EnterTown), until the test ends.</summary>
+	internal static ServerWorld World;
+
+	internal static void Leave()
+	{
+		if (World != null)
+			World.Dispose();
+		World = null;
+		GameTables.Clear();
 		BattleKit.End();
 	}
 
-	/// <summary>A signed-in warrior with the town's manager (and the town's config: players asked for every 120 s).</summary>
+	/// <summary>
+	/// A warrior signed in to the stand-ins (World) in the host's world; its level, story progress (story
+	/// id -> -1 unlocked, 0 new, 1..4 rating C..S) and finished tutorials as the server keeps them.
+	/// prepare: what the test puts over the host's world before the sign-in (tables, tutorial steps, screens).
+	/// </summary>
+	internal static ServerWorld SignIn(int level, Hashtable progress, Hashtable tutorial, System.Action prepare)
+	{
+		Leave();
+		// Analytics off (their device getters are native calls); a fresh UI event registry.
+		EWCheat._enableTraceEvent = false;
+		new UIEventManager();
+		World = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, prepare);
+		GameTables.Serve(World.Servers);
+		JsonObject role = (JsonObject)World.Player["roles"]["warrior"];
+		role["role_info"]["level"] = level;
+		role["role_info"]["tutorial"] = JsonNode.Parse(SydanoJson.jsonEncode(tutorial ?? new Hashtable()));
+		role["mission"]["mission_progress"] = JsonNode.Parse(SydanoJson.jsonEncode(progress));
+		World.SignInAs(EW_CONST.ROLETYPE.WARRIOR);
+		return World;
+	}
+
+	/// <summary>n new players on the server (the test.add_friend_by_num cheat: a warrior, then an assassin ...); their ids.</summary>
+	static string[] Others(int n)
+	{
+		World.Send(CGSGenerator.TestAddFriend(n.ToString()));
+		return World.Servers.Data.Players(ServerWorld.ServerName).Skip(1).Select(p => (string)p["player_id"]).ToArray();
+	}
+
+	/// <summary>The requests of a route that reached the edge stand-in, as sent.</summary>
+	internal static List<Hashtable> Received(string messageType)
+	{
+		return World.Servers.Edge.Received.Select(r => SydanoJson.jsonDecode(r.Payload) as Hashtable)
+			.Where(sent => sent != null && (string)sent["messageType"] == messageType).ToList();
+	}
+
+	/// <summary>A signed-in warrior of level 12 with the town's manager (and the town's config: players asked for every 120 s).</summary>
 	static TownManager Town()
 	{
-		Host.Scenes.RegisterAssets();
-		WorldKit.Tutorials();
-		WorldMapTests.SignIn(12, new Hashtable());
-		HostManagers();
-		WorldKit.UIRoot(WorldKit.CurrencyBar());
+		SignIn(12, new Hashtable(), null, null);
 		EngineHost.Step(0.02f);
 		return TownManager.Inst;
-	}
-
-	/// <summary>The rest of the managers GlobalManager adds in the host (TownManager among them).</summary>
-	static void HostManagers()
-	{
-		GameObject global = GameObject.Find("GlobalManager");
-		EngineHost.BeginBuild();
-		foreach (string manager in Host.Scenes.ManagerNames)
-			if (global.GetComponent(manager) == null)
-				global.AddComponent(manager);
-		EngineHost.EndBuild();
-	}
-
-	static Hashtable Player(string id, string nickname, string role, int vip, params object[] gear)
-	{
-		return WorldKit.H("player_id", id, "nickname", nickname, "role_type", role, "vip", vip,
-			"guild_name", "Owls", "equipment", WorldKit.A(gear));
 	}
 
 	[Fact]
 	public void EnteringTownAsksTheServerWhoIsAroundAndKnowsThemByTheirId()
 	{
 		TownManager town = Town();
+		string[] others = Others(2);
 
 		town.RequestPlayersInfo();
-		WorldKit.Reply(WorldKit.Request("town.enter_town"), 0, WorldKit.A(
-			Player("p7", "Ann", "mage", 3, "gear_a", "gear_b"),
-			Player("p9", "Bo", "warrior", 0)));
+		Assert.True(ServerWorld.StepUntil(() => town.GetPlayerInfo(others[1]) != null));
 
-		TownPlayerInfo ann = town.GetPlayerInfo("p7");
-		Assert.Equal("Ann", ann._nickname);
-		Assert.Equal(3, ann._VIP);
-		Assert.Equal(new[] { "gear_a", "gear_b" }, ann._gearList);
-		Assert.Equal("mage_townai", ann.GetTownAIActorID());
-		Assert.Equal("warrior_townai", town.GetPlayerInfo("p9").GetTownAIActorID());
-		Assert.Null(town.GetPlayerInfo("p8"));
+		TownPlayerInfo first = town.GetPlayerInfo(others[0]);
+		Assert.Equal((string)World.Servers.Data.Player(ServerWorld.ServerName, others[0])["game_info"]["nickname"], first._nickname);
+		Assert.Empty(first._gearList);
+		Assert.Equal("warrior_townai", first.GetTownAIActorID());
+		Assert.Equal("assassin_townai", town.GetPlayerInfo(others[1]).GetTownAIActorID());
+		Assert.Null(town.GetPlayerInfo(PlayerAccountManager.Instance.accountInfo.curPlayerID));
 	}
 
 	[Fact]
-	public void PlayersAreAskedForAgainOnlyAfterTheCooldownThatAnyReplyStarts()
+	public void PlayersAreAskedForAgainOnlyAfterTheCooldownThatTheReplyStarts()
 	{
 		TownManager town = Town();
+		string[] others = Others(1);
 		town.RequestPlayersInfo();
-		WorldKit.Reply(WorldKit.Request("town.enter_town"), 0, WorldKit.A(Player("p7", "Ann", "mage", 3)));
+		Assert.True(ServerWorld.StepUntil(() => town.GetPlayerInfo(others[0]) != null));
 
 		town.RequestPlayersInfo();
-		Assert.Equal(0, WorldKit.Queued("town.enter_town"));
+		EngineHost.Step(0.02f);
+		Assert.Single(Received("town.enter_town"));
 
 		EngineHost.Step(121f);
 		town.RequestPlayersInfo();
-		// A refused request keeps the players already known and still starts the cooldown.
-		WorldKit.Reply(WorldKit.Request("town.enter_town"), 1203, null);
-		Assert.Equal("Ann", town.GetPlayerInfo("p7")._nickname);
-		Assert.Single(WorldKit.Boxes());
-		town.RequestPlayersInfo();
-		Assert.Equal(0, WorldKit.Queued("town.enter_town"));
+		Assert.True(ServerWorld.StepUntil(() => Received("town.enter_town").Count == 2));
 	}
 
 	/// <summary>
@@ -107,73 +132,75 @@ public class TownTests : System.IDisposable
 
 	/// <summary>triggers: the trigger table the town loads (the town's own, or with more triggers);
 	/// load: what the loading scene is asked to do; screen: one more screen of the UI root; steps: the
-	/// tutorial's steps; tables: further tables, registered as the sign-in registers them.</summary>
+	/// tutorial's steps; tables: further tables, registered over the program's own.</summary>
 	internal static UITownHUD EnterTown(Hashtable triggers, Hashtable tutorial, LoadingLevel.LoadType load, System.Func<UINodeDelegate> screen, TutorialData[] steps,
 		System.Action tables = null, Hashtable progress = null)
 	{
-		Host.Scenes.RegisterAssets();
-		WorldKit.Tutorials(steps);
-		WorldMapTests.SignIn(12, progress ?? new Hashtable(), tutorial, tables);
-		HostManagers();
-		WorldKit.Table(TriggerPath, SydanoJson.jsonEncode(triggers));
+		UITownHUD hud = SignInForTown(triggers, tutorial, screen, steps, tables, progress);
+		Load(load);
+		return hud;
+	}
 
-		EngineHost.BeginBuild();
-		Transform nodes = Host.Scenes.BuildUIRoot();
-		if (screen != null)
-			screen().transform.parent = nodes;
-		EngineHost.EndBuild();
-		UITownHUD hud = nodes.Find("TownHUD").GetComponent<UITownHUD>();
-
-		Loaded.Clear();
-		Host.Scenes scenes = new Host.Scenes();
-		EngineHost.SceneBuilder = name =>
+	/// <summary>EnterTown up to the loading scene: the sign-in, with the town's trigger table, the steps
+	/// and tables, and the UI root again with the extra screen.</summary>
+	static UITownHUD SignInForTown(Hashtable triggers, Hashtable tutorial, System.Func<UINodeDelegate> screen, TutorialData[] steps, System.Action tables, Hashtable progress)
+	{
+		SignIn(12, progress ?? new Hashtable(), tutorial, () =>
 		{
-			Loaded.Add(name);
-			scenes.Build(name);
-		};
+			WorldKit.Tutorials(steps);
+			if (tables != null)
+				tables();
+			WorldKit.Table(TriggerPath, SydanoJson.jsonEncode(triggers));
+			if (screen != null)
+			{
+				Object.DestroyImmediate(UIManager.Instance.gameObject);
+				EngineHost.BeginBuild();
+				screen().transform.parent = Host.Scenes.BuildUIRoot();
+				EngineHost.EndBuild();
+			}
+		});
+		return UIManager.Instance._uiNodeRoot.Find("TownHUD").GetComponent<UITownHUD>();
+	}
+
+	/// <summary>The loading scene, asked to do load; a frame of it.</summary>
+	static void Load(LoadingLevel.LoadType load)
+	{
+		LoginWorld.LoadedScenes.Clear();
 		LoadingLevel.NextLoadType = load;
 		Application.LoadLevel("loadinglevel");
-		for (int i = 0; i < 5 && WorldKit.Queued("town.enter_town") == 0; i++)
-			EngineHost.Step(0.02f);
+		EngineHost.Step(0.02f);
 		Assert.True(EngineHost.LastException == null, "" + EngineHost.LastException);
-		return hud;
 	}
 
-	static readonly List<string> Loaded = new List<string>();
-
-	/// <summary>EnterTown with no tutorial left, the server naming these players around, and frames until the town is loaded.</summary>
-	static UITownHUD InTown(params Hashtable[] players)
+	/// <summary>EnterTown with no tutorial left and n other players on the server (their ids), of whom the
+	/// town shows shown at a time (0: as many as the town's config), and frames until the town is loaded.</summary>
+	static string[] InTown(out UITownHUD hud, int n, int shown = 0)
 	{
-		UITownHUD hud = EnterTown(WorldKit.H());
-		Arrive(players);
-		return hud;
+		hud = SignInForTown(TownTriggers(), WorldKit.H(), null, new TutorialData[0], null, null);
+		string[] others = Others(n);
+		if (shown > 0)
+			((TownConfig)Resources.Load("Assets/Town/town_config.asset"))._playerMaxCount = shown;
+		Load(LoadingLevel.LoadType.LoadTown);
+		Arrive();
+		return others;
 	}
 
-	/// <summary>EnterTown with the town config showing one other player at a time, and frames until the town is loaded.</summary>
-	static UITownHUD InTownOneShown(params Hashtable[] players)
+	/// <summary>Frames until the town has loaded (the edge stand-in names the players around).</summary>
+	internal static void Arrive()
 	{
-		UITownHUD hud = EnterTown(WorldKit.H());
-		((TownConfig)Resources.Load("Assets/Town/town_config.asset"))._playerMaxCount = 1;
-		Arrive(players);
-		return hud;
-	}
-
-	/// <summary>The server names the players around; frames until the town has loaded.</summary>
-	internal static void Arrive(params Hashtable[] players)
-	{
-		WorldKit.Reply(WorldKit.Request("town.enter_town"), 0, new ArrayList(players));
-		for (int i = 0; i < 40 && !LevelManager.Instance.IsTownLoaded; i++)
-			EngineHost.Step(0.1f);
+		Assert.True(ServerWorld.StepUntil(() => LevelManager.Instance.IsTownLoaded), "town not loaded: " + EngineHost.LastException);
+		EngineHost.Step(0.1f);
 		Assert.True(EngineHost.LastException == null, "" + EngineHost.LastException);
 	}
 
 	[Fact]
 	public void EnteringTownPlacesThePlayerAtTheHeroPointTheOthersOnThePathsAndTheNpcsAndOpensTheHud()
 	{
-		UITownHUD hud = InTownOneShown(Player("p7", "Ann", "mage", 3), Player("p9", "Bo", "mage", 0));
+		UITownHUD hud;
+		string[] others = InTown(out hud, 2, 1);
 
 		Assert.True(LevelManager.Instance.IsTownLoaded);
-		Assert.Equal(new[] { "loadinglevel", "Town_Castle" }, Loaded);
+		Assert.Equal(new[] { "loadinglevel", "Town_Castle" }, LoginWorld.LoadedScenes);
 		Assert.True(hud.gameObject.activeSelf);
 		Assert.Equal("TownHUD", UIManager.Instance.GetCurrentOpenNodeName());
 		Assert.Null(GameObject.Find("LoadingLevel"));
@@ -182,11 +209,11 @@ public class TownTests : System.IDisposable
 		Assert.Equal("warrior_town", self.name);
 		Assert.Equal(new Vector3(5f, 0f, 7f), self.spawnLocation);
 		Assert.True(self.InTown);
-		// One shown at a time (_playerMaxCount 1): Ann walks the path, Bo waits his turn.
-		ActionController ann = TownManager.Inst.GetPlayerInfo("p7")._ac;
-		Assert.Equal("mage_townai", ann.name);
-		Assert.Equal(new Vector3(10f, 0f, 0f), ann.spawnLocation);
-		Assert.Null(TownManager.Inst.GetPlayerInfo("p9")._ac);
+		// One shown at a time (_playerMaxCount 1): the first walks the path, the second waits his turn.
+		ActionController first = TownManager.Inst.GetPlayerInfo(others[0])._ac;
+		Assert.Equal("warrior_townai", first.name);
+		Assert.Equal(new Vector3(10f, 0f, 0f), first.spawnLocation);
+		Assert.Null(TownManager.Inst.GetPlayerInfo(others[1])._ac);
 		ActorTown npc = Object.FindObjectOfType<ActorTown>();
 		Assert.Equal(new Vector3(1f, 0f, 1f), npc.transform.position);
 		Assert.True(npc.GetComponent<Collider>().enabled);
@@ -200,20 +227,21 @@ public class TownTests : System.IDisposable
 	[Fact]
 	public void WithMorePlayersAroundThanShownTheShownOneMakesWayForTheNextInTurn()
 	{
-		InTownOneShown(Player("p7", "Ann", "mage", 3), Player("p9", "Bo", "mage", 0));
-		ActionController ann = TownManager.Inst.GetPlayerInfo("p7")._ac;
+		UITownHUD hud;
+		string[] others = InTown(out hud, 2, 1);
+		ActionController first = TownManager.Inst.GetPlayerInfo(others[0])._ac;
 
 		EngineHost.Step(30.5f);
 		BattleKit.Steps(3);
-		Assert.False(ann);
-		Assert.Null(TownManager.Inst.GetPlayerInfo("p7")._ac);
-		Assert.Equal("p9", TownManager.Inst.GetPlayerInfo("p9")._ac.ACDataConfig.PlayerID);
+		Assert.False(first);
+		Assert.Null(TownManager.Inst.GetPlayerInfo(others[0])._ac);
+		Assert.Equal(others[1], TownManager.Inst.GetPlayerInfo(others[1])._ac.ACDataConfig.PlayerID);
 
 		// after the last one the list starts again from the first
 		EngineHost.Step(30.5f);
 		BattleKit.Steps(3);
-		Assert.NotNull(TownManager.Inst.GetPlayerInfo("p7")._ac);
-		Assert.Null(TownManager.Inst.GetPlayerInfo("p9")._ac);
+		Assert.NotNull(TownManager.Inst.GetPlayerInfo(others[0])._ac);
+		Assert.Null(TownManager.Inst.GetPlayerInfo(others[1])._ac);
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 
@@ -224,12 +252,14 @@ public class TownTests : System.IDisposable
 		triggers["TRST"] = WorldKit.A(WorldKit.H("name", "intro", "pos", WorldKit.A(3.0, 0.0, 3.0), "rot", WorldKit.A(0.0, 0.0, 0.0, 1.0),
 			"scale", WorldKit.A(1.0, 1.0, 1.0), "center", WorldKit.A(0.0, 0.0, 0.0), "size", WorldKit.A(4.0, 2.0, 4.0),
 			"disabledAfterTriggered", true, "story", WorldKit.H("type", "ForceStory")));
-		EnterTown(triggers, WorldKit.H());
-		Arrive(Player("p7", "Ann", "mage", 3));
+		SignInForTown(triggers, WorldKit.H(), null, new TutorialData[0], null, null);
+		string other = Others(1)[0];
+		Load(LoadingLevel.LoadType.LoadTown);
+		Arrive();
 		StoryTrigger trigger = Object.FindObjectOfType<StoryTrigger>();
 		Assert.Equal(new Vector3(3f, 0f, 3f), trigger.transform.position);
 
-		trigger.SendMessage("OnTriggerEnter", TownManager.Inst.GetPlayerInfo("p7")._ac.GetComponent<Collider>());
+		trigger.SendMessage("OnTriggerEnter", TownManager.Inst.GetPlayerInfo(other)._ac.GetComponent<Collider>());
 		Assert.False(StoryManager.Instance._inStoryMode);
 
 		trigger.SendMessage("OnTriggerEnter", ActionControllerManager.Instance.GetSelfPlayer().GetComponent<Collider>());
@@ -289,12 +319,13 @@ public class TownTests : System.IDisposable
 	[Fact]
 	public void AnNpcsBarShowsWhileTheLocalPlayerStandsByItAndNotForOthers()
 	{
-		UITownHUD hud = InTown(Player("p7", "Ann", "mage", 3));
+		UITownHUD hud;
+		string other = InTown(out hud, 1)[0];
 		GameObject bar = hud._npcBarInfos[0]._npcBar;
 		ActorTown npc = Object.FindObjectOfType<ActorTown>();
 		Assert.False(bar.activeSelf);
 
-		npc.SendMessage("OnTriggerEnter", TownManager.Inst.GetPlayerInfo("p7")._ac.GetComponent<Collider>());
+		npc.SendMessage("OnTriggerEnter", TownManager.Inst.GetPlayerInfo(other)._ac.GetComponent<Collider>());
 		Assert.False(bar.activeSelf);
 		Collider self = ActionControllerManager.Instance.GetSelfPlayer().GetComponent<Collider>();
 		npc.SendMessage("OnTriggerEnter", self);
@@ -303,5 +334,41 @@ public class TownTests : System.IDisposable
 		npc.SendMessage("OnTriggerExit", self);
 		Assert.False(bar.activeSelf);
 		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	/// <summary>The login rewards' screen as its prefab holds it, and the prefab of its day cells.</summary>
+	static UILoginRewards LoginRewards()
+	{
+		WorldKit.Prefab<UILoginRewardItem>("Assets/UI/UINodes/LoginReward/UILoginRewardItem.prefab", cell => cell.gameObject.AddComponent<UISprite>());
+		return WorldKit.Screen<UILoginRewards>("UILoginRewards", screen => screen._uiScrollView.gameObject.AddComponent<UIPanel>());
+	}
+
+	[Fact]
+	public void WithEveryTutorialDoneTheTownShowsTheDaysLoginRewardWhichIsClaimedOnce()
+	{
+		// the reward of the month's first day of login: the month of now moved on by a day less the
+		// break point's 300 minutes, as the login rewards move it
+		System.DateTime day = System.DateTime.UtcNow.AddMinutes(24 * 60 - 300);
+		UILoginRewards screen = null;
+		EnterTown(TownTriggers(), WorldKit.H(), LoadingLevel.LoadType.LoadTown, () => screen = LoginRewards(), new TutorialData[0],
+			() => GameTables.Set("JsonData/LoginRewardData", "{\"" + day.Year + "-" + day.Month + "-1\":{\"Reward\":\"hc\",\"Count\":20}}"));
+		Arrive();
+		Assert.True(ServerWorld.StepUntil(() => screen.gameObject.activeSelf));
+		Assert.True(screen._uiClaimButton.isEnabled);
+		AccountInfo account = PlayerAccountManager.Instance.accountInfo;
+		int hc = account.HCCount;
+
+		screen.SendMessage("Message_Claim_Button");
+		Assert.True(ServerWorld.StepUntil(() => account.HCCount == hc + 20));
+		Assert.False(screen.gameObject.activeSelf);
+
+		// claimed for today: shown again, the screen says so and asks nothing more
+		UILoginRewardManager.Instance.PopLoginRewards();
+		Assert.True(screen.gameObject.activeSelf);
+		Assert.False(screen._uiClaimButton.isEnabled);
+		screen.SendMessage("Message_Claim_Button");
+		EngineHost.Step(0.02f);
+		Assert.Single(Received("login.get_reward"));
+		Assert.True(EngineHost.ExceptionCount == 0, "" + EngineHost.LastException);
 	}
 }

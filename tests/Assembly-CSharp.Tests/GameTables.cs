@@ -1,0 +1,36 @@
+using System;
+using System.Collections.Concurrent;
+using StandInServer;
+
+/// <summary>
+/// Data tables that a test gives both sides in place of the program's own (src/Resources): the client
+/// reads them by path (Resources, EWDataManager), the edge stand-in through its TableText (on its own
+/// threads, so from a copy of its own); any other table both read from the program's files.
+/// </summary>
+internal static class GameTables
+{
+	static readonly ConcurrentDictionary<string, string> s_tables = new ConcurrentDictionary<string, string>();
+
+	public static void Set(string path, string json)
+	{
+		s_tables[path] = json;
+		WorldKit.Table(path, json);
+	}
+
+	/// <summary>The stand-ins read the tables set so far and later.</summary>
+	public static void Serve(StandIns servers)
+	{
+		Func<string, string> files = servers.Game.TableText;
+		servers.Game.TableText = path =>
+		{
+			string json;
+			return s_tables.TryGetValue(path, out json) ? json : files(path);
+		};
+	}
+
+	/// <summary>After a test: the program's own tables again.</summary>
+	public static void Clear()
+	{
+		s_tables.Clear();
+	}
+}
