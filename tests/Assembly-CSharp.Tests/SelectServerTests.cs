@@ -24,13 +24,10 @@ public class SelectServerTests : IDisposable
 	[Fact]
 	public void SignUpOpensServerSelectionAndStartSendsTheChosenServer()
 	{
-		using (EdgeStandIn edge = new EdgeStandIn(AccountTests.Edge))
-		using (LoginStandIn login = new LoginStandIn(r => r.Path == "/register" && r.Form["type"] == "email"
-			? Tuple.Create(200, LoginWorld.LoginReply("tok-n", "sess-" + r.Form["login_id"], "email", new string[0], edge.Port))
-			: Tuple.Create(441, string.Empty)))
+		using (StandIns servers = new StandIns(GameServer.DefaultContentRoot, null, 0, null))
 		{
-			edge.Trust();
-			LoginWorld.Reset(login.Port);
+			servers.Trust();
+			LoginWorld.Reset(servers.Login.Port);
 			LoginWorld.AddServer("north", "normal");
 			LoginWorld.AddServer("south", "new");
 			LoginWorld.Build();
@@ -50,7 +47,7 @@ public class SelectServerTests : IDisposable
 			Assert.True(LoginWorld.StepUntil(() => selectServer.gameObject.activeSelf));
 			Assert.Equal(new[] { "selectServer" }, LoginWorld.LoadedScenes.ToArray());
 			Assert.Equal(SydanoCore.SydanoStates.GS_SelectServer, SydanoClient.Instance().CurrentSydanoState);
-			Assert.Equal("newbie7@example.com", ((Hashtable)SydanoJson.jsonDecode(login.Received.Single().Form["account_info"]))["email"]);
+			Assert.Equal("newbie7@example.com", ((Hashtable)SydanoJson.jsonDecode(servers.Login.Received.Single().Form["account_info"]))["email"]);
 			// No server used before: the newest is chosen.
 			UILabel chosen = selectServer.Find("ChangeServerButton/ServerNameLabel").GetComponent<UILabel>();
 			Assert.Equal("IDS_SERVER_NAME_SOUTH", chosen.text);
@@ -69,7 +66,7 @@ public class SelectServerTests : IDisposable
 			// Start: the select-server message names it; the account's info then leads on to character selection.
 			LoginWorld.Tap(selectServer, "StartButton");
 			Assert.True(LoginWorld.StepUntil(() => LoginWorld.LoadedScenes.Contains("selectChar")));
-			EdgeRequest select = edge.Next();
+			EdgeRequest select = servers.Edge.Next();
 			Assert.Equal("ssre", select.Type);
 			Assert.Equal("north", ((Hashtable)SydanoJson.jsonDecode(select.Payload))["sname"]);
 		}
