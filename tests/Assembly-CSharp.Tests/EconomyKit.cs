@@ -1,16 +1,15 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
 
 // What the economy tests (inventory, growth, gacha, shop) share: the game's data tables as the test
-// writes them, in a new folder that the client and the edge stand-in both read; the stand-ins of
-// stubs/Server with a player signed in through the client (ServerWorld) whose starting state the test
-// names; the managers that the screens reach; and the requests and replies over the client's socket.
+// gives them to the client and the edge stand-in (GameTables); the stand-ins of stubs/Server with a
+// player signed in through the client in the host's world (ServerWorld), whose state the test names and
+// changes on the server; the test's screens among the host's; and the requests over the client's socket.
 static class EconomyKit
 {
 	static readonly FieldInfo s_userQueue = typeof(SydanoCore).GetField("_sendingUserMessageBuffer", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -21,102 +20,55 @@ static class EconomyKit
 	/// <summary>How many requests had reached the edge stand-in at the last sign-in or Restate.</summary>
 	static int s_seen;
 
-	/// <summary>
-	/// A fresh folder of data tables: a copy of the program's (the Resources beside the build), with the
-	/// ones the role's data needs that it lacks; the test writes its own next. No world yet.
-	/// </summary>
+	/// <summary>A fresh start: no world, the program's own tables until the test gives its own, no tutorial step.</summary>
 	public static void Start()
 	{
 		End();
 		EngineHost.Reset();
 		// A new start: no screen of an earlier scene still listens for UI events.
 		typeof(SingletonPtr<UIEventManager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		string shipped = Path.Combine(AppContext.BaseDirectory, "Resources");
-		string root = Path.Combine(Path.GetTempPath(), "economy-" + Guid.NewGuid().ToString("N"));
-		foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
-		{
-			string copy = Path.Combine(root, Path.GetRelativePath(shipped, file));
-			Directory.CreateDirectory(Path.GetDirectoryName(copy));
-			File.Copy(file, copy);
-		}
-		Resources.RootPath = root;
-		Table("EnergyData", "{\"stamina\":{\"RecoverAmount\":1,\"RecoverInterval\":5},\"bp\":{\"RecoverAmount\":1,\"RecoverInterval\":30},\"ap\":{\"RecoverAmount\":1,\"RecoverInterval\":30}}");
 		Tutorials = new TutorialData[0];
 	}
 
 	/// <summary>The steps of the tutorial for the next sign-in (none unless the test names them).</summary>
 	public static TutorialData[] Tutorials;
 
-	/// <summary>After a test: the chat stopped (its state machine back at the start, as a new run has it), the world's stand-ins stopped and the client disconnected.</summary>
+	/// <summary>After a test: the world's stand-ins stopped, the client disconnected, the program's own tables again.</summary>
 	public static void End()
 	{
-		if (s_world == null)
-			return;
-		SydanoChatCore.Instance.StopChatService();
-		s_chatState.SetValue(null, Enum.ToObject(s_chatState.FieldType, 0));
-		s_world.Dispose();
+		if (s_world != null)
+			s_world.Dispose();
 		s_world = null;
+		GameTables.Clear();
 	}
 
-	/// <summary>The chat's state (SydanoChat's InnerState in its StateMachine).</summary>
-	static readonly FieldInfo s_chatState = typeof(Sydano.StateMachine<>).MakeGenericType(typeof(SydanoChat).GetNestedType("InnerState", BindingFlags.NonPublic))
-		.GetField("curState", BindingFlags.NonPublic | BindingFlags.Static);
-
 	/// <summary>
-	/// The stand-ins up and a player signed in through the client (the host's scenes, managers and UI
-	/// root): a new player's values with gameInfo (keys of game_info) and role (sections of role_profile)
-	/// merged in, loaded by the client as a login loads them; the screens built under the UI root's nodes
-	/// (see AddScreens). Returns the role as the client has it.
+	/// The stand-ins up and a player signed in through the client in the host's world: a new player's
+	/// values with gameInfo (keys of game_info) and role (sections of role_profile) merged in, loaded by the
+	/// client as a login loads them. screens: the test's screens, built under the host's UI root among its
+	/// own. Returns the role as the client has it.
 	/// </summary>
 	public static RoleInfo SignIn(string gameInfo = null, string role = null, Action<Transform> screens = null)
 	{
-		// The chat checks its connection every 300 frames (seconds in the game) and drops one still in its
-		// handshake, whose callback then fails on a pool thread. Frames here run far faster than the sockets:
-		// the check waits for longer than a test runs.
-		typeof(SydanoChat).GetField("MinTickCnt", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(SydanoChat.Instance(), 1000000000);
-		s_world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR);
-		// The login started the chat: it is in the world's room before anything may close it.
-		Xunit.Assert.True(ServerWorld.StepUntil(() => s_chatState.GetValue(null).ToString() == "_JOINED_WORLD"), "chat: " + s_chatState.GetValue(null));
-		s_world.Servers.Game.TableText = path =>
+		s_world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, () =>
 		{
-			string file = Path.Combine(Resources.RootPath, path + ".json");
-			return File.Exists(file) ? File.ReadAllText(file) : null;
-		};
-		// The test's tutorial steps in place of the host's, before the role's tutorials are read again.
-		TutorialManager.Instance.Data._dataList.Clear();
-		TutorialManager.Instance.Data._dataList.AddRange(Tutorials);
+			WorldKit.Tutorials(Tutorials);
+			// The host's UI root again, with these screens among its own (UIManager knows the nodes it wakes with).
+			if (screens != null)
+			{
+				UnityEngine.Object.DestroyImmediate(UIManager.Instance.gameObject);
+				EngineHost.BeginBuild();
+				screens(Host.Scenes.BuildUIRoot());
+				EngineHost.EndBuild();
+			}
+		});
+		GameTables.Serve(s_world.Servers);
 		Merge(s_world.Player["game_info"] as JsonObject, gameInfo);
 		Merge(Profile(), role);
 		Reload();
-		if (screens != null)
-			AddScreens(screens);
+		EngineHost.Step(0.02f);
 		s_seen = s_world.Servers.Edge.Received.Count;
 		return PlayerAccountManager.Instance.accountInfo.curRoleInfo;
-	}
-
-	static readonly FieldInfo s_nodeMap = typeof(UIManager).GetField("UINodeMap", BindingFlags.NonPublic | BindingFlags.Instance);
-
-	/// <summary>
-	/// Screens that the host's UI root does not hold yet, built under its nodes and known to UIManager as
-	/// the ones it found there when it woke (closed until opened).
-	/// </summary>
-	public static void AddScreens(Action<Transform> screens)
-	{
-		Transform nodes = UIManager.Instance._uiNodeRoot;
-		EngineHost.BeginBuild();
-		screens(nodes);
-		EngineHost.EndBuild();
-		Dictionary<string, UINodeDelegate> map = (Dictionary<string, UINodeDelegate>)s_nodeMap.GetValue(UIManager.Instance);
-		foreach (Transform child in nodes)
-		{
-			UINodeDelegate node = child.GetComponent<UINodeDelegate>();
-			if (node != null && !map.ContainsKey(child.name))
-			{
-				map.Add(child.name, node);
-				child.gameObject.SetActive(false);
-			}
-		}
-		EngineHost.Step(0.02f);
 	}
 
 	/// <summary>Sets a key of the store's object to json (whatever it held).</summary>
@@ -254,12 +206,10 @@ static class EconomyKit
 		return c != null ? c : go.AddComponent<T>();
 	}
 
-	/// <summary>Writes Resources/JsonData/&lt;name&gt;.json for the data tables the code loads.</summary>
+	/// <summary>A data table (JsonData/&lt;name&gt;) in place of the program's, for the client and the edge stand-in.</summary>
 	public static void Table(string name, string json)
 	{
-		File.WriteAllText(Path.Combine(Resources.RootPath, "JsonData", name + ".json"), json);
-		// Also over a table that an earlier test registered under the same path (registered ones are read first).
-		Resources.RegisterPrefab("JsonData/" + name, new TextAsset(json));
+		GameTables.Set("JsonData/" + name, json);
 	}
 
 	/// <summary>The texts of the message boxes on screen.</summary>

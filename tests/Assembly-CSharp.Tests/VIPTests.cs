@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -37,8 +36,7 @@ public class VIPTests
 		InventoryTests.InventoryScene("{\"hc\":50,\"vip\":" + vip + ",\"total_iap\":" + totalIap + ",\"bagsize\":40}", VIPScreen);
 		EconomyKit.Table("VIPData", Levels);
 		// Texts with the numbers in them, as the game's language table has them.
-		Directory.CreateDirectory(Path.Combine(Resources.RootPath, "language_resources"));
-		File.WriteAllText(Path.Combine(Resources.RootPath, "language_resources", "en.txt"),
+		WorldKit.Table("language_resources/en",
 			"IDS_VIP_TIPS = {0} more to VIP {1}\nIDS_VIP_MAX_INVENTORY = Bag {0}\nIDS_VIP_MAX_FRIEND = Friends {0}\n" +
 			"IDS_VIP_MAX_SC = Coin trades {0}\nIDS_VIP_AUTOCOMBAT = Auto combat\n");
 		Localization.instance.Reset();
@@ -47,7 +45,8 @@ public class VIPTests
 	static void End()
 	{
 		EconomyKit.End();
-		File.Delete(Path.Combine(Resources.RootPath, "language_resources", "en.txt"));
+		// The language table registered here would outlive the test.
+		Resources.RegisterPrefab("language_resources/en", null);
 		Localization.instance.Reset();
 	}
 
