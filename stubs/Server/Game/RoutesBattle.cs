@@ -1,12 +1,865 @@
-// Stand-in for the game's edge server: the routes mission.*, dungeon.*, pvp.*, raidboss.*.
+// Stand-in for the game's edge server: the routes mission.*, dungeon.*, pvp.*, raidboss.* (the battles
+// and their rewards, story progress, bonus missions, daily dungeons, the arena with its combat log and
+// the boss events, and the claims of both kinds of achievements). Costs, rewards and unlocks come from the
+// game's tables that the client reads too (MissionData, StoryData, ChapterData, DailyDungeonData,
+// EventData, LiveOpsData, PlayerLevelAttributesData, EnergyData, the achievement tables ...); the level of
+// a mission (its scenes, triggers and enemy waves, the limits of its rating) is the server's own: the row
+// of its QuestConfigID (else of the mission id) in the table QuestData, read the same way.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 
 namespace StandInServer
 {
 	public partial class EdgeGame
 	{
+		/// <summary>The arena's level in QuestData.</summary>
+		public const string ArenaQuest = "pvp_arena";
+		/// <summary>A new season's score, the most an arena fight moves it (Elo), its cost in AP.</summary>
+		const int ArenaStartScore = 1000, ArenaScoreFactor = 32, ArenaApCost = 1;
+		/// <summary>Opponents offered at once; seconds until they may be picked anew; minutes a lost defence may be revenged.</summary>
+		const int ArenaOpponents = 3, ArenaRefreshSeconds = 60, RevengeMinutes = 60, ArenaRecordsKept = 20;
+		/// <summary>How long a bonus mission (mission.refresh_random_story) stays on the map.</summary>
+		const int RandomStorySeconds = 3600;
+
+		readonly Random _battleRandom = new Random();
+
 		partial void AddBattleRoutes()
 		{
+			On("mission.battle_start", BattleStart);
+			On("mission.battle_end", BattleEnd);
+			On("mission.auto_battle", AutoBattle);
+			On("mission.refresh_random_story", RefreshRandomStory);
+			On("dungeon.daily_dungeon", DailyDungeons);
+			On("dungeon.clear_cooldown", ClearDungeonCooldown);
+			On("pvp.get_pvp_data", call => new JsonObject { ["pvp_info"] = ArenaInfo(call.Player, call.Role).DeepClone(), ["pvp_config"] = Season(Now()) });
+			On("pvp.match_making", MatchMaking);
+			On("pvp.records", call => new JsonObject { ["revenge_minute"] = RevengeMinutes, ["records"] = ArenaRecords(call.Player, call.Role).DeepClone() });
+			On("pvp.claim_reward", ClaimArenaAchievement);
+			On("raidboss.get_event", call => new JsonObject { ["eventboss"] = BossEvent(call).DeepClone() });
+			On("raidboss.claim_achievement_reward", ClaimBossEventAchievement);
+		}
+
+		// ---- battles ----
+
+		/// <summary>
+		/// mission.battle_start: checks that the player may fight (story unlocked, bonus mission offered,
+		/// daily dungeon open with runs left, boss reached in the running event, the arena's opponent offered
+		/// or the defeat to revenge), spends the energy, and answers the level with the role's attributes.
+		/// The battle is kept until its battle_end.
+		/// </summary>
+		JsonNode BattleStart(Call call)
+		{
+			string type = call.Str("battle_type");
+			if (type == "PVPAsync")
+				return ArenaStart(call);
+			JsonObject role = RoleProfile(call);
+			string missionId = call.Str("mission_id");
+			JsonObject mission = Tables.Row("MissionData", missionId);
+			if (mission == null)
+				throw new Refused(PreconditionFailed);
+			JsonObject battle = new JsonObject { ["battle_type"] = type, ["mission_id"] = missionId, ["chapter_id"] = call.Str("chapter_id") };
+			JsonObject level = QuestConfig(missionId, mission);
+			long now = Now();
+			switch (type)
+			{
+				case "PlayerStory":
+					{
+						string storyId = call.Str("story_id");
+						if (Tables.Text(Tables.Row("StoryData", storyId), "MissionId") != missionId || Progress(role)[storyId] == null)
+							throw new Refused(PreconditionFailed);
+						battle["story_id"] = storyId;
+						battle["chapter_id"] = Tables.Text(Tables.Row("StoryData", storyId), "Chapter");
+						SpendEnergy(role, "stamina", (long)Tables.Number(mission, "EnergyCost"));
+					}
+					break;
+				case "RandomMission":
+					{
+						JsonArray offered = Section(role, "mission")["random_story"]?[call.Str("chapter_id") ?? string.Empty] as JsonArray;
+						if (offered == null || (string)offered[0] != missionId || AsLong(offered[2]) <= now)
+							throw new Refused(PreconditionFailed);
+						SpendEnergy(role, "stamina", (long)Tables.Number(mission, "EnergyCost"));
+					}
+					break;
+				case "DailyDungeon":
+					{
+						string dungeonId = call.Str("daily_dungeon_id");
+						JsonObject dungeon = Tables.Row("DailyDungeonData", dungeonId);
+						JsonObject state = DungeonState(call, dungeonId, now);
+						if (dungeon == null || Tables.Text(dungeon, "MissionId") != missionId || !DungeonOpen(role, dungeon, now)
+							|| Num(state, "count") >= (long)Tables.Number(dungeon, "DailyLimits") || Num(state, "cooldown_end") > now)
+							throw new Refused(PreconditionFailed);
+						SpendEnergy(role, "stamina", (long)Tables.Number(mission, "EnergyCost"));
+						// A run counts when it starts; the next waits out the dungeon's cooldown (seconds).
+						state["count"] = Num(state, "count") + 1;
+						state["cooldown_end"] = now + (long)Tables.Number(dungeon, "CooldownTime");
+						battle["story_id"] = dungeonId;
+					}
+					break;
+				case "BossEvent":
+					{
+						string bossId = call.Str("event_boss_id");
+						JsonObject boss = Tables.Row("EventData", bossId);
+						JsonObject ev = BossEvent(call);
+						JsonObject progress = ev["event_list"]?[(string)ev["event_id"]] as JsonObject;
+						if (boss == null || Tables.Text(boss, "MissionId") != missionId || Tables.Text(boss, "EventId") != (string)ev["event_id"]
+							|| progress?["boss_list"]?[bossId] == null || AsLong(ev["event_config_data"]?["end_time"]) <= now)
+							throw new Refused(PreconditionFailed);
+						SpendEnergy(role, "bp", (long)Tables.Number(boss, "BPCost"));
+						battle["story_id"] = bossId;
+					}
+					break;
+				case "TutorialMission":
+					break;
+				default:
+					throw new Refused(PreconditionFailed);
+			}
+
+			JsonObject reply = StartLevel(call, missionId, level, battle);
+			string broId = call.Str("aibro_id"), broRole = call.Str("aibro_role_id");
+			JsonObject bro = string.IsNullOrEmpty(broId) ? null : Data.Player(call.Server, broId);
+			if (bro != null && bro["roles"]?[broRole ?? string.Empty] != null)
+				reply["aibro_data"] = new JsonObject { ["aibro_attrs"] = FightAttrs(bro, broRole) };
+			return reply;
+		}
+
+		/// <summary>A mission's level in QuestData: the row of its QuestConfigID, else of its id; refused where there is none.</summary>
+		JsonObject QuestConfig(string questId, JsonObject mission)
+		{
+			JsonObject config = Tables.Row("QuestData", Tables.Text(mission, "QuestConfigID") ?? questId);
+			if (!(config?["MissionConfigID"] is JsonArray))
+				throw new Refused(PreconditionFailed);
+			return config;
+		}
+
+		/// <summary>The reply of a battle_start: the level (quest_data) and the role's attributes and energy; the battle is kept for its end.</summary>
+		JsonObject StartLevel(Call call, string questId, JsonObject config, JsonObject battle)
+		{
+			JsonArray scenes = (JsonArray)config["MissionConfigID"];
+			battle["time_limit"] = Tables.Number(config, "TimeLimit");
+			battle["hurt_limit"] = Tables.Number(config, "HurtLimit");
+			Section(call.Player, "battle")[call.Role] = battle;
+			return new JsonObject
+			{
+				["quest_data"] = new JsonObject { ["QuestID"] = questId, ["RandomSeed"] = _battleRandom.Next(), ["MissionConfigID"] = scenes.DeepClone() },
+				["role_profile"] = new JsonObject { ["player_attrs"] = FightAttrs(call.Player, call.Role), ["energy"] = Section(RoleProfile(call), "energy").DeepClone() },
+			};
+		}
+
+		/// <summary>
+		/// mission.battle_end of the battle the role started: a won battle gives the mission's XP, SC and
+		/// HC, the loot picked up, the rating (one star for the win, one each for the time, the damage taken
+		/// and fighting alone), the story's best rating and the stories it unlocks, a boss event's VP; a lost
+		/// one only counts. mission_result: wins and losses of the mission, its number, kind and chapter.
+		/// </summary>
+		JsonNode BattleEnd(Call call)
+		{
+			JsonObject battles = Section(call.Player, "battle");
+			JsonObject battle = battles[call.Role] as JsonObject;
+			if (battle == null || (string)battle["battle_type"] != call.Str("battle_type"))
+				throw new Refused(PreconditionFailed);
+			battles.Remove(call.Role);
+			bool won = Flag(call.Body["succ"]);
+			if ((string)battle["battle_type"] == "PVPAsync")
+				return ArenaEnd(call, battle, won);
+
+			JsonObject role = RoleProfile(call);
+			string type = (string)battle["battle_type"], missionId = (string)battle["mission_id"], storyId = (string)battle["story_id"];
+			JsonObject mission = Tables.Row("MissionData", missionId);
+			JsonObject reply = new JsonObject();
+			JsonArray counts = Section(Section(call.Player, "mission_counts"), call.Role)[missionId] as JsonArray;
+			if (counts == null)
+				Section(Section(call.Player, "mission_counts"), call.Role)[missionId] = counts = new JsonArray(0, 0);
+			counts[won ? 0 : 1] = AsLong(counts[won ? 0 : 1]) + 1;
+			string kind = type == "PlayerStory" ? "story" : type == "BossEvent" ? "event"
+				: type == "DailyDungeon" ? Tables.Text(Tables.Row("DailyDungeonData", storyId), "Type") : type;
+			JsonObject missionOut = new JsonObject
+			{
+				["mission_result"] = new JsonArray(AsLong(counts[0]), AsLong(counts[1]), (long)Tables.Number(mission, "KontagentId"), kind, (string)battle["chapter_id"] ?? string.Empty),
+				["last_mission"] = new JsonObject { [missionId] = won },
+			};
+			Section(role, "mission")["last_mission"] = new JsonObject { [missionId] = won };
+			reply["mission"] = missionOut;
+			if (!won)
+				return reply;
+
+			JsonObject rating = call.Body["rating"] as JsonObject;
+			double timeLimit = AsDouble(battle["time_limit"]), hurtLimit = AsDouble(battle["hurt_limit"]);
+			bool inTime = timeLimit <= 0 || AsDouble(rating?["time"]) <= timeLimit;
+			bool unhurt = hurtLimit <= 0 || AsDouble(rating?["hurt"]) <= hurtLimit;
+			bool solo = Flag(rating?["solo"]);
+			int rate = 1 + (inTime ? 1 : 0) + (unhurt ? 1 : 0) + (solo ? 1 : 0);
+			reply["rating"] = new JsonObject { ["rate"] = rate, ["succ"] = true, ["time"] = inTime, ["time_limit"] = timeLimit, ["hurt"] = unhurt, ["hurt_limit"] = hurtLimit, ["solo"] = solo };
+
+			MissionRewards(call, mission, reply);
+			JsonArray looted = new JsonArray();
+			if (call.Body["loot"] is JsonObject loot)
+				foreach (KeyValuePair<string, JsonNode> item in loot)
+				{
+					long slot = GiveItem(call, item.Key, AsLong(item.Value), reply);
+					if (slot > 0)
+						looted.Add(new JsonObject { ["item_pos"] = slot, ["count"] = AsLong(item.Value) });
+				}
+			reply["loot_items"] = looted;
+
+			if (type == "PlayerStory")
+			{
+				JsonObject progress = Progress(role);
+				if (rate > Num(progress, storyId))
+					progress[storyId] = rate;
+				UnlockStories(role);
+				missionOut["mission_progress"] = progress.DeepClone();
+			}
+			else if (type == "RandomMission")
+				(Section(role, "mission")["random_story"] as JsonObject)?.Remove((string)battle["chapter_id"] ?? string.Empty);
+			else if (type == "BossEvent")
+				reply["eventboss"] = BossDefeated(call, storyId);
+			return reply;
+		}
+
+		/// <summary>mission.auto_battle: a story rated S fought again at once: its energy, its rewards and one item of its loot for the role's class.</summary>
+		JsonNode AutoBattle(Call call)
+		{
+			JsonObject role = RoleProfile(call);
+			string storyId = call.Str("story_id");
+			string missionId = Tables.Text(Tables.Row("StoryData", storyId), "MissionId");
+			JsonObject mission = Tables.Row("MissionData", missionId);
+			if (mission == null || Num(Progress(role), storyId) < 4)
+				throw new Refused(PreconditionFailed);
+			SpendEnergy(role, "stamina", (long)Tables.Number(mission, "EnergyCost"));
+			JsonObject reply = new JsonObject { ["energy"] = Section(role, "energy").DeepClone() };
+			MissionRewards(call, mission, reply);
+			List<string> loot = ((Tables.Field(mission, "chaseloot") as JsonArray) ?? new JsonArray()).OfType<JsonObject>()
+				.Where(l => { string c = Tables.Text(l, "class"); return string.IsNullOrEmpty(c) || c == "all" || c == call.Role; })
+				.Select(l => Tables.Text(l, "loot")).Where(id => id != null).ToList();
+			JsonArray looted = new JsonArray();
+			if (loot.Count > 0)
+			{
+				long slot = GiveItem(call, loot[_battleRandom.Next(loot.Count)], 1, reply);
+				if (slot > 0)
+					looted.Add(new JsonObject { ["item_pos"] = slot, ["count"] = 1 });
+			}
+			reply["loot_items"] = looted;
+			return reply;
+		}
+
+		/// <summary>A won mission's XP (levels as PlayerLevelAttributesData's XP per level has it), SC and HC.</summary>
+		void MissionRewards(Call call, JsonObject mission, JsonObject reply)
+		{
+			JsonObject info = Section(RoleProfile(call), "role_info");
+			JsonObject infoOut = Section(reply, "role_info");
+			long level = Num(info, "level"), exp = Num(info, "exp") + (long)Tables.Number(mission, "RewardExp");
+			long cap = (long)Tables.Setting("level_limit", 0);
+			for (long need; (cap <= 0 || level < cap) && (need = (long)Tables.Number(Tables.Row("PlayerLevelAttributesData", level.ToString()), "XP")) > 0 && exp >= need; level++)
+				exp -= need;
+			if (level != Num(info, "level"))
+				infoOut["level"] = info["level"] = level;
+			infoOut["exp"] = info["exp"] = exp;
+			AddCurrency(call, "sc", (long)Tables.Number(mission, "RewardSC"), reply);
+			AddCurrency(call, "hc", (long)Tables.Number(mission, "RewardHC"), reply);
+			UnlockStories(RoleProfile(call));
+		}
+
+		/// <summary>The role's story progress (story id -> -1 unlocked, 0 new, 1..4 rating C..S).</summary>
+		static JsonObject Progress(JsonObject role)
+		{
+			return Section(Section(role, "mission"), "mission_progress");
+		}
+
+		/// <summary>Stories not yet in the progress become new once the story they follow is rated and the role has their level.</summary>
+		void UnlockStories(JsonObject role)
+		{
+			JsonObject progress = Progress(role);
+			long level = Num(role["role_info"] as JsonObject, "level");
+			foreach (KeyValuePair<string, JsonNode> story in Tables.Get("StoryData"))
+			{
+				string after = Tables.Text(story.Value as JsonObject, "UnlockStory");
+				if (progress[story.Key] == null && (string.IsNullOrEmpty(after) || Num(progress, after) >= 1)
+					&& level >= (long)Tables.Number(story.Value as JsonObject, "UnlockLevel"))
+					progress[story.Key] = 0;
+			}
+		}
+
+		/// <summary>
+		/// mission.refresh_random_story: a bonus mission for the chapter, one of its stories' missions at
+		/// random, shown for an hour; paid with the chapter's RefreshHC unless forced (the tutorial's).
+		/// </summary>
+		JsonNode RefreshRandomStory(Call call)
+		{
+			string chapterId = call.Str("chapter_id");
+			List<KeyValuePair<string, JsonNode>> stories = Tables.Get("StoryData").Where(s => Tables.Text(s.Value as JsonObject, "Chapter") == chapterId).ToList();
+			if (Tables.Row("ChapterData", chapterId) == null || stories.Count == 0)
+				throw new Refused(PreconditionFailed);
+			JsonObject reply = new JsonObject();
+			if (call.Long("force") == 0)
+				Pay(call, "hc", (long)Tables.Number(Tables.Row("ChapterData", chapterId), "RefreshHC"), reply);
+			KeyValuePair<string, JsonNode> story = stories[_battleRandom.Next(stories.Count)];
+			JsonObject offered = Section(Section(RoleProfile(call), "mission"), "random_story");
+			offered[chapterId] = new JsonArray(Tables.Text(story.Value as JsonObject, "MissionId"), story.Key, Now() + RandomStorySeconds);
+			reply["mission"] = new JsonObject { ["random_story"] = offered.DeepClone() };
+			return reply;
+		}
+
+		// ---- daily dungeons ----
+
+		/// <summary>dungeon.daily_dungeon: the dungeons open to the role today, each with its cooldown left (seconds) and its runs left.</summary>
+		JsonNode DailyDungeons(Call call)
+		{
+			JsonObject role = RoleProfile(call);
+			long now = Now();
+			JsonObject list = new JsonObject();
+			foreach (KeyValuePair<string, JsonNode> dungeon in Tables.Get("DailyDungeonData"))
+			{
+				JsonObject row = dungeon.Value as JsonObject;
+				if (!DungeonOpen(role, row, now))
+					continue;
+				JsonObject state = DungeonState(call, dungeon.Key, now);
+				list[dungeon.Key] = new JsonObject
+				{
+					["cooldown_time"] = (double)Math.Max(0, Num(state, "cooldown_end") - now),
+					["remain_count"] = (double)Math.Max(0, (long)Tables.Number(row, "DailyLimits") - Num(state, "count")),
+				};
+			}
+			return list;
+		}
+
+		/// <summary>dungeon.clear_cooldown: ends a dungeon's cooldown for its CooldownHc.</summary>
+		JsonNode ClearDungeonCooldown(Call call)
+		{
+			string dungeonId = call.Str("daily_dungeon_id");
+			JsonObject dungeon = Tables.Row("DailyDungeonData", dungeonId);
+			long now = Now();
+			JsonObject state = DungeonState(call, dungeonId, now);
+			if (dungeon == null || Num(state, "cooldown_end") <= now)
+				throw new Refused(PreconditionFailed);
+			JsonObject reply = new JsonObject();
+			Pay(call, "hc", (long)Tables.Number(dungeon, "CooldownHc"), reply);
+			state["cooldown_end"] = 0;
+			return reply;
+		}
+
+		/// <summary>Open to the role: from EnableLevel, before DisableLevel, on OpenWeekDays (1 Monday .. 7 Sunday) where given.</summary>
+		static bool DungeonOpen(JsonObject role, JsonObject dungeon, long now)
+		{
+			long level = Num(role["role_info"] as JsonObject, "level");
+			long disable = (long)Tables.Number(dungeon, "DisableLevel");
+			string days = Tables.Text(dungeon, "OpenWeekDays");
+			string today = (((int)DateTimeOffset.FromUnixTimeSeconds(now).DayOfWeek + 6) % 7 + 1).ToString();
+			return level >= (long)Tables.Number(dungeon, "EnableLevel") && (disable <= 0 || level < disable)
+				&& (string.IsNullOrEmpty(days) || days.Split(',', ' ', ';').Contains(today));
+		}
+
+		/// <summary>The role's runs of a dungeon today and the end of its cooldown; a new day starts with none.</summary>
+		JsonObject DungeonState(Call call, string dungeonId, long now)
+		{
+			JsonObject states = Section(Section(call.Player, "daily_dungeon"), call.Role);
+			string day = DateTimeOffset.FromUnixTimeSeconds(now).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+			JsonObject state = Section(states, dungeonId ?? string.Empty);
+			if ((string)state["day"] != day)
+			{
+				state["day"] = day;
+				state["count"] = 0;
+			}
+			return state;
+		}
+
+		// ---- the arena ----
+
+		/// <summary>The arena's season now: a week from Monday 00:00 UTC, fought until two hours before the next begins.</summary>
+		static JsonObject Season(long now)
+		{
+			DateTime day = DateTimeOffset.FromUnixTimeSeconds(now).UtcDateTime.Date;
+			long start = new DateTimeOffset(day.AddDays(-(((int)day.DayOfWeek + 6) % 7)), TimeSpan.Zero).ToUnixTimeSeconds();
+			return new JsonObject
+			{
+				["tournament_id"] = "t" + DateTimeOffset.FromUnixTimeSeconds(start).ToString("yyyyMMdd", CultureInfo.InvariantCulture),
+				["start_time"] = start,
+				["end_time"] = start + 7 * 86400 - 7200,
+				["next_start_time"] = start + 7 * 86400,
+			};
+		}
+
+		/// <summary>A role's arena data (pvp_info), begun anew in each season.</summary>
+		static JsonObject ArenaInfo(JsonObject player, string role)
+		{
+			JsonObject profile = Section(Section(player, "roles"), role);
+			JsonObject info = Section(profile, "pvp_info");
+			string season = (string)Season(Now())["tournament_id"];
+			if ((string)info["current_tid"] != season || !(info["tournament_data"] is JsonObject))
+			{
+				info["current_tid"] = season;
+				info["tournament_data"] = new JsonObject { ["score"] = ArenaStartScore, ["total_count"] = 0, ["win_count"] = 0, ["achievement_reward"] = new JsonObject(), ["progress"] = new JsonObject() };
+			}
+			profile["pvp_config"] = Season(Now());
+			return info;
+		}
+
+		static JsonObject ArenaData(JsonObject player, string role)
+		{
+			return (JsonObject)ArenaInfo(player, role)["tournament_data"];
+		}
+
+		/// <summary>A role's combat log (event id -> record), newest kept.</summary>
+		static JsonObject ArenaRecords(JsonObject player, string role)
+		{
+			return Section(Section(player, "pvp_records"), role);
+		}
+
+		/// <summary>The place of a score among the season's scores of the server's roles (1 the best).</summary>
+		long ArenaRank(string server, long score)
+		{
+			string season = (string)Season(Now())["tournament_id"];
+			long better = 0;
+			foreach (JsonObject player in Data.Players(server))
+				foreach (KeyValuePair<string, JsonNode> role in (player["roles"] as JsonObject) ?? new JsonObject())
+				{
+					JsonObject info = role.Value?["pvp_info"] as JsonObject;
+					if ((string)info?["current_tid"] == season && Num(info["tournament_data"] as JsonObject, "score") > score)
+						better++;
+				}
+			return better + 1;
+		}
+
+		/// <summary>
+		/// pvp.match_making: the opponents offered (kept until their refresh time): roles of the store's
+		/// other players that have the arena's level, at random, and AI bros (AIBroData: the player's own
+		/// class attributes scaled by PSRatio) where too few; the player's score and rank.
+		/// </summary>
+		JsonNode MatchMaking(Call call)
+		{
+			long now = Now();
+			JsonObject season = Season(now);
+			JsonObject mine = ArenaData(call.Player, call.Role);
+			JsonObject match = Section(Section(call.Player, "pvp_match"), call.Role);
+			if (Num(match, "next_refresh_time") <= now || (string)match["tournament_id"] != (string)season["tournament_id"])
+			{
+				JsonArray players = new JsonArray();
+				long unlock = (long)Tables.Setting("pvp_unlock_level", 0);
+				List<JsonObject> others = Data.Players(call.Server).Where(p => p != call.Player).ToList();
+				var candidates = others.SelectMany(p => ((p["roles"] as JsonObject) ?? new JsonObject())
+					.Where(r => Num(r.Value?["role_info"] as JsonObject, "level") >= unlock && r.Value?["role_info"] != null)
+					.Select(r => new { Player = p, Role = r.Key })).OrderBy(c => _battleRandom.Next()).Take(ArenaOpponents).ToList();
+				foreach (var c in candidates)
+				{
+					long score = Num(ArenaData(c.Player, c.Role), "score");
+					players.Add(Opponent((string)c.Player["player_id"], c.Role, c.Player["game_info"] as JsonObject, Num(c.Player["roles"][c.Role]["role_info"] as JsonObject, "ps"), score, ArenaRank(call.Server, score)));
+				}
+				List<KeyValuePair<string, JsonNode>> bros = Tables.Get("AIBroData").ToList();
+				string[] classes = { "warrior", "assassin", "mage", "paladin" };
+				for (int i = players.Count; i < ArenaOpponents && bros.Count > 0; i++)
+				{
+					KeyValuePair<string, JsonNode> bro = bros[_battleRandom.Next(bros.Count)];
+					double ratio = Tables.Number(bro.Value as JsonObject, "PSRatio");
+					JsonObject offer = Opponent("aibro" + bro.Key, classes[_battleRandom.Next(classes.Length)], new JsonObject { ["nickname"] = "AI Bro " + bro.Key },
+						(long)(Num(Section(RoleProfile(call), "role_info"), "ps") * ratio), Num(mine, "score"), 0);
+					offer["ratio"] = ratio;
+					players.Add(offer);
+				}
+				match["tournament_id"] = (string)season["tournament_id"];
+				match["players"] = players;
+				match["next_refresh_time"] = now + ArenaRefreshSeconds;
+			}
+			return new JsonObject
+			{
+				["pvp_config"] = season,
+				["players"] = new JsonArray(((JsonArray)match["players"]).Select(p => (JsonNode)new JsonObject { ["owner_id"] = p["owner_id"].DeepClone(), ["extra_data"] = p["extra_data"].DeepClone() }).ToArray()),
+				["rank_info"] = new JsonObject { ["score"] = Num(mine, "score"), ["score_rank"] = ArenaRank(call.Server, Num(mine, "score")) },
+				["next_refresh_time"] = Num(match, "next_refresh_time"),
+			};
+		}
+
+		static JsonObject Opponent(string playerId, string role, JsonObject gameInfo, long ps, long score, long rank)
+		{
+			return new JsonObject
+			{
+				["owner_id"] = playerId + "_" + role,
+				["extra_data"] = new JsonObject { ["ps"] = ps, ["score"] = score, ["score_rank"] = rank, ["nickname"] = (string)gameInfo?["nickname"] ?? playerId, ["vip"] = Num(gameInfo, "vip") },
+			};
+		}
+
+		/// <summary>
+		/// battle_start of the arena: an opponent offered by the match making, or the attacker of a lost
+		/// defence still in its revenge time; one AP; the arena's level with the opponent (its attributes,
+		/// skills and worn gear) in the first trigger's wave.
+		/// </summary>
+		JsonNode ArenaStart(Call call)
+		{
+			long now = Now();
+			if (AsLong(Season(now)["end_time"]) <= now)
+				throw new Refused(PreconditionFailed);
+			string oppoId = call.Str("pvp_player_id"), oppoRole = call.Str("pvp_role_id"), eventId = call.Str("pvp_event_id");
+			bool revenge = call.Long("is_revenge") != 0;
+			JsonObject offer = (Section(Section(call.Player, "pvp_match"), call.Role)["players"] as JsonArray)?.OfType<JsonObject>()
+				.FirstOrDefault(p => (string)p["owner_id"] == oppoId + "_" + oppoRole);
+			JsonObject record = revenge ? ArenaRecords(call.Player, call.Role)[eventId ?? string.Empty] as JsonObject : null;
+			if (revenge ? record == null || (string)record["oppo_pid"] != oppoId || Flag(record["result"]) || Flag(record["attacked"]) || Flag(record["revenged"])
+					|| AsLong(record["combat_time"]) + RevengeMinutes * 60 <= now
+				: offer == null)
+				throw new Refused(PreconditionFailed);
+			JsonObject oppo = Data.Player(call.Server, oppoId);
+			if (offer?["ratio"] == null && oppo?["roles"]?[oppoRole ?? string.Empty] == null)
+				throw new Refused(PreconditionFailed);
+			JsonObject level = QuestConfig(ArenaQuest, null);
+			SpendEnergy(RoleProfile(call), "ap", ArenaApCost);
+
+			JsonObject group = new JsonObject { ["Amount"] = 1, ["DelayMin"] = 0.0, ["DelayMax"] = 0.0, ["BornPoint"] = 0 };
+			JsonObject attrs;
+			if (oppo != null)
+			{
+				attrs = FightAttrs(oppo, oppoRole);
+				JsonObject profile = (JsonObject)oppo["roles"][oppoRole];
+				group["SkillList"] = (profile["skill"]?["skill_data"] as JsonObject)?.DeepClone() ?? new JsonObject();
+				group["Equipment"] = new JsonArray(WornGear(profile).Select(g => (JsonNode)(string)g["id"]).ToArray());
+			}
+			else
+			{
+				// An AI bro: the player's own attributes for the bro's class, scaled by its PSRatio.
+				attrs = FightAttrs(call.Player, oppoRole, AsDouble(offer["ratio"]));
+			}
+			attrs["ActorId"] = oppoRole + "_pvp";
+			group["Attrs"] = attrs;
+
+			JsonObject battle = new JsonObject
+			{
+				["battle_type"] = "PVPAsync", ["oppo_pid"] = oppoId, ["oppo_role_id"] = oppoRole, ["is_revenge"] = revenge ? 1 : 0, ["pvp_event_id"] = eventId,
+				["oppo_nickname"] = oppo != null ? (string)oppo["game_info"]?["nickname"] ?? oppoId : (string)offer["extra_data"]["nickname"],
+				["oppo_ps"] = oppo != null ? Num(oppo["roles"][oppoRole]["role_info"] as JsonObject, "ps") : Num(offer["extra_data"] as JsonObject, "ps"),
+				["oppo_score"] = oppo != null ? Num(ArenaData(oppo, oppoRole), "score") : Num(offer["extra_data"] as JsonObject, "score"),
+			};
+			JsonObject reply = StartLevel(call, ArenaQuest, level, battle);
+			JsonObject scene = ((JsonArray)reply["quest_data"]["MissionConfigID"])[0] as JsonObject;
+			JsonObject waves = Section(Section(scene, "TriggerGroupID"), "EnemyTrigger");
+			string trigger = (string)(scene["TriggerGroupID"]["TriggerConfig"]?["TRTD"] as JsonArray)?.OfType<JsonObject>().FirstOrDefault()?["TName"] ?? "opponent";
+			if (!(waves[trigger] is JsonArray wave))
+				waves[trigger] = wave = new JsonArray();
+			wave.Add(group);
+			return reply;
+		}
+
+		/// <summary>
+		/// battle_end of the arena: the attacker's and a real defender's scores move by Elo, both get a
+		/// record in their combat log (the defender's may be revenged), a revenge marks its record;
+		/// pvp_result shows both sides before and after.
+		/// </summary>
+		JsonNode ArenaEnd(Call call, JsonObject battle, bool won)
+		{
+			long now = Now();
+			string oppoId = (string)battle["oppo_pid"], oppoRole = (string)battle["oppo_role_id"];
+			JsonObject oppo = Data.Player(call.Server, oppoId);
+			JsonObject mine = ArenaData(call.Player, call.Role);
+			JsonObject theirs = oppo != null ? ArenaData(oppo, oppoRole) : new JsonObject { ["score"] = Num(battle, "oppo_score") };
+			long myScore = Num(mine, "score"), theirScore = Num(theirs, "score");
+			long myRank = ArenaRank(call.Server, myScore), theirRank = oppo != null ? ArenaRank(call.Server, theirScore) : 0;
+			long delta = (long)Math.Round(ArenaScoreFactor * ((won ? 1 : 0) - 1 / (1 + Math.Pow(10, (theirScore - myScore) / 400.0))));
+			mine["score"] = Math.Max(0, myScore + delta);
+			mine["total_count"] = Num(mine, "total_count") + 1;
+			mine["win_count"] = Num(mine, "win_count") + (won ? 1 : 0);
+			JsonObject progress = Section(mine, "progress");
+			progress["PVPWinCount"] = Num(mine, "win_count");
+			progress["PVPScore"] = Num(mine, "score");
+			if (oppo != null)
+				theirs["score"] = Math.Max(0, theirScore - delta);
+
+			JsonObject me = GameInfo(call);
+			long myPs = Num(Section(RoleProfile(call), "role_info"), "ps");
+			AddRecord(call.Player, call.Role, oppoId, (string)battle["oppo_nickname"], oppoRole, Num(battle, "oppo_ps"), won, myScore, Num(mine, "score"), myRank, ArenaRank(call.Server, Num(mine, "score")), true, now);
+			if (oppo != null)
+				AddRecord(oppo, oppoRole, (string)call.Player["player_id"], (string)me["nickname"], call.Role, myPs, !won, theirScore, Num(theirs, "score"), theirRank, ArenaRank(call.Server, Num(theirs, "score")), false, now);
+			if (Num(battle, "is_revenge") != 0 && ArenaRecords(call.Player, call.Role)[(string)battle["pvp_event_id"]] is JsonObject revenged)
+				revenged["revenged"] = 1;
+
+			return new JsonObject
+			{
+				["pvp_result"] = new JsonObject
+				{
+					["succ"] = won,
+					["is_revenge"] = Num(battle, "is_revenge"),
+					["attack"] = new JsonObject { ["nickname"] = (string)me["nickname"], ["rank"] = ArenaRank(call.Server, Num(mine, "score")), ["score"] = Num(mine, "score"), ["origin_score"] = myScore },
+					["defence"] = new JsonObject { ["nickname"] = (string)battle["oppo_nickname"], ["rank"] = oppo != null ? ArenaRank(call.Server, Num(theirs, "score")) : 0, ["score"] = Num(theirs, "score"), ["origin_score"] = theirScore },
+				},
+				["pvp_info"] = ArenaInfo(call.Player, call.Role).DeepClone(),
+				["energy"] = Section(RoleProfile(call), "energy").DeepClone(),
+			};
+		}
+
+		void AddRecord(JsonObject player, string role, string oppoId, string oppoName, string oppoRole, long oppoPs, bool won, long originScore, long score, long originRank, long rank, bool attacked, long now)
+		{
+			JsonObject records = ArenaRecords(player, role);
+			records["e" + Data.NextId()] = new JsonObject
+			{
+				["oppo_pid"] = oppoId, ["oppo_nickname"] = oppoName, ["oppo_role_id"] = oppoRole, ["oppo_ps"] = oppoPs, ["result"] = won,
+				["origin_score"] = originScore, ["score"] = score, ["origin_rank"] = originRank, ["rank"] = rank,
+				["attacked"] = attacked ? 1 : 0, ["revenged"] = 0, ["combat_time"] = now,
+			};
+			foreach (string old in records.OrderByDescending(r => AsLong(r.Value["combat_time"])).Skip(ArenaRecordsKept).Select(r => r.Key).ToList())
+				records.Remove(old);
+		}
+
+		/// <summary>pvp.claim_reward: an arena achievement (PVPAchievementData) reached in this season and not yet claimed.</summary>
+		JsonNode ClaimArenaAchievement(Call call)
+		{
+			JsonObject info = ArenaInfo(call.Player, call.Role);
+			if (call.Str("tournament_id") != (string)info["current_tid"])
+				throw new Refused(PreconditionFailed);
+			JsonObject reply = new JsonObject();
+			ClaimAchievement(call, "PVPAchievementData", null, (JsonObject)info["tournament_data"], reply);
+			reply["pvp_info"] = info.DeepClone();
+			reply["pvp_config"] = Season(Now());
+			return reply;
+		}
+
+		// ---- boss events ----
+
+		/// <summary>
+		/// The role's boss event (eventboss as the client reads it): the latest enabled "Event" live op
+		/// (LiveOpsData, UTC) that has begun and whose id names bosses in EventData, with the role's bosses
+		/// reached (the first ones open), VP and achievement progress; event_id empty when there is none.
+		/// </summary>
+		JsonObject BossEvent(Call call)
+		{
+			JsonObject role = RoleProfile(call);
+			JsonObject ev = Section(role, "eventboss");
+			long now = Now();
+			JsonObject[] bosses = Tables.Get("EventData").Select(b => b.Value as JsonObject).ToArray();
+			JsonObject op = Tables.Get("LiveOpsData").Select(o => o.Value as JsonObject)
+				.Where(o => Tables.Text(o, "LiveOpType") == "Event" && Tables.Number(o, "IsEnable") == 1 && OpTime(o, "StartTime") <= now
+					&& bosses.Any(b => Tables.Text(b, "EventId") == Tables.Text(o, "LiveOpId")))
+				.OrderByDescending(o => OpTime(o, "StartTime")).FirstOrDefault();
+			if (op == null)
+			{
+				ev["event_id"] = string.Empty;
+				return ev;
+			}
+			string eventId = Tables.Text(op, "LiveOpId");
+			ev["event_id"] = eventId;
+			ev["event_config_data"] = new JsonObject { ["title"] = Tables.Text(op, "Title"), ["start_time"] = OpTime(op, "StartTime"), ["end_time"] = OpTime(op, "EndTime") };
+			JsonObject mine = Section(Section(ev, "event_list"), eventId);
+			if (mine["boss_list"] == null)
+			{
+				mine["achievement_reward"] = new JsonObject();
+				mine["total_vp"] = 0;
+				mine["progress"] = new JsonObject();
+				mine["boss_list"] = new JsonObject();
+				foreach (KeyValuePair<string, JsonNode> boss in Tables.Get("EventData"))
+					if (Tables.Text(boss.Value as JsonObject, "EventId") == eventId && string.IsNullOrEmpty(Tables.Text(boss.Value as JsonObject, "UnlockEventID")))
+						mine["boss_list"][boss.Key] = 0;
+			}
+			return ev;
+		}
+
+		/// <summary>A boss beaten: its count, the bosses it opens, its VPReward to the event's VP; progress EventVPScore (VP) and EventKills (bosses beaten).</summary>
+		JsonNode BossDefeated(Call call, string bossId)
+		{
+			JsonObject ev = BossEvent(call);
+			JsonObject mine = (JsonObject)ev["event_list"][(string)ev["event_id"]];
+			JsonObject list = Section(mine, "boss_list");
+			list[bossId] = Num(list, bossId) + 1;
+			foreach (KeyValuePair<string, JsonNode> boss in Tables.Get("EventData"))
+				if (Tables.Text(boss.Value as JsonObject, "UnlockEventID") == bossId && list[boss.Key] == null)
+					list[boss.Key] = 0;
+			long vp = (long)Tables.Number(Tables.Row("EventData", bossId), "VPReward");
+			mine["total_vp"] = Num(mine, "total_vp") + vp;
+			JsonObject progress = Section(mine, "progress");
+			progress["EventVPScore"] = Num(progress, "EventVPScore") + vp;
+			progress["EventKills"] = Num(progress, "EventKills") + 1;
+			return ev.DeepClone();
+		}
+
+		/// <summary>raidboss.claim_achievement_reward: an achievement (EventAchievementData) of the role's event, reached and not yet claimed.</summary>
+		JsonNode ClaimBossEventAchievement(Call call)
+		{
+			JsonObject ev = BossEvent(call);
+			string eventId = (string)ev["event_id"];
+			if (string.IsNullOrEmpty(eventId) || call.Str("event_id") != eventId)
+				throw new Refused(PreconditionFailed);
+			JsonObject reply = new JsonObject();
+			ClaimAchievement(call, "EventAchievementData", eventId, (JsonObject)ev["event_list"][eventId], reply);
+			reply["eventboss"] = ev.DeepClone();
+			return reply;
+		}
+
+		/// <summary>
+		/// Claims the achievement of call's achievement_id from the table (of the event, where given) for
+		/// its progress holder (progress by AchievementType, achievement_reward by id): its reward, as
+		/// AchievementData.GetRewardItem picks it (the only one, else the first for the role's class).
+		/// </summary>
+		void ClaimAchievement(Call call, string table, string eventId, JsonObject holder, JsonObject reply)
+		{
+			string id = call.Str("achievement_id");
+			JsonObject row = Tables.Get(table).Select(a => a.Value as JsonObject).FirstOrDefault(a => Tables.Text(a, "AchievementId") == id);
+			JsonObject claimed = Section(holder, "achievement_reward");
+			if (row == null || (eventId != null && Tables.Text(row, "EventId") != eventId) || claimed[id] != null
+				|| Num(holder["progress"] as JsonObject, Tables.Text(row, "AchievementType") ?? string.Empty) < (long)Tables.Number(row, "ScoreRequired"))
+				throw new Refused(PreconditionFailed);
+			JsonObject[] rewards = ((Tables.Field(row, "reward_list") as JsonArray) ?? new JsonArray()).OfType<JsonObject>().ToArray();
+			JsonObject reward = rewards.Length == 1 ? rewards[0]
+				: rewards.FirstOrDefault(r => { string c = Tables.Text(r, "class"); return c == call.Role || c == "all" || !new[] { "warrior", "assassin", "mage", "paladin" }.Contains(c); });
+			if (reward != null)
+				GiveItem(call, Tables.Text(reward, "item_id"), (long)Tables.Number(reward, "count"), reply);
+			claimed[id] = Now();
+		}
+
+		/// <summary>A time of LiveOpsData ("year,month,day,hour,minute,second", UTC) as a timestamp.</summary>
+		static long OpTime(JsonObject op, string key)
+		{
+			int[] p = (Tables.Text(op, key) ?? "1970,1,1,0,0,0").Split(',').Select(s => int.Parse(s.Trim(), CultureInfo.InvariantCulture)).ToArray();
+			return new DateTimeOffset(p[0], p[1], p[2], p[3], p[4], p[5], TimeSpan.Zero).ToUnixTimeSeconds();
+		}
+
+		// ---- the role's attributes, energy, currencies and items ----
+
+		/// <summary>A role's fighting attributes as a battle spawns it: those of its level for its class (PlayerLevelAttributesData) and of the gear it wears, times scale.</summary>
+		JsonObject FightAttrs(JsonObject player, string role, double scale = 1)
+		{
+			JsonObject profile = player?["roles"]?[role ?? string.Empty] as JsonObject;
+			JsonObject levelRow = Tables.Field(Tables.Row("PlayerLevelAttributesData", Num(profile?["role_info"] as JsonObject, "level").ToString()), role ?? string.Empty) as JsonObject;
+			JsonObject attrs = new JsonObject();
+			foreach (string name in new[] { "Hp", "Attack", "Defence" })
+			{
+				double value = Tables.Number(levelRow, name);
+				if (profile != null)
+					foreach (JsonObject gear in WornGear(profile))
+						value += Tables.Number(gear["Attrs"] as JsonObject, name);
+				attrs[name] = Math.Round(value * scale);
+			}
+			return attrs;
+		}
+
+		/// <summary>The inventory items of a role's equipment.</summary>
+		static IEnumerable<JsonObject> WornGear(JsonObject profile)
+		{
+			JsonObject items = profile["inventory"]?["item"] as JsonObject;
+			foreach (KeyValuePair<string, JsonNode> part in (profile["inventory"]?["equipment"] as JsonObject) ?? new JsonObject())
+				if (items?[part.Value?.ToString() ?? string.Empty] is JsonObject item)
+					yield return item;
+		}
+
+		/// <summary>
+		/// Spends an energy ("stamina", "bp", "ap") of the role after adding what has come back since its
+		/// last restore (EnergyData: RecoverAmount each RecoverInterval minutes, up to its max); refuses when
+		/// short. The restore clock starts when energy falls from full.
+		/// </summary>
+		void SpendEnergy(JsonObject role, string kind, long amount)
+		{
+			JsonObject energy = Section(role, "energy");
+			JsonObject row = Tables.Row("EnergyData", kind);
+			long now = Now(), cur = Num(energy, "_" + kind), max = Num(energy, "max_" + kind), last = Num(energy, kind + "_recover_time");
+			long step = (long)Tables.Number(row, "RecoverInterval") * 60, gain = (long)Tables.Number(row, "RecoverAmount");
+			if (cur < max && last > 0 && step > 0)
+			{
+				long times = (now - last) / step;
+				cur = Math.Min(max, cur + times * gain);
+				last += times * step;
+			}
+			if (cur < amount)
+				throw new Refused(PreconditionFailed);
+			if (cur >= max || last <= 0)
+				last = now;
+			energy["_" + kind] = cur - amount;
+			energy[kind + "_recover_time"] = last;
+		}
+
+		/// <summary>Takes amount of "hc" (the account's) or "sc" (the role's); refuses when short.</summary>
+		void Pay(Call call, string currency, long amount, JsonObject reply)
+		{
+			JsonObject holder = currency == "hc" ? GameInfo(call) : Section(RoleProfile(call), "role_info");
+			if (Num(holder, currency) < amount)
+				throw new Refused(PreconditionFailed);
+			AddCurrency(call, currency, -amount, reply);
+		}
+
+		/// <summary>Adds to the account's hc (reply "account") or the role's sc (reply "role_info") or energy (reply "energy").</summary>
+		void AddCurrency(Call call, string currency, long amount, JsonObject reply)
+		{
+			if (amount == 0)
+				return;
+			JsonObject holder, output;
+			string key = currency;
+			if (currency == "hc")
+			{
+				holder = GameInfo(call);
+				output = Section(reply, "account");
+			}
+			else if (currency == "sc")
+			{
+				holder = Section(RoleProfile(call), "role_info");
+				output = Section(reply, "role_info");
+			}
+			else
+			{
+				holder = Section(RoleProfile(call), "energy");
+				output = Section(reply, "energy");
+				key = "_" + currency;
+			}
+			holder[key] = Num(holder, key) + amount;
+			output[key] = Num(holder, key);
+		}
+
+		/// <summary>
+		/// Gives count of an item: a currency (CurrencyData) as AddCurrency; gear (Type "gear") a slot per
+		/// piece; anything else onto the slot that holds it already, or a new one. Notes the client's
+		/// inventory sections (add.items, change) in reply; returns the (last) slot, 0 for a currency.
+		/// </summary>
+		long GiveItem(Call call, string itemId, long count, JsonObject reply)
+		{
+			if (string.IsNullOrEmpty(itemId) || count <= 0)
+				return 0;
+			if (Tables.Row("CurrencyData", itemId) != null || itemId == "hc" || itemId == "sc")
+			{
+				AddCurrency(call, itemId, count, reply);
+				return 0;
+			}
+			JsonObject items = Section(Section(RoleProfile(call), "inventory"), "item");
+			JsonObject row = Tables.Item(itemId);
+			bool gear = string.Equals(Tables.Text(row, "Type"), "gear", StringComparison.OrdinalIgnoreCase);
+			if (!gear)
+				foreach (KeyValuePair<string, JsonNode> held in items)
+					if ((string)held.Value?["id"] == itemId)
+					{
+						held.Value["num"] = Num(held.Value as JsonObject, "num") + count;
+						Section(Section(reply, "change"), held.Key)["num"] = Num(held.Value as JsonObject, "num");
+						return long.Parse(held.Key, CultureInfo.InvariantCulture);
+					}
+			long slot = 0;
+			for (long i = 0; i < (gear ? count : 1); i++)
+			{
+				slot = items.Select(s => long.Parse(s.Key, CultureInfo.InvariantCulture)).DefaultIfEmpty(0).Max() + 1;
+				JsonObject item = new JsonObject { ["id"] = itemId, ["num"] = gear ? 1 : count, ["new"] = 1 };
+				if (gear && Tables.Text(row, "Part") != null)
+					item["Part"] = Tables.Text(row, "Part");
+				items[slot.ToString(CultureInfo.InvariantCulture)] = item;
+				Section(Section(reply, "add"), "items")[slot.ToString(CultureInfo.InvariantCulture)] = item.DeepClone();
+			}
+			return slot;
+		}
+
+		static bool Flag(JsonNode node)
+		{
+			if (node == null)
+				return false;
+			switch (node.GetValueKind())
+			{
+				case JsonValueKind.True: return true;
+				case JsonValueKind.False: return false;
+				case JsonValueKind.Number: return node.GetValue<double>() != 0;
+				case JsonValueKind.String: return (string)node == "1" || string.Equals((string)node, "true", StringComparison.OrdinalIgnoreCase);
+				default: return false;
+			}
+		}
+
+		static double AsDouble(JsonNode node)
+		{
+			if (node == null)
+				return 0;
+			return node.GetValueKind() == JsonValueKind.String ? double.Parse((string)node, CultureInfo.InvariantCulture) : node.GetValue<double>();
+		}
+
+		static long AsLong(JsonNode node)
+		{
+			return (long)AsDouble(node);
 		}
 	}
 }
