@@ -1,11 +1,17 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 
 /// <summary>
-/// What the end of a mission and the PvP tests share: a signed-in warrior, the scenes a battle loads
-/// (loadingLevel with LoadingLevel, the mission scene, the additive battleui scene with the battle HUD,
-/// the pad, the indicators and the task tips) and the prefabs DoLoadLevel loads (camera, actors).
+/// What the world map, mission, PvP and achievement tests share: a warrior signed in to the stand-ins
+/// of stubs/Server (Play), the game's tables that both the client and the edge stand-in read, the scenes
+/// a battle loads (loadingLevel with LoadingLevel, the mission scene, the additive battleui scene with
+/// the battle HUD, the pad, the indicators and the task tips) and the prefabs DoLoadLevel loads (camera,
+/// actors). Begin is the same world without servers (for the tests that still answer by hand).
 /// </summary>
 internal static class BattleKit
 {
@@ -27,13 +33,7 @@ internal static class BattleKit
 		global.AddComponent<GeneralTipsManager>();
 		global.AddComponent<TownManager>();
 		global.AddComponent<CommonDataManager>();
-		Resources.RegisterPrefab("Assets/Town/town_config.asset", ScriptableObject.CreateInstance<TownConfig>());
-		ActorList actors = ScriptableObject.CreateInstance<ActorList>();
-		actors._actors = new[] { MissionTests.Actor("goblin", Enemies), Player() };
-		Resources.RegisterPrefab("Assets/Data/Actor/ActorList.asset", actors);
-		Resources.RegisterPrefab("Assets/Camera/CameraController.prefab", EngineHost.CreatePrefab("CameraController"));
-		Resources.RegisterPrefab("TexBuilder/TexBuilder2", EngineHost.CreatePrefab("TexBuilder"));
-		Resources.RegisterPrefab("Assets/UI/UINodes/LoadingPref.prefab", EngineHost.CreatePrefab("LoadingPref"));
+		Prefabs();
 
 		List<UINodeDelegate> nodes = new List<UINodeDelegate>(screens());
 		nodes.Insert(0, WorldKit.CurrencyBar());
@@ -45,18 +45,169 @@ internal static class BattleKit
 		EngineHost.SceneBuilder = name =>
 		{
 			Loaded.Add(name);
-			if (name == "loadingLevel" || name == "loadinglevel")
-				new GameObject("LoadingLevel").AddComponent<LoadingLevel>();
-			else if (name == "battleui")
-				BattleUI();
-			else if (name.StartsWith("Level_"))
-			{
-				new GameObject("GlobalEffectManager").AddComponent<GlobalEffectManager>();
-				new GameObject("level_root");
-				new GameObject("TriggerAnalyse").AddComponent<TriggerAnalyse>();
-			}
+			BuildScene(name);
 		};
 		return camera;
+	}
+
+	/// <summary>What DoLoadLevel and the town load by path: the actors (the goblin, the warrior, the
+	/// classes as arena opponents), the camera, the texture builder, the loading page.</summary>
+	static void Prefabs()
+	{
+		Resources.RegisterPrefab("Assets/Town/town_config.asset", ScriptableObject.CreateInstance<TownConfig>());
+		ActorList actors = ScriptableObject.CreateInstance<ActorList>();
+		List<ActorInfo> list = new List<ActorInfo> { MissionTests.Actor("goblin", Enemies), Player() };
+		foreach (string role in new[] { "warrior", "assassin", "mage", "paladin" })
+			list.Add(MissionTests.Actor(role + "_pvp", Enemies));
+		actors._actors = list.ToArray();
+		Resources.RegisterPrefab("Assets/Data/Actor/ActorList.asset", actors);
+		Resources.RegisterPrefab("Assets/Camera/CameraController.prefab", EngineHost.CreatePrefab("CameraController"));
+		Resources.RegisterPrefab("TexBuilder/TexBuilder2", EngineHost.CreatePrefab("TexBuilder"));
+		Resources.RegisterPrefab("Assets/UI/UINodes/LoadingPref.prefab", EngineHost.CreatePrefab("LoadingPref"));
+	}
+
+	/// <summary>The scenes of a battle as Unity would build them.</summary>
+	static void BuildScene(string name)
+	{
+		if (name == "loadingLevel" || name == "loadinglevel")
+			new GameObject("LoadingLevel").AddComponent<LoadingLevel>();
+		else if (name == "battleui")
+			BattleUI();
+		else if (name.StartsWith("Level_"))
+		{
+			new GameObject("GlobalEffectManager").AddComponent<GlobalEffectManager>();
+			new GameObject("level_root");
+			new GameObject("TriggerAnalyse").AddComponent<TriggerAnalyse>();
+		}
+	}
+
+	// ---- a player of the stand-ins ----
+
+	/// <summary>The managers that the town, the world map and a battle add to the login's.</summary>
+	static readonly string[] PlayManagers =
+	{
+		"EWDataManager", "LootManager", "PlayerTaskManager", "TutorialManager", "LevelManager", "GlobalConfigManager",
+		"CacheObjectPoolManager", "InteractiveElementsManager", "MaterialManager", "GeneralTipsManager", "TownManager", "CommonDataManager",
+		"ConstellationManager",
+	};
+
+	/// <summary>The game's tables of these tests (JsonData name -> JSON): two chapters, story
+	/// chapter_1_5 opening the bonus missions, a daily dungeon, a boss event of two bosses running, the
+	/// arena from level 15, the levels 5 .. 20, and the stand-in's levels (QuestData).</summary>
+	public static Dictionary<string, string> Tables()
+	{
+		string exit = Level("Level_1_1", "{\"TID\":1,\"TName\":\"exit\",\"TPos\":[10,0,0],\"TBCSize\":[4,2,4],\"TRot\":0,\"TDefault\":true,\"TNTCondition\":"
+			+ (int)TriggerDetector.TriggerCallback.PassLevel + ",\"TBPList\":[],\"TNTName\":[]}");
+		string energy = "{\"EnergyIcon\":\"\",\"EnergyNameIDS\":\"\",\"RecoverAmount\":1,\"RecoverInterval\":5}";
+		string levels = string.Join(",", Enumerable.Range(5, 16).Select(l => "\"" + l + "\":{\"XP\":" + l * 200 + ",\"warrior\":{\"Attack\":" + l * 10 + ",\"Defence\":" + l + ",\"Hp\":" + l * 100 + "}}"));
+		return new Dictionary<string, string>
+		{
+			{ "EnergyData", "{\"stamina\":" + energy + ",\"bp\":" + energy + ",\"ap\":" + energy + "}" },
+			{ "PlayerLevelAttributesData", "{" + levels + "}" },
+			{ "MissionData", "{" +
+				"\"m_1_1\":{\"MissionNameIDS\":\"IDS_M11\",\"KontagentId\":11,\"RewardExp\":100,\"RewardSC\":50,\"EnergyCost\":6,\"chaseloot\":[{\"loot\":\"gem_red\",\"class\":\"all\"}]}," +
+				"\"m_1_2\":{\"MissionNameIDS\":\"IDS_M12\",\"KontagentId\":12,\"RewardExp\":120,\"RewardSC\":60,\"EnergyCost\":6,\"chaseloot\":[]}," +
+				"\"m_2_1\":{\"MissionNameIDS\":\"IDS_M21\",\"KontagentId\":21,\"RewardExp\":200,\"RewardSC\":80,\"EnergyCost\":8,\"RequestPS\":500,\"SuggestPS\":900,\"chaseloot\":[]}," +
+				"\"m_daily_exp\":{\"MissionNameIDS\":\"IDS_DEXP\",\"RewardExp\":300,\"EnergyCost\":10,\"chaseloot\":[]}," +
+				"\"m_boss_1\":{\"MissionNameIDS\":\"IDS_B1\",\"EnergyCost\":0,\"chaseloot\":[]}}" },
+			{ "StoryData", "{" +
+				"\"chapter_1_1\":{\"Chapter\":\"chapter_1\",\"Order\":1,\"MissionId\":\"m_1_1\"}," +
+				"\"chapter_1_5\":{\"Chapter\":\"chapter_1\",\"Order\":2,\"MissionId\":\"m_1_2\",\"UnlockStory\":\"chapter_1_1\"}," +
+				"\"chapter_2_1\":{\"Chapter\":\"chapter_2\",\"Order\":1,\"MissionId\":\"m_2_1\",\"UnlockStory\":\"chapter_1_5\"}}" },
+			{ "ChapterData", "{" +
+				"\"chapter_2\":{\"ChapterOrder\":2,\"ChapterIDS\":\"IDS_CH2\",\"RefreshHC\":20,\"ChapterPrefab\":\"Assets/UI/ChapterNodes/chapter_2.prefab\"}," +
+				"\"chapter_1\":{\"ChapterOrder\":1,\"ChapterIDS\":\"IDS_CH1\",\"RefreshHC\":10,\"ChapterPrefab\":\"Assets/UI/ChapterNodes/chapter_1.prefab\"}}" },
+			{ "DailyDungeonData", "{" +
+				"\"daily_exp\":{\"Type\":\"Exp\",\"MissionId\":\"m_daily_exp\",\"EnableLevel\":10,\"DailyLimits\":2,\"CooldownTime\":600,\"CooldownHc\":5,\"BgPath\":\"Assets/UI/Chapters/bg_d.png\",\"PrefabPath\":\"Assets/UI/ChapterNodes/daily.prefab\"}," +
+				"\"daily_gem\":{\"Type\":\"Gem\",\"MissionId\":\"m_daily_exp\",\"EnableLevel\":18,\"DailyLimits\":2,\"CooldownHc\":5,\"BgPath\":\"Assets/UI/Chapters/bg_d.png\",\"PrefabPath\":\"Assets/UI/ChapterNodes/daily.prefab\"}}" },
+			{ "EventData", "{" +
+				"\"boss_1\":{\"Order\":1,\"MissionId\":\"m_boss_1\",\"EventId\":\"ev_1\",\"VPReward\":5,\"BPCost\":2,\"BgPath\":\"Assets/UI/Chapters/bg_b.png\",\"FgPath\":\"Assets/UI/Chapters/boss_1.png\"}," +
+				"\"boss_2\":{\"Order\":2,\"MissionId\":\"m_1_2\",\"EventId\":\"ev_1\",\"UnlockEventID\":\"boss_1\",\"VPReward\":9,\"BPCost\":3,\"BgPath\":\"Assets/UI/Chapters/bg_b.png\",\"FgPath\":\"Assets/UI/Chapters/boss_2.png\"}}" },
+			{ "LiveOpsData", "{\"ev_1\":{\"LiveOpId\":\"ev_1\",\"LiveOpType\":\"Event\",\"StartTime\":\"2020,1,1,0,0,0\",\"EndTime\":\"2100,1,1,0,0,0\",\"IsEnable\":1,\"Title\":\"IDS_EV1\"}}" },
+			{ "EventAchievementData", "{" +
+				AchievementTests.Achievement("vp_5", "EventVPScore", 1, 5, null) + "," +
+				AchievementTests.Achievement("vp_40", "EventVPScore", 2, 40, "vp_5") + "," +
+				AchievementTests.Achievement("vp_100", "EventVPScore", 3, 100, "vp_40") + "," +
+				AchievementTests.Achievement("kills_2", "EventKills", 4, 2, null) + "}" },
+			{ "PVPAchievementData", "{\"win_1\":{\"AchievementId\":\"win_1\",\"AchievementType\":\"PVPWinCount\",\"Order\":1,\"ScoreRequired\":1,\"reward_list\":[{\"item_id\":\"hc\",\"class\":\"all\",\"count\":20}]}}" },
+			{ "GlobalConfigData", "{\"unlock_daily_dungeon_level\":{\"type\":\"int\",\"value\":10}}" },
+			{ "PlayerBasicData", "{\"pvp_unlock_level\":{\"Value\":15}}" },
+			{ "MaterialData", "{\"gem_red\":{\"Type\":\"material\",\"Filter\":\"other\",\"RareLevel\":2,\"NameIds\":\"IDS_GEM\"}}" },
+			{ "CurrencyData", "{\"hc\":{\"Type\":\"currency\",\"Icon\":\"Assets/UI/Icons/hc.png\"}}" },
+			{ "VIPData", "{\"0\":{\"HCCost\":0,\"UnlockAutoCombat\":1}}" },
+			{ "AIBroData", "{}" },
+			{ "SkillData", "{}" },
+			{ "ConstellationData", "{}" },
+			{ "DailyDungeonBonusData", "{}" },
+			{ "QuestData", "{" +
+				"\"m_1_1\":" + exit + "," +
+				"\"m_daily_exp\":" + exit + "," +
+				"\"m_boss_1\":" + exit + "," +
+				"\"" + StandInServer.EdgeGame.ArenaQuest + "\":" + Level("Level_pvp", null) + "}" },
+		};
+	}
+
+	/// <summary>A level of one scene as the stand-in's QuestData holds it: the hero point at the origin and this trigger.</summary>
+	static string Level(string scene, string trigger)
+	{
+		return "{\"TimeLimit\":125,\"HurtLimit\":300,\"MissionConfigID\":[{\"SceneName\":\"" + scene + "\",\"TriggerGroupID\":{\"TriggerConfig\":{" +
+			"\"TRHPD\":[{\"HPPos\":[0,0,0],\"HPRot\":0}],\"TRCT\":[],\"TRTD\":[" + trigger + "]},\"EnemyTrigger\":{},\"EnableFollower\":\"0\"}}]}";
+	}
+
+	/// <summary>
+	/// A warrior of the level and story progress (as mission_progress holds it) signed in to the
+	/// stand-ins with the managers of the town and a battle, the currency bar and these screens, the
+	/// tables (Tables, then these name/JSON pairs) read by the client and served to the edge stand-in.
+	/// </summary>
+	public static ServerWorld Play(int level, string progress, Func<UINodeDelegate[]> screens, params string[] tables)
+	{
+		Dictionary<string, string> all = Tables();
+		for (int i = 0; i < tables.Length; i += 2)
+			all[tables[i]] = tables[i + 1];
+		string folder = Path.Combine(Path.GetTempPath(), "battle-tables-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(folder, "JsonData"));
+		foreach (KeyValuePair<string, string> table in all)
+		{
+			WorldKit.Table("JsonData/" + table.Key, table.Value);
+			File.WriteAllText(Path.Combine(folder, "JsonData", table.Key + ".json"), table.Value);
+		}
+		WorldKit.Tutorials();
+		Prefabs();
+		ServerWorld world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, nodes =>
+		{
+			GameObject global = GameObject.Find("GlobalManager");
+			foreach (string manager in PlayManagers)
+				global.AddComponent(manager);
+			// the UI root's camera, which the end of a level shows again
+			GameObject camera = new GameObject("Camera");
+			camera.transform.parent = nodes.parent;
+			camera.AddComponent<Camera>();
+			camera.AddComponent<UICamera>();
+			WorldKit.CurrencyBar().transform.parent = nodes;
+			if (screens != null)
+				foreach (UINodeDelegate screen in screens())
+					screen.transform.parent = nodes;
+		});
+		world.Servers.Game.Tables.Root = folder;
+		JsonObject role = (JsonObject)world.Player["roles"]["warrior"];
+		role["role_info"]["level"] = level;
+		role["mission"]["mission_progress"] = JsonNode.Parse(progress);
+		world.SignInAs(EW_CONST.ROLETYPE.WARRIOR);
+		LoginWorld.BuildScene = BuildScene;
+		return world;
+	}
+
+	/// <summary>The role's data as the edge stand-in keeps it.</summary>
+	public static JsonObject Role(this ServerWorld world, string role = "warrior")
+	{
+		return (JsonObject)world.Player["roles"][role];
+	}
+
+	/// <summary>Frames in real time (the replies come over sockets) until done holds; fails the test otherwise.</summary>
+	public static void Until(Func<bool> done, string what)
+	{
+		if (!ServerWorld.StepUntil(done))
+			throw new Xunit.Sdk.XunitException("not in time: " + what);
 	}
 
 	/// <summary>The warrior as the actor list holds it: its attacks have the two skill maps of the pad.</summary>

@@ -1,6 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -246,8 +248,19 @@ internal static class WorldKit
 	}
 }
 
-public class WorldMapTests
+/// <summary>
+/// The world map's story missions: a story chosen on the map starts on the edge stand-in, which spends
+/// its energy and sends the level; a story still locked is refused; a story rated S fights itself
+/// (auto fight) for its rewards and loot; the bonus mission of a chapter is bought with HC. The quest
+/// panel's rating and auto fight button follow the role's story progress.
+/// </summary>
+public class WorldMapTests : System.IDisposable
 {
+	public void Dispose()
+	{
+		BattleKit.End();
+	}
+
 	internal static readonly string[] Managers =
 	{
 		"EWDataManager", "PlayerAccountManager", "PluginManager", "LootManager", "PlayerTaskManager",
@@ -255,8 +268,8 @@ public class WorldMapTests
 	};
 
 	/// <summary>The managers, the tables, and a warrior signed in with the given level, story progress
-	/// (story id -> -1 unlocked, 0 new, 1..4 rating C..S) and finished tutorials; tables, when given,
-	/// registers further or other tables after these.</summary>
+	/// (story id -> -1 unlocked, 0 new, 1..4 rating C..S) and finished tutorials, without servers;
+	/// tables, when given, registers further or other tables after these.</summary>
 	internal static RoleInfo SignIn(int level, Hashtable progress, Hashtable tutorial = null, System.Action tables = null)
 	{
 		StoryTables();
@@ -273,37 +286,6 @@ public class WorldMapTests
 		return role;
 	}
 
-	static Hashtable BattleStart(string questId, string scene)
-	{
-		return WorldKit.H(
-			"quest_data", WorldKit.H("QuestID", questId, "RandomSeed", 7, "MissionConfigID", WorldKit.A(
-				WorldKit.H("SceneName", scene, "TriggerGroupID", WorldKit.H("TriggerConfig", new Hashtable(), "EnemyTrigger", new Hashtable(), "EnableFollower", "0")))),
-			"role_profile", WorldKit.H("player_attrs", new Hashtable()));
-	}
-
-	[Fact]
-	public void ChoosingAStoryMissionStartsItOnTheServerAndLoadsTheLevel()
-	{
-		WorldKit.Tutorials();
-		SignIn(5, WorldKit.H("story_1_1", 4, "story_1_2", 0));
-		WorldKit.UIRoot(WorldKit.CurrencyBar());
-		List<string> loaded = new List<string>();
-		EngineHost.SceneBuilder = name => loaded.Add(name);
-
-		UIWorldMap.Fight(LevelManager.Categorys.PlayerStory, "chapter_1", "story_1_2", "m_1_2", string.Empty, string.Empty);
-		BnMessage start = WorldKit.Request("mission.battle_start");
-		Assert.Equal("PlayerStory", WorldKit.Sent(start)["battle_type"]);
-		Assert.Equal("story_1_2", WorldKit.Sent(start)["story_id"]);
-
-		WorldKit.Reply(start, 0, BattleStart("m_1_2", "Level_1_2"));
-		EngineHost.Step(0.02f);
-
-		Assert.Equal(new[] { "loadingLevel" }, loaded);
-		Assert.Equal("Level_1_2", PlayerTaskManager.Instance.CurrentMission.Data._sceneName);
-		Assert.Equal("m_1_2", PlayerTaskManager.Instance.CurrentMission._displayData._id);
-		Assert.Equal("story_1_2", LevelManager.Instance.CurrentStoryOrLikeThisId);
-		Assert.Equal("chapter_1", LevelManager.Instance.CurrentChapterId);
-	}
 	/// <summary>Two chapters of two stories each, a daily dungeon and no events, as the data tables hold them.</summary>
 	internal static void StoryTables()
 	{
@@ -369,20 +351,83 @@ public class WorldMapTests
 	}
 
 	[Fact]
-	public void AMissionTheServerRefusesShowsTheErrorAndLoadsNothing()
+	public void ChoosingAStoryStartsItOnTheServerWhichSpendsItsEnergyAndTheLevelLoads()
 	{
-		WorldKit.Tutorials();
-		SignIn(5, WorldKit.H("story_1_1", 0));
-		WorldKit.UIRoot(WorldKit.CurrencyBar());
-		List<string> loaded = new List<string>();
-		EngineHost.SceneBuilder = name => loaded.Add(name);
+		using (ServerWorld world = BattleKit.Play(5, "{\"chapter_1_1\":0}", null))
+		{
+			UIWorldMap.Fight(LevelManager.Categorys.PlayerStory, "chapter_1", "chapter_1_1", "m_1_1", string.Empty, string.Empty);
+			BattleKit.Until(() => LoginWorld.LoadedScenes.Contains("loadingLevel"), "the level");
 
-		UIWorldMap.Fight(LevelManager.Categorys.PlayerStory, "chapter_1", "story_1_1", "m_1_1", string.Empty, string.Empty);
-		WorldKit.Reply(WorldKit.Request("mission.battle_start"), 1203, null);
-		EngineHost.Step(0.02f);
+			Assert.Equal("Level_1_1", PlayerTaskManager.Instance.CurrentMission.Data._sceneName);
+			Assert.Equal("chapter_1_1", LevelManager.Instance.CurrentStoryOrLikeThisId);
+			// 30 stamina less the story's EnergyCost, on both sides
+			Assert.Equal(24, PlayerAccountManager.Instance.accountInfo.curRoleInfo.stamina.curCount);
+			Assert.Equal(24, (long)world.Role()["energy"]["_stamina"]);
+		}
+	}
 
-		Assert.Empty(loaded);
-		Assert.Single(WorldKit.Boxes());
-		Assert.Equal(string.Empty, LevelManager.Instance.CurrentStoryOrLikeThisId);
+	[Fact]
+	public void AStoryStillLockedIsRefusedWithTheErrorAndNothingLoads()
+	{
+		using (ServerWorld world = BattleKit.Play(5, "{\"chapter_1_1\":0}", null))
+		{
+			UIWorldMap.Fight(LevelManager.Categorys.PlayerStory, "chapter_1", "chapter_1_5", "m_1_2", string.Empty, string.Empty);
+			BattleKit.Until(() => LoginWorld.OpenBox() != null, "the error");
+
+			Assert.DoesNotContain("loadingLevel", LoginWorld.LoadedScenes);
+			Assert.Equal(string.Empty, LevelManager.Instance.CurrentStoryOrLikeThisId);
+			Assert.Equal(30, PlayerAccountManager.Instance.accountInfo.curRoleInfo.stamina.curCount);
+		}
+	}
+
+	[Fact]
+	public void AutoFightOfAStoryRatedSGivesItsRewardsAndLootAtOnce()
+	{
+		UIWorldMap map = null;
+		using (ServerWorld world = BattleKit.Play(5, "{\"chapter_1_1\":4,\"chapter_1_5\":0}", () => new UINodeDelegate[] { map = WorldMapOpenTests.MapScreen() }))
+		{
+			GameObject loot = EngineHost.CreatePrefab("AutoLoot");
+			WorldKit.Child<UITexture>(loot.transform, "Icon");
+			WorldKit.Child<UILabel>(loot.transform, "ItemCount");
+			Resources.RegisterPrefab("Assets/UI/AutoLoot.prefab", loot);
+			map._autoFightLootItemPrefabPath = "Assets/UI/AutoLoot.prefab";
+			map._autoFightLootsScrollView.gameObject.AddComponent<UIPanel>();
+			UIManager.Instance.OpenUINode("UIWorldMap");
+			map.OpenQuestDetailMenu(LevelManager.Categorys.PlayerStory, "chapter_1", "chapter_1_1", "m_1_1");
+
+			map.SendMessage("Message_auto_fight_button");
+			BattleKit.Until(() => map._autoFightMenu.activeSelf, "the auto fight's result");
+
+			RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
+			Assert.Equal(24, role.stamina.curCount);
+			Assert.Equal(100, role.exp);
+			Assert.Equal(2050, role.sc);
+			// the mission's loot for every class: one gem, in a new slot of the inventory
+			Assert.Equal(new[] { "gem_red" }, role.inventoryDict.Values.Select(i => i.ItemID).ToArray());
+			Assert.Single(map._autoFightLootsGrid.transform.Cast<Transform>());
+			Assert.Equal(100, (long)world.Role()["role_info"]["exp"]);
+		}
+	}
+
+	[Fact]
+	public void TheBonusMissionOfAChapterIsBoughtWithHcAndShowsOnTheChapterUntilItEnds()
+	{
+		UIWorldMap map = null;
+		using (ServerWorld world = BattleKit.Play(12, "{\"chapter_1_1\":4,\"chapter_1_5\":2}", () => new UINodeDelegate[] { map = WorldMapOpenTests.MapScreen() }))
+		{
+			UIManager.Instance.OpenUINode("UIWorldMap");
+			UIWorldMapItem chapter = map._uiQuestGrid.GetComponentInChildren<UIWorldMapItem>();
+			Assert.False(chapter.IsEnableRandomMission);
+
+			long hc = PlayerAccountManager.Instance.accountInfo.HCCount;
+			map.SendMessage("Message_refresh_button");
+			BattleKit.Until(() => chapter.IsEnableRandomMission, "the bonus mission");
+
+			// the chapter's RefreshHC, and one of its stories' missions offered
+			Assert.Equal(hc - 10, PlayerAccountManager.Instance.accountInfo.HCCount);
+			Assert.Equal(hc - 10, (long)world.Player["game_info"]["hc"]);
+			JsonArray offered = (JsonArray)world.Role()["mission"]["random_story"]["chapter_1"];
+			Assert.Contains((string)offered[0], new[] { "m_1_1", "m_1_2" });
+		}
 	}
 }

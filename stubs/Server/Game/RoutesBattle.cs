@@ -90,7 +90,7 @@ namespace StandInServer
 						JsonObject dungeon = Tables.Row("DailyDungeonData", dungeonId);
 						JsonObject state = DungeonState(call, dungeonId, now);
 						if (dungeon == null || Tables.Text(dungeon, "MissionId") != missionId || !DungeonOpen(role, dungeon, now)
-							|| Num(state, "count") >= (long)Tables.Number(dungeon, "DailyLimits") || Num(state, "cooldown_end") > now)
+							|| Num(state, "count") >= DungeonRuns(call, dungeon) || Num(state, "cooldown_end") > now)
 							throw new Refused(PreconditionFailed);
 						SpendEnergy(role, "stamina", (long)Tables.Number(mission, "EnergyCost"));
 						// A run counts when it starts; the next waits out the dungeon's cooldown (seconds).
@@ -227,7 +227,10 @@ namespace StandInServer
 			string storyId = call.Str("story_id");
 			string missionId = Tables.Text(Tables.Row("StoryData", storyId), "MissionId");
 			JsonObject mission = Tables.Row("MissionData", missionId);
-			if (mission == null || Num(Progress(role), storyId) < 4)
+			// Auto combat is a VIP perk: a level up to the account's with UnlockAutoCombat (VIPManager.GetAutoCombatUnlockLevel).
+			long vip = Num(GameInfo(call), "vip");
+			bool unlocked = !Tables.Get("VIPData").Any() || Tables.Get("VIPData").Any(v => AsDouble(JsonValue.Create(v.Key)) <= vip && Tables.Number(v.Value as JsonObject, "UnlockAutoCombat") != 0);
+			if (mission == null || Num(Progress(role), storyId) < 4 || !unlocked)
 				throw new Refused(PreconditionFailed);
 			SpendEnergy(role, "stamina", (long)Tables.Number(mission, "EnergyCost"));
 			JsonObject reply = new JsonObject { ["energy"] = Section(role, "energy").DeepClone() };
@@ -320,7 +323,7 @@ namespace StandInServer
 				list[dungeon.Key] = new JsonObject
 				{
 					["cooldown_time"] = (double)Math.Max(0, Num(state, "cooldown_end") - now),
-					["remain_count"] = (double)Math.Max(0, (long)Tables.Number(row, "DailyLimits") - Num(state, "count")),
+					["remain_count"] = (double)Math.Max(0, DungeonRuns(call, row) - Num(state, "count")),
 				};
 			}
 			return list;
@@ -339,6 +342,13 @@ namespace StandInServer
 			Pay(call, "hc", (long)Tables.Number(dungeon, "CooldownHc"), reply);
 			state["cooldown_end"] = 0;
 			return reply;
+		}
+
+		/// <summary>A dungeon's runs a day: its DailyLimits and those the account's VIP level adds (VIPData's column of the dungeon's Type).</summary>
+		long DungeonRuns(Call call, JsonObject dungeon)
+		{
+			JsonObject vip = Tables.Row("VIPData", Num(GameInfo(call), "vip").ToString());
+			return (long)Tables.Number(dungeon, "DailyLimits") + (long)Tables.Number(vip, Tables.Text(dungeon, "Type") ?? string.Empty);
 		}
 
 		/// <summary>Open to the role: from EnableLevel, before DisableLevel, on OpenWeekDays (1 Monday .. 7 Sunday) where given.</summary>
