@@ -1,10 +1,22 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-public class AchievementTests
+/// <summary>
+/// The achievements of the boss event and of the arena: their count on the role (without servers), the
+/// event's progress from a boss beaten on the stand-in, the achievement screen (UIAchievement) and its
+/// claims (raidboss.claim_achievement_reward, pvp.claim_reward) with the reward shown.
+/// </summary>
+public class AchievementTests : System.IDisposable
 {
+	public void Dispose()
+	{
+		BattleKit.End();
+	}
+
 	internal static string Achievement(string id, string type, int order, int required, string previous)
 	{
 		return "\"" + id + "\":{\"AchievementId\":\"" + id + "\",\"AchievementType\":\"" + type + "\",\"Order\":" + order +
@@ -48,28 +60,11 @@ public class AchievementTests
 		Assert.Equal(0, role.GetAvailableBossEventAchievement());
 	}
 
-	/// <summary>The achievement screen as its prefab holds it (one item template in the table, the
-	/// two tabs) and the reward screen that shows a received item; vp_10/vp_40/vp_100 and kills_5 of ev_1.</summary>
-	static UIAchievement Screen(Hashtable progress, Hashtable claimed)
+	/// <summary>The achievement screen as its prefab holds it (one item template in the table, the two
+	/// tabs with their counts) and the reward screen that shows a received item.</summary>
+	static UINodeDelegate[] Screens(out UIAchievement screen)
 	{
-		WorldKit.Tutorials();
-		RoleInfo role = WorldMapTests.SignIn(12, new Hashtable(), null, () =>
-		{
-			WorldKit.Table("JsonData/EventAchievementData", "{" +
-				Achievement("vp_10", "EventVPScore", 1, 10, null) + "," +
-				Achievement("vp_40", "EventVPScore", 2, 40, "vp_10") + "," +
-				Achievement("vp_100", "EventVPScore", 3, 100, "vp_40") + "," +
-				Achievement("kills_5", "EventKills", 4, 5, null) + "}");
-			WorldKit.Table("JsonData/PlayerBasicData", "{\"pvp_unlock_level\":{\"Value\":15}}");
-			WorldKit.Table("JsonData/CurrencyData", "{\"hc\":{\"Type\":\"currency\",\"Icon\":\"Assets/UI/Icons/hc.png\"}}");
-		});
-		GameObject.Find("GlobalManager").AddComponent<GeneralTipsManager>();
-		// A fresh reward queue: the manager outlives scenes.
-		typeof(SingletonPtr<ReceiveItemsManager>).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-		Timer.TrySyncServerTime(WorldKit.H("server_time", (double)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds()));
-		role.Retrieve(WorldKit.H("eventboss", BossEvent(progress, claimed)));
-
-		UIAchievement screen = WorldKit.Screen<UIAchievement>("UIAchievement", a =>
+		screen = WorldKit.Screen<UIAchievement>("UIAchievement", a =>
 		{
 			a.itemTemplate.transform.parent = a.table.transform;
 			a.itemTemplate.progressBar.foregroundWidget = WorldKit.Child<UISprite>(a.itemTemplate.progressBar.transform, "foreground");
@@ -79,6 +74,7 @@ public class AchievementTests
 				WorldKit.Child<Transform>(tab.transform, "UnSelect");
 			}
 			a.eventBossAchieventCountLabels = new[] { WorldKit.Child<UILabel>(a.eventBossTabButton.transform, "count") };
+			a.pvpAchieventCountLabels = new[] { WorldKit.Child<UILabel>(a.pvpTabButton.transform, "count") };
 		});
 		EngineHost.BeginBuild();
 		GameObject reward = new GameObject(ReceiveItemsManager.NodeName);
@@ -90,12 +86,34 @@ public class AchievementTests
 		WorldKit.Child<UILabel>(frame, "namecount");
 		UIRecieveItems rewardScreen = reward.AddComponent<UIRecieveItems>();
 		EngineHost.EndBuild();
-		WorldKit.UIRoot(WorldKit.CurrencyBar(), screen, rewardScreen);
+		// A fresh reward queue: the manager outlives scenes.
+		typeof(SingletonPtr<ReceiveItemsManager>).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		return new UINodeDelegate[] { screen, rewardScreen };
+	}
 
-		UIAchievement.OpenNode(UIAchievement.AchievementType.EventBoss);
-		// No PvP season is known yet: the screen opens once the PvP data has come.
-		WorldKit.Reply(WorldKit.Request("pvp.get_pvp_data"), 0, new Hashtable());
-		return screen;
+	/// <summary>A warrior of level 20 with the achievement screens; the screen opened on a tab once the PvP data has come.</summary>
+	static ServerWorld Open(UIAchievement.AchievementType tab, System.Action<ServerWorld> before, out UIAchievement screen)
+	{
+		UIAchievement made = null;
+		ServerWorld world = BattleKit.Play(20, "{}", () => Screens(out made));
+		screen = made;
+		if (before != null)
+			before(world);
+		UIAchievement.OpenNode(tab);
+		BattleKit.Until(() => made.gameObject.activeSelf, "the achievements");
+		return world;
+	}
+
+	/// <summary>The role's boss event on the stand-in with this progress and these rewards claimed, as the client then reads it.</summary>
+	static void Progress(ServerWorld world, string progress, string claimed)
+	{
+		world.Send(CGSGenerator.GetBossEventList());
+		world.Change(role =>
+		{
+			JsonObject ev = (JsonObject)role["eventboss"]["event_list"]["ev_1"];
+			ev["progress"] = JsonNode.Parse(progress);
+			ev["achievement_reward"] = JsonNode.Parse(claimed);
+		});
 	}
 
 	static List<UIAchievementItem> Shown(UIAchievement screen)
@@ -111,52 +129,99 @@ public class AchievementTests
 		return item.progressLabel.text + (item.claimButton.gameObject.activeSelf ? " claim" : "") + (item.achievedObject.activeSelf ? " done" : "");
 	}
 
-	[Fact]
-	public void ClaimingAReachedAchievementSendsItToTheServerAndShowsTheReward()
+	static string RewardShown()
 	{
-		UIAchievement screen = Screen(WorldKit.H("EventVPScore", 10), new Hashtable());
-		UIAchievementItem vp10 = Shown(screen)[0];
-		Assert.Equal("10/10 claim", Title(vp10));
-		Assert.Equal("1", screen.eventBossAchieventCountLabels[0].text);
+		return GameObject.Find(ReceiveItemsManager.NodeName).transform.FindChild("Frame/namecount").GetComponent<UILabel>().text;
+	}
 
-		vp10.ClaimButtonClicked();
-		BnMessage claim = WorldKit.Request("raidboss.claim_achievement_reward");
-		Assert.Equal("ev_1", WorldKit.Sent(claim)["event_id"]);
-		Assert.Equal("vp_10", WorldKit.Sent(claim)["achievement_id"]);
-		WorldKit.Reply(claim, 0, WorldKit.H("eventboss", BossEvent(WorldKit.H("EventVPScore", 10), WorldKit.H("vp_10", 1700000000)),
-			"account", WorldKit.H("hc", 110)));
+	[Fact]
+	public void BeatingABossOfTheEventRaisesItsProgressAndTheReachedAchievementIsClaimedForItsReward()
+	{
+		UIAchievement screen = null;
+		using (ServerWorld world = BattleKit.Play(20, "{}", () => Screens(out screen)))
+		{
+			world.Send(CGSGenerator.GetBossEventList());
+			UIWorldMap.Fight(LevelManager.Categorys.BossEvent, string.Empty, "boss_1", "m_boss_1", string.Empty, string.Empty);
+			BattleKit.Until(() => LevelManager.Instance.LevelState == LevelManager.LevelStates.InLevel, "the boss's level");
+			Assert.Equal(3, PlayerAccountManager.Instance.accountInfo.curRoleInfo.bp.curCount);
+			LevelManager.Instance.EndLevel(LevelManager.EndLevelResult.Victory);
+			BattleKit.Until(() => LevelManager.Instance.BattleEndHashTable != null, "the end's reply");
 
-		Assert.Equal("10/10 done", Title(vp10));
-		Assert.False(screen.eventBossAchieventCountLabels[0].gameObject.activeSelf);
-		Assert.Equal(110, PlayerAccountManager.Instance.accountInfo.HCCount);
-		Assert.Equal("hc", ReceiveItemsManager.Instance.curShowItem.ItemId);
-		Assert.Equal("IDS_HC 10", GameObject.Find(ReceiveItemsManager.NodeName).transform.FindChild("Frame/namecount").GetComponent<UILabel>().text);
+			// boss_1's VPReward, one boss beaten, boss_2 reached
+			RoleInfo.BossEvent ev = PlayerAccountManager.Instance.accountInfo.curRoleInfo.bossEvent;
+			Assert.Equal(5, ev.totalVp);
+			Assert.Equal(5, ev.GetCurrentScore("EventVPScore"));
+			Assert.Equal(new[] { "boss_1", "boss_2" }, ev.bossList.Keys.OrderBy(k => k));
+
+			UIAchievement.OpenNode(UIAchievement.AchievementType.EventBoss);
+			BattleKit.Until(() => screen.gameObject.activeSelf, "the achievements");
+			UIAchievementItem vp5 = Shown(screen)[0];
+			Assert.Equal("5/5 claim", Title(vp5));
+			Assert.Equal("1", screen.eventBossAchieventCountLabels[0].text);
+			long hc = PlayerAccountManager.Instance.accountInfo.HCCount;
+
+			vp5.ClaimButtonClicked();
+			BattleKit.Until(() => Title(vp5) == "5/5 done", "the claim");
+			Assert.False(screen.eventBossAchieventCountLabels[0].gameObject.activeSelf);
+			Assert.Equal(hc + 10, PlayerAccountManager.Instance.accountInfo.HCCount);
+			Assert.Equal(hc + 10, (long)world.Player["game_info"]["hc"]);
+			Assert.Equal("hc", ReceiveItemsManager.Instance.curShowItem.ItemId);
+			Assert.Equal("IDS_HC 10", RewardShown());
+		}
 	}
 
 	[Fact]
 	public void TheListPutsClaimableFirstAndClaimedLastAndHidesAStepUntilTheOneBeforeIsReached()
 	{
-		UIAchievement screen = Screen(WorldKit.H("EventVPScore", 40, "EventKills", 1), WorldKit.H("vp_10", 1700000000));
-		List<string> shown = Shown(screen).ConvertAll(Title);
-		// vp_100 shows because vp_40 is reached; claimed vp_10 goes last.
-		Assert.Equal(new[] { "40/40 claim", "40/100", "1/5", "10/10 done" }, shown);
-
-		screen = Screen(WorldKit.H("EventVPScore", 12), new Hashtable());
-		Assert.Equal(new[] { "10/10 claim", "12/40", "0/5" }, Shown(screen).ConvertAll(Title));
+		UIAchievement screen;
+		using (ServerWorld world = Open(UIAchievement.AchievementType.EventBoss, w => Progress(w, "{\"EventVPScore\":40,\"EventKills\":1}", "{\"vp_5\":1700000000}"), out screen))
+		{
+			// vp_100 shows because vp_40 is reached; the nearer of the rest first; claimed vp_5 goes last.
+			Assert.Equal(new[] { "40/40 claim", "1/2", "40/100", "5/5 done" }, Shown(screen).ConvertAll(Title));
+		}
+		using (ServerWorld world = Open(UIAchievement.AchievementType.EventBoss, w => Progress(w, "{\"EventVPScore\":12}", "{}"), out screen))
+			Assert.Equal(new[] { "5/5 claim", "12/40", "0/2" }, Shown(screen).ConvertAll(Title));
 	}
 
 	[Fact]
-	public void ARefusedClaimShowsTheErrorAndKeepsTheRewardClaimable()
+	public void AClaimTheServerRefusesShowsTheErrorAndKeepsTheRewardClaimable()
 	{
-		UIAchievement screen = Screen(WorldKit.H("EventVPScore", 10), new Hashtable());
-		UIAchievementItem vp10 = Shown(screen)[0];
+		UIAchievement screen;
+		using (ServerWorld world = Open(UIAchievement.AchievementType.EventBoss, w => Progress(w, "{\"EventVPScore\":5}", "{}"), out screen))
+		{
+			UIAchievementItem vp5 = Shown(screen)[0];
+			long hc = PlayerAccountManager.Instance.accountInfo.HCCount;
+			// claimed meanwhile from another device
+			world.Role()["eventboss"]["event_list"]["ev_1"]["achievement_reward"]["vp_5"] = 1700000000;
 
-		vp10.ClaimButtonClicked();
-		WorldKit.Reply(WorldKit.Request("raidboss.claim_achievement_reward"), 1203, null);
+			vp5.ClaimButtonClicked();
+			BattleKit.Until(() => WorldKit.Boxes().Count > 0, "the error");
+			Assert.Equal("5/5 claim", Title(vp5));
+			Assert.Null(ReceiveItemsManager.Instance.curShowItem);
+			Assert.Equal(hc, PlayerAccountManager.Instance.accountInfo.HCCount);
+		}
+	}
 
-		Assert.Single(WorldKit.Boxes());
-		Assert.Equal("10/10 claim", Title(vp10));
-		Assert.Null(ReceiveItemsManager.Instance.curShowItem);
-		Assert.Equal(100, PlayerAccountManager.Instance.accountInfo.HCCount);
+	[Fact]
+	public void AnArenaAchievementReachedThisSeasonIsClaimedForItsReward()
+	{
+		UIAchievement screen;
+		using (ServerWorld world = Open(UIAchievement.AchievementType.PVP, w =>
+			{
+				// one fight won this season
+				w.Send(CGSGenerator.GetPVPInfoAndConfig());
+				w.Role()["pvp_info"]["tournament_data"]["progress"]["PVPWinCount"] = 1;
+			}, out screen))
+		{
+			UIAchievementItem win = Shown(screen).Single();
+			Assert.Equal("1/1 claim", Title(win));
+			long hc = PlayerAccountManager.Instance.accountInfo.HCCount;
+
+			win.ClaimButtonClicked();
+			BattleKit.Until(() => Title(win) == "1/1 done", "the claim");
+			Assert.Equal(hc + 20, PlayerAccountManager.Instance.accountInfo.HCCount);
+			Assert.True(PlayerAccountManager.Instance.accountInfo.curRoleInfo.pvpInfo.achievedRewards.ContainsKey("win_1"));
+			Assert.Equal("IDS_HC 20", RewardShown());
+		}
 	}
 }

@@ -88,7 +88,7 @@ internal static class BattleKit
 	{
 		"EWDataManager", "LootManager", "PlayerTaskManager", "TutorialManager", "LevelManager", "GlobalConfigManager",
 		"CacheObjectPoolManager", "InteractiveElementsManager", "MaterialManager", "GeneralTipsManager", "TownManager", "CommonDataManager",
-		"ConstellationManager",
+		"ConstellationManager", "VIPManager",
 	};
 
 	/// <summary>The game's tables of these tests (JsonData name -> JSON): two chapters, story
@@ -105,11 +105,11 @@ internal static class BattleKit
 			{ "EnergyData", "{\"stamina\":" + energy + ",\"bp\":" + energy + ",\"ap\":" + energy + "}" },
 			{ "PlayerLevelAttributesData", "{" + levels + "}" },
 			{ "MissionData", "{" +
-				"\"m_1_1\":{\"MissionNameIDS\":\"IDS_M11\",\"KontagentId\":11,\"RewardExp\":100,\"RewardSC\":50,\"EnergyCost\":6,\"chaseloot\":[{\"loot\":\"gem_red\",\"class\":\"all\"}]}," +
-				"\"m_1_2\":{\"MissionNameIDS\":\"IDS_M12\",\"KontagentId\":12,\"RewardExp\":120,\"RewardSC\":60,\"EnergyCost\":6,\"chaseloot\":[]}," +
-				"\"m_2_1\":{\"MissionNameIDS\":\"IDS_M21\",\"KontagentId\":21,\"RewardExp\":200,\"RewardSC\":80,\"EnergyCost\":8,\"RequestPS\":500,\"SuggestPS\":900,\"chaseloot\":[]}," +
-				"\"m_daily_exp\":{\"MissionNameIDS\":\"IDS_DEXP\",\"RewardExp\":300,\"EnergyCost\":10,\"chaseloot\":[]}," +
-				"\"m_boss_1\":{\"MissionNameIDS\":\"IDS_B1\",\"EnergyCost\":0,\"chaseloot\":[]}}" },
+				"\"m_1_1\":{\"IntroMenuBgPath\":\"Assets/UI/Chapters/bg_1.png\",\"MissionNameIDS\":\"IDS_M11\",\"KontagentId\":11,\"RewardExp\":100,\"RewardSC\":50,\"EnergyCost\":6,\"chaseloot\":[{\"loot\":\"gem_red\",\"class\":\"all\"}]}," +
+				"\"m_1_2\":{\"IntroMenuBgPath\":\"Assets/UI/Chapters/bg_1.png\",\"MissionNameIDS\":\"IDS_M12\",\"KontagentId\":12,\"RewardExp\":120,\"RewardSC\":60,\"EnergyCost\":6,\"chaseloot\":[]}," +
+				"\"m_2_1\":{\"IntroMenuBgPath\":\"Assets/UI/Chapters/bg_1.png\",\"MissionNameIDS\":\"IDS_M21\",\"KontagentId\":21,\"RewardExp\":200,\"RewardSC\":80,\"EnergyCost\":8,\"RequestPS\":500,\"SuggestPS\":900,\"chaseloot\":[]}," +
+				"\"m_daily_exp\":{\"IntroMenuBgPath\":\"Assets/UI/Chapters/bg_1.png\",\"MissionNameIDS\":\"IDS_DEXP\",\"RewardExp\":300,\"EnergyCost\":10,\"chaseloot\":[]}," +
+				"\"m_boss_1\":{\"IntroMenuBgPath\":\"Assets/UI/Chapters/bg_1.png\",\"MissionNameIDS\":\"IDS_B1\",\"EnergyCost\":0,\"chaseloot\":[]}}" },
 			{ "StoryData", "{" +
 				"\"chapter_1_1\":{\"Chapter\":\"chapter_1\",\"Order\":1,\"MissionId\":\"m_1_1\"}," +
 				"\"chapter_1_5\":{\"Chapter\":\"chapter_1\",\"Order\":2,\"MissionId\":\"m_1_2\",\"UnlockStory\":\"chapter_1_1\"}," +
@@ -132,7 +132,7 @@ internal static class BattleKit
 			{ "PVPAchievementData", "{\"win_1\":{\"AchievementId\":\"win_1\",\"AchievementType\":\"PVPWinCount\",\"Order\":1,\"ScoreRequired\":1,\"reward_list\":[{\"item_id\":\"hc\",\"class\":\"all\",\"count\":20}]}}" },
 			{ "GlobalConfigData", "{\"unlock_daily_dungeon_level\":{\"type\":\"int\",\"value\":10}}" },
 			{ "PlayerBasicData", "{\"pvp_unlock_level\":{\"Value\":15}}" },
-			{ "MaterialData", "{\"gem_red\":{\"Type\":\"material\",\"Filter\":\"other\",\"RareLevel\":2,\"NameIds\":\"IDS_GEM\"}}" },
+			{ "MaterialData", "{\"gem_red\":{\"Type\":\"material\",\"Icon\":\"Assets/UI/Icons/gem_red.png\",\"Filter\":\"other\",\"RareLevel\":2,\"NameIds\":\"IDS_GEM\"}}" },
 			{ "CurrencyData", "{\"hc\":{\"Type\":\"currency\",\"Icon\":\"Assets/UI/Icons/hc.png\"}}" },
 			{ "VIPData", "{\"0\":{\"HCCost\":0,\"UnlockAutoCombat\":1}}" },
 			{ "AIBroData", "{}" },
@@ -157,7 +157,8 @@ internal static class BattleKit
 	/// <summary>
 	/// A warrior of the level and story progress (as mission_progress holds it) signed in to the
 	/// stand-ins with the managers of the town and a battle, the currency bar and these screens, the
-	/// tables (Tables, then these name/JSON pairs) read by the client and served to the edge stand-in.
+	/// tables (Tables, then these name/JSON pairs) read by the client and served to the edge stand-in
+	/// (its TableText, and its Tables from a folder of their files).
 	/// </summary>
 	public static ServerWorld Play(int level, string progress, Func<UINodeDelegate[]> screens, params string[] tables)
 	{
@@ -168,7 +169,7 @@ internal static class BattleKit
 		Directory.CreateDirectory(Path.Combine(folder, "JsonData"));
 		foreach (KeyValuePair<string, string> table in all)
 		{
-			WorldKit.Table("JsonData/" + table.Key, table.Value);
+			GameTables.Set("JsonData/" + table.Key, table.Value);
 			File.WriteAllText(Path.Combine(folder, "JsonData", table.Key + ".json"), table.Value);
 		}
 		WorldKit.Tutorials();
@@ -178,23 +179,34 @@ internal static class BattleKit
 			GameObject global = GameObject.Find("GlobalManager");
 			foreach (string manager in PlayManagers)
 				global.AddComponent(manager);
-			// the UI root's camera, which the end of a level shows again
-			GameObject camera = new GameObject("Camera");
-			camera.transform.parent = nodes.parent;
-			camera.AddComponent<Camera>();
-			camera.AddComponent<UICamera>();
+			// The ui scene's node root is the UI root's camera: the tutorial finds screens under
+			// "Camera", the end of a level shows it again.
+			nodes.name = "Camera";
+			nodes.gameObject.AddComponent<Camera>();
+			nodes.gameObject.AddComponent<UICamera>();
 			WorldKit.CurrencyBar().transform.parent = nodes;
 			if (screens != null)
 				foreach (UINodeDelegate screen in screens())
 					screen.transform.parent = nodes;
 		});
+		GameTables.Serve(world.Servers);
 		world.Servers.Game.Tables.Root = folder;
 		JsonObject role = (JsonObject)world.Player["roles"]["warrior"];
 		role["role_info"]["level"] = level;
 		role["mission"]["mission_progress"] = JsonNode.Parse(progress);
 		world.SignInAs(EW_CONST.ROLETYPE.WARRIOR);
+		// as the town shows it, its clock set by a reply of the server (the login rewards')
+		UIManager.Instance.OpenCurrencyBar();
+		Timer.TrySyncServerTime(WorldKit.H("server_time", (double)DateTimeOffset.UtcNow.ToUnixTimeSeconds()));
 		LoginWorld.BuildScene = BuildScene;
 		return world;
+	}
+
+	/// <summary>Changes the role as the edge stand-in keeps it, then has the client ask for it again.</summary>
+	public static void Change(this ServerWorld world, Action<JsonObject> change)
+	{
+		change(world.Role());
+		world.SignInAs(EW_CONST.ROLETYPE.WARRIOR);
 	}
 
 	/// <summary>The role's data as the edge stand-in keeps it.</summary>

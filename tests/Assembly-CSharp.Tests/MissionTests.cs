@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -7,7 +8,7 @@ using Xunit;
 /// The mission: the level's triggers (TriggerAnalyse from the mission config the server sent), enemy
 /// waves spawned from the actor pools at the trigger's born points, enemies killed by the player's
 /// bullets, the trigger counting them down, loot dropped on death and picked up, and the skill levels
-/// of an actor's attacks.
+/// of an actor's attacks; its end on the stand-in (mission.battle_end) and the result screen.
 /// </summary>
 public class MissionTests : System.IDisposable
 {
@@ -253,7 +254,7 @@ public class MissionTests : System.IDisposable
 	static readonly string[] RatingTextures = { "Assets/UI/Simple/rank_s.png", "Assets/UI/Simple/rank_a.png", "Assets/UI/Simple/rank_b.png", "Assets/UI/Simple/rank_c.png" };
 
 	/// <summary>The result screen as its prefab holds it: nine rating tweens (the last is the stamp), the
-	/// rank textures by path, a loot page of two slots.</summary>
+	/// rank textures by path, a loot page of two slots (icon and count).</summary>
 	internal static UIMissionResult ResultScreen()
 	{
 		UIMissionResult result = WorldKit.Screen<UIMissionResult>("UIMissionResult", r =>
@@ -279,9 +280,86 @@ public class MissionTests : System.IDisposable
 			Resources.RegisterPrefab(path, new Texture2D(2, 2));
 		GameObject page = EngineHost.CreatePrefab("LootPage");
 		page.AddComponent<UIDragScrollView>();
+		for (int i = 0; i < 2; i++)
+		{
+			Transform slot = WorldKit.Child<UIDragScrollView>(page.transform, "slot" + i).transform;
+			WorldKit.Child<UITexture>(slot, "Icon");
+			WorldKit.Child<UILabel>(slot, "ItemCount");
+		}
 		Resources.RegisterPrefab("Assets/UI/LootPage.prefab", page);
 		return result;
 	}
+
+	/// <summary>chapter_1_1 chosen on the world map, started by the stand-in, and frames until the player stands in its level.</summary>
+	static ActionController Enter()
+	{
+		UIWorldMap.Fight(LevelManager.Categorys.PlayerStory, "chapter_1", "chapter_1_1", "m_1_1", string.Empty, string.Empty);
+		BattleKit.Until(() => LevelManager.Instance.LevelState == LevelManager.LevelStates.InLevel, "the level");
+		return ActionControllerManager.Instance.GetSelfPlayer();
+	}
+
+	[Fact]
+	public void WalkingOutOfTheLastStageEndsTheStoryOnTheServerWhoseRewardsTheResultScreenShowsThenNextGoesToTown()
+	{
+		UIMissionResult result = null;
+		using (ServerWorld world = BattleKit.Play(5, "{\"chapter_1_1\":0}", () => new UINodeDelegate[] { result = ResultScreen() }))
+		{
+			ActionController player = Enter();
+			// two gems picked up on the way
+			LootManager.Instance.AddLootItem("gem_red", 2);
+			GameObject exit = GameObject.Find("triggerRoot").transform.FindChild("exit").gameObject;
+			exit.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+			BattleKit.Until(() => LevelManager.Instance.BattleEndHashTable != null, "the end's reply");
+			BattleKit.Steps(70);
+
+			// won alone, in time, unhurt: S
+			Assert.True(result.gameObject.activeSelf);
+			Assert.Same(Resources.Load(RatingTextures[0]), result._rankTexture.mainTexture);
+			Assert.True(result._taskToggle1.value && result._taskToggle2.value && result._taskToggle3.value && result._taskToggle4.value);
+			Assert.Equal("+50", result._scLabel.text);
+			Assert.Equal("+100", result._expLabel.text);
+			RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
+			Assert.Equal(100, role.exp);
+			Assert.Equal(2050, role.sc);
+			Assert.Equal(2, role.inventoryDict.Values.Single(i => i.ItemID == "gem_red").ItemCount);
+			Assert.Single(result._lootsGrid.transform.Cast<Transform>());
+			Assert.Equal(PlayerStory.States.RatingS, PlayerTaskManager.Instance.GetPlayerStory("chapter_1_1")._state);
+			Assert.Equal(PlayerStory.States.IsNew, PlayerTaskManager.Instance.GetPlayerStory("chapter_1_5")._state);
+			Assert.Equal("{\"chapter_1_1\":4,\"chapter_1_5\":0}", world.Role()["mission"]["mission_progress"].ToJsonString());
+			Assert.Equal(0, EngineHost.ExceptionCount);
+
+			result.SendMessage("Message_next_button");
+			BattleKit.Until(() => LoginWorld.LoadedScenes.Contains("Town_Castle"), "the town");
+		}
+	}
+
+	[Fact]
+	public void QuittingEndsTheLevelOnceAndAnEndTheServerRefusesShowsTheErrorAndStaysOutOfTown()
+	{
+		UIMissionResult result = null;
+		using (ServerWorld world = BattleKit.Play(5, "{\"chapter_1_1\":0}", () => new UINodeDelegate[] { result = ResultScreen() }))
+		{
+			Enter();
+			// The server has lost the battle (as after a restart): it refuses its end.
+			world.Player.Remove("battle");
+			while (world.Servers.Edge.Received.TryDequeue(out _))
+				;
+
+			// the in-game menu's quit, confirmed twice before the server answers
+			BattleHudManager.Instance.SendMessage("Message_OK_Button");
+			BattleHudManager.Instance.SendMessage("Message_OK_Button");
+			BattleKit.Until(() => WorldKit.Boxes().Count > 0, "the error");
+			BattleKit.Steps(70);
+
+			Assert.Single(world.Servers.Edge.Received, r => r.Payload.Contains("mission.battle_end"));
+			Assert.Single(WorldKit.Boxes());
+			Assert.False(result.gameObject.activeSelf);
+			Assert.DoesNotContain("Town_Castle", LoginWorld.LoadedScenes);
+			Assert.Equal(PlayerStory.States.IsNew, PlayerTaskManager.Instance.GetPlayerStory("chapter_1_1")._state);
+		}
+	}
+
+	// ---- answered by hand (LevelUpTests) ----
 
 	/// <summary>A level with one trigger, the way out (PassLevel), that the player stands before.</summary>
 	static Hashtable ExitOnly()
@@ -310,67 +388,6 @@ public class MissionTests : System.IDisposable
 			"role_info", WorldKit.H("exp", exp),
 			"mission", WorldKit.H("mission_result", WorldKit.A(1, 0, 11, "story", "chapter_1"), "mission_progress", WorldKit.H(storyId, rate)),
 			"loot_items", lootItems);
-	}
-
-	[Fact]
-	public void WalkingOutOfTheLastStageSendsTheLootAndTheResultScreenShowsTheRatingAndRewardsThenNextGoesToTheWorldMap()
-	{
-		UIMissionResult result = null;
-		BattleKit.Begin(() => new UINodeDelegate[] { result = ResultScreen() });
-		PlayStory("story_1_1", "m_1_1");
-		ActionController player = ActionControllerManager.Instance.GetSelfPlayer();
-		Assert.NotNull(player);
-
-		GameObject exit = GameObject.Find("triggerRoot").transform.FindChild("exit").gameObject;
-		exit.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
-		BattleKit.Steps(5);
-
-		BnMessage end = WorldKit.Request("mission.battle_end");
-		Assert.NotNull(end);
-		Hashtable sent = WorldKit.Sent(end);
-		Assert.Equal("PlayerStory", sent["battle_type"]);
-		Assert.Equal(true, sent["succ"]);
-		Assert.Equal(LevelManager.LevelStates.OutLevel, LevelManager.Instance.LevelState);
-
-		WorldKit.Reply(end, 0, BattleEnd(4, false, 700, "story_1_1", new ArrayList()));
-		BattleKit.Steps(70);
-
-		Assert.True(result.gameObject.activeSelf);
-		Assert.Same(Resources.Load(RatingTextures[0]), result._rankTexture.mainTexture);
-		Assert.True(result._taskToggle1.value);
-		Assert.False(result._taskToggle2.value);
-		Assert.Equal("+50", result._scLabel.text);
-		Assert.Equal("+100", result._expLabel.text);
-		Assert.Equal(PlayerStory.States.RatingS, PlayerTaskManager.Instance.GetPlayerStory("story_1_1")._state);
-
-		Assert.Equal(0, EngineHost.ExceptionCount);
-
-		result.SendMessage("Message_next_button");
-		BattleKit.UntilLoaded("Town_Castle");
-		Assert.Equal(new[] { "loadinglevel", "Town_Castle" }, BattleKit.Loaded.GetRange(3, 2));
-		Assert.NotNull(WorldKit.Request("town.enter_town"));
-	}
-
-	[Fact]
-	public void QuittingEndsTheLevelOnceAndAnEndTheServerRefusesShowsTheErrorAndStaysOutOfTown()
-	{
-		UIMissionResult result = null;
-		BattleKit.Begin(() => new UINodeDelegate[] { result = ResultScreen() });
-		PlayStory("story_1_1", "m_1_1");
-
-		// the in-game menu's quit, confirmed twice before the server answers
-		BattleHudManager.Instance.SendMessage("Message_OK_Button");
-		BattleHudManager.Instance.SendMessage("Message_OK_Button");
-		Assert.Equal(1, WorldKit.Queued("mission.battle_end"));
-		BnMessage end = WorldKit.Request("mission.battle_end");
-		Assert.Equal(false, WorldKit.Sent(end)["succ"]);
-
-		WorldKit.Reply(end, 1500, null);
-		BattleKit.Steps(70);
-		Assert.Single(WorldKit.Boxes());
-		Assert.False(result.gameObject.activeSelf);
-		Assert.DoesNotContain("loadinglevel", BattleKit.Loaded);
-		Assert.Equal(PlayerStory.States.IsNew, PlayerTaskManager.Instance.GetPlayerStory("story_1_1")._state);
 	}
 }
 

@@ -1,12 +1,14 @@
 using System.Collections;
+using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The arena: the opponents screen (UIPvPIntro) from the server's match making, Fight -> the PvP
-/// battle_start -> the battle in PvP mode -> battle_end -> the server's pvp_result on the HUD's result
-/// panel -> back to the world map; the combat log (UIPVPCombatLog) from the server's records and
-/// its revenge fight.
+/// The arena on the stand-ins: the opponents screen (UIPvPIntro) from pvp.match_making (the store's other
+/// players), Fight -> the PvP battle_start -> the battle in PvP mode -> battle_end -> the server's
+/// pvp_result (Elo scores) on the HUD's result panel -> back to town; the combat log (UIPVPCombatLog) of
+/// pvp.records after other players attacked, and the revenge of a lost defence.
 /// </summary>
 public class PvPTests : System.IDisposable
 {
@@ -14,8 +16,6 @@ public class PvPTests : System.IDisposable
 	{
 		BattleKit.End();
 	}
-
-	const double Now = 1700000000;
 
 	/// <summary>The opponents screen as its prefab holds it (the children Awake finds by path), three
 	/// opponent slots.</summary>
@@ -66,127 +66,114 @@ public class PvPTests : System.IDisposable
 		});
 	}
 
-	/// <summary>A warrior of level 20 in a running season, 3 AP, and the arena screens.</summary>
-	static void Arena(System.Func<UINodeDelegate[]> screens)
+	/// <summary>Another player of the server: an account of the store with a mage of level 20 and full AP.</summary>
+	static JsonObject Rival(ServerWorld world, string nickname)
 	{
-		BattleKit.Begin(screens);
-		WorldKit.Table("JsonData/PlayerBasicData", "{\"pvp_unlock_level\":{\"Value\":10}}");
-		WorldKit.Table("JsonData/PVPAchievementData", "{}");
-		Timer.TrySyncServerTime(WorldKit.H("server_time", Now));
-		RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
-		role.Retrieve(WorldKit.H("role_info", WorldKit.H("level", 20)));
-		role.ap.curCount = 3;
+		JsonObject player = new JsonObject
+		{
+			["player_id"] = "p" + world.Servers.Data.NextId(),
+			["game_info"] = new JsonObject { ["nickname"] = nickname, ["current_role"] = "mage", ["vip"] = 0 },
+			["roles"] = new JsonObject { ["mage"] = new JsonObject {
+				["role_info"] = new JsonObject { ["level"] = 20, ["ps"] = 900 },
+				["energy"] = new JsonObject { ["_ap"] = 5, ["max_ap"] = 5 } } },
+		};
+		world.Servers.Data.Accounts.Add(new JsonObject { ["id"] = "a" + world.Servers.Data.NextId(), ["players"] = new JsonObject { [ServerWorld.ServerName] = player } });
+		return player;
 	}
 
-	static Hashtable Opponent(string playerId, string role, string nickname, int ps, int score, int rank)
+	/// <summary>The rival attacks the signed-in warrior through the edge's routes, as its own client would, and wins or loses.</summary>
+	static void Attack(ServerWorld world, JsonObject rival, bool wins)
 	{
-		return WorldKit.H("owner_id", playerId + "_" + role, "extra_data", WorldKit.H("ps", ps, "score", score, "score_rank", rank, "nickname", nickname));
+		JsonObject account = world.Servers.Data.FindAccount(a => a["players"]?[ServerWorld.ServerName] == rival);
+		string session = world.Servers.Data.OpenSession(account);
+		foreach (JsonObject body in new[] {
+			new JsonObject { ["messageType"] = "pvp.match_making" },
+			new JsonObject { ["messageType"] = "mission.battle_start", ["battle_type"] = "PVPAsync", ["pvp_player_id"] = PlayerAccountManager.Instance.accountInfo.curPlayerID, ["pvp_role_id"] = "warrior", ["is_revenge"] = 0 },
+			new JsonObject { ["messageType"] = "mission.battle_end", ["battle_type"] = "PVPAsync", ["succ"] = wins } })
+		{
+			body["session_id"] = session;
+			body["sname"] = ServerWorld.ServerName;
+			body["role_id"] = "mage";
+			Assert.Equal(0, world.Servers.Game.Handle(new StandInServer.EdgeRequest { Type = "bnre", Payload = body.ToJsonString() }).Status);
+		}
 	}
 
-	/// <summary>The match making of a season that ends in a day: two opponents and the player's own rank.</summary>
-	static void OpenIntro()
+	/// <summary>The arena's level entered from a fight's battle_start, in PvP mode.</summary>
+	static void UntilInArena()
 	{
-		Singleton<CommonDataManager>.Instance.OpenUIPvPIntro();
-		WorldKit.Reply(WorldKit.Request("pvp.match_making"), 0, WorldKit.H(
-			"pvp_config", WorldKit.H("tournament_id", "t1", "start_time", Now - 86400, "end_time", Now + 86400, "next_start_time", Now + 2 * 86400),
-			"players", WorldKit.A(Opponent("p2", "mage", "Zed", 900, 1200, 3), Opponent("p3", "assassin", "Ivy", 800, 1100, 5)),
-			"rank_info", WorldKit.H("score", 1000, "score_rank", 7),
-			"next_refresh_time", Now + 60));
-	}
-
-	static Hashtable Side(string nickname, int rank, int score, int originScore)
-	{
-		return WorldKit.H("nickname", nickname, "rank", rank, "score", score, "origin_score", originScore);
+		BattleKit.Until(() => LevelManager.Instance.LevelState == LevelManager.LevelStates.InLevel, "the arena");
+		Assert.True(GameManager.Instance.IsPVPMode);
 	}
 
 	[Fact]
-	public void FightingTheChosenOpponentPlaysAPvPBattleAndTheServersResultShowsTheNewScoresThenGoesBackToTheWorldMap()
+	public void FightingTheChosenOpponentPlaysAPvPBattleAndTheServersScoresShowThenGoBackToTown()
 	{
 		UIPvPIntro intro = null;
-		Arena(() => new UINodeDelegate[] { intro = IntroScreen() });
-		OpenIntro();
-		Assert.True(intro.gameObject.activeSelf);
+		using (ServerWorld world = BattleKit.Play(20, "{}", () => new UINodeDelegate[] { intro = IntroScreen() }))
+		{
+			Rival(world, "Ivy");
+			Singleton<CommonDataManager>.Instance.OpenUIPvPIntro();
+			BattleKit.Until(() => intro.gameObject.activeSelf, "the opponents");
+			Assert.Equal(new[] { "Ivy" }, Singleton<CommonDataManager>.Instance.curPvPPlayerList.Select(p => p.roleNickName));
 
-		intro.Message_OnClickMatch(intro.transform.FindChild("Frame/Players/Container/slot1").gameObject);
-		intro.SendMessage("Message_Fight");
-		BnMessage start = WorldKit.Request("mission.battle_start");
-		Hashtable sent = WorldKit.Sent(start);
-		Assert.Equal("PVPAsync", sent["battle_type"]);
-		Assert.Equal("p3", sent["pvp_player_id"]);
-		Assert.Equal("assassin", sent["pvp_role_id"]);
-		Assert.Equal(0, System.Convert.ToInt32(sent["is_revenge"]));
+			intro.SendMessage("Message_Fight");
+			UntilInArena();
+			Assert.Equal(4, PlayerAccountManager.Instance.accountInfo.curRoleInfo.ap.curCount);
 
-		WorldKit.Reply(start, 0, BattleKit.BattleStart("pvp_arena", "Level_pvp"));
-		BattleKit.UntilInLevel();
-		Assert.True(GameManager.Instance.IsPVPMode);
-		Assert.NotNull(ActionControllerManager.Instance.GetSelfPlayer());
+			// the opponent is down: the level's Victory action
+			LevelManager.Instance.EndLevel(LevelManager.EndLevelResult.Victory);
+			UIPVPCombatResult result = BattleHudManager.Instance._pvpResult;
+			BattleKit.Until(() => result.gameObject.activeSelf, "the result");
+			BattleKit.Steps(45);
 
-		// the opponent is down: the level's Victory action
-		LevelManager.Instance.EndLevel(LevelManager.EndLevelResult.Victory);
-		BnMessage end = WorldKit.Request("mission.battle_end");
-		Assert.Equal("PVPAsync", WorldKit.Sent(end)["battle_type"]);
-		Assert.Null(WorldKit.Sent(end)["loot"]);
-		WorldKit.Reply(end, 0, WorldKit.H(
-			"pvp_result", WorldKit.H("succ", true, "is_revenge", 0, "attack", Side("Me", 6, 1025, 1000), "defence", Side("Ivy", 5, 1090, 1100)),
-			"pvp_info", WorldKit.H("current_tid", "t1", "tournament_data", WorldKit.H("score", 1025, "total_count", 4, "win_count", 3))));
-		BattleKit.Steps(45);
+			// even scores: the winner takes half the Elo factor from the loser
+			Assert.True(result.victoryObj.activeSelf);
+			Assert.Equal("1016", result.myInfo.scoreLabel.text);
+			Assert.Equal("(+16)", result.myInfo.scoreDeltaLabel.text);
+			Assert.Equal("(-16)", result.oppoInfo.scoreDeltaLabel.text);
+			Assert.Equal(Color.red, result.oppoInfo.scoreDeltaLabel.color);
+			Assert.False(result.revengeHintLabel.enabled);
+			RoleInfo.PVPInfo pvp = PlayerAccountManager.Instance.accountInfo.curRoleInfo.pvpInfo;
+			Assert.Equal(1016, pvp.curScore);
+			Assert.Equal(1, pvp.winMatchCount);
+			Assert.Equal(0, EngineHost.ExceptionCount);
 
-		UIPVPCombatResult result = BattleHudManager.Instance._pvpResult;
-		Assert.True(result.gameObject.activeSelf);
-		Assert.True(result.victoryObj.activeSelf);
-		Assert.Equal("1025", result.myInfo.scoreLabel.text);
-		Assert.Equal("(+25)", result.myInfo.scoreDeltaLabel.text);
-		Assert.Equal(Color.green, result.myInfo.scoreDeltaLabel.color);
-		Assert.Equal("(-10)", result.oppoInfo.scoreDeltaLabel.text);
-		Assert.Equal(Color.red, result.oppoInfo.scoreDeltaLabel.color);
-		Assert.False(result.revengeHintLabel.enabled);
-		RoleInfo.PVPInfo pvp = PlayerAccountManager.Instance.accountInfo.curRoleInfo.pvpInfo;
-		Assert.Equal(1025, pvp.curScore);
-		Assert.Equal(3, pvp.winMatchCount);
-		Assert.Equal(0, EngineHost.ExceptionCount);
-
-		result.ContinueButtonClicked();
-		BattleKit.UntilLoaded("Town_Castle");
-		Assert.Contains("loadinglevel", BattleKit.Loaded);
-		Assert.Equal(LoadingLevel.LoadType.None, LoadingLevel.NextLoadType);
-	}
-
-	static Hashtable Record(string oppo, bool won, bool attacked, bool revenged, int minutesAgo, int originScore, int score)
-	{
-		return WorldKit.H("oppo_pid", oppo, "oppo_nickname", oppo.ToUpper(), "oppo_role_id", "mage", "oppo_ps", 950, "result", won,
-			"origin_score", originScore, "score", score, "origin_rank", 8, "rank", 7,
-			"attacked", attacked ? 1 : 0, "revenged", revenged ? 1 : 0, "combat_time", Now - minutesAgo * 60);
+			result.ContinueButtonClicked();
+			BattleKit.Until(() => LoginWorld.LoadedScenes.Contains("Town_Castle"), "the town");
+		}
 	}
 
 	[Fact]
-	public void TheCombatLogListsTheFightsNewestFirstAndOffersRevengeOnlyForARecentLostDefence()
+	public void TheCombatLogOffersRevengeOnlyForALostDefenceAndTheRevengeIsFoughtAndMarked()
 	{
 		UIPvPIntro intro = null;
 		UIPVPCombatLog log = null;
-		Arena(() => new UINodeDelegate[] { intro = IntroScreen(), log = LogScreen() });
-		OpenIntro();
+		using (ServerWorld world = BattleKit.Play(20, "{}", () => new UINodeDelegate[] { intro = IntroScreen(), log = LogScreen() }))
+		{
+			Attack(world, Rival(world, "Zed"), true);
+			Attack(world, Rival(world, "Ivy"), false);
 
-		intro.SendMessage("Message_CombatLog");
-		WorldKit.Reply(WorldKit.Request("pvp.records"), 0, WorldKit.H("revenge_minute", 30, "records", WorldKit.H(
-			"e_old", Record("p5", false, false, false, 180, 1000, 980),
-			"e_new", Record("p2", false, false, false, 10, 1020, 1000),
-			"e_mid", Record("p3", true, true, false, 60, 1000, 1020))));
-		EngineHost.Step(0.1f);
+			Singleton<CommonDataManager>.Instance.OpenUIPvPIntro();
+			BattleKit.Until(() => intro.gameObject.activeSelf, "the opponents");
+			intro.SendMessage("Message_CombatLog");
+			BattleKit.Until(() => log.gameObject.activeSelf, "the combat log");
+			EngineHost.Step(0.1f);
+			UIPVPCombatLogItem[] rows = log.wrapContent.GetComponentsInChildren<UIPVPCombatLogItem>();
+			UIPVPCombatLogItem zed = rows.Single(r => r.nameLabel.text == "Zed"), ivy = rows.Single(r => r.nameLabel.text == "Ivy");
+			// lost to Zed while defending: revenge; won against Ivy: none
+			Assert.True(zed.revengeContainer.gameObject.activeSelf);
+			Assert.Equal("-16", zed.scoreDeltaLabel.text);
+			Assert.False(ivy.revengeContainer.gameObject.activeSelf);
+			Assert.True(ivy.victoryObj.activeSelf);
 
-		Assert.True(log.gameObject.activeSelf);
-		UIPVPCombatLogItem[] rows = log.wrapContent.GetComponentsInChildren<UIPVPCombatLogItem>(true);
-		System.Array.Sort(rows, (a, b) => b.transform.localPosition.y.CompareTo(a.transform.localPosition.y));
-		Assert.Equal(new[] { "P2", "P3", "P5" }, System.Array.ConvertAll(rows, r => r.nameLabel.text));
-		// lost while defending, 10 of the 30 minutes gone: revenge; won or too old: none
-		Assert.Equal(new[] { true, false, false }, System.Array.ConvertAll(rows, r => r.revengeContainer.gameObject.activeSelf));
-		Assert.Equal(new[] { "-20", "+20", "-20" }, System.Array.ConvertAll(rows, r => r.scoreDeltaLabel.text));
-		Assert.True(rows[1].victoryObj.activeSelf);
-
-		rows[0].RevengeButtonClicked();
-		Hashtable sent = WorldKit.Sent(WorldKit.Request("mission.battle_start"));
-		Assert.Equal("p2", sent["pvp_player_id"]);
-		Assert.Equal(1, System.Convert.ToInt32(sent["is_revenge"]));
-		Assert.Equal("e_new", sent["pvp_event_id"]);
-		Assert.Equal(0, EngineHost.ExceptionCount);
+			zed.RevengeButtonClicked();
+			UntilInArena();
+			LevelManager.Instance.EndLevel(LevelManager.EndLevelResult.Victory);
+			UIPVPCombatResult result = BattleHudManager.Instance._pvpResult;
+			BattleKit.Until(() => result.gameObject.activeSelf, "the result");
+			Assert.True(result.revengeHintLabel.enabled);
+			Assert.Contains(((JsonObject)world.Player["pvp_records"]["warrior"]).Select(r => r.Value), r => (string)r["oppo_nickname"] == "Zed" && (int)r["revenged"] == 1);
+			Assert.Equal(0, EngineHost.ExceptionCount);
+		}
 	}
 }

@@ -386,12 +386,6 @@ public class WorldMapTests : System.IDisposable
 		UIWorldMap map = null;
 		using (ServerWorld world = BattleKit.Play(5, "{\"chapter_1_1\":4,\"chapter_1_5\":0}", () => new UINodeDelegate[] { map = WorldMapOpenTests.MapScreen() }))
 		{
-			GameObject loot = EngineHost.CreatePrefab("AutoLoot");
-			WorldKit.Child<UITexture>(loot.transform, "Icon");
-			WorldKit.Child<UILabel>(loot.transform, "ItemCount");
-			Resources.RegisterPrefab("Assets/UI/AutoLoot.prefab", loot);
-			map._autoFightLootItemPrefabPath = "Assets/UI/AutoLoot.prefab";
-			map._autoFightLootsScrollView.gameObject.AddComponent<UIPanel>();
 			UIManager.Instance.OpenUINode("UIWorldMap");
 			map.OpenQuestDetailMenu(LevelManager.Categorys.PlayerStory, "chapter_1", "chapter_1_1", "m_1_1");
 
@@ -415,6 +409,8 @@ public class WorldMapTests : System.IDisposable
 		UIWorldMap map = null;
 		using (ServerWorld world = BattleKit.Play(12, "{\"chapter_1_1\":4,\"chapter_1_5\":2}", () => new UINodeDelegate[] { map = WorldMapOpenTests.MapScreen() }))
 		{
+			// past the tutorial that shows the first bonus mission for free
+			world.Change(role => role["role_info"]["tutorial"] = new JsonObject { ["RareMission"] = true });
 			UIManager.Instance.OpenUINode("UIWorldMap");
 			UIWorldMapItem chapter = map._uiQuestGrid.GetComponentInChildren<UIWorldMapItem>();
 			Assert.False(chapter.IsEnableRandomMission);

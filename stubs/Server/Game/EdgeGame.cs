@@ -56,13 +56,13 @@ namespace StandInServer
 		/// <summary>The client's SydanoErrorCode.GENERAL_PRECONDITION_FAILED: short of currency, items or trades, or asking for what is not there.</summary>
 		public const int PreconditionFailed = 412;
 
-		/// <summary>The game's data tables that the routes read.</summary>
-		public readonly Tables Tables = new Tables();
-
 		readonly Dictionary<string, Route> _routes = new Dictionary<string, Route>();
 
 		public readonly GameData Data;
 		public Action<string> Log;
+
+		/// <summary>The game's data tables that the routes read.</summary>
+		public readonly Tables Tables = new Tables();
 
 		public EdgeGame(GameData data)
 		{

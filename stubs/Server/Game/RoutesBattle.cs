@@ -259,8 +259,10 @@ namespace StandInServer
 			for (long need; (cap <= 0 || level < cap) && (need = (long)Tables.Number(Tables.Row("PlayerLevelAttributesData", level.ToString()), "XP")) > 0 && exp >= need; level++)
 				exp -= need;
 			if (level != Num(info, "level"))
-				infoOut["level"] = info["level"] = level;
-			infoOut["exp"] = info["exp"] = exp;
+				infoOut["level"] = level;
+			info["level"] = level;
+			info["exp"] = exp;
+			infoOut["exp"] = exp;
 			AddCurrency(call, "sc", (long)Tables.Number(mission, "RewardSC"), reply);
 			AddCurrency(call, "hc", (long)Tables.Number(mission, "RewardHC"), reply);
 			UnlockStories(RoleProfile(call));
@@ -515,7 +517,7 @@ namespace StandInServer
 			JsonObject level = QuestConfig(ArenaQuest, null);
 			SpendEnergy(RoleProfile(call), "ap", ArenaApCost);
 
-			JsonObject group = new JsonObject { ["Amount"] = 1, ["DelayMin"] = 0.0, ["DelayMax"] = 0.0, ["BornPoint"] = 0 };
+			JsonObject group = new JsonObject { ["Amount"] = 1, ["DelayMin"] = 0.0, ["DelayMax"] = 0.0, ["BornPoint"] = 0, ["Loot"] = new JsonArray() };
 			JsonObject attrs;
 			if (oppo != null)
 			{
@@ -854,7 +856,7 @@ namespace StandInServer
 			{
 				case JsonValueKind.True: return true;
 				case JsonValueKind.False: return false;
-				case JsonValueKind.Number: return node.GetValue<double>() != 0;
+				case JsonValueKind.Number: return AsDouble(node) != 0;
 				case JsonValueKind.String: return (string)node == "1" || string.Equals((string)node, "true", StringComparison.OrdinalIgnoreCase);
 				default: return false;
 			}
@@ -864,7 +866,8 @@ namespace StandInServer
 		{
 			if (node == null)
 				return 0;
-			return node.GetValueKind() == JsonValueKind.String ? double.Parse((string)node, CultureInfo.InvariantCulture) : node.GetValue<double>();
+			// Read from the text: a number made in code keeps its own type, one parsed from JSON does not.
+			return double.Parse(node.GetValueKind() == JsonValueKind.String ? (string)node : node.ToJsonString(), CultureInfo.InvariantCulture);
 		}
 
 		static long AsLong(JsonNode node)
