@@ -141,6 +141,8 @@ public class AchievementTests : System.IDisposable
 		using (ServerWorld world = BattleKit.Play(20, "{}", () => Screens(out screen)))
 		{
 			world.Send(CGSGenerator.GetBossEventList());
+			// the boss's quest panel sets the category, its fight button starts it
+			LevelManager.Instance.CurrentGameCategorys = LevelManager.Categorys.BossEvent;
 			UIWorldMap.Fight(LevelManager.Categorys.BossEvent, string.Empty, "boss_1", "m_boss_1", string.Empty, string.Empty);
 			BattleKit.Until(() => LevelManager.Instance.LevelState == LevelManager.LevelStates.InLevel, "the boss's level");
 			Assert.Equal(3, PlayerAccountManager.Instance.accountInfo.curRoleInfo.bp.curCount);

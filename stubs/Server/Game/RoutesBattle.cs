@@ -249,22 +249,20 @@ namespace StandInServer
 			return reply;
 		}
 
-		/// <summary>A won mission's XP (levels as PlayerLevelAttributesData's XP per level has it), SC and HC.</summary>
+		/// <summary>A won mission's XP (AddExp: levels as PlayerLevelAttributesData has them), SC and HC.</summary>
 		void MissionRewards(Call call, JsonObject mission, JsonObject reply)
 		{
 			JsonObject info = Section(RoleProfile(call), "role_info");
+			long level = Num(info, "level");
+			AddExp(info, (long)Tables.Number(mission, "RewardExp"));
+			Give(call, "sc", (long)Tables.Number(mission, "RewardSC"), reply);
+			if (Tables.Number(mission, "RewardHC") > 0)
+				Give(call, "hc", (long)Tables.Number(mission, "RewardHC"), reply);
 			JsonObject infoOut = Section(reply, "role_info");
-			long level = Num(info, "level"), exp = Num(info, "exp") + (long)Tables.Number(mission, "RewardExp");
-			long cap = (long)Tables.Setting("level_limit", 0);
-			for (long need; (cap <= 0 || level < cap) && (need = (long)Tables.Number(Tables.Row("PlayerLevelAttributesData", level.ToString()), "XP")) > 0 && exp >= need; level++)
-				exp -= need;
-			if (level != Num(info, "level"))
-				infoOut["level"] = level;
-			info["level"] = level;
-			info["exp"] = exp;
-			infoOut["exp"] = exp;
-			AddCurrency(call, "sc", (long)Tables.Number(mission, "RewardSC"), reply);
-			AddCurrency(call, "hc", (long)Tables.Number(mission, "RewardHC"), reply);
+			infoOut["exp"] = Num(info, "exp");
+			// any level in role_info is a level up to the client
+			if (Num(info, "level") != level)
+				infoOut["level"] = Num(info, "level");
 			UnlockStories(RoleProfile(call));
 		}
 
@@ -524,7 +522,7 @@ namespace StandInServer
 				attrs = FightAttrs(oppo, oppoRole);
 				JsonObject profile = (JsonObject)oppo["roles"][oppoRole];
 				group["SkillList"] = (profile["skill"]?["skill_data"] as JsonObject)?.DeepClone() ?? new JsonObject();
-				group["Equipment"] = new JsonArray(WornGear(profile).Select(g => (JsonNode)(string)g["id"]).ToArray());
+				group["Equipment"] = new JsonArray(Worn(profile).Select(w => w.Value["id"]?.DeepClone()).ToArray());
 			}
 			else
 			{
@@ -723,30 +721,13 @@ namespace StandInServer
 
 		// ---- the role's attributes, energy, currencies and items ----
 
-		/// <summary>A role's fighting attributes as a battle spawns it: those of its level for its class (PlayerLevelAttributesData) and of the gear it wears, times scale.</summary>
+		/// <summary>A role's fighting attributes as a battle spawns it (CombatAttrs: its level's for its class and its gear's), times scale.</summary>
 		JsonObject FightAttrs(JsonObject player, string role, double scale = 1)
 		{
-			JsonObject profile = player?["roles"]?[role ?? string.Empty] as JsonObject;
-			JsonObject levelRow = Tables.Field(Tables.Row("PlayerLevelAttributesData", Num(profile?["role_info"] as JsonObject, "level").ToString()), role ?? string.Empty) as JsonObject;
-			JsonObject attrs = new JsonObject();
-			foreach (string name in new[] { "Hp", "Attack", "Defence" })
-			{
-				double value = Tables.Number(levelRow, name);
-				if (profile != null)
-					foreach (JsonObject gear in WornGear(profile))
-						value += Tables.Number(gear["Attrs"] as JsonObject, name);
-				attrs[name] = Math.Round(value * scale);
-			}
+			JsonObject attrs = CombatAttrs((player?["roles"]?[role ?? string.Empty] as JsonObject) ?? new JsonObject(), role ?? string.Empty);
+			foreach (string name in attrs.Select(a => a.Key).ToList())
+				attrs[name] = Math.Round(AsDouble(attrs[name]) * scale);
 			return attrs;
-		}
-
-		/// <summary>The inventory items of a role's equipment.</summary>
-		static IEnumerable<JsonObject> WornGear(JsonObject profile)
-		{
-			JsonObject items = profile["inventory"]?["item"] as JsonObject;
-			foreach (KeyValuePair<string, JsonNode> part in (profile["inventory"]?["equipment"] as JsonObject) ?? new JsonObject())
-				if (items?[part.Value?.ToString() ?? string.Empty] is JsonObject item)
-					yield return item;
 		}
 
 		/// <summary>
@@ -780,72 +761,18 @@ namespace StandInServer
 			JsonObject holder = currency == "hc" ? GameInfo(call) : Section(RoleProfile(call), "role_info");
 			if (Num(holder, currency) < amount)
 				throw new Refused(PreconditionFailed);
-			AddCurrency(call, currency, -amount, reply);
+			Give(call, currency, -amount, reply);
 		}
 
-		/// <summary>Adds to the account's hc (reply "account") or the role's sc (reply "role_info") or energy (reply "energy").</summary>
-		void AddCurrency(Call call, string currency, long amount, JsonObject reply)
-		{
-			if (amount == 0)
-				return;
-			JsonObject holder, output;
-			string key = currency;
-			if (currency == "hc")
-			{
-				holder = GameInfo(call);
-				output = Section(reply, "account");
-			}
-			else if (currency == "sc")
-			{
-				holder = Section(RoleProfile(call), "role_info");
-				output = Section(reply, "role_info");
-			}
-			else
-			{
-				holder = Section(RoleProfile(call), "energy");
-				output = Section(reply, "energy");
-				key = "_" + currency;
-			}
-			holder[key] = Num(holder, key) + amount;
-			output[key] = Num(holder, key);
-		}
-
-		/// <summary>
-		/// Gives count of an item: a currency (CurrencyData) as AddCurrency; gear (Type "gear") a slot per
-		/// piece; anything else onto the slot that holds it already, or a new one. Notes the client's
-		/// inventory sections (add.items, change) in reply; returns the (last) slot, 0 for a currency.
-		/// </summary>
+		/// <summary>Gives an item (or "hc", "sc") as Give does; returns the slot it went to, 0 for a currency.</summary>
 		long GiveItem(Call call, string itemId, long count, JsonObject reply)
 		{
-			if (string.IsNullOrEmpty(itemId) || count <= 0)
+			// what the tables do not know (a loot id the client made up) is not given
+			if (string.IsNullOrEmpty(itemId) || count <= 0 || (itemId != "hc" && itemId != "sc" && Tables.Item(itemId) == null))
 				return 0;
-			if (Tables.Row("CurrencyData", itemId) != null || itemId == "hc" || itemId == "sc")
-			{
-				AddCurrency(call, itemId, count, reply);
-				return 0;
-			}
-			JsonObject items = Section(Section(RoleProfile(call), "inventory"), "item");
-			JsonObject row = Tables.Item(itemId);
-			bool gear = string.Equals(Tables.Text(row, "Type"), "gear", StringComparison.OrdinalIgnoreCase);
-			if (!gear)
-				foreach (KeyValuePair<string, JsonNode> held in items)
-					if ((string)held.Value?["id"] == itemId)
-					{
-						held.Value["num"] = Num(held.Value as JsonObject, "num") + count;
-						Section(Section(reply, "change"), held.Key)["num"] = Num(held.Value as JsonObject, "num");
-						return long.Parse(held.Key, CultureInfo.InvariantCulture);
-					}
-			long slot = 0;
-			for (long i = 0; i < (gear ? count : 1); i++)
-			{
-				slot = items.Select(s => long.Parse(s.Key, CultureInfo.InvariantCulture)).DefaultIfEmpty(0).Max() + 1;
-				JsonObject item = new JsonObject { ["id"] = itemId, ["num"] = gear ? 1 : count, ["new"] = 1 };
-				if (gear && Tables.Text(row, "Part") != null)
-					item["Part"] = Tables.Text(row, "Part");
-				items[slot.ToString(CultureInfo.InvariantCulture)] = item;
-				Section(Section(reply, "add"), "items")[slot.ToString(CultureInfo.InvariantCulture)] = item.DeepClone();
-			}
-			return slot;
+			Give(call, itemId, count, reply);
+			return Section(Section(RoleProfile(call), "inventory"), "item").Where(i => (string)i.Value?["id"] == itemId)
+				.Select(i => long.Parse(i.Key, CultureInfo.InvariantCulture)).DefaultIfEmpty(0).Max();
 		}
 
 		static bool Flag(JsonNode node)
