@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -157,21 +156,15 @@ internal static class BattleKit
 	/// <summary>
 	/// A warrior of the level and story progress (as mission_progress holds it) signed in to the
 	/// stand-ins with the managers of the town and a battle, the currency bar and these screens, the
-	/// tables (Tables, then these name/JSON pairs) read by the client and served to the edge stand-in
-	/// (its TableText, and its Tables from a folder of their files).
+	/// tables (Tables, then these name/JSON pairs) read by the client and served to the edge stand-in.
 	/// </summary>
 	public static ServerWorld Play(int level, string progress, Func<UINodeDelegate[]> screens, params string[] tables)
 	{
 		Dictionary<string, string> all = Tables();
 		for (int i = 0; i < tables.Length; i += 2)
 			all[tables[i]] = tables[i + 1];
-		string folder = Path.Combine(Path.GetTempPath(), "battle-tables-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(Path.Combine(folder, "JsonData"));
 		foreach (KeyValuePair<string, string> table in all)
-		{
 			GameTables.Set("JsonData/" + table.Key, table.Value);
-			File.WriteAllText(Path.Combine(folder, "JsonData", table.Key + ".json"), table.Value);
-		}
 		WorldKit.Tutorials();
 		Prefabs();
 		ServerWorld world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, nodes =>
@@ -190,7 +183,6 @@ internal static class BattleKit
 					screen.transform.parent = nodes;
 		});
 		GameTables.Serve(world.Servers);
-		world.Servers.Game.Tables.Root = folder;
 		JsonObject role = (JsonObject)world.Player["roles"]["warrior"];
 		role["role_info"]["level"] = level;
 		role["mission"]["mission_progress"] = JsonNode.Parse(progress);

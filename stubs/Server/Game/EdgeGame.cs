@@ -61,9 +61,6 @@ namespace StandInServer
 		public readonly GameData Data;
 		public Action<string> Log;
 
-		/// <summary>The game's data tables that the routes read.</summary>
-		public readonly Tables Tables = new Tables();
-
 		public EdgeGame(GameData data)
 		{
 			Data = data;

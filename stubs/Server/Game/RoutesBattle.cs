@@ -4,7 +4,7 @@
 // game's tables that the client reads too (MissionData, StoryData, ChapterData, DailyDungeonData,
 // EventData, LiveOpsData, PlayerLevelAttributesData, EnergyData, the achievement tables ...); the level of
 // a mission (its scenes, triggers and enemy waves, the limits of its rating) is the server's own: the row
-// of its QuestConfigID (else of the mission id) in the table QuestData, read the same way.
+// of its QuestConfigID (else of the mission id) in the table QuestData, read the same way (Table).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -58,7 +58,7 @@ namespace StandInServer
 				return ArenaStart(call);
 			JsonObject role = RoleProfile(call);
 			string missionId = call.Str("mission_id");
-			JsonObject mission = Tables.Row("MissionData", missionId);
+			JsonObject mission = Row("MissionData", missionId);
 			if (mission == null)
 				throw new Refused(PreconditionFailed);
 			JsonObject battle = new JsonObject { ["battle_type"] = type, ["mission_id"] = missionId, ["chapter_id"] = call.Str("chapter_id") };
@@ -69,11 +69,11 @@ namespace StandInServer
 				case "PlayerStory":
 					{
 						string storyId = call.Str("story_id");
-						if (Tables.Text(Tables.Row("StoryData", storyId), "MissionId") != missionId || Progress(role)[storyId] == null)
+						if (Text(Row("StoryData", storyId), "MissionId") != missionId || Progress(role)[storyId] == null)
 							throw new Refused(PreconditionFailed);
 						battle["story_id"] = storyId;
-						battle["chapter_id"] = Tables.Text(Tables.Row("StoryData", storyId), "Chapter");
-						SpendEnergy(role, "stamina", (long)Tables.Number(mission, "EnergyCost"));
+						battle["chapter_id"] = Text(Row("StoryData", storyId), "Chapter");
+						SpendEnergy(role, "stamina", (long)Number(mission, "EnergyCost"));
 					}
 					break;
 				case "RandomMission":
@@ -81,34 +81,34 @@ namespace StandInServer
 						JsonArray offered = Section(role, "mission")["random_story"]?[call.Str("chapter_id") ?? string.Empty] as JsonArray;
 						if (offered == null || (string)offered[0] != missionId || AsLong(offered[2]) <= now)
 							throw new Refused(PreconditionFailed);
-						SpendEnergy(role, "stamina", (long)Tables.Number(mission, "EnergyCost"));
+						SpendEnergy(role, "stamina", (long)Number(mission, "EnergyCost"));
 					}
 					break;
 				case "DailyDungeon":
 					{
 						string dungeonId = call.Str("daily_dungeon_id");
-						JsonObject dungeon = Tables.Row("DailyDungeonData", dungeonId);
+						JsonObject dungeon = Row("DailyDungeonData", dungeonId);
 						JsonObject state = DungeonState(call, dungeonId, now);
-						if (dungeon == null || Tables.Text(dungeon, "MissionId") != missionId || !DungeonOpen(role, dungeon, now)
+						if (dungeon == null || Text(dungeon, "MissionId") != missionId || !DungeonOpen(role, dungeon, now)
 							|| Num(state, "count") >= DungeonRuns(call, dungeon) || Num(state, "cooldown_end") > now)
 							throw new Refused(PreconditionFailed);
-						SpendEnergy(role, "stamina", (long)Tables.Number(mission, "EnergyCost"));
+						SpendEnergy(role, "stamina", (long)Number(mission, "EnergyCost"));
 						// A run counts when it starts; the next waits out the dungeon's cooldown (seconds).
 						state["count"] = Num(state, "count") + 1;
-						state["cooldown_end"] = now + (long)Tables.Number(dungeon, "CooldownTime");
+						state["cooldown_end"] = now + (long)Number(dungeon, "CooldownTime");
 						battle["story_id"] = dungeonId;
 					}
 					break;
 				case "BossEvent":
 					{
 						string bossId = call.Str("event_boss_id");
-						JsonObject boss = Tables.Row("EventData", bossId);
+						JsonObject boss = Row("EventData", bossId);
 						JsonObject ev = BossEvent(call);
 						JsonObject progress = ev["event_list"]?[(string)ev["event_id"]] as JsonObject;
-						if (boss == null || Tables.Text(boss, "MissionId") != missionId || Tables.Text(boss, "EventId") != (string)ev["event_id"]
+						if (boss == null || Text(boss, "MissionId") != missionId || Text(boss, "EventId") != (string)ev["event_id"]
 							|| progress?["boss_list"]?[bossId] == null || AsLong(ev["event_config_data"]?["end_time"]) <= now)
 							throw new Refused(PreconditionFailed);
-						SpendEnergy(role, "bp", (long)Tables.Number(boss, "BPCost"));
+						SpendEnergy(role, "bp", (long)Number(boss, "BPCost"));
 						battle["story_id"] = bossId;
 					}
 					break;
@@ -129,7 +129,7 @@ namespace StandInServer
 		/// <summary>A mission's level in QuestData: the row of its QuestConfigID, else of its id; refused where there is none.</summary>
 		JsonObject QuestConfig(string questId, JsonObject mission)
 		{
-			JsonObject config = Tables.Row("QuestData", Tables.Text(mission, "QuestConfigID") ?? questId);
+			JsonObject config = Row("QuestData", Text(mission, "QuestConfigID") ?? questId);
 			if (!(config?["MissionConfigID"] is JsonArray))
 				throw new Refused(PreconditionFailed);
 			return config;
@@ -139,8 +139,8 @@ namespace StandInServer
 		JsonObject StartLevel(Call call, string questId, JsonObject config, JsonObject battle)
 		{
 			JsonArray scenes = (JsonArray)config["MissionConfigID"];
-			battle["time_limit"] = Tables.Number(config, "TimeLimit");
-			battle["hurt_limit"] = Tables.Number(config, "HurtLimit");
+			battle["time_limit"] = Number(config, "TimeLimit");
+			battle["hurt_limit"] = Number(config, "HurtLimit");
 			Section(call.Player, "battle")[call.Role] = battle;
 			return new JsonObject
 			{
@@ -168,17 +168,17 @@ namespace StandInServer
 
 			JsonObject role = RoleProfile(call);
 			string type = (string)battle["battle_type"], missionId = (string)battle["mission_id"], storyId = (string)battle["story_id"];
-			JsonObject mission = Tables.Row("MissionData", missionId);
+			JsonObject mission = Row("MissionData", missionId);
 			JsonObject reply = new JsonObject();
 			JsonArray counts = Section(Section(call.Player, "mission_counts"), call.Role)[missionId] as JsonArray;
 			if (counts == null)
 				Section(Section(call.Player, "mission_counts"), call.Role)[missionId] = counts = new JsonArray(0, 0);
 			counts[won ? 0 : 1] = AsLong(counts[won ? 0 : 1]) + 1;
 			string kind = type == "PlayerStory" ? "story" : type == "BossEvent" ? "event"
-				: type == "DailyDungeon" ? Tables.Text(Tables.Row("DailyDungeonData", storyId), "Type") : type;
+				: type == "DailyDungeon" ? Text(Row("DailyDungeonData", storyId), "Type") : type;
 			JsonObject missionOut = new JsonObject
 			{
-				["mission_result"] = new JsonArray(AsLong(counts[0]), AsLong(counts[1]), (long)Tables.Number(mission, "KontagentId"), kind, (string)battle["chapter_id"] ?? string.Empty),
+				["mission_result"] = new JsonArray(AsLong(counts[0]), AsLong(counts[1]), (long)Number(mission, "KontagentId"), kind, (string)battle["chapter_id"] ?? string.Empty),
 				["last_mission"] = new JsonObject { [missionId] = won },
 			};
 			Section(role, "mission")["last_mission"] = new JsonObject { [missionId] = won };
@@ -225,19 +225,19 @@ namespace StandInServer
 		{
 			JsonObject role = RoleProfile(call);
 			string storyId = call.Str("story_id");
-			string missionId = Tables.Text(Tables.Row("StoryData", storyId), "MissionId");
-			JsonObject mission = Tables.Row("MissionData", missionId);
+			string missionId = Text(Row("StoryData", storyId), "MissionId");
+			JsonObject mission = Row("MissionData", missionId);
 			// Auto combat is a VIP perk: a level up to the account's with UnlockAutoCombat (VIPManager.GetAutoCombatUnlockLevel).
 			long vip = Num(GameInfo(call), "vip");
-			bool unlocked = !Tables.Get("VIPData").Any() || Tables.Get("VIPData").Any(v => AsDouble(JsonValue.Create(v.Key)) <= vip && Tables.Number(v.Value as JsonObject, "UnlockAutoCombat") != 0);
+			bool unlocked = !Table("JsonData/VIPData").Any() || Table("JsonData/VIPData").Any(v => AsDouble(JsonValue.Create(v.Key)) <= vip && Number(v.Value as JsonObject, "UnlockAutoCombat") != 0);
 			if (mission == null || Num(Progress(role), storyId) < 4 || !unlocked)
 				throw new Refused(PreconditionFailed);
-			SpendEnergy(role, "stamina", (long)Tables.Number(mission, "EnergyCost"));
+			SpendEnergy(role, "stamina", (long)Number(mission, "EnergyCost"));
 			JsonObject reply = new JsonObject { ["energy"] = Section(role, "energy").DeepClone() };
 			MissionRewards(call, mission, reply);
-			List<string> loot = ((Tables.Field(mission, "chaseloot") as JsonArray) ?? new JsonArray()).OfType<JsonObject>()
-				.Where(l => { string c = Tables.Text(l, "class"); return string.IsNullOrEmpty(c) || c == "all" || c == call.Role; })
-				.Select(l => Tables.Text(l, "loot")).Where(id => id != null).ToList();
+			List<string> loot = ((Column(mission, "chaseloot") as JsonArray) ?? new JsonArray()).OfType<JsonObject>()
+				.Where(l => { string c = Text(l, "class"); return string.IsNullOrEmpty(c) || c == "all" || c == call.Role; })
+				.Select(l => Text(l, "loot")).Where(id => id != null).ToList();
 			JsonArray looted = new JsonArray();
 			if (loot.Count > 0)
 			{
@@ -254,10 +254,10 @@ namespace StandInServer
 		{
 			JsonObject info = Section(RoleProfile(call), "role_info");
 			long level = Num(info, "level");
-			AddExp(info, (long)Tables.Number(mission, "RewardExp"));
-			Give(call, "sc", (long)Tables.Number(mission, "RewardSC"), reply);
-			if (Tables.Number(mission, "RewardHC") > 0)
-				Give(call, "hc", (long)Tables.Number(mission, "RewardHC"), reply);
+			AddExp(info, (long)Number(mission, "RewardExp"));
+			Give(call, "sc", (long)Number(mission, "RewardSC"), reply);
+			if (Number(mission, "RewardHC") > 0)
+				Give(call, "hc", (long)Number(mission, "RewardHC"), reply);
 			JsonObject infoOut = Section(reply, "role_info");
 			infoOut["exp"] = Num(info, "exp");
 			// any level in role_info is a level up to the client
@@ -277,11 +277,11 @@ namespace StandInServer
 		{
 			JsonObject progress = Progress(role);
 			long level = Num(role["role_info"] as JsonObject, "level");
-			foreach (KeyValuePair<string, JsonNode> story in Tables.Get("StoryData"))
+			foreach (KeyValuePair<string, JsonNode> story in Table("JsonData/StoryData"))
 			{
-				string after = Tables.Text(story.Value as JsonObject, "UnlockStory");
+				string after = Text(story.Value as JsonObject, "UnlockStory");
 				if (progress[story.Key] == null && (string.IsNullOrEmpty(after) || Num(progress, after) >= 1)
-					&& level >= (long)Tables.Number(story.Value as JsonObject, "UnlockLevel"))
+					&& level >= (long)Number(story.Value as JsonObject, "UnlockLevel"))
 					progress[story.Key] = 0;
 			}
 		}
@@ -293,15 +293,15 @@ namespace StandInServer
 		JsonNode RefreshRandomStory(Call call)
 		{
 			string chapterId = call.Str("chapter_id");
-			List<KeyValuePair<string, JsonNode>> stories = Tables.Get("StoryData").Where(s => Tables.Text(s.Value as JsonObject, "Chapter") == chapterId).ToList();
-			if (Tables.Row("ChapterData", chapterId) == null || stories.Count == 0)
+			List<KeyValuePair<string, JsonNode>> stories = Table("JsonData/StoryData").Where(s => Text(s.Value as JsonObject, "Chapter") == chapterId).ToList();
+			if (Row("ChapterData", chapterId) == null || stories.Count == 0)
 				throw new Refused(PreconditionFailed);
 			JsonObject reply = new JsonObject();
 			if (call.Long("force") == 0)
-				Pay(call, "hc", (long)Tables.Number(Tables.Row("ChapterData", chapterId), "RefreshHC"), reply);
+				Pay(call, "hc", (long)Number(Row("ChapterData", chapterId), "RefreshHC"), reply);
 			KeyValuePair<string, JsonNode> story = stories[_battleRandom.Next(stories.Count)];
 			JsonObject offered = Section(Section(RoleProfile(call), "mission"), "random_story");
-			offered[chapterId] = new JsonArray(Tables.Text(story.Value as JsonObject, "MissionId"), story.Key, Now() + RandomStorySeconds);
+			offered[chapterId] = new JsonArray(Text(story.Value as JsonObject, "MissionId"), story.Key, Now() + RandomStorySeconds);
 			reply["mission"] = new JsonObject { ["random_story"] = offered.DeepClone() };
 			return reply;
 		}
@@ -314,7 +314,7 @@ namespace StandInServer
 			JsonObject role = RoleProfile(call);
 			long now = Now();
 			JsonObject list = new JsonObject();
-			foreach (KeyValuePair<string, JsonNode> dungeon in Tables.Get("DailyDungeonData"))
+			foreach (KeyValuePair<string, JsonNode> dungeon in Table("JsonData/DailyDungeonData"))
 			{
 				JsonObject row = dungeon.Value as JsonObject;
 				if (!DungeonOpen(role, row, now))
@@ -333,13 +333,13 @@ namespace StandInServer
 		JsonNode ClearDungeonCooldown(Call call)
 		{
 			string dungeonId = call.Str("daily_dungeon_id");
-			JsonObject dungeon = Tables.Row("DailyDungeonData", dungeonId);
+			JsonObject dungeon = Row("DailyDungeonData", dungeonId);
 			long now = Now();
 			JsonObject state = DungeonState(call, dungeonId, now);
 			if (dungeon == null || Num(state, "cooldown_end") <= now)
 				throw new Refused(PreconditionFailed);
 			JsonObject reply = new JsonObject();
-			Pay(call, "hc", (long)Tables.Number(dungeon, "CooldownHc"), reply);
+			Pay(call, "hc", (long)Number(dungeon, "CooldownHc"), reply);
 			state["cooldown_end"] = 0;
 			return reply;
 		}
@@ -347,18 +347,18 @@ namespace StandInServer
 		/// <summary>A dungeon's runs a day: its DailyLimits and those the account's VIP level adds (VIPData's column of the dungeon's Type).</summary>
 		long DungeonRuns(Call call, JsonObject dungeon)
 		{
-			JsonObject vip = Tables.Row("VIPData", Num(GameInfo(call), "vip").ToString());
-			return (long)Tables.Number(dungeon, "DailyLimits") + (long)Tables.Number(vip, Tables.Text(dungeon, "Type") ?? string.Empty);
+			JsonObject vip = Row("VIPData", Num(GameInfo(call), "vip").ToString());
+			return (long)Number(dungeon, "DailyLimits") + (long)Number(vip, Text(dungeon, "Type") ?? string.Empty);
 		}
 
 		/// <summary>Open to the role: from EnableLevel, before DisableLevel, on OpenWeekDays (1 Monday .. 7 Sunday) where given.</summary>
 		static bool DungeonOpen(JsonObject role, JsonObject dungeon, long now)
 		{
 			long level = Num(role["role_info"] as JsonObject, "level");
-			long disable = (long)Tables.Number(dungeon, "DisableLevel");
-			string days = Tables.Text(dungeon, "OpenWeekDays");
+			long disable = (long)Number(dungeon, "DisableLevel");
+			string days = Text(dungeon, "OpenWeekDays");
 			string today = (((int)DateTimeOffset.FromUnixTimeSeconds(now).DayOfWeek + 6) % 7 + 1).ToString();
-			return level >= (long)Tables.Number(dungeon, "EnableLevel") && (disable <= 0 || level < disable)
+			return level >= (long)Number(dungeon, "EnableLevel") && (disable <= 0 || level < disable)
 				&& (string.IsNullOrEmpty(days) || days.Split(',', ' ', ';').Contains(today));
 		}
 
@@ -447,7 +447,7 @@ namespace StandInServer
 			if (Num(match, "next_refresh_time") <= now || (string)match["tournament_id"] != (string)season["tournament_id"])
 			{
 				JsonArray players = new JsonArray();
-				long unlock = (long)Tables.Setting("pvp_unlock_level", 0);
+				long unlock = (long)Setting("pvp_unlock_level", 0);
 				List<JsonObject> others = Data.Players(call.Server).Where(p => p != call.Player).ToList();
 				var candidates = others.SelectMany(p => ((p["roles"] as JsonObject) ?? new JsonObject())
 					.Where(r => Num(r.Value?["role_info"] as JsonObject, "level") >= unlock && r.Value?["role_info"] != null)
@@ -457,12 +457,12 @@ namespace StandInServer
 					long score = Num(ArenaData(c.Player, c.Role), "score");
 					players.Add(Opponent((string)c.Player["player_id"], c.Role, c.Player["game_info"] as JsonObject, Num(c.Player["roles"][c.Role]["role_info"] as JsonObject, "ps"), score, ArenaRank(call.Server, score)));
 				}
-				List<KeyValuePair<string, JsonNode>> bros = Tables.Get("AIBroData").ToList();
+				List<KeyValuePair<string, JsonNode>> bros = Table("JsonData/AIBroData").ToList();
 				string[] classes = { "warrior", "assassin", "mage", "paladin" };
 				for (int i = players.Count; i < ArenaOpponents && bros.Count > 0; i++)
 				{
 					KeyValuePair<string, JsonNode> bro = bros[_battleRandom.Next(bros.Count)];
-					double ratio = Tables.Number(bro.Value as JsonObject, "PSRatio");
+					double ratio = Number(bro.Value as JsonObject, "PSRatio");
 					JsonObject offer = Opponent("aibro" + bro.Key, classes[_battleRandom.Next(classes.Length)], new JsonObject { ["nickname"] = "AI Bro " + bro.Key },
 						(long)(Num(Section(RoleProfile(call), "role_info"), "ps") * ratio), Num(mine, "score"), 0);
 					offer["ratio"] = ratio;
@@ -633,19 +633,19 @@ namespace StandInServer
 			JsonObject role = RoleProfile(call);
 			JsonObject ev = Section(role, "eventboss");
 			long now = Now();
-			JsonObject[] bosses = Tables.Get("EventData").Select(b => b.Value as JsonObject).ToArray();
-			JsonObject op = Tables.Get("LiveOpsData").Select(o => o.Value as JsonObject)
-				.Where(o => Tables.Text(o, "LiveOpType") == "Event" && Tables.Number(o, "IsEnable") == 1 && OpTime(o, "StartTime") <= now
-					&& bosses.Any(b => Tables.Text(b, "EventId") == Tables.Text(o, "LiveOpId")))
+			JsonObject[] bosses = Table("JsonData/EventData").Select(b => b.Value as JsonObject).ToArray();
+			JsonObject op = Table("JsonData/LiveOpsData").Select(o => o.Value as JsonObject)
+				.Where(o => Text(o, "LiveOpType") == "Event" && Number(o, "IsEnable") == 1 && OpTime(o, "StartTime") <= now
+					&& bosses.Any(b => Text(b, "EventId") == Text(o, "LiveOpId")))
 				.OrderByDescending(o => OpTime(o, "StartTime")).FirstOrDefault();
 			if (op == null)
 			{
 				ev["event_id"] = string.Empty;
 				return ev;
 			}
-			string eventId = Tables.Text(op, "LiveOpId");
+			string eventId = Text(op, "LiveOpId");
 			ev["event_id"] = eventId;
-			ev["event_config_data"] = new JsonObject { ["title"] = Tables.Text(op, "Title"), ["start_time"] = OpTime(op, "StartTime"), ["end_time"] = OpTime(op, "EndTime") };
+			ev["event_config_data"] = new JsonObject { ["title"] = Text(op, "Title"), ["start_time"] = OpTime(op, "StartTime"), ["end_time"] = OpTime(op, "EndTime") };
 			JsonObject mine = Section(Section(ev, "event_list"), eventId);
 			if (mine["boss_list"] == null)
 			{
@@ -653,8 +653,8 @@ namespace StandInServer
 				mine["total_vp"] = 0;
 				mine["progress"] = new JsonObject();
 				mine["boss_list"] = new JsonObject();
-				foreach (KeyValuePair<string, JsonNode> boss in Tables.Get("EventData"))
-					if (Tables.Text(boss.Value as JsonObject, "EventId") == eventId && string.IsNullOrEmpty(Tables.Text(boss.Value as JsonObject, "UnlockEventID")))
+				foreach (KeyValuePair<string, JsonNode> boss in Table("JsonData/EventData"))
+					if (Text(boss.Value as JsonObject, "EventId") == eventId && string.IsNullOrEmpty(Text(boss.Value as JsonObject, "UnlockEventID")))
 						mine["boss_list"][boss.Key] = 0;
 			}
 			return ev;
@@ -667,10 +667,10 @@ namespace StandInServer
 			JsonObject mine = (JsonObject)ev["event_list"][(string)ev["event_id"]];
 			JsonObject list = Section(mine, "boss_list");
 			list[bossId] = Num(list, bossId) + 1;
-			foreach (KeyValuePair<string, JsonNode> boss in Tables.Get("EventData"))
-				if (Tables.Text(boss.Value as JsonObject, "UnlockEventID") == bossId && list[boss.Key] == null)
+			foreach (KeyValuePair<string, JsonNode> boss in Table("JsonData/EventData"))
+				if (Text(boss.Value as JsonObject, "UnlockEventID") == bossId && list[boss.Key] == null)
 					list[boss.Key] = 0;
-			long vp = (long)Tables.Number(Tables.Row("EventData", bossId), "VPReward");
+			long vp = (long)Number(Row("EventData", bossId), "VPReward");
 			mine["total_vp"] = Num(mine, "total_vp") + vp;
 			JsonObject progress = Section(mine, "progress");
 			progress["EventVPScore"] = Num(progress, "EventVPScore") + vp;
@@ -699,23 +699,23 @@ namespace StandInServer
 		void ClaimAchievement(Call call, string table, string eventId, JsonObject holder, JsonObject reply)
 		{
 			string id = call.Str("achievement_id");
-			JsonObject row = Tables.Get(table).Select(a => a.Value as JsonObject).FirstOrDefault(a => Tables.Text(a, "AchievementId") == id);
+			JsonObject row = Table("JsonData/" + table).Select(a => a.Value as JsonObject).FirstOrDefault(a => Text(a, "AchievementId") == id);
 			JsonObject claimed = Section(holder, "achievement_reward");
-			if (row == null || (eventId != null && Tables.Text(row, "EventId") != eventId) || claimed[id] != null
-				|| Num(holder["progress"] as JsonObject, Tables.Text(row, "AchievementType") ?? string.Empty) < (long)Tables.Number(row, "ScoreRequired"))
+			if (row == null || (eventId != null && Text(row, "EventId") != eventId) || claimed[id] != null
+				|| Num(holder["progress"] as JsonObject, Text(row, "AchievementType") ?? string.Empty) < (long)Number(row, "ScoreRequired"))
 				throw new Refused(PreconditionFailed);
-			JsonObject[] rewards = ((Tables.Field(row, "reward_list") as JsonArray) ?? new JsonArray()).OfType<JsonObject>().ToArray();
+			JsonObject[] rewards = ((Column(row, "reward_list") as JsonArray) ?? new JsonArray()).OfType<JsonObject>().ToArray();
 			JsonObject reward = rewards.Length == 1 ? rewards[0]
-				: rewards.FirstOrDefault(r => { string c = Tables.Text(r, "class"); return c == call.Role || c == "all" || !new[] { "warrior", "assassin", "mage", "paladin" }.Contains(c); });
+				: rewards.FirstOrDefault(r => { string c = Text(r, "class"); return c == call.Role || c == "all" || !new[] { "warrior", "assassin", "mage", "paladin" }.Contains(c); });
 			if (reward != null)
-				GiveItem(call, Tables.Text(reward, "item_id"), (long)Tables.Number(reward, "count"), reply);
+				GiveItem(call, Text(reward, "item_id"), (long)Number(reward, "count"), reply);
 			claimed[id] = Now();
 		}
 
 		/// <summary>A time of LiveOpsData ("year,month,day,hour,minute,second", UTC) as a timestamp.</summary>
 		static long OpTime(JsonObject op, string key)
 		{
-			int[] p = (Tables.Text(op, key) ?? "1970,1,1,0,0,0").Split(',').Select(s => int.Parse(s.Trim(), CultureInfo.InvariantCulture)).ToArray();
+			int[] p = (Text(op, key) ?? "1970,1,1,0,0,0").Split(',').Select(s => int.Parse(s.Trim(), CultureInfo.InvariantCulture)).ToArray();
 			return new DateTimeOffset(p[0], p[1], p[2], p[3], p[4], p[5], TimeSpan.Zero).ToUnixTimeSeconds();
 		}
 
@@ -738,9 +738,9 @@ namespace StandInServer
 		void SpendEnergy(JsonObject role, string kind, long amount)
 		{
 			JsonObject energy = Section(role, "energy");
-			JsonObject row = Tables.Row("EnergyData", kind);
+			JsonObject row = Row("EnergyData", kind);
 			long now = Now(), cur = Num(energy, "_" + kind), max = Num(energy, "max_" + kind), last = Num(energy, kind + "_recover_time");
-			long step = (long)Tables.Number(row, "RecoverInterval") * 60, gain = (long)Tables.Number(row, "RecoverAmount");
+			long step = (long)Number(row, "RecoverInterval") * 60, gain = (long)Number(row, "RecoverAmount");
 			if (cur < max && last > 0 && step > 0)
 			{
 				long times = (now - last) / step;
@@ -768,11 +768,50 @@ namespace StandInServer
 		long GiveItem(Call call, string itemId, long count, JsonObject reply)
 		{
 			// what the tables do not know (a loot id the client made up) is not given
-			if (string.IsNullOrEmpty(itemId) || count <= 0 || (itemId != "hc" && itemId != "sc" && Tables.Item(itemId) == null))
+			if (string.IsNullOrEmpty(itemId) || count <= 0 || (itemId != "hc" && itemId != "sc" && ItemRow(itemId) == null))
 				return 0;
 			Give(call, itemId, count, reply);
 			return Section(Section(RoleProfile(call), "inventory"), "item").Where(i => (string)i.Value?["id"] == itemId)
 				.Select(i => long.Parse(i.Key, CultureInfo.InvariantCulture)).DefaultIfEmpty(0).Max();
+		}
+
+		// ---- the game's tables (the same helpers as RoutesStore's, over RoutesAccount's Table) ----
+
+		/// <summary>A row of a data table (JsonData/&lt;table&gt;) by its key, or null.</summary>
+		JsonObject Row(string table, string key)
+		{
+			return key == null ? null : Table("JsonData/" + table)[key] as JsonObject;
+		}
+
+		/// <summary>An item's row: the client joins GearData, MaterialData and CrystalData into one item list.</summary>
+		JsonObject ItemRow(string itemId)
+		{
+			return Row("GearData", itemId) ?? Row("MaterialData", itemId) ?? Row("CrystalData", itemId);
+		}
+
+		/// <summary>A row's column, its name matched in any case as the client's parsers do; null where missing.</summary>
+		static JsonNode Column(JsonObject row, string name)
+		{
+			return row?.FirstOrDefault(c => string.Equals(c.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
+		}
+
+		/// <summary>A numeric column (numbers and numeric text both), 0 where missing.</summary>
+		static double Number(JsonObject row, string name)
+		{
+			JsonNode node = Column(row, name);
+			return node == null ? 0 : double.Parse(node.ToString(), CultureInfo.InvariantCulture);
+		}
+
+		static string Text(JsonObject row, string name)
+		{
+			return Column(row, name)?.ToString();
+		}
+
+		/// <summary>PlayerBasicData's Value of a setting ("level_limit", "energy_limit" ...), or fallback where it has none.</summary>
+		double Setting(string key, double fallback)
+		{
+			JsonObject row = Row("PlayerBasicData", key);
+			return row == null ? fallback : Number(row, "Value");
 		}
 
 		static bool Flag(JsonNode node)
