@@ -10,148 +10,35 @@ using Xunit;
 // Character selection: the selectChar scene (SelectChar) opens the class choice (UISelectChar) for an
 // account without a current role, or the continue screen (UIContinueChar) after the role's info; the
 // chosen role's info comes from the edge server (made there for a class the account has not played),
-// then loadinglevel (LoadingLevel) loads the town. Naming the character is the town's rename panel's
+// then loadinglevel (LoadingLevel) loads the town. Naming the character is the town's rename dialog's
 // (UIChangeNickName), which the NickName tutorial opens. The servers are the stand-ins of stubs/Server.
 public class CharacterSelectTests : IDisposable
 {
 	public void Dispose()
 	{
 		LoginWorld.Clean();
+		GameTables.Clear();
 		// The next test starts from a network client that never connected, as a fresh start has.
 		typeof(SydanoCore).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 	}
 
-	static T Child<T>(Transform parent, string name) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go.AddComponent<T>();
-	}
-
-	static Transform Node(Transform parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go.transform;
-	}
-
-	static readonly string[] Classes = { "warrior", "assassin", "mage", "paladin" };
-
-	/// <summary>The class choice screen as its prefab holds it: a toggle per class (one group) that sends
-	/// its name to the screen when it changes, a level label per class, the title and the details.</summary>
-	static void AddSelectChar(Transform nodes)
-	{
-		UISelectChar screen = Child<UISelectChar>(nodes, "SelectChar");
-		screen._classToggles = new UIToggle[4];
-		screen._playerLevelLabels = new UILabel[4];
-		for (int i = 0; i < 4; i++)
-		{
-			UIToggle toggle = Child<UIToggle>(screen.transform, Classes[i]);
-			toggle.group = 1;
-			toggle.onChange.Add(new EventDelegate(screen, "Message") { parameters = new[] { new EventDelegate.Parameter(toggle.gameObject, null) } });
-			screen._classToggles[i] = toggle;
-			screen._playerLevelLabels[i] = Child<UILabel>(toggle.transform, "Level");
-		}
-		screen._classTitle = Child<UILabel>(screen.transform, "Title");
-		screen._classDetail = Child<UILabel>(screen.transform, "Detail");
-		Child<UIButton>(screen.transform, "next button");
-	}
-
-	static void AddContinueChar(Transform nodes)
-	{
-		UIContinueChar screen = Child<UIContinueChar>(nodes, "ContinueChar");
-		screen._classTitleLabel = Child<UILabel>(screen.transform, "Class");
-		screen._playerNameLabel = Child<UILabel>(screen.transform, "Name");
-		screen._guildNameLabel = Child<UILabel>(screen.transform, "Guild");
-		screen._vipIconSprite = Child<UISprite>(screen.transform, "VipIcon");
-		screen._vipLabel = Child<UILabel>(screen.transform, "Vip");
-		screen._levelLabel = Child<UILabel>(screen.transform, "Level");
-		screen._xpProgressBar = Child<UIProgressBar>(screen.transform, "Xp");
-		screen._gsLabel = Child<UILabel>(screen.transform, "Gs");
-		UILabel server = Child<UILabel>(Node(screen.transform, "ServerTip"), "Label");
-		Child<UISprite>(server.transform, "ServerStatus");
-		Child<UIButton>(screen.transform, "select hero");
-		Child<UIButton>(screen.transform, "next button");
-	}
-
-	/// <summary>The selectChar scene: the 3d stage that shows the chosen class (a model per class) and SelectChar.</summary>
-	static void BuildSelectChar()
-	{
-		GameObject camera = EngineHost.CreatePrefab("CameraController");
-		Transform focus = Node(camera.transform, "Focus");
-		CameraController controller = camera.AddComponent<CameraController>();
-		controller._focusPoint = focus;
-		controller._cameraSpeedCurve = AnimationCurve.Linear(0f, 0f, 100f, 100f);
-		controller._targetSpeedCurve = AnimationCurve.Linear(0f, 0f, 100f, 100f);
-		controller._coreCamera = Child<Camera>(focus, "Camera");
-		Resources.RegisterPrefab("Assets/Camera/CameraController.prefab", camera);
-
-		Player3dStage stage = new GameObject("Player3dStage").AddComponent<Player3dStage>();
-		stage._targetTrans = Node(stage.transform, "Target");
-		Transform parent = stage.transform;
-		foreach (string name in new[] { "level_root", "env_root", "particle_effects" })
-			parent = Node(parent, name);
-		stage._cameraBackground = Child<CameraBackground>(stage.transform, "Background");
-		stage._cameraBackground._battleEndCamera = stage._cameraBackground.gameObject.AddComponent<EW2Camera>();
-		stage._player3dModelsPath = Classes.Select(c => "Assets/Characters/" + c + "_preview.prefab").ToArray();
-		stage._player3dRotationY = new float[] { 180f, 170f, 160f, 150f };
-		foreach (string path in stage._player3dModelsPath)
-		{
-			GameObject model = EngineHost.CreatePrefab(path);
-			model.AddComponent<Animator>();
-			Resources.RegisterPrefab(path, model);
-		}
-		new GameObject("SelectChar").AddComponent<SelectChar>();
-	}
-
-	static void Tables()
-	{
-		WorldMapTests.StoryTables();
-		GameTables.Set("JsonData/PlayerLevelAttributesData", "{\"1\":{\"xp\":500},\"2\":{\"xp\":1000},\"3\":{\"xp\":2000}}");
-		GameTables.Energies();
-		foreach (string table in new[] { "GachaGuaranteeData", "GachaGroupData", "GachaItemData", "ConstellationData" })
-			WorldKit.Table("JsonData/" + table, "{}");
-		WorldKit.Tutorials();
-		Resources.RegisterPrefab("Assets/UI/UINodes/LoadingPref.prefab", EngineHost.CreatePrefab("LoadingPref"));
-		Resources.RegisterPrefab("Assets/Town/town_config.asset", ScriptableObject.CreateInstance<TownConfig>());
-	}
-
-	/// <summary>The managers of GlobalManager that a role's info reaches (call while the scene is built).</summary>
-	internal static void Managers()
-	{
-		GameObject managers = GameObject.Find("GlobalManager");
-		foreach (string name in new[] { "EWDataManager", "LevelManager", "TutorialManager", "PlayerTaskManager", "GachaManager", "TownManager", "ConstellationManager" })
-			managers.AddComponent(name);
-	}
-
-	/// <summary>A start on this device that goes in as a guest from the login screen, with the character scenes built.</summary>
+	/// <summary>A start on this device that goes in as a guest from the login screen: the selectChar scene follows.</summary>
 	static void SignIn(StandIns servers)
 	{
 		LoginWorld.Reset(servers.Login.Port);
 		LoginWorld.AddServer("s1", "normal");
-		Tables();
+		LoginWorld.Build();
 		GameTables.Serve(servers);
-		LoginWorld.Build(nodes =>
-		{
-			LoginWorld.AddLoginMain(nodes);
-			AddSelectChar(nodes);
-			AddContinueChar(nodes);
-			Managers();
-		});
-		LoginWorld.BuildScene = name =>
-		{
-			if (name == "selectChar")
-			{
-				BuildSelectChar();
-				MessageBoxCamera boxCamera = new GameObject("MessageBoxCamera").AddComponent<MessageBoxCamera>();
-				boxCamera._uiCamera = boxCamera.gameObject.AddComponent<Camera>();
-			}
-			else if (name == "loadinglevel")
-				new GameObject("LoadingLevel").AddComponent<LoadingLevel>();
-		};
 		UILogin ui = LoginWorld.OpenLogin();
-		ui.SendMessage("Message_PlayAsGuest");
-		LoginWorld.OpenBox().OnClickCancel();
+		LoginWorld.Tap(ui, "ButtonGroup/PlayAsGuest");
+		LoginWorld.Tap(LoginWorld.OpenBox(), "Panel/Button(Cancel)");
+	}
+
+	static StandIns Servers()
+	{
+		StandIns servers = new StandIns(GameServer.DefaultContentRoot, null, 0, null);
+		servers.Trust();
+		return servers;
 	}
 
 	static T Screen<T>(string name) where T : Component
@@ -173,6 +60,12 @@ public class CharacterSelectTests : IDisposable
 		return roles;
 	}
 
+	/// <summary>The roles of the device's player on the game server, as the edge stand-in keeps them.</summary>
+	static string[] Roles(StandIns servers)
+	{
+		return ((JsonObject)servers.Data.Players("s1").Single()["roles"]).Select(r => r.Key).ToArray();
+	}
+
 	/// <summary>Steps until the screen is open, then one frame more (its widgets start).</summary>
 	static bool Opened(string screen)
 	{
@@ -186,25 +79,18 @@ public class CharacterSelectTests : IDisposable
 		return LoginWorld.StepUntil(() => LoginWorld.LoadedScenes.Contains("Town_Castle"));
 	}
 
-	/// <summary>The roles of the device's player on the game server, as the edge stand-in keeps them.</summary>
-	static string[] Roles(StandIns servers)
-	{
-		return ((JsonObject)servers.Data.Players("s1").Single()["roles"]).Select(r => r.Key).ToArray();
-	}
-
 	[Fact]
 	public void ANewPlayerChoosesAClassWhichTheServerMakesAndEntersTheTown()
 	{
-		using (StandIns servers = new StandIns(GameServer.DefaultContentRoot, null, 0, null))
+		using (StandIns servers = Servers())
 		{
-			servers.Trust();
 			SignIn(servers);
 			Assert.True(Opened("SelectChar"));
 			UISelectChar screen = Screen<UISelectChar>("SelectChar");
 			Assert.True(screen._classToggles[0].value);
 
-			screen._classToggles[1].SendMessage("OnClick");
-			screen.Message(screen.transform.Find("next button").gameObject);
+			LoginWorld.Tap(screen, "assassin");
+			LoginWorld.Tap(screen, "next button");
 
 			Assert.True(InTown());
 			Assert.Equal(new[] { "loadinglevel", "Town_Castle" }, LoginWorld.LoadedScenes.Skip(1).ToArray());
@@ -221,11 +107,10 @@ public class CharacterSelectTests : IDisposable
 	[Fact]
 	public void AReturningPlayerContinuesWithTheCurrentRoleOrPicksAnotherThatStartsPreselectedOnTheCurrent()
 	{
-		Tables();
-		using (ServerWorld world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, nodes => Managers()))
+		using (ServerWorld world = new ServerWorld())
 		{
-			// An earlier start: a warrior, then an assassin with 1250 XP (level 2 and 750 of its 1000), named knight01.
-			GameTables.Serve(world.Servers);
+			// An earlier start: a warrior, then an assassin with 1250 XP (the level table's 500 of level 1,
+			// then 750 of level 2's 1000), named knight01.
 			world.SignInAs(EW_CONST.ROLETYPE.ASSASSIN);
 			world.Send(CGSGenerator.TestExp(1250));
 			world.Send(CGSGenerator.ChangeNickname("knight01"));
@@ -241,7 +126,7 @@ public class CharacterSelectTests : IDisposable
 			Assert.Equal("0", cont._gsLabel.text);
 			Assert.Equal(new[] { "assassin" }, RoleRequests(world.Servers).ToArray());
 
-			cont.Message(cont.transform.Find("select hero").gameObject);
+			LoginWorld.Tap(cont, "select hero");
 			Assert.True(Opened("SelectChar"));
 			UISelectChar screen = Screen<UISelectChar>("SelectChar");
 			Assert.True(screen._classToggles[1].value);
@@ -249,8 +134,8 @@ public class CharacterSelectTests : IDisposable
 			Assert.Equal(new[] { "IDS_LV", "IDS_LV", "IDS_NEW_MC", "IDS_NEW_MC" }, screen._playerLevelLabels.Select(l => l.text).ToArray());
 
 			// A role played before goes on to the town as well, when chosen from the continue screen.
-			screen._classToggles[0].SendMessage("OnClick");
-			screen.Message(screen.transform.Find("next button").gameObject);
+			LoginWorld.Tap(screen, "warrior");
+			LoginWorld.Tap(screen, "next button");
 			Assert.True(InTown());
 			Assert.Equal(new[] { "warrior" }, RoleRequests(world.Servers).ToArray());
 			Assert.Equal(new[] { "warrior", "assassin" }, Roles(world.Servers));
@@ -258,24 +143,95 @@ public class CharacterSelectTests : IDisposable
 		}
 	}
 
-	/// <summary>The rename panel as the town HUD holds it, opened, for a warrior signed in to the stand-ins;
-	/// the player data table as given (to both sides) and a bad-word list.</summary>
-	static UIChangeNickName NicknamePanel(ServerWorld world, string playerBasicData)
+	/// <summary>A new guest who goes into the town as the class chosen first (a warrior).</summary>
+	static UITownHUD IntoTown(StandIns servers)
 	{
-		GameTables.Set("JsonData/PlayerBasicData", playerBasicData);
-		GameTables.Serve(world.Servers);
-		WorldKit.Table("Assets/Data/WordChecker/BadWords.txt", "ass,damn");
-		WorldKit.Table("Assets/Data/WordChecker/BadCharactors.txt", "");
+		SignIn(servers);
+		Assert.True(Opened("SelectChar"));
+		LoginWorld.Tap(Screen<UISelectChar>("SelectChar"), "next button");
+		return Arrived();
+	}
 
+	/// <summary>Frames until the town has loaded and its HUD is open, then a few more.</summary>
+	static UITownHUD Arrived()
+	{
+		UITownHUD hud = Screen<UITownHUD>("TownHUD");
+		Assert.True(LoginWorld.StepUntil(() => LevelManager.Instance.IsTownLoaded && hud.gameObject.activeSelf, 15000));
+		LoginWorld.StepUntil(() => false, 200);
+		return hud;
+	}
+
+	[Fact]
+	public void InTownTheHudShowsThePlayerAndItsSettingsChangeTheCharacterOrLogOutToTheLoginScreen()
+	{
+		using (StandIns servers = Servers())
+		{
+			UITownHUD hud = IntoTown(servers);
+			// a new player: the server's name for it (its id, until it names itself) and its starting values
+			Assert.Equal(PlayerAccountManager.Instance.accountInfo.curPlayerID, hud._nickName.text);
+			Assert.Equal("1", hud._playerLevelLabel.text);
+			Assert.True(hud._avatars[0].activeSelf);
+			Assert.Equal("50", Screen<UICurrencyBar>("CurrencyBar").transform.Find("AnchorTop/HardCurrency/HardCurrencyLabel").GetComponent<UILabel>().text);
+
+			// Change of character: back to the class choice, then into the town as another class.
+			LoginWorld.Tap(hud, "setting_button");
+			LoginWorld.Tap(hud, "SettingMenu/change_role_button");
+			Assert.True(Opened("SelectChar"));
+			Assert.Equal(new[] { "loadinglevel", "Town_Castle", "selectChar" }, LoginWorld.LoadedScenes.Skip(1).ToArray());
+			LoginWorld.Tap(Screen<UISelectChar>("SelectChar"), "assassin");
+			LoginWorld.Tap(Screen<UISelectChar>("SelectChar"), "next button");
+			hud = Arrived();
+			Assert.Equal(new[] { "warrior", "assassin" }, RoleRequests(servers).ToArray());
+			Assert.True(hud._avatars[1].activeSelf);
+
+			// Log out, once confirmed: the login screen again.
+			LoginWorld.Tap(hud, "setting_button");
+			LoginWorld.Tap(hud, "SettingMenu/logout_button");
+			LoginWorld.Tap(LoginWorld.OpenBox(), "Panel/Button(OK)");
+			Assert.True(Opened("LoginMain"));
+			Assert.Equal("login", LoginWorld.LoadedScenes.Last());
+			Assert.False(hud.gameObject.activeSelf);
+			Assert.True(EngineHost.ExceptionCount == 0, "" + EngineHost.LastException);
+		}
+	}
+
+	[Fact]
+	public void AGuestLinksAnEmailFromTheTownsSettingsAndAnEmptyNameIsRefused()
+	{
+		using (StandIns servers = Servers())
+		{
+			UITownHUD hud = IntoTown(servers);
+
+			LoginWorld.Tap(hud, "setting_button");
+			Assert.True(hud._accountButton.isEnabled);
+			LoginWorld.Tap(hud, "SettingMenu/account_button");
+			UILinkAccount link = Screen<UILinkAccount>("UILinkAccount");
+			Assert.True(link.gameObject.activeSelf);
+			Assert.False(hud._settingMenu.activeSelf);
+
+			LoginWorld.Tap(link, "Frame/EmailSignUp");
+			Assert.Equal("IDS_CGS_ERROR_703", LoginWorld.OpenBox()._text.text);
+			LoginWorld.Tap(LoginWorld.OpenBox(), "Panel/Button(OK)");
+
+			foreach (string[] field in new[] { new[] { "Account", "knight77" }, new[] { "Email", "knight77@example.com" }, new[] { "Password", "pw" }, new[] { "PasswordConfirm", "pw" } })
+				link.transform.Find("Frame/ContentList/" + field[0]).GetComponent<UIInput>().value = field[1];
+			LoginWorld.Tap(link, "Frame/EmailSignUp");
+			Assert.True(LoginWorld.StepUntil(() => servers.Login.Received.Any(r => r.Path == "/bind")));
+			LoginRequest bind = servers.Login.Received.Last(r => r.Path == "/bind");
+			Assert.Equal("knight77", bind.Form["login_id"]);
+			Assert.Equal("knight77@example.com", ((Hashtable)SydanoJson.jsonDecode(bind.Form["account_info"]))["email"]);
+			Assert.True(EngineHost.ExceptionCount == 0, "" + EngineHost.LastException);
+		}
+	}
+
+	/// <summary>A warrior signed in to the stand-ins with the player data table as given (to both sides),
+	/// and the town HUD's rename dialog, as the host builds it, opened.</summary>
+	static UIChangeNickName NicknamePanel(out ServerWorld world, string playerBasicData)
+	{
+		world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, () => GameTables.Set("JsonData/PlayerBasicData", playerBasicData));
+		GameTables.Serve(world.Servers);
 		EngineHost.BeginBuild();
-		GameObject go = new GameObject("ChangeNickName");
-		Transform frame = Node(go.transform, "Frame");
-		Child<UILabel>(frame, "CharacterCountLabel");
-		UIInput input = Child<UIInput>(frame, "Input");
-		input.label = Child<UILabel>(input.transform, "Label");
-		Child<UILabel>(Child<UISprite>(input.transform, "ErrorSprite").transform, "ErrorHintLabel");
-		Child<TweenAlpha>(go.transform, "Hint");
-		UIChangeNickName panel = go.AddComponent<UIChangeNickName>();
+		UIChangeNickName panel = Host.Scenes.BuildChangeNickName(null);
 		EngineHost.EndBuild();
 		panel.Open(null);
 		return panel;
@@ -297,19 +253,18 @@ public class CharacterSelectTests : IDisposable
 	[Fact]
 	public void ANameOutsideTheRulesIsRefusedOnTheSpotAndAMissingMinimumFallsBackToSixNotTheMaximum()
 	{
-		Tables();
-		using (ServerWorld world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, nodes => Managers()))
+		ServerWorld world;
+		UIChangeNickName panel = NicknamePanel(out world, "{\"name_max_length\":{\"Value\":12}}");
+		using (world)
 		{
-			UIChangeNickName panel = NicknamePanel(world, "{\"name_max_length\":{\"Value\":12}}");
-
-			foreach (string bad in new[] { "abc", "Ass123", "knight_01", "knight0123456" })
+			foreach (string bad in new[] { "abc", "Idiot123", "knight_01", "knight0123456" })
 				Rename(panel, bad);
 			Assert.Equal(4, WorldKit.Boxes().Count);
 
-			// "ass" inside a word is no bad word; ten letters are within the table's twelve.
-			Rename(panel, " Classic123 ");
-			Assert.True(ServerWorld.StepUntil(() => PlayerAccountManager.Instance.accountInfo.nickName == "Classic123"));
-			Assert.Equal(new[] { "Classic123" }, Renames(world));
+			// "idiot" (of the bad-word list) inside a word is no bad word; ten letters are within the table's twelve.
+			Rename(panel, " Idiotic123 ");
+			Assert.True(ServerWorld.StepUntil(() => PlayerAccountManager.Instance.accountInfo.nickName == "Idiotic123"));
+			Assert.Equal(new[] { "Idiotic123" }, Renames(world));
 			Assert.Equal(4, WorldKit.Boxes().Count);
 		}
 	}
@@ -317,10 +272,10 @@ public class CharacterSelectTests : IDisposable
 	[Fact]
 	public void ANameAnotherPlayerHasIsRefusedUnderTheNameAndAFreeOneRenamesTheAccount()
 	{
-		Tables();
-		using (ServerWorld world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, nodes => Managers()))
+		ServerWorld world;
+		UIChangeNickName panel = NicknamePanel(out world, "{\"name_min_length\":{\"Value\":6},\"name_max_length\":{\"Value\":12}}");
+		using (world)
 		{
-			UIChangeNickName panel = NicknamePanel(world, "{\"name_min_length\":{\"Value\":6},\"name_max_length\":{\"Value\":12}}");
 			GameObject error = panel.transform.Find("Frame/Input/ErrorSprite").gameObject;
 			world.Send(CGSGenerator.TestAddFriend("1"));
 			string taken = (string)world.Servers.Data.Players(ServerWorld.ServerName).Last()["game_info"]["nickname"];

@@ -1,9 +1,11 @@
+using System;
 using System.Collections.Concurrent;
 using StandInServer;
 
 /// <summary>
-/// The game's data tables of a test, as both sides read them: the client by path from Resources
-/// (EWDataManager), the edge stand-in through its TableText (on its own threads, so from a copy of its own).
+/// Data tables that a test gives both sides in place of the program's own (src/Resources): the client
+/// reads them by path (Resources, EWDataManager), the edge stand-in through its TableText (on its own
+/// threads, so from a copy of its own); any other table both read from the program's files.
 /// </summary>
 internal static class GameTables
 {
@@ -18,17 +20,17 @@ internal static class GameTables
 	/// <summary>The stand-ins read the tables set so far and later.</summary>
 	public static void Serve(StandIns servers)
 	{
+		Func<string, string> files = servers.Game.TableText;
 		servers.Game.TableText = path =>
 		{
 			string json;
-			return s_tables.TryGetValue(path, out json) ? json : null;
+			return s_tables.TryGetValue(path, out json) ? json : files(path);
 		};
 	}
 
-	/// <summary>The energies' table (RoleInfo reads it with each role's energy): a refill of one every five minutes.</summary>
-	public static void Energies()
+	/// <summary>After a test: the program's own tables again.</summary>
+	public static void Clear()
 	{
-		string energy = "{\"EnergyIcon\":\"\",\"EnergyNameIDS\":\"\",\"RecoverAmount\":1,\"RecoverInterval\":5}";
-		Set("JsonData/EnergyData", "{\"stamina\":" + energy + ",\"bp\":" + energy + ",\"ap\":" + energy + "}");
+		s_tables.Clear();
 	}
 }

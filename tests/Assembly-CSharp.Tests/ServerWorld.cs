@@ -17,7 +17,8 @@ public sealed class ServerWorld : IDisposable
 
 	public readonly StandIns Servers;
 
-	public ServerWorld(EW_CONST.ROLETYPE role = EW_CONST.ROLETYPE.WARRIOR, Action<Transform> addScreens = null)
+	/// <summary>prepare: what the test puts over the host's world (its tables and assets, more screens) before the sign-in.</summary>
+	public ServerWorld(EW_CONST.ROLETYPE role = EW_CONST.ROLETYPE.WARRIOR, Action prepare = null)
 	{
 		Servers = new StandIns(GameServer.DefaultContentRoot, null, 0, null);
 		Servers.Trust();
@@ -25,7 +26,9 @@ public sealed class ServerWorld : IDisposable
 		SydanoChatConfigs.SydaNoChatHostDefault = "127.0.0.1";
 		SydanoChatConfigs.SydaNoChatPortDefault = Servers.Chat.Port;
 		LoginWorld.AddServer(ServerName, "normal");
-		LoginWorld.Build(addScreens);
+		LoginWorld.Build();
+		if (prepare != null)
+			prepare();
 		// SydanoManager.Start sets the client up on the first frame.
 		EngineHost.Step(0.033f);
 
