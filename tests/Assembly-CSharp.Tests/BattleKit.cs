@@ -17,9 +17,6 @@ internal static class BattleKit
 	const EW_AC_FACTIOH_TYPE Friends = (EW_AC_FACTIOH_TYPE)EW_CONST.LAYER_FRIENT;
 	const EW_AC_FACTIOH_TYPE Enemies = (EW_AC_FACTIOH_TYPE)EW_CONST.LAYER_ENEMY;
 
-	/// <summary>The scenes loaded, in order.</summary>
-	public static readonly List<string> Loaded = new List<string>();
-
 	/// <summary>The managers and tables of a signed-in warrior (level 5, story_1_1 new), the UI root
 	/// with these screens, and the scenes a battle loads.</summary>
 	public static Transform Begin(System.Func<UINodeDelegate[]> screens)
@@ -40,12 +37,7 @@ internal static class BattleKit
 		camera.gameObject.AddComponent<Camera>();
 		camera.gameObject.AddComponent<UICamera>();
 
-		Loaded.Clear();
-		EngineHost.SceneBuilder = name =>
-		{
-			Loaded.Add(name);
-			BuildScene(name);
-		};
+		EngineHost.SceneBuilder = BuildScene;
 		return camera;
 	}
 
@@ -82,13 +74,9 @@ internal static class BattleKit
 
 	// ---- a player of the stand-ins ----
 
-	/// <summary>The managers that the town, the world map and a battle add to the login's.</summary>
-	static readonly string[] PlayManagers =
-	{
-		"EWDataManager", "LootManager", "PlayerTaskManager", "TutorialManager", "LevelManager", "GlobalConfigManager",
-		"CacheObjectPoolManager", "InteractiveElementsManager", "MaterialManager", "GeneralTipsManager", "TownManager", "CommonDataManager",
-		"ConstellationManager", "VIPManager",
-	};
+	/// <summary>The managers that the world map and the arena reach beside the host's (VIPManager: auto
+	/// fight; CommonDataManager: the arena's opponents).</summary>
+	static readonly string[] PlayManagers = { "VIPManager", "CommonDataManager" };
 
 	/// <summary>The game's tables of these tests (JsonData name -> JSON): two chapters, story
 	/// chapter_1_5 opening the bonus missions, a daily dungeon, a boss event of two bosses running, the
@@ -155,8 +143,8 @@ internal static class BattleKit
 
 	/// <summary>
 	/// A warrior of the level and story progress (as mission_progress holds it) signed in to the
-	/// stand-ins with the managers of the town and a battle, the currency bar and these screens, the
-	/// tables (Tables, then these name/JSON pairs) read by the client and served to the edge stand-in.
+	/// stand-ins in the host's world, with these screens, the tables (Tables, then these name/JSON
+	/// pairs) read by the client and served to the edge stand-in.
 	/// </summary>
 	public static ServerWorld Play(int level, string progress, Func<UINodeDelegate[]> screens, params string[] tables)
 	{
@@ -165,22 +153,24 @@ internal static class BattleKit
 			all[tables[i]] = tables[i + 1];
 		foreach (KeyValuePair<string, string> table in all)
 			GameTables.Set("JsonData/" + table.Key, table.Value);
-		WorldKit.Tutorials();
-		Prefabs();
-		ServerWorld world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, nodes =>
+		ServerWorld world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, () =>
 		{
+			// a battle's actors and assets over the host's; no tutorial step
+			Prefabs();
+			WorldKit.Tutorials();
 			GameObject global = GameObject.Find("GlobalManager");
 			foreach (string manager in PlayManagers)
 				global.AddComponent(manager);
-			// The ui scene's node root is the UI root's camera: the tutorial finds screens under
-			// "Camera", the end of a level shows it again.
-			nodes.name = "Camera";
-			nodes.gameObject.AddComponent<Camera>();
-			nodes.gameObject.AddComponent<UICamera>();
-			WorldKit.CurrencyBar().transform.parent = nodes;
+			// the host's UI root again, with these screens among its own
 			if (screens != null)
+			{
+				UnityEngine.Object.DestroyImmediate(UIManager.Instance.gameObject);
+				EngineHost.BeginBuild();
+				Transform nodes = Host.Scenes.BuildUIRoot();
 				foreach (UINodeDelegate screen in screens())
 					screen.transform.parent = nodes;
+				EngineHost.EndBuild();
+			}
 		});
 		GameTables.Serve(world.Servers);
 		JsonObject role = (JsonObject)world.Player["roles"]["warrior"];
@@ -190,7 +180,18 @@ internal static class BattleKit
 		// as the town shows it, its clock set by a reply of the server (the login rewards')
 		UIManager.Instance.OpenCurrencyBar();
 		Timer.TrySyncServerTime(WorldKit.H("server_time", (double)DateTimeOffset.UtcNow.ToUnixTimeSeconds()));
-		LoginWorld.BuildScene = BuildScene;
+		// The scenes of a mission that the host does not build yet: built here, the rest by the host.
+		Action<string> host = EngineHost.SceneBuilder;
+		EngineHost.SceneBuilder = name =>
+		{
+			if (name == "loadingLevel" || name == "battleui" || name.StartsWith("Level_"))
+			{
+				LoginWorld.LoadedScenes.Add(name);
+				BuildScene(name);
+			}
+			else
+				host(name);
+		};
 		return world;
 	}
 
@@ -300,13 +301,6 @@ internal static class BattleKit
 	public static void UntilInLevel()
 	{
 		for (int i = 0; i < 100 && LevelManager.Instance.LevelState != LevelManager.LevelStates.InLevel; i++)
-			EngineHost.Step(0.1f);
-	}
-
-	/// <summary>Frames until the scene is asked for (no further: the town scene's objects are not built here).</summary>
-	public static void UntilLoaded(string scene)
-	{
-		for (int i = 0; i < 20 && !Loaded.Contains(scene); i++)
 			EngineHost.Step(0.1f);
 	}
 
