@@ -1,14 +1,14 @@
 // Stand-in for the game's edge server: the routes store.*, gacha.*, equipment.*, training.*, skill.*, constellation.*, iap.*.
 // Each pays from and grants to the player as the store keeps it (game_info.hc, the role's role_info.sc,
-// inventory, energy ...), at the prices, costs and drops of the game's tables (Table), and answers with
-// the sections that the client's handler reads: "account" (ParseCgsResultForAccount), "role_info"
-// (ParseCgsResultForRole), "energy", "gacha", "skill", "constellation", and the items as
-// ParseCgsResultForItem reads them: add.items {slot: item} for new slots, change {slot: {num ...}}, a
-// count of 0 for a slot emptied. A role's items are role_profile.inventory: item {slot: {id, num, Part,
-// Attrs, Extra_Attrs, ps}} and equipment {part: slot}. A refused route leaves the player as it was.
+// inventory, energy ...), at the prices, costs and drops of the game's tables (Table; a row's values by
+// RoutesBattle's Row, ItemRow, Number, Text), and answers with the sections that the client's handler
+// reads: "account" (ParseCgsResultForAccount), "role_info" (ParseCgsResultForRole), "energy", "gacha",
+// "skill", "constellation", and the items as ParseCgsResultForItem reads them: add.items {slot: item}
+// for new slots, change {slot: {num ...}}, a count of 0 for a slot emptied. A role's items are
+// role_profile.inventory: item {slot: {id, num, Part, Attrs, Extra_Attrs, ps}} and equipment {part:
+// slot}. A refused route leaves the player as it was.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -16,9 +16,6 @@ namespace StandInServer
 {
 	public partial class EdgeGame
 	{
-		/// <summary>The client's SydanoErrorCode.GENERAL_PRECONDITION_FAILED: short of currency, items or trades, or asking for what is not there.</summary>
-		public const int PreconditionFailed = 412;
-
 		/// <summary>The attributes of a gear's base (Attrs), each with the item table's Max&lt;name&gt;.</summary>
 		static readonly string[] BaseAttributes = { "Attack", "Defence", "Hp" };
 
@@ -73,51 +70,9 @@ namespace StandInServer
 				throw new Refused(PreconditionFailed);
 		}
 
-		static long Now()
-		{
-			return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-		}
-
 		static JsonObject RoleInfo(JsonObject role)
 		{
 			return Section(role, "role_info");
-		}
-
-		/// <summary>A row of a data table (JsonData/&lt;table&gt;) by its key, or null.</summary>
-		JsonObject Row(string table, string key)
-		{
-			return key == null ? null : Table("JsonData/" + table)[key] as JsonObject;
-		}
-
-		/// <summary>An item's row: the client joins GearData, MaterialData and CrystalData into one item list.</summary>
-		JsonObject ItemRow(string itemId)
-		{
-			return Row("GearData", itemId) ?? Row("MaterialData", itemId) ?? Row("CrystalData", itemId);
-		}
-
-		/// <summary>A row's column, its name matched in any case as the client's parsers do; null where missing.</summary>
-		static JsonNode Column(JsonObject row, string name)
-		{
-			return row?.FirstOrDefault(c => string.Equals(c.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
-		}
-
-		/// <summary>A numeric column (numbers and numeric text both), 0 where missing.</summary>
-		static double Number(JsonObject row, string name)
-		{
-			JsonNode node = Column(row, name);
-			return node == null ? 0 : double.Parse(node.ToString(), CultureInfo.InvariantCulture);
-		}
-
-		static string Text(JsonObject row, string name)
-		{
-			return Column(row, name)?.ToString();
-		}
-
-		/// <summary>PlayerBasicData's Value of a setting ("level_limit", "energy_limit" ...), or fallback where it has none.</summary>
-		double Setting(string key, double fallback)
-		{
-			JsonObject row = Row("PlayerBasicData", key);
-			return row == null ? fallback : Number(row, "Value");
 		}
 
 		#region currencies
