@@ -63,12 +63,7 @@ static class EconomyKit
 			}
 		});
 		GameTables.Serve(s_world.Servers);
-		Merge(s_world.Player["game_info"] as JsonObject, gameInfo);
-		Merge(Profile(), role);
-		Reload();
-		EngineHost.Step(0.02f);
-		s_seen = s_world.Servers.Edge.Received.Count;
-		return PlayerAccountManager.Instance.accountInfo.curRoleInfo;
+		return Restate(gameInfo, role);
 	}
 
 	/// <summary>Sets a key of the store's object to json (whatever it held).</summary>

@@ -141,9 +141,15 @@ namespace StandInServer
 				return slot == null ? null : _items[slot] as JsonObject;
 			}
 
+			/// <summary>How many a slot holds: its num, 1 without one (as the client counts it), 0 for no slot.</summary>
+			static long Held(JsonObject item)
+			{
+				return item == null ? 0 : item["num"] == null ? 1 : Num(item, "num");
+			}
+
 			public long Count(string itemId)
 			{
-				return _items.Where(s => (string)s.Value["id"] == itemId).Sum(s => Num((JsonObject)s.Value, "num"));
+				return _items.Where(s => (string)s.Value["id"] == itemId).Sum(s => Held((JsonObject)s.Value));
 			}
 
 			/// <summary>Shows a slot as it is now in the reply: its count and the fields named.</summary>
@@ -160,7 +166,7 @@ namespace StandInServer
 					return;
 				}
 				JsonObject change = Section(Section(_reply, "change"), slot);
-				change["num"] = Num(item, "num");
+				change["num"] = Held(item);
 				foreach (string field in fields)
 					change[field] = item?[field]?.DeepClone();
 			}
@@ -169,8 +175,8 @@ namespace StandInServer
 			public void TakeSlot(string slot, long count)
 			{
 				JsonObject item = Slot(slot);
-				Require(item != null && count > 0 && Num(item, "num") >= count);
-				item["num"] = Num(item, "num") - count;
+				Require(item != null && count > 0 && Held(item) >= count);
+				item["num"] = Held(item) - count;
 				if (Num(item, "num") == 0)
 					_items.Remove(slot);
 				Show(slot);
@@ -184,7 +190,7 @@ namespace StandInServer
 				Require(Count(itemId) >= count);
 				foreach (string slot in _items.Where(s => (string)s.Value["id"] == itemId).Select(s => s.Key).ToList())
 				{
-					long taken = Math.Min(count, Num(Slot(slot), "num"));
+					long taken = Math.Min(count, Held(Slot(slot)));
 					TakeSlot(slot, taken);
 					count -= taken;
 					if (count == 0)
