@@ -34,7 +34,7 @@ namespace StandInServer
 				Game.NewPlayerTemplate = (JsonNode.Parse(File.ReadAllText(settings)) as JsonObject)?["newPlayer"] as JsonObject;
 			Edge = new EdgeStandIn(Game.Handle);
 			Chat = new ChatStandIn(Game.ChatIdentity);
-			LoginRoutes = new LoginRoutes(Data) { EdgePort = Edge.Port };
+			LoginRoutes = new LoginRoutes(Data) { EdgePort = Edge.Port, Log = log };
 			Login = new LoginStandIn(LoginRoutes.Handle);
 			Bundle = new GameServer(content) { LoginPort = Login.Port, ChatPort = Chat.Port, Log = log };
 			Bundle.Start(port);

@@ -40,6 +40,8 @@ namespace StandInServer
 		/// <summary>The edge stand-in's port, given to the client in each login reply.</summary>
 		public int EdgePort;
 
+		public Action<string> Log;
+
 		public LoginRoutes(GameData data)
 		{
 			_data = data;
@@ -47,24 +49,28 @@ namespace StandInServer
 
 		public Tuple<int, string> Handle(LoginRequest request)
 		{
+			Tuple<int, string> reply;
 			lock (_data.Lock)
 			{
 				try
 				{
 					switch (request.Path)
 					{
-						case "/login": return Login(request.Form);
-						case "/register": return Register(request.Form);
-						case "/bind": return Bind(request.Form);
-						case "/logout": return Tuple.Create(200, "{}");
+						case "/login": reply = Login(request.Form); break;
+						case "/register": reply = Register(request.Form); break;
+						case "/bind": reply = Bind(request.Form); break;
+						case "/logout": reply = Tuple.Create(200, "{}"); break;
+						default: reply = Tuple.Create(404, string.Empty); break;
 					}
-					return Tuple.Create(404, string.Empty);
 				}
 				catch (EdgeGame.Refused refused)
 				{
-					return Tuple.Create(refused.Status, string.Empty);
+					reply = Tuple.Create(refused.Status, string.Empty);
 				}
 			}
+			if (Log != null)
+				Log("login: " + request.Path + " " + Field(request.Form, "type") + " -> " + reply.Item1);
+			return reply;
 		}
 
 		static string Field(Dictionary<string, string> form, string key)
