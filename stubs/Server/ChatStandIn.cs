@@ -13,8 +13,9 @@ namespace StandInServer
 	/// Stand-in for the chat server, over the TLS of an EdgeStandIn (127.0.0.1, a certificate made for
 	/// this run). It reads the lines the game writes ("CMD target content\r\n") and answers in its frames (an
 	/// int32 length, then the JSON of cmd, from, to, content, timestamp): IDENTITY names the connection after
-	/// the session's player (identify returns null to refuse: the connection is closed); JOIN and QUIT change
-	/// the room's members and are told to them; NORMAL goes to every member of the room, the sender too.
+	/// the session's player (identify returns null to refuse: the connection is closed); JOIN (of a room that
+	/// mayJoin allows the player) and QUIT change the room's members and are told to them; NORMAL goes to every
+	/// member of the room, the sender too.
 	/// </summary>
 	public sealed class ChatStandIn : IDisposable
 	{
@@ -26,15 +27,18 @@ namespace StandInServer
 
 		readonly EdgeStandIn _tls;
 		readonly Func<string, string, string> _identify;
+		readonly Func<string, string, bool> _mayJoin;
+		readonly List<Client> _connected = new List<Client>();
 		readonly Dictionary<string, List<Client>> _rooms = new Dictionary<string, List<Client>>();
 
 		/// <summary>Each line received, as "player: line" (the player empty before IDENTITY).</summary>
 		public readonly ConcurrentQueue<string> Received = new ConcurrentQueue<string>();
 
-		/// <summary>identify: (device id, session id) -> player id, or null.</summary>
-		public ChatStandIn(Func<string, string, string> identify)
+		/// <summary>identify: (device id, session id) -> player id, or null; mayJoin: (player id, room) -> whether it may enter (null: any room).</summary>
+		public ChatStandIn(Func<string, string, string> identify, Func<string, string, bool> mayJoin = null)
 		{
 			_identify = identify;
+			_mayJoin = mayJoin;
 			_tls = new EdgeStandIn(Serve);
 		}
 
@@ -55,6 +59,13 @@ namespace StandInServer
 			StreamWriter writer = new StreamWriter(ssl, new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\r\n" };
 			writer.WriteLine("IDENTITY other " + session);
 			return writer;
+		}
+
+		/// <summary>Whether a player has an identified connection.</summary>
+		public bool Connected(string player)
+		{
+			lock (_connected)
+				return _connected.Exists(c => c.Player == player);
 		}
 
 		public List<string> Members(string room)
@@ -89,17 +100,21 @@ namespace StandInServer
 						me.Player = _identify(target, content);
 						if (me.Player == null)
 							return;
+						lock (_connected)
+							_connected.Add(me);
 						Send(me, "IDENTITY", "server", me.Player, "ok");
 						continue;
 					}
 					if (me.Player == null)
 						return;
+					// Asked outside the rooms' lock: the store's lock is taken there.
+					bool mayJoin = cmd != "JOIN" || _mayJoin == null || _mayJoin(me.Player, target);
 					List<Client> members;
 					lock (_rooms)
 					{
 						if (!_rooms.TryGetValue(target, out members))
 							_rooms[target] = members = new List<Client>();
-						if (cmd == "JOIN" && !members.Contains(me))
+						if (cmd == "JOIN" && mayJoin && !members.Contains(me))
 							members.Add(me);
 						if (!members.Contains(me))
 							continue;
@@ -116,6 +131,8 @@ namespace StandInServer
 			}
 			finally
 			{
+				lock (_connected)
+					_connected.Remove(me);
 				lock (_rooms)
 					foreach (List<Client> members in _rooms.Values)
 						members.Remove(me);

@@ -33,7 +33,8 @@ namespace StandInServer
 			if (File.Exists(settings))
 				Game.NewPlayerTemplate = (JsonNode.Parse(File.ReadAllText(settings)) as JsonObject)?["newPlayer"] as JsonObject;
 			Edge = new EdgeStandIn(Game.Handle);
-			Chat = new ChatStandIn(Game.ChatIdentity);
+			Chat = new ChatStandIn(Game.ChatIdentity, Game.ChatMayJoin);
+			Game.Online = Chat.Connected;
 			LoginRoutes = new LoginRoutes(Data) { EdgePort = Edge.Port };
 			Login = new LoginStandIn(LoginRoutes.Handle);
 			Bundle = new GameServer(content) { LoginPort = Login.Port, ChatPort = Chat.Port, Log = log };

@@ -72,6 +72,8 @@ namespace StandInServer
 		partial void AddSocialRoutes();
 		partial void AddBattleRoutes();
 		partial void AddTestRoutes();
+		/// <summary>Runs after each route that answered (RoutesSocial: what every reply carries).</summary>
+		partial void AfterRoute(Call call);
 
 		void On(string messageType, Route route)
 		{
@@ -123,6 +125,7 @@ namespace StandInServer
 						Log("edge: " + messageType + " refused " + refused.Status);
 					return new EdgeReply { Type = "bnrp", Status = refused.Status, Payload = "{}" };
 				}
+				AfterRoute(call);
 				if (call.Extra != null)
 					reply["extra_data"] = call.Extra;
 				Data.Save();
