@@ -53,6 +53,9 @@ namespace StandInServer
 		/// <summary>The status of a route that this stand-in does not know.</summary>
 		public const int UnknownRoute = 5000;
 
+		/// <summary>The client's SydanoErrorCode.GENERAL_PRECONDITION_FAILED: short of currency, items or trades, or asking for what is not there.</summary>
+		public const int PreconditionFailed = 412;
+
 		readonly Dictionary<string, Route> _routes = new Dictionary<string, Route>();
 
 		public readonly GameData Data;
@@ -180,6 +183,12 @@ namespace StandInServer
 		public static JsonObject RoleProfile(Call call, string role = null)
 		{
 			return Section(Section(call.Player, "roles"), role ?? call.Role);
+		}
+
+		/// <summary>The server's clock (seconds since 1970, UTC).</summary>
+		static long Now()
+		{
+			return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 		}
 
 		/// <summary>o[key] as an object, made empty where it is missing.</summary>

@@ -2,8 +2,8 @@
 // the chat server asks of the store (the rooms a player may join, who is online).
 // The other players are the store's other players on the same game server. Besides game_info (where
 // the client reads guild_id, guild_name, new_mails, total_mail_num) and roles, a player keeps:
-//   "mail":    { "inbox": { mail id: the mail as the client reads it }, "told": the unread count last told }
-//   "friends": { player id: { "intimacy": n } }
+//   "mails":   { mail id: the mail as the client reads it }, "mails_told": the unread count last told
+//   "friends": [ player id ... ]
 //   "guild":   { "role": 9 leader / 8 officer / 7 member, "apply_info": { guild id: time applied },
 //                "info": the guild's own data (id, name, intro, max_size), kept by its leader }
 //   "last_login_time": the time of the player's last request.
@@ -21,8 +21,6 @@ namespace StandInServer
 		const int FriendCountExceedLimit = 1150;
 		const int AlreadyFriend = 1152;
 		const int NotInGuild = 1261;
-		/// <summary>A request that the rules refuse where the client has no branch of its own (SydanoErrorCode.GENERAL_PRECONDITION_FAILED).</summary>
-		const int PreconditionFailed = 412;
 
 		// Guild ranks, and the rules that the client shows (GuildManager: the creation's level, power
 		// score and cost, an application's lifetime).
@@ -46,7 +44,7 @@ namespace StandInServer
 			On("mail.get_mails", call => Inbox(call.Player).DeepClone());
 			On("mail.handle_mails", HandleMails);
 			On("mail.add_test_mail", AddTestMail);
-			On("friend.get_friends", call => FriendList(Friends(call.Player).Select(f => Data.Player(call.Server, f.Key))));
+			On("friend.get_friends", call => FriendList(Friends(call.Player).Select(f => Data.Player(call.Server, (string)f))));
 			On("friend.get_recommend_friend", call => FriendList(Strangers(call).Take(Offered)));
 			On("friend.search_friends", call => FriendList(Strangers(call, true).Where(p => Id(p) == call.Str("friend_id"))));
 			On("friend.invite_friend", InviteFriend);
@@ -80,19 +78,14 @@ namespace StandInServer
 			call.Player["last_login_time"] = now;
 			JsonObject extra = call.Extra ?? (call.Extra = new JsonObject());
 			extra["server_time"] = now;
-			JsonObject mail = Section(call.Player, "mail");
+			CountMails(call.Player);
 			long unread = Num(GameInfo(call), "new_mails");
-			if (mail["told"] == null || Num(mail, "told") != unread)
+			if (call.Player["mails_told"] == null || Num(call.Player, "mails_told") != unread)
 			{
-				mail["told"] = unread;
+				call.Player["mails_told"] = unread;
 				extra["new_mails"] = unread;
-				extra["total_mail_num"] = Inbox(call.Player).Count;
+				extra["total_mail_num"] = Num(GameInfo(call), "total_mail_num");
 			}
-		}
-
-		static long Now()
-		{
-			return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 		}
 
 		static string Text(JsonObject o, string key)
@@ -162,7 +155,7 @@ namespace StandInServer
 
 		static JsonObject Inbox(JsonObject player)
 		{
-			return Section(Section(player, "mail"), "inbox");
+			return Section(player, "mails");
 		}
 
 		/// <summary>Puts a new unread mail in a player's box; more: keys of the mail beyond the common ones.</summary>
@@ -281,16 +274,21 @@ namespace StandInServer
 
 		// ---- friends ----
 
-		static JsonObject Friends(JsonObject player)
+		static JsonArray Friends(JsonObject player)
 		{
-			return Section(player, "friends");
+			return player["friends"] as JsonArray ?? (JsonArray)(player["friends"] = new JsonArray());
 		}
 
-		/// <summary>Makes two players friends of each other (also for the cheat test.add_friend_by_num).</summary>
-		public static void Befriend(JsonObject a, JsonObject b)
+		static bool IsFriend(JsonObject player, string id)
 		{
-			Friends(a)[Id(b)] = new JsonObject { ["intimacy"] = 0 };
-			Friends(b)[Id(a)] = new JsonObject { ["intimacy"] = 0 };
+			return Friends(player).Any(f => (string)f == id);
+		}
+
+		/// <summary>Ends a friendship on one side; false when there was none.</summary>
+		static bool Unfriend(JsonObject player, string id)
+		{
+			JsonNode friend = Friends(player).FirstOrDefault(f => (string)f == id);
+			return friend != null && Friends(player).Remove(friend);
 		}
 
 		/// <summary>Refused as the client's "friend count exceeds the limit" when a player has max_friendsize friends.</summary>
@@ -303,8 +301,7 @@ namespace StandInServer
 		/// <summary>The players with a role other than the caller, without its friends unless friendsToo, the last seen first.</summary>
 		IEnumerable<JsonObject> Strangers(Call call, bool friendsToo = false)
 		{
-			JsonObject friends = Friends(call.Player);
-			return Data.Players(call.Server).Where(p => p != call.Player && Roles(p).Any() && (friendsToo || !friends.ContainsKey(Id(p))))
+			return Data.Players(call.Server).Where(p => p != call.Player && Roles(p).Any() && (friendsToo || !IsFriend(call.Player, Id(p))))
 				.OrderByDescending(p => Num(p, "last_login_time"));
 		}
 
@@ -331,7 +328,7 @@ namespace StandInServer
 		JsonNode InviteFriend(Call call)
 		{
 			JsonObject other = Other(call, call.Str("friend_id"));
-			if (Friends(call.Player).ContainsKey(Id(other)))
+			if (IsFriend(call.Player, Id(other)))
 				throw new Refused(AlreadyFriend);
 			RequireRoomForFriend(call.Player);
 			DropMails(other, "friend_invite", m => Text(m, "sender_id") == Id(call.Player));
@@ -352,29 +349,32 @@ namespace StandInServer
 		/// <summary>An accepted friend invitation: both become friends, if both have room (nothing when the inviter is gone or a friend already).</summary>
 		void AcceptFriend(Call call, JsonObject inviter)
 		{
-			if (inviter == null || Friends(call.Player).ContainsKey(Id(inviter)))
+			if (inviter == null || IsFriend(call.Player, Id(inviter)))
 				return;
 			RequireRoomForFriend(call.Player);
 			RequireRoomForFriend(inviter);
-			Befriend(call.Player, inviter);
+			Friends(call.Player).Add(Id(inviter));
+			Friends(inviter).Add(Id(call.Player));
 		}
 
 		JsonNode DeleteFriend(Call call)
 		{
 			string id = call.Str("friend_id");
-			if (!Friends(call.Player).Remove(id))
+			if (!Unfriend(call.Player, id))
 				throw new Refused(PreconditionFailed);
 			JsonObject other = Data.Player(call.Server, id);
 			if (other != null)
-				Friends(other).Remove(Id(call.Player));
+				Unfriend(other, Id(call.Player));
 			return new JsonObject();
 		}
 
-		/// <summary>friend.recommend_aibro: the helpers a mission may take, friends and a few others: {id: role, nickname, vip, ps, level, is_friend, intimacy}.</summary>
+		/// <summary>
+		/// friend.recommend_aibro: the helpers a mission may take, friends and a few others: {id: role,
+		/// nickname, vip, ps, level, is_friend, intimacy (no shared missions are counted: 0)}.
+		/// </summary>
 		JsonNode AiBros(Call call)
 		{
-			JsonObject friends = Friends(call.Player);
-			IEnumerable<JsonObject> helpers = friends.Select(f => Data.Player(call.Server, f.Key)).Where(p => p != null && Roles(p).Any())
+			IEnumerable<JsonObject> helpers = Friends(call.Player).Select(f => Data.Player(call.Server, (string)f)).Where(p => p != null && Roles(p).Any())
 				.Concat(Strangers(call).Take(StrangerHelpers));
 			JsonObject list = new JsonObject();
 			foreach (JsonObject p in helpers)
@@ -387,8 +387,8 @@ namespace StandInServer
 					["vip"] = Num(Info(p), "vip"),
 					["ps"] = Num(role.Value, "ps"),
 					["level"] = Num(role.Value, "level"),
-					["is_friend"] = friends.ContainsKey(Id(p)),
-					["intimacy"] = Num(friends[Id(p)] as JsonObject, "intimacy"),
+					["is_friend"] = IsFriend(call.Player, Id(p)),
+					["intimacy"] = 0,
 				};
 			}
 			return list;
