@@ -41,51 +41,56 @@ namespace StandInServer
 
 		partial void AddSocialRoutes()
 		{
-			On("mail.get_mails", call => Inbox(call.Player).DeepClone());
-			On("mail.handle_mails", HandleMails);
-			On("mail.add_test_mail", AddTestMail);
-			On("friend.get_friends", call => FriendList(Friends(call.Player).Select(f => Data.Player(call.Server, (string)f))));
-			On("friend.get_recommend_friend", call => FriendList(Strangers(call).Take(Offered)));
-			On("friend.search_friends", call => FriendList(Strangers(call, true).Where(p => Id(p) == call.Str("friend_id"))));
-			On("friend.invite_friend", InviteFriend);
-			On("friend.del_friend", DeleteFriend);
-			On("friend.recommend_aibro", AiBros);
-			On("guild.create_guild", CreateGuild);
-			On("guild.get_guild", GetGuild);
-			On("guild.get_recommend_guilds", RecommendGuilds);
-			On("guild.search_guild", call => new JsonArray(Guilds(call).Where(g => ((string)g["guild_name"]).IndexOf(call.Str("guild_name") ?? string.Empty, StringComparison.OrdinalIgnoreCase) >= 0)
+			OnSocial("mail.get_mails", call => Inbox(call.Player).DeepClone());
+			OnSocial("mail.handle_mails", HandleMails);
+			OnSocial("mail.add_test_mail", AddTestMail);
+			OnSocial("friend.get_friends", call => FriendList(Friends(call.Player).Select(f => Data.Player(call.Server, (string)f))));
+			OnSocial("friend.get_recommend_friend", call => FriendList(Strangers(call).Take(Offered)));
+			OnSocial("friend.search_friends", call => FriendList(Strangers(call, true).Where(p => Id(p) == call.Str("friend_id"))));
+			OnSocial("friend.invite_friend", InviteFriend);
+			OnSocial("friend.del_friend", DeleteFriend);
+			OnSocial("friend.recommend_aibro", AiBros);
+			OnSocial("guild.create_guild", CreateGuild);
+			OnSocial("guild.get_guild", GetGuild);
+			OnSocial("guild.get_recommend_guilds", RecommendGuilds);
+			OnSocial("guild.search_guild", call => new JsonArray(Guilds(call).Where(g => ((string)g["guild_name"]).IndexOf(call.Str("guild_name") ?? string.Empty, StringComparison.OrdinalIgnoreCase) >= 0)
 				.Select(g => (JsonNode)GuildEntry(call, g)).ToArray()));
-			On("guild.apply_guild", ApplyGuild);
-			On("guild.manage_apply", ManageApply);
-			On("guild.change_role", ChangeRole);
-			On("guild.kick_player", KickPlayer);
-			On("guild.edit_intro", EditIntro);
-			On("guild.leave_guild", LeaveGuild);
-			On("guild.invite_guild", InviteGuild);
-			On("leaderboard.get_leaderboard", GetLeaderboard);
-			On("leaderboard.get_player_leaderboard", GetPlayerLeaderboard);
+			OnSocial("guild.apply_guild", ApplyGuild);
+			OnSocial("guild.manage_apply", ManageApply);
+			OnSocial("guild.change_role", ChangeRole);
+			OnSocial("guild.kick_player", KickPlayer);
+			OnSocial("guild.edit_intro", EditIntro);
+			OnSocial("guild.leave_guild", LeaveGuild);
+			OnSocial("guild.invite_guild", InviteGuild);
+			OnSocial("leaderboard.get_leaderboard", GetLeaderboard);
+			OnSocial("leaderboard.get_player_leaderboard", GetPlayerLeaderboard);
 		}
 
-		/// <summary>
-		/// After each route: the player's last request, the server time (the client's Timer syncs on it),
-		/// and the count of unread mails when it changed since the player was last told (the HUD's badge).
-		/// </summary>
+		/// <summary>A social route: its reply also carries the server time (the client's Timer syncs on it) and the new mails' count when it changed since last told (the HUD's badge).</summary>
+		void OnSocial(string messageType, Route route)
+		{
+			On(messageType, call =>
+			{
+				JsonNode reply = route(call);
+				JsonObject extra = call.Extra ?? (call.Extra = new JsonObject());
+				extra["server_time"] = Now();
+				CountMails(call.Player);
+				long unread = Num(GameInfo(call), "new_mails");
+				if (call.Player["mails_told"] == null || Num(call.Player, "mails_told") != unread)
+				{
+					call.Player["mails_told"] = unread;
+					extra["new_mails"] = unread;
+					extra["total_mail_num"] = Num(GameInfo(call), "total_mail_num");
+				}
+				return reply;
+			});
+		}
+
+		/// <summary>After each route: the time of the player's last request (its friends and guild see it as its last login).</summary>
 		partial void AfterRoute(Call call)
 		{
-			if (call.Player == null)
-				return;
-			long now = Now();
-			call.Player["last_login_time"] = now;
-			JsonObject extra = call.Extra ?? (call.Extra = new JsonObject());
-			extra["server_time"] = now;
-			CountMails(call.Player);
-			long unread = Num(GameInfo(call), "new_mails");
-			if (call.Player["mails_told"] == null || Num(call.Player, "mails_told") != unread)
-			{
-				call.Player["mails_told"] = unread;
-				extra["new_mails"] = unread;
-				extra["total_mail_num"] = Num(GameInfo(call), "total_mail_num");
-			}
+			if (call.Player != null)
+				call.Player["last_login_time"] = Now();
 		}
 
 		static string Text(JsonObject o, string key)
