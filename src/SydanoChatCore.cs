@@ -206,11 +206,11 @@ public class SydanoChatCore
    
     void ConnectedAndTLS(IAsyncResult ar)
     {    	
-        _socket.EndConnect(ar);
-      
         SydanoLogger.SydanoLogInfo("ChatCore", "TLS Connect is complete!");
         try
         {
+        // In the try: a refused connection, or one that StopChatService closed meanwhile, throws.
+        _socket.EndConnect(ar);
         SydanoLogger.SydanoLogInfo("ChatCore", "SSL Stream is start!");
         _sslStream = new SslStream(_socket.GetStream(), false);   
         _sslStream.BeginAuthenticateAsClient(SydanoUtils.GetChatServerAddress(), new AsyncCallback(ConnectCallback), this);
@@ -226,7 +226,10 @@ public class SydanoChatCore
 
     void ConnectCallback(IAsyncResult ar)
     {
-        _sslStream.EndAuthenticateAsClient(ar);
+        // StopChatService may have closed the stream while the handshake ran (the connection check
+        // stops a service that is still connecting): the pool thread must not throw.
+        try { _sslStream.EndAuthenticateAsClient(ar); }
+        catch (Exception) { return; }
         // start our send thread
         _sendThread = new Thread(new ThreadStart(SendThreadProc));
         _sendThread.Name = "ChatSendThread";

@@ -1,97 +1,62 @@
-using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
-using static SocialEdge;
 
-// Chat: SydanoChat identifies, joins the world room, UIChatManager then joins the guild room and
-// announces the player; messages from the chat server reach the listeners of their room.
+// Chat: SydanoChat identifies with the session and joins the world room (game_info.chat_room); what the
+// chat server sends reaches the listeners of its room (the guild's room: GuildTests).
 public class ChatTests
 {
 	static string UserMessage(string playerId, string nick, string text)
 	{
-		return SydanoJson.jsonEncode(Table("text", text, "level", 12, "vip", "2.0", "playerId", playerId, "senderNick", nick, "senderTime", "100"));
-	}
-
-	static void Start(string guildId)
-	{
-		EngineHost.Reset();
-		SocialEdge.Reset();
-		Managers();
-		AccountInfo account = PlayerAccountManager.Instance.accountInfo;
-		account.curWorldChatRoom = "world_3";
-		account.guildId = guildId;
-		account.guildName = guildId == null ? null : "Owls";
-		SydanoConfigs.SessionId = "s1";
-		Frame();
-	}
-
-	[Fact]
-	public void AfterConnectingThePlayerJoinsTheWorldAndGuildRoomsAndIsAnnounced()
-	{
-		Start("g1");
-		SydanoChat.Instance().StartChatService();
-		ChatConnected();
-		Frame();
-		Assert.Equal(new[] { "IDENTITY " + SystemInfo.deviceUniqueIdentifier + " s1" }, ChatSent());
-
-		ChatReceive("IDENTITY", "server", "p1", "ok");
-		Frame();
-		Assert.Equal(new[] { "JOIN world_3 reason" }, ChatSent());
-
-		ChatReceive("JOIN", "p1", "world_3", "reason");
-		Frame();
-		Assert.Equal(new[] { "JOIN g1 reason" }, ChatSent());
-		Assert.True(UIChatManager.Instance.IsInRoom("world_3"));
-
-		ChatReceive("JOIN", "p1", "g1", "reason");
-		Frame();
-		List<string> sent = ChatSent();
-		Assert.StartsWith("NORMAL g1 ", Assert.Single(sent));
-		UIChatMessage online = UIChatMessage.UnpackJsonMessage(sent[0].Substring("NORMAL g1 ".Length));
-		Assert.IsType<UIChatGuildMemberOnline>(online.extraObject);
-		Assert.True(UIChatManager.Instance.IsInRoom("g1"));
-
-		UIChatManager.Instance.SendWorldMessage("hello");
-		sent = ChatSent();
-		Assert.StartsWith("NORMAL world_3 ", Assert.Single(sent));
-		Assert.Equal("hello", UIChatMessage.UnpackJsonMessage(sent[0].Substring("NORMAL world_3 ".Length)).content);
+		return SydanoJson.jsonEncode(new System.Collections.Hashtable { { "text", text }, { "level", 12 }, { "vip", "2.0" }, { "playerId", playerId }, { "senderNick", nick }, { "senderTime", "100" } });
 	}
 
 	[Fact]
 	public void RoomMessagesReachThatRoomsListenersAndLateListenersGetTheHistory()
 	{
-		Start(null);
-		List<UIChatMessage> world = new List<UIChatMessage>();
-		List<UIChatMessage> guild = new List<UIChatMessage>();
-		UIChatManager chat = UIChatManager.Instance;
-		chat.RegChatMessageListener(chat, "world_3", world.Add);
-		chat.RegChatMessageListener(chat, "g1", guild.Add);
+		using (ServerWorld world = SocialScreens.World())
+		using (TcpClient socket = new TcpClient())
+		{
+			// Identified with the session, in the world room that game_info names.
+			string room = PlayerAccountManager.Instance.accountInfo.curWorldChatRoom;
+			Assert.Contains(": IDENTITY " + SystemInfo.deviceUniqueIdentifier + " " + SydanoConfigs.SessionId, world.Servers.Chat.Received);
+			SocialScreens.Until(() => UIChatManager.Instance.IsInRoom(room), "the world room");
+			List<UIChatMessage> heard = new List<UIChatMessage>(), guild = new List<UIChatMessage>();
+			UIChatManager chat = UIChatManager.Instance;
+			chat.RegChatMessageListener(chat, room, heard.Add);
+			chat.RegChatMessageListener(chat, "g1", guild.Add);
 
-		ChatReceive("NORMAL", "p2", "world_3", UserMessage("p2", "Bob", "hi all"));
-		ChatReceive("NORMAL", "p1", "world_3", UserMessage("p1", "knight", "hey"));
-		ChatReceive("NORMAL", "p3", "world_3", "not a user message");
-		ChatReceive("QUIT", "p2", "world_3", "bye");
-		for (int i = 0; i < 5; i++)
-			Frame();
+			JsonObject bob = SocialScreens.Other(world, "Bob");
+			StreamWriter bobSays = world.Servers.Chat.Connect(socket, (string)bob["session"]);
+			bobSays.WriteLine("JOIN " + room + " reason");
+			bobSays.WriteLine("NORMAL " + room + " " + UserMessage((string)bob["player_id"], "Bob", "hi all"));
+			SocialScreens.Until(() => heard.Count == 1, "Bob's line");
+			chat.SendWorldMessage("hey");
+			bobSays.WriteLine("NORMAL " + room + " not a user message");
+			SocialScreens.Until(() => heard.Count == 2, "the echo of the player's line");
+			ServerWorld.StepUntil(() => false, 200);
 
-		Assert.Empty(guild);
-		Assert.Equal(new[] { "hi all", "hey" }, world.ConvertAll(m => m.content));
-		Assert.Equal(UIChatMessage.ChatType.WORLD, world[0].msgType);
-		Assert.Equal("Bob", world[0].senderName);
-		Assert.False(world[0].IsFromMe());
-		Assert.True(world[1].IsFromMe());
+			Assert.Empty(guild);
+			Assert.Equal(new[] { "hi all", "hey" }, heard.ConvertAll(m => m.content));
+			Assert.Equal(UIChatMessage.ChatType.WORLD, heard[0].msgType);
+			Assert.Equal("Bob", heard[0].senderName);
+			Assert.False(heard[0].IsFromMe());
+			Assert.True(heard[1].IsFromMe());
 
-		List<UIChatMessage> history = null;
-		chat.RegChatMessageListener(chat, "world_3", null, true, msgs => history = new List<UIChatMessage>(msgs));
-		Frame();
-		Assert.Equal(2, history.Count);
+			List<UIChatMessage> history = null;
+			chat.RegChatMessageListener(chat, room, null, true, msgs => history = new List<UIChatMessage>(msgs));
+			SocialScreens.Until(() => history != null, "the history");
+			Assert.Equal(2, history.Count);
 
-		// A screen that closes stops listening.
-		chat.UnRegListener(chat);
-		ChatReceive("NORMAL", "p2", "world_3", UserMessage("p2", "Bob", "anyone?"));
-		for (int i = 0; i < 3; i++)
-			Frame();
-		Assert.Equal(2, world.Count);
+			// A screen that closes stops listening.
+			chat.UnRegListener(chat);
+			bobSays.WriteLine("NORMAL " + room + " " + UserMessage((string)bob["player_id"], "Bob", "anyone?"));
+			ServerWorld.StepUntil(() => false, 300);
+			Assert.Equal(2, heard.Count);
+		}
 	}
 }

@@ -1,92 +1,70 @@
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
+using System.Text.Json.Nodes;
+using StandInServer;
 using Xunit;
-using static SocialEdge;
 
-// Friends: FriendManager asks the edge server for the list, invites and deletes, and keeps the
-// list, the friend lookup and the ids invited this session.
+// Friends: FriendManager asks the edge server for the list, invites and deletes, and keeps the list,
+// the friend lookup and the ids invited this session; an invitation becomes a friendship when the
+// other player accepts its mail.
 public class FriendsTests
 {
-	static Hashtable Friend(string nickname, params object[] roles)
+	static BnMessage Wait(System.Action<SydanoDelegateType.void_delegate_BnMessage> send)
 	{
-		ArrayList list = new ArrayList();
-		for (int i = 0; i < roles.Length; i += 2)
-			list.Add(Table(roles[i], Table("level", 10, "gs", roles[i + 1])));
-		return Table("nickname", nickname, "vip", "3.0", "last_login_time", 1500, "roles", list);
-	}
-
-	static Hashtable FriendsReply(Hashtable friendList)
-	{
-		return Table("friend", Table("friend_list", friendList));
-	}
-
-	static void Start()
-	{
-		EngineHost.Reset();
-		SocialEdge.Reset();
-		Managers();
-	}
-
-	[Fact]
-	public void TheFriendListReplyFillsTheListBeforeTheScreenHearsOfIt()
-	{
-		Start();
-		FriendManager friends = FriendManager.Instance;
-		int seen = -1;
-		friends.SendGetFriendListCGS(m => seen = FriendManager.Instance.friendsList.Count);
-		Hashtable body = Answer(FriendsReply(Table(
-			"f1", Friend("Ann", "warrior", 300, "mage", 900),
-			"f2", Friend("Bob", "paladin", 100),
-			"f3", Friend("NoRoles"))));
-
-		Assert.Equal("friend.get_friends", body["messageType"]);
-		Assert.Equal(2, seen);
-		FriendInfo ann = friends.friendsList.Find(f => f.id == "f1");
-		Assert.Equal(3, ann.vipLevel);
-		Assert.Equal(EW_CONST.ROLETYPE.MAGE, ann.GetBestRoleInfo().roleType);
-		Assert.True(friends.IsMyFriend("f2"));
-		Assert.False(friends.IsMyFriend("f3"));
+		BnMessage reply = null;
+		send(m => reply = m);
+		SocialScreens.Until(() => reply != null, "a reply");
+		return reply;
 	}
 
 	[Fact]
 	public void AnAcceptedInviteIsRememberedUntilThePlayerTurnsUpAsAFriend()
 	{
-		Start();
-		FriendManager friends = FriendManager.Instance;
-		friends.SendInviteFriendCGS("p9", null);
-		Assert.Equal("p9", Answer(null)["friend_id"]);
-		Assert.False(friends.AlreadyAdded("p9"));
+		using (ServerWorld world = SocialScreens.World())
+		{
+			FriendManager friends = FriendManager.Instance;
+			JsonObject ann = SocialScreens.Other(world, "Ann", "mage", 30, 900);
+			string annId = (string)ann["player_id"];
+			Assert.True(Wait(done => friends.SendInviteFriendCGS(annId, done)).IsMessageSuccess());
+			Assert.True(friends.AlreadyAdded(annId));
+			Assert.False(friends.IsMyFriend(annId));
 
-		friends.SendInviteFriendCGS("p9", null);
-		Assert.Equal("friend.invite_friend", Answer(Table())["messageType"]);
-		Assert.True(friends.AlreadyAdded("p9"));
-
-		friends.SendGetFriendListCGS(null);
-		Answer(FriendsReply(Table("p9", Friend("Nine", "assassin", 50))));
-		Assert.False(friends.AlreadyAdded("p9"));
-		Assert.True(friends.IsMyFriend("p9"));
+			string invite = SocialScreens.MailOf(world, ann, "friend_invite");
+			SocialScreens.Act(world, ann, "mail.handle_mails", new JsonObject { ["read_list"] = new JsonArray(), ["handle_list"] = new JsonArray(new JsonArray(invite, true)) });
+			int seen = -1;
+			Wait(done => friends.SendGetFriendListCGS(done + (m => seen = friends.friendsList.Count)));
+			Assert.Equal(1, seen);
+			Assert.True(friends.IsMyFriend(annId));
+			Assert.False(friends.AlreadyAdded(annId));
+			FriendInfo info = friends.friendsList[0];
+			Assert.Equal("Ann", info.nickname);
+			Assert.Equal(EW_CONST.ROLETYPE.MAGE, info.GetBestRoleInfo().roleType);
+			Assert.Equal(900, info.GetBestRoleInfo().gs);
+		}
 	}
 
 	[Fact]
 	public void ADeletedFriendLeavesTheListOnlyWhenTheServerAgrees()
 	{
-		Start();
-		FriendManager friends = FriendManager.Instance;
-		friends.SendGetFriendListCGS(null);
-		Answer(FriendsReply(Table("f1", Friend("Ann", "warrior", 1), "f2", Friend("Bob", "mage", 1))));
-		Assert.True(friends.IsMyFriend("f1"));
+		using (ServerWorld world = SocialScreens.World())
+		{
+			FriendManager friends = FriendManager.Instance;
+			JsonObject ann = SocialScreens.Other(world, "Ann"), bob = SocialScreens.Other(world, "Bob");
+			SocialScreens.Befriend(world, ann);
+			SocialScreens.Befriend(world, bob);
+			Wait(done => friends.SendGetFriendListCGS(done));
+			string annId = (string)ann["player_id"];
 
-		bool finished = false;
-		friends.SendDeleteFriendCGS("f1", m => finished = true);
-		Answer(null, null, 1150);
-		Assert.True(finished);
-		Assert.True(friends.IsMyFriend("f1"));
+			// Inviting a friend again is refused: the invite is not remembered.
+			Assert.Equal(1152, Wait(done => friends.SendInviteFriendCGS(annId, done)).ErrorCode);
+			Assert.False(friends.AlreadyAdded(annId));
 
-		friends.SendDeleteFriendCGS("f1", null);
-		Assert.Equal("friend.del_friend", Answer(Table())["messageType"]);
-		Assert.False(friends.IsMyFriend("f1"));
-		Assert.True(friends.IsMyFriend("f2"));
-		Assert.Single(friends.friendsList);
+			Assert.True(Wait(done => friends.SendDeleteFriendCGS(annId, done)).IsMessageSuccess());
+			Assert.False(friends.IsMyFriend(annId));
+			Assert.True(friends.IsMyFriend((string)bob["player_id"]));
+			// Not a friend any more: the server refuses and the list stays.
+			Assert.False(Wait(done => friends.SendDeleteFriendCGS(annId, done)).IsMessageSuccess());
+			Assert.Single(friends.friendsList);
+			lock (world.Servers.Data.Lock)
+				Assert.Empty((JsonArray)ann["friends"]);
+		}
 	}
 }

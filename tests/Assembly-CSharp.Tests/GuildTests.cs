@@ -1,96 +1,97 @@
 using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
+using System.Linq;
+using System.Text.Json.Nodes;
+using StandInServer;
 using Xunit;
-using static SocialEdge;
 
-// Guild: GuildManager keeps the player's guild, role and members from the server's guild info,
-// gates the officer requests on the role, and joins the guild's chat room.
+// Guild: GuildManager keeps the player's guild, role and members from the server's guild info, gates
+// the officer requests on the role, and joins the guild's chat room.
 public class GuildTests
 {
-	static Hashtable GuildInfo(string id, string name, int maxSize, params object[] memberRoles)
+	/// <summary>The chat message of a kind that the player sent to a room of the chat server, once it came.</summary>
+	static T Said<T>(ServerWorld world, string room) where T : class
 	{
-		Hashtable members = new Hashtable();
-		for (int i = 0; i < memberRoles.Length; i += 2)
-			members[memberRoles[i]] = Table("role", memberRoles[i + 1], "nickname", "n" + memberRoles[i]);
-		return Table("guild_id", id, "guild_name", name, "members", members, "max_size", maxSize);
-	}
-
-	static void Start()
-	{
-		EngineHost.Reset();
-		SocialEdge.Reset();
-		Managers();
+		string prefix = SocialScreens.Me + ": NORMAL " + room + " ";
+		System.Func<T> said = () => world.Servers.Chat.Received.Where(l => l.StartsWith(prefix))
+			.Select(l => UIChatMessage.UnpackJsonMessage(l.Substring(prefix.Length)).extraObject as T).FirstOrDefault(m => m != null);
+		SocialScreens.Until(() => said() != null, "a line to " + room);
+		return said();
 	}
 
 	[Fact]
 	public void AnAcceptedInvitationLoadsTheGuildJoinsItsRoomAndTellsTheMembers()
 	{
-		Start();
-		GuildManager.Instance.AcceptInviteGuild();
-		Hashtable body = Answer(Table("guild", Table("guild_info", GuildInfo("g1", "Owls", 2, "p1", 7, "p2", 9))));
+		using (ServerWorld world = SocialScreens.World())
+		{
+			JsonObject lead = SocialScreens.Other(world, "Lead", "paladin", 20, 1000, 5000);
+			string guild = SocialScreens.Guild(world, lead, "Owlery");
+			SocialScreens.JoinGuild(world, lead);
 
-		Assert.Equal("guild.get_guild", body["messageType"]);
-		AccountInfo account = PlayerAccountManager.Instance.accountInfo;
-		Assert.Equal("g1", account.guildId);
-		Assert.Equal("Owls", account.guildName);
-		Assert.True(GuildManager.Instance.IsHaveGuild());
-		Assert.Equal((int)GuildManager.GuildAccess.ROLE_GUILD_MEMBER, GuildManager.Instance.role);
-		Assert.True(GuildManager.Instance.isGuildMember("p2"));
-		Assert.True(GuildManager.Instance.IsFull());
-
-		List<string> sent = ChatSent();
-		Assert.Equal("JOIN g1 reason", sent[0]);
-		Assert.StartsWith("NORMAL g1 ", sent[1]);
-		UIChatMessage notice = UIChatMessage.UnpackJsonMessage(sent[1].Substring("NORMAL g1 ".Length));
-		UIChatGuildNewMember extra = Assert.IsType<UIChatGuildNewMember>(notice.extraObject);
-		Assert.Equal("Owls", extra.guildName);
-		Assert.Equal("knight", extra.guildMemberName);
-		Assert.Equal("p1", notice.playerId);
+			AccountInfo account = PlayerAccountManager.Instance.accountInfo;
+			Assert.Equal(guild, account.guildId);
+			Assert.Equal("Owlery", account.guildName);
+			Assert.Equal((int)GuildManager.GuildAccess.ROLE_GUILD_MEMBER, GuildManager.Instance.role);
+			Assert.True(GuildManager.Instance.isGuildMember((string)lead["player_id"]));
+			// In the guild's room, the newcomer is announced, then (UIChatManager, once in the room) online.
+			UIChatGuildNewMember extra = Said<UIChatGuildNewMember>(world, guild);
+			Assert.Equal("Owlery", extra.guildName);
+			Assert.Equal(account.nickName, extra.guildMemberName);
+			Said<UIChatGuildMemberOnline>(world, guild);
+			Assert.True(UIChatManager.Instance.IsInRoom(guild));
+			Assert.Contains(SocialScreens.Me, world.Servers.Chat.Members(guild));
+		}
 	}
 
 	[Fact]
 	public void OfficerRequestsGoOutOnlyForOwnersAndManagersOfAGuild()
 	{
-		Start();
-		GuildManager guild = GuildManager.Instance;
-		Hashtable got = null;
-		// Without a guild, nothing is asked.
-		guild.GetGuildInfo(r => got = r);
-		guild.LeaveGuild(r => got = r);
-		Assert.Equal(0, Pending);
+		using (ServerWorld world = SocialScreens.World())
+		{
+			GuildManager guild = GuildManager.Instance;
+			JsonObject lead = SocialScreens.Other(world, "Lead", "paladin", 20, 1000, 5000), nine = SocialScreens.Other(world, "Nine");
+			string nineId = (string)nine["player_id"];
+			// Without a guild, nothing is asked.
+			guild.GetGuildInfo(null);
+			guild.LeaveGuild(null);
+			SocialScreens.Guild(world, lead, "Owlery");
+			SocialScreens.JoinGuild(world, lead);
+			guild.InviteGuild(nineId, null);
+			guild.KickGuildMemberRole((string)lead["player_id"], null);
+			guild.EditGuildMessage("hi", null);
+			ServerWorld.StepUntil(() => false, 300);
+			Assert.Equal(0, new[] { "guild.leave_guild", "guild.invite_guild", "guild.kick_player", "guild.edit_intro" }.Sum(t => SocialScreens.Sent(world, t)));
 
-		guild.UpdateGuildHT(GuildInfo("g1", "Owls", 30, "p1", 7, "p2", 8));
-		guild.InviteGuild("p5", r => got = r);
-		guild.KickGuildMemberRole("p2", r => got = r);
-		guild.EditGuildMessage("hi", r => got = r);
-		Assert.Equal(0, Pending);
-
-		guild.UpdateGuildHT(GuildInfo("g1", "Owls", 30, "p1", 8, "p2", 9));
-		guild.InviteGuild("p5", r => got = r);
-		Hashtable body = Answer(Table("ok", 1));
-		Assert.Equal("guild.invite_guild", body["messageType"]);
-		Assert.Equal("p5", body["invitee_player_id"]);
-		Assert.Equal(1.0, System.Convert.ToDouble(got["ok"]));
-
-		guild.RejectAllApply(null);
-		body = Answer(Table());
-		Assert.Equal("guild.manage_apply", body["messageType"]);
-		Assert.Equal(1.0, System.Convert.ToDouble(body["reject_all"]));
-		Assert.Equal(0.0, System.Convert.ToDouble(body["is_approve"]));
+			// Made an officer (as the guild's page learns on its reload), the player may invite.
+			SocialScreens.Act(world, lead, "guild.change_role", new JsonObject { ["member_id"] = SocialScreens.Me, ["action"] = "promote" });
+			Hashtable got = null;
+			guild.GetGuildInfo(reply => got = reply);
+			SocialScreens.Until(() => got != null, "guild.get_guild");
+			guild.UpdateGuildHT((got["guild"] as Hashtable)["guild_info"] as Hashtable);
+			Assert.Equal((int)GuildManager.GuildAccess.ROLE_GUILD_MANAGER, guild.role);
+			got = null;
+			guild.InviteGuild(nineId, reply => got = reply);
+			SocialScreens.Until(() => got != null, "guild.invite_guild");
+			Assert.NotNull(SocialScreens.MailOf(world, nine, "guild_invite"));
+		}
 	}
 
 	[Fact]
-	public void AGuildIdInAReplyJoinsThatGuildsRoomOnce()
+	public void AnApprovedApplicationTellsTheApplicantItsGuildWithTheNextReply()
 	{
-		Start();
-		SydanoClient.Instance().SendBnMessage(CGSGenerator.GetMails(), null);
-		Answer(Table(), Table("guild_id", "g4"));
-		Assert.Equal("g4", PlayerAccountManager.Instance.accountInfo.guildId);
-		Assert.Equal(new[] { "JOIN g4 reason" }, ChatSent());
+		using (ServerWorld world = SocialScreens.World())
+		{
+			JsonObject lead = SocialScreens.Other(world, "Lead", "paladin", 20, 1000, 5000);
+			string guild = SocialScreens.Guild(world, lead, "Owlery");
+			Hashtable applied = null;
+			GuildManager.Instance.ApplyGuild(guild, reply => applied = reply);
+			SocialScreens.Until(() => applied != null, "guild.apply_guild");
+			GuildManager.Instance.UpdateApplys((applied["guild"] as Hashtable)["apply_info"] as Hashtable);
+			Assert.True(GuildManager.Instance.GetApplyTime(guild) > 0);
 
-		GuildManager.Instance.UpdateApplys(Table("g8", "1200.7"));
-		Assert.Equal(1200, GuildManager.Instance.GetApplyTime("g8"));
-		Assert.Equal(-1, GuildManager.Instance.GetApplyTime("g4"));
+			SocialScreens.Act(world, lead, "guild.manage_apply", new JsonObject { ["apply_player_id"] = SocialScreens.Me, ["is_approve"] = 1, ["reject_all"] = 0 });
+			FriendManager.Instance.SendGetFriendListCGS(null);
+			SocialScreens.Until(() => PlayerAccountManager.Instance.accountInfo.guildId == guild, "the guild id of a reply");
+			SocialScreens.Until(() => world.Servers.Chat.Members(guild).Contains(SocialScreens.Me), "the guild's room");
+		}
 	}
 }

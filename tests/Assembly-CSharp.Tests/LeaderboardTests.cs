@@ -2,10 +2,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
-using static SocialEdge;
 
-// Leaderboards: choosing a board asks for the player's own rank and ranks 1-100, then fills the
-// header and one row per rank, the player's own row highlighted and not clickable.
+// Leaderboards: choosing a board asks for the player's own rank and ranks 1-100 (computed by the edge
+// stand-in from the store's players), then fills the header and one row per rank, the player's own row
+// highlighted and not clickable.
 public class LeaderboardTests
 {
 	static T Child<T>(Transform parent, string name) where T : Component
@@ -32,11 +32,9 @@ public class LeaderboardTests
 		return row;
 	}
 
+	/// <summary>The boards' prefab as the leaderboard screens add it (the row prefab registered where it is loaded from).</summary>
 	static LeaderBoardComponent Board()
 	{
-		EngineHost.Reset();
-		SocialEdge.Reset();
-		Managers(EW_CONST.ROLETYPE.WARRIOR, "me");
 		Resources.RegisterPrefab("Assets/UI/UINodes/LeaderBoard/UILeaderBoardItemPlayer.prefab", PlayerRowPrefab());
 		EngineHost.BeginBuild();
 		LeaderBoardComponent board = new GameObject("LeaderBoard").AddComponent<LeaderBoardComponent>();
@@ -64,42 +62,33 @@ public class LeaderboardTests
 		return board;
 	}
 
-	static Hashtable Row(int rank, int value, string owner, string nick)
-	{
-		return Table("rank", rank, "value", value, "owner_id", owner,
-			"extra_data", Table("vip", 2, "nickname", nick, "guild_name", ""));
-	}
-
+	// The power board ranks the store's players by their best role's power score (the gear it wears).
 	[Fact]
 	public void ChoosingThePowerBoardShowsMyRankAndTheRowsWithMineHighlighted()
 	{
-		LeaderBoardComponent board = Board();
-		board.CurType = LeaderBoardComponent.LeaderboardTypes.PS_Player;
-		Assert.True(board._psPlayer.activeSelf);
-		Assert.False(board._pvp.activeSelf);
+		using (ServerWorld world = SocialScreens.World())
+		{
+			SocialScreens.Other(world, "Ace", "mage", 30, 2000);
+			SocialScreens.Other(world, "Yan", "assassin", 20, 900);
+			SocialScreens.Grow(world, 25, 1500, 0);
+			LeaderBoardComponent board = Board();
+			board.CurType = LeaderBoardComponent.LeaderboardTypes.PS_Player;
+			Assert.True(board._psPlayer.activeSelf);
+			Assert.False(board._pvp.activeSelf);
+			SocialScreens.Until(() => board._gridPSPlayer.GetComponentsInChildren<LeaderboardItemPlayer>().Length == 3 && board._myPSPlayerRank.text == "2", "the board");
 
-		BnMessage mine = Take();
-		BnMessage list = Take();
-		Assert.Equal("leaderboard.get_player_leaderboard", Body(mine)["messageType"]);
-		Assert.Equal(new ArrayList { "me" }, Body(mine)["owner_id_list"]);
-		Assert.Equal("player_ps_lb", Body(list)["leaderboard_name"]);
-		Assert.Equal("100", Body(list)["rank_end"]);
-
-		Reply(mine, new ArrayList { Table("rank", 2, "value", 1500) });
-		Reply(list, new ArrayList { Row(1, 2000, "x", "Ace"), Row(2, 1500, "me", "knight"), Row(7, 900, "y", "Yan") });
-
-		Assert.Equal("2", board._myPSPlayerRank.text);
-		Assert.Equal("1500", board._myPSPlayerValue.text);
-		LeaderboardItemPlayer[] rows = board._gridPSPlayer.GetComponentsInChildren<LeaderboardItemPlayer>();
-		Assert.Equal(3, rows.Length);
-		Assert.True(rows[0]._top.activeSelf);
-		Assert.True(rows[1]._highlight.activeSelf);
-		Assert.Null(rows[1].onItemClick);
-		Assert.False(rows[0]._highlight.activeSelf);
-		Assert.Equal("7", rows[2]._rankLabel.text);
-		Assert.Equal("VIP 2", rows[2]._vip.text);
-		Assert.Equal(-6 * 48f, rows[2].transform.localPosition.y);
-		// Fewer than five rows: the list does not scroll.
-		Assert.False(board._scrollViewPSPlayer.enabled);
+			Assert.Equal("1500", board._myPSPlayerValue.text);
+			LeaderboardItemPlayer[] rows = board._gridPSPlayer.GetComponentsInChildren<LeaderboardItemPlayer>();
+			Assert.True(rows[0]._top.activeSelf);
+			Assert.Equal("Ace", rows[0]._nickName.text);
+			Assert.True(rows[1]._highlight.activeSelf);
+			Assert.Null(rows[1].onItemClick);
+			Assert.False(rows[0]._highlight.activeSelf);
+			Assert.True(rows[2]._third.activeSelf);
+			Assert.Equal("Yan", rows[2]._nickName.text);
+			Assert.Equal(-2 * 48f, rows[2].transform.localPosition.y);
+			// Fewer than five rows: the list does not scroll.
+			Assert.False(board._scrollViewPSPlayer.enabled);
+		}
 	}
 }

@@ -1,50 +1,219 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
+using StandInServer;
 using UnityEngine;
+using Xunit;
 
 // The social screens as their prefabs hold them (only the children that the scripts look up), under
-// the town's UI root, with the managers of SocialEdge and message boxes that show.
+// the town's UI root of a player signed in to the stand-ins (ServerWorld); the other players of the
+// store, whose requests go straight to the edge stand-in's logic as their own clients' would.
 internal static class SocialScreens
 {
-	/// <summary>A fresh engine and edge/chat client; the managers; a UI root with the screens (made by the given builders), the town HUD and the currency bar.</summary>
-	public static UIManager World(params System.Func<GameObject>[] screens)
+	/// <summary>A warrior signed in to the stand-ins, in town: the managers the social screens reach, the town HUD, the screens (made by the given builders), the currency bar.</summary>
+	public static ServerWorld World(params System.Func<GameObject>[] screens)
 	{
-		EngineHost.Reset();
-		SocialEdge.Reset();
-		typeof(SingletonPtr<UIEventManager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		typeof(SingletonPtr<ReceiveItemsManager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		// The word checker's lists (an asset bundle of the game's) as small ones of the tests.
-		WorldKit.Table("Assets/Data/WordChecker/BadWords.txt", "damn");
-		WorldKit.Table("Assets/Data/WordChecker/BadCharactors.txt", "");
-		GameObject managers = SocialEdge.Managers();
-		managers.AddComponent<IAPManager>();
-		managers.AddComponent<SoundManager>();
-		managers.AddComponent<GeneralTipsManager>();
-		EngineHost.BeginBuild();
-		UIMessageBoxManager boxes = managers.GetComponent<UIMessageBoxManager>();
-		MessageBoxCamera camera = new GameObject("MessageBoxCamera").AddComponent<MessageBoxCamera>();
-		camera._uiCamera = camera.gameObject.AddComponent<Camera>();
-		boxes._MB_OK = Box("MB_OK");
-		boxes._MB_OKCANCEL = Box("MB_OKCANCEL");
-		boxes._MB_Text = Box("MB_Text");
-		UIManager ui = EconomyKit.TownUI(System.Array.ConvertAll(screens, make => make()));
-		WorldKit.CurrencyBar().transform.parent = ui.transform;
-		EngineHost.EndBuild();
-		SydanoCore.Instance().OpenBlock = () => { };
-		SydanoCore.Instance().CloseBlock = () => { };
-		EngineHost.Step(0.02f);
-		return ui;
+		// The program's own tables (src/Resources beside the build), wherever an earlier test pointed
+		// Resources and whatever tables it registered (a null registration falls back to the file).
+		Resources.RootPath = System.IO.Path.Combine(System.AppContext.BaseDirectory, "Resources");
+		foreach (string table in new[] { "CurrencyData", "GearData", "MaterialData", "CrystalData", "ErrorCodeData", "PlayerBasicData" })
+			Resources.RegisterPrefab("JsonData/" + table, null);
+		ServerWorld world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, nodes =>
+		{
+			// Fresh UI events and receive pop-ups: those of earlier tests keep their listeners and items.
+			typeof(SingletonPtr<UIEventManager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			typeof(SingletonPtr<ReceiveItemsManager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			// The word checker's lists (an asset bundle of the game's) as small ones of the tests.
+			WorldKit.Table("Assets/Data/WordChecker/BadWords.txt", "damn");
+			WorldKit.Table("Assets/Data/WordChecker/BadCharactors.txt", "");
+			GameObject managers = GameObject.Find("GlobalManager");
+			// The managers that a role's data and the social screens reach, where GlobalManager lacks them.
+			foreach (string name in new[] { "EWDataManager", "TutorialManager", "PlayerTaskManager", "ConstellationManager", "FriendManager", "GuildManager", "UIChatManager", "GeneralTipsManager" })
+				if (managers.GetComponent(name) == null)
+					managers.AddComponent(name);
+			UITownHUD hud = new GameObject("TownHUD").AddComponent<UITownHUD>();
+			hud._npcBarInfos = new UITownHUD.NpcBarInfo[0];
+			hud.transform.parent = nodes;
+			foreach (System.Func<GameObject> make in screens)
+				make().transform.parent = nodes;
+			WorldKit.CurrencyBar().transform.parent = nodes;
+		});
+		// The text box (ShowMessageBox's plain kind), where the message box manager lacks it.
+		UIMessageBoxManager boxes = UIMessageBoxManager.Instance;
+		if (boxes._MB_Text == null)
+		{
+			boxes._MB_Text = EngineHost.CreatePrefab("MB_Text");
+			boxes._MB_Text.AddComponent<UIPanel>();
+			UIMessageBox box = boxes._MB_Text.AddComponent<UIMessageBox>();
+			box._caption = Add<UILabel>(boxes._MB_Text.transform, "Panel/Caption");
+			box._text = Add<UILabel>(boxes._MB_Text.transform, "Panel/Text");
+		}
+		// The chat service (started with the account's data) in the world room, as in town; the frames
+		// at the game's pace, since the chat client counts frames between its connection checks.
+		System.DateTime until = System.DateTime.Now.AddSeconds(20);
+		while (!world.Servers.Chat.Members(PlayerAccountManager.Instance.accountInfo.curWorldChatRoom).Contains(Me))
+		{
+			if (System.DateTime.Now > until)
+				throw new Xunit.Sdk.XunitException("not in time: the world chat room");
+			EngineHost.Step(0.033f);
+			System.Threading.Thread.Sleep(33);
+		}
+		return world;
 	}
 
-	static GameObject Box(string name)
+	/// <summary>Steps frames until done() holds, failing the test after the time limit.</summary>
+	public static void Until(System.Func<bool> done, string what)
 	{
-		GameObject prefab = EngineHost.CreatePrefab(name);
-		prefab.AddComponent<UIPanel>();
-		UIMessageBox box = prefab.AddComponent<UIMessageBox>();
-		box._caption = EconomyKit.Label<UILabel>(prefab.transform, "Panel/Caption");
-		box._text = EconomyKit.Label<UILabel>(prefab.transform, "Panel/Text");
-		return prefab;
+		if (!ServerWorld.StepUntil(done))
+			throw new Xunit.Sdk.XunitException("not in time: " + what);
+	}
+
+	/// <summary>The requests of a type that the client has sent to the edge stand-in.</summary>
+	public static int Sent(ServerWorld world, string messageType)
+	{
+		return world.Servers.Edge.Received.Count(r => r.Payload.Contains("\"messageType\":\"" + messageType + "\""));
+	}
+
+	/// <summary>A town HUD button pressed; the HUD (its widgets not built here) leaves the screen at once, as the reply's screen would close it.</summary>
+	public static void Hud(string button)
+	{
+		GameObject hud = UIManager.Instance._uiNodeRoot.FindChild("TownHUD").gameObject;
+		hud.SetActive(true);
+		hud.SendMessage("Message_" + button);
+		hud.SetActive(false);
+	}
+
+	/// <summary>The signed-in player's id.</summary>
+	public static string Me
+	{
+		get { return PlayerAccountManager.Instance.accountInfo.curPlayerID; }
+	}
+
+	/// <summary>Another player of the store: an account of its own that entered the world's game server (ssre), named, with one role of the given level, power score (worn gear) and sc.</summary>
+	public static JsonObject Other(ServerWorld world, string nickname, string role = "mage", int level = 20, int ps = 0, int sc = 0)
+	{
+		GameData data = world.Servers.Data;
+		string session;
+		lock (data.Lock)
+		{
+			JsonObject account = new JsonObject { ["id"] = "a" + data.NextId() };
+			data.Accounts.Add(account);
+			session = data.OpenSession(account);
+		}
+		world.Servers.Game.Handle(new EdgeRequest { Type = "ssre", Payload = new JsonObject { ["session_id"] = session, ["sname"] = ServerWorld.ServerName }.ToJsonString() });
+		lock (data.Lock)
+		{
+			JsonObject player = data.AccountOfSession(session)["players"][ServerWorld.ServerName].AsObject();
+			player["session"] = session;
+			player["game_info"]["nickname"] = nickname;
+			player["game_info"]["current_role"] = role;
+			player["roles"] = new JsonObject { [role] = Role(level, ps, sc) };
+			return player;
+		}
+	}
+
+	/// <summary>A role as the store keeps it: its level and sc, and (for a power score) a worn weapon of that score.</summary>
+	static JsonObject Role(int level, int ps, int sc)
+	{
+		string weapon = ps == 0 ? "{}" : "{\"1\":{\"id\":\"w1\",\"ps\":" + ps + "}}";
+		return JsonNode.Parse("{\"role_info\":{\"level\":" + level + ",\"sc\":" + sc + "},\"inventory\":{\"item\":" + weapon
+			+ ",\"equipment\":" + (ps == 0 ? "{}" : "{\"1stweapon\":1}") + "}}").AsObject();
+	}
+
+	/// <summary>The signed-in warrior grown in the store (level, sc, a worn weapon of that power score), its data then asked for again as character selection does.</summary>
+	public static void Grow(ServerWorld world, int level, int ps, int sc)
+	{
+		lock (world.Servers.Data.Lock)
+			world.Player["roles"].AsObject()["warrior"] = Role(level, ps, sc);
+		world.SignInAs(EW_CONST.ROLETYPE.WARRIOR);
+	}
+
+	/// <summary>The newest mail of a type in the signed-in player's box, fetched and accepted through MailManager (as the box's accept button does).</summary>
+	public static void AcceptMail(MailBase.MailType type)
+	{
+		bool? fetched = null;
+		MailManager.Instance.RefreshMailBox(ok => fetched = ok);
+		Until(() => fetched != null, "mail.get_mails");
+		MailBase mail = MailManager.Instance.GetMailListByFilter().Find(m => m._type == type);
+		BnMessage handled = null;
+		MailManager.Instance.HandlMailWithCallback(mail._id, true, m => handled = m);
+		Until(() => handled != null, "mail.handle_mails");
+		Assert.True(handled.IsMessageSuccess(), "mail.handle_mails refused " + handled.ErrorCode);
+	}
+
+	/// <summary>Another player's friend invitation, accepted from the signed-in player's box.</summary>
+	public static void Befriend(ServerWorld world, JsonObject other)
+	{
+		Act(world, other, "friend.invite_friend", new JsonObject { ["friend_id"] = Me });
+		AcceptMail(MailBase.MailType.FriendInvitation);
+	}
+
+	/// <summary>The signed-in player, grown enough, leads a new guild made through GuildManager (as the create tab does): its id.</summary>
+	public static string LeadGuild(ServerWorld world, string name)
+	{
+		Grow(world, 20, 1000, 5000);
+		Hashtable made = null;
+		GuildManager.Instance.CreatGuild(name, string.Empty, reply => made = reply);
+		Until(() => made != null, "guild.create_guild");
+		GuildManager.Instance.UpdateGuildHT((made["guild"] as Hashtable)["guild_info"] as Hashtable);
+		return PlayerAccountManager.Instance.accountInfo.guildId;
+	}
+
+	/// <summary>Another player applies to the signed-in player's guild and is approved through GuildManager; an officer is then promoted once.</summary>
+	public static void Admit(ServerWorld world, JsonObject other, bool officer = false)
+	{
+		string id = (string)other["player_id"];
+		Act(world, other, "guild.apply_guild", new JsonObject { ["guild_id"] = PlayerAccountManager.Instance.accountInfo.guildId });
+		Hashtable done = null;
+		GuildManager.Instance.ManageGuildApply(id, true, reply => done = reply);
+		Until(() => done != null, "guild.manage_apply");
+		if (!officer)
+			return;
+		done = null;
+		GuildManager.Instance.ChangeGuildMemberRole(id, true, reply => done = reply);
+		Until(() => done != null, "guild.change_role");
+	}
+
+	/// <summary>The signed-in player joins another player's guild by its invitation (accepted from the box, then the guild loaded as the box does).</summary>
+	public static void JoinGuild(ServerWorld world, JsonObject leader)
+	{
+		Act(world, leader, "guild.invite_guild", new JsonObject { ["invitee_player_id"] = Me });
+		AcceptMail(MailBase.MailType.GuildInvitation);
+		GuildManager.Instance.AcceptInviteGuild();
+		Until(() => GuildManager.Instance.IsHaveGuild(), "guild.get_guild");
+	}
+
+	/// <summary>A guild made by another player (grown enough to lead one): its id.</summary>
+	public static string Guild(ServerWorld world, JsonObject leader, string name)
+	{
+		return (string)Act(world, leader, "guild.create_guild", new JsonObject { ["guild_name"] = name, ["intro"] = "" })["guild"]["guild_info"]["guild_id"];
+	}
+
+	/// <summary>A request of another player's client, answered by the edge stand-in's logic: its return_data (the test fails on a refusal).</summary>
+	public static JsonNode Act(ServerWorld world, JsonObject other, string messageType, JsonObject body = null)
+	{
+		body = body ?? new JsonObject();
+		body["messageType"] = messageType;
+		body["sname"] = ServerWorld.ServerName;
+		lock (world.Servers.Data.Lock)
+		{
+			body["session_id"] = (string)other["session"];
+			body["role_id"] = (string)other["game_info"]["current_role"];
+		}
+		EdgeReply reply = world.Servers.Game.Handle(new EdgeRequest { Type = "bnre", Payload = body.ToJsonString() });
+		Assert.True(reply.Status == 0, messageType + " refused " + reply.Status);
+		return JsonNode.Parse(reply.Payload)["return_data"];
+	}
+
+	/// <summary>The id of a player's first mail of a type (as the other player's client lists them).</summary>
+	public static string MailOf(ServerWorld world, JsonObject player, string type)
+	{
+		foreach (KeyValuePair<string, JsonNode> mail in Act(world, player, "mail.get_mails").AsObject())
+			if ((string)mail.Value["type"] == type)
+				return mail.Key;
+		return null;
 	}
 
 	/// <summary>The texts of the message boxes on screen.</summary>
@@ -372,12 +541,5 @@ internal static class SocialScreens
 		preview._playerCamera = Add<Camera>(preview.transform, "Camera");
 		prefab.AddComponent<UIPlayerDetail>();
 		Resources.RegisterPrefab("Assets/UI/UINodes/PlayerDetail/UIPlayerDetail.prefab", prefab);
-	}
-
-	/// <summary>A player's details as the server's account.get_player_info returns them: one role.</summary>
-	public static Hashtable PlayerInfo(string nickname, string role, int level)
-	{
-		return SocialEdge.Table("account", SocialEdge.Table("nickname", nickname, "vip", 0, "guild_name", ""),
-			"role_data", SocialEdge.Table(role, SocialEdge.Table("level", level, "ps", 900, "attrs", SocialEdge.Table("Attack", 10, "Defence", 5, "Hp", 100))));
 	}
 }

@@ -1,115 +1,108 @@
-using System.Collections;
-using System.Collections.Generic;
+using System.Text.Json.Nodes;
+using StandInServer;
 using UnityEngine;
 using Xunit;
-using static SocialEdge;
 
 // The friends screen: the town HUD's friends button fetches the list and opens the screen on it; the
-// add-friends tab fetches recommended players, whose add button invites them.
+// add-friends tab fetches recommended players, whose add button invites them; a friend's details
+// (account.get_player_info) can end the friendship.
 public class UIFriendsTests
 {
-	static Hashtable Friend(string nickname, string role, int level)
+	static UIFriends Open()
 	{
-		return Table("nickname", nickname, "vip", "0", "last_login_time", 1500,
-			"roles", new ArrayList { Table(role, Table("level", level, "gs", 100)) });
+		SocialScreens.Hud("friends_button");
+		SocialScreens.Until(() => UIManager.Instance.GetCurrentOpenNodeName() == "UIFriends", "the friends screen");
+		return UIManager.Instance._uiNodeRoot.FindChild("UIFriends").GetComponent<UIFriends>();
 	}
 
-	static Hashtable FriendList(params object[] idsAndFriends)
+	static System.Collections.Generic.List<string> Names(UIFriends friends, string container)
 	{
-		return Table("friend", Table("friend_list", Table(idsAndFriends)));
+		return SocialScreens.FriendRows(friends, container).ConvertAll(SocialScreens.FriendName);
 	}
 
-	static UIFriends Open(Hashtable friendList)
+	static void AddTab(UIFriends friends)
 	{
-		UIManager ui = SocialScreens.World(SocialScreens.Friends);
-		PlayerAccountManager.Instance.accountInfo.maxFriendSize = 2;
-		GameObject hud = ui._uiNodeRoot.FindChild("TownHUD").gameObject;
-		hud.SetActive(true);
-		hud.SendMessage("Message_friends_button");
-		Assert.Equal("friend.get_friends", Answer(friendList)["messageType"]);
-		// The HUD (opened here outside UIManager's stack) closes under the screen, as in town.
-		hud.SetActive(false);
-		return ui._uiNodeRoot.FindChild("UIFriends").GetComponent<UIFriends>();
-	}
-
-	static UIButton Tab(UIFriends friends, string name)
-	{
-		return friends.transform.FindChild("Container/Tabs/" + name).GetComponent<UIButton>();
+		friends.TabButtonClicked(friends.transform.FindChild("Container/Tabs/AddFriends").GetComponent<UIButton>());
+		SocialScreens.Until(() => SocialScreens.FriendRows(friends, "AddFriendsContainer").Count > 0, "recommended players");
 	}
 
 	[Fact]
 	public void TheFriendsButtonListsFriendsAndARecommendedPlayerIsInvitedFromTheAddTab()
 	{
-		UIFriends friends = Open(FriendList("f1", Friend("Ann", "mage", 30)));
-		Assert.True(friends.gameObject.activeSelf);
-		Assert.Equal(new[] { "Ann" }, SocialScreens.FriendRows(friends, "MyFriendsContainer").ConvertAll(SocialScreens.FriendName).ToArray());
+		using (ServerWorld world = SocialScreens.World(SocialScreens.Friends, SocialScreens.MailBox, SocialScreens.MailDetail))
+		{
+			SocialScreens.Befriend(world, SocialScreens.Other(world, "Ann"));
+			JsonObject nine = SocialScreens.Other(world, "Nine", "assassin", 25);
+			UIFriends friends = Open();
+			Assert.Equal(new[] { "Ann" }, Names(friends, "MyFriendsContainer"));
 
-		friends.TabButtonClicked(Tab(friends, "AddFriends"));
-		Answer(FriendList("p9", Friend("Nine", "assassin", 25)));
-		GameObject nine = Assert.Single(SocialScreens.FriendRows(friends, "AddFriendsContainer"));
-		Assert.Equal("Nine", SocialScreens.FriendName(nine));
-		Assert.True(nine.transform.FindChild("AddButton").gameObject.activeSelf);
-
-		friends.AddFriendButtonClicked(nine);
-		Hashtable body = Answer(Table());
-		Assert.Equal("friend.invite_friend", body["messageType"]);
-		Assert.Equal("p9", body["friend_id"]);
-		Assert.Equal(string.Format(Localization.instance.Get("IDS_FRIENDS_MSG_INVITATION_SUCC"), "Nine"),
-			friends.transform.FindChild("Container/FloatingHintPanel/FloatingHintLabel").GetComponent<UILabel>().text);
+			AddTab(friends);
+			GameObject row = Assert.Single(SocialScreens.FriendRows(friends, "AddFriendsContainer"));
+			Assert.Equal("Nine", SocialScreens.FriendName(row));
+			friends.AddFriendButtonClicked(row);
+			UILabel hint = friends.transform.FindChild("Container/FloatingHintPanel/FloatingHintLabel").GetComponent<UILabel>();
+			SocialScreens.Until(() => hint.text == string.Format(Localization.instance.Get("IDS_FRIENDS_MSG_INVITATION_SUCC"), "Nine"), "the invitation");
+			Assert.NotNull(SocialScreens.MailOf(world, nine, "friend_invite"));
+		}
 	}
 
 	[Fact]
 	public void AFullFriendListStopsAnInviteBeforeAskingAndARefusedOneLeavesThePlayerUninvited()
 	{
-		UIFriends friends = Open(FriendList("f1", Friend("Ann", "mage", 30), "f2", Friend("Bob", "warrior", 20)));
-		friends.TabButtonClicked(Tab(friends, "AddFriends"));
-		Answer(FriendList("p9", Friend("Nine", "assassin", 25)));
-		GameObject nine = Assert.Single(SocialScreens.FriendRows(friends, "AddFriendsContainer"));
-		friends.AddFriendButtonClicked(nine);
-		Assert.Equal(0, Pending);
-		Assert.Single(SocialScreens.Boxes());
+		using (ServerWorld world = SocialScreens.World(SocialScreens.Friends, SocialScreens.MailBox, SocialScreens.MailDetail))
+		{
+			SocialScreens.Befriend(world, SocialScreens.Other(world, "Ann"));
+			string nineId = (string)SocialScreens.Other(world, "Nine", "assassin", 25)["player_id"];
+			lock (world.Servers.Data.Lock)
+				world.Player["game_info"]["max_friendsize"] = 1;
+			UIFriends friends = Open();
+			AddTab(friends);
+			GameObject nine = SocialScreens.FriendRows(friends, "AddFriendsContainer")[0];
+			AccountInfo account = PlayerAccountManager.Instance.accountInfo;
+			account.maxFriendSize = 1;
+			friends.AddFriendButtonClicked(nine);
+			Assert.Single(SocialScreens.Boxes());
+			Assert.Equal(0, SocialScreens.Sent(world, "friend.invite_friend"));
 
-		// With room, a refused invite shows the server's error and leaves the player uninvited.
-		PlayerAccountManager.Instance.accountInfo.maxFriendSize = 3;
-		friends.AddFriendButtonClicked(nine);
-		Answer(null, null, 1152);
-		Assert.Equal(2, SocialScreens.Boxes().Count);
-		Assert.False(FriendManager.Instance.AlreadyAdded("p9"));
-		Assert.True(nine.transform.FindChild("AddButton").gameObject.activeSelf);
+			// The client thinks there is room; the server's limit refuses and shows its error.
+			account.maxFriendSize = 3;
+			friends.AddFriendButtonClicked(nine);
+			SocialScreens.Until(() => SocialScreens.Boxes().Count == 2, "the refusal");
+			Assert.False(FriendManager.Instance.AlreadyAdded(nineId));
+			Assert.True(nine.transform.FindChild("AddButton").gameObject.activeSelf);
+			Assert.Null(EngineHost.LastException);
+		}
 	}
 
 	[Fact]
 	public void AFriendDeletedFromTheirDetailsLeavesTheListWhenTheDetailsClose()
 	{
-		UIFriends friends = Open(FriendList("f1", Friend("Ann", "mage", 30), "f2", Friend("Bob", "warrior", 20)));
-		SocialScreens.PlayerDetailPrefab();
-		GameObject ann = SocialScreens.FriendRows(friends, "MyFriendsContainer").Find(r => SocialScreens.FriendName(r) == "Ann");
-		friends.FriendItemClicked(ann);
-		Hashtable body = Answer(SocialScreens.PlayerInfo("Ann", "mage", 30));
-		Assert.Equal("account.get_player_info", body["messageType"]);
-		Assert.Equal("f1", body["user_player_id"]);
-		EngineHost.Step(0.02f);
-		UIPlayerDetail detail = friends.GetComponentInChildren<UIPlayerDetail>();
-		Assert.True(detail.gameObject.activeSelf);
-		Assert.False(friends.transform.FindChild("Container").gameObject.activeSelf);
-		Transform buttons = detail.transform.FindChild("RolesPanel/Container/Buttons");
-		Assert.Equal("Ann", detail.transform.FindChild("RolesPanel/Container/BG/Top/PlayerNameLabel").GetComponent<UILabel>().text);
-		Assert.True(buttons.FindChild("DeleteFriendButton").gameObject.activeSelf);
-		Assert.False(buttons.FindChild("AddFriendButton").gameObject.activeSelf);
+		using (ServerWorld world = SocialScreens.World(SocialScreens.Friends, SocialScreens.MailBox, SocialScreens.MailDetail))
+		{
+			JsonObject ann = SocialScreens.Other(world, "Ann", "mage", 30);
+			SocialScreens.Befriend(world, ann);
+			SocialScreens.Befriend(world, SocialScreens.Other(world, "Bob"));
+			SocialScreens.PlayerDetailPrefab();
+			UIFriends friends = Open();
+			friends.FriendItemClicked(SocialScreens.FriendRows(friends, "MyFriendsContainer").Find(r => SocialScreens.FriendName(r) == "Ann"));
+			// The details (account.get_player_info) cover the list.
+			SocialScreens.Until(() => !friends.transform.FindChild("Container").gameObject.activeSelf, "Ann's details");
+			EngineHost.Step(0.02f);
+			UIPlayerDetail detail = friends.GetComponentInChildren<UIPlayerDetail>();
+			Transform buttons = detail.transform.FindChild("RolesPanel/Container/Buttons");
+			Assert.Equal("Ann", detail.transform.FindChild("RolesPanel/Container/BG/Top/PlayerNameLabel").GetComponent<UILabel>().text);
+			Assert.True(buttons.FindChild("DeleteFriendButton").gameObject.activeSelf);
 
-		detail.Message(buttons.FindChild("DeleteFriendButton").gameObject);
-		body = Answer(Table());
-		Assert.Equal("friend.del_friend", body["messageType"]);
-		Assert.Equal("f1", body["friend_id"]);
-		Assert.False(buttons.FindChild("DeleteFriendButton").gameObject.activeSelf);
-		Assert.True(buttons.FindChild("AddFriendButton").gameObject.activeSelf);
+			detail.Message(buttons.FindChild("DeleteFriendButton").gameObject);
+			SocialScreens.Until(() => buttons.FindChild("AddFriendButton").gameObject.activeSelf, "the deletion");
+			Assert.False(buttons.FindChild("DeleteFriendButton").gameObject.activeSelf);
 
-		SocialScreens.Press(detail, "Close");
-		Assert.False(detail.gameObject.activeSelf);
-		Assert.True(friends.transform.FindChild("Container").gameObject.activeSelf);
-		Assert.Equal(new[] { "Bob" }, SocialScreens.FriendRows(friends, "MyFriendsContainer").ConvertAll(SocialScreens.FriendName).ToArray());
-		Assert.Equal(string.Format(Localization.instance.Get("IDS_FRIEND_COUNT"), 1, 2),
-			friends.transform.FindChild("Container/FriendsCountLabel").GetComponent<UILabel>().text);
-		Assert.Null(EngineHost.LastException);
+			SocialScreens.Press(detail, "Close");
+			Assert.True(friends.transform.FindChild("Container").gameObject.activeSelf);
+			Assert.Equal(new[] { "Bob" }, Names(friends, "MyFriendsContainer"));
+			Assert.Equal(string.Format(Localization.instance.Get("IDS_FRIEND_COUNT"), 1, PlayerAccountManager.Instance.accountInfo.maxFriendSize),
+				friends.transform.FindChild("Container/FriendsCountLabel").GetComponent<UILabel>().text);
+			Assert.Null(EngineHost.LastException);
+		}
 	}
 }

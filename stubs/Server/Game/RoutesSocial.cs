@@ -66,7 +66,11 @@ namespace StandInServer
 			OnSocial("leaderboard.get_player_leaderboard", GetPlayerLeaderboard);
 		}
 
-		/// <summary>A social route: its reply also carries the server time (the client's Timer syncs on it) and the new mails' count when it changed since last told (the HUD's badge).</summary>
+		/// <summary>
+		/// A social route: its reply also carries the server time (the client's Timer syncs on it), the
+		/// player's guild id (GuildManager.CheckGuild joins its room) and the new mails' count when it
+		/// changed since last told (the HUD's badge).
+		/// </summary>
 		void OnSocial(string messageType, Route route)
 		{
 			On(messageType, call =>
@@ -74,6 +78,7 @@ namespace StandInServer
 				JsonNode reply = route(call);
 				JsonObject extra = call.Extra ?? (call.Extra = new JsonObject());
 				extra["server_time"] = Now();
+				extra["guild_id"] = GuildIdOf(call.Player) ?? string.Empty;
 				CountMails(call.Player);
 				long unread = Num(GameInfo(call), "new_mails");
 				if (call.Player["mails_told"] == null || Num(call.Player, "mails_told") != unread)
@@ -118,15 +123,27 @@ namespace StandInServer
 			return other;
 		}
 
-		/// <summary>The player's roles that have role_info: role id -> role_info.</summary>
+		/// <summary>The player's roles that have role_info: role id -> the role (as role_profile).</summary>
 		static IEnumerable<KeyValuePair<string, JsonObject>> Roles(JsonObject player)
 		{
 			JsonObject roles = player["roles"] as JsonObject;
 			if (roles == null)
 				yield break;
 			foreach (KeyValuePair<string, JsonNode> role in roles)
-				if (role.Value?["role_info"] is JsonObject info)
-					yield return new KeyValuePair<string, JsonObject>(role.Key, info);
+				if (role.Value?["role_info"] is JsonObject)
+					yield return new KeyValuePair<string, JsonObject>(role.Key, (JsonObject)role.Value);
+		}
+
+		static long Level(JsonObject role)
+		{
+			return Num(role?["role_info"] as JsonObject, "level");
+		}
+
+		/// <summary>A role's power score as account.get_role_info tells it: the ps of the gear it wears (inventory.equipment: part -> slot of inventory.item).</summary>
+		static long Ps(JsonObject role)
+		{
+			JsonObject items = role?["inventory"]?["item"] as JsonObject;
+			return (role?["inventory"]?["equipment"] as JsonObject ?? new JsonObject()).Sum(part => Num(items?[part.Value.ToString()] as JsonObject, "ps"));
 		}
 
 		/// <summary>The role that others see of a player: the current one if it has role_info, else the first.</summary>
@@ -139,7 +156,7 @@ namespace StandInServer
 		/// <summary>A player's power score on the boards and in the guild's total: its best role's.</summary>
 		static long BestPs(JsonObject player)
 		{
-			return Roles(player).Select(r => Num(r.Value, "ps")).DefaultIfEmpty(0).Max();
+			return Roles(player).Select(r => Ps(r.Value)).DefaultIfEmpty(0).Max();
 		}
 
 		/// <summary>What the guild pages show of a player: nickname, vip, and the shown role's id, level and power score.</summary>
@@ -151,8 +168,8 @@ namespace StandInServer
 				["nickname"] = Text(Info(player), "nickname") ?? string.Empty,
 				["vip"] = Num(Info(player), "vip"),
 				["role_id"] = role.Key ?? string.Empty,
-				["level"] = Num(role.Value, "level"),
-				["ps"] = Num(role.Value, "ps"),
+				["level"] = Level(role.Value),
+				["ps"] = Ps(role.Value),
 			};
 		}
 
@@ -323,7 +340,7 @@ namespace StandInServer
 					["guild_name"] = Text(Info(p), "guild_name") ?? string.Empty,
 					["roles"] = new JsonArray(Roles(p).Select(r => (JsonNode)new JsonObject
 					{
-						[r.Key] = new JsonObject { ["level"] = Num(r.Value, "level"), ["gs"] = Num(r.Value, "ps") },
+						[r.Key] = new JsonObject { ["level"] = Level(r.Value), ["gs"] = Ps(r.Value) },
 					}).ToArray()),
 				};
 			return new JsonObject { ["friend"] = new JsonObject { ["friend_list"] = list } };
@@ -390,8 +407,8 @@ namespace StandInServer
 					["role"] = role.Key,
 					["nickname"] = Text(Info(p), "nickname") ?? string.Empty,
 					["vip"] = Num(Info(p), "vip"),
-					["ps"] = Num(role.Value, "ps"),
-					["level"] = Num(role.Value, "level"),
+					["ps"] = Ps(role.Value),
+					["level"] = Level(role.Value),
 					["is_friend"] = IsFriend(call.Player, Id(p)),
 					["intimacy"] = 0,
 				};
@@ -436,7 +453,7 @@ namespace StandInServer
 				return null;
 			JsonObject guild = FindGuild(call, id);
 			if (guild == null)
-				Quit(player);
+				Quit(player, true);
 			return guild;
 		}
 
@@ -468,16 +485,20 @@ namespace StandInServer
 			JsonObject membership = Section(player, "guild");
 			membership["role"] = rank;
 			membership["apply_info"] = new JsonObject();
+			membership.Remove("removed");
 			guild["last_update_time"] = Now();
 		}
 
-		/// <summary>A player leaves its guild (a leader's guild ends with it).</summary>
-		static void Quit(JsonObject player)
+		/// <summary>A player leaves its guild (a leader's guild ends with it); removed: by others (kicked, or the guild ended), told once by get_guild.</summary>
+		static void Quit(JsonObject player, bool removed = false)
 		{
 			Info(player)["guild_id"] = string.Empty;
 			Info(player)["guild_name"] = string.Empty;
-			Section(player, "guild").Remove("role");
-			Section(player, "guild").Remove("info");
+			JsonObject membership = Section(player, "guild");
+			membership.Remove("role");
+			membership.Remove("info");
+			if (removed)
+				membership["removed"] = true;
 		}
 
 		/// <summary>A player's applications that still stand (at most three days old, to guilds that exist): guild id -> time applied.</summary>
@@ -549,7 +570,7 @@ namespace StandInServer
 			JsonObject roleInfo = Section(RoleProfile(call), "role_info");
 			if (name.Length == 0 || GuildOf(call, call.Player) != null
 				|| Guilds(call).Any(g => string.Equals((string)g["guild_name"], name, StringComparison.OrdinalIgnoreCase))
-				|| Num(roleInfo, "level") < GuildLevelRequired || Num(roleInfo, "ps") < GuildPsRequired || Num(roleInfo, "sc") < GuildScCost)
+				|| Num(roleInfo, "level") < GuildLevelRequired || Ps(RoleProfile(call)) < GuildPsRequired || Num(roleInfo, "sc") < GuildScCost)
 				throw new Refused(PreconditionFailed);
 			roleInfo["sc"] = Num(roleInfo, "sc") - GuildScCost;
 			JsonObject guild = new JsonObject
@@ -568,9 +589,11 @@ namespace StandInServer
 			};
 		}
 
-		/// <summary>guild.get_guild: {guild: {apply_info, guild_info (in a guild only)}}.</summary>
+		/// <summary>guild.get_guild: {guild: {apply_info, guild_info (in a guild only)}}; refused as "not in a guild" once after a removal, so that the guild's page forgets it.</summary>
 		JsonNode GetGuild(Call call)
 		{
+			if (Section(call.Player, "guild").Remove("removed"))
+				throw new Refused(NotInGuild);
 			JsonObject reply = new JsonObject { ["apply_info"] = Applications(call, call.Player).DeepClone() };
 			JsonObject guild = GuildOf(call, call.Player);
 			if (guild != null)
@@ -668,7 +691,7 @@ namespace StandInServer
 			JsonObject member = OtherMember(call, guild, call.Str("kick_player_id"));
 			if (Rank(member) >= Rank(call.Player))
 				throw new Refused(PreconditionFailed);
-			Quit(member);
+			Quit(member, true);
 			guild["last_update_time"] = Now();
 			Deliver(member, "notice", (string)guild["guild_name"], "Guild", "You are no longer a member of " + (string)guild["guild_name"] + ".");
 			return new JsonObject();
@@ -745,7 +768,7 @@ namespace StandInServer
 				{
 					JsonObject role = Roles(p).FirstOrDefault(r => name == "player_" + r.Key + "_lb").Value;
 					if (role != null || name == "player_ps_lb")
-						board.Add(new BoardEntry { Owner = Id(p), Value = role == null ? BestPs(p) : Num(role, "ps"), Extra = new JsonObject
+						board.Add(new BoardEntry { Owner = Id(p), Value = role == null ? BestPs(p) : Ps(role), Extra = new JsonObject
 						{
 							["vip"] = Num(Info(p), "vip"), ["nickname"] = Text(Info(p), "nickname"), ["guild_name"] = Text(Info(p), "guild_name") ?? string.Empty,
 						} });
