@@ -206,11 +206,12 @@ public class SydanoChatCore
    
     void ConnectedAndTLS(IAsyncResult ar)
     {    	
+        try { _socket.EndConnect(ar); }
+        catch (Exception e) { SydanoLogger.SydanoLogInfo("ChatCore", "TLS Connect is stopped: " + e.Message); return; }
+      
         SydanoLogger.SydanoLogInfo("ChatCore", "TLS Connect is complete!");
         try
         {
-        // In the try: a refused connection, or one that StopChatService closed meanwhile, throws.
-        _socket.EndConnect(ar);
         SydanoLogger.SydanoLogInfo("ChatCore", "SSL Stream is start!");
         _sslStream = new SslStream(_socket.GetStream(), false);   
         _sslStream.BeginAuthenticateAsClient(SydanoUtils.GetChatServerAddress(), new AsyncCallback(ConnectCallback), this);
@@ -226,10 +227,9 @@ public class SydanoChatCore
 
     void ConnectCallback(IAsyncResult ar)
     {
-        // StopChatService may have closed the stream while the handshake ran (the connection check
-        // stops a service that is still connecting): the pool thread must not throw.
+        // The service may have been stopped (stream closed and dropped) while the handshake ran.
         try { _sslStream.EndAuthenticateAsClient(ar); }
-        catch (Exception) { return; }
+        catch (Exception e) { SydanoLogger.SydanoLogInfo("ChatCore", "SSL Stream is stopped: " + e.Message); return; }
         // start our send thread
         _sendThread = new Thread(new ThreadStart(SendThreadProc));
         _sendThread.Name = "ChatSendThread";

@@ -12,44 +12,22 @@ using Xunit;
 // store, whose requests go straight to the edge stand-in's logic as their own clients' would.
 internal static class SocialScreens
 {
-	/// <summary>A warrior signed in to the stand-ins, in town: the managers the social screens reach, the town HUD, the screens (made by the given builders), the currency bar.</summary>
+	/// <summary>A warrior signed in to the stand-ins in the host's world (its town HUD, currency bar and message boxes), with the screens made by the given builders.</summary>
 	public static ServerWorld World(params System.Func<GameObject>[] screens)
 	{
-		// The program's own tables (src/Resources beside the build), wherever an earlier test pointed
-		// Resources and whatever tables it registered (a null registration falls back to the file).
-		Resources.RootPath = System.IO.Path.Combine(System.AppContext.BaseDirectory, "Resources");
-		foreach (string table in new[] { "CurrencyData", "GearData", "MaterialData", "CrystalData", "ErrorCodeData", "PlayerBasicData" })
-			Resources.RegisterPrefab("JsonData/" + table, null);
-		ServerWorld world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, nodes =>
+		ServerWorld world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, () =>
 		{
 			// Fresh UI events and receive pop-ups: those of earlier tests keep their listeners and items.
 			typeof(SingletonPtr<UIEventManager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			typeof(SingletonPtr<ReceiveItemsManager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			// The word checker's lists (an asset bundle of the game's) as small ones of the tests.
-			WorldKit.Table("Assets/Data/WordChecker/BadWords.txt", "damn");
-			WorldKit.Table("Assets/Data/WordChecker/BadCharactors.txt", "");
-			GameObject managers = GameObject.Find("GlobalManager");
-			// The managers that a role's data and the social screens reach, where GlobalManager lacks them.
-			foreach (string name in new[] { "EWDataManager", "TutorialManager", "PlayerTaskManager", "ConstellationManager", "FriendManager", "GuildManager", "UIChatManager", "GeneralTipsManager" })
-				if (managers.GetComponent(name) == null)
-					managers.AddComponent(name);
-			UITownHUD hud = new GameObject("TownHUD").AddComponent<UITownHUD>();
-			hud._npcBarInfos = new UITownHUD.NpcBarInfo[0];
-			hud.transform.parent = nodes;
+			// The host's UI root again, with these screens among its own.
+			Object.DestroyImmediate(UIManager.Instance.gameObject);
+			EngineHost.BeginBuild();
+			Transform nodes = Host.Scenes.BuildUIRoot();
 			foreach (System.Func<GameObject> make in screens)
 				make().transform.parent = nodes;
-			WorldKit.CurrencyBar().transform.parent = nodes;
+			EngineHost.EndBuild();
 		});
-		// The text box (ShowMessageBox's plain kind), where the message box manager lacks it.
-		UIMessageBoxManager boxes = UIMessageBoxManager.Instance;
-		if (boxes._MB_Text == null)
-		{
-			boxes._MB_Text = EngineHost.CreatePrefab("MB_Text");
-			boxes._MB_Text.AddComponent<UIPanel>();
-			UIMessageBox box = boxes._MB_Text.AddComponent<UIMessageBox>();
-			box._caption = Add<UILabel>(boxes._MB_Text.transform, "Panel/Caption");
-			box._text = Add<UILabel>(boxes._MB_Text.transform, "Panel/Text");
-		}
 		// The chat service (started with the account's data) in the world room, as in town; the frames
 		// at the game's pace, since the chat client counts frames between its connection checks.
 		System.DateTime until = System.DateTime.Now.AddSeconds(20);

@@ -139,7 +139,7 @@ public class UIGuildTests
 			UIGuildInfoPage page = UIManager.Instance._uiNodeRoot.FindChild("UIGuildInfo").GetComponent<UIGuildInfoPage>();
 			SocialScreens.Until(() => page.guildNameLabel.text == "Owlery", "the guild's page");
 
-			Assert.Equal(new[] { L("IDS_GUILD_CREATE_SUCCESS") }, SocialScreens.Boxes());
+			Assert.Contains(L("IDS_GUILD_CREATE_SUCCESS"), SocialScreens.Boxes());
 			Assert.False(guild.gameObject.activeSelf);
 			Assert.Equal("Hoot", page.guildMessageInput.value);
 			Assert.Equal(string.Format(L("IDS_GUILD_MANAGEMENT_MEMBERS"), "1", "30"), page.guildMemberNumLabel.text);

@@ -67,9 +67,8 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// A social route: its reply also carries the server time (the client's Timer syncs on it), the
-		/// player's guild id (GuildManager.CheckGuild joins its room) and the new mails' count when it
-		/// changed since last told (the HUD's badge).
+		/// A social route: its reply also carries the player's guild id (GuildManager.CheckGuild joins its
+		/// room) and the new mails' count when it changed since last told (the HUD's badge).
 		/// </summary>
 		void OnSocial(string messageType, Route route)
 		{
@@ -77,7 +76,6 @@ namespace StandInServer
 			{
 				JsonNode reply = route(call);
 				JsonObject extra = call.Extra ?? (call.Extra = new JsonObject());
-				extra["server_time"] = Now();
 				extra["guild_id"] = GuildIdOf(call.Player) ?? string.Empty;
 				CountMails(call.Player);
 				long unread = Num(GameInfo(call), "new_mails");
@@ -96,12 +94,6 @@ namespace StandInServer
 		{
 			if (call.Player != null)
 				call.Player["last_login_time"] = Now();
-		}
-
-		static string Text(JsonObject o, string key)
-		{
-			JsonNode node = o?[key];
-			return node == null ? null : node.GetValueKind() == JsonValueKind.String ? (string)node : node.ToJsonString();
 		}
 
 		static string Id(JsonObject player)
@@ -139,12 +131,6 @@ namespace StandInServer
 			return Num(role?["role_info"] as JsonObject, "level");
 		}
 
-		/// <summary>A role's power score as account.get_role_info tells it: the ps of the gear it wears (inventory.equipment: part -> slot of inventory.item).</summary>
-		static long Ps(JsonObject role)
-		{
-			JsonObject items = role?["inventory"]?["item"] as JsonObject;
-			return (role?["inventory"]?["equipment"] as JsonObject ?? new JsonObject()).Sum(part => Num(items?[part.Value.ToString()] as JsonObject, "ps"));
-		}
 
 		/// <summary>The role that others see of a player: the current one if it has role_info, else the first.</summary>
 		static KeyValuePair<string, JsonObject> ShownRole(JsonObject player)
@@ -156,7 +142,7 @@ namespace StandInServer
 		/// <summary>A player's power score on the boards and in the guild's total: its best role's.</summary>
 		static long BestPs(JsonObject player)
 		{
-			return Roles(player).Select(r => Ps(r.Value)).DefaultIfEmpty(0).Max();
+			return Roles(player).Select(r => PowerScore(r.Value)).DefaultIfEmpty(0).Max();
 		}
 
 		/// <summary>What the guild pages show of a player: nickname, vip, and the shown role's id, level and power score.</summary>
@@ -169,7 +155,7 @@ namespace StandInServer
 				["vip"] = Num(Info(player), "vip"),
 				["role_id"] = role.Key ?? string.Empty,
 				["level"] = Level(role.Value),
-				["ps"] = Ps(role.Value),
+				["ps"] = PowerScore(role.Value),
 			};
 		}
 
@@ -340,7 +326,7 @@ namespace StandInServer
 					["guild_name"] = Text(Info(p), "guild_name") ?? string.Empty,
 					["roles"] = new JsonArray(Roles(p).Select(r => (JsonNode)new JsonObject
 					{
-						[r.Key] = new JsonObject { ["level"] = Level(r.Value), ["gs"] = Ps(r.Value) },
+						[r.Key] = new JsonObject { ["level"] = Level(r.Value), ["gs"] = PowerScore(r.Value) },
 					}).ToArray()),
 				};
 			return new JsonObject { ["friend"] = new JsonObject { ["friend_list"] = list } };
@@ -407,7 +393,7 @@ namespace StandInServer
 					["role"] = role.Key,
 					["nickname"] = Text(Info(p), "nickname") ?? string.Empty,
 					["vip"] = Num(Info(p), "vip"),
-					["ps"] = Ps(role.Value),
+					["ps"] = PowerScore(role.Value),
 					["level"] = Level(role.Value),
 					["is_friend"] = IsFriend(call.Player, Id(p)),
 					["intimacy"] = 0,
@@ -570,7 +556,7 @@ namespace StandInServer
 			JsonObject roleInfo = Section(RoleProfile(call), "role_info");
 			if (name.Length == 0 || GuildOf(call, call.Player) != null
 				|| Guilds(call).Any(g => string.Equals((string)g["guild_name"], name, StringComparison.OrdinalIgnoreCase))
-				|| Num(roleInfo, "level") < GuildLevelRequired || Ps(RoleProfile(call)) < GuildPsRequired || Num(roleInfo, "sc") < GuildScCost)
+				|| Num(roleInfo, "level") < GuildLevelRequired || PowerScore(RoleProfile(call)) < GuildPsRequired || Num(roleInfo, "sc") < GuildScCost)
 				throw new Refused(PreconditionFailed);
 			roleInfo["sc"] = Num(roleInfo, "sc") - GuildScCost;
 			JsonObject guild = new JsonObject
@@ -768,7 +754,7 @@ namespace StandInServer
 				{
 					JsonObject role = Roles(p).FirstOrDefault(r => name == "player_" + r.Key + "_lb").Value;
 					if (role != null || name == "player_ps_lb")
-						board.Add(new BoardEntry { Owner = Id(p), Value = role == null ? BestPs(p) : Ps(role), Extra = new JsonObject
+						board.Add(new BoardEntry { Owner = Id(p), Value = role == null ? BestPs(p) : PowerScore(role), Extra = new JsonObject
 						{
 							["vip"] = Num(Info(p), "vip"), ["nickname"] = Text(Info(p), "nickname"), ["guild_name"] = Text(Info(p), "guild_name") ?? string.Empty,
 						} });
