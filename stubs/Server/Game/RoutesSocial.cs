@@ -5,7 +5,8 @@
 //   "mails":   { mail id: the mail as the client reads it }, "mails_told": the unread count last told
 //   "friends": [ player id ... ]
 //   "guild":   { "role": 9 leader / 8 officer / 7 member, "apply_info": { guild id: time applied },
-//                "info": the guild's own data (id, name, intro, max_size), kept by its leader }
+//                "info": the guild's own data (id, name, intro, max_size), kept by its leader,
+//                "removed": true from a removal by others until get_guild tells it }
 //   "last_login_time": the time of the player's last request.
 using System;
 using System.Collections.Generic;
@@ -33,8 +34,6 @@ namespace StandInServer
 		const int Offered = 20, StrangerHelpers = 6;
 		// The gift of the cheat's test mail (mail.add_test_mail).
 		const long TestMailSc = 1000, TestMailHc = 10;
-
-		static readonly string[] RoleIds = { "warrior", "assassin", "mage", "paladin" };
 
 		/// <summary>Whether a player is connected to the chat server (StandIns sets it); shown as a guild member's is_online.</summary>
 		public Func<string, bool> Online;
@@ -130,7 +129,6 @@ namespace StandInServer
 		{
 			return Num(role?["role_info"] as JsonObject, "level");
 		}
-
 
 		/// <summary>The role that others see of a player: the current one if it has role_info, else the first.</summary>
 		static KeyValuePair<string, JsonObject> ShownRole(JsonObject player)
@@ -748,7 +746,7 @@ namespace StandInServer
 			List<BoardEntry> board = new List<BoardEntry>();
 			List<JsonObject> players = Data.Players(call.Server).Where(p => Roles(p).Any()).ToList();
 			const string pvp = "player_pvp_score_lb_";
-			if (name == "player_ps_lb" || RoleIds.Any(r => name == "player_" + r + "_lb"))
+			if (name == "player_ps_lb" || Classes.Any(r => name == "player_" + r + "_lb"))
 			{
 				foreach (JsonObject p in players)
 				{
