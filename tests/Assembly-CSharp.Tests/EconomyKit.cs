@@ -1,45 +1,152 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using UnityEngine;
 
-// What the economy tests (inventory, growth, gacha, shop) share: a fresh scene with the managers that
-// the screens reach, data tables written as the test needs them, and the edge server's side of a
-// request (the test reads what the program queued on SydanoCore and answers it through the reply
-// handler that the program gave, as SydanoCore does when a reply comes in).
+// What the economy tests (inventory, growth, gacha, shop) share: the game's data tables as the test
+// gives them to the client and the edge stand-in (GameTables); the stand-ins of stubs/Server with a
+// player signed in through the client in the host's world (ServerWorld), whose state the test names and
+// changes on the server; the test's screens among the host's; and the requests over the client's socket.
 static class EconomyKit
 {
 	static readonly FieldInfo s_userQueue = typeof(SydanoCore).GetField("_sendingUserMessageBuffer", BindingFlags.NonPublic | BindingFlags.Instance);
+	static readonly FieldInfo s_sentQueue = typeof(SydanoCore).GetField("_sentMessageBuff", BindingFlags.NonPublic | BindingFlags.Instance);
 
-	/// <summary>A fresh scene: data tables in a new folder, the managers that the jobs use, an account with a current role.</summary>
+	static ServerWorld s_world;
+
+	/// <summary>How many requests had reached the edge stand-in at the last sign-in or Restate.</summary>
+	static int s_seen;
+
+	/// <summary>A fresh start: no world, the program's own tables until the test gives its own, no tutorial step.</summary>
 	public static void Start()
 	{
+		End();
 		EngineHost.Reset();
-		Queue().Clear();
 		// A new start: no screen of an earlier scene still listens for UI events.
 		typeof(SingletonPtr<UIEventManager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		string root = Path.Combine(Path.GetTempPath(), "economy-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(Path.Combine(root, "JsonData"));
-		Resources.RootPath = root;
-		Table("CurrencyData", "{}");
-		Table("GearData", "{}");
-		Table("MaterialData", "{}");
-		Table("CrystalData", "{}");
-		Table("EnergyData", "{}");
-		Table("ErrorCodeData", "{}");
+		Tutorials = new TutorialData[0];
+	}
 
-		EngineHost.BeginBuild();
-		Add<EWDataManager>();
-		Add<PlayerAccountManager>();
-		Add<PluginManager>();
-		Add<IAPManager>();
-		Add<TutorialManager>();
-		Host.Scenes.BuildMessageBoxManager();
-		Host.Scenes.BuildMessageBoxCamera(null);
-		EngineHost.EndBuild();
+	/// <summary>The steps of the tutorial for the next sign-in (none unless the test names them).</summary>
+	public static TutorialData[] Tutorials;
+
+	/// <summary>After a test: the world's stand-ins stopped, the client disconnected, the program's own tables again.</summary>
+	public static void End()
+	{
+		if (s_world != null)
+			s_world.Dispose();
+		s_world = null;
+		GameTables.Clear();
+	}
+
+	/// <summary>
+	/// The stand-ins up and a player signed in through the client in the host's world: a new player's
+	/// values with gameInfo (keys of game_info) and role (sections of role_profile) merged in, loaded by the
+	/// client as a login loads them. screens: the test's screens, built under the host's UI root among its
+	/// own. Returns the role as the client has it.
+	/// </summary>
+	public static RoleInfo SignIn(string gameInfo = null, string role = null, Action<Transform> screens = null)
+	{
+		s_world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, () =>
+		{
+			WorldKit.Tutorials(Tutorials);
+			// The host's UI root again, with these screens among its own (UIManager knows the nodes it wakes with).
+			if (screens != null)
+			{
+				UnityEngine.Object.DestroyImmediate(UIManager.Instance.gameObject);
+				EngineHost.BeginBuild();
+				screens(Host.Scenes.BuildUIRoot());
+				EngineHost.EndBuild();
+			}
+		});
+		GameTables.Serve(s_world.Servers);
+		return Restate(gameInfo, role);
+	}
+
+	/// <summary>Sets a key of the store's object to json (whatever it held).</summary>
+	public static void Set(JsonObject into, string key, string json)
+	{
+		into[key] = JsonNode.Parse(json);
+	}
+
+	/// <summary>Merges json (an object) into the store's object: objects key by key, other values replaced.</summary>
+	public static void Merge(JsonObject into, string json)
+	{
+		if (json != null)
+			Merge(into, (JsonObject)JsonNode.Parse(json));
+	}
+
+	static void Merge(JsonObject into, JsonObject from)
+	{
+		foreach (KeyValuePair<string, JsonNode> pair in from.ToList())
+		{
+			if (pair.Value is JsonObject part && into[pair.Key] is JsonObject old)
+				Merge(old, part);
+			else
+				into[pair.Key] = pair.Value?.DeepClone();
+		}
+	}
+
+	/// <summary>The signed-in player as the edge stand-in keeps it.</summary>
+	public static JsonObject Player
+	{
+		get { return s_world.Player; }
+	}
+
+	/// <summary>The current role as the edge stand-in keeps it (role_profile).</summary>
+	public static JsonObject Profile()
+	{
+		return (JsonObject)s_world.Player["roles"]["warrior"];
+	}
+
+	/// <summary>The client asks for the account and the role again (after the test changed them on the server).</summary>
+	public static void Reload()
+	{
+		// As PlayerAccountManager.RequestAccountInfo, without starting the chat again.
+		BnMessage account = s_world.Send(new Hashtable { { "messageType", "account.get_user_info" } });
+		PlayerAccountManager.Instance.TryRetrieveAccountRoleData(account.GetRecvReturnData());
+		s_world.SignInAs(EW_CONST.ROLETYPE.WARRIOR);
+	}
+
+	/// <summary>
+	/// The same world again with the player changed on the server (gameInfo: keys of game_info; role:
+	/// sections of role_profile, merged in) and loaded by the client again; no message box left open.
+	/// </summary>
+	public static RoleInfo Restate(string gameInfo, string role = null)
+	{
+		UIMessageBoxManager.Instance.CloseAllMessageBox();
+		Merge(s_world.Player["game_info"] as JsonObject, gameInfo);
+		Merge(Profile(), role);
+		Reload();
 		EngineHost.Step(0.02f);
+		s_seen = s_world.Servers.Edge.Received.Count;
+		return PlayerAccountManager.Instance.accountInfo.curRoleInfo;
+	}
+
+	/// <summary>Sends a request (a CGSGenerator builder's) as a manager does and steps frames until its reply is handled.</summary>
+	public static BnMessage Send(Hashtable payload)
+	{
+		return s_world.Send(payload);
+	}
+
+	/// <summary>Steps frames until every request the client made is answered and its reply handled.</summary>
+	public static void Settle()
+	{
+		SydanoCore core = SydanoCore.Instance();
+		Xunit.Assert.True(ServerWorld.StepUntil(() => ((List<BnMessage>)s_userQueue.GetValue(core)).Count == 0
+			&& ((List<BnMessage>)s_sentQueue.GetValue(core)).TrueForAll(m => m.Type != BnMessage.BnMessageType.BNRE)), "unanswered requests");
+		EngineHost.Step(0.02f);
+	}
+
+	/// <summary>The payloads of the requests of a type that reached the edge stand-in since the sign-in or the last Restate, oldest first.</summary>
+	public static List<Hashtable> Requests(string messageType)
+	{
+		Settle();
+		return s_world.Servers.Edge.Received.ToArray().Skip(s_seen).Select(r => SydanoJson.jsonDecode(r.Payload) as Hashtable)
+			.Where(p => p != null && (string)p["messageType"] == messageType).ToList();
 	}
 
 	/// <summary>The town's UI root, as the host builds it (its screens, the town HUD among them), with the
@@ -47,9 +154,15 @@ static class EconomyKit
 	public static UIManager TownUI(params GameObject[] screens)
 	{
 		Transform nodes = Host.Scenes.BuildUIRoot();
+		Town(nodes, screens);
+		return nodes.GetComponentInParent<UIManager>();
+	}
+
+	/// <summary>Screens put under a UI root's nodes.</summary>
+	public static void Town(Transform nodes, params GameObject[] screens)
+	{
 		foreach (GameObject screen in screens)
 			screen.transform.parent = nodes;
-		return nodes.GetComponentInParent<UIManager>();
 	}
 
 	/// <summary>The player touches the town's NPC of that name (the HUD's TellMe, as the NPC bar sends it).</summary>
@@ -88,65 +201,10 @@ static class EconomyKit
 		return c != null ? c : go.AddComponent<T>();
 	}
 
-	/// <summary>Writes Resources/JsonData/&lt;name&gt;.json for the data tables the code loads.</summary>
+	/// <summary>A data table (JsonData/&lt;name&gt;) in place of the program's, for the client and the edge stand-in.</summary>
 	public static void Table(string name, string json)
 	{
-		File.WriteAllText(Path.Combine(Resources.RootPath, "JsonData", name + ".json"), json);
-		// Also over a table that an earlier test registered under the same path (registered ones are read first).
-		Resources.RegisterPrefab("JsonData/" + name, new TextAsset(json));
-	}
-
-	/// <summary>Gives the account the state the login reply gives it, with the current role's data.</summary>
-	public static RoleInfo Account(string accountJson, string roleJson)
-	{
-		AccountInfo account = PlayerAccountManager.Instance.accountInfo;
-		account.Init(SydanoJson.jsonDecode(accountJson) as Hashtable);
-		RoleInfo role = account.curRoleInfo;
-		role.ParseCgsResultForRole(SydanoJson.jsonDecode("{\"role_info\":" + roleJson + "}") as Hashtable);
-		return role;
-	}
-
-	static List<BnMessage> Queue()
-	{
-		return (List<BnMessage>)s_userQueue.GetValue(SydanoCore.Instance());
-	}
-
-	/// <summary>The requests the program queued for the edge server, oldest first.</summary>
-	public static List<BnMessage> Sent()
-	{
-		return new List<BnMessage>(Queue());
-	}
-
-	/// <summary>The request's payload as the server reads it.</summary>
-	public static Hashtable Payload(BnMessage message)
-	{
-		return SydanoJson.jsonDecode(message.SendPayload) as Hashtable;
-	}
-
-	/// <summary>The one queued request of the given type; fails when there is none or several.</summary>
-	public static BnMessage Request(string messageType)
-	{
-		BnMessage found = null;
-		foreach (BnMessage m in Queue())
-		{
-			if ((string)Payload(m)["messageType"] == messageType)
-			{
-				Xunit.Assert.Null(found);
-				found = m;
-			}
-		}
-		Xunit.Assert.NotNull(found);
-		return found;
-	}
-
-	/// <summary>Answers a request as SydanoCore does: the reply completes it and its handler runs.</summary>
-	public static void Reply(BnMessage message, string returnDataJson, int errorCode = 0)
-	{
-		Queue().Remove(message);
-		message.RecvPayload = returnDataJson == null ? "{}" : "{\"return_data\":" + returnDataJson + "}";
-		message.OnMessageResponse(errorCode);
-		if (message.OnResponseDelegate != null)
-			message.OnResponseDelegate(message);
+		GameTables.Set("JsonData/" + name, json);
 	}
 
 	/// <summary>The texts of the message boxes on screen.</summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -34,11 +33,10 @@ public class VIPTests
 
 	static void Scene(int vip, int totalIap)
 	{
-		InventoryTests.InventoryScene("{\"current_role\":\"warrior\",\"hc\":50,\"vip\":" + vip + ",\"total_iap\":" + totalIap + ",\"bagsize\":40}", VIPScreen);
+		InventoryTests.InventoryScene("{\"hc\":50,\"vip\":" + vip + ",\"total_iap\":" + totalIap + ",\"bagsize\":40}", VIPScreen);
 		EconomyKit.Table("VIPData", Levels);
 		// Texts with the numbers in them, as the game's language table has them.
-		Directory.CreateDirectory(Path.Combine(Resources.RootPath, "language_resources"));
-		File.WriteAllText(Path.Combine(Resources.RootPath, "language_resources", "en.txt"),
+		WorldKit.Table("language_resources/en",
 			"IDS_VIP_TIPS = {0} more to VIP {1}\nIDS_VIP_MAX_INVENTORY = Bag {0}\nIDS_VIP_MAX_FRIEND = Friends {0}\n" +
 			"IDS_VIP_MAX_SC = Coin trades {0}\nIDS_VIP_AUTOCOMBAT = Auto combat\n");
 		Localization.instance.Reset();
@@ -46,7 +44,9 @@ public class VIPTests
 
 	static void End()
 	{
-		File.Delete(Path.Combine(Resources.RootPath, "language_resources", "en.txt"));
+		EconomyKit.End();
+		// The language table registered here would outlive the test.
+		Resources.RegisterPrefab("language_resources/en", null);
 		Localization.instance.Reset();
 	}
 
@@ -118,7 +118,7 @@ public class VIPTests
 			Assert.Equal("VIP 3", Text("Page/TitleLabel"));
 
 			// At the level with the biggest bag there is no button.
-			Scene(3, 700);
+			EconomyKit.Restate("{\"vip\":3,\"total_iap\":700}");
 			UIManager.Instance.OpenUINode("UIInventory");
 			Assert.False(InventoryTests.At<UIButton>("Package/VIPButton").gameObject.activeSelf);
 		}
