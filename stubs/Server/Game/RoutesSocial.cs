@@ -234,36 +234,15 @@ namespace StandInServer
 			return reply;
 		}
 
-		/// <summary>A gift's attachments for the call's role (those of another class stay out): currencies to the account (hc) or the role, items into the role's inventory.</summary>
+		/// <summary>A gift's attachments for the call's role (those of another class stay out), given as the account's Give does.</summary>
 		void Claim(Call call, JsonObject mail, JsonObject reply)
 		{
 			foreach (JsonObject item in (mail["attachments"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
 			{
 				string itemClass = Text(item, "class");
-				if (itemClass != null && itemClass != "all" && itemClass != call.Role)
-					continue;
-				string itemId = Text(item, "item_id");
-				long count = Num(item, "count");
-				if (Num(item, "currency") != 1)
-					AddItem(call, itemId, count, reply);
-				else
-				{
-					// Hard currency is the account's, the others (sc ...) the role's.
-					JsonObject owner = itemId == "hc" ? GameInfo(call) : Section(RoleProfile(call), "role_info");
-					long total = Num(owner, itemId) + count;
-					owner[itemId] = total;
-					Section(reply, itemId == "hc" ? "account" : "role_info")[itemId] = total;
-				}
+				if (itemClass == null || itemClass == "all" || itemClass == call.Role)
+					Give(call, Text(item, "item_id"), Num(item, "count"), reply);
 			}
-		}
-
-		/// <summary>An item in the next free slot of the role's inventory (role_profile.inventory.item), also told in the reply's add.items.</summary>
-		void AddItem(Call call, string itemId, long count, JsonObject reply)
-		{
-			JsonObject items = Section(Section(RoleProfile(call), "inventory"), "item");
-			string slot = (items.Select(i => long.Parse(i.Key)).DefaultIfEmpty(0).Max() + 1).ToString();
-			items[slot] = new JsonObject { ["id"] = itemId, ["num"] = count, ["new"] = 1 };
-			Section(Section(reply, "add"), "items")[slot] = items[slot].DeepClone();
 		}
 
 		/// <summary>mail.add_test_mail (a cheat): a gift of soft and hard currency to the player.</summary>
