@@ -35,7 +35,7 @@ namespace StandInServer
 			Edge = new EdgeStandIn(Game.Handle);
 			Chat = new ChatStandIn(Game.ChatIdentity, Game.ChatMayJoin);
 			Game.Online = Chat.Connected;
-			LoginRoutes = new LoginRoutes(Data) { EdgePort = Edge.Port };
+			LoginRoutes = new LoginRoutes(Data) { EdgePort = Edge.Port, Log = log };
 			Login = new LoginStandIn(LoginRoutes.Handle);
 			Bundle = new GameServer(content) { LoginPort = Login.Port, ChatPort = Chat.Port, Log = log };
 			Bundle.Start(port);
