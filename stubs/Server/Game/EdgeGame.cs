@@ -76,6 +76,8 @@ namespace StandInServer
 		partial void AddSocialRoutes();
 		partial void AddBattleRoutes();
 		partial void AddTestRoutes();
+		/// <summary>Runs after each route that answered (RoutesSocial: what every reply carries).</summary>
+		partial void AfterRoute(Call call);
 
 		void On(string messageType, Route route)
 		{
@@ -127,6 +129,7 @@ namespace StandInServer
 						Log("edge: " + messageType + " refused " + refused.Status);
 					return new EdgeReply { Type = "bnrp", Status = refused.Status, Payload = "{}" };
 				}
+				AfterRoute(call);
 				// the server's clock, by which the client keeps its timers and days (Timer.TrySyncServerTime)
 				call.Extra = call.Extra ?? new JsonObject();
 				call.Extra["server_time"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0;
