@@ -8,58 +8,11 @@ using Xunit;
 // highlighted and not clickable.
 public class LeaderboardTests
 {
-	static T Child<T>(Transform parent, string name) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go.AddComponent<T>();
-	}
-
-	static GameObject PlayerRowPrefab()
-	{
-		GameObject row = EngineHost.CreatePrefab("UILeaderBoardItemPlayer");
-		LeaderboardItemPlayer item = row.AddComponent<LeaderboardItemPlayer>();
-		row.AddComponent<BoxCollider>().size = new Vector3(400, 45, 0);
-		item._top = Child<UISprite>(row.transform, "Top").gameObject;
-		item._second = Child<UISprite>(row.transform, "Second").gameObject;
-		item._third = Child<UISprite>(row.transform, "Third").gameObject;
-		item._highlight = Child<UISprite>(row.transform, "Highlight").gameObject;
-		item._rankLabel = Child<UILabel>(row.transform, "Rank");
-		item._nickName = Child<UILabel>(row.transform, "Nick");
-		item._vip = Child<UILabel>(row.transform, "Vip");
-		item._guildName = Child<UILabel>(row.transform, "Guild");
-		item._ps = Child<UILabel>(row.transform, "PS");
-		return row;
-	}
-
-	/// <summary>The boards' prefab as the leaderboard screens add it (the row prefab registered where it is loaded from).</summary>
+	/// <summary>The boards the town HUD's leaderboard button opens (UILeaderBoardCommon adds the boards' prefab).</summary>
 	static LeaderBoardComponent Board()
 	{
-		Resources.RegisterPrefab("Assets/UI/UINodes/LeaderBoard/UILeaderBoardItemPlayer.prefab", PlayerRowPrefab());
-		EngineHost.BeginBuild();
-		LeaderBoardComponent board = new GameObject("LeaderBoard").AddComponent<LeaderBoardComponent>();
-		Transform t = board.transform;
-		foreach (string kind in new[] { "PSPlayer", "PSGuild", "EventPlayer", "EventGuild", "PVP", "Fame" })
-		{
-			GameObject node = new GameObject(kind);
-			node.transform.parent = t;
-			UIScrollView view = Child<UIScrollView>(node.transform, "ScrollView");
-			view.gameObject.AddComponent<UIPanel>();
-			UIGrid grid = Child<UIGrid>(view.transform, "Grid");
-			typeof(LeaderBoardComponent).GetField("_scrollView" + kind).SetValue(board, view);
-			typeof(LeaderBoardComponent).GetField("_grid" + kind).SetValue(board, grid);
-		}
-		board._psPlayer = t.Find("PSPlayer").gameObject;
-		board._psGuild = t.Find("PSGuild").gameObject;
-		board._eventPlayer = t.Find("EventPlayer").gameObject;
-		board._eventGuild = t.Find("EventGuild").gameObject;
-		board._pvp = t.Find("PVP").gameObject;
-		board._fame = t.Find("Fame").gameObject;
-		board._myPSPlayerRank = Child<UILabel>(t, "MyRank");
-		board._myPSPlayerValue = Child<UILabel>(t, "MyValue");
-		board._player_ClassLabel = Child<UILabel>(t, "ClassLabel");
-		EngineHost.EndBuild();
-		return board;
+		SocialScreens.Hud("leaderboard_button");
+		return UIManager.Instance._uiNodeRoot.FindChild("UILeaderBoardCommon").GetComponentInChildren<LeaderBoardComponent>();
 	}
 
 	// The power board ranks the store's players by their best role's power score (the gear it wears).
@@ -72,7 +25,6 @@ public class LeaderboardTests
 			SocialScreens.Other(world, "Yan", "assassin", 20, 900);
 			SocialScreens.Grow(world, 25, 1500, 0);
 			LeaderBoardComponent board = Board();
-			board.CurType = LeaderBoardComponent.LeaderboardTypes.PS_Player;
 			Assert.True(board._psPlayer.activeSelf);
 			Assert.False(board._pvp.activeSelf);
 			SocialScreens.Until(() => board._gridPSPlayer.GetComponentsInChildren<LeaderboardItemPlayer>().Length == 3 && board._myPSPlayerRank.text == "2", "the board");

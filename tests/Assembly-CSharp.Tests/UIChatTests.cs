@@ -25,7 +25,7 @@ public class UIChatTests
 	[Fact]
 	public void TheScreenSendsTypedLinesAndShowsWhatTheRoomSays()
 	{
-		using (ServerWorld world = SocialScreens.World(SocialScreens.Chat))
+		using (ServerWorld world = SocialScreens.World())
 		using (TcpClient socket = new TcpClient())
 		{
 			UIChat chat = Open();
@@ -50,7 +50,7 @@ public class UIChatTests
 	[Fact]
 	public void TextThatBreaksTheRulesIsNotSentAndWithoutAGuildTheGuildTabDropsIt()
 	{
-		using (ServerWorld world = SocialScreens.World(SocialScreens.Chat))
+		using (ServerWorld world = SocialScreens.World())
 		{
 			UIChat chat = Open();
 			UIInput input = chat.transform.FindChild("Container/Frame/Input/InputBox").GetComponent<UIInput>();

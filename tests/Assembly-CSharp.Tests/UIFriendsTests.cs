@@ -29,7 +29,7 @@ public class UIFriendsTests
 	[Fact]
 	public void TheFriendsButtonListsFriendsAndARecommendedPlayerIsInvitedFromTheAddTab()
 	{
-		using (ServerWorld world = SocialScreens.World(SocialScreens.Friends, SocialScreens.MailBox, SocialScreens.MailDetail))
+		using (ServerWorld world = SocialScreens.World())
 		{
 			SocialScreens.Befriend(world, SocialScreens.Other(world, "Ann"));
 			JsonObject nine = SocialScreens.Other(world, "Nine", "assassin", 25);
@@ -49,7 +49,7 @@ public class UIFriendsTests
 	[Fact]
 	public void AFullFriendListStopsAnInviteBeforeAskingAndARefusedOneLeavesThePlayerUninvited()
 	{
-		using (ServerWorld world = SocialScreens.World(SocialScreens.Friends, SocialScreens.MailBox, SocialScreens.MailDetail))
+		using (ServerWorld world = SocialScreens.World())
 		{
 			SocialScreens.Befriend(world, SocialScreens.Other(world, "Ann"));
 			string nineId = (string)SocialScreens.Other(world, "Nine", "assassin", 25)["player_id"];
@@ -77,12 +77,11 @@ public class UIFriendsTests
 	[Fact]
 	public void AFriendDeletedFromTheirDetailsLeavesTheListWhenTheDetailsClose()
 	{
-		using (ServerWorld world = SocialScreens.World(SocialScreens.Friends, SocialScreens.MailBox, SocialScreens.MailDetail))
+		using (ServerWorld world = SocialScreens.World())
 		{
 			JsonObject ann = SocialScreens.Other(world, "Ann", "mage", 30);
 			SocialScreens.Befriend(world, ann);
 			SocialScreens.Befriend(world, SocialScreens.Other(world, "Bob"));
-			SocialScreens.PlayerDetailPrefab();
 			UIFriends friends = Open();
 			friends.FriendItemClicked(SocialScreens.FriendRows(friends, "MyFriendsContainer").Find(r => SocialScreens.FriendName(r) == "Ann"));
 			// The details (account.get_player_info) cover the list.

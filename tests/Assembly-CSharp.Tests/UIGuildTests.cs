@@ -14,7 +14,7 @@ public class UIGuildTests
 
 	static ServerWorld Town()
 	{
-		return SocialScreens.World(SocialScreens.Guild, SocialScreens.GuildInfo, SocialScreens.MailBox, SocialScreens.MailDetail);
+		return SocialScreens.World();
 	}
 
 	/// <summary>Without a guild: the guild button opens the list on the recommended guilds.</summary>
@@ -340,7 +340,6 @@ public class UIGuildTests
 			string id = SocialScreens.LeadGuild(world, "Owlery");
 			JsonObject seven = SocialScreens.Other(world, "Seven", "paladin", 12);
 			SocialScreens.Act(world, seven, "guild.apply_guild", new JsonObject { ["guild_id"] = id });
-			SocialScreens.PlayerDetailPrefab();
 			UIGuildInfoPage page = OpenPage();
 			SocialScreens.Press(page, "ApplicationsButton");
 			UIGuildApplicationItem row = Assert.Single(Rows<UIGuildApplicationItem>(page.guildApplicationGrid));

@@ -27,7 +27,7 @@ public class UIMailBoxTests
 	[Fact]
 	public void TheMailButtonOpensTheBoxAndAGiftOpenedFromItsRowIsClaimed()
 	{
-		using (ServerWorld world = SocialScreens.World(SocialScreens.MailBox, SocialScreens.MailDetail))
+		using (ServerWorld world = SocialScreens.World())
 		{
 			JsonObject gift = (JsonObject)OpenOnGift(world);
 			long count = EdgeGame.Num(gift, "count");
@@ -54,7 +54,7 @@ public class UIMailBoxTests
 	[Fact]
 	public void AClaimFromTheRowWaitsForRoomInTheBagAndAFailedOneLeavesTheMail()
 	{
-		using (ServerWorld world = SocialScreens.World(SocialScreens.MailBox, SocialScreens.MailDetail))
+		using (ServerWorld world = SocialScreens.World())
 		{
 			OpenOnGift(world);
 			UIMailListItem row = SocialScreens.MailRows(UIManager.Instance)[0];

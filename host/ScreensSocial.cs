@@ -1,0 +1,423 @@
+// The social screens, as their prefabs hold them (the children that the scripts look up, the serialized
+// fields a prefab sets, the row templates they clone): the mail box and an open mail, the friends
+// screen and a player's details, the guild screens, the chat and the leaderboards. Their buttons send
+// the screen Message_<name> (a row's buttons call the screen's handler with the row), so they are
+// played by taps; the town HUD's chat line opens the chat.
+using System.Reflection;
+using UnityEngine;
+
+namespace Host
+{
+	public partial class Scenes
+	{
+		/// <summary>The social screens under the node root, and the prefabs they load by path.</summary>
+		public static void BuildSocialScreens(Transform nodes)
+		{
+			BuildMailBox(nodes);
+			BuildMailDetail(nodes);
+			BuildFriends(nodes);
+			BuildGuild(nodes);
+			BuildGuildInfo(nodes);
+			BuildChat(nodes);
+			BuildLeaderBoardCommon(nodes);
+			RegisterPlayerDetailPrefab();
+			RegisterLeaderBoardPrefabs();
+			// The HUD's chat line: a tap opens the chat (its background's On Click).
+			Transform chatLine = nodes.Find("TownHUD/Chat");
+			if (chatLine != null)
+			{
+				chatLine.gameObject.AddComponent<BoxCollider>();
+				chatLine.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(chatLine.parent.GetComponent<UITownHUD>(), "OnChatBgTap"));
+			}
+		}
+
+		/// <summary>The object at a path under the parent, made with the missing objects on the way.</summary>
+		static GameObject SocialPart(Transform parent, string path)
+		{
+			foreach (string name in path.Split('/'))
+			{
+				Transform next = parent.Find(name);
+				parent = next != null ? next : Node(name, parent).transform;
+			}
+			return parent.gameObject;
+		}
+
+		/// <summary>The component at a path under the parent (added if the object lacks it).</summary>
+		static T SocialPart<T>(Transform parent, string path) where T : Component
+		{
+			GameObject go = SocialPart(parent, path);
+			return go.GetComponent<T>() ?? go.AddComponent<T>();
+		}
+
+		/// <summary>Every button of a screen without a click of its own sends the screen its name (with a collider to take taps).</summary>
+		static void SocialTaps(UINodeDelegate screen)
+		{
+			foreach (UIButton button in screen.GetComponentsInChildren<UIButton>(true))
+			{
+				if (button.GetComponent<Collider>() == null)
+					button.gameObject.AddComponent<BoxCollider>();
+				if (button.onClick.Count == 0)
+					button.onClick.Add(new EventDelegate(screen, "Message") { parameters = new[] { new EventDelegate.Parameter(button.gameObject, null) } });
+			}
+		}
+
+		/// <summary>A button (with a collider) whose click calls method(argument) on the target, as an NGUI On Click entry.</summary>
+		static void SocialClick(Component button, MonoBehaviour target, string method, Object argument)
+		{
+			if (button.GetComponent<Collider>() == null)
+				button.gameObject.AddComponent<BoxCollider>();
+			UIButton b = button.GetComponent<UIButton>() ?? button.gameObject.AddComponent<UIButton>();
+			EventDelegate call = new EventDelegate(target, method);
+			call.parameters[0].obj = argument;
+			b.onClick.Add(call);
+		}
+
+		/// <summary>A script's empty serialized references as its prefab holds them: a child named after the
+		/// field (capitalized, e.g. applyButton -> "ApplyButton", so a button sends Message_ApplyButton) with
+		/// that component, or the child itself for a GameObject field.</summary>
+		public static void SocialFields(MonoBehaviour owner, params string[] skip)
+		{
+			foreach (FieldInfo f in owner.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+			{
+				object value = f.GetValue(owner);
+				if (System.Array.IndexOf(skip, f.Name) >= 0 || (value is Object && (Object)value))
+					continue;
+				string name = char.ToUpper(f.Name[0]) + f.Name.Substring(1);
+				if (f.FieldType == typeof(GameObject))
+					f.SetValue(owner, SocialPart(owner.transform, name));
+				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
+				{
+					GameObject part = SocialPart(owner.transform, name);
+					f.SetValue(owner, part.GetComponent(f.FieldType) ?? part.AddComponent(f.FieldType));
+				}
+			}
+		}
+
+		// ---- UIMailBox, UIMailDetail ----
+
+		/// <summary>The mail box: the filter and close buttons, and a scroll view whose list container clones the row prefab into its grid.</summary>
+		public static UIMailBox BuildMailBox(Transform nodes)
+		{
+			GameObject go = Node("UIMailBox", nodes);
+			SocialPart<UISprite>(go.transform, "BG").width = 1100;
+			SocialPart(go.transform, "BG/Circle");
+			GameObject view = SocialPart(go.transform, "MailsScrollView");
+			view.AddComponent<UIPanel>();
+			view.AddComponent<UIScrollView>();
+			SocialPart(view.transform, "TouchBg");
+			SocialPart<UIGrid>(view.transform, "Grid");
+			UIListContainer list = view.AddComponent<UIListContainer>();
+			foreach (string button in new[] { "AllButton", "SystemButton", "InvitationButton" })
+				SocialPart<UILabel>(SocialPart<UIButton>(go.transform, "Buttons/" + button).transform, "Label");
+			SocialPart<UIButton>(go.transform, "CloseMailBoxButton");
+			UIMailBox box = go.AddComponent<UIMailBox>();
+			SocialTaps(box);
+			list._controlType = UIListContainer.ListControlType.UIGrid;
+			list.template = MailRow(box);
+			return box;
+		}
+
+		/// <summary>A mail row: a tap opens the mail; its buttons (ok, claim, accept, reject) call the box with the row.</summary>
+		static GameObject MailRow(UIMailBox box)
+		{
+			GameObject row = EngineHost.CreatePrefab("MailItem");
+			row.AddComponent<UISprite>();
+			row.AddComponent<TweenAlpha>();
+			row.AddComponent<TweenPosition>();
+			SocialPart<UISprite>(row.transform, "IconBGSprite/NewSprite");
+			SocialPart<UISprite>(row.transform, "IconBGSprite/IconSprite");
+			foreach (string label in new[] { "TitleLabel", "FromLabel", "CountDownLabel", "SentDateLabel" })
+				SocialPart<UILabel>(row.transform, label);
+			for (int i = 0; i < 3; i++)
+				GiftSlot(row.transform, "Gifts/Gift" + i);
+			UIMailListItem item = row.AddComponent<UIMailListItem>();
+			SocialClick(row.transform, item, "MailItemClicked", row);
+			foreach (string button in new[] { "OKButton", "ClaimButton", "AcceptButton", "RejectButton" })
+				SocialClick(SocialPart<UIButton>(row.transform, "Buttons/" + button), item, button + "Clicked", row);
+			return row;
+		}
+
+		/// <summary>A gift slot: its background sprite, the count, the icon with its groove sprite.</summary>
+		static void GiftSlot(Transform parent, string path)
+		{
+			Transform slot = SocialPart<UISprite>(parent, path).transform;
+			SocialPart<UILabel>(slot, "Count");
+			SocialPart<UISprite>(SocialPart<UITexture>(slot, "Icon").transform, "Groove");
+		}
+
+		/// <summary>The mail shown open: its labels, the buttons of each kind of mail, the gift slots.</summary>
+		public static UIMailDetail BuildMailDetail(Transform nodes)
+		{
+			GameObject go = Node("UIMailDetail", nodes);
+			Transform frame = SocialPart(go.transform, "Frame").transform;
+			SocialPart<UIPanel>(frame, "ContentPanel").gameObject.AddComponent<UIScrollView>();
+			SocialPart<UISprite>(frame, "ContentBG");
+			foreach (string button in new[] { "CloseButton", "OKButton", "ClaimButton", "DeleteButton", "RejectButton", "AcceptButton" })
+				SocialPart<UIButton>(frame, button);
+			foreach (string label in new[] { "TitleLabel", "SenderLabel", "SentDateLabel", "ContentPanel/ContentLabel", "DecorationPanel/ExpireLabel" })
+				SocialPart<UILabel>(frame, label);
+			for (int i = 0; i < 4; i++)
+				GiftSlot(frame, "Gifts/Gift" + i);
+			UIMailDetail detail = go.AddComponent<UIMailDetail>();
+			SocialTaps(detail);
+			return detail;
+		}
+
+		// ---- UIFriends ----
+
+		/// <summary>The friends screen: tabs, counts, the two tables (the row template in the first), the search field and button, the hints.</summary>
+		public static UIFriends BuildFriends(Transform nodes)
+		{
+			GameObject go = Node("UIFriends", nodes);
+			Transform c = SocialPart(go.transform, "Container").transform;
+			UIButton[] tabs = new UIButton[2];
+			string[] tabNames = { "Tabs/MyFriends", "Tabs/AddFriends" };
+			for (int i = 0; i < 2; i++)
+			{
+				tabs[i] = SocialPart<UIButton>(c, tabNames[i]);
+				SocialPart(tabs[i].transform, "Select");
+				SocialPart(tabs[i].transform, "UnSelect");
+			}
+			SocialPart<UILabel>(c, "VIPBG/VIPLabel");
+			SocialPart<UILabel>(c, "FriendsCountLabel").gameObject.AddComponent<TweenAlpha>();
+			SocialPart<UIWidget>(c, "Contents/MyFriendsContainer");
+			SocialPart<UILabel>(c, "Contents/MyFriendsContainer/BGBoard/HintLabel");
+			Transform table = SocialPart<UITable>(c, "Contents/MyFriendsContainer/MyFriendsPanel/Table").transform;
+			GameObject row = FriendRow(table);
+			SocialPart<UIWidget>(c, "Contents/AddFriendsContainer");
+			SocialPart<UIPanel>(c, "Contents/AddFriendsContainer/AddFriendsPanel").gameObject.AddComponent<UIScrollView>();
+			SocialPart<UILabel>(c, "Contents/AddFriendsContainer/BGBoard/HintLabel");
+			SocialPart<UITable>(c, "Contents/AddFriendsContainer/AddFriendsPanel/Table");
+			SocialPart<UIInput>(c, "Contents/AddFriendsContainer/SearchField/SearchInput").label = SocialPart<UILabel>(c, "Contents/AddFriendsContainer/SearchField/SearchInput/Label");
+			SocialPart<BoxCollider>(c, "Contents/AddFriendsContainer/SearchField/SearchInput");
+			SocialPart<UIButton>(c, "Contents/AddFriendsContainer/SearchField/SearchButton");
+			SocialPart<UILabel>(c, "Contents/AddFriendsContainer/IndicateLabelBG/IndicateLabel");
+			SocialPart<UILabel>(c, "FloatingHintPanel/FloatingHintLabel");
+			SocialPart<UIButton>(c, "Close");
+			UIFriends friends = go.AddComponent<UIFriends>();
+			foreach (UIButton tab in tabs)
+				SocialClick(tab, friends, "TabButtonClicked", tab);
+			SocialClick(row.transform, friends, "FriendItemClicked", row);
+			SocialClick(row.transform.Find("AddButton"), friends, "AddFriendButtonClicked", row);
+			SocialTaps(friends);
+			return friends;
+		}
+
+		/// <summary>A friend row with its serialized widgets set, as the prefab holds them.</summary>
+		static GameObject FriendRow(Transform table)
+		{
+			GameObject row = SocialPart(table, "FriendItem");
+			UIFriendItem item = row.AddComponent<UIFriendItem>();
+			foreach (string[] field in new[] {
+				new[] { "roleIconSprite", "RoleIcon", "UISprite" }, new[] { "levelLabel", "Level", "UILabel" },
+				new[] { "vipLabel", "VIP/Label", "UILabel" }, new[] { "gsLabel", "GS", "UILabel" },
+				new[] { "nameLabelsContainer", "Names", "UIWidget" }, new[] { "playerNameLabel", "Names/Player", "UILabel" },
+				new[] { "guildNameLabel", "Names/Guild", "UILabel" }, new[] { "lastLoginLabel", "LastLogin", "UILabel" },
+				new[] { "addButton", "AddButton", "UIButton" }, new[] { "giveEnergyButton", "GiveButton", "UIButton" },
+				new[] { "receiveEnergyButton", "ReceiveButton", "UIButton" } })
+			{
+				GameObject part = SocialPart(row.transform, field[1]);
+				Component widget = part.GetComponent(field[2]) ?? part.AddComponent(field[2]);
+				typeof(UIFriendItem).GetField(field[0], BindingFlags.NonPublic | BindingFlags.Instance).SetValue(item, widget);
+			}
+			return row;
+		}
+
+		/// <summary>The player-details page's prefab (UIPlayerDetail.CreateInstance loads it): the roles panel
+		/// with its labels, friend and guild buttons and character list, the gears panel with its detail panel,
+		/// the preview with its camera.</summary>
+		static void RegisterPlayerDetailPrefab()
+		{
+			UICharacterAttributeList attributes = ScriptableObject.CreateInstance<UICharacterAttributeList>();
+			attributes.groups = new UICharacterAttributeGroup[0];
+			Resources.RegisterPrefab("Assets/UI/ScriptObjects/CharacterAttributeList.asset", attributes);
+
+			GameObject prefab = EngineHost.CreatePrefab("UIPlayerDetail");
+			prefab.AddComponent<UIPanel>();
+			Transform roles = SocialPart<UIPanel>(prefab.transform, "RolesPanel").transform;
+			SocialPart<UIWidget>(roles, "Container");
+			foreach (string label in new[] { "VIPLabel", "PlayerNameLabel", "GuildNameLabel" })
+				SocialPart<UILabel>(roles, "Container/BG/Top/" + label);
+			foreach (string button in new[] { "AddFriendButton", "DeleteFriendButton", "InviteToGuildButton" })
+				SocialPart<UIButton>(roles, "Container/Buttons/" + button);
+			Transform item = SocialPart(SocialPart<UITable>(roles, "Container/ScrollView/Table").transform, "Item").transform;
+			SocialPart<UILabel>(item, "LevelLabel");
+			SocialPart<UILabel>(item, "GSLabel");
+			SocialPart<UISprite>(item, "RoleIcon");
+			SocialPart(item, "Highlight");
+			roles.gameObject.AddComponent<UIPlayerRolesPanel>();
+			Transform gears = SocialPart<UIPanel>(prefab.transform, "GearsPanel").transform;
+			SocialPart<UIWidget>(gears, "Container");
+			SocialPart(gears, "Container/ContentBG/Grid");
+			SocialPart<UIPanel>(gears, "Container/GearDetailPanel");
+			SocialPart<UIWidget>(gears, "Container/GearDetailPanel/Container");
+			SocialPart<UILabel>(gears, "Container/GearDetailPanel/Container/NameLabel");
+			SocialPart<UILabel>(gears, "Container/GearDetailPanel/Container/PSLabel");
+			SocialPart<UIPanel>(gears, "Container/GearDetailPanel/Container/DescList").gameObject.AddComponent<UIListContainer>();
+			gears.gameObject.AddComponent<UIPlayerGearsPanel>();
+			UIPreview preview = SocialPart<UIPreview>(prefab.transform, "PreviewAnchor/PreviewCtrl");
+			preview.gameObject.AddComponent<BoxCollider>();
+			preview._playerCamera = SocialPart<Camera>(preview.transform, "Camera");
+			SocialPart<UIButton>(prefab.transform, "Close");
+			SocialTaps(prefab.AddComponent<UIPlayerDetail>());
+			Resources.RegisterPrefab("Assets/UI/UINodes/PlayerDetail/UIPlayerDetail.prefab", prefab);
+		}
+
+		// ---- UIGuild, UIGuildInfoPage ----
+
+		/// <summary>The guild screen (no guild yet): the apply and create tabs (each calls TabButtonClicked
+		/// with itself), the search field, the guild list with its row prefab, the create form.</summary>
+		public static UIGuild BuildGuild(Transform nodes)
+		{
+			GameObject go = Node("UIGuild", nodes);
+			UIGuild guild = go.AddComponent<UIGuild>();
+			GameObject row = EngineHost.CreatePrefab("GuildItem");
+			UIGuildItem item = row.AddComponent<UIGuildItem>();
+			SocialFields(item);
+			item.guildIntroContainer.width = 1000;
+			SocialPart<UILabel>(item.applyButton.transform, "ApplyButtonLabel");
+			SocialClick(item.applyButton, item, "Message", item.applyButton.gameObject);
+			guild.guildItemPrefab = row;
+			guild.addGuildScrollView = SocialPart<UIScrollView>(go.transform, "ApplyGuildContainer/ScrollView");
+			guild.addGuildScrollView.gameObject.AddComponent<UIPanel>();
+			guild.addGuildGrid = SocialPart<UIGrid>(guild.addGuildScrollView.transform, "Grid");
+			SocialFields(guild);
+			guild.searchInput.label = SocialPart<UILabel>(guild.searchInput.transform, "Label");
+			foreach (UIInput input in new[] { guild.searchInput, guild.guildNameInput, guild.guildIntroInput })
+				if (input != null && input.label == null)
+					input.label = SocialPart<UILabel>(input.transform, "Label");
+			foreach (UIButton tab in new[] { guild.applyGuildTabButton, guild.createGuildTabButton })
+			{
+				SocialPart(tab.transform, "Select");
+				SocialPart(tab.transform, "UnSelect");
+				SocialClick(tab, guild, "TabButtonClicked", tab);
+			}
+			guild.guildIntroInput.onChange.Add(new EventDelegate(guild, "GuildIntroChangedCallBack"));
+			SocialPart<UIButton>(go.transform, "Close");
+			SocialPart<UIButton>(go.transform, "SearchButton");
+			SocialPart<UIButton>(go.transform, "CreateButton");
+			SocialTaps(guild);
+			return guild;
+		}
+
+		/// <summary>The guild's page: info, applications and members panels, the row templates (inactive
+		/// children, cloned into their grids), the background and contents hidden under a player's details.</summary>
+		public static UIGuildInfoPage BuildGuildInfo(Transform nodes)
+		{
+			GameObject go = Node("UIGuildInfo", nodes);
+			UIGuildInfoPage page = go.AddComponent<UIGuildInfoPage>();
+			page.guildApplicationScrollView = SocialPart<UIScrollView>(go.transform, "ApplicationContainer/ScrollView");
+			page.guildApplicationGrid = SocialPart<UIGrid>(page.guildApplicationScrollView.transform, "Grid");
+			page.guildMemberScrollView = SocialPart<UIScrollView>(go.transform, "MemberContainer/ScrollView");
+			page.guildMemberGrid = SocialPart<UIGrid>(page.guildMemberScrollView.transform, "Grid");
+			SocialFields(page, "lastSelectedItem", "selfItem");
+			UIGuildApplicationItem application = page.guildApplicationPrefab.AddComponent<UIGuildApplicationItem>();
+			SocialFields(application);
+			UIGuildMemberItem member = page.guildMemberPrefab.AddComponent<UIGuildMemberItem>();
+			SocialFields(member);
+			// The kick button's sprite, whose anchors UpdateBtn moves.
+			member.kickButton.gameObject.AddComponent<UISprite>();
+			foreach (string button in new[] { "Close", "CloseApplication", "CloseMember", "ChatButton", "ApplicationsButton", "MemberButton", "RejectAllButton", "QuitButton" })
+				SocialPart<UIButton>(go.transform, "Buttons/" + button);
+			SocialTaps(page);
+			return page;
+		}
+
+		// ---- UIChat ----
+
+		/// <summary>The chat screen: two room lists (each a scroll view with a table and its item template), tabs, tip, input and send, player pop-up.</summary>
+		public static UIChat BuildChat(Transform nodes)
+		{
+			GameObject go = Node("UIChat", nodes);
+			Transform frame = SocialPart(go.transform, "Container/Frame").transform;
+			foreach (string list in new[] { "TownListPanel", "GuildListPanel" })
+			{
+				GameObject panel = SocialPart(frame, "List/" + list);
+				panel.AddComponent<UIPanel>();
+				panel.AddComponent<UIScrollView>();
+				panel.AddComponent<UIChatList>();
+				SocialPart<UITable>(panel.transform, "Table");
+				Transform item = SocialPart(panel.transform, "Table/Item").transform;
+				foreach (string label in new[] { "Normal/Name", "Normal/Level", "Normal/VIP", "Normal/Content", "Normal/Time", "System/Title", "System/Content" })
+					SocialPart<UILabel>(item, label);
+			}
+			SocialPart(frame, "List/GuildTip");
+			SocialPart<UIButton>(frame, "Tabs/Guild");
+			SocialPart<UIToggle>(frame, "Tabs/Guild");
+			SocialPart<UIButton>(frame, "Tabs/Town");
+			SocialPart<UIToggle>(frame, "Tabs/Town");
+			SocialPart<UIWidget>(frame, "TipPanel/Tip");
+			SocialPart<UILabel>(frame, "TipPanel/Tip/cnt");
+			UIInput input = SocialPart<UIInput>(frame, "Input/InputBox");
+			input.label = SocialPart<UILabel>(input.transform, "Label");
+			SocialPart<UIButton>(frame, "Input/Send");
+			SocialPart<UIButton>(frame, "Close");
+			SocialPart<UILabel>(frame, "TipPanel/Pop/Frame/Title/name");
+			SocialPart<UIButton>(frame, "TipPanel/Pop/Frame/Buttons/Invite");
+			SocialPart<UILabel>(frame, "TipPanel/Pop/Frame/Buttons/Invite/Label");
+			UIChat chat = go.AddComponent<UIChat>();
+			SocialTaps(chat);
+			return chat;
+		}
+
+		// ---- UILeaderBoardCommon ----
+
+		/// <summary>The leaderboard screen: the tabs (player, guild, fame; each a selected and an unselected
+		/// look, the unselected one a button), the back button, the anchor the boards' prefab is added to.</summary>
+		public static UILeaderBoardCommon BuildLeaderBoardCommon(Transform nodes)
+		{
+			GameObject go = Node("UILeaderBoardCommon", nodes);
+			UILeaderBoardCommon screen = go.AddComponent<UILeaderBoardCommon>();
+			screen._player_Select = SocialPart(go.transform, "Tabs/player_select");
+			screen._player_Unselect = SocialPart<UIButton>(go.transform, "Tabs/player_unselect").gameObject;
+			screen._guild_Select = SocialPart(go.transform, "Tabs/guild_select");
+			screen._guild_Unselect = SocialPart<UIButton>(go.transform, "Tabs/guild_unselect").gameObject;
+			screen._fame_Select = SocialPart(go.transform, "Tabs/fame_select");
+			screen._fame_Unselect = SocialPart<UIButton>(go.transform, "Tabs/fame_unselect").gameObject;
+			screen._boardAnchor = SocialPart(go.transform, "BoardAnchor");
+			SocialPart<UIButton>(go.transform, "back_button");
+			SocialTaps(screen);
+			return screen;
+		}
+
+		/// <summary>The boards' prefab (a scroll view and grid per kind of board, the player's rank and
+		/// value, the class filter's label) and the player row prefab it loads.</summary>
+		static void RegisterLeaderBoardPrefabs()
+		{
+			GameObject row = EngineHost.CreatePrefab("UILeaderBoardItemPlayer");
+			LeaderboardItemPlayer item = row.AddComponent<LeaderboardItemPlayer>();
+			row.AddComponent<BoxCollider>().size = new Vector3(400, 45, 0);
+			item._top = SocialPart<UISprite>(row.transform, "Top").gameObject;
+			item._second = SocialPart<UISprite>(row.transform, "Second").gameObject;
+			item._third = SocialPart<UISprite>(row.transform, "Third").gameObject;
+			item._highlight = SocialPart<UISprite>(row.transform, "Highlight").gameObject;
+			item._rankLabel = SocialPart<UILabel>(row.transform, "Rank");
+			item._nickName = SocialPart<UILabel>(row.transform, "Nick");
+			item._vip = SocialPart<UILabel>(row.transform, "Vip");
+			item._guildName = SocialPart<UILabel>(row.transform, "Guild");
+			item._ps = SocialPart<UILabel>(row.transform, "PS");
+			Resources.RegisterPrefab("Assets/UI/UINodes/LeaderBoard/UILeaderBoardItemPlayer.prefab", row);
+
+			GameObject boards = EngineHost.CreatePrefab("LeaderBoard");
+			LeaderBoardComponent board = boards.AddComponent<LeaderBoardComponent>();
+			Transform t = boards.transform;
+			foreach (string kind in new[] { "PSPlayer", "PSGuild", "EventPlayer", "EventGuild", "PVP", "Fame" })
+			{
+				UIScrollView view = SocialPart<UIScrollView>(t, kind + "/ScrollView");
+				view.gameObject.AddComponent<UIPanel>();
+				typeof(LeaderBoardComponent).GetField("_scrollView" + kind).SetValue(board, view);
+				typeof(LeaderBoardComponent).GetField("_grid" + kind).SetValue(board, SocialPart<UIGrid>(view.transform, "Grid"));
+			}
+			board._psPlayer = t.Find("PSPlayer").gameObject;
+			board._psGuild = t.Find("PSGuild").gameObject;
+			board._eventPlayer = t.Find("EventPlayer").gameObject;
+			board._eventGuild = t.Find("EventGuild").gameObject;
+			board._pvp = t.Find("PVP").gameObject;
+			board._fame = t.Find("Fame").gameObject;
+			board._myPSPlayerRank = SocialPart<UILabel>(t, "MyRank");
+			board._myPSPlayerValue = SocialPart<UILabel>(t, "MyValue");
+			board._player_ClassLabel = SocialPart<UILabel>(t, "ClassLabel");
+			Resources.RegisterPrefab("Assets/UI/UINodes/LeaderBoard/LeaderBoards.prefab", boards);
+		}
+	}
+}
