@@ -76,14 +76,15 @@ namespace Host
 				{ "selectChar", BuildSelectChar },
 				{ "loadinglevel", BuildLoadingLevel },
 				{ "Town_Castle", BuildTownCastle },
+				{ "battleui", BuildBattleUI },
 			};
 		}
 
 		public void Build(string scene)
 		{
 			Console.WriteLine("[host] scene: " + scene);
-			Action build;
-			if (_builders.TryGetValue(scene, out build))
+			Action build = BuildMissionLevel;
+			if (scene.StartsWith("Level_") || _builders.TryGetValue(scene, out build))
 			{
 				build();
 				return;
@@ -185,6 +186,7 @@ namespace Host
 			BuildContinueChar(nodes);
 			BuildCurrencyBar(nodes);
 			BuildTownHud(nodes);
+			BuildWorldMap(nodes);
 			BuildLinkAccount(nodes);
 
 			BuildMessageBoxCamera(manager.transform);

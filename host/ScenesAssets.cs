@@ -20,7 +20,7 @@ namespace Host
 		{
 			return new[]
 			{
-				new TutorialData { _name = "EnterMission1_1", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "Equip", _storyId = "story_1_1" },
+				new TutorialData { _name = "EnterMission1_1", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "Equip", _storyId = "chapter_1_1" },
 				new TutorialData { _name = "Equip", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "Gacha" },
 				new TutorialData { _name = "Gacha", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = string.Empty },
 				new TutorialData { _name = "NickName", _type = TutorialTypes.TriggerType, _isEnable = true, _nextTutorialName = string.Empty },
@@ -118,6 +118,7 @@ namespace Host
 				actors.Add(TownActor(cls + "_town", AC_BASECONF_TYPE.TOWN_PLAYER_LOCAL));
 				actors.Add(TownActor(cls + "_townai", AC_BASECONF_TYPE.TOWN_AI_PLAYER));
 			}
+			actors.AddRange(BattleActors());
 			ActorList list = ScriptableObject.CreateInstance<ActorList>();
 			list._actors = actors.ToArray();
 			Resources.RegisterPrefab("Assets/Data/Actor/ActorList.asset", list);

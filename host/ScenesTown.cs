@@ -180,7 +180,7 @@ namespace Host
 		/// and the seven action buttons (press and release: OnPressAttack0 ...). In town no skill buttons
 		/// or button groups show.
 		/// </summary>
-		static PadManager BuildPad(Transform hud)
+		public static PadManager BuildPad(Transform hud)
 		{
 			GameObject go = Node("Pad", hud);
 			Transform t = go.transform;

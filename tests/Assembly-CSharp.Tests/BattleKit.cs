@@ -57,18 +57,19 @@ internal static class BattleKit
 		Resources.RegisterPrefab("Assets/UI/UINodes/LoadingPref.prefab", EngineHost.CreatePrefab("LoadingPref"));
 	}
 
-	/// <summary>The scenes of a battle as Unity would build them.</summary>
+	/// <summary>The scenes of a battle, as the host builds them.</summary>
 	static void BuildScene(string name)
 	{
 		if (name == "loadingLevel" || name == "loadinglevel")
 			new GameObject("LoadingLevel").AddComponent<LoadingLevel>();
-		else if (name == "battleui")
-			BattleUI();
-		else if (name.StartsWith("Level_"))
+		else if (name == "battleui" || name.StartsWith("Level_"))
 		{
-			new GameObject("GlobalEffectManager").AddComponent<GlobalEffectManager>();
-			new GameObject("level_root");
-			new GameObject("TriggerAnalyse").AddComponent<TriggerAnalyse>();
+			EngineHost.BeginBuild();
+			if (name == "battleui")
+				Host.Scenes.BuildBattleUI();
+			else
+				Host.Scenes.BuildMissionLevel();
+			EngineHost.EndBuild();
 		}
 	}
 
@@ -102,8 +103,8 @@ internal static class BattleKit
 				"\"chapter_1_5\":{\"Chapter\":\"chapter_1\",\"Order\":2,\"MissionId\":\"m_1_2\",\"UnlockStory\":\"chapter_1_1\"}," +
 				"\"chapter_2_1\":{\"Chapter\":\"chapter_2\",\"Order\":1,\"MissionId\":\"m_2_1\",\"UnlockStory\":\"chapter_1_5\"}}" },
 			{ "ChapterData", "{" +
-				"\"chapter_2\":{\"ChapterOrder\":2,\"ChapterIDS\":\"IDS_CH2\",\"RefreshHC\":20,\"ChapterPrefab\":\"Assets/UI/ChapterNodes/chapter_2.prefab\"}," +
-				"\"chapter_1\":{\"ChapterOrder\":1,\"ChapterIDS\":\"IDS_CH1\",\"RefreshHC\":10,\"ChapterPrefab\":\"Assets/UI/ChapterNodes/chapter_1.prefab\"}}" },
+				"\"chapter_2\":{\"ChapterOrder\":2,\"ChapterIDS\":\"IDS_CH2\",\"RefreshHC\":20,\"ChapterPrefab\":\"" + Host.Scenes.ChapterPrefabPath + "\"}," +
+				"\"chapter_1\":{\"ChapterOrder\":1,\"ChapterIDS\":\"IDS_CH1\",\"RefreshHC\":10,\"ChapterPrefab\":\"" + Host.Scenes.ChapterPrefabPath + "\"}}" },
 			{ "DailyDungeonData", "{" +
 				"\"daily_exp\":{\"Type\":\"Exp\",\"MissionId\":\"m_daily_exp\",\"EnableLevel\":10,\"DailyLimits\":2,\"CooldownTime\":600,\"CooldownHc\":5,\"BgPath\":\"Assets/UI/Chapters/bg_d.png\",\"PrefabPath\":\"Assets/UI/ChapterNodes/daily.prefab\"}," +
 				"\"daily_gem\":{\"Type\":\"Gem\",\"MissionId\":\"m_daily_exp\",\"EnableLevel\":18,\"DailyLimits\":2,\"CooldownHc\":5,\"BgPath\":\"Assets/UI/Chapters/bg_d.png\",\"PrefabPath\":\"Assets/UI/ChapterNodes/daily.prefab\"}}" },
@@ -168,7 +169,13 @@ internal static class BattleKit
 				EngineHost.BeginBuild();
 				Transform nodes = Host.Scenes.BuildUIRoot();
 				foreach (UINodeDelegate screen in screens())
+				{
+					// in place of the host's screen of that name
+					Transform own = nodes.Find(screen.name);
+					if (own != null)
+						UnityEngine.Object.DestroyImmediate(own.gameObject);
 					screen.transform.parent = nodes;
+				}
 				EngineHost.EndBuild();
 			}
 		});
@@ -223,67 +230,6 @@ internal static class BattleKit
 		GameObject logic = (GameObject)Resources.Load("Assets/Actor/warrior_player_logic.prefab");
 		logic.AddComponent<AttackAgent>()._skillMaps = new[] { new EWSkillMap { _skillConfigs = new EWSkillConfig[0] }, new EWSkillMap { _skillConfigs = new EWSkillConfig[0] } };
 		return info;
-	}
-
-	/// <summary>The battleui scene: its root fits the screen and holds the HUD, the pad, the indicator
-	/// arrows and the task tips; message boxes open under the HUD's camera.</summary>
-	static void BattleUI()
-	{
-		EngineHost.BeginBuild();
-		GameObject root = new GameObject("battleui");
-		root.AddComponent<UIRoot>();
-		root.AddComponent<UIPanel>();
-		root.AddComponent<BattleUIRootAdaption>();
-		Transform camera = WorldKit.Child<Camera>(root.transform, "Camera").transform;
-		new GameObject("MessageBoxCamera").AddComponent<MessageBoxCamera>();
-		EngineHost.EndBuild();
-
-		BattleHudManager hud = WorldKit.Screen<BattleHudManager>("BattleHud", h =>
-		{
-			h.gameObject.AddComponent<UIWidget>();
-			foreach (UIProgressBar bar in new UIProgressBar[] { h._playerHPBar, h._playerRageBar, h._followerHPBar, h._progressBar })
-				bar.foregroundWidget = WorldKit.Child<UISprite>(bar.transform, "foreground");
-			h._playerRageBar.thumb = WorldKit.Child<UISprite>(h._playerRageBar.transform, "thumb").transform;
-			foreach (string button in new[] { "star_map", "gearsets", "skills", "perks", "gacha" })
-				EconomyKit.Child(h._levelFailedObj.transform, "options/buttons/" + button + "/mark");
-			h._pvpResult.myInfo = PlayerInfo(h._pvpResult.transform, "my");
-			h._pvpResult.oppoInfo = PlayerInfo(h._pvpResult.transform, "oppo");
-			h.transform.parent = camera;
-		});
-		PadManager pad = WorldKit.Screen<PadManager>("Pad", p =>
-		{
-			p._buttons = new UIEventTrigger[7];
-			for (int i = 0; i < 7; i++)
-				p._buttons[i] = WorldKit.Child<UIEventTrigger>(p.transform, "button" + i);
-			p._skillButtonCdAgents = new PadManager.SkillButtonCdAgent[0];
-			p._skillButtonCdAgents2 = new PadManager.SkillButtonCdAgent[0];
-			p.transform.parent = camera;
-		});
-		UIIndicatorManager indicators = WorldKit.Screen<UIIndicatorManager>("Indicators", i =>
-		{
-			i._enemyIndicatorPrefab = EngineHost.CreatePrefab("arrow");
-			i._triggerIndicatorPrefab = EngineHost.CreatePrefab("trigger_arrow");
-			i.transform.parent = camera;
-		});
-		WorldKit.Screen<UITaskTips>("TaskTips", t =>
-		{
-			t._quest.transform.parent = t._table.transform;
-			Transform tween = WorldKit.Child<TweenScale>(t._quest.transform, "tween").transform;
-			WorldKit.Child<UILabel>(tween, "label_title");
-			WorldKit.Child<UISprite>(t._quest.transform, "icon");
-			t.transform.parent = camera;
-		});
-	}
-
-	static UIPVPResultPlayerInfo PlayerInfo(Transform parent, string name)
-	{
-		return new UIPVPResultPlayerInfo
-		{
-			nameLabel = WorldKit.Child<UILabel>(parent, name + "Name"),
-			rankLabel = WorldKit.Child<UILabel>(parent, name + "Rank"),
-			scoreLabel = WorldKit.Child<UILabel>(parent, name + "Score"),
-			scoreDeltaLabel = WorldKit.Child<UILabel>(parent, name + "Delta"),
-		};
 	}
 
 	/// <summary>A battle_start reply: the quest with one scene, an enemy wave of one goblin at a trigger

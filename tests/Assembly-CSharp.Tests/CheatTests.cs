@@ -51,7 +51,7 @@ public class CheatTests : IDisposable
 
 		// the battle panel's "Unlock all": every story of the story table is unlocked
 		GUI.Click("cheat 3\n\nBattle Info");
-		Assert.True(Press("Unlock all", () => PlayerTaskManager.Instance.GetPlayerStory("story_2_1")._state == PlayerStory.States.Unlock));
+		Assert.True(Press("Unlock all", () => PlayerTaskManager.Instance.GetPlayerStory("chapter_2_1")._state == PlayerStory.States.Unlock));
 		Assert.True(Press("Close Cheats", () => !GameManager.Instance.GamePaused));
 		Assert.True(EngineHost.ExceptionCount == 0, "" + EngineHost.LastException);
 	}

@@ -52,24 +52,7 @@ public class MissionTests : System.IDisposable
 
 	internal static ActorInfo Actor(string id, EW_AC_FACTIOH_TYPE faction)
 	{
-		GameObject model = EngineHost.CreatePrefab(id);
-		model.AddComponent<BoxCollider>();
-		model.AddComponent<ActionController>();
-		GameObject logic = EngineHost.CreatePrefab(id + "_logic");
-		logic.AddComponent<AINormalWarrior>();
-		logic.AddComponent<HurtAgentNormal>();
-		logic.AddComponent<EotAgent>();
-		logic.AddComponent<EWStateDead_meleeNormal>();
-		Resources.RegisterPrefab("Assets/Actor/" + id + ".prefab", model);
-		Resources.RegisterPrefab("Assets/Actor/" + id + "_logic.prefab", logic);
-		ACDataConfig config = ScriptableObject.CreateInstance<ACDataConfig>();
-		config._basicConfig = new ACBasicConfig();
-		config._basicConfig._faction = faction;
-		config._basicConfig._configType = AC_BASECONF_TYPE.BATTLE_AI_ENEMY_MC;
-		config._basicConfig._modelPath = "Assets/Actor/" + id + ".prefab";
-		config._basicConfig._logicPath = "Assets/Actor/" + id + "_logic.prefab";
-		config._despawnConfig = ScriptableObject.CreateInstance<ACDespawnConfig>();
-		return new ActorInfo { _actorID = id, _acConfig = config };
+		return Host.Scenes.BattleActor(id, faction, AC_BASECONF_TYPE.BATTLE_AI_ENEMY_MC);
 	}
 
 	/// <summary>An actor as CombatTests builds it (crits always: the 1.2 floor); the hero walks into triggers.</summary>

@@ -155,7 +155,13 @@ public class TownTests : System.IDisposable
 			{
 				Object.DestroyImmediate(UIManager.Instance.gameObject);
 				EngineHost.BeginBuild();
-				screen().transform.parent = Host.Scenes.BuildUIRoot();
+				Transform nodes = Host.Scenes.BuildUIRoot();
+				Component made = screen();
+				// in place of the host's screen of that name
+				Transform own = nodes.Find(made.name);
+				if (own != null)
+					Object.DestroyImmediate(own.gameObject);
+				made.transform.parent = nodes;
 				EngineHost.EndBuild();
 			}
 		});

@@ -125,12 +125,7 @@ public class TutorialTests : System.IDisposable
 			() =>
 			{
 				Timer.TrySyncServerTime(WorldKit.H("server_time", (double)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds()));
-				map = WorldMapOpenTests.MapScreen();
-				map._dailyDungeonButtonObj.AddComponent<BoxCollider>();
-				map._closeButtonObj.AddComponent<BoxCollider>();
-				foreach (string button in new[] { "quest_next_button", "quest_close_button" })
-					WorldKit.Child<BoxCollider>(map._uiQuestDetial.transform, button).gameObject.AddComponent<UIButton>();
-				return map;
+				return map = WorldMapOpenTests.MapScreen();
 			},
 			new[] {
 				Step("StoryTutorial", TutorialTypes.NormalType, "EnterMission1_1", false),

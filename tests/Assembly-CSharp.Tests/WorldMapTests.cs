@@ -92,55 +92,15 @@ internal static class WorldKit
 	public static T Screen<T>(string name, System.Action<T> extra = null) where T : MonoBehaviour
 	{
 		EngineHost.BeginBuild();
-		GameObject go = new GameObject(name);
-		T screen = go.AddComponent<T>();
-		Fill(screen, 0);
-		if (extra != null)
-			extra(screen);
+		T screen = Host.Scenes.Screen<T>(name, null, extra);
 		EngineHost.EndBuild();
 		return screen;
 	}
 
-	/// <summary>A prefab registered under the path, its serialized references filled as Screen fills them.</summary>
+	/// <summary>A prefab registered under the path, its serialized references filled as Screen fills them (the host's).</summary>
 	public static T Prefab<T>(string path, System.Action<T> extra = null) where T : MonoBehaviour
 	{
-		GameObject go = EngineHost.CreatePrefab(System.IO.Path.GetFileNameWithoutExtension(path));
-		T script = go.AddComponent<T>();
-		Fill(script, 0);
-		if (extra != null)
-			extra(script);
-		Resources.RegisterPrefab(path, go);
-		return script;
-	}
-
-	static void Fill(Component owner, int depth)
-	{
-		foreach (FieldInfo f in owner.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-		{
-			object value = f.GetValue(owner);
-			if (f.FieldType.IsArray && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()) && value == null)
-			{
-				f.SetValue(owner, System.Array.CreateInstance(f.FieldType.GetElementType(), 0));
-				continue;
-			}
-			if (value != null && !(value is Object && !(Object)value))
-				continue;
-			if (f.FieldType == typeof(GameObject))
-			{
-				GameObject child = new GameObject(f.Name);
-				child.transform.parent = owner.transform;
-				f.SetValue(owner, child);
-			}
-			else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(Transform))
-			{
-				GameObject child = new GameObject(f.Name);
-				child.transform.parent = owner.transform;
-				Component c = child.AddComponent(f.FieldType);
-				f.SetValue(owner, c);
-				if (depth == 0 && c is MonoBehaviour)
-					Fill(c, depth + 1);
-			}
-		}
+		return Host.Scenes.Prefab(path, extra);
 	}
 
 	public static T Child<T>(Transform parent, string name) where T : Component
@@ -273,16 +233,13 @@ public class WorldMapTests : System.IDisposable
 		WorldKit.Table("JsonData/EventData", "{}");
 	}
 
+	/// <summary>The world map screen (and its prefabs) as the host builds it.</summary>
 	internal static UIWorldMap WorldMapScreen()
 	{
-		return WorldKit.Screen<UIWorldMap>("UIWorldMap", map =>
-		{
-			map._uiQuestDetial.AddComponent<TweenPosition>();
-			map._questFightButtonObj.AddComponent<UIButton>();
-			map._uiAiBroMenu._showAnim = WorldKit.Child<TweenPosition>(map._uiAiBroMenu.transform, "_showAnim");
-			WorldKit.Child<UILabel>(map._downloadHudPrefab.transform, "msg");
-			WorldKit.Child<UILabel>(WorldKit.Child<UIProgressBar>(map._downloadHudPrefab.transform, "progress").transform, "Label");
-		});
+		EngineHost.BeginBuild();
+		UIWorldMap map = Host.Scenes.BuildWorldMap(null);
+		EngineHost.EndBuild();
+		return map;
 	}
 
 	[Fact]

@@ -33,6 +33,8 @@ namespace StandInServer
 			On("mission.battle_end", BattleEnd);
 			On("mission.auto_battle", AutoBattle);
 			On("mission.refresh_random_story", RefreshRandomStory);
+			// the helpers a story may be fought with: the stand-in keeps no friends' helper cooldowns, so none are offered
+			On("friend.recommend_aibro", call => new JsonObject());
 			On("dungeon.daily_dungeon", DailyDungeons);
 			On("dungeon.clear_cooldown", ClearDungeonCooldown);
 			On("pvp.get_pvp_data", call => new JsonObject { ["pvp_info"] = ArenaInfo(call.Player, call.Role).DeepClone(), ["pvp_config"] = Season(Now()) });
