@@ -76,14 +76,15 @@ namespace Host
 				{ "selectChar", BuildSelectChar },
 				{ "loadinglevel", BuildLoadingLevel },
 				{ "Town_Castle", BuildTownCastle },
+				{ "battleui", BuildBattleUI },
 			};
 		}
 
 		public void Build(string scene)
 		{
 			Console.WriteLine("[host] scene: " + scene);
-			Action build;
-			if (_builders.TryGetValue(scene, out build))
+			Action build = BuildMissionLevel;
+			if (scene.StartsWith("Level_") || _builders.TryGetValue(scene, out build))
 			{
 				build();
 				return;
@@ -186,6 +187,7 @@ namespace Host
 			BuildCurrencyBar(nodes);
 			BuildTownHud(nodes);
 			BuildSocialScreens(nodes);
+			BuildWorldMap(nodes);
 			BuildLinkAccount(nodes);
 
 			BuildMessageBoxCamera(manager.transform);
