@@ -186,6 +186,7 @@ namespace Host
 			BuildCurrencyBar(nodes);
 			BuildTownHud(nodes);
 			BuildLinkAccount(nodes);
+			BuildEconomyScreens(nodes);
 
 			BuildMessageBoxCamera(manager.transform);
 			return nodes;

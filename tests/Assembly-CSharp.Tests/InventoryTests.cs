@@ -65,11 +65,6 @@ public class InventoryTests : System.IDisposable
 		return EconomyKit.SignIn(account, Warrior(), screens);
 	}
 
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-	}
-
 	static UIInventory s_inventory;
 
 	internal static T At<T>(string path) where T : Component
@@ -77,116 +72,14 @@ public class InventoryTests : System.IDisposable
 		return EconomyKit.Label<T>(s_inventory.transform, path);
 	}
 
-	// The town's UI root with the inventory screen, as the town scene holds it.
+	// The town's UI root with the inventory screen, as the host builds it.
 	internal static UIInventory InventoryScene(string account = "{\"hc\":50,\"vip\":0,\"bagsize\":40}",
 		System.Action<Transform> moreScreens = null)
 	{
-		Resources.RegisterPrefab("Assets/UI/ScriptObjects/UIAttributeOrderList.asset", ScriptableObject.CreateInstance<UIAttributeOrderList>());
-		UIAttributeList attributes = ScriptableObject.CreateInstance<UIAttributeList>();
-		attributes.items = new UIAttributeItem[0];
-		Resources.RegisterPrefab("Assets/UI/ScriptObjects/UIAttributeList.asset", attributes);
-		// No actor to preview: the screen shows the bag without the model.
-		ActorList actors = ScriptableObject.CreateInstance<ActorList>();
-		actors._actors = new ActorInfo[0];
-		Resources.RegisterPrefab("Assets/Data/Actor/ActorList.asset", actors);
-		Role(account, screens: root =>
-		{
-			InventoryScreen(root);
-			if (moreScreens != null)
-				moreScreens(root);
-		});
+		Role(account, screens: moreScreens);
 		EngineHost.Step(0.02f);
+		s_inventory = UIManager.Instance._uiNodeRoot.FindChild("UIInventory").GetComponent<UIInventory>();
 		return s_inventory;
-	}
-
-	static void InventoryScreen(Transform root)
-	{
-		EconomyKit.Add<VIPManager>();
-		GameObject tips = new GameObject("UITips");
-		EconomyKit.Label<UILabel>(tips.transform, "tips_label");
-		tips.AddComponent<UITips>();
-
-		GameObject node = new GameObject("UIInventory");
-		node.transform.parent = root;
-		Transform t = node.transform;
-		EconomyKit.Child(t, "SubTypePanel");
-		foreach (string name in new[] { "All", "Weapons", "Other" })
-			EconomyKit.Label<UILabel>(t, "SubTypePanel/Container/" + name + "/Label");
-		EconomyKit.Label<UILabel>(t, "SubTypePanel/Container/Select/LabelTemplate");
-		EconomyKit.Label<UILabel>(t, "Package/InventoryCountLabel");
-		EconomyKit.Label<UIProgressBar>(t, "Package/InventoryProgress");
-		EconomyKit.Label<UILabel>(t, "Package/AllType/Label");
-		EconomyKit.Label<UIButton>(t, "Package/VIPButton");
-		foreach (string name in new[] { "Equip", "Sell", "BreakDown", "Reforge" })
-			EconomyKit.Label<UIButton>(t, "BottomButtons/" + name);
-		EconomyKit.Label<UILabel>(t, "BottomButtons/Sell/PriceLabel");
-		EconomyKit.Label<UILabel>(t, "BottomButtons/CharacterPS/Label");
-
-		// The bag's grid: a clipped scroll view with two rows of four cells.
-		GameObject scroll = EconomyKit.Child(t, "Package/ItemsPanel/ScrollView");
-		UIPanel panel = scroll.AddComponent<UIPanel>();
-		panel.baseClipRegion = new Vector4(0, 0, 400, 200);
-		UIScrollView scrollView = scroll.AddComponent<UIScrollView>();
-		scrollView.movement = UIScrollView.Movement.Vertical;
-		SpringPanel spring = scroll.AddComponent<SpringPanel>();
-		GameObject wrap = EconomyKit.Child(scroll.transform, "Wrap");
-		UIWrapContent wrapContent = wrap.AddComponent<UIWrapContent>();
-		for (int row = 0; row < 2; row++)
-		{
-			GameObject set = EconomyKit.Child(wrap.transform, "Set" + row);
-			set.AddComponent<UIWidget>().height = 100;
-			UIInventoryItem[] cells = new UIInventoryItem[4];
-			for (int i = 0; i < 4; i++)
-			{
-				Transform cell = EconomyKit.Child(set.transform, "Cell" + i).transform;
-				UIInventoryItem item = cell.gameObject.AddComponent<UIInventoryItem>();
-				Set(item, "iconTexture", EconomyKit.Label<UITexture>(cell, "Icon"));
-				Set(item, "extraSprite", EconomyKit.Label<UISprite>(cell, "Extra"));
-				Set(item, "bgSprite", EconomyKit.Label<UISprite>(cell, "Bg"));
-				Set(item, "gearStatusSprite", EconomyKit.Label<UISprite>(cell, "Status"));
-				Set(item, "newSprite", EconomyKit.Label<UISprite>(cell, "New"));
-				Set(item, "gsCompareLabel", EconomyKit.Label<UILabel>(cell, "Compare"));
-				Set(item, "itemCountLabel", EconomyKit.Label<UILabel>(cell, "Count"));
-				Set(item, "highlightSprite", EconomyKit.Label<UISprite>(cell, "Highlight"));
-				cells[i] = item;
-			}
-			set.AddComponent<UIInventoryItemsSet>().items = cells;
-		}
-		UIInventoryItemsPanel itemsPanel = EconomyKit.Label<UIInventoryItemsPanel>(t, "Package/ItemsPanel");
-		itemsPanel.scrollView = scrollView;
-		itemsPanel.springPanel = spring;
-		itemsPanel.wrapContent = wrapContent;
-
-		Transform detail = EconomyKit.Child(t, "ItemDetailPanel").transform;
-		foreach (string path in new[] { "Name", "SignGS/CurrentGS", "RequiresLevelContainer/RequiresLevel", "DesLabel" })
-			EconomyKit.Label<UILabel>(detail, path);
-		EconomyKit.Label<UIListContainer>(detail, "DescListGroup/DescList");
-		detail.gameObject.AddComponent<UIInventoryItemDetailPanel>();
-
-		Transform character = EconomyKit.Child(t, "CharacterDetailPanel").transform;
-		foreach (string path in new[] { "VIP/Label", "RoleIcon/NickNameLabel", "RoleIcon/GuildNameLabel", "BasicInfo/Level",
-			"BasicInfo/Attack/ValueLabel", "BasicInfo/Defence/ValueLabel", "BasicInfo/HP/ValueLabel", "BasicInfo/PS/Label",
-			"BasicInfo/Attack/Title", "BasicInfo/Defence/Title", "BasicInfo/HP/Title" })
-			EconomyKit.Label<UILabel>(character, path);
-		EconomyKit.Label<UISprite>(character, "RoleIcon");
-		EconomyKit.Label<UIProgressBar>(character, "BasicInfo/EXP/XPProgress");
-		EconomyKit.Label<UIListContainer>(character, "AttributeListGroup/AttributeList");
-		character.gameObject.AddComponent<UIInventoryCharacterDetailPanel>();
-
-		UICheckVIPPanel check = EconomyKit.Child(t, "CheckVIPPanel").AddComponent<UICheckVIPPanel>();
-		check.titleLabel = EconomyKit.Label<UILabel>(check.transform, "Title");
-		check.contentLabel = EconomyKit.Label<UILabel>(check.transform, "Content");
-		check.buttonLabel = EconomyKit.Label<UILabel>(check.transform, "Button/Label");
-		UIGearBreakDownPanel breakdown = EconomyKit.Child(t, "GearBreakDownPanel").AddComponent<UIGearBreakDownPanel>();
-		breakdown.itemsGrid = EconomyKit.Label<UIGrid>(breakdown.transform, "Grid");
-		Transform result = EconomyKit.Label<UISprite>(breakdown.itemsGrid.transform, "Cell").transform;
-		EconomyKit.Label<UISprite>(EconomyKit.Label<UITexture>(result, "Texture").transform, "Sprite");
-		EconomyKit.Label<UILabel>(result, "ItemNameLabel");
-		EconomyKit.Label<UILabel>(result, "ItemCountLabel");
-		EconomyKit.Label<UIPreview>(t, "PreviewAnchor/PlayerPerviewCtrl");
-
-		s_inventory = node.AddComponent<UIInventory>();
-		s_inventory._allButtons = new BoxCollider[0];
 	}
 
 	static UIInventoryItem Cell(int slot)

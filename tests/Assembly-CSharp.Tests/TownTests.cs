@@ -303,14 +303,14 @@ public class TownTests : System.IDisposable
 	public void BackFromAMissionForTheInventoryTheTownOpensItUnlessATutorialNeedsTheHud()
 	{
 		UITownHUD hud = EnterTown(TownTriggers(), WorldKit.H(), LoadingLevel.LoadType.LoadTownForInventory,
-			() => new GameObject("UIInventory").AddComponent<UIManagerTests.Screen>(), new TutorialData[0]);
+			null, new TutorialData[0]);
 		Arrive();
 		Assert.Equal("UIInventory", UIManager.Instance.GetCurrentOpenNodeName());
 		Assert.False(hud.gameObject.activeSelf);
 
 		TutorialData equip = new TutorialData { _name = "Equip", _isEnable = true, _needCheckTownUI = true, _nextTutorialName = string.Empty };
 		hud = EnterTown(TownTriggers(), WorldKit.H(), LoadingLevel.LoadType.LoadTownForInventory,
-			() => new GameObject("UIInventory").AddComponent<UIManagerTests.Screen>(), new[] { equip });
+			null, new[] { equip });
 		Arrive();
 		Assert.Equal("TownHUD", UIManager.Instance.GetCurrentOpenNodeName());
 		Assert.True(hud.gameObject.activeSelf);
