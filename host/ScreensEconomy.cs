@@ -17,10 +17,14 @@ namespace Host
 			Node<UILabel>("tips_label", tips.transform);
 			Node<VIPManager>("VIPManager", nodes.parent);
 			BuildInventory(nodes);
+			BuildGachaCover(nodes);
+			BuildGachaDetail(nodes);
+			BuildGachaResult(nodes);
 		}
 
 		static void RegisterEconomyAssets()
 		{
+			Resources.RegisterPrefab("Assets/UI/UINodes/Gacha/UIGachaAnim.prefab", GachaAnimPrefab());
 			Resources.RegisterPrefab("Assets/UI/ScriptObjects/UIAttributeOrderList.asset", ScriptableObject.CreateInstance<UIAttributeOrderList>());
 			// The attributes' names and icons (a world that has its own keeps it).
 			if (Resources.Load("Assets/UI/ScriptObjects/UIAttributeList.asset") == null)
@@ -151,6 +155,122 @@ namespace Host
 			At<UILabel>(result, "ItemCountLabel");
 			At<UIPreview>(t, "PreviewAnchor/PlayerPerviewCtrl");
 			screen._allButtons = new BoxCollider[0];
+		}
+
+		/// <summary>Objects at the paths made tappable: a collider, and a click that sends the screen the object's name.</summary>
+		static void Tappable(UINodeDelegate screen, params string[] paths)
+		{
+			foreach (string path in paths)
+			{
+				UIButton button = At<UIButton>(screen.transform, path);
+				button.gameObject.AddComponent<BoxCollider>();
+				button.onClick.Add(new EventDelegate(screen, "Message") { parameters = new[] { new EventDelegate.Parameter(button.gameObject, null) } });
+			}
+		}
+
+		/// <summary>The gate animation the result page plays (UIGachaAnim with its gate and mask).</summary>
+		static GameObject GachaAnimPrefab()
+		{
+			GameObject prefab = EngineHost.CreatePrefab("UIGachaAnim");
+			UIGachaAnim anim = prefab.AddComponent<UIGachaAnim>();
+			anim._gate = prefab.AddComponent<Animation>();
+			anim.mask = At<MeshRenderer>(prefab.transform, "Mask");
+			anim.mask.sharedMaterial = new Material("gacha_mask");
+			return prefab;
+		}
+
+		/// <summary>The cover page: the scroll view's grid with the card template it copies per offer.</summary>
+		static UIGachaCoverPage BuildGachaCover(Transform nodes)
+		{
+			GameObject node = Node("UIGachaCoverPage", nodes);
+			At(node.transform, "CardList/ScrollView").AddComponent<UIPanel>().baseClipRegion = new Vector4(0, 0, 900, 400);
+			Transform card = At(node.transform, "CardList/ScrollView/Grid/GachaCardItem").transform;
+			card.gameObject.AddComponent<UIWidget>().width = 200;
+			At<WebTexture>(card, "AdWebTexture");
+			At<UIWidget>(card, "Normal");
+			foreach (string path in new[] { "Normal/TypeLabel", "Normal/PromotionBGSprite/PromotionLabel", "Normal/BottomPart/PrimeCostLabel",
+				"Normal/BottomPart/FreeIndicatorLabel", "Normal/BottomPart/PriceInfo/CountLabel", "Normal/BottomPart/NowFreeLabel" })
+				At<UILabel>(card, path);
+			At<UITexture>(card, "Normal/GachaTexture");
+			At<UIWidget>(card, "Normal/BottomPart/PriceInfo");
+			At<UISprite>(card, "Normal/BottomPart/PriceInfo/CurrencySprite");
+			At<BoxCollider>(card, "ClickableCollider");
+			UIGachaCoverPage cover = node.AddComponent<UIGachaCoverPage>();
+			cover._allButtons = new BoxCollider[0];
+			Buttons(node.transform, cover, "Close");
+			return cover;
+		}
+
+		/// <summary>The detail page: the offer, its guarantee panel, its rewards and the buy buttons (one draw, ten).</summary>
+		static UIGachaDetailPage BuildGachaDetail(Transform nodes)
+		{
+			GameObject node = Node("UIGachaDetailPage", nodes);
+			Transform t = node.transform;
+			At<UITexture>(t, "LeftPart/GachaTexture");
+			foreach (string path in new[] { "LeftPart/PromotionBGSprite/PromotionLabel", "LeftPart/GachaTitleLabel", "LeftPart/TipBG/GachaDescLabel", "LeftPart/FreeLabel" })
+				At<UILabel>(t, path);
+			// The guarantee panel.
+			Transform g = At(t, "GuaranteePanel").transform;
+			At<UIWidget>(g, "Guarantee");
+			At<UILabel>(g, "Guarantee/NTimes");
+			At<UILabel>(g, "Guarantee/ProgressLabel");
+			UIProgressBar bar = At<UIProgressBar>(g, "Guarantee/ProgressBar");
+			bar.foregroundWidget = At<UISprite>(bar.transform, "Fill");
+			At<UISprite>(g, "Guarantee/IconBGSprite");
+			At<UITexture>(g, "Guarantee/IconBGSprite/NextItemTexture");
+			At<UISprite>(g, "Guarantee/IconBGSprite/QuestionMarkSprite");
+			At<ParticleSystem>(g, "Guarantee/IconBGSprite/Box");
+			At<UIGrid>(g, "TargetPosition/Grid");
+			At<UISprite>(g, "TargetPosition/Grid/ItemTemplate").gameObject.AddComponent<TweenScale>();
+			At<UISprite>(At<UITexture>(g, "TargetPosition/Grid/ItemTemplate/Icon").transform, "Groove");
+			At<ParticleSystem>(g, "TargetPosition/ShanGuang");
+			At<UISprite>(g, "Mask");
+			At(g, "NormalPosition");
+			// The offer's rewards: four slots and the question mark (the fifth).
+			for (int i = 0; i < 5; i++)
+			{
+				Transform slot = At<UISprite>(t, "RightPart/Items/Item" + i).transform;
+				At<UISprite>(slot, "Icon/Groove");
+				slot.FindChild("Icon").gameObject.AddComponent<UITexture>();
+				At<UILabel>(slot, "Attr");
+			}
+			foreach (string button in new[] { "BatchBuyButton", "BuyButton" })
+			{
+				Transform b = At<UIButton>(t, "BottomPart/" + button).transform;
+				b.gameObject.AddComponent<UIWidget>();
+				b.gameObject.AddComponent<UIAlignChildren>();
+				foreach (string path in new[] { "CountLabelBG/CountLabel", "CostLabel", "PrimeCostLabel" })
+					At<UILabel>(b, path);
+				At<UISprite>(b, "CurrencySprite");
+			}
+			UIGachaDetailPage detail = node.AddComponent<UIGachaDetailPage>();
+			detail._allButtons = new BoxCollider[0];
+			Tappable(detail, "BottomPart/BuyButton", "BottomPart/BatchBuyButton");
+			Buttons(t, detail, "Close");
+			return detail;
+		}
+
+		/// <summary>The result page: ten slots for the drawn cards, continue and skip.</summary>
+		static UIGachaResultPage BuildGachaResult(Transform nodes)
+		{
+			GameObject node = Node("UIGachaResultPage", nodes);
+			Transform t = node.transform;
+			At(t, "Frame").AddComponent<Animation>();
+			At<ParticleSystem>(t, "Frame/Decorations/congratulations");
+			At<UIGrid>(t, "Frame/Items");
+			for (int i = 0; i < 10; i++)
+			{
+				Transform slot = At<UISprite>(t, "Frame/Items/Slot" + i).transform;
+				slot.gameObject.AddComponent<TweenScale>().duration = 0.2f;
+				slot.gameObject.AddComponent<BoxCollider>();
+				At<UISprite>(At<UITexture>(slot, "IconTexture").transform, "Groove");
+				At<UILabel>(slot, "AttrLabel");
+			}
+			At<UIButton>(t, "Frame/ContinueButton");
+			At<UILabel>(t, "Frame/SkipButton");
+			UIGachaResultPage result = node.AddComponent<UIGachaResultPage>();
+			Tappable(result, "Frame/ContinueButton", "Frame/SkipButton");
+			return result;
 		}
 	}
 }

@@ -30,114 +30,14 @@ public class GachaScreenTests : System.IDisposable
 			"\"Order\":1,\"IsEnable\":1,\"IsSpecial\":0,\"VisibleLevelMin\":1,\"VisibleLevelMax\":99,\"HCPrice1\":30,\"HCPrice10\":270,\"FreeDrawMax\":3,\"FreeDrawInterval\":10}}");
 		foreach (string table in new[] { "LiveOpsData", "GachaDiscountData", "GachaWeightData" })
 			EconomyKit.Table(table, "{}");
-		Resources.RegisterPrefab("Assets/UI/UINodes/Gacha/UIGachaAnim.prefab", AnimPrefab());
-		EconomyKit.SignIn("{\"hc\":" + hc + ",\"vip\":0,\"bagsize\":40}", InventoryTests.Warrior(",\"gacha\":{\"gacha_info\":" + gachaInfo + "}"), root =>
-		{
-			new GameObject("level_root");
-			s_cover = Cover();
-			s_detail = Detail();
-			s_result = Result();
-			EconomyKit.Town(root, s_cover.gameObject, s_detail.gameObject, s_result.gameObject);
-		});
+		EconomyKit.SignIn("{\"hc\":" + hc + ",\"vip\":0,\"bagsize\":40}", InventoryTests.Warrior(",\"gacha\":{\"gacha_info\":" + gachaInfo + "}"), root => new GameObject("level_root"));
+		Transform nodes = UIManager.Instance._uiNodeRoot;
+		s_cover = nodes.FindChild("UIGachaCoverPage").GetComponent<UIGachaCoverPage>();
+		s_detail = nodes.FindChild("UIGachaDetailPage").GetComponent<UIGachaDetailPage>();
+		s_result = nodes.FindChild("UIGachaResultPage").GetComponent<UIGachaResultPage>();
 		Timer.TrySyncServerTime(new Hashtable { { "server_time", Now } });
 		// What choosing the role does (SelectChar): the offers and the role's counters.
 		GachaManager.Instance.WriteDataFromRecord();
-	}
-
-	static GameObject AnimPrefab()
-	{
-		GameObject prefab = EngineHost.CreatePrefab("UIGachaAnim");
-		UIGachaAnim anim = prefab.AddComponent<UIGachaAnim>();
-		anim._gate = prefab.AddComponent<Animation>();
-		anim.mask = EconomyKit.Label<MeshRenderer>(prefab.transform, "Mask");
-		anim.mask.sharedMaterial = new Material("gacha_mask");
-		return prefab;
-	}
-
-	static UIGachaCoverPage Cover()
-	{
-		GameObject node = new GameObject("UIGachaCoverPage");
-		EconomyKit.Child(node.transform, "CardList/ScrollView").AddComponent<UIPanel>().baseClipRegion = new Vector4(0, 0, 900, 400);
-		Transform card = EconomyKit.Child(node.transform, "CardList/ScrollView/Grid/GachaCardItem").transform;
-		card.gameObject.AddComponent<UIWidget>().width = 200;
-		EconomyKit.Label<WebTexture>(card, "AdWebTexture");
-		EconomyKit.Label<UIWidget>(card, "Normal");
-		foreach (string path in new[] { "Normal/TypeLabel", "Normal/PromotionBGSprite/PromotionLabel", "Normal/BottomPart/PrimeCostLabel",
-			"Normal/BottomPart/FreeIndicatorLabel", "Normal/BottomPart/PriceInfo/CountLabel", "Normal/BottomPart/NowFreeLabel" })
-			EconomyKit.Label<UILabel>(card, path);
-		EconomyKit.Label<UITexture>(card, "Normal/GachaTexture");
-		EconomyKit.Label<UIWidget>(card, "Normal/BottomPart/PriceInfo");
-		EconomyKit.Label<UISprite>(card, "Normal/BottomPart/PriceInfo/CurrencySprite");
-		EconomyKit.Label<BoxCollider>(card, "ClickableCollider");
-		UIGachaCoverPage cover = node.AddComponent<UIGachaCoverPage>();
-		cover._allButtons = new BoxCollider[0];
-		return cover;
-	}
-
-	static UIGachaDetailPage Detail()
-	{
-		GameObject node = new GameObject("UIGachaDetailPage");
-		Transform t = node.transform;
-		EconomyKit.Label<UITexture>(t, "LeftPart/GachaTexture");
-		foreach (string path in new[] { "LeftPart/PromotionBGSprite/PromotionLabel", "LeftPart/GachaTitleLabel", "LeftPart/TipBG/GachaDescLabel", "LeftPart/FreeLabel" })
-			EconomyKit.Label<UILabel>(t, path);
-		// The guarantee panel.
-		Transform g = EconomyKit.Child(t, "GuaranteePanel").transform;
-		EconomyKit.Label<UIWidget>(g, "Guarantee");
-		EconomyKit.Label<UILabel>(g, "Guarantee/NTimes");
-		EconomyKit.Label<UILabel>(g, "Guarantee/ProgressLabel");
-		UIProgressBar bar = EconomyKit.Label<UIProgressBar>(g, "Guarantee/ProgressBar");
-		bar.foregroundWidget = EconomyKit.Label<UISprite>(bar.transform, "Fill");
-		EconomyKit.Label<UISprite>(g, "Guarantee/IconBGSprite");
-		EconomyKit.Label<UITexture>(g, "Guarantee/IconBGSprite/NextItemTexture");
-		EconomyKit.Label<UISprite>(g, "Guarantee/IconBGSprite/QuestionMarkSprite");
-		EconomyKit.Label<ParticleSystem>(g, "Guarantee/IconBGSprite/Box");
-		EconomyKit.Label<UIGrid>(g, "TargetPosition/Grid");
-		EconomyKit.Label<UISprite>(g, "TargetPosition/Grid/ItemTemplate").gameObject.AddComponent<TweenScale>();
-		EconomyKit.Label<UISprite>(EconomyKit.Label<UITexture>(g, "TargetPosition/Grid/ItemTemplate/Icon").transform, "Groove");
-		EconomyKit.Label<ParticleSystem>(g, "TargetPosition/ShanGuang");
-		EconomyKit.Label<UISprite>(g, "Mask");
-		EconomyKit.Child(g, "NormalPosition");
-		// The offer's rewards: four slots and the question mark (the fifth).
-		for (int i = 0; i < 5; i++)
-		{
-			Transform slot = EconomyKit.Label<UISprite>(t, "RightPart/Items/Item" + i).transform;
-			EconomyKit.Label<UISprite>(slot, "Icon/Groove");
-			slot.FindChild("Icon").gameObject.AddComponent<UITexture>();
-			EconomyKit.Label<UILabel>(slot, "Attr");
-		}
-		foreach (string button in new[] { "BatchBuyButton", "BuyButton" })
-		{
-			Transform b = EconomyKit.Label<UIButton>(t, "BottomPart/" + button).transform;
-			b.gameObject.AddComponent<UIWidget>();
-			b.gameObject.AddComponent<UIAlignChildren>();
-			foreach (string path in new[] { "CountLabelBG/CountLabel", "CostLabel", "PrimeCostLabel" })
-				EconomyKit.Label<UILabel>(b, path);
-			EconomyKit.Label<UISprite>(b, "CurrencySprite");
-		}
-		UIGachaDetailPage detail = node.AddComponent<UIGachaDetailPage>();
-		detail._allButtons = new BoxCollider[0];
-		return detail;
-	}
-
-	static UIGachaResultPage Result()
-	{
-		GameObject node = new GameObject("UIGachaResultPage");
-		Transform t = node.transform;
-		EconomyKit.Child(t, "Frame").AddComponent<Animation>();
-		EconomyKit.Label<ParticleSystem>(t, "Frame/Decorations/congratulations");
-		EconomyKit.Label<UIGrid>(t, "Frame/Items");
-		for (int i = 0; i < 10; i++)
-		{
-			Transform slot = EconomyKit.Label<UISprite>(t, "Frame/Items/Slot" + i).transform;
-			slot.gameObject.AddComponent<TweenScale>().duration = 0.2f;
-			slot.gameObject.AddComponent<BoxCollider>();
-			EconomyKit.Label<UISprite>(EconomyKit.Label<UITexture>(slot, "IconTexture").transform, "Groove");
-			EconomyKit.Label<UILabel>(slot, "AttrLabel");
-		}
-		EconomyKit.Label<UIButton>(t, "Frame/ContinueButton");
-		EconomyKit.Label<UILabel>(t, "Frame/SkipButton");
-		return node.AddComponent<UIGachaResultPage>();
 	}
 
 	static string Text(Component page, string path)
