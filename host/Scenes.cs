@@ -189,6 +189,7 @@ namespace Host
 			BuildSocialScreens(nodes);
 			BuildWorldMap(nodes);
 			BuildLinkAccount(nodes);
+			BuildEconomyScreens(nodes);
 
 			BuildMessageBoxCamera(manager.transform);
 			return nodes;
