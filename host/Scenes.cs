@@ -185,6 +185,7 @@ namespace Host
 			BuildContinueChar(nodes);
 			BuildCurrencyBar(nodes);
 			BuildTownHud(nodes);
+			BuildGrowthScreens(nodes);
 			BuildLinkAccount(nodes);
 
 			BuildMessageBoxCamera(manager.transform);

@@ -15,7 +15,7 @@ public class CharUpdateTests : System.IDisposable
 	static UICharUpdate s_char;
 	static UIConstellation s_stars;
 
-	/// <summary>The town with the character and star map screens for a warrior of that level.</summary>
+	/// <summary>The town (the host's character and star map screens) for a warrior of that level.</summary>
 	static void Town(int level, string starmap)
 	{
 		// No actor to preview: the screen shows the role without the model.
@@ -24,28 +24,10 @@ public class CharUpdateTests : System.IDisposable
 		Resources.RegisterPrefab("Assets/Data/Actor/ActorList.asset", actors);
 		ConstellationTests.Role(level, starmap, new[] { "10:c_red_1:1" },
 			new[] { new TutorialData { _name = "ProficiencyUpdate", _type = TutorialTypes.TriggerType, _nextTutorialName = string.Empty } },
-			"{\"nickname\":\"Aria\",\"vip\":1,\"bagsize\":40}", Screens);
+			"{\"nickname\":\"Aria\",\"vip\":1,\"bagsize\":40}");
+		s_char = EconomyKit.Screen<UICharUpdate>("UICharUpdate");
+		s_stars = EconomyKit.Screen<UIConstellation>("UIConstellation");
 		EngineHost.Step(0.02f);
-	}
-
-	static void Screens(Transform root)
-	{
-		EconomyKit.Add<AdvanceEffectMgr>();
-		s_char = WorldKit.Screen<UICharUpdate>("UICharUpdate", c =>
-		{
-			c._playerDetailPage.gameObject.SetActive(false);
-			c._curCharPage.name = "CurCharPage";
-			Transform page = c._curCharPage.transform;
-			c._allButtons = new[] {
-				EconomyKit.Label<BoxCollider>(page, "Close"), EconomyKit.Label<BoxCollider>(page, "LeftAnchor/all_char_button"),
-				EconomyKit.Label<BoxCollider>(page, "RightAnchor/training_button"), c._constellationButton.gameObject.AddComponent<BoxCollider>() };
-			EconomyKit.Label<UIButton>(page, "Close");
-			EconomyKit.Label<UIButton>(page, "LeftAnchor/all_char_button");
-			UIPreview preview = EconomyKit.Label<UIPreview>(page, "PreviewAnchor/PerviewCtrl");
-			preview._playerCamera = EconomyKit.Label<Camera>(preview.transform, "Camera");
-		});
-		s_stars = ConstellationTests.Screen();
-		EconomyKit.Town(root, s_char.gameObject, s_stars.gameObject);
 	}
 
 	static void Run(System.Action test)

@@ -33,100 +33,24 @@ public class ConstellationTests : System.IDisposable
 	/// (slot -> "id:count") and this starmap_data.</summary>
 	static void Town(int level, string starmap, params string[] crystals)
 	{
-		Role(level, starmap, crystals, screens: root =>
-		{
-			s_screen = Screen();
-			EconomyKit.Town(root, s_screen.gameObject);
-		});
+		Role(level, starmap, crystals);
+		s_screen = EconomyKit.Screen<UIConstellation>("UIConstellation");
 		EngineHost.Step(0.02f);
 	}
 
-	/// <summary>The role, the tables and the page prefab that the star map reads; the screens as EconomyKit.SignIn builds them.</summary>
+	/// <summary>The role and the tables that the star map reads (its page prefab and attribute list are the host's).</summary>
 	internal static void Role(int level, string starmap, string[] crystals, TutorialData[] tutorials = null,
-		string account = "{\"hc\":50,\"vip\":0,\"bagsize\":40}", System.Action<Transform> screens = null)
+		string account = "{\"hc\":50,\"vip\":0,\"bagsize\":40}")
 	{
 		InventoryTests.Tables(Crystals, tutorials);
 		EconomyKit.Table("ConstellationData", Stars);
-		UIAttributeList attributes = ScriptableObject.CreateInstance<UIAttributeList>();
-		attributes.items = new[] { new UIAttributeItem { attributeName = "Attack", attributeIDS = "IDS_ATTACK" }, new UIAttributeItem { attributeName = "Hp", attributeIDS = "IDS_HP" } };
-		Resources.RegisterPrefab("Assets/UI/ScriptObjects/UIAttributeList.asset", attributes);
-		Resources.RegisterPrefab("Assets/UI/Constellations/Page.prefab", Page());
-		EconomyKit.SignIn(account, InventoryTests.Warrior(",\"constellation\":{\"starmap_data\":" + starmap + "}", level), screens);
+		EconomyKit.SignIn(account, InventoryTests.Warrior(",\"constellation\":{\"starmap_data\":" + starmap + "}", level));
 		foreach (string c in crystals)
 		{
 			string[] parts = c.Split(':');
 			EconomyKit.Merge(EconomyKit.Profile(), "{\"inventory\":{\"item\":{\"" + parts[0] + "\":{\"id\":\"" + parts[1] + "\",\"num\":" + parts[2] + "}}}}");
 		}
 		EconomyKit.Reload();
-	}
-
-	/// <summary>A constellation page as its prefab holds it: the lock hint, the picture and two socket slots.</summary>
-	static GameObject Page()
-	{
-		GameObject page = EngineHost.CreatePrefab("Page");
-		Transform t = page.transform;
-		page.AddComponent<UIWidget>();
-		EconomyKit.Label<UIPanel>(t, "LockHintPanel");
-		EconomyKit.Label<UILabel>(t, "LockHintPanel/LockHintLabel");
-		EconomyKit.Label<UITexture>(t, "Texture");
-		for (int i = 0; i < 2; i++)
-		{
-			Transform socket = EconomyKit.Child(t, "Sockets/Socket" + i).transform;
-			EconomyKit.Label<UISprite>(socket, "LockSprite");
-			EconomyKit.Label<UISprite>(socket, "TypeSprite");
-			EconomyKit.Label<UITexture>(socket, "CrystalTexture");
-			EconomyKit.Label<UISprite>(socket, "CrystalTexture/Extra");
-			EconomyKit.Label<UITexture>(socket, "EffectTexture");
-			EconomyKit.Label<UISprite>(socket, "CircleSprite");
-			EconomyKit.Child(socket, "Highlight");
-			socket.gameObject.AddComponent<BoxCollider>();
-		}
-		page.AddComponent<UIConstellationSockets>();
-		return page;
-	}
-
-	// The screen as its prefab holds it: the detail panel (two socket rows), the crystals panel (a
-	// crystal cell template), the power score, the page strip and the page dots.
-	internal static UIConstellation Screen()
-	{
-		GameObject node = new GameObject("UIConstellation");
-		Transform t = node.transform;
-		Transform detail = EconomyKit.Label<UIPanel>(t, "UIConstellationDetailPanel").transform;
-		EconomyKit.Label<UIWidget>(detail, "Container");
-		foreach (string label in new[] { "NameLabel", "DescLabel", "ShortDescLabel" })
-			EconomyKit.Label<UILabel>(detail, "Container/" + label);
-		EconomyKit.Child(detail, "Container/HorizontalLine");
-		for (int i = 0; i < 2; i++)
-		{
-			Transform row = EconomyKit.Child(detail, "Container/Table/Row" + i).transform;
-			EconomyKit.Label<UISprite>(row, "LockSprite");
-			EconomyKit.Label<UISprite>(row, "TypeSprite");
-			EconomyKit.Label<UILabel>(row, "AttrLabel");
-			EconomyKit.Label<UILabel>(row, "ValueLabel");
-		}
-		Transform crystals = EconomyKit.Label<UIPanel>(t, "UIConstellationCrystals").transform;
-		EconomyKit.Label<UIWidget>(crystals, "Container");
-		foreach (string label in new[] { "BasicInfo/NameLabel", "BasicInfo/AttrLabel", "BasicInfo/UpgradeHintLabel", "Crystals/HintLabel", "UpgradeCrystalButton/CountLabel" })
-			EconomyKit.Label<UILabel>(crystals, "Container/" + label);
-		foreach (string button in new[] { "EmbedButton", "UpgradeCrystalButton", "Crystals/CrystalShopButton" })
-			EconomyKit.Label<UIButton>(crystals, "Container/" + button);
-		Transform cell = EconomyKit.Label<UISprite>(crystals, "Container/Crystals/Table/Crystal").transform;
-		cell.parent.gameObject.AddComponent<UITable>();
-		EconomyKit.Label<UITexture>(cell, "Icon");
-		EconomyKit.Label<UISprite>(cell, "Icon/Extra");
-		EconomyKit.Label<UILabel>(cell, "CountLabel");
-		EconomyKit.Label<UILabel>(cell, "UpLabel");
-		EconomyKit.Label<UISprite>(crystals, "Container/Crystals/Highlight");
-		EconomyKit.Label<UILabel>(t, "TopMask/PS/Label");
-		EconomyKit.Label<UISprite>(t, "TopMask/Dots/Dot");
-		EconomyKit.Label<UIGrid>(t, "TopMask/Dots");
-		GameObject scroll = EconomyKit.Child(t, "ScrollView");
-		scroll.AddComponent<UIPanel>().baseClipRegion = new Vector4(0, 0, 800, 400);
-		scroll.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Horizontal;
-		GameObject table = EconomyKit.Child(scroll.transform, "Table");
-		table.AddComponent<UITable>().columns = 0;
-		table.AddComponent<UICenterOnChild>();
-		return node.AddComponent<UIConstellation>();
 	}
 
 	static void Open()

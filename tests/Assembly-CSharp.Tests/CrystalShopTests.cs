@@ -18,22 +18,9 @@ public class CrystalShopTests : System.IDisposable
 	{
 		InventoryTests.InventoryScene("{\"hc\":" + hc + ",\"vip\":" + vip + ",\"bagsize\":40}", root =>
 		{
-			GameObject node = new GameObject("UICrystalShop");
-			node.transform.parent = root;
-			EconomyKit.Label<UILabel>(node.transform, "TitleLabel");
-			EconomyKit.Label<UIScrollView>(node.transform, "ScrollView");
-			Transform item = EconomyKit.Label<UITable>(node.transform, "ScrollView/ItemsTable").transform;
-			item = EconomyKit.Child(item, "Item").transform;
-			foreach (string path in new[] { "LevelLabel", "AttributeLabel", "OwnedCountLabel", "VIPLevelLabel", "PurchaseButton/PriceLabel" })
-				EconomyKit.Label<UILabel>(item, path);
-			EconomyKit.Label<UISprite>(item, "CrystalBG");
-			EconomyKit.Label<UITexture>(item, "CrystalBG/Icon");
-			EconomyKit.Label<UISprite>(item, "CrystalBG/ExtraSprite");
-			EconomyKit.Label<UISprite>(item, "VIPSprite");
-			item.gameObject.AddComponent<UICrystalShopItem>();
-			s_shop = node.AddComponent<UICrystalShop>();
 			VIPTests.VIPScreen(root);
 		});
+		s_shop = EconomyKit.Screen<UICrystalShop>("UICrystalShop");
 		EconomyKit.Table("ConstellationShopData", "{\"c_red_1\":{\"HCPrice\":20},\"c_red_2\":{\"HCPrice\":45,\"RequireVIP\":2},\"c_blue_1\":{\"HCPrice\":20}}");
 	}
 

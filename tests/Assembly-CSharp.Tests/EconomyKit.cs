@@ -165,6 +165,12 @@ static class EconomyKit
 			screen.transform.parent = nodes;
 	}
 
+	/// <summary>The host's screen of that name under the UI root's nodes.</summary>
+	public static T Screen<T>(string name) where T : Component
+	{
+		return UIManager.Instance._uiNodeRoot.FindChild(name).GetComponent<T>();
+	}
+
 	/// <summary>The player touches the town's NPC of that name (the HUD's TellMe, as the NPC bar sends it).</summary>
 	public static void TellHud(string npc)
 	{

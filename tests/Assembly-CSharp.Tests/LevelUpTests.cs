@@ -22,16 +22,13 @@ public class LevelUpTests : System.IDisposable
 	static UIMissionResult s_result;
 	static UILevelUp s_levelUp;
 
-	/// <summary>The level up screen as its prefab holds it: the frame with the sprite and its three tweens, the last of which closes it.</summary>
+	/// <summary>The level up screen as the host builds it.</summary>
 	static UILevelUp LevelUpScreen()
 	{
-		return WorldKit.Screen<UILevelUp>("UILevelUp", l =>
-		{
-			GameObject sprite = WorldKit.Child<UISprite>(WorldKit.Child<UIWidget>(l.transform, "Frame").transform, "sprite").gameObject;
-			sprite.AddComponent<TweenAlpha>();
-			sprite.AddComponent<TweenPosition>();
-			sprite.AddComponent<TweenScale>().AddOnFinished(l.OnTweenFinished);
-		});
+		EngineHost.BeginBuild();
+		UILevelUp screen = Host.Scenes.BuildLevelUp(null);
+		EngineHost.EndBuild();
+		return screen;
 	}
 
 	/// <summary>A story mission played to its exit and ended; the server answers with this role_info.</summary>

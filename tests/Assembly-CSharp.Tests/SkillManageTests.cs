@@ -27,58 +27,9 @@ public class SkillManageTests : System.IDisposable
 			"\"s_slash_2\":{\"SkillLevelId\":\"s_slash_2\",\"SkillId\":\"s_slash\",\"Level\":2,\"CostSc\":0,\"CostItemCount\":0,\"UnlockLevel\":10,\"DescriptionIds\":\"IDS_SLASH_2\"}," +
 			"\"s_guard_0\":{\"SkillLevelId\":\"s_guard_0\",\"SkillId\":\"s_guard\",\"Level\":0,\"CostSc\":100,\"CostItemCount\":0,\"UnlockLevel\":12,\"DescriptionIds\":\"IDS_GUARD_0\"}," +
 			"\"s_guard_1\":{\"SkillLevelId\":\"s_guard_1\",\"SkillId\":\"s_guard\",\"Level\":1,\"CostSc\":0,\"CostItemCount\":0,\"UnlockLevel\":12,\"DescriptionIds\":\"IDS_GUARD_1\"}}");
-		EconomyKit.SignIn(null, InventoryTests.Warrior(",\"skill\":{\"skill_data\":" + skills + "}", level, sc), root =>
-		{
-			s_screen = Screen();
-			EconomyKit.Town(root, s_screen.gameObject);
-		});
+		EconomyKit.SignIn(null, InventoryTests.Warrior(",\"skill\":{\"skill_data\":" + skills + "}", level, sc));
+		s_screen = EconomyKit.Screen<UISkillManage>("UISkillManage");
 		EngineHost.Step(0.02f);
-	}
-
-	static GameObject ItemPrefab()
-	{
-		GameObject prefab = EngineHost.CreatePrefab("SkillItem");
-		foreach (string name in new[] { "Name", "Level" })
-			EconomyKit.Label<UILabel>(prefab.transform, name);
-		EconomyKit.Label<UITexture>(prefab.transform, "Icon");
-		EconomyKit.Label<UISprite>(prefab.transform, "bg/selected").gameObject.AddComponent<TweenAlpha>();
-		EconomyKit.Label<UISprite>(prefab.transform, "Red");
-		EconomyKit.Label<UISprite>(prefab.transform, "Green");
-		prefab.AddComponent<BoxCollider>();
-		prefab.AddComponent<UISkillDisplayItemTemplate>();
-		return prefab;
-	}
-
-	// The screen as its prefab holds it: the tabs, the description, the cost and the skill list.
-	static UISkillManage Screen()
-	{
-		GameObject node = new GameObject("UISkillManage");
-		Transform t = node.transform;
-		foreach (string tab in new[] { "Active", "Passive" })
-		{
-			EconomyKit.Label<UIToggle>(t, "Frame/Tabs/" + tab);
-			EconomyKit.Label<TweenScale>(t, "Frame/Tabs/" + tab + "/Select");
-			EconomyKit.Label<UISprite>(t, "Frame/Tabs/" + tab + "/Select/Red").spriteName = "arrow_red";
-			EconomyKit.Label<UISprite>(t, "Frame/Tabs/" + tab + "/UnSelect/Red");
-		}
-		EconomyKit.Label<UISprite>(t, "Frame/Tabs/Green").spriteName = "arrow_green";
-		foreach (string path in new[] { "Frame/Desc/SkillLvSpec", "Frame/Desc/SkillDesc", "Frame/Desc/RequireLevel",
-			"Frame/Desc/ReachMaxLevel", "Frame/Material/count", "Frame/Upgrade/count", "Frame/PS/Label" })
-			EconomyKit.Label<UILabel>(t, path);
-		EconomyKit.Label<UITexture>(t, "Frame/Material/icon");
-		EconomyKit.Label<UISprite>(t, "Frame/Material/icon/bg");
-		EconomyKit.Label<UISprite>(t, "Frame/Material/icon/AddSprite");
-		EconomyKit.Label<UIButton>(t, "Frame/Upgrade");
-		GameObject list = EconomyKit.Child(t, "Frame/ListPanel");
-		list.AddComponent<UIPanel>().baseClipRegion = new Vector4(0, 0, 200, 600);
-		list.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
-		GameObject grid = EconomyKit.Child(list.transform, "grid");
-		grid.AddComponent<UIGrid>().cellHeight = 120;
-		grid.AddComponent<UICenterOnChild>();
-		list.AddComponent<UIListContainer>().template = ItemPrefab();
-		UISkillManage screen = node.AddComponent<UISkillManage>();
-		screen._allButtons = new BoxCollider[0];
-		return screen;
 	}
 
 	static string Text(string path)

@@ -34,62 +34,12 @@ public class TrainingTests : System.IDisposable
 		EconomyKit.Table("TrainingCostData", Costs);
 		EconomyKit.Table("TrainingAttributesData", Attributes);
 		EconomyKit.Table("PlayerBasicData", "{\"level_limit\":{\"Value\":6}}");
-		Resources.RegisterPrefab("Assets/UI/UINodes/UITrainingItem.prefab", ItemPrefab());
-		EconomyKit.SignIn(null, InventoryTests.Warrior(), root =>
-		{
-			s_training = Screen();
-			EconomyKit.Town(root, s_training.gameObject);
-		});
+		EconomyKit.SignIn(null, InventoryTests.Warrior());
+		s_training = EconomyKit.Screen<UITraining>("UITraining");
 		// Only these parts trained so far.
 		EconomyKit.Set((System.Text.Json.Nodes.JsonObject)EconomyKit.Profile()["role_info"], "training_level", "{\"1stweapon\":2,\"helm\":4}");
 		EconomyKit.Reload();
 		EngineHost.Step(0.02f);
-	}
-
-	static GameObject ItemPrefab()
-	{
-		GameObject prefab = EngineHost.CreatePrefab("UITrainingItem");
-		EconomyKit.Label<UISprite>(prefab.transform, "Texture");
-		EconomyKit.Label<UISprite>(prefab.transform, "Label/Green");
-		prefab.transform.FindChild("Label").gameObject.AddComponent<UILabel>();
-		prefab.AddComponent<BoxCollider>();
-		prefab.AddComponent<UITrainingItem>();
-		return prefab;
-	}
-
-	// The screen as its prefab holds it: the labels Awake finds, three material slots and the part strip.
-	static UITraining Screen()
-	{
-		GameObject node = new GameObject("UITraining");
-		Transform t = node.transform;
-		foreach (string path in new[] { "Content/ButtonBottom/TrainingButton/PriceLabel", "Content/Decorations/BgMid/PartName",
-			"Content/Progress/ProgressLabel", "Content/DescLabel", "Content/PS/Label" })
-			EconomyKit.Label<UILabel>(t, path);
-		UIProgressBar bar = EconomyKit.Label<UIProgressBar>(t, "Content/Progress/ProgressBar");
-		bar.foregroundWidget = EconomyKit.Label<UISprite>(bar.transform, "Fill");
-		EconomyKit.Child(t, "Content/Progress/ProgressMaxLabel");
-		BoxCollider trainButton = EconomyKit.Label<BoxCollider>(t, "Content/ButtonBottom/TrainingButton");
-		EconomyKit.Child(t, "Content/ButtonBottom/BuyAllMaterialsButton");
-		foreach (string attr in new[] { "Attribute1", "Attribute2" })
-			foreach (string label in new[] { "CurAttr", "NextAttr", "TypeLabel" })
-				EconomyKit.Label<UILabel>(t, "Content/TrainingAttributes/" + attr + "/" + label);
-		for (int i = 1; i <= 3; i++)
-		{
-			Transform mat = EconomyKit.Label<UITexture>(t, "Content/Materials/Mat" + i).transform;
-			EconomyKit.Label<UILabel>(mat, "Count");
-			EconomyKit.Label<UISprite>(mat, "BGSprite");
-			EconomyKit.Label<TweenAlpha>(mat, "AddSprite");
-		}
-		GameObject strip = EconomyKit.Child(t, "EquipmentParts/ItemCenter");
-		strip.AddComponent<UIPanel>().baseClipRegion = new Vector4(0, 0, 600, 200);
-		strip.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Horizontal;
-		GameObject grid = EconomyKit.Child(strip.transform, "Grid");
-		grid.AddComponent<UIGrid>().cellWidth = 150;
-		grid.AddComponent<UICenterOnChild>();
-		node.AddComponent<UITrainingFlowViewer>();
-		UITraining training = node.AddComponent<UITraining>();
-		training._allButtons = new[] { trainButton };
-		return training;
 	}
 
 	static string Text(string path)
