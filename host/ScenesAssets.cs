@@ -24,6 +24,8 @@ namespace Host
 				new TutorialData { _name = "Equip", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "Gacha" },
 				new TutorialData { _name = "Gacha", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = string.Empty },
 				new TutorialData { _name = "NickName", _type = TutorialTypes.TriggerType, _isEnable = true, _nextTutorialName = string.Empty },
+				// the training button of the character screen shows once this step has started (UICharUpdate)
+				new TutorialData { _name = "ProficiencyUpdate", _type = TutorialTypes.TriggerType, _nextTutorialName = string.Empty },
 			};
 		}
 

@@ -3,7 +3,7 @@
 // (UIConstellation) screens; the crystal shop (UICrystalShop, from the star map) and the level up
 // (UILevelUp, over a mission's result). Each has the children its code finds by path and the buttons
 // named after its messages (UINodeDelegate.Message); the item prefabs they load by path are registered
-// here. AdvanceEffectMgr (the character screen turns the post effects off and on) stands under the UI root.
+// here. The cheat menu (EWCheat) and AdvanceEffectMgr (the character screen turns the post effects off and on) stand under the UI root.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -21,14 +21,27 @@ namespace Host
 		public static void BuildGrowthScreens(Transform nodes)
 		{
 			RegisterGrowthAssets();
-			// The post effects: off until a screen that turned them off turns them on again (they draw nothing here).
-			Node<AdvanceEffectMgr>("AdvanceEffectMgr", nodes.parent).enabled = false;
+			// The post effects of a camera (its clone is made from the empty prefab): off until a screen that
+			// turned them off turns them on again; they draw nothing here.
+			AdvanceEffectMgr effects = Node<Camera>("AdvanceEffectMgr", nodes.parent).gameObject.AddComponent<AdvanceEffectMgr>();
+			effects._emptyObjPrefab = EngineHost.CreatePrefab("EmptyObj");
+			effects._screenMat = new Material((Shader)null);
+			effects._downSampleFactor = 2;
+			effects.enabled = false;
 			BuildCharUpdate(nodes);
 			BuildLevelUp(nodes);
 			BuildTraining(nodes);
 			BuildSkillManage(nodes);
 			BuildConstellation(nodes);
 			BuildCrystalShop(nodes);
+			BuildCheats(nodes.parent);
+		}
+
+		/// <summary>The cheat menu (EWCheat), kept with the UI root: a finger held in the top-left corner
+		/// opens it over the UI camera (its IMGUI buttons: the host's `gui CAPTION`).</summary>
+		public static EWCheat BuildCheats(Transform root)
+		{
+			return Node<EWCheat>("EWCheat", root);
 		}
 
 		static void RegisterGrowthAssets()

@@ -3,7 +3,7 @@ using System.Collections;
 using UnityEngine;
 using Xunit;
 
-// The cheat menu (EWCheat, held open by a touch in the top-left corner): its player panel's buttons send
+// The cheat menu (EWCheat, the host's under the UI root, held open by a touch in the top-left corner): its player panel's buttons send
 // the test.* routes with the amounts in their fields, and the edge stand-in (stubs/Server) answers with
 // what the panel hands to the account and the role.
 public class CheatTests : IDisposable
@@ -28,8 +28,6 @@ public class CheatTests : IDisposable
 			GameTables.Set("JsonData/PlayerLevelAttributesData", "{\"1\":{\"xp\":60},\"2\":{\"xp\":100},\"3\":{\"xp\":200}}");
 			WorldKit.Table("JsonData/SetGearData", "{}");
 		});
-		GameObject global = GameObject.Find("GlobalManager");
-		EWCheat cheats = global.AddComponent<EWCheat>();
 		RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
 		int hc = PlayerAccountManager.Instance.accountInfo.HCCount;
 		int stamina = role.stamina.curCount;
