@@ -90,32 +90,8 @@ namespace Host
 		{
 			GameObject go = Node(name, nodes);
 			T screen = go.AddComponent<T>();
-			FillFields(screen, 0);
+			Fill(screen, 0);
 			return screen;
-		}
-
-		static void FillFields(Component owner, int depth)
-		{
-			foreach (FieldInfo f in owner.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-			{
-				object value = f.GetValue(owner);
-				if (f.FieldType.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType.GetElementType()) && value == null)
-				{
-					f.SetValue(owner, Array.CreateInstance(f.FieldType.GetElementType(), 0));
-					continue;
-				}
-				if (value != null && !(value is UnityEngine.Object && !(UnityEngine.Object)value))
-					continue;
-				if (f.FieldType == typeof(GameObject))
-					f.SetValue(owner, Node(f.Name, owner.transform));
-				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(Transform))
-				{
-					Component c = Node(f.Name, owner.transform).AddComponent(f.FieldType);
-					f.SetValue(owner, c);
-					if (depth == 0 && c is MonoBehaviour)
-						FillFields(c, depth + 1);
-				}
-			}
 		}
 
 		/// <summary>The character screen: its labels and tips, the detail page (hidden), the current page
