@@ -35,28 +35,10 @@ namespace Host
 			}
 		}
 
-		/// <summary>A child at a slash path below parent (made as needed), with a T (added when missing).</summary>
-		static T At<T>(Transform parent, string path) where T : Component
-		{
-			GameObject go = At(parent, path);
-			T c = go.GetComponent<T>();
-			return c != null ? c : go.AddComponent<T>();
-		}
-
 		/// <summary>A private serialized field, set as the prefab sets it.</summary>
 		static void Serialize(object target, string field, object value)
 		{
 			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
-		}
-
-		static GameObject At(Transform parent, string path)
-		{
-			foreach (string name in path.Split('/'))
-			{
-				Transform next = parent.Find(name);
-				parent = next != null ? next : Node(name, parent).transform;
-			}
-			return parent.gameObject;
 		}
 
 		/// <summary>Buttons at the paths below a screen, each sending it its name (Message).</summary>
@@ -65,7 +47,7 @@ namespace Host
 			foreach (string path in paths)
 			{
 				int slash = path.LastIndexOf('/');
-				Button(path.Substring(slash + 1), slash < 0 ? t : At(t, path.Substring(0, slash)).transform, screen);
+				Button(path.Substring(slash + 1), slash < 0 ? t : Under(t, path.Substring(0, slash)).transform, screen);
 			}
 		}
 
@@ -79,42 +61,42 @@ namespace Host
 		{
 			UIInventory screen = Node<UIInventory>("UIInventory", nodes);
 			Transform t = screen.transform;
-			At(t, "SubTypePanel");
+			Under(t, "SubTypePanel");
 			foreach (string name in new[] { "All", "Weapons", "Other" })
-				At<UILabel>(t, "SubTypePanel/Container/" + name + "/Label");
-			At<UILabel>(t, "SubTypePanel/Container/Select/LabelTemplate");
-			At<UILabel>(t, "Package/InventoryCountLabel");
-			At<UIProgressBar>(t, "Package/InventoryProgress");
-			At<UILabel>(t, "Package/AllType/Label");
+				Under<UILabel>(t, "SubTypePanel/Container/" + name + "/Label");
+			Under<UILabel>(t, "SubTypePanel/Container/Select/LabelTemplate");
+			Under<UILabel>(t, "Package/InventoryCountLabel");
+			Under<UIProgressBar>(t, "Package/InventoryProgress");
+			Under<UILabel>(t, "Package/AllType/Label");
 			Buttons(t, screen, "Package/VIPButton", "BottomButtons/Equip", "BottomButtons/Sell", "BottomButtons/BreakDown", "BottomButtons/Reforge", "Close");
-			At<UILabel>(t, "BottomButtons/Sell/PriceLabel");
-			At<UILabel>(t, "BottomButtons/CharacterPS/Label");
+			Under<UILabel>(t, "BottomButtons/Sell/PriceLabel");
+			Under<UILabel>(t, "BottomButtons/CharacterPS/Label");
 
 			// The bag's grid: a clipped scroll view with two rows of four cells; a cell selects its item.
-			GameObject scroll = At(t, "Package/ItemsPanel/ScrollView");
+			GameObject scroll = Under(t, "Package/ItemsPanel/ScrollView");
 			UIPanel panel = scroll.AddComponent<UIPanel>();
 			panel.baseClipRegion = new Vector4(0, 0, 400, 200);
 			UIScrollView scrollView = scroll.AddComponent<UIScrollView>();
 			scrollView.movement = UIScrollView.Movement.Vertical;
 			SpringPanel spring = scroll.AddComponent<SpringPanel>();
-			UIWrapContent wrapContent = At<UIWrapContent>(scroll.transform, "Wrap");
+			UIWrapContent wrapContent = Under<UIWrapContent>(scroll.transform, "Wrap");
 			for (int row = 0; row < 2; row++)
 			{
-				GameObject set = At(wrapContent.transform, "Set" + row);
+				GameObject set = Under(wrapContent.transform, "Set" + row);
 				set.AddComponent<UIWidget>().height = 100;
 				UIInventoryItem[] cells = new UIInventoryItem[4];
 				for (int i = 0; i < 4; i++)
 				{
 					UIInventoryItem item = Node<UIInventoryItem>("Cell" + i, set.transform);
 					Transform cell = item.transform;
-					Serialize(item, "iconTexture", At<UITexture>(cell, "Icon"));
-					Serialize(item, "extraSprite", At<UISprite>(cell, "Extra"));
-					Serialize(item, "bgSprite", At<UISprite>(cell, "Bg"));
-					Serialize(item, "gearStatusSprite", At<UISprite>(cell, "Status"));
-					Serialize(item, "newSprite", At<UISprite>(cell, "New"));
-					Serialize(item, "gsCompareLabel", At<UILabel>(cell, "Compare"));
-					Serialize(item, "itemCountLabel", At<UILabel>(cell, "Count"));
-					Serialize(item, "highlightSprite", At<UISprite>(cell, "Highlight"));
+					Serialize(item, "iconTexture", Under<UITexture>(cell, "Icon"));
+					Serialize(item, "extraSprite", Under<UISprite>(cell, "Extra"));
+					Serialize(item, "bgSprite", Under<UISprite>(cell, "Bg"));
+					Serialize(item, "gearStatusSprite", Under<UISprite>(cell, "Status"));
+					Serialize(item, "newSprite", Under<UISprite>(cell, "New"));
+					Serialize(item, "gsCompareLabel", Under<UILabel>(cell, "Compare"));
+					Serialize(item, "itemCountLabel", Under<UILabel>(cell, "Count"));
+					Serialize(item, "highlightSprite", Under<UISprite>(cell, "Highlight"));
 					// A tap selects the cell's item.
 					cell.gameObject.AddComponent<BoxCollider>();
 					cell.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(screen, "OnSelectItemCallback") { parameters = new[] { new EventDelegate.Parameter(item, null) } });
@@ -122,38 +104,38 @@ namespace Host
 				}
 				set.AddComponent<UIInventoryItemsSet>().items = cells;
 			}
-			UIInventoryItemsPanel itemsPanel = At<UIInventoryItemsPanel>(t, "Package/ItemsPanel");
+			UIInventoryItemsPanel itemsPanel = Under<UIInventoryItemsPanel>(t, "Package/ItemsPanel");
 			itemsPanel.scrollView = scrollView;
 			itemsPanel.springPanel = spring;
 			itemsPanel.wrapContent = wrapContent;
 
-			Transform detail = At(t, "ItemDetailPanel").transform;
+			Transform detail = Under(t, "ItemDetailPanel").transform;
 			foreach (string path in new[] { "Name", "SignGS/CurrentGS", "RequiresLevelContainer/RequiresLevel", "DesLabel" })
-				At<UILabel>(detail, path);
-			At<UIListContainer>(detail, "DescListGroup/DescList");
+				Under<UILabel>(detail, path);
+			Under<UIListContainer>(detail, "DescListGroup/DescList");
 			detail.gameObject.AddComponent<UIInventoryItemDetailPanel>();
 
-			Transform character = At(t, "CharacterDetailPanel").transform;
+			Transform character = Under(t, "CharacterDetailPanel").transform;
 			foreach (string path in new[] { "VIP/Label", "RoleIcon/NickNameLabel", "RoleIcon/GuildNameLabel", "BasicInfo/Level",
 				"BasicInfo/Attack/ValueLabel", "BasicInfo/Defence/ValueLabel", "BasicInfo/HP/ValueLabel", "BasicInfo/PS/Label",
 				"BasicInfo/Attack/Title", "BasicInfo/Defence/Title", "BasicInfo/HP/Title" })
-				At<UILabel>(character, path);
-			At<UISprite>(character, "RoleIcon");
-			At<UIProgressBar>(character, "BasicInfo/EXP/XPProgress");
-			At<UIListContainer>(character, "AttributeListGroup/AttributeList");
+				Under<UILabel>(character, path);
+			Under<UISprite>(character, "RoleIcon");
+			Under<UIProgressBar>(character, "BasicInfo/EXP/XPProgress");
+			Under<UIListContainer>(character, "AttributeListGroup/AttributeList");
 			character.gameObject.AddComponent<UIInventoryCharacterDetailPanel>();
 
-			UICheckVIPPanel check = At<UICheckVIPPanel>(t, "CheckVIPPanel");
-			check.titleLabel = At<UILabel>(check.transform, "Title");
-			check.contentLabel = At<UILabel>(check.transform, "Content");
-			check.buttonLabel = At<UILabel>(check.transform, "Button/Label");
-			UIGearBreakDownPanel breakdown = At<UIGearBreakDownPanel>(t, "GearBreakDownPanel");
-			breakdown.itemsGrid = At<UIGrid>(breakdown.transform, "Grid");
-			Transform result = At<UISprite>(breakdown.itemsGrid.transform, "Cell").transform;
-			At<UISprite>(At<UITexture>(result, "Texture").transform, "Sprite");
-			At<UILabel>(result, "ItemNameLabel");
-			At<UILabel>(result, "ItemCountLabel");
-			At<UIPreview>(t, "PreviewAnchor/PlayerPerviewCtrl");
+			UICheckVIPPanel check = Under<UICheckVIPPanel>(t, "CheckVIPPanel");
+			check.titleLabel = Under<UILabel>(check.transform, "Title");
+			check.contentLabel = Under<UILabel>(check.transform, "Content");
+			check.buttonLabel = Under<UILabel>(check.transform, "Button/Label");
+			UIGearBreakDownPanel breakdown = Under<UIGearBreakDownPanel>(t, "GearBreakDownPanel");
+			breakdown.itemsGrid = Under<UIGrid>(breakdown.transform, "Grid");
+			Transform result = Under<UISprite>(breakdown.itemsGrid.transform, "Cell").transform;
+			Under<UISprite>(Under<UITexture>(result, "Texture").transform, "Sprite");
+			Under<UILabel>(result, "ItemNameLabel");
+			Under<UILabel>(result, "ItemCountLabel");
+			Under<UIPreview>(t, "PreviewAnchor/PlayerPerviewCtrl");
 			screen._allButtons = new BoxCollider[0];
 		}
 
@@ -162,7 +144,7 @@ namespace Host
 		{
 			foreach (string path in paths)
 			{
-				UIButton button = At<UIButton>(screen.transform, path);
+				UIButton button = Under<UIButton>(screen.transform, path);
 				button.gameObject.AddComponent<BoxCollider>();
 				button.onClick.Add(new EventDelegate(screen, "Message") { parameters = new[] { new EventDelegate.Parameter(button.gameObject, null) } });
 			}
@@ -174,7 +156,7 @@ namespace Host
 			GameObject prefab = EngineHost.CreatePrefab("UIGachaAnim");
 			UIGachaAnim anim = prefab.AddComponent<UIGachaAnim>();
 			anim._gate = prefab.AddComponent<Animation>();
-			anim.mask = At<MeshRenderer>(prefab.transform, "Mask");
+			anim.mask = Under<MeshRenderer>(prefab.transform, "Mask");
 			anim.mask.sharedMaterial = new Material("gacha_mask");
 			return prefab;
 		}
@@ -183,18 +165,18 @@ namespace Host
 		static UIGachaCoverPage BuildGachaCover(Transform nodes)
 		{
 			GameObject node = Node("UIGachaCoverPage", nodes);
-			At(node.transform, "CardList/ScrollView").AddComponent<UIPanel>().baseClipRegion = new Vector4(0, 0, 900, 400);
-			Transform card = At(node.transform, "CardList/ScrollView/Grid/GachaCardItem").transform;
+			Under(node.transform, "CardList/ScrollView").AddComponent<UIPanel>().baseClipRegion = new Vector4(0, 0, 900, 400);
+			Transform card = Under(node.transform, "CardList/ScrollView/Grid/GachaCardItem").transform;
 			card.gameObject.AddComponent<UIWidget>().width = 200;
-			At<WebTexture>(card, "AdWebTexture");
-			At<UIWidget>(card, "Normal");
+			Under<WebTexture>(card, "AdWebTexture");
+			Under<UIWidget>(card, "Normal");
 			foreach (string path in new[] { "Normal/TypeLabel", "Normal/PromotionBGSprite/PromotionLabel", "Normal/BottomPart/PrimeCostLabel",
 				"Normal/BottomPart/FreeIndicatorLabel", "Normal/BottomPart/PriceInfo/CountLabel", "Normal/BottomPart/NowFreeLabel" })
-				At<UILabel>(card, path);
-			At<UITexture>(card, "Normal/GachaTexture");
-			At<UIWidget>(card, "Normal/BottomPart/PriceInfo");
-			At<UISprite>(card, "Normal/BottomPart/PriceInfo/CurrencySprite");
-			At<BoxCollider>(card, "ClickableCollider");
+				Under<UILabel>(card, path);
+			Under<UITexture>(card, "Normal/GachaTexture");
+			Under<UIWidget>(card, "Normal/BottomPart/PriceInfo");
+			Under<UISprite>(card, "Normal/BottomPart/PriceInfo/CurrencySprite");
+			Under<BoxCollider>(card, "ClickableCollider");
 			UIGachaCoverPage cover = node.AddComponent<UIGachaCoverPage>();
 			cover._allButtons = new BoxCollider[0];
 			Buttons(node.transform, cover, "Close");
@@ -206,42 +188,42 @@ namespace Host
 		{
 			GameObject node = Node("UIGachaDetailPage", nodes);
 			Transform t = node.transform;
-			At<UITexture>(t, "LeftPart/GachaTexture");
+			Under<UITexture>(t, "LeftPart/GachaTexture");
 			foreach (string path in new[] { "LeftPart/PromotionBGSprite/PromotionLabel", "LeftPart/GachaTitleLabel", "LeftPart/TipBG/GachaDescLabel", "LeftPart/FreeLabel" })
-				At<UILabel>(t, path);
+				Under<UILabel>(t, path);
 			// The guarantee panel.
-			Transform g = At(t, "GuaranteePanel").transform;
-			At<UIWidget>(g, "Guarantee");
-			At<UILabel>(g, "Guarantee/NTimes");
-			At<UILabel>(g, "Guarantee/ProgressLabel");
-			UIProgressBar bar = At<UIProgressBar>(g, "Guarantee/ProgressBar");
-			bar.foregroundWidget = At<UISprite>(bar.transform, "Fill");
-			At<UISprite>(g, "Guarantee/IconBGSprite");
-			At<UITexture>(g, "Guarantee/IconBGSprite/NextItemTexture");
-			At<UISprite>(g, "Guarantee/IconBGSprite/QuestionMarkSprite");
-			At<ParticleSystem>(g, "Guarantee/IconBGSprite/Box");
-			At<UIGrid>(g, "TargetPosition/Grid");
-			At<UISprite>(g, "TargetPosition/Grid/ItemTemplate").gameObject.AddComponent<TweenScale>();
-			At<UISprite>(At<UITexture>(g, "TargetPosition/Grid/ItemTemplate/Icon").transform, "Groove");
-			At<ParticleSystem>(g, "TargetPosition/ShanGuang");
-			At<UISprite>(g, "Mask");
-			At(g, "NormalPosition");
+			Transform g = Under(t, "GuaranteePanel").transform;
+			Under<UIWidget>(g, "Guarantee");
+			Under<UILabel>(g, "Guarantee/NTimes");
+			Under<UILabel>(g, "Guarantee/ProgressLabel");
+			UIProgressBar bar = Under<UIProgressBar>(g, "Guarantee/ProgressBar");
+			bar.foregroundWidget = Under<UISprite>(bar.transform, "Fill");
+			Under<UISprite>(g, "Guarantee/IconBGSprite");
+			Under<UITexture>(g, "Guarantee/IconBGSprite/NextItemTexture");
+			Under<UISprite>(g, "Guarantee/IconBGSprite/QuestionMarkSprite");
+			Under<ParticleSystem>(g, "Guarantee/IconBGSprite/Box");
+			Under<UIGrid>(g, "TargetPosition/Grid");
+			Under<UISprite>(g, "TargetPosition/Grid/ItemTemplate").gameObject.AddComponent<TweenScale>();
+			Under<UISprite>(Under<UITexture>(g, "TargetPosition/Grid/ItemTemplate/Icon").transform, "Groove");
+			Under<ParticleSystem>(g, "TargetPosition/ShanGuang");
+			Under<UISprite>(g, "Mask");
+			Under(g, "NormalPosition");
 			// The offer's rewards: four slots and the question mark (the fifth).
 			for (int i = 0; i < 5; i++)
 			{
-				Transform slot = At<UISprite>(t, "RightPart/Items/Item" + i).transform;
-				At<UISprite>(slot, "Icon/Groove");
+				Transform slot = Under<UISprite>(t, "RightPart/Items/Item" + i).transform;
+				Under<UISprite>(slot, "Icon/Groove");
 				slot.FindChild("Icon").gameObject.AddComponent<UITexture>();
-				At<UILabel>(slot, "Attr");
+				Under<UILabel>(slot, "Attr");
 			}
 			foreach (string button in new[] { "BatchBuyButton", "BuyButton" })
 			{
-				Transform b = At<UIButton>(t, "BottomPart/" + button).transform;
+				Transform b = Under<UIButton>(t, "BottomPart/" + button).transform;
 				b.gameObject.AddComponent<UIWidget>();
 				b.gameObject.AddComponent<UIAlignChildren>();
 				foreach (string path in new[] { "CountLabelBG/CountLabel", "CostLabel", "PrimeCostLabel" })
-					At<UILabel>(b, path);
-				At<UISprite>(b, "CurrencySprite");
+					Under<UILabel>(b, path);
+				Under<UISprite>(b, "CurrencySprite");
 			}
 			UIGachaDetailPage detail = node.AddComponent<UIGachaDetailPage>();
 			detail._allButtons = new BoxCollider[0];
@@ -255,19 +237,19 @@ namespace Host
 		{
 			GameObject node = Node("UIGachaResultPage", nodes);
 			Transform t = node.transform;
-			At(t, "Frame").AddComponent<Animation>();
-			At<ParticleSystem>(t, "Frame/Decorations/congratulations");
-			At<UIGrid>(t, "Frame/Items");
+			Under(t, "Frame").AddComponent<Animation>();
+			Under<ParticleSystem>(t, "Frame/Decorations/congratulations");
+			Under<UIGrid>(t, "Frame/Items");
 			for (int i = 0; i < 10; i++)
 			{
-				Transform slot = At<UISprite>(t, "Frame/Items/Slot" + i).transform;
+				Transform slot = Under<UISprite>(t, "Frame/Items/Slot" + i).transform;
 				slot.gameObject.AddComponent<TweenScale>().duration = 0.2f;
 				slot.gameObject.AddComponent<BoxCollider>();
-				At<UISprite>(At<UITexture>(slot, "IconTexture").transform, "Groove");
-				At<UILabel>(slot, "AttrLabel");
+				Under<UISprite>(Under<UITexture>(slot, "IconTexture").transform, "Groove");
+				Under<UILabel>(slot, "AttrLabel");
 			}
-			At<UIButton>(t, "Frame/ContinueButton");
-			At<UILabel>(t, "Frame/SkipButton");
+			Under<UIButton>(t, "Frame/ContinueButton");
+			Under<UILabel>(t, "Frame/SkipButton");
 			UIGachaResultPage result = node.AddComponent<UIGachaResultPage>();
 			Tappable(result, "Frame/ContinueButton", "Frame/SkipButton");
 			return result;

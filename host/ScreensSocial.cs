@@ -31,24 +31,6 @@ namespace Host
 			}
 		}
 
-		/// <summary>The object at a path under the parent, made with the missing objects on the way.</summary>
-		static GameObject SocialPart(Transform parent, string path)
-		{
-			foreach (string name in path.Split('/'))
-			{
-				Transform next = parent.Find(name);
-				parent = next != null ? next : Node(name, parent).transform;
-			}
-			return parent.gameObject;
-		}
-
-		/// <summary>The component at a path under the parent (added if the object lacks it).</summary>
-		static T SocialPart<T>(Transform parent, string path) where T : Component
-		{
-			GameObject go = SocialPart(parent, path);
-			return go.GetComponent<T>() ?? go.AddComponent<T>();
-		}
-
 		/// <summary>Every button of a screen without a click of its own sends the screen its name (with a collider to take taps).</summary>
 		static void SocialTaps(UINodeDelegate screen)
 		{
@@ -84,10 +66,10 @@ namespace Host
 					continue;
 				string name = char.ToUpper(f.Name[0]) + f.Name.Substring(1);
 				if (f.FieldType == typeof(GameObject))
-					f.SetValue(owner, SocialPart(owner.transform, name));
+					f.SetValue(owner, Under(owner.transform, name));
 				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
 				{
-					GameObject part = SocialPart(owner.transform, name);
+					GameObject part = Under(owner.transform, name);
 					f.SetValue(owner, part.GetComponent(f.FieldType) ?? part.AddComponent(f.FieldType));
 				}
 			}
@@ -99,17 +81,17 @@ namespace Host
 		public static UIMailBox BuildMailBox(Transform nodes)
 		{
 			GameObject go = Node("UIMailBox", nodes);
-			SocialPart<UISprite>(go.transform, "BG").width = 1100;
-			SocialPart(go.transform, "BG/Circle");
-			GameObject view = SocialPart(go.transform, "MailsScrollView");
+			Under<UISprite>(go.transform, "BG").width = 1100;
+			Under(go.transform, "BG/Circle");
+			GameObject view = Under(go.transform, "MailsScrollView");
 			view.AddComponent<UIPanel>();
 			view.AddComponent<UIScrollView>();
-			SocialPart(view.transform, "TouchBg");
-			SocialPart<UIGrid>(view.transform, "Grid");
+			Under(view.transform, "TouchBg");
+			Under<UIGrid>(view.transform, "Grid");
 			UIListContainer list = view.AddComponent<UIListContainer>();
 			foreach (string button in new[] { "AllButton", "SystemButton", "InvitationButton" })
-				SocialPart<UILabel>(SocialPart<UIButton>(go.transform, "Buttons/" + button).transform, "Label");
-			SocialPart<UIButton>(go.transform, "CloseMailBoxButton");
+				Under<UILabel>(Under<UIButton>(go.transform, "Buttons/" + button).transform, "Label");
+			Under<UIButton>(go.transform, "CloseMailBoxButton");
 			UIMailBox box = go.AddComponent<UIMailBox>();
 			SocialTaps(box);
 			list._controlType = UIListContainer.ListControlType.UIGrid;
@@ -124,38 +106,38 @@ namespace Host
 			row.AddComponent<UISprite>();
 			row.AddComponent<TweenAlpha>();
 			row.AddComponent<TweenPosition>();
-			SocialPart<UISprite>(row.transform, "IconBGSprite/NewSprite");
-			SocialPart<UISprite>(row.transform, "IconBGSprite/IconSprite");
+			Under<UISprite>(row.transform, "IconBGSprite/NewSprite");
+			Under<UISprite>(row.transform, "IconBGSprite/IconSprite");
 			foreach (string label in new[] { "TitleLabel", "FromLabel", "CountDownLabel", "SentDateLabel" })
-				SocialPart<UILabel>(row.transform, label);
+				Under<UILabel>(row.transform, label);
 			for (int i = 0; i < 3; i++)
 				GiftSlot(row.transform, "Gifts/Gift" + i);
 			UIMailListItem item = row.AddComponent<UIMailListItem>();
 			SocialClick(row.transform, item, "MailItemClicked", row);
 			foreach (string button in new[] { "OKButton", "ClaimButton", "AcceptButton", "RejectButton" })
-				SocialClick(SocialPart<UIButton>(row.transform, "Buttons/" + button), item, button + "Clicked", row);
+				SocialClick(Under<UIButton>(row.transform, "Buttons/" + button), item, button + "Clicked", row);
 			return row;
 		}
 
 		/// <summary>A gift slot: its background sprite, the count, the icon with its groove sprite.</summary>
 		static void GiftSlot(Transform parent, string path)
 		{
-			Transform slot = SocialPart<UISprite>(parent, path).transform;
-			SocialPart<UILabel>(slot, "Count");
-			SocialPart<UISprite>(SocialPart<UITexture>(slot, "Icon").transform, "Groove");
+			Transform slot = Under<UISprite>(parent, path).transform;
+			Under<UILabel>(slot, "Count");
+			Under<UISprite>(Under<UITexture>(slot, "Icon").transform, "Groove");
 		}
 
 		/// <summary>The mail shown open: its labels, the buttons of each kind of mail, the gift slots.</summary>
 		public static UIMailDetail BuildMailDetail(Transform nodes)
 		{
 			GameObject go = Node("UIMailDetail", nodes);
-			Transform frame = SocialPart(go.transform, "Frame").transform;
-			SocialPart<UIPanel>(frame, "ContentPanel").gameObject.AddComponent<UIScrollView>();
-			SocialPart<UISprite>(frame, "ContentBG");
+			Transform frame = Under(go.transform, "Frame").transform;
+			Under<UIPanel>(frame, "ContentPanel").gameObject.AddComponent<UIScrollView>();
+			Under<UISprite>(frame, "ContentBG");
 			foreach (string button in new[] { "CloseButton", "OKButton", "ClaimButton", "DeleteButton", "RejectButton", "AcceptButton" })
-				SocialPart<UIButton>(frame, button);
+				Under<UIButton>(frame, button);
 			foreach (string label in new[] { "TitleLabel", "SenderLabel", "SentDateLabel", "ContentPanel/ContentLabel", "DecorationPanel/ExpireLabel" })
-				SocialPart<UILabel>(frame, label);
+				Under<UILabel>(frame, label);
 			for (int i = 0; i < 4; i++)
 				GiftSlot(frame, "Gifts/Gift" + i);
 			UIMailDetail detail = go.AddComponent<UIMailDetail>();
@@ -169,31 +151,31 @@ namespace Host
 		public static UIFriends BuildFriends(Transform nodes)
 		{
 			GameObject go = Node("UIFriends", nodes);
-			Transform c = SocialPart(go.transform, "Container").transform;
+			Transform c = Under(go.transform, "Container").transform;
 			UIButton[] tabs = new UIButton[2];
 			string[] tabNames = { "Tabs/MyFriends", "Tabs/AddFriends" };
 			for (int i = 0; i < 2; i++)
 			{
-				tabs[i] = SocialPart<UIButton>(c, tabNames[i]);
-				SocialPart(tabs[i].transform, "Select");
-				SocialPart(tabs[i].transform, "UnSelect");
+				tabs[i] = Under<UIButton>(c, tabNames[i]);
+				Under(tabs[i].transform, "Select");
+				Under(tabs[i].transform, "UnSelect");
 			}
-			SocialPart<UILabel>(c, "VIPBG/VIPLabel");
-			SocialPart<UILabel>(c, "FriendsCountLabel").gameObject.AddComponent<TweenAlpha>();
-			SocialPart<UIWidget>(c, "Contents/MyFriendsContainer");
-			SocialPart<UILabel>(c, "Contents/MyFriendsContainer/BGBoard/HintLabel");
-			Transform table = SocialPart<UITable>(c, "Contents/MyFriendsContainer/MyFriendsPanel/Table").transform;
+			Under<UILabel>(c, "VIPBG/VIPLabel");
+			Under<UILabel>(c, "FriendsCountLabel").gameObject.AddComponent<TweenAlpha>();
+			Under<UIWidget>(c, "Contents/MyFriendsContainer");
+			Under<UILabel>(c, "Contents/MyFriendsContainer/BGBoard/HintLabel");
+			Transform table = Under<UITable>(c, "Contents/MyFriendsContainer/MyFriendsPanel/Table").transform;
 			GameObject row = FriendRow(table);
-			SocialPart<UIWidget>(c, "Contents/AddFriendsContainer");
-			SocialPart<UIPanel>(c, "Contents/AddFriendsContainer/AddFriendsPanel").gameObject.AddComponent<UIScrollView>();
-			SocialPart<UILabel>(c, "Contents/AddFriendsContainer/BGBoard/HintLabel");
-			SocialPart<UITable>(c, "Contents/AddFriendsContainer/AddFriendsPanel/Table");
-			SocialPart<UIInput>(c, "Contents/AddFriendsContainer/SearchField/SearchInput").label = SocialPart<UILabel>(c, "Contents/AddFriendsContainer/SearchField/SearchInput/Label");
-			SocialPart<BoxCollider>(c, "Contents/AddFriendsContainer/SearchField/SearchInput");
-			SocialPart<UIButton>(c, "Contents/AddFriendsContainer/SearchField/SearchButton");
-			SocialPart<UILabel>(c, "Contents/AddFriendsContainer/IndicateLabelBG/IndicateLabel");
-			SocialPart<UILabel>(c, "FloatingHintPanel/FloatingHintLabel");
-			SocialPart<UIButton>(c, "Close");
+			Under<UIWidget>(c, "Contents/AddFriendsContainer");
+			Under<UIPanel>(c, "Contents/AddFriendsContainer/AddFriendsPanel").gameObject.AddComponent<UIScrollView>();
+			Under<UILabel>(c, "Contents/AddFriendsContainer/BGBoard/HintLabel");
+			Under<UITable>(c, "Contents/AddFriendsContainer/AddFriendsPanel/Table");
+			Under<UIInput>(c, "Contents/AddFriendsContainer/SearchField/SearchInput").label = Under<UILabel>(c, "Contents/AddFriendsContainer/SearchField/SearchInput/Label");
+			Under<BoxCollider>(c, "Contents/AddFriendsContainer/SearchField/SearchInput");
+			Under<UIButton>(c, "Contents/AddFriendsContainer/SearchField/SearchButton");
+			Under<UILabel>(c, "Contents/AddFriendsContainer/IndicateLabelBG/IndicateLabel");
+			Under<UILabel>(c, "FloatingHintPanel/FloatingHintLabel");
+			Under<UIButton>(c, "Close");
 			UIFriends friends = go.AddComponent<UIFriends>();
 			foreach (UIButton tab in tabs)
 				SocialClick(tab, friends, "TabButtonClicked", tab);
@@ -206,7 +188,7 @@ namespace Host
 		/// <summary>A friend row with its serialized widgets set, as the prefab holds them.</summary>
 		static GameObject FriendRow(Transform table)
 		{
-			GameObject row = SocialPart(table, "FriendItem");
+			GameObject row = Under(table, "FriendItem");
 			UIFriendItem item = row.AddComponent<UIFriendItem>();
 			foreach (string[] field in new[] {
 				new[] { "roleIconSprite", "RoleIcon", "UISprite" }, new[] { "levelLabel", "Level", "UILabel" },
@@ -216,7 +198,7 @@ namespace Host
 				new[] { "addButton", "AddButton", "UIButton" }, new[] { "giveEnergyButton", "GiveButton", "UIButton" },
 				new[] { "receiveEnergyButton", "ReceiveButton", "UIButton" } })
 			{
-				GameObject part = SocialPart(row.transform, field[1]);
+				GameObject part = Under(row.transform, field[1]);
 				Component widget = part.GetComponent(field[2]) ?? part.AddComponent(field[2]);
 				typeof(UIFriendItem).GetField(field[0], BindingFlags.NonPublic | BindingFlags.Instance).SetValue(item, widget);
 			}
@@ -234,31 +216,31 @@ namespace Host
 
 			GameObject prefab = EngineHost.CreatePrefab("UIPlayerDetail");
 			prefab.AddComponent<UIPanel>();
-			Transform roles = SocialPart<UIPanel>(prefab.transform, "RolesPanel").transform;
-			SocialPart<UIWidget>(roles, "Container");
+			Transform roles = Under<UIPanel>(prefab.transform, "RolesPanel").transform;
+			Under<UIWidget>(roles, "Container");
 			foreach (string label in new[] { "VIPLabel", "PlayerNameLabel", "GuildNameLabel" })
-				SocialPart<UILabel>(roles, "Container/BG/Top/" + label);
+				Under<UILabel>(roles, "Container/BG/Top/" + label);
 			foreach (string button in new[] { "AddFriendButton", "DeleteFriendButton", "InviteToGuildButton" })
-				SocialPart<UIButton>(roles, "Container/Buttons/" + button);
-			Transform item = SocialPart(SocialPart<UITable>(roles, "Container/ScrollView/Table").transform, "Item").transform;
-			SocialPart<UILabel>(item, "LevelLabel");
-			SocialPart<UILabel>(item, "GSLabel");
-			SocialPart<UISprite>(item, "RoleIcon");
-			SocialPart(item, "Highlight");
+				Under<UIButton>(roles, "Container/Buttons/" + button);
+			Transform item = Under(Under<UITable>(roles, "Container/ScrollView/Table").transform, "Item").transform;
+			Under<UILabel>(item, "LevelLabel");
+			Under<UILabel>(item, "GSLabel");
+			Under<UISprite>(item, "RoleIcon");
+			Under(item, "Highlight");
 			roles.gameObject.AddComponent<UIPlayerRolesPanel>();
-			Transform gears = SocialPart<UIPanel>(prefab.transform, "GearsPanel").transform;
-			SocialPart<UIWidget>(gears, "Container");
-			SocialPart(gears, "Container/ContentBG/Grid");
-			SocialPart<UIPanel>(gears, "Container/GearDetailPanel");
-			SocialPart<UIWidget>(gears, "Container/GearDetailPanel/Container");
-			SocialPart<UILabel>(gears, "Container/GearDetailPanel/Container/NameLabel");
-			SocialPart<UILabel>(gears, "Container/GearDetailPanel/Container/PSLabel");
-			SocialPart<UIPanel>(gears, "Container/GearDetailPanel/Container/DescList").gameObject.AddComponent<UIListContainer>();
+			Transform gears = Under<UIPanel>(prefab.transform, "GearsPanel").transform;
+			Under<UIWidget>(gears, "Container");
+			Under(gears, "Container/ContentBG/Grid");
+			Under<UIPanel>(gears, "Container/GearDetailPanel");
+			Under<UIWidget>(gears, "Container/GearDetailPanel/Container");
+			Under<UILabel>(gears, "Container/GearDetailPanel/Container/NameLabel");
+			Under<UILabel>(gears, "Container/GearDetailPanel/Container/PSLabel");
+			Under<UIPanel>(gears, "Container/GearDetailPanel/Container/DescList").gameObject.AddComponent<UIListContainer>();
 			gears.gameObject.AddComponent<UIPlayerGearsPanel>();
-			UIPreview preview = SocialPart<UIPreview>(prefab.transform, "PreviewAnchor/PreviewCtrl");
+			UIPreview preview = Under<UIPreview>(prefab.transform, "PreviewAnchor/PreviewCtrl");
 			preview.gameObject.AddComponent<BoxCollider>();
-			preview._playerCamera = SocialPart<Camera>(preview.transform, "Camera");
-			SocialPart<UIButton>(prefab.transform, "Close");
+			preview._playerCamera = Under<Camera>(preview.transform, "Camera");
+			Under<UIButton>(prefab.transform, "Close");
 			SocialTaps(prefab.AddComponent<UIPlayerDetail>());
 			Resources.RegisterPrefab("Assets/UI/UINodes/PlayerDetail/UIPlayerDetail.prefab", prefab);
 		}
@@ -275,27 +257,27 @@ namespace Host
 			UIGuildItem item = row.AddComponent<UIGuildItem>();
 			SocialFields(item);
 			item.guildIntroContainer.width = 1000;
-			SocialPart<UILabel>(item.applyButton.transform, "ApplyButtonLabel");
+			Under<UILabel>(item.applyButton.transform, "ApplyButtonLabel");
 			SocialClick(item.applyButton, item, "Message", item.applyButton.gameObject);
 			guild.guildItemPrefab = row;
-			guild.addGuildScrollView = SocialPart<UIScrollView>(go.transform, "ApplyGuildContainer/ScrollView");
+			guild.addGuildScrollView = Under<UIScrollView>(go.transform, "ApplyGuildContainer/ScrollView");
 			guild.addGuildScrollView.gameObject.AddComponent<UIPanel>();
-			guild.addGuildGrid = SocialPart<UIGrid>(guild.addGuildScrollView.transform, "Grid");
+			guild.addGuildGrid = Under<UIGrid>(guild.addGuildScrollView.transform, "Grid");
 			SocialFields(guild);
-			guild.searchInput.label = SocialPart<UILabel>(guild.searchInput.transform, "Label");
+			guild.searchInput.label = Under<UILabel>(guild.searchInput.transform, "Label");
 			foreach (UIInput input in new[] { guild.searchInput, guild.guildNameInput, guild.guildIntroInput })
 				if (input != null && input.label == null)
-					input.label = SocialPart<UILabel>(input.transform, "Label");
+					input.label = Under<UILabel>(input.transform, "Label");
 			foreach (UIButton tab in new[] { guild.applyGuildTabButton, guild.createGuildTabButton })
 			{
-				SocialPart(tab.transform, "Select");
-				SocialPart(tab.transform, "UnSelect");
+				Under(tab.transform, "Select");
+				Under(tab.transform, "UnSelect");
 				SocialClick(tab, guild, "TabButtonClicked", tab);
 			}
 			guild.guildIntroInput.onChange.Add(new EventDelegate(guild, "GuildIntroChangedCallBack"));
-			SocialPart<UIButton>(go.transform, "Close");
-			SocialPart<UIButton>(go.transform, "SearchButton");
-			SocialPart<UIButton>(go.transform, "CreateButton");
+			Under<UIButton>(go.transform, "Close");
+			Under<UIButton>(go.transform, "SearchButton");
+			Under<UIButton>(go.transform, "CreateButton");
 			SocialTaps(guild);
 			return guild;
 		}
@@ -306,10 +288,10 @@ namespace Host
 		{
 			GameObject go = Node("UIGuildInfo", nodes);
 			UIGuildInfoPage page = go.AddComponent<UIGuildInfoPage>();
-			page.guildApplicationScrollView = SocialPart<UIScrollView>(go.transform, "ApplicationContainer/ScrollView");
-			page.guildApplicationGrid = SocialPart<UIGrid>(page.guildApplicationScrollView.transform, "Grid");
-			page.guildMemberScrollView = SocialPart<UIScrollView>(go.transform, "MemberContainer/ScrollView");
-			page.guildMemberGrid = SocialPart<UIGrid>(page.guildMemberScrollView.transform, "Grid");
+			page.guildApplicationScrollView = Under<UIScrollView>(go.transform, "ApplicationContainer/ScrollView");
+			page.guildApplicationGrid = Under<UIGrid>(page.guildApplicationScrollView.transform, "Grid");
+			page.guildMemberScrollView = Under<UIScrollView>(go.transform, "MemberContainer/ScrollView");
+			page.guildMemberGrid = Under<UIGrid>(page.guildMemberScrollView.transform, "Grid");
 			SocialFields(page, "lastSelectedItem", "selfItem");
 			UIGuildApplicationItem application = page.guildApplicationPrefab.AddComponent<UIGuildApplicationItem>();
 			SocialFields(application);
@@ -318,7 +300,7 @@ namespace Host
 			// The kick button's sprite, whose anchors UpdateBtn moves.
 			member.kickButton.gameObject.AddComponent<UISprite>();
 			foreach (string button in new[] { "Close", "CloseApplication", "CloseMember", "ChatButton", "ApplicationsButton", "MemberButton", "RejectAllButton", "QuitButton" })
-				SocialPart<UIButton>(go.transform, "Buttons/" + button);
+				Under<UIButton>(go.transform, "Buttons/" + button);
 			SocialTaps(page);
 			return page;
 		}
@@ -329,32 +311,32 @@ namespace Host
 		public static UIChat BuildChat(Transform nodes)
 		{
 			GameObject go = Node("UIChat", nodes);
-			Transform frame = SocialPart(go.transform, "Container/Frame").transform;
+			Transform frame = Under(go.transform, "Container/Frame").transform;
 			foreach (string list in new[] { "TownListPanel", "GuildListPanel" })
 			{
-				GameObject panel = SocialPart(frame, "List/" + list);
+				GameObject panel = Under(frame, "List/" + list);
 				panel.AddComponent<UIPanel>();
 				panel.AddComponent<UIScrollView>();
 				panel.AddComponent<UIChatList>();
-				SocialPart<UITable>(panel.transform, "Table");
-				Transform item = SocialPart(panel.transform, "Table/Item").transform;
+				Under<UITable>(panel.transform, "Table");
+				Transform item = Under(panel.transform, "Table/Item").transform;
 				foreach (string label in new[] { "Normal/Name", "Normal/Level", "Normal/VIP", "Normal/Content", "Normal/Time", "System/Title", "System/Content" })
-					SocialPart<UILabel>(item, label);
+					Under<UILabel>(item, label);
 			}
-			SocialPart(frame, "List/GuildTip");
-			SocialPart<UIButton>(frame, "Tabs/Guild");
-			SocialPart<UIToggle>(frame, "Tabs/Guild");
-			SocialPart<UIButton>(frame, "Tabs/Town");
-			SocialPart<UIToggle>(frame, "Tabs/Town");
-			SocialPart<UIWidget>(frame, "TipPanel/Tip");
-			SocialPart<UILabel>(frame, "TipPanel/Tip/cnt");
-			UIInput input = SocialPart<UIInput>(frame, "Input/InputBox");
-			input.label = SocialPart<UILabel>(input.transform, "Label");
-			SocialPart<UIButton>(frame, "Input/Send");
-			SocialPart<UIButton>(frame, "Close");
-			SocialPart<UILabel>(frame, "TipPanel/Pop/Frame/Title/name");
-			SocialPart<UIButton>(frame, "TipPanel/Pop/Frame/Buttons/Invite");
-			SocialPart<UILabel>(frame, "TipPanel/Pop/Frame/Buttons/Invite/Label");
+			Under(frame, "List/GuildTip");
+			Under<UIButton>(frame, "Tabs/Guild");
+			Under<UIToggle>(frame, "Tabs/Guild");
+			Under<UIButton>(frame, "Tabs/Town");
+			Under<UIToggle>(frame, "Tabs/Town");
+			Under<UIWidget>(frame, "TipPanel/Tip");
+			Under<UILabel>(frame, "TipPanel/Tip/cnt");
+			UIInput input = Under<UIInput>(frame, "Input/InputBox");
+			input.label = Under<UILabel>(input.transform, "Label");
+			Under<UIButton>(frame, "Input/Send");
+			Under<UIButton>(frame, "Close");
+			Under<UILabel>(frame, "TipPanel/Pop/Frame/Title/name");
+			Under<UIButton>(frame, "TipPanel/Pop/Frame/Buttons/Invite");
+			Under<UILabel>(frame, "TipPanel/Pop/Frame/Buttons/Invite/Label");
 			UIChat chat = go.AddComponent<UIChat>();
 			SocialTaps(chat);
 			return chat;
@@ -368,14 +350,14 @@ namespace Host
 		{
 			GameObject go = Node("UILeaderBoardCommon", nodes);
 			UILeaderBoardCommon screen = go.AddComponent<UILeaderBoardCommon>();
-			screen._player_Select = SocialPart(go.transform, "Tabs/player_select");
-			screen._player_Unselect = SocialPart<UIButton>(go.transform, "Tabs/player_unselect").gameObject;
-			screen._guild_Select = SocialPart(go.transform, "Tabs/guild_select");
-			screen._guild_Unselect = SocialPart<UIButton>(go.transform, "Tabs/guild_unselect").gameObject;
-			screen._fame_Select = SocialPart(go.transform, "Tabs/fame_select");
-			screen._fame_Unselect = SocialPart<UIButton>(go.transform, "Tabs/fame_unselect").gameObject;
-			screen._boardAnchor = SocialPart(go.transform, "BoardAnchor");
-			SocialPart<UIButton>(go.transform, "back_button");
+			screen._player_Select = Under(go.transform, "Tabs/player_select");
+			screen._player_Unselect = Under<UIButton>(go.transform, "Tabs/player_unselect").gameObject;
+			screen._guild_Select = Under(go.transform, "Tabs/guild_select");
+			screen._guild_Unselect = Under<UIButton>(go.transform, "Tabs/guild_unselect").gameObject;
+			screen._fame_Select = Under(go.transform, "Tabs/fame_select");
+			screen._fame_Unselect = Under<UIButton>(go.transform, "Tabs/fame_unselect").gameObject;
+			screen._boardAnchor = Under(go.transform, "BoardAnchor");
+			Under<UIButton>(go.transform, "back_button");
 			SocialTaps(screen);
 			return screen;
 		}
@@ -387,15 +369,15 @@ namespace Host
 			GameObject row = EngineHost.CreatePrefab("UILeaderBoardItemPlayer");
 			LeaderboardItemPlayer item = row.AddComponent<LeaderboardItemPlayer>();
 			row.AddComponent<BoxCollider>().size = new Vector3(400, 45, 0);
-			item._top = SocialPart<UISprite>(row.transform, "Top").gameObject;
-			item._second = SocialPart<UISprite>(row.transform, "Second").gameObject;
-			item._third = SocialPart<UISprite>(row.transform, "Third").gameObject;
-			item._highlight = SocialPart<UISprite>(row.transform, "Highlight").gameObject;
-			item._rankLabel = SocialPart<UILabel>(row.transform, "Rank");
-			item._nickName = SocialPart<UILabel>(row.transform, "Nick");
-			item._vip = SocialPart<UILabel>(row.transform, "Vip");
-			item._guildName = SocialPart<UILabel>(row.transform, "Guild");
-			item._ps = SocialPart<UILabel>(row.transform, "PS");
+			item._top = Under<UISprite>(row.transform, "Top").gameObject;
+			item._second = Under<UISprite>(row.transform, "Second").gameObject;
+			item._third = Under<UISprite>(row.transform, "Third").gameObject;
+			item._highlight = Under<UISprite>(row.transform, "Highlight").gameObject;
+			item._rankLabel = Under<UILabel>(row.transform, "Rank");
+			item._nickName = Under<UILabel>(row.transform, "Nick");
+			item._vip = Under<UILabel>(row.transform, "Vip");
+			item._guildName = Under<UILabel>(row.transform, "Guild");
+			item._ps = Under<UILabel>(row.transform, "PS");
 			Resources.RegisterPrefab("Assets/UI/UINodes/LeaderBoard/UILeaderBoardItemPlayer.prefab", row);
 
 			GameObject boards = EngineHost.CreatePrefab("LeaderBoard");
@@ -403,10 +385,10 @@ namespace Host
 			Transform t = boards.transform;
 			foreach (string kind in new[] { "PSPlayer", "PSGuild", "EventPlayer", "EventGuild", "PVP", "Fame" })
 			{
-				UIScrollView view = SocialPart<UIScrollView>(t, kind + "/ScrollView");
+				UIScrollView view = Under<UIScrollView>(t, kind + "/ScrollView");
 				view.gameObject.AddComponent<UIPanel>();
 				typeof(LeaderBoardComponent).GetField("_scrollView" + kind).SetValue(board, view);
-				typeof(LeaderBoardComponent).GetField("_grid" + kind).SetValue(board, SocialPart<UIGrid>(view.transform, "Grid"));
+				typeof(LeaderBoardComponent).GetField("_grid" + kind).SetValue(board, Under<UIGrid>(view.transform, "Grid"));
 			}
 			board._psPlayer = t.Find("PSPlayer").gameObject;
 			board._psGuild = t.Find("PSGuild").gameObject;
@@ -414,9 +396,9 @@ namespace Host
 			board._eventGuild = t.Find("EventGuild").gameObject;
 			board._pvp = t.Find("PVP").gameObject;
 			board._fame = t.Find("Fame").gameObject;
-			board._myPSPlayerRank = SocialPart<UILabel>(t, "MyRank");
-			board._myPSPlayerValue = SocialPart<UILabel>(t, "MyValue");
-			board._player_ClassLabel = SocialPart<UILabel>(t, "ClassLabel");
+			board._myPSPlayerRank = Under<UILabel>(t, "MyRank");
+			board._myPSPlayerValue = Under<UILabel>(t, "MyValue");
+			board._player_ClassLabel = Under<UILabel>(t, "ClassLabel");
 			Resources.RegisterPrefab("Assets/UI/UINodes/LeaderBoard/LeaderBoards.prefab", boards);
 		}
 	}
