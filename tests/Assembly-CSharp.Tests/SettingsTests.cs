@@ -30,20 +30,14 @@ public class SettingsTests : IDisposable
 		EngineHost.EndBuild();
 	}
 
+	/// <summary>The host's UI root; its town HUD, shown.</summary>
 	static UITownHUD TownHUD()
 	{
 		EngineHost.BeginBuild();
-		UITownHUD hud = new GameObject("UITownHUD").AddComponent<UITownHUD>();
-		hud._npcBarInfos = new UITownHUD.NpcBarInfo[0];
-		hud._settingMenu = new GameObject("SettingMenu");
-		hud._settingMenu.transform.parent = hud.transform;
-		hud._settingMenu.SetActive(false);
-		hud._bgmLabel = new GameObject("BgmLabel").AddComponent<UILabel>();
-		hud._sfxLabel = new GameObject("SfxLabel").AddComponent<UILabel>();
-		hud._facebookButtonLabel = new GameObject("FacebookLabel").AddComponent<UILabel>();
-		hud._facebookButton = new GameObject("FacebookButton").AddComponent<UIButton>();
-		hud._accountButton = new GameObject("AccountButton").AddComponent<UIButton>();
+		Transform nodes = Host.Scenes.BuildUIRoot();
 		EngineHost.EndBuild();
+		UITownHUD hud = nodes.Find("TownHUD").GetComponent<UITownHUD>();
+		hud.gameObject.SetActive(true);
 		return hud;
 	}
 

@@ -342,23 +342,16 @@ public class TownTests : System.IDisposable
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 
-	/// <summary>The login rewards' screen as its prefab holds it, and the prefab of its day cells.</summary>
-	static UILoginRewards LoginRewards()
-	{
-		WorldKit.Prefab<UILoginRewardItem>("Assets/UI/UINodes/LoginReward/UILoginRewardItem.prefab", cell => cell.gameObject.AddComponent<UISprite>());
-		return WorldKit.Screen<UILoginRewards>("UILoginRewards", screen => screen._uiScrollView.gameObject.AddComponent<UIPanel>());
-	}
-
 	[Fact]
 	public void WithEveryTutorialDoneTheTownShowsTheDaysLoginRewardWhichIsClaimedOnce()
 	{
 		// the reward of the month's first day of login: the month of now moved on by a day less the
 		// break point's 300 minutes, as the login rewards move it
 		System.DateTime day = System.DateTime.UtcNow.AddMinutes(24 * 60 - 300);
-		UILoginRewards screen = null;
-		EnterTown(TownTriggers(), WorldKit.H(), LoadingLevel.LoadType.LoadTown, () => screen = LoginRewards(), new TutorialData[0],
+		EnterTown(TownTriggers(), WorldKit.H(), LoadingLevel.LoadType.LoadTown, null, new TutorialData[0],
 			() => GameTables.Set("JsonData/LoginRewardData", "{\"" + day.Year + "-" + day.Month + "-1\":{\"Reward\":\"hc\",\"Count\":20}}"));
 		Arrive();
+		UILoginRewards screen = UIManager.Instance._uiNodeRoot.Find("UILoginRewards").GetComponent<UILoginRewards>();
 		Assert.True(ServerWorld.StepUntil(() => screen.gameObject.activeSelf));
 		Assert.True(screen._uiClaimButton.isEnabled);
 		AccountInfo account = PlayerAccountManager.Instance.accountInfo;

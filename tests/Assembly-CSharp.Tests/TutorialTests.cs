@@ -120,19 +120,18 @@ public class TutorialTests : System.IDisposable
 	[Fact]
 	public void AfterTheTutorialMissionTheTownAndThenTheMapLetOnlyTheWayToTheNextStoryBeTappedAndPointAtIt()
 	{
-		UIWorldMap map = null;
-		UITownHUD hud = TownTests.EnterTown(TownTests.TownTriggers(), WorldKit.H("StoryTutorial", true), LoadingLevel.LoadType.LoadTown,
-			() =>
-			{
-				Timer.TrySyncServerTime(WorldKit.H("server_time", (double)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds()));
-				return map = WorldMapOpenTests.MapScreen();
-			},
+		UITownHUD hud = TownTests.EnterTown(TownTests.TownTriggers(), WorldKit.H("StoryTutorial", true), LoadingLevel.LoadType.LoadTown, null,
 			new[] {
 				Step("StoryTutorial", TutorialTypes.NormalType, "EnterMission1_1", false),
 				Step("EnterMission1_1", TutorialTypes.NormalType, "Equip", true, true, "chapter_1_1"),
 				Step("Equip", TutorialTypes.NormalType, string.Empty) },
-			WorldMapOpenTests.Tables, WorldKit.H("chapter_1_1", 0));
+			() =>
+			{
+				WorldMapOpenTests.Tables();
+				Timer.TrySyncServerTime(WorldKit.H("server_time", (double)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds()));
+			}, WorldKit.H("chapter_1_1", 0));
 		TownTests.Arrive();
+		UIWorldMap map = UIManager.Instance._uiNodeRoot.Find("UIWorldMap").GetComponent<UIWorldMap>();
 
 		Assert.True(ServerWorld.StepUntil(() => TutorialManager.Instance.SaveData.ContainsKey("EnterMission1_1")));
 		Assert.Equal(new[] { "EnterMission1_1" }, Sent("tutorial.start_tutorial"));
