@@ -153,30 +153,20 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// The boss the role fights now in its boss event (eventboss: the last unlocked of the event's bosses
-		/// in EventData's order) counts as beaten: its VPReward goes to the event's total_vp, and the boss it
-		/// unlocks (UnlockEventID) is unlocked.
+		/// The boss the role fights now in its running boss event (the last reached of the event's bosses in
+		/// EventData's order) counts as beaten, as a won fight of it does: its VPReward to the event's VP and
+		/// progress, the boss it unlocks (UnlockEventID) reached.
 		/// </summary>
 		JsonNode KillEventBoss(Call call)
 		{
-			JsonObject eventboss = Section(RoleProfile(call), "eventboss");
-			string eventId = (string)eventboss["event_id"];
-			JsonObject current = eventboss["event_list"]?[eventId ?? string.Empty] as JsonObject;
-			if (current == null)
+			JsonObject ev = BossEvent(call);
+			string eventId = (string)ev["event_id"];
+			JsonObject bosses = ev["event_list"]?[eventId]?["boss_list"] as JsonObject;
+			string boss = Table("JsonData/EventData").Where(e => (string)e.Value["EventId"] == eventId && bosses?[e.Key] != null)
+				.OrderBy(e => Num((JsonObject)e.Value, "Order")).Select(e => e.Key).LastOrDefault();
+			if (boss == null)
 				throw new Refused(UnknownRoute);
-			JsonObject bosses = Section(current, "boss_list");
-			List<KeyValuePair<string, JsonNode>> ofEvent = Table("JsonData/EventData")
-				.Where(e => (string)e.Value["EventId"] == eventId).OrderBy(e => Num((JsonObject)e.Value, "Order")).ToList();
-			KeyValuePair<string, JsonNode> boss = ofEvent.LastOrDefault(e => bosses[e.Key] != null);
-			if (boss.Key == null)
-				boss = ofEvent.FirstOrDefault();
-			if (boss.Key == null)
-				throw new Refused(UnknownRoute);
-			bosses[boss.Key] = Num(bosses, boss.Key) + 1;
-			current["total_vp"] = Num(current, "total_vp") + Num((JsonObject)boss.Value, "VPReward");
-			foreach (KeyValuePair<string, JsonNode> next in ofEvent.Where(e => (string)e.Value["UnlockEventID"] == boss.Key && bosses[e.Key] == null))
-				bosses[next.Key] = 0;
-			return RoleReply(new JsonObject { ["eventboss"] = eventboss.DeepClone() });
+			return RoleReply(new JsonObject { ["eventboss"] = BossDefeated(call, boss) });
 		}
 	}
 }
