@@ -201,4 +201,28 @@ public class AchievementTests : System.IDisposable
 			Assert.Equal("IDS_HC 20", RewardShown());
 		}
 	}
+
+	[Fact]
+	public void ReceivedItemsShowOneAtATimeEachFadingOutBeforeTheNext()
+	{
+		using (ServerWorld world = BattleKit.Play(20, "{}", null))
+		{
+			Screen();
+			ReceiveItemsManager.PushItem("hc", 10, true);
+			ReceiveItemsManager.PushItem("gem_red", 3, false);
+			GameObject shown = UIManager.Instance._uiNodeRoot.Find(ReceiveItemsManager.NodeName).gameObject;
+			Assert.True(shown.activeSelf);
+			Assert.Equal("IDS_HC 10", RewardShown());
+
+			EngineHost.Step(3f);
+			BattleKit.Steps(3);
+			Assert.Equal("gem_red", ReceiveItemsManager.Instance.curShowItem.ItemId);
+			Assert.Equal("IDS_GEM X3", RewardShown());
+
+			EngineHost.Step(3f);
+			BattleKit.Steps(3);
+			Assert.Null(ReceiveItemsManager.Instance.curShowItem);
+			Assert.False(shown.activeSelf);
+		}
+	}
 }

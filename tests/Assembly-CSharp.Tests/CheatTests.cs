@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -11,6 +12,22 @@ public class CheatTests : IDisposable
 	public void Dispose()
 	{
 		TownTests.Leave();
+	}
+
+	/// <summary>A finger held a second in the corner opens the menu on its first panel.</summary>
+	static void OpenMenu()
+	{
+		Input.SetTouch(new Vector2(10f, Screen.height - 10f), TouchPhase.Stationary);
+		for (int i = 0; i < 40; i++)
+			EngineHost.Step(0.033f);
+		Input.SetTouch(Vector2.zero, TouchPhase.Ended);
+		EngineHost.Step(0.033f);
+	}
+
+	/// <summary>A number as the stand-in keeps it.</summary>
+	static long N(JsonNode node)
+	{
+		return long.Parse(node.ToJsonString());
 	}
 
 	static bool Press(string button, Func<bool> done)
@@ -32,12 +49,7 @@ public class CheatTests : IDisposable
 		int hc = PlayerAccountManager.Instance.accountInfo.HCCount;
 		int stamina = role.stamina.curCount;
 
-		// a finger held a second in the corner opens the menu on its first panel
-		Input.SetTouch(new Vector2(10f, Screen.height - 10f), TouchPhase.Stationary);
-		for (int i = 0; i < 40; i++)
-			EngineHost.Step(0.033f);
-		Input.SetTouch(Vector2.zero, TouchPhase.Ended);
-		EngineHost.Step(0.033f);
+		OpenMenu();
 		Assert.Contains("Show Me Exp", GUI.drawnButtons);
 
 		// 100 XP at level 1 (60 to go): level 2 and 40 of its 100
@@ -51,6 +63,26 @@ public class CheatTests : IDisposable
 		GUI.Click("cheat 3\n\nBattle Info");
 		Assert.True(Press("Unlock all", () => PlayerTaskManager.Instance.GetPlayerStory("chapter_2_1")._state == PlayerStory.States.Unlock));
 		Assert.True(Press("Close Cheats", () => !GameManager.Instance.GamePaused));
+		Assert.True(EngineHost.ExceptionCount == 0, "" + EngineHost.LastException);
+	}
+
+	[Fact]
+	public void AddVpBeatsTheBossTheRoleFightsNowInTheRunningEventAndItsVpCountsForTheAchievements()
+	{
+		// the shipped event: boss_1 (5 VP) opens boss_2 (9 VP)
+		ServerWorld world = TownTests.SignIn(1, new Hashtable(), null, () => WorldKit.Tutorials());
+		Func<JsonNode> ev = () => world.Player["roles"]["warrior"]["eventboss"]?["event_list"]?["ev_1"];
+		OpenMenu();
+
+		Assert.True(Press("Add VP", () => ev()?["progress"]?["EventVPScore"] != null));
+		Assert.Equal(5, N(ev()["progress"]["EventVPScore"]));
+		Assert.Equal(0, N(ev()["boss_list"]["boss_2"]));
+
+		// boss_2 is now the one fought
+		Assert.True(Press("Add VP", () => N(ev()["progress"]["EventVPScore"]) == 14));
+		Assert.Equal(1, N(ev()["boss_list"]["boss_1"]));
+		Assert.Equal(1, N(ev()["boss_list"]["boss_2"]));
+		Assert.Equal(2, N(ev()["progress"]["EventKills"]));
 		Assert.True(EngineHost.ExceptionCount == 0, "" + EngineHost.LastException);
 	}
 }
