@@ -152,6 +152,8 @@ namespace Host
 		{
 			GlobalManager global = Node<GlobalManager>("GlobalManager", null);
 			global._managerNames = (string[])ManagerNames.Clone();
+			// the frame counter the cheat menu switches (LevelManager's object), off at start
+			global.gameObject.AddComponent<FpsCounter>().enabled = false;
 			return global;
 		}
 
