@@ -30,8 +30,8 @@ namespace Host
 
 		/// <summary>
 		/// The currency bar: its panel and the children UICurrencyBar.Awake finds by path: under
-		/// "AnchorTop" a HUD per energy (Stamina, Bp, Ap: its label panel with count and recovery time, and
-		/// the add button) and the soft and hard currencies' labels and buttons (_allButtons: the buttons
+		/// "AnchorTop" a HUD per energy (Stamina, Bp, Ap: its label panel with count and recovery time, each
+		/// with its tween, and the add button) and the soft and hard currencies' labels and buttons (_allButtons: the buttons
 		/// the tutorial locks).
 		/// </summary>
 		public static UICurrencyBar BuildCurrencyBar(Transform nodes)
@@ -45,8 +45,9 @@ namespace Host
 			{
 				UIWidget hud = Node<UIWidget>(energy, top);
 				UIPanel labels = Node<UIPanel>("LabelPanel", hud.transform);
-				Node<UILabel>("CountLabel", labels.transform);
-				Node<UILabel>("RecoverTimeLabel", labels.transform);
+				// the count and the recovery time swap places through their tweens while the energy recovers
+				foreach (string label in new[] { "CountLabel", "RecoverTimeLabel" })
+					Node<UILabel>(label, labels.transform).gameObject.AddComponent<TweenPosition>();
 				buttons.Add(Button("AddButton", hud.transform, screen).GetComponent<BoxCollider>());
 			}
 			foreach (string currency in new[] { "SoftCurrency", "HardCurrency" })
