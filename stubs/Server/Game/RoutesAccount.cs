@@ -213,17 +213,19 @@ namespace StandInServer
 			return Section(Section(RoleProfile(call), "role_info"), "tutorial");
 		}
 
-		/// <summary>A tutorial is started (kept as not done); no tutorial gives items here.</summary>
+		/// <summary>A tutorial is started (kept as not done, logged by name); no tutorial gives items here.</summary>
 		JsonNode StartTutorial(Call call)
 		{
 			JsonObject tutorials = Tutorials(call);
 			string name = call.Str("tutorial");
 			if (tutorials[name] == null)
 				tutorials[name] = false;
+			if (Log != null)
+				Log("edge: tutorial " + name + " started");
 			return new JsonObject();
 		}
 
-		/// <summary>A started tutorial is done; one never started is refused.</summary>
+		/// <summary>A started tutorial is done (logged by name); one never started is refused.</summary>
 		JsonNode CompleteTutorial(Call call)
 		{
 			JsonObject tutorials = Tutorials(call);
@@ -231,6 +233,8 @@ namespace StandInServer
 			if (tutorials[name] == null)
 				throw new Refused(TutorialNotStarted);
 			tutorials[name] = true;
+			if (Log != null)
+				Log("edge: tutorial " + name + " done");
 			return new JsonObject();
 		}
 
