@@ -26,6 +26,7 @@ namespace Host
 		public static UIAchievement BuildAchievement(Transform nodes)
 		{
 			UIAchievement a = Screen<UIAchievement>("UIAchievement", nodes);
+			a.table.transform.parent = a.scrollView.transform;
 			UIAchievementItem row = a.itemTemplate;
 			row.transform.parent = a.table.transform;
 			row.progressBar.foregroundWidget = Under<UISprite>(row.progressBar.transform, "foreground");
