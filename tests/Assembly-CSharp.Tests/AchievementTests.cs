@@ -8,7 +8,8 @@ using Xunit;
 /// <summary>
 /// The achievements of the boss event and of the arena: their count on the role (without servers), the
 /// event's progress from a boss beaten on the stand-in, the achievement screen (UIAchievement) and its
-/// claims (raidboss.claim_achievement_reward, pvp.claim_reward) with the reward shown.
+/// claims (raidboss.claim_achievement_reward, pvp.claim_reward) with the reward shown, the host's screens
+/// both; the received items shown one after another.
 /// </summary>
 public class AchievementTests : System.IDisposable
 {

@@ -6,7 +6,7 @@ using Xunit;
 
 // The cheat menu (EWCheat, the host's under the UI root, held open by a touch in the top-left corner): its player panel's buttons send
 // the test.* routes with the amounts in their fields, and the edge stand-in (stubs/Server) answers with
-// what the panel hands to the account and the role.
+// what the panel hands to the account and the role; its Add VP beats the boss of the running event.
 public class CheatTests : IDisposable
 {
 	public void Dispose()
