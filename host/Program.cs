@@ -150,7 +150,9 @@ namespace Host
 				+ (reached ? ", login screen open" : string.Empty)
 				+ ", " + EngineHost.ErrorCount + " errors, " + EngineHost.ExceptionCount + " exceptions");
 			servers.Dispose();
-			return until == "login" && !reached ? 1 : 0;
+			// The player's process ends with its threads (the edge and chat send threads wait forever).
+			Environment.Exit(until == "login" && !reached ? 1 : 0);
+			return 0;
 		}
 	}
 }
