@@ -345,11 +345,8 @@ public class TownTests : System.IDisposable
 	[Fact]
 	public void WithEveryTutorialDoneTheTownShowsTheDaysLoginRewardWhichIsClaimedOnce()
 	{
-		// the reward of the month's first day of login: the month of now moved on by a day less the
-		// break point's 300 minutes, as the login rewards move it
-		System.DateTime day = System.DateTime.UtcNow.AddMinutes(24 * 60 - 300);
-		EnterTown(TownTriggers(), WorldKit.H(), LoadingLevel.LoadType.LoadTown, null, new TutorialData[0],
-			() => GameTables.Set("JsonData/LoginRewardData", "{\"" + day.Year + "-" + day.Month + "-1\":{\"Reward\":\"hc\",\"Count\":20}}"));
+		// the shipped table's first day of each month gives 20 HC
+		EnterTown(TownTriggers(), WorldKit.H(), LoadingLevel.LoadType.LoadTown, null, new TutorialData[0]);
 		Arrive();
 		UILoginRewards screen = UIManager.Instance._uiNodeRoot.Find("UILoginRewards").GetComponent<UILoginRewards>();
 		Assert.True(ServerWorld.StepUntil(() => screen.gameObject.activeSelf));
