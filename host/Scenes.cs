@@ -56,6 +56,7 @@ namespace Host
 			"GearSetDataManager",   // UITownHUD.RefreshGearSetStatus
 			"GlobalConfigManager",  // UILoginRewardManager: the day's time break point
 			"GeneralTipsManager",   // RoleInfo.ParseCgsResultForItem: the new gear's tip
+			"HCExchangeManager",    // UICurrencyBar: the trades of HC for energy and coins (its tables read as it is made)
 		};
 
 		readonly Dictionary<string, Action> _builders;
@@ -191,6 +192,7 @@ namespace Host
 			BuildGrowthScreens(nodes);
 			BuildLinkAccount(nodes);
 			BuildEconomyScreens(nodes);
+			BuildShopScreens(nodes);
 
 			BuildMessageBoxCamera(manager.transform);
 			return nodes;

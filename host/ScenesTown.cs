@@ -42,9 +42,11 @@ namespace Host
 			{
 				UIWidget hud = Node<UIWidget>(energy, top);
 				UIPanel labels = Node<UIPanel>("LabelPanel", hud.transform);
-				Node<UILabel>("CountLabel", labels.transform);
-				Node<UILabel>("RecoverTimeLabel", labels.transform);
-				buttons.Add(Button("AddButton", hud.transform, screen).GetComponent<BoxCollider>());
+				// The count and the recovery time swap places while the energy recovers (their tweens).
+				Node<UILabel>("CountLabel", labels.transform).gameObject.AddComponent<TweenPosition>();
+				Node<UILabel>("RecoverTimeLabel", labels.transform).gameObject.AddComponent<TweenPosition>();
+				// The add button calls the bar's handler (AddStaminaButtonClicked ...).
+				buttons.Add(Button("AddButton", hud.transform, screen, "Add" + energy + "ButtonClicked").GetComponent<BoxCollider>());
 			}
 			foreach (string currency in new[] { "SoftCurrency", "HardCurrency" })
 			{

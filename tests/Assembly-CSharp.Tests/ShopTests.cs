@@ -99,53 +99,47 @@ public class ShopTests : System.IDisposable
 		UIManager.Instance.OpenNodeOnTop("UIHCExchangeSC");
 	}
 
-	// HC for energy (store.buy_energy): the level's energy for the day's next trade; a new day's refresh
-	// (store.refresh_energy_info) starts the trades again; HC refills the AP (store.buy_ap_energy).
+	/// <summary>The player taps the object at the path below the UI's node root; the replies are handled.</summary>
+	static void Tap(string path)
+	{
+		LoginWorld.Tap(UIManager.Instance._uiNodeRoot, path);
+		EconomyKit.Settle();
+	}
+
+	// The currency bar's stamina button asks for the day's energy trades (store.refresh_energy_info) and
+	// opens the trade of HC for the level's energy (store.buy_energy, the shipped tables: 10 HC for 30 at
+	// level 1); a new day's refresh starts the trades again; its AP button refills the AP (store.buy_ap_energy).
 	[Fact]
-	public void HcBuysTheLevelsEnergyAndRefillsTheAp()
+	public void TheBarsButtonsBuyTheLevelsEnergyAndRefillTheAp()
 	{
 		EconomyKit.Start();
-		EconomyKit.Table("ExchangeTimesData", "{\"1\":{\"HctoSc\":10,\"HCtoenergy\":15},\"2\":{\"HctoSc\":20,\"HCtoenergy\":30}}");
-		EconomyKit.Table("ExchangeLevelData", "{\"5\":{\"GetSc\":5000,\"GetEnergy\":20}}");
-		EconomyKit.Table("EnergyData", "{\"stamina\":{\"RecoverAmount\":1,\"RecoverInterval\":5},\"bp\":{\"RecoverAmount\":1,\"RecoverInterval\":30}," +
-			"\"ap\":{\"RecoverAmount\":1,\"RecoverInterval\":30,\"EnergyHCPrice\":10}}");
-		UIHC2Energy energy = null;
-		UIHC2AP ap = null;
-		RoleInfo role = EconomyKit.SignIn("{\"hc\":100,\"max_buy_energy_times\":3}", "{\"role_info\":{\"level\":5},\"energy\":{\"_ap\":2}}", root =>
-		{
-			GameObject node = new GameObject("UIHC2Energy");
-			node.transform.parent = root;
-			foreach (string path in new[] { "FrameBG/ContentBG/HC/Count/CountLabel", "FrameBG/ContentBG/Energy/Count/CountLabel",
-				"FrameBG/BottomPart/VIPIcon/VIPLevelLabel", "FrameBG/BottomPart/ExchangeCountLabel", "FrameBG/BottomPart/ExchangeButton/Label" })
-				EconomyKit.Label<UILabel>(node.transform, path);
-			EconomyKit.Child(node.transform, "FloatingHintPanel");
-			energy = node.AddComponent<UIHC2Energy>();
-			ap = WorldKit.Screen<UIHC2AP>("UIHC2AP");
-			ap.transform.parent = root;
-		});
-		EngineHost.BeginBuild();
-		EconomyKit.Add<HCExchangeManager>();
-		EngineHost.EndBuild();
-
-		UIManager.Instance.OpenNodeOnTop("UIHC2Energy");
-		energy.SendMessage("Message_ExchangeButton");
+		RoleInfo role = EconomyKit.SignIn("{\"hc\":100,\"max_buy_energy_times\":3}", "{\"energy\":{\"_ap\":2}}");
+		// The town opens the bar (LevelManager).
+		UIManager.Instance.OpenCurrencyBar();
+		Tap("CurrencyBar/AnchorTop/Stamina/AddButton");
+		UIHC2Energy energy = EconomyKit.Screen<UIHC2Energy>("UIHC2Energy");
+		Assert.True(energy.gameObject.activeSelf);
+		Assert.Equal("10", energy.transform.FindChild("FrameBG/ContentBG/HC/Count/CountLabel").GetComponent<UILabel>().text);
+		Tap("UIHC2Energy/FrameBG/BottomPart/ExchangeButton");
 		Assert.Single(EconomyKit.Requests("store.buy_energy"));
-		Assert.Equal(85, PlayerAccountManager.Instance.accountInfo.HCCount);
-		Assert.Equal(50, role.stamina.curCount);
+		Assert.Equal(90, PlayerAccountManager.Instance.accountInfo.HCCount);
+		Assert.Equal(60, role.stamina.curCount);
 		Assert.Equal(1, role.exchangeToEnergy.exchangedCount);
+		Assert.EndsWith("2/3", energy.transform.FindChild("FrameBG/BottomPart/ExchangeCountLabel").GetComponent<UILabel>().text);
+		Tap("UIHC2Energy/FrameBG/CloseButton");
 
 		// The next day (the last trade a day ago), the refresh counts none.
 		EconomyKit.Profile()["energy"]["buy_energy_info"]["last_update"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 86400;
 		HCExchangeManager.Instance.RefreshEnergyExchInfo(null);
 		EconomyKit.Settle();
 		Assert.Equal(0, role.exchangeToEnergy.exchangedCount);
-		Assert.Equal(3, PlayerAccountManager.Instance.accountInfo.maxHcExchangeEnergyCount);
 
-		UIManager.Instance.OpenNodeOnTop("UIHC2AP");
+		Tap("CurrencyBar/AnchorTop/Ap/AddButton");
+		UIHC2AP ap = EconomyKit.Screen<UIHC2AP>("UIHC2AP");
 		Assert.Equal("2/5", ap.countLabel.text);
-		ap.SendMessage("Message_BuyButton");
+		Tap("UIHC2AP/BuyButton");
 		Assert.Single(EconomyKit.Requests("store.buy_ap_energy"));
-		Assert.Equal(75, PlayerAccountManager.Instance.accountInfo.HCCount);
+		Assert.Equal(80, PlayerAccountManager.Instance.accountInfo.HCCount);
 		Assert.Equal(5, role.ap.curCount);
 		Assert.Equal("5/5", ap.countLabel.text);
 		Assert.False(ap.buyButton.isEnabled);
