@@ -16,10 +16,7 @@ public class CrystalShopTests : System.IDisposable
 
 	static void Scene(int vip, int hc)
 	{
-		InventoryTests.InventoryScene("{\"hc\":" + hc + ",\"vip\":" + vip + ",\"bagsize\":40}", root =>
-		{
-			VIPTests.VIPScreen(root);
-		});
+		InventoryTests.InventoryScene("{\"hc\":" + hc + ",\"vip\":" + vip + ",\"bagsize\":40}");
 		s_shop = EconomyKit.Screen<UICrystalShop>("UICrystalShop");
 		EconomyKit.Table("ConstellationShopData", "{\"c_red_1\":{\"HCPrice\":20},\"c_red_2\":{\"HCPrice\":45,\"RequireVIP\":2},\"c_blue_1\":{\"HCPrice\":20}}");
 	}

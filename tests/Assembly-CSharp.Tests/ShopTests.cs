@@ -15,29 +15,14 @@ public class ShopTests : System.IDisposable
 
 	static UIHCExchangeSC s_exchange;
 
-	// The town's UI root with the exchange screen under it, as the scene holds them; the role has made
-	// usedTrades of the day's trades.
+	// The host's exchange screen for a player of level 1 (the shipped tables: 1000 coins a trade, the
+	// n-th trade of the day 10, 20, 40 ... HC) who has made usedTrades of the day's trades.
 	static void ExchangeScene(int hc, int usedTrades, int maxTrades)
 	{
 		EconomyKit.Start();
-		EconomyKit.Table("ExchangeTimesData", "{\"1\":{\"HctoSc\":10},\"2\":{\"HctoSc\":20},\"3\":{\"HctoSc\":40}}");
-		EconomyKit.Table("ExchangeLevelData", "{\"5\":{\"GetSc\":5000},\"6\":{\"GetSc\":6000}}");
 		EconomyKit.SignIn("{\"hc\":" + hc + ",\"vip\":1,\"max_buy_sc_times\":" + maxTrades + "}",
-			"{\"role_info\":{\"level\":5,\"sc\":100,\"sc_info\":{\"last_update\":" + System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ",\"times\":" + usedTrades + "}}}",
-			root =>
-			{
-				GameObject node = new GameObject("UIHCExchangeSC");
-				node.transform.parent = root;
-				foreach (string path in new[] { "FrameBG/ContentBG/HC/Count/CountLabel", "FrameBG/ContentBG/SC/Count/CountLabel",
-					"FrameBG/BottomPart/VIPIcon/VIPLevelLabel", "FrameBG/BottomPart/ExchangeCountLabel",
-					"FrameBG/BottomPart/ExchangeButton/Label", "FloatingHintPanel/Container/SCCountLabel" })
-					EconomyKit.Label<UILabel>(node.transform, path);
-				s_exchange = node.AddComponent<UIHCExchangeSC>();
-			});
-		// It reads its tables as it is made: after the data manager's start.
-		EngineHost.BeginBuild();
-		EconomyKit.Add<HCExchangeManager>();
-		EngineHost.EndBuild();
+			"{\"role_info\":{\"sc\":100,\"sc_info\":{\"last_update\":" + System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ",\"times\":" + usedTrades + "}}}");
+		s_exchange = EconomyKit.Screen<UIHCExchangeSC>("UIHCExchangeSC");
 	}
 
 	static string Text(string path)
@@ -51,16 +36,16 @@ public class ShopTests : System.IDisposable
 		ExchangeScene(100, 1, 4);
 		UIManager.Instance.OpenNodeOnTop("UIHCExchangeSC");
 		Assert.Equal("20", Text("FrameBG/ContentBG/HC/Count/CountLabel"));
-		Assert.Equal("5000", Text("FrameBG/ContentBG/SC/Count/CountLabel"));
+		Assert.Equal("1000", Text("FrameBG/ContentBG/SC/Count/CountLabel"));
 		Assert.EndsWith("3/4", Text("FrameBG/BottomPart/ExchangeCountLabel"));
 
 		s_exchange.SendMessage("Message_ExchangeButton");
 		EconomyKit.Settle();
 
 		Assert.Equal(80, PlayerAccountManager.Instance.accountInfo.HCCount);
-		Assert.Equal(5100, PlayerAccountManager.Instance.accountInfo.curRoleInfo.sc);
+		Assert.Equal(1100, PlayerAccountManager.Instance.accountInfo.curRoleInfo.sc);
 		Assert.True(s_exchange.transform.FindChild("FloatingHintPanel").gameObject.activeSelf);
-		Assert.Equal("5000", Text("FloatingHintPanel/Container/SCCountLabel"));
+		Assert.Equal("1000", Text("FloatingHintPanel/Container/SCCountLabel"));
 		Assert.Equal("40", Text("FrameBG/ContentBG/HC/Count/CountLabel"));
 		Assert.EndsWith("2/4", Text("FrameBG/BottomPart/ExchangeCountLabel"));
 	}
@@ -175,14 +160,12 @@ public class ShopTests : System.IDisposable
 
 #pragma warning restore CS0067
 
-	const string Product = "com.zenmetor.ewarriors4.hc_10";
+	// A product of the shipped IAPData (60 HC, 60 more on the first purchase).
+	const string Product = "com.zenmetor.ewarriors4.hc_60";
 
 	static void StoreScene(Zenmetor.IAP.IIAP store)
 	{
 		EconomyKit.Start();
-		EconomyKit.Table("IAPData", "{\"" + Product + "\":{\"IAPId\":\"" + Product + "\",\"Order\":1,\"IAPType\":\"iap\",\"LimitTimes\":2," +
-			"\"UsdPrice\":499,\"IsVisible\":1,\"HcCount\":60,\"BonusHcCount\":6,\"DailyHcCount\":0,\"SubscriptionTime\":0," +
-			"\"DisplayNameIds\":\"IDS_HC_10\",\"IconName\":\"hc_10\",\"IAPIdIOS\":\"" + Product + "\"}}");
 		EconomyKit.SignIn("{\"hc\":5,\"vip\":0,\"total_iap\":0}");
 		Use(store);
 		IAPManager.Instance.ResetManager();
@@ -194,30 +177,29 @@ public class ShopTests : System.IDisposable
 		typeof(IAPUtil).GetField("_iap", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, store);
 	}
 
-	// The store's products as the server counts them (iap.get_iap_info); the store stand-in sells nothing.
+	// The currency bar's HC button opens the bank with the store's products as the server counts them
+	// (iap.get_iap_info); the store stand-in is off, so a product's buy button says so and sells nothing.
 	[Fact]
-	public void TheStoreStandInSellsNothing()
+	public void TheBankListsTheProductsAndTheStoreStandInSellsNothing()
 	{
 		StoreScene(new Zenmetor.IAP.IAPCocoa());
-		try
-		{
-			IAPManager.Instance.RefreshIapInfo();
-			EconomyKit.Settle();
-			IAPData product = EWDataManager.Instance.GetDataFromCache<IAPDataObject>("JsonData/IAPData").GetIapData(Product);
-			Assert.Equal(6, product.PrimeHcCount);
-			Assert.Equal(2, product.SurplusTime);
-			Assert.True(IAPManager.Instance.IsFristBuy());
+		UIManager.Instance.OpenCurrencyBar();
+		Tap("CurrencyBar/AnchorTop/HardCurrency/HardCurrencyButton");
+		UIIAP bank = EconomyKit.Screen<UIIAP>("UIIAP");
+		Assert.True(bank.gameObject.activeSelf);
+		List<string> rows = new List<string>();
+		foreach (UIIAPItem row in bank.GetComponentsInChildren<UIIAPItem>())
+			rows.Add(row.transform.FindChild("top_bg/label_hc").GetComponent<UILabel>().text);
+		Assert.Equal(new List<string> { "60", "330" }, rows);
+		IAPData product = EWDataManager.Instance.GetDataFromCache<IAPDataObject>("JsonData/IAPData").GetIapData(Product);
+		Assert.Equal(60, product.PrimeHcCount);
+		Assert.True(IAPManager.Instance.IsFristBuy());
 
-			IAPManager.Instance.BuyProduct(Product);
-			EngineHost.Step(1.5f);
-			Assert.False(IAPManager.Instance.IsInTransctionActive);
-			Assert.Empty(EconomyKit.Requests("iap.verify_iap"));
-			Assert.Equal(5, PlayerAccountManager.Instance.accountInfo.HCCount);
-		}
-		finally
-		{
-			Use(new Zenmetor.IAP.IAPCocoa());
-		}
+		LoginWorld.Tap(bank.GetComponentInChildren<UIIAPItem>(), "button_buy");
+		Assert.Equal(new List<string> { "IDS_IAP_NOT_TRUN_ON" }, EconomyKit.Boxes());
+		Assert.False(IAPManager.Instance.IsInTransctionActive);
+		Assert.Empty(EconomyKit.Requests("iap.verify_iap"));
+		Assert.Equal(5, PlayerAccountManager.Instance.accountInfo.HCCount);
 	}
 
 	// A purchase that a store completes reaches the server, which finds no payment for its receipt (no

@@ -2,39 +2,21 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// VIP: the levels, their HC thresholds and benefits come from the VIP table (VIPManager); the VIP
+// VIP: the levels, their HC thresholds and benefits come from the VIP table (VIPManager, the shipped
+// VIPData); the host's VIP
 // screen shows the player's progress and each level's benefits against the level below; the bag's
 // VIP button points at the next level that enlarges the bag.
 public class VIPTests
 {
-	const string Levels = "{\"0\":{\"HCCost\":0,\"MaxInventory\":40,\"MaxFriends\":20}," +
-		"\"1\":{\"HCCost\":100,\"MaxInventory\":40,\"MaxFriends\":25,\"MaxBuySC\":3}," +
-		"\"2\":{\"HCCost\":300,\"MaxInventory\":40,\"MaxFriends\":25,\"MaxBuySC\":3,\"UnlockAutoCombat\":1}," +
-		"\"3\":{\"HCCost\":600,\"MaxInventory\":60,\"MaxFriends\":25,\"MaxBuySC\":5,\"UnlockAutoCombat\":1}}";
-
 	static UIVIP s_vip;
 
-	/// <summary>The VIP screen under the UI root, as the town holds it.</summary>
-	internal static void VIPScreen(Transform root)
-	{
-		GameObject node = new GameObject("UIVIP");
-		node.transform.parent = root;
-		Transform t = node.transform;
-		foreach (string path in new[] { "Top/VipLevelLabel", "Top/TipsLabel", "Page/TitleLabel", "Page/CostLabel", "Page/ScrollView/Table/Item/Label" })
-			EconomyKit.Label<UILabel>(t, path);
-		EconomyKit.Label<UIProgressBar>(t, "Top/ProgressBar");
-		EconomyKit.Label<UITable>(t, "Page/ScrollView/Table");
-		EconomyKit.Child(t, "Page/ScrollView/Table/Item/NewSprite");
-		EconomyKit.Child(t, "Page/PreviousTip");
-		EconomyKit.Label<UIButton>(t, "Page/button_left");
-		EconomyKit.Label<UIButton>(t, "Page/button_right");
-		s_vip = node.AddComponent<UIVIP>();
-	}
-
+	// A player of the VIP level who has paid totalIap, with the host's VIP screen and bag (the shipped
+	// VIPData: bag 60, 80, 80, 100; friends 30 up to 40 at VIP 3; auto combat from VIP 2).
 	static void Scene(int vip, int totalIap)
 	{
-		InventoryTests.InventoryScene("{\"hc\":50,\"vip\":" + vip + ",\"total_iap\":" + totalIap + ",\"bagsize\":40}", VIPScreen);
-		EconomyKit.Table("VIPData", Levels);
+		EconomyKit.Start();
+		EconomyKit.SignIn("{\"hc\":50,\"vip\":" + vip + ",\"total_iap\":" + totalIap + ",\"bagsize\":40}");
+		s_vip = EconomyKit.Screen<UIVIP>("UIVIP");
 		// Texts with the numbers in them, as the game's language table has them.
 		WorldKit.Table("language_resources/en",
 			"IDS_VIP_TIPS = {0} more to VIP {1}\nIDS_VIP_MAX_INVENTORY = Bag {0}\nIDS_VIP_MAX_FRIEND = Friends {0}\n" +
@@ -48,6 +30,12 @@ public class VIPTests
 		// The language table registered here would outlive the test.
 		Resources.RegisterPrefab("language_resources/en", null);
 		Localization.instance.Reset();
+	}
+
+	/// <summary>The component at the path under the host's bag.</summary>
+	static T Bag<T>(string path) where T : Component
+	{
+		return EconomyKit.Screen<UIInventory>("UIInventory").transform.FindChild(path).GetComponent<T>();
 	}
 
 	static string Text(string path)
@@ -82,12 +70,12 @@ public class VIPTests
 			Assert.True(s_vip.transform.FindChild("Page/PreviousTip").gameObject.activeSelf);
 
 			s_vip.SendMessage("Message_button_right");
-			Assert.Equal(new List<string> { "Bag 60", "Coin trades 5" }, Benefits());
+			Assert.Equal(new List<string> { "Bag 100", "Friends 40" }, Benefits());
 			Assert.False(s_vip.transform.FindChild("Page/button_right").GetComponent<UIButton>().isEnabled);
 			s_vip.SendMessage("Message_button_left");
 			s_vip.SendMessage("Message_button_left");
 			Assert.Equal("VIP 1", Text("Page/TitleLabel"));
-			Assert.Equal(new List<string> { "Coin trades 3 (new)", "Friends 25" }, Benefits());
+			Assert.Equal(new List<string> { "Bag 80" }, Benefits());
 			Assert.False(s_vip.transform.FindChild("Page/button_left").GetComponent<UIButton>().isEnabled);
 		}
 		finally
@@ -105,12 +93,12 @@ public class VIPTests
 		try
 		{
 			UIManager.Instance.OpenUINode("UIInventory");
-			Assert.True(InventoryTests.At<UIButton>("Package/VIPButton").gameObject.activeSelf);
+			Assert.True(Bag<UIButton>("Package/VIPButton").gameObject.activeSelf);
 			UIInventory inventory = (UIInventory)Object.FindObjectOfType(typeof(UIInventory));
-			inventory.Message(InventoryTests.At<UIButton>("Package/VIPButton").gameObject);
-			UICheckVIPPanel check = InventoryTests.At<UICheckVIPPanel>("CheckVIPPanel");
+			inventory.Message(Bag<UIButton>("Package/VIPButton").gameObject);
+			UICheckVIPPanel check = Bag<UICheckVIPPanel>("CheckVIPPanel");
 			Assert.True(check.gameObject.activeSelf);
-			Assert.Equal("VIP3: Bag 60", check.contentLabel.text);
+			Assert.Equal("VIP3: Bag 100", check.contentLabel.text);
 
 			check.CheckButtonClicked();
 			Assert.False(check.gameObject.activeSelf);
@@ -120,7 +108,7 @@ public class VIPTests
 			// At the level with the biggest bag there is no button.
 			EconomyKit.Restate("{\"vip\":3,\"total_iap\":700}");
 			UIManager.Instance.OpenUINode("UIInventory");
-			Assert.False(InventoryTests.At<UIButton>("Package/VIPButton").gameObject.activeSelf);
+			Assert.False(Bag<UIButton>("Package/VIPButton").gameObject.activeSelf);
 		}
 		finally
 		{
