@@ -218,36 +218,14 @@ public class InventoryTests : System.IDisposable
 		Assert.Null(EngineHost.LastException);
 	}
 
-	// The material shop's dialog (UIBuyMaterial) on the UI root, as the town holds it.
+	// The material shop's dialog (UIBuyMaterial), the host's.
 	static UIBuyMaterial BuyMaterialScene(int hc)
 	{
 		// The manager keeps the item table of the data manager it first met: a new start makes a new one.
 		typeof(SingletonPtr<BuyMaterialManager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		UIBuyMaterial dialog = null;
-		Role("{\"hc\":" + hc + ",\"vip\":0,\"bagsize\":40}", screens: root =>
-		{
-			GameObject node = new GameObject("UIBuyMaterial");
-			node.transform.parent = root;
-			Transform t = node.transform;
-			EconomyKit.Label<UIWidget>(t, "MatObtain/PanelList/MissionLocked");
-			EconomyKit.Label<UIGrid>(t, "MatObtain/PanelList/Grid");
-			EconomyKit.Label<UIButton>(t, "BuyItem/Mat/Obtain");
-			EconomyKit.Label<UIButton>(t, "BuyItem/Mat/BuyMaterialButton");
-			EconomyKit.Label<UISprite>(t, "BuyItem/Mat/MaterialBG");
-			EconomyKit.Label<UITexture>(t, "BuyItem/Mat/MaterialBG/MaterialTexture");
-			foreach (string path in new[] { "BuyItem/Mat/LabelMat", "BuyItem/Mat/LabelContent", "BuyItem/Mat/BuyMaterialButton/LabelPrice", "BuyAllMaterials/ConfirmBuyAll/Label" })
-				EconomyKit.Label<UILabel>(t, path);
-			EconomyKit.Child(t, "leftPos");
-			for (int i = 0; i < 2; i++)
-			{
-				Transform cell = EconomyKit.Label<UITexture>(t, "BuyAllMaterials/ContentBG/Mat" + i).transform;
-				EconomyKit.Label<UISprite>(cell, "BGSprite");
-				EconomyKit.Label<UILabel>(cell, "NameAndCountLabel");
-			}
-			dialog = node.AddComponent<UIBuyMaterial>();
-		});
+		Role("{\"hc\":" + hc + ",\"vip\":0,\"bagsize\":40}");
 		EngineHost.Step(0.02f);
-		return dialog;
+		return EconomyKit.Screen<UIBuyMaterial>("UIBuyMaterial");
 	}
 
 	[Fact]

@@ -1,12 +1,11 @@
-using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The shop: HC traded for SC on the exchange screen (store.buy_sc), and in-app purchases (the store
-// stand-in answers unpaid; a test's own store stands in for one that completes a purchase), answered by
-// the edge stand-in.
+// The shop, on the host's screens and the shipped tables: HC traded for SC and for energy, AP refilled
+// (from the currency bar), and in-app purchases (the store stand-in answers
+// unpaid; a test's own store stands in for one that completes a purchase), answered by the edge stand-in.
 public class ShopTests : System.IDisposable
 {
 	public void Dispose()
@@ -129,34 +128,6 @@ public class ShopTests : System.IDisposable
 		Assert.Equal(5, role.ap.curCount);
 		Assert.Equal("5/5", ap.countLabel.text);
 		Assert.False(ap.buyButton.isEnabled);
-		Assert.Null(EngineHost.LastException);
-	}
-
-	// The purchase of a missing material (as the training's material slot asks for it): the host's screen
-	// shows the count and the HC price (the shipped MaterialData: ore at 3 HC) and buys it
-	// (store.buy_material); one that costs more than the HC held asks for HC instead.
-	[Fact]
-	public void AMissingMaterialIsBoughtForHc()
-	{
-		EconomyKit.Start();
-		EconomyKit.SignIn("{\"hc\":20}");
-		SingletonPtr<BuyMaterialManager>.Instance.BuyOneTypeMaterial("ore", 2);
-		EngineHost.Step(0.02f);
-		UIBuyMaterial buy = EconomyKit.Screen<UIBuyMaterial>("UIBuyMaterial");
-		Assert.True(buy.gameObject.activeSelf);
-		Assert.Equal("x2", buy.transform.FindChild("BuyItem/Mat/LabelContent").GetComponent<UILabel>().text);
-		Assert.Equal("6", buy.transform.FindChild("BuyItem/Mat/BuyMaterialButton/LabelPrice").GetComponent<UILabel>().text);
-		Tap("UIBuyMaterial/BuyItem/Mat/BuyMaterialButton");
-		Assert.Single(EconomyKit.Requests("store.buy_material"));
-		Assert.Equal(14, PlayerAccountManager.Instance.accountInfo.HCCount);
-		Assert.Equal(2, new InventoryStorage(RoleInfo.ItemTypes.All).GetMat("ore").count);
-		Assert.False(buy.gameObject.activeSelf);
-
-		SingletonPtr<BuyMaterialManager>.Instance.BuyOneTypeMaterial("ore", 5);
-		EngineHost.Step(0.02f);
-		Tap("UIBuyMaterial/BuyItem/Mat/BuyMaterialButton");
-		Assert.Empty(EconomyKit.Requests("store.buy_material").Skip(1));
-		Assert.Equal(new List<string> { "IDS_HC_NOT_ENOUGH" }, EconomyKit.Boxes());
 		Assert.Null(EngineHost.LastException);
 	}
 
