@@ -131,6 +131,21 @@ public class ShopTests : System.IDisposable
 		Assert.Null(EngineHost.LastException);
 	}
 
+	// A trade that would take the stamina past the energy limit (PlayerBasicData energy_limit 120) is not
+	// sent: the screen asks to close instead.
+	[Fact]
+	public void NoEnergyTradePastTheEnergyLimit()
+	{
+		EconomyKit.Start();
+		RoleInfo role = EconomyKit.SignIn("{\"hc\":100}", "{\"energy\":{\"_stamina\":91}}");
+		UIManager.Instance.OpenNodeOnTop("UIHC2Energy");
+		Tap("UIHC2Energy/FrameBG/BottomPart/ExchangeButton");
+		Assert.Empty(EconomyKit.Requests("store.buy_energy"));
+		Assert.Equal(new List<string> { "IDS_MAX_ENERGY_CAPACITY" }, EconomyKit.Boxes());
+		Assert.Equal(91, role.stamina.curCount);
+		Assert.Equal(100, PlayerAccountManager.Instance.accountInfo.HCCount);
+	}
+
 	// A store that takes the player's money: only this test sets it, in place of the unpaid stand-in.
 #pragma warning disable CS0067
 	sealed class PaidStore : Zenmetor.IAP.IIAP, Zenmetor.IAP.IIAPProduct
