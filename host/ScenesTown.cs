@@ -48,7 +48,8 @@ namespace Host
 				// the count and the recovery time swap places through their tweens while the energy recovers
 				foreach (string label in new[] { "CountLabel", "RecoverTimeLabel" })
 					Node<UILabel>(label, labels.transform).gameObject.AddComponent<TweenPosition>();
-				buttons.Add(Button("AddButton", hud.transform, screen).GetComponent<BoxCollider>());
+				// The add button calls the bar's handler (AddStaminaButtonClicked ...).
+				buttons.Add(Button("AddButton", hud.transform, screen, "Add" + energy + "ButtonClicked").GetComponent<BoxCollider>());
 			}
 			foreach (string currency in new[] { "SoftCurrency", "HardCurrency" })
 			{

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The shop: HC traded for SC on the exchange screen (store.buy_sc), and in-app purchases (the store
-// stand-in answers unpaid; a test's own store stands in for one that completes a purchase), answered by
-// the edge stand-in.
+// The shop, on the host's screens and the shipped tables: HC traded for SC and for energy, AP refilled
+// (from the currency bar), and in-app purchases (the store stand-in answers
+// unpaid; a test's own store stands in for one that completes a purchase), answered by the edge stand-in.
 public class ShopTests : System.IDisposable
 {
 	public void Dispose()
@@ -15,29 +15,14 @@ public class ShopTests : System.IDisposable
 
 	static UIHCExchangeSC s_exchange;
 
-	// The town's UI root with the exchange screen under it, as the scene holds them; the role has made
-	// usedTrades of the day's trades.
+	// The host's exchange screen for a player of level 1 (the shipped tables: 1000 coins a trade, the
+	// n-th trade of the day 10, 20, 40 ... HC) who has made usedTrades of the day's trades.
 	static void ExchangeScene(int hc, int usedTrades, int maxTrades)
 	{
 		EconomyKit.Start();
-		EconomyKit.Table("ExchangeTimesData", "{\"1\":{\"HctoSc\":10},\"2\":{\"HctoSc\":20},\"3\":{\"HctoSc\":40}}");
-		EconomyKit.Table("ExchangeLevelData", "{\"5\":{\"GetSc\":5000},\"6\":{\"GetSc\":6000}}");
 		EconomyKit.SignIn("{\"hc\":" + hc + ",\"vip\":1,\"max_buy_sc_times\":" + maxTrades + "}",
-			"{\"role_info\":{\"level\":5,\"sc\":100,\"sc_info\":{\"last_update\":" + System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ",\"times\":" + usedTrades + "}}}",
-			root =>
-			{
-				GameObject node = new GameObject("UIHCExchangeSC");
-				node.transform.parent = root;
-				foreach (string path in new[] { "FrameBG/ContentBG/HC/Count/CountLabel", "FrameBG/ContentBG/SC/Count/CountLabel",
-					"FrameBG/BottomPart/VIPIcon/VIPLevelLabel", "FrameBG/BottomPart/ExchangeCountLabel",
-					"FrameBG/BottomPart/ExchangeButton/Label", "FloatingHintPanel/Container/SCCountLabel" })
-					EconomyKit.Label<UILabel>(node.transform, path);
-				s_exchange = node.AddComponent<UIHCExchangeSC>();
-			});
-		// It reads its tables as it is made: after the data manager's start.
-		EngineHost.BeginBuild();
-		EconomyKit.Add<HCExchangeManager>();
-		EngineHost.EndBuild();
+			"{\"role_info\":{\"sc\":100,\"sc_info\":{\"last_update\":" + System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ",\"times\":" + usedTrades + "}}}");
+		s_exchange = EconomyKit.Screen<UIHCExchangeSC>("UIHCExchangeSC");
 	}
 
 	static string Text(string path)
@@ -51,16 +36,16 @@ public class ShopTests : System.IDisposable
 		ExchangeScene(100, 1, 4);
 		UIManager.Instance.OpenNodeOnTop("UIHCExchangeSC");
 		Assert.Equal("20", Text("FrameBG/ContentBG/HC/Count/CountLabel"));
-		Assert.Equal("5000", Text("FrameBG/ContentBG/SC/Count/CountLabel"));
+		Assert.Equal("1000", Text("FrameBG/ContentBG/SC/Count/CountLabel"));
 		Assert.EndsWith("3/4", Text("FrameBG/BottomPart/ExchangeCountLabel"));
 
 		s_exchange.SendMessage("Message_ExchangeButton");
 		EconomyKit.Settle();
 
 		Assert.Equal(80, PlayerAccountManager.Instance.accountInfo.HCCount);
-		Assert.Equal(5100, PlayerAccountManager.Instance.accountInfo.curRoleInfo.sc);
+		Assert.Equal(1100, PlayerAccountManager.Instance.accountInfo.curRoleInfo.sc);
 		Assert.True(s_exchange.transform.FindChild("FloatingHintPanel").gameObject.activeSelf);
-		Assert.Equal("5000", Text("FloatingHintPanel/Container/SCCountLabel"));
+		Assert.Equal("1000", Text("FloatingHintPanel/Container/SCCountLabel"));
 		Assert.Equal("40", Text("FrameBG/ContentBG/HC/Count/CountLabel"));
 		Assert.EndsWith("2/4", Text("FrameBG/BottomPart/ExchangeCountLabel"));
 	}
@@ -99,57 +84,66 @@ public class ShopTests : System.IDisposable
 		UIManager.Instance.OpenNodeOnTop("UIHCExchangeSC");
 	}
 
-	// HC for energy (store.buy_energy): the level's energy for the day's next trade; a new day's refresh
-	// (store.refresh_energy_info) starts the trades again; HC refills the AP (store.buy_ap_energy).
+	/// <summary>The player taps the object at the path below the UI's node root; the replies are handled.</summary>
+	static void Tap(string path)
+	{
+		LoginWorld.Tap(UIManager.Instance._uiNodeRoot, path);
+		EconomyKit.Settle();
+	}
+
+	// The currency bar's stamina button asks for the day's energy trades (store.refresh_energy_info) and
+	// opens the trade of HC for the level's energy (store.buy_energy, the shipped tables: 10 HC for 30 at
+	// level 1); a new day's refresh starts the trades again; its AP button refills the AP (store.buy_ap_energy).
 	[Fact]
-	public void HcBuysTheLevelsEnergyAndRefillsTheAp()
+	public void TheBarsButtonsBuyTheLevelsEnergyAndRefillTheAp()
 	{
 		EconomyKit.Start();
-		EconomyKit.Table("ExchangeTimesData", "{\"1\":{\"HctoSc\":10,\"HCtoenergy\":15},\"2\":{\"HctoSc\":20,\"HCtoenergy\":30}}");
-		EconomyKit.Table("ExchangeLevelData", "{\"5\":{\"GetSc\":5000,\"GetEnergy\":20}}");
-		EconomyKit.Table("EnergyData", "{\"stamina\":{\"RecoverAmount\":1,\"RecoverInterval\":5},\"bp\":{\"RecoverAmount\":1,\"RecoverInterval\":30}," +
-			"\"ap\":{\"RecoverAmount\":1,\"RecoverInterval\":30,\"EnergyHCPrice\":10}}");
-		UIHC2Energy energy = null;
-		UIHC2AP ap = null;
-		RoleInfo role = EconomyKit.SignIn("{\"hc\":100,\"max_buy_energy_times\":3}", "{\"role_info\":{\"level\":5},\"energy\":{\"_ap\":2}}", root =>
-		{
-			GameObject node = new GameObject("UIHC2Energy");
-			node.transform.parent = root;
-			foreach (string path in new[] { "FrameBG/ContentBG/HC/Count/CountLabel", "FrameBG/ContentBG/Energy/Count/CountLabel",
-				"FrameBG/BottomPart/VIPIcon/VIPLevelLabel", "FrameBG/BottomPart/ExchangeCountLabel", "FrameBG/BottomPart/ExchangeButton/Label" })
-				EconomyKit.Label<UILabel>(node.transform, path);
-			EconomyKit.Child(node.transform, "FloatingHintPanel");
-			energy = node.AddComponent<UIHC2Energy>();
-			ap = WorldKit.Screen<UIHC2AP>("UIHC2AP");
-			ap.transform.parent = root;
-		});
-		EngineHost.BeginBuild();
-		EconomyKit.Add<HCExchangeManager>();
-		EngineHost.EndBuild();
-
-		UIManager.Instance.OpenNodeOnTop("UIHC2Energy");
-		energy.SendMessage("Message_ExchangeButton");
+		RoleInfo role = EconomyKit.SignIn("{\"hc\":100,\"max_buy_energy_times\":3}", "{\"energy\":{\"_ap\":2}}");
+		// The town opens the bar (LevelManager).
+		UIManager.Instance.OpenCurrencyBar();
+		Tap("CurrencyBar/AnchorTop/Stamina/AddButton");
+		UIHC2Energy energy = EconomyKit.Screen<UIHC2Energy>("UIHC2Energy");
+		Assert.True(energy.gameObject.activeSelf);
+		Assert.Equal("10", energy.transform.FindChild("FrameBG/ContentBG/HC/Count/CountLabel").GetComponent<UILabel>().text);
+		Tap("UIHC2Energy/FrameBG/BottomPart/ExchangeButton");
 		Assert.Single(EconomyKit.Requests("store.buy_energy"));
-		Assert.Equal(85, PlayerAccountManager.Instance.accountInfo.HCCount);
-		Assert.Equal(50, role.stamina.curCount);
+		Assert.Equal(90, PlayerAccountManager.Instance.accountInfo.HCCount);
+		Assert.Equal(60, role.stamina.curCount);
 		Assert.Equal(1, role.exchangeToEnergy.exchangedCount);
+		Assert.EndsWith("2/3", energy.transform.FindChild("FrameBG/BottomPart/ExchangeCountLabel").GetComponent<UILabel>().text);
+		Tap("UIHC2Energy/FrameBG/CloseButton");
 
 		// The next day (the last trade a day ago), the refresh counts none.
 		EconomyKit.Profile()["energy"]["buy_energy_info"]["last_update"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 86400;
 		HCExchangeManager.Instance.RefreshEnergyExchInfo(null);
 		EconomyKit.Settle();
 		Assert.Equal(0, role.exchangeToEnergy.exchangedCount);
-		Assert.Equal(3, PlayerAccountManager.Instance.accountInfo.maxHcExchangeEnergyCount);
 
-		UIManager.Instance.OpenNodeOnTop("UIHC2AP");
+		Tap("CurrencyBar/AnchorTop/Ap/AddButton");
+		UIHC2AP ap = EconomyKit.Screen<UIHC2AP>("UIHC2AP");
 		Assert.Equal("2/5", ap.countLabel.text);
-		ap.SendMessage("Message_BuyButton");
+		Tap("UIHC2AP/BuyButton");
 		Assert.Single(EconomyKit.Requests("store.buy_ap_energy"));
-		Assert.Equal(75, PlayerAccountManager.Instance.accountInfo.HCCount);
+		Assert.Equal(80, PlayerAccountManager.Instance.accountInfo.HCCount);
 		Assert.Equal(5, role.ap.curCount);
 		Assert.Equal("5/5", ap.countLabel.text);
 		Assert.False(ap.buyButton.isEnabled);
 		Assert.Null(EngineHost.LastException);
+	}
+
+	// A trade that would take the stamina past the energy limit (PlayerBasicData energy_limit 120) is not
+	// sent: the screen asks to close instead.
+	[Fact]
+	public void NoEnergyTradePastTheEnergyLimit()
+	{
+		EconomyKit.Start();
+		RoleInfo role = EconomyKit.SignIn("{\"hc\":100}", "{\"energy\":{\"_stamina\":91}}");
+		UIManager.Instance.OpenNodeOnTop("UIHC2Energy");
+		Tap("UIHC2Energy/FrameBG/BottomPart/ExchangeButton");
+		Assert.Empty(EconomyKit.Requests("store.buy_energy"));
+		Assert.Equal(new List<string> { "IDS_MAX_ENERGY_CAPACITY" }, EconomyKit.Boxes());
+		Assert.Equal(91, role.stamina.curCount);
+		Assert.Equal(100, PlayerAccountManager.Instance.accountInfo.HCCount);
 	}
 
 	// A store that takes the player's money: only this test sets it, in place of the unpaid stand-in.
@@ -181,14 +175,12 @@ public class ShopTests : System.IDisposable
 
 #pragma warning restore CS0067
 
-	const string Product = "com.zenmetor.ewarriors4.hc_10";
+	// A product of the shipped IAPData (60 HC, 60 more on the first purchase).
+	const string Product = "com.zenmetor.ewarriors4.hc_60";
 
 	static void StoreScene(Zenmetor.IAP.IIAP store)
 	{
 		EconomyKit.Start();
-		EconomyKit.Table("IAPData", "{\"" + Product + "\":{\"IAPId\":\"" + Product + "\",\"Order\":1,\"IAPType\":\"iap\",\"LimitTimes\":2," +
-			"\"UsdPrice\":499,\"IsVisible\":1,\"HcCount\":60,\"BonusHcCount\":6,\"DailyHcCount\":0,\"SubscriptionTime\":0," +
-			"\"DisplayNameIds\":\"IDS_HC_10\",\"IconName\":\"hc_10\",\"IAPIdIOS\":\"" + Product + "\"}}");
 		EconomyKit.SignIn("{\"hc\":5,\"vip\":0,\"total_iap\":0}");
 		Use(store);
 		IAPManager.Instance.ResetManager();
@@ -200,30 +192,29 @@ public class ShopTests : System.IDisposable
 		typeof(IAPUtil).GetField("_iap", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, store);
 	}
 
-	// The store's products as the server counts them (iap.get_iap_info); the store stand-in sells nothing.
+	// The currency bar's HC button opens the bank with the store's products as the server counts them
+	// (iap.get_iap_info); the store stand-in is off, so a product's buy button says so and sells nothing.
 	[Fact]
-	public void TheStoreStandInSellsNothing()
+	public void TheBankListsTheProductsAndTheStoreStandInSellsNothing()
 	{
 		StoreScene(new Zenmetor.IAP.IAPCocoa());
-		try
-		{
-			IAPManager.Instance.RefreshIapInfo();
-			EconomyKit.Settle();
-			IAPData product = EWDataManager.Instance.GetDataFromCache<IAPDataObject>("JsonData/IAPData").GetIapData(Product);
-			Assert.Equal(6, product.PrimeHcCount);
-			Assert.Equal(2, product.SurplusTime);
-			Assert.True(IAPManager.Instance.IsFristBuy());
+		UIManager.Instance.OpenCurrencyBar();
+		Tap("CurrencyBar/AnchorTop/HardCurrency/HardCurrencyButton");
+		UIIAP bank = EconomyKit.Screen<UIIAP>("UIIAP");
+		Assert.True(bank.gameObject.activeSelf);
+		List<string> rows = new List<string>();
+		foreach (UIIAPItem row in bank.GetComponentsInChildren<UIIAPItem>())
+			rows.Add(row.transform.FindChild("top_bg/label_hc").GetComponent<UILabel>().text);
+		Assert.Equal(new List<string> { "60", "330" }, rows);
+		IAPData product = EWDataManager.Instance.GetDataFromCache<IAPDataObject>("JsonData/IAPData").GetIapData(Product);
+		Assert.Equal(60, product.PrimeHcCount);
+		Assert.True(IAPManager.Instance.IsFristBuy());
 
-			IAPManager.Instance.BuyProduct(Product);
-			EngineHost.Step(1.5f);
-			Assert.False(IAPManager.Instance.IsInTransctionActive);
-			Assert.Empty(EconomyKit.Requests("iap.verify_iap"));
-			Assert.Equal(5, PlayerAccountManager.Instance.accountInfo.HCCount);
-		}
-		finally
-		{
-			Use(new Zenmetor.IAP.IAPCocoa());
-		}
+		LoginWorld.Tap(bank.GetComponentInChildren<UIIAPItem>(), "button_buy");
+		Assert.Equal(new List<string> { "IDS_IAP_NOT_TRUN_ON" }, EconomyKit.Boxes());
+		Assert.False(IAPManager.Instance.IsInTransctionActive);
+		Assert.Empty(EconomyKit.Requests("iap.verify_iap"));
+		Assert.Equal(5, PlayerAccountManager.Instance.accountInfo.HCCount);
 	}
 
 	// A purchase that a store completes reaches the server, which finds no payment for its receipt (no
