@@ -191,6 +191,7 @@ namespace Host
 			BuildGrowthScreens(nodes);
 			BuildLinkAccount(nodes);
 			BuildEconomyScreens(nodes);
+			BuildPvPScreens(nodes);
 
 			BuildMessageBoxCamera(manager.transform);
 			return nodes;

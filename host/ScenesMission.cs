@@ -81,6 +81,7 @@ namespace Host
 					Node("mark", Node(button, buttons).transform);
 				h._pvpResult.myInfo = PlayerInfo(h._pvpResult.transform, "my");
 				h._pvpResult.oppoInfo = PlayerInfo(h._pvpResult.transform, "oppo");
+				Button("continue_button", h._pvpResult.transform, h._pvpResult, "ContinueButtonClicked");
 			});
 			// the pad as in town (the joystick, the seven action buttons)
 			BuildPad(camera);

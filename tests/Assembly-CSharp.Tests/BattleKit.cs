@@ -75,9 +75,8 @@ internal static class BattleKit
 
 	// ---- a player of the stand-ins ----
 
-	/// <summary>The managers that the world map and the arena reach beside the host's (VIPManager: auto
-	/// fight; CommonDataManager: the arena's opponents).</summary>
-	static readonly string[] PlayManagers = { "VIPManager", "CommonDataManager" };
+	/// <summary>The managers that the world map reaches beside the host's (VIPManager: auto fight).</summary>
+	static readonly string[] PlayManagers = { "VIPManager" };
 
 	/// <summary>The game's tables of these tests (JsonData name -> JSON): two chapters, story
 	/// chapter_1_5 opening the bonus missions, a daily dungeon, a boss event of two bosses running, the

@@ -17,53 +17,10 @@ public class PvPTests : System.IDisposable
 		BattleKit.End();
 	}
 
-	/// <summary>The opponents screen as its prefab holds it (the children Awake finds by path), three
-	/// opponent slots.</summary>
-	static UIPvPIntro IntroScreen()
+	/// <summary>A screen of the host's UI root.</summary>
+	static T HostScreen<T>(string name) where T : Component
 	{
-		EngineHost.BeginBuild();
-		GameObject go = new GameObject("UIPvPIntro");
-		Transform t = go.transform;
-		foreach (string label in new[] { "Frame/VS/Season", "Frame/VS/Season/Duration", "Frame/Bottom/Achievement/CountLabel",
-			"Frame/Players/Refresh/Time", "Frame/Players/Refresh/Label" })
-			EconomyKit.Label<UILabel>(t, label);
-		EconomyKit.Label<UIButton>(t, "Frame/Players/Refresh");
-		EconomyKit.Label<UIButton>(t, "Frame/Bottom/Fight");
-		EconomyKit.Child(t, "Frame/Players/NoPlayers");
-		foreach (string side in new[] { "Frame/LeftPlayer", "Frame/RightPlayer" })
-		{
-			EconomyKit.Label<UISprite>(t, side + "/Head");
-			foreach (string label in new[] { "Name", "Props/Ps", "Props/Score", "Props/Score/Text", "Props/Rank/Text" })
-				EconomyKit.Label<UILabel>(t, side + "/" + label);
-		}
-		for (int i = 0; i < 3; i++)
-		{
-			string slot = "Frame/Players/Container/slot" + i;
-			EconomyKit.Label<UISprite>(t, slot);
-			EconomyKit.Label<UILabel>(t, slot + "/Ps");
-			EconomyKit.Child(t, slot + "/Select");
-		}
-		UIPvPIntro intro = go.AddComponent<UIPvPIntro>();
-		EngineHost.EndBuild();
-		return intro;
-	}
-
-	/// <summary>The combat log screen: a vertical scroll view with a wrap content of three rows.</summary>
-	static UIPVPCombatLog LogScreen()
-	{
-		return WorldKit.Screen<UIPVPCombatLog>("UIPVPCombatLog", log =>
-		{
-			UIPanel panel = log.scrollView.gameObject.AddComponent<UIPanel>();
-			panel.clipping = UIPanel.Clipping.SoftClip;
-			panel.baseClipRegion = new Vector4(0, -100, 600, 300);
-			log.scrollView.movement = UIScrollView.Movement.Vertical;
-			log.wrapContent.transform.parent = log.scrollView.transform;
-			for (int i = 0; i < 3; i++)
-			{
-				UIPVPCombatLogItem row = WorldKit.Screen<UIPVPCombatLogItem>("row" + i);
-				row.transform.parent = log.wrapContent.transform;
-			}
-		});
+		return UIManager.Instance._uiNodeRoot.Find(name).GetComponent<T>();
 	}
 
 	/// <summary>Another player of the server: an account of the store with a mage of level 20 and full AP.</summary>
@@ -108,9 +65,9 @@ public class PvPTests : System.IDisposable
 	[Fact]
 	public void FightingTheChosenOpponentPlaysAPvPBattleAndTheServersScoresShowThenGoBackToTown()
 	{
-		UIPvPIntro intro = null;
-		using (ServerWorld world = BattleKit.Play(20, "{}", () => new UINodeDelegate[] { intro = IntroScreen() }))
+		using (ServerWorld world = BattleKit.Play(20, "{}", null))
 		{
+			UIPvPIntro intro = HostScreen<UIPvPIntro>("UIPvPIntro");
 			Rival(world, "Ivy");
 			Singleton<CommonDataManager>.Instance.OpenUIPvPIntro();
 			BattleKit.Until(() => intro.gameObject.activeSelf, "the opponents");
@@ -146,10 +103,10 @@ public class PvPTests : System.IDisposable
 	[Fact]
 	public void TheCombatLogOffersRevengeOnlyForALostDefenceAndTheRevengeIsFoughtAndMarked()
 	{
-		UIPvPIntro intro = null;
-		UIPVPCombatLog log = null;
-		using (ServerWorld world = BattleKit.Play(20, "{}", () => new UINodeDelegate[] { intro = IntroScreen(), log = LogScreen() }))
+		using (ServerWorld world = BattleKit.Play(20, "{}", null))
 		{
+			UIPvPIntro intro = HostScreen<UIPvPIntro>("UIPvPIntro");
+			UIPVPCombatLog log = HostScreen<UIPVPCombatLog>("UIPVPCombatLog");
 			Attack(world, Rival(world, "Zed"), true);
 			Attack(world, Rival(world, "Ivy"), false);
 

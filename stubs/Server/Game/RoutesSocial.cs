@@ -758,7 +758,7 @@ namespace StandInServer
 					{
 						JsonNode value = RoleValue(p, role.Key, key, name.StartsWith(pvp));
 						if (value != null)
-							board.Add(new BoardEntry { Owner = Id(p) + "_" + role.Key, Value = (long)value.GetValue<double>(),
+							board.Add(new BoardEntry { Owner = Id(p) + "_" + role.Key, Value = (long)AsDouble(value),
 								Extra = new JsonObject { ["nickname"] = Text(Info(p), "nickname") } });
 					}
 			}
@@ -767,7 +767,7 @@ namespace StandInServer
 				string eventId = name.Substring(6, name.Length - 9);
 				foreach (JsonObject g in Guilds(call))
 					board.Add(new BoardEntry { Owner = (string)g["guild_id"], Extra = new JsonObject { ["guild_name"] = (string)g["guild_name"] },
-						Value = Members(call, g).Sum(p => Roles(p).Sum(r => (long)(RoleValue(p, r.Key, eventId, false)?.GetValue<double>() ?? 0))) });
+						Value = Members(call, g).Sum(p => Roles(p).Sum(r => (long)AsDouble(RoleValue(p, r.Key, eventId, false)))) });
 			}
 			return board.OrderByDescending(e => e.Value).ThenBy(e => e.Owner, StringComparer.Ordinal).ToList();
 		}
