@@ -60,42 +60,21 @@ public class AchievementTests : System.IDisposable
 		Assert.Equal(0, role.GetAvailableBossEventAchievement());
 	}
 
-	/// <summary>The achievement screen as its prefab holds it (one item template in the table, the two
-	/// tabs with their counts) and the reward screen that shows a received item.</summary>
-	static UINodeDelegate[] Screens(out UIAchievement screen)
+	/// <summary>A warrior of level 20 with the host's achievement screen (and the reward screen that shows
+	/// a received item), a fresh reward queue: the manager outlives scenes.</summary>
+	static ServerWorld Play(out UIAchievement screen)
 	{
-		screen = WorldKit.Screen<UIAchievement>("UIAchievement", a =>
-		{
-			a.itemTemplate.transform.parent = a.table.transform;
-			a.itemTemplate.progressBar.foregroundWidget = WorldKit.Child<UISprite>(a.itemTemplate.progressBar.transform, "foreground");
-			foreach (UIButton tab in new[] { a.pvpTabButton, a.eventBossTabButton })
-			{
-				WorldKit.Child<Transform>(tab.transform, "Select");
-				WorldKit.Child<Transform>(tab.transform, "UnSelect");
-			}
-			a.eventBossAchieventCountLabels = new[] { WorldKit.Child<UILabel>(a.eventBossTabButton.transform, "count") };
-			a.pvpAchieventCountLabels = new[] { WorldKit.Child<UILabel>(a.pvpTabButton.transform, "count") };
-		});
-		EngineHost.BeginBuild();
-		GameObject reward = new GameObject(ReceiveItemsManager.NodeName);
-		Transform frame = WorldKit.Child<TweenAlpha>(reward.transform, "Frame").transform;
-		frame.gameObject.AddComponent<TweenScale>();
-		Transform icon = WorldKit.Child<UITexture>(frame, "icon").transform;
-		WorldKit.Child<UISprite>(icon, "bg");
-		WorldKit.Child<UISprite>(icon, "extra_sprite");
-		WorldKit.Child<UILabel>(frame, "namecount");
-		UIRecieveItems rewardScreen = reward.AddComponent<UIRecieveItems>();
-		EngineHost.EndBuild();
-		// A fresh reward queue: the manager outlives scenes.
+		ServerWorld world = BattleKit.Play(20, "{}", null);
+		screen = UIManager.Instance._uiNodeRoot.Find("UIAchievement").GetComponent<UIAchievement>();
 		typeof(SingletonPtr<ReceiveItemsManager>).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-		return new UINodeDelegate[] { screen, rewardScreen };
+		return world;
 	}
 
 	/// <summary>A warrior of level 20 with the achievement screens; the screen opened on a tab once the PvP data has come.</summary>
 	static ServerWorld Open(UIAchievement.AchievementType tab, System.Action<ServerWorld> before, out UIAchievement screen)
 	{
-		UIAchievement made = null;
-		ServerWorld world = BattleKit.Play(20, "{}", () => Screens(out made));
+		UIAchievement made;
+		ServerWorld world = Play(out made);
 		screen = made;
 		if (before != null)
 			before(world);
@@ -137,8 +116,8 @@ public class AchievementTests : System.IDisposable
 	[Fact]
 	public void BeatingABossOfTheEventRaisesItsProgressAndTheReachedAchievementIsClaimedForItsReward()
 	{
-		UIAchievement screen = null;
-		using (ServerWorld world = BattleKit.Play(20, "{}", () => Screens(out screen)))
+		UIAchievement screen;
+		using (ServerWorld world = Play(out screen))
 		{
 			world.Send(CGSGenerator.GetBossEventList());
 			// the boss's quest panel sets the category, its fight button starts it
