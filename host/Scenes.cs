@@ -195,6 +195,7 @@ namespace Host
 			BuildLinkAccount(nodes);
 			BuildEconomyScreens(nodes);
 			BuildTownScreens(nodes);
+			BuildPvPScreens(nodes);
 			BuildShopScreens(nodes);
 
 			BuildMessageBoxCamera(manager.transform);
