@@ -9,7 +9,8 @@
 //   pause               OnApplicationPause(true) to every active script, a frame, then (false)
 //   wait SECONDS        frames for SECONDS of game time before the next command
 //   show                the scene, the open screens and message boxes with their labels, inputs and
-//                       buttons, and the IMGUI buttons drawn
+//                       buttons, and the IMGUI buttons drawn; in a battle also its HUD, the actors with
+//                       their HP and place, the loot lying and the loot picked up
 // PATH is a slash path of active objects' names: from a root object, else below UIManager's _uiNodeRoot,
 // else below any root object.
 using System;
@@ -232,8 +233,30 @@ namespace Host
 						Tell("screen ", child, nodes);
 			foreach (UIMessageBox box in GameObject.FindObjectsOfType<UIMessageBox>())
 				Tell("message box ", box.transform, nodes);
+			ShowBattle();
 			if (GUI.drawnButtons.Length > 0)
 				Console.WriteLine("gui buttons: " + string.Join(" | ", Array.ConvertAll(GUI.drawnButtons, Plain)));
+		}
+
+		/// <summary>In a battle: the HUD and the pad (paths from battleui), each actor alive (HP, place), the loot.</summary>
+		static void ShowBattle()
+		{
+			if (BattleHudManager.Instance == null || !BattleHudManager.Instance.gameObject.activeInHierarchy)
+				return;
+			Tell("battle ", BattleHudManager.Instance.transform, null);
+			if (PadManager.Instance != null)
+				Tell("battle ", PadManager.Instance.transform, null);
+			foreach (ActionController ac in GameObject.FindObjectsOfType<ActionController>())
+				if (ac.ACDataConfig != null && ac.gameObject.activeInHierarchy && ac.IsSpawned)
+					Console.WriteLine("actor " + ac.ACDataConfig.typeName + (ac.IsLocalPlayer ? " (player)" : ac.Faction == (EW_AC_FACTIOH_TYPE)EW_CONST.LAYER_ENEMY ? " (enemy)" : string.Empty)
+						+ ": HP " + ac.HP + (ac.IsAlive ? string.Empty : " dead") + " at " + ac.transform.position.x.ToString("0.0", CultureInfo.InvariantCulture)
+						+ "," + ac.transform.position.z.ToString("0.0", CultureInfo.InvariantCulture));
+			foreach (LootObject loot in GameObject.FindObjectsOfType<LootObject>())
+				if (loot.gameObject.activeInHierarchy)
+					Console.WriteLine("loot lying: " + loot.ItemID);
+			if (LootManager.Instance != null)
+				foreach (System.Collections.DictionaryEntry item in LootManager.Instance.GetLootHashtable())
+					Console.WriteLine("loot picked: " + item.Key + " x" + item.Value);
 		}
 
 		/// <summary>A screen or box, then each active object under it that shows text or takes a tap or text.</summary>

@@ -188,6 +188,7 @@ namespace Host
 			BuildTownHud(nodes);
 			BuildSocialScreens(nodes);
 			BuildWorldMap(nodes);
+			BuildMissionResult(nodes);
 			BuildGrowthScreens(nodes);
 			BuildLinkAccount(nodes);
 			BuildEconomyScreens(nodes);

@@ -47,6 +47,7 @@ namespace Host
 			Resources.RegisterPrefab("Assets/UI/UINodes/LoadingPref.prefab", loading);
 
 			RegisterTownAssets();
+			RegisterBattleAssets();
 
 			// TutorialManager.HighlightTarget: the arrows of four sides, the glow and the tips the steps name.
 			GameObject highlight = EngineHost.CreatePrefab("TutorialHighlight");

@@ -19,6 +19,20 @@ namespace Host
 			Node<GlobalEffectManager>("GlobalEffectManager", null);
 			Node("level_root", null);
 			Node<TriggerAnalyse>("TriggerAnalyse", null);
+			Node<TriggerContacts>("TriggerContacts", null);
+		}
+
+		/// <summary>What a battle loads by path beside its actors: the loot chests and coins that a killed enemy drops
+		/// (LootManager), each a collider the player walks into.</summary>
+		static void RegisterBattleAssets()
+		{
+			foreach (string chest in new[] { "box_c", "box_r", "box_uc", "sc_c", "sc_r", "sc_uc" })
+			{
+				GameObject loot = EngineHost.CreatePrefab("lootitem_" + chest);
+				loot.AddComponent<BoxCollider>();
+				loot.AddComponent<LootObject>();
+				Resources.RegisterPrefab("Assets/Prefab/LootChest/lootitem_" + chest + ".prefab", loot);
+			}
 		}
 
 		/// <summary>The battle's actors, for the actor list: enemies (the goblin of the waves, the classes as
@@ -42,11 +56,16 @@ namespace Host
 			GameObject model = EngineHost.CreatePrefab(id);
 			model.AddComponent<BoxCollider>();
 			model.AddComponent<ActionController>();
+			model.AddComponent<NavMeshAgent>();
 			GameObject logic = EngineHost.CreatePrefab(id + "_logic");
 			logic.AddComponent<AINormalWarrior>();
 			logic.AddComponent<HurtAgentNormal>();
 			logic.AddComponent<EotAgent>();
 			logic.AddComponent<EWStateDead_meleeNormal>();
+			logic.AddComponent<MoveAgent>();
+			logic.AddComponent<CountAgent>();
+			if (type == AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL)
+				logic.AddComponent<KeyAgent>();
 			Resources.RegisterPrefab("Assets/Actor/" + id + ".prefab", model);
 			Resources.RegisterPrefab("Assets/Actor/" + id + "_logic.prefab", logic);
 			ACDataConfig config = ScriptableObject.CreateInstance<ACDataConfig>();
@@ -56,7 +75,53 @@ namespace Host
 			config._basicConfig._modelPath = "Assets/Actor/" + id + ".prefab";
 			config._basicConfig._logicPath = "Assets/Actor/" + id + "_logic.prefab";
 			config._despawnConfig = ScriptableObject.CreateInstance<ACDespawnConfig>();
+			config._attributeConfig = ScriptableObject.CreateInstance<ACAttributeConfig>();
 			return new ActorInfo { _actorID = id, _acConfig = config };
+		}
+
+		/// <summary>The rank textures of a mission's result, S to C (UIMissionResult._ratingTextures), and its loot page.</summary>
+		public static readonly string[] RatingTextures = { "Assets/UI/Simple/rank_s.png", "Assets/UI/Simple/rank_a.png", "Assets/UI/Simple/rank_b.png", "Assets/UI/Simple/rank_c.png" };
+		const string LootPagePath = "Assets/UI/LootPage.prefab";
+
+		/// <summary>
+		/// A mission's result (UIMissionResult, opened by LevelManager after the end's reply) as its prefab
+		/// holds it: its tweens, nine rating tweens (the last, the stamp, a texture), the reward rows (each
+		/// label in a row the screen shows or hides), the rank textures and a loot page of two slots by path,
+		/// and its buttons named after its messages (next goes on to the town, fight again, continue).
+		/// </summary>
+		public static UIMissionResult BuildMissionResult(Transform nodes)
+		{
+			UIMissionResult result = Screen<UIMissionResult>("UIMissionResult", nodes, r =>
+			{
+				foreach (System.Reflection.FieldInfo f in typeof(UIMissionResult).GetFields())
+					if (f.FieldType == typeof(UITweener))
+						f.SetValue(r, Node<TweenScale>(f.Name, r.transform));
+				r._ratingTextures = RatingTextures;
+				r._ratingAnimList = new UITweener[9];
+				for (int i = 0; i < 9; i++)
+					r._ratingAnimList[i] = Node<TweenScale>("rating" + i, r.transform);
+				r._ratingAnimList[8].gameObject.AddComponent<UITexture>();
+				r._playerAttrubutesAnims = new UITweener[] { Node<TweenAlpha>("attr0", r.transform) };
+				foreach (UILabel label in new[] { r._scLabel, r._expLabel, r._hcLabel, r._energyLabel })
+					label.transform.parent = Node(label.name + "Row", r.transform).transform;
+				r._lootsPageObjPath = LootPagePath;
+			});
+			ScreenButton(result._nextButton.gameObject, "next_button", result);
+			ScreenButton(result._fightAgainButton, "fight_again_button", result);
+			ScreenButton(result._inventoryButton, "inventory_button", result);
+			Button("continue_button", result.transform, result);
+			foreach (string path in RatingTextures)
+				Resources.RegisterPrefab(path, new Texture2D(2, 2));
+			GameObject page = EngineHost.CreatePrefab("LootPage");
+			page.AddComponent<UIDragScrollView>();
+			for (int i = 0; i < 2; i++)
+			{
+				Transform slot = Node<UIDragScrollView>("slot" + i, page.transform).transform;
+				Node<UITexture>("Icon", slot);
+				Node<UILabel>("ItemCount", slot);
+			}
+			Resources.RegisterPrefab(LootPagePath, page);
+			return result;
 		}
 
 		/// <summary>The battleui scene: its root fits the screen and holds the HUD, the pad, the indicator
@@ -68,20 +133,31 @@ namespace Host
 			root.AddComponent<UIPanel>();
 			root.AddComponent<BattleUIRootAdaption>();
 			Transform camera = Node<Camera>("Camera", root.transform).transform;
+			camera.gameObject.AddComponent<UICamera>();
 			Node<MessageBoxCamera>("MessageBoxCamera", null);
 
 			Screen<BattleHudManager>("BattleHud", camera, h =>
 			{
 				h.gameObject.AddComponent<UIWidget>();
-				foreach (UIProgressBar bar in new UIProgressBar[] { h._playerHPBar, h._playerRageBar, h._followerHPBar, h._progressBar })
+				foreach (UIProgressBar bar in new UIProgressBar[] { h._playerHPBar, h._playerRageBar, h._followerHPBar, h._progressBar, h._targetHpBarInfo._progressBar })
 					bar.foregroundWidget = Node<UISprite>("foreground", bar.transform);
+				h._targetHpBarInfo._progressBar.backgroundWidget = Node<UISprite>("background", h._targetHpBarInfo._progressBar.transform);
 				h._playerRageBar.thumb = Node<UISprite>("thumb", h._playerRageBar.transform).transform;
 				Transform buttons = Node("buttons", Node("options", h._levelFailedObj.transform).transform).transform;
 				foreach (string button in new[] { "star_map", "gearsets", "skills", "perks", "gacha" })
 					Node("mark", Node(button, buttons).transform);
+				// the pause button and the in-game menu's (resume, quit) and its confirmation's (OK, cancel), named after the HUD's messages
+				ScreenButton(h._pauseButton.gameObject, "Pause_Button", h);
+				h._igmMenuQuitButton.transform.parent = h._igmMenu.transform;
+				ScreenButton(h._igmMenuQuitButton.gameObject, "Quit_Button", h);
+				Button("Resume_Button", h._igmMenu.transform, h);
+				foreach (string button in new[] { "OK_Button", "Cancel_Button" })
+					Button(button, h._igmConfirm.transform, h);
 				h._pvpResult.myInfo = PlayerInfo(h._pvpResult.transform, "my");
 				h._pvpResult.oppoInfo = PlayerInfo(h._pvpResult.transform, "oppo");
 			});
+			// the HP bars over the actors: an elite's or MC enemy's shows in the HUD's target bar, in these colours
+			Screen<HPBarManager>("HPBars", camera, m => m._targetHpBarColors = new[] { Color.red, Color.yellow, Color.green });
 			// the pad as in town (the joystick, the seven action buttons)
 			BuildPad(camera);
 			Screen<UIIndicatorManager>("Indicators", camera, i =>
@@ -96,6 +172,42 @@ namespace Host
 				Node<UILabel>("label_title", tween);
 				Node<UISprite>("icon", t._quest.transform);
 			});
+		}
+
+		/// <summary>
+		/// Unity's trigger physics, as far as a level needs it: each frame, a collider that is no actor's (a
+		/// level trigger, a loot chest, a weapon's or bullet's receiver) that has come to overlap an actor's
+		/// collider is sent OnTriggerEnter with it, and OnTriggerExit once they are apart.
+		/// </summary>
+		public class TriggerContacts : MonoBehaviour
+		{
+			readonly HashSet<(Collider, Collider)> _touching = new HashSet<(Collider, Collider)>();
+
+			void LateUpdate()
+			{
+				List<Collider> bodies = new List<Collider>(), triggers = new List<Collider>();
+				foreach (Collider c in FindObjectsOfType<Collider>())
+					if (c.enabled && c.gameObject.activeInHierarchy)
+						(c.GetComponent<ActionController>() != null ? bodies : triggers).Add(c);
+				HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+				foreach (Collider trigger in triggers)
+					foreach (Collider body in bodies)
+						if (Overlap(trigger.bounds, body.bounds))
+							now.Add((trigger, body));
+				foreach ((Collider trigger, Collider body) in now)
+					if (!_touching.Contains((trigger, body)) && trigger)
+						trigger.SendMessage("OnTriggerEnter", body, SendMessageOptions.DontRequireReceiver);
+				foreach ((Collider trigger, Collider body) in _touching)
+					if (!now.Contains((trigger, body)) && trigger && body)
+						trigger.SendMessage("OnTriggerExit", body, SendMessageOptions.DontRequireReceiver);
+				_touching.Clear();
+				_touching.UnionWith(now);
+			}
+
+			static bool Overlap(Bounds a, Bounds b)
+			{
+				return a.min.x <= b.max.x && b.min.x <= a.max.x && a.min.y <= b.max.y && b.min.y <= a.max.y && a.min.z <= b.max.z && b.min.z <= a.max.z;
+			}
 		}
 
 		static UIPVPResultPlayerInfo PlayerInfo(Transform parent, string name)

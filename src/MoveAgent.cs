@@ -178,13 +178,14 @@ public class MoveAgent : MonoBehaviour, EWAgent
 	public void InitAgent(EWObject owner)
 	{
 		_owner = owner as ActionController;
-		_navAgent = owner.ThisObject.GetComponent<NavMeshAgent>();
+		// the owner's own objects: a pool's copy may be set up before its Awake has run
+		_navAgent = owner.gameObject.GetComponent<NavMeshAgent>();
 		if (_navAgent == null)
 		{
 			_navAgent = GetComponent<NavMeshAgent>();
 		}
 		ResetAgent();
-		_groundY = owner.ThisTransform.position.y;
+		_groundY = owner.transform.position.y;
 	}
 
 	public void RevertToDefault()

@@ -81,11 +81,9 @@ internal static class BattleKit
 
 	/// <summary>The game's tables of these tests (JsonData name -> JSON): two chapters, story
 	/// chapter_1_5 opening the bonus missions, a daily dungeon, a boss event of two bosses running, the
-	/// arena from level 15, the levels 5 .. 20, and the stand-in's levels (QuestData).</summary>
+	/// arena from level 15, the levels 5 .. 20 (the missions' levels are the shipped QuestData).</summary>
 	public static Dictionary<string, string> Tables()
 	{
-		string exit = Level("Level_1_1", "{\"TID\":1,\"TName\":\"exit\",\"TPos\":[10,0,0],\"TBCSize\":[4,2,4],\"TRot\":0,\"TDefault\":true,\"TNTCondition\":"
-			+ (int)TriggerDetector.TriggerCallback.PassLevel + ",\"TBPList\":[],\"TNTName\":[]}");
 		string energy = "{\"EnergyIcon\":\"\",\"EnergyNameIDS\":\"\",\"RecoverAmount\":1,\"RecoverInterval\":5}";
 		string levels = string.Join(",", Enumerable.Range(5, 16).Select(l => "\"" + l + "\":{\"XP\":" + l * 200 + ",\"warrior\":{\"Attack\":" + l * 10 + ",\"Defence\":" + l + ",\"Hp\":" + l * 100 + "}}"));
 		return new Dictionary<string, string>
@@ -127,19 +125,7 @@ internal static class BattleKit
 			{ "SkillData", "{}" },
 			{ "ConstellationData", "{}" },
 			{ "DailyDungeonBonusData", "{}" },
-			{ "QuestData", "{" +
-				"\"m_1_1\":" + exit + "," +
-				"\"m_daily_exp\":" + exit + "," +
-				"\"m_boss_1\":" + exit + "," +
-				"\"" + StandInServer.EdgeGame.ArenaQuest + "\":" + Level("Level_pvp", null) + "}" },
 		};
-	}
-
-	/// <summary>A level of one scene as the stand-in's QuestData holds it: the hero point at the origin and this trigger.</summary>
-	static string Level(string scene, string trigger)
-	{
-		return "{\"TimeLimit\":125,\"HurtLimit\":300,\"MissionConfigID\":[{\"SceneName\":\"" + scene + "\",\"TriggerGroupID\":{\"TriggerConfig\":{" +
-			"\"TRHPD\":[{\"HPPos\":[0,0,0],\"HPRot\":0}],\"TRCT\":[],\"TRTD\":[" + trigger + "]},\"EnemyTrigger\":{},\"EnableFollower\":\"0\"}}]}";
 	}
 
 	/// <summary>
@@ -156,8 +142,7 @@ internal static class BattleKit
 			GameTables.Set("JsonData/" + table.Key, table.Value);
 		ServerWorld world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, () =>
 		{
-			// a battle's actors and assets over the host's; no tutorial step
-			Prefabs();
+			// no tutorial step
 			WorldKit.Tutorials();
 			GameObject global = GameObject.Find("GlobalManager");
 			foreach (string manager in PlayManagers)
@@ -184,21 +169,11 @@ internal static class BattleKit
 		role["role_info"]["level"] = level;
 		role["mission"]["mission_progress"] = JsonNode.Parse(progress);
 		world.SignInAs(EW_CONST.ROLETYPE.WARRIOR);
+		// the loot chests, as BundleLoader makes them once its download is done (ServerWorld skips it)
+		LootManager.Instance.OnBundleDownloaded();
 		// as the town shows it, its clock set by a reply of the server (the login rewards')
 		UIManager.Instance.OpenCurrencyBar();
 		Timer.TrySyncServerTime(WorldKit.H("server_time", (double)DateTimeOffset.UtcNow.ToUnixTimeSeconds()));
-		// The scenes of a mission that the host does not build yet: built here, the rest by the host.
-		Action<string> host = EngineHost.SceneBuilder;
-		EngineHost.SceneBuilder = name =>
-		{
-			if (name == "loadingLevel" || name == "battleui" || name.StartsWith("Level_"))
-			{
-				LoginWorld.LoadedScenes.Add(name);
-				BuildScene(name);
-			}
-			else
-				host(name);
-		};
 		return world;
 	}
 

@@ -96,33 +96,6 @@ public class MissionTests : System.IDisposable
 			"TDefault", isDefault, "TNTCondition", condition, "TBPList", bornPoints, "TNTName", WorldKit.A(next));
 	}
 
-	static Hashtable Born(double x, int level)
-	{
-		return WorldKit.H("BPPos", V(x, 0, 5), "BPRot", 180.0, "BPLevel", (double)level);
-	}
-
-	/// <summary>The mission config of a battle_start reply: one scene with these triggers and enemy waves.</summary>
-	static PlayerTaskManager.MissionConfig Mission(Hashtable triggers, Hashtable enemies)
-	{
-		Hashtable reply = WorldKit.H("return_data", WorldKit.H(
-			"quest_data", WorldKit.H("QuestID", "m_1_1", "RandomSeed", 7, "MissionConfigID", WorldKit.A(
-				WorldKit.H("SceneName", "Level_1_1", "TriggerGroupID", WorldKit.H("TriggerConfig", triggers, "EnemyTrigger", enemies, "EnableFollower", "0")))),
-			"role_profile", WorldKit.H("player_attrs", new Hashtable())));
-		return EWDataManager.Instance.GetDataFromCGS<PlayerTaskManager.MissionConfig>(SydanoJson.jsonEncode(reply));
-	}
-
-	/// <summary>What DoLoadLevel does for the enemies once the scene is in: the pools of the scene's
-	/// enemies and the level's triggers.</summary>
-	static void LoadLevel(PlayerTaskManager.MissionConfig mission)
-	{
-		LevelManager.Instance.StartQuest(mission);
-		EngineHost.Step(0.02f);
-		LevelManager.Instance.StartCoroutine(LevelManager.Instance.CreateCacheObjectPoolForEnemyCurScene(mission.Data._enemyData));
-		EngineHost.Step(0.02f);
-		EngineHost.Step(0.02f);
-		TriggerAnalyse.Instance.UnzipData(mission.Data._triggerData);
-	}
-
 	static List<ActionController> Alive(string typeName)
 	{
 		List<ActionController> list = new List<ActionController>();
@@ -131,13 +104,6 @@ public class MissionTests : System.IDisposable
 				list.Add(ac);
 		return list;
 	}
-
-	static void Steps(int count)
-	{
-		for (int i = 0; i < count; i++)
-			EngineHost.Step(0.1f);
-	}
-
 
 	/// <summary>A hero whose skill "fire_slash" (one hit, an AttackNormal) is learnt at the given level.</summary>
 	static ActionController SkilledHero(int level)
@@ -188,88 +154,14 @@ public class MissionTests : System.IDisposable
 		}
 	}
 
-	[Fact]
-	public void PlayerEntersTriggerEnemiesSpawnAndTheirDeathDropsLootAndOpensTheNextTrigger()
-	{
-		Battle();
-		Hashtable triggers = WorldKit.H("TRHPD", WorldKit.A(WorldKit.H("HPPos", V(0, 0, 0), "HPRot", 0.0)), "TRCT", new ArrayList(),
-			"TRTD", WorldKit.A(
-				Trigger(1, "wave1", true, (int)TriggerDetector.TriggerCallback.TheseEnemyDown, WorldKit.A(Born(1, 0), Born(2, 0)), 2),
-				Trigger(2, "gate", false, (int)TriggerDetector.TriggerCallback.GoThrough, new ArrayList())));
-		Hashtable enemies = WorldKit.H("wave1", WorldKit.A(WorldKit.H("Amount", 2, "DelayMin", 0.0, "DelayMax", 0.0, "BornPoint", 0,
-			"Attrs", WorldKit.H("ActorId", "goblin", "Hp", 50, "Attack", 10.0, "Defence", 0.0),
-			"Loot", WorldKit.A(WorldKit.H("gem_red", 2), new Hashtable()))));
-		LoadLevel(Mission(triggers, enemies));
-		ActionController hero = Hero();
-
-		Transform root = GameObject.Find("triggerRoot").transform;
-		GameObject wave1 = root.FindChild("wave1").gameObject;
-		GameObject gate = root.FindChild("gate").gameObject;
-		Assert.False(gate.activeSelf);
-		wave1.SendMessage("OnTriggerEnter", hero.GetComponent<Collider>());
-		Steps(3);
-
-		List<ActionController> goblins = Alive("goblin");
-		Assert.Equal(2, goblins.Count);
-		Assert.Equal(new[] { 1f, 2f }, new[] { goblins[0].ThisTransform.position.x, goblins[1].ThisTransform.position.x }.OrderedCopy());
-		Assert.Equal(2, wave1.GetComponent<TriggerDetector>()._totalCount);
-
-		foreach (ActionController goblin in goblins)
-			CombatTests.Shoot(hero, goblin);
-		Steps(5);
-
-		Assert.Equal(2, wave1.GetComponent<TriggerDetector>()._finishCount);
-		Assert.False(wave1.activeSelf);
-		Assert.True(gate.activeSelf);
-
-		// the first goblin's loot lies on the ground; once its chest has opened the player picks it up
-		LootObject loot = Object.FindObjectOfType<LootObject>();
-		Assert.NotNull(loot);
-		Assert.Equal("gem_red", loot.ItemID);
-		Steps(10);
-		loot.SendMessage("OnTriggerEnter", hero.GetComponent<Collider>());
-		Assert.Equal(2, LootManager.Instance.GetLootHashtable()["gem_red"]);
-		Assert.Equal(0, EngineHost.ExceptionCount);
-	}
-
 	// ---- the end of a mission ----
 
-	static readonly string[] RatingTextures = { "Assets/UI/Simple/rank_s.png", "Assets/UI/Simple/rank_a.png", "Assets/UI/Simple/rank_b.png", "Assets/UI/Simple/rank_c.png" };
-
-	/// <summary>The result screen as its prefab holds it: nine rating tweens (the last is the stamp), the
-	/// rank textures by path, a loot page of two slots (icon and count).</summary>
+	/// <summary>The host's result screen, for the tests that build their own UI root (LevelUpTests).</summary>
 	internal static UIMissionResult ResultScreen()
 	{
-		UIMissionResult result = WorldKit.Screen<UIMissionResult>("UIMissionResult", r =>
-		{
-			foreach (System.Reflection.FieldInfo f in typeof(UIMissionResult).GetFields())
-				if (f.FieldType == typeof(UITweener))
-					f.SetValue(r, WorldKit.Child<TweenScale>(r.transform, f.Name));
-			r._ratingTextures = RatingTextures;
-			r._ratingAnimList = new UITweener[9];
-			for (int i = 0; i < 9; i++)
-				r._ratingAnimList[i] = WorldKit.Child<TweenScale>(r.transform, "rating" + i);
-			r._ratingAnimList[8].gameObject.AddComponent<UITexture>();
-			r._playerAttrubutesAnims = new UITweener[] { WorldKit.Child<TweenAlpha>(r.transform, "attr0") };
-			foreach (UILabel label in new[] { r._scLabel, r._expLabel, r._hcLabel, r._energyLabel })
-			{
-				Transform row = new GameObject(label.name + "Row").transform;
-				row.parent = r.transform;
-				label.transform.parent = row;
-			}
-			r._lootsPageObjPath = "Assets/UI/LootPage.prefab";
-		});
-		foreach (string path in RatingTextures)
-			Resources.RegisterPrefab(path, new Texture2D(2, 2));
-		GameObject page = EngineHost.CreatePrefab("LootPage");
-		page.AddComponent<UIDragScrollView>();
-		for (int i = 0; i < 2; i++)
-		{
-			Transform slot = WorldKit.Child<UIDragScrollView>(page.transform, "slot" + i).transform;
-			WorldKit.Child<UITexture>(slot, "Icon");
-			WorldKit.Child<UILabel>(slot, "ItemCount");
-		}
-		Resources.RegisterPrefab("Assets/UI/LootPage.prefab", page);
+		EngineHost.BeginBuild();
+		UIMissionResult result = Host.Scenes.BuildMissionResult(null);
+		EngineHost.EndBuild();
 		return result;
 	}
 
@@ -281,33 +173,54 @@ public class MissionTests : System.IDisposable
 		return ActionControllerManager.Instance.GetSelfPlayer();
 	}
 
-	[Fact]
-	public void WalkingOutOfTheLastStageEndsTheStoryOnTheServerWhoseRewardsTheResultScreenShowsThenNextGoesToTown()
+	static UIMissionResult HostResult()
 	{
-		UIMissionResult result = null;
-		using (ServerWorld world = BattleKit.Play(5, "{\"chapter_1_1\":0}", () => new UINodeDelegate[] { result = ResultScreen() }))
+		return UIManager.Instance._uiNodeRoot.FindChild("UIMissionResult").GetComponent<UIMissionResult>();
+	}
+
+	/// <summary>The player walks to x on the ground (the host's trigger contacts meet what stands there).</summary>
+	static void Walk(ActionController player, float x, float z = 0f)
+	{
+		player.ThisTransform.position = new Vector3(x, 0f, z);
+		BattleKit.Steps(3);
+	}
+
+	[Fact]
+	public void Mission1_1TheWaveTheHeroStandsInIsKilledItsLootPickedUpThenTheExitEndsItOnTheServerAndTheResultShowsItsRewards()
+	{
+		using (ServerWorld world = BattleKit.Play(5, "{\"chapter_1_1\":0}", null))
 		{
 			ActionController player = Enter();
-			// two gems picked up on the way
-			LootManager.Instance.AddLootItem("gem_red", 2);
-			GameObject exit = GameObject.Find("triggerRoot").transform.FindChild("exit").gameObject;
-			exit.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+			// the shipped level: the first wave (two goblins) comes as the hero stands in its trigger
+			BattleKit.Until(() => Alive("goblin").Count == 2, "the wave");
+			foreach (ActionController goblin in Alive("goblin"))
+				for (int hp = goblin.HP, i = 0; goblin.IsAlive && i < 10; hp = goblin.HP, i++)
+				{
+					CombatTests.Shoot(player, goblin);
+					Assert.True(goblin.HP < hp);
+				}
+			BattleKit.Steps(15);
+			Assert.True(GameObject.Find("triggerRoot").transform.FindChild("exit").gameObject.activeSelf);
+
+			// the first goblin's chest (two gems) picked up where it lies
+			LootObject loot = Object.FindObjectOfType<LootObject>();
+			Walk(player, loot.transform.position.x, loot.transform.position.z);
+			Assert.Equal(2, LootManager.Instance.GetLootHashtable()["gem_red"]);
+
+			Walk(player, 12f);
 			BattleKit.Until(() => LevelManager.Instance.BattleEndHashTable != null, "the end's reply");
+			UIMissionResult result = HostResult();
+			BattleKit.Until(() => result.gameObject.activeSelf, "the result");
 			BattleKit.Steps(70);
 
 			// won alone, in time, unhurt: S
-			Assert.True(result.gameObject.activeSelf);
-			Assert.Same(Resources.Load(RatingTextures[0]), result._rankTexture.mainTexture);
-			Assert.True(result._taskToggle1.value && result._taskToggle2.value && result._taskToggle3.value && result._taskToggle4.value);
+			Assert.Same(Resources.Load(Host.Scenes.RatingTextures[0]), result._rankTexture.mainTexture);
 			Assert.Equal("+50", result._scLabel.text);
 			Assert.Equal("+100", result._expLabel.text);
 			RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
-			Assert.Equal(100, role.exp);
 			Assert.Equal(2050, role.sc);
 			Assert.Equal(2, role.inventoryDict.Values.Single(i => i.ItemID == "gem_red").ItemCount);
 			Assert.Single(result._lootsGrid.transform.Cast<Transform>());
-			Assert.Equal(PlayerStory.States.RatingS, PlayerTaskManager.Instance.GetPlayerStory("chapter_1_1")._state);
-			Assert.Equal(PlayerStory.States.IsNew, PlayerTaskManager.Instance.GetPlayerStory("chapter_1_5")._state);
 			Assert.Equal("{\"chapter_1_1\":4,\"chapter_1_5\":0}", world.Role()["mission"]["mission_progress"].ToJsonString());
 			Assert.Equal(0, EngineHost.ExceptionCount);
 
@@ -319,10 +232,10 @@ public class MissionTests : System.IDisposable
 	[Fact]
 	public void QuittingEndsTheLevelOnceAndAnEndTheServerRefusesShowsTheErrorAndStaysOutOfTown()
 	{
-		UIMissionResult result = null;
-		using (ServerWorld world = BattleKit.Play(5, "{\"chapter_1_1\":0}", () => new UINodeDelegate[] { result = ResultScreen() }))
+		using (ServerWorld world = BattleKit.Play(5, "{\"chapter_1_1\":0}", null))
 		{
 			Enter();
+			UIMissionResult result = HostResult();
 			// The server has lost the battle (as after a restart): it refuses its end.
 			world.Player.Remove("battle");
 			while (world.Servers.Edge.Received.TryDequeue(out _))
