@@ -1,7 +1,8 @@
-// A mission: its level scene (Level_*, as the mission's QuestData names it), the additive battleui scene
-// (the battle HUD, the pad, the indicators and the task tips), and the battle's actors that the actor list
-// holds beside the town's (the local player of each class, the goblin of the enemy waves, each class as an
-// arena opponent).
+// A mission: its level scene (Level_*, as the mission's QuestData names it, with the trigger contacts that
+// stand for Unity's trigger physics), the additive battleui scene (the battle HUD with its pause menu, the HP
+// bars, the pad, the indicators and the task tips), the result screen under the UI root (UIMissionResult),
+// and what a battle loads by path: the loot chests and the battle's actors that the actor list holds beside
+// the town's (the local player of each class, the goblin of the enemy waves, each class as an arena opponent).
 using System.Collections.Generic;
 using UnityEngine;
 
