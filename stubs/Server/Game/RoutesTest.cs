@@ -114,10 +114,13 @@ namespace StandInServer
 		}
 
 		/// <summary>A star map unlocked (its sockets empty) or locked (constellation.starmap_data: star map -> socket -> crystal).</summary>
-		static JsonNode Starmap(Call call, bool unlocked)
+		JsonNode Starmap(Call call, bool unlocked)
 		{
 			JsonObject starmaps = Section(Section(RoleProfile(call), "constellation"), "starmap_data");
 			string id = call.Str("starmap_id");
+			// the panel's field names a star map by its number (its default "1": ConstellationData's Starmap_1)
+			if (Row("ConstellationData", id) == null && Row("ConstellationData", "Starmap_" + id) != null)
+				id = "Starmap_" + id;
 			if (!unlocked)
 				starmaps.Remove(id);
 			else if (starmaps[id] == null)
