@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The crystal shop: the crystals of one socket type from the shop table, each with its price, the
+// The crystal shop: the crystals of one socket type from the shipped shop table (ConstellationShopData), each with its price, the
 // VIP level it needs and how many the bag holds; a purchase (store.buy_gem) is checked against the
 // VIP level and HC first, and its reply (from the edge stand-in) refreshes the counts.
 public class CrystalShopTests : System.IDisposable
@@ -21,7 +21,6 @@ public class CrystalShopTests : System.IDisposable
 			VIPTests.VIPScreen(root);
 		});
 		s_shop = EconomyKit.Screen<UICrystalShop>("UICrystalShop");
-		EconomyKit.Table("ConstellationShopData", "{\"c_red_1\":{\"HCPrice\":20},\"c_red_2\":{\"HCPrice\":45,\"RequireVIP\":2},\"c_blue_1\":{\"HCPrice\":20}}");
 	}
 
 	static List<string> Shown()
