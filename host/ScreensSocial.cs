@@ -20,6 +20,7 @@ namespace Host
 			BuildGuildInfo(nodes);
 			BuildChat(nodes);
 			BuildLeaderBoardCommon(nodes);
+			BuildEventLeaderBoard(nodes);
 			RegisterPlayerDetailPrefab();
 			RegisterLeaderBoardPrefabs();
 			// The HUD's chat line: a tap opens the chat (its background's On Click).
@@ -366,19 +367,16 @@ namespace Host
 		/// value, the class filter's label) and the player row prefab it loads.</summary>
 		static void RegisterLeaderBoardPrefabs()
 		{
-			GameObject row = EngineHost.CreatePrefab("UILeaderBoardItemPlayer");
-			LeaderboardItemPlayer item = row.AddComponent<LeaderboardItemPlayer>();
-			row.AddComponent<BoxCollider>().size = new Vector3(400, 45, 0);
-			item._top = Under<UISprite>(row.transform, "Top").gameObject;
-			item._second = Under<UISprite>(row.transform, "Second").gameObject;
-			item._third = Under<UISprite>(row.transform, "Third").gameObject;
-			item._highlight = Under<UISprite>(row.transform, "Highlight").gameObject;
-			item._rankLabel = Under<UILabel>(row.transform, "Rank");
-			item._nickName = Under<UILabel>(row.transform, "Nick");
-			item._vip = Under<UILabel>(row.transform, "Vip");
-			item._guildName = Under<UILabel>(row.transform, "Guild");
-			item._ps = Under<UILabel>(row.transform, "PS");
-			Resources.RegisterPrefab("Assets/UI/UINodes/LeaderBoard/UILeaderBoardItemPlayer.prefab", row);
+			// A row prefab per kind of board: its script's widgets (children named after the fields), a collider for taps.
+			foreach (System.Type kind in new[] { typeof(LeaderboardItemPlayer), typeof(LeaderboardItemGuild), typeof(LeaderboardItemEventPlayer),
+				typeof(LeaderboardItemEventGuild), typeof(LeaderboardItemPVP), typeof(LeaderboardItemFame) })
+			{
+				string name = "UILeaderBoard" + kind.Name.Replace("Leaderboard", string.Empty);
+				GameObject row = EngineHost.CreatePrefab(name);
+				row.AddComponent<BoxCollider>().size = new Vector3(400, 45, 0);
+				SocialFields((MonoBehaviour)row.AddComponent(kind));
+				Resources.RegisterPrefab("Assets/UI/UINodes/LeaderBoard/" + name + ".prefab", row);
+			}
 
 			GameObject boards = EngineHost.CreatePrefab("LeaderBoard");
 			LeaderBoardComponent board = boards.AddComponent<LeaderBoardComponent>();
@@ -400,6 +398,38 @@ namespace Host
 			board._myPSPlayerValue = Under<UILabel>(t, "MyValue");
 			board._player_ClassLabel = Under<UILabel>(t, "ClassLabel");
 			Resources.RegisterPrefab("Assets/UI/UINodes/LeaderBoard/LeaderBoards.prefab", boards);
+		}
+
+		/// <summary>
+		/// An event's leaderboard (the world map's leaderboard button in event mode opens it): the player
+		/// and guild tabs, the my-rank button and its label, the time left, the anchor the boards' prefab is
+		/// added to, and the rewards list (a table, the templates of a title, of a row of three item slots
+		/// and of a line).
+		/// </summary>
+		public static UIEventLeaderBoard BuildEventLeaderBoard(Transform nodes)
+		{
+			GameObject go = Node("UIEventLeaderBoard", nodes);
+			UIEventLeaderBoard screen = go.AddComponent<UIEventLeaderBoard>();
+			screen._player_Select = Under(go.transform, "Tabs/player_select");
+			screen._player_Unselect = Under<UIButton>(go.transform, "Tabs/PlayerUnselectButton").gameObject;
+			screen._guild_Select = Under(go.transform, "Tabs/guild_select");
+			screen._guild_Unselect = Under<UIButton>(go.transform, "Tabs/GuildUnselectButton").gameObject;
+			screen._myRankLabel = Under<UILabel>(Under<UIButton>(go.transform, "my_rank_button").transform, "Label");
+			screen._boardAnchor = Under(go.transform, "BoardAnchor");
+			screen._remainTime = Under<UILabel>(go.transform, "RemainTime");
+			UICommonRewards rewards = Under<UICommonRewards>(go.transform, "Rewards");
+			SocialFields(rewards);
+			Transform slots = rewards.itemsGridTemplate.transform;
+			for (int i = 0; i < 3; i++)
+			{
+				Transform slot = Under<UISprite>(slots, "Item" + i).transform;
+				Under<UISprite>(Under<UITexture>(slot, "Texture").transform, "ExtraSprite");
+				Under<UILabel>(slot, "Count");
+			}
+			screen.rewards = rewards;
+			Under<UIButton>(go.transform, "Close");
+			SocialTaps(screen);
+			return screen;
 		}
 	}
 }

@@ -166,7 +166,8 @@ namespace StandInServer
 			JsonObject player = NewPlayerTemplate != null ? (JsonObject)NewPlayerTemplate.DeepClone() : new JsonObject();
 			// "role" is what each new role of the player starts with (account.get_role_info)
 			player.Remove("role");
-			player["player_id"] = "p" + Data.NextId();
+			// Shaped as the client parses leaderboard owners (LeaderBoardComponent: "<player>_<class>", the player "ab_12").
+			player["player_id"] = (string)account["id"] + "_" + Data.NextId();
 			player["account_id"] = (string)account["id"];
 			return player;
 		}
