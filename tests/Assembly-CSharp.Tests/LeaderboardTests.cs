@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -41,6 +42,32 @@ public class LeaderboardTests
 			Assert.Equal(-2 * 48f, rows[2].transform.localPosition.y);
 			// Fewer than five rows: the list does not scroll.
 			Assert.False(board._scrollViewPSPlayer.enabled);
+		}
+	}
+
+	// The event board keeps a row per role, owned by "<player id>_<class>": the client takes the player
+	// id's two parts and the class from the third, so the stand-in's ids are of that shape.
+	[Fact]
+	public void TheEventBoardShowsARowPerRoleWithItsClassAndMineHighlighted()
+	{
+		using (ServerWorld world = SocialScreens.World())
+		{
+			JsonObject other = SocialScreens.Other(world, "Ace", "mage");
+			lock (world.Servers.Data.Lock)
+			{
+				other["roles"]["mage"]["eventboss"] = JsonNode.Parse("{\"event_list\":{\"E1\":{\"total_vp\":500}}}");
+				world.Player["roles"]["warrior"]["eventboss"] = JsonNode.Parse("{\"event_list\":{\"E1\":{\"total_vp\":300}}}");
+			}
+			PlayerAccountManager.Instance.accountInfo.curRoleInfo.bossEvent = new RoleInfo.BossEvent { eventId = "E1" };
+			UIEventLeaderBoard.OpenNode("E1");
+			LeaderBoardComponent board = UIManager.Instance._uiNodeRoot.FindChild("UIEventLeaderBoard").GetComponentInChildren<LeaderBoardComponent>();
+			SocialScreens.Until(() => board._gridEventPlayer.GetComponentsInChildren<LeaderboardItemEventPlayer>().Length == 2, "the event board");
+
+			LeaderboardItemEventPlayer[] rows = board._gridEventPlayer.GetComponentsInChildren<LeaderboardItemEventPlayer>();
+			Assert.Equal(new[] { "comm_frame_role_mage", "comm_frame_role_warrior" }, new[] { rows[0]._avatar.spriteName, rows[1]._avatar.spriteName });
+			Assert.Equal("300", rows[1]._vp.text);
+			SocialScreens.Until(() => rows[1]._highlight.activeSelf || board._gridEventPlayer.GetComponentsInChildren<LeaderboardItemEventPlayer>()[1]._highlight.activeSelf, "my row");
+			Assert.Null(EngineHost.LastException);
 		}
 	}
 }
