@@ -141,7 +141,7 @@ namespace StandInServer
 				Section(player, "roles")[role] = NewPlayerTemplate?["role"]?.DeepClone() ?? new JsonObject();
 				JsonObject info = Section(player, "game_info");
 				info["player_id"] = (string)player["player_id"];
-				info["nickname"] = "friend" + player["player_id"];
+				info["nickname"] = "friend" + ((string)player["player_id"]).Replace("_", string.Empty);
 				info["current_role"] = role;
 				player["friends"] = new JsonArray((string)call.Player["player_id"]);
 				account["players"] = new JsonObject { [call.Server] = player };
