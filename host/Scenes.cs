@@ -191,6 +191,7 @@ namespace Host
 			BuildGrowthScreens(nodes);
 			BuildLinkAccount(nodes);
 			BuildEconomyScreens(nodes);
+			BuildGearScreens(nodes);
 
 			BuildMessageBoxCamera(manager.transform);
 			return nodes;

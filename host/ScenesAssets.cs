@@ -26,6 +26,8 @@ namespace Host
 				new TutorialData { _name = "NickName", _type = TutorialTypes.TriggerType, _isEnable = true, _nextTutorialName = string.Empty },
 				// the training button of the character screen shows once this step has started (UICharUpdate)
 				new TutorialData { _name = "ProficiencyUpdate", _type = TutorialTypes.TriggerType, _nextTutorialName = string.Empty },
+				// the third mission's step, done before the new gear's popup (UIGotNewGear) opens in town
+				new TutorialData { _name = "EnterMission1_3", _type = TutorialTypes.TriggerType, _nextTutorialName = string.Empty },
 			};
 		}
 

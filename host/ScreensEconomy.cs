@@ -112,7 +112,7 @@ namespace Host
 			Transform detail = Under(t, "ItemDetailPanel").transform;
 			foreach (string path in new[] { "Name", "SignGS/CurrentGS", "RequiresLevelContainer/RequiresLevel", "DesLabel" })
 				Under<UILabel>(detail, path);
-			Under<UIListContainer>(detail, "DescListGroup/DescList");
+			List(detail, "DescListGroup/DescList", "Grid", AttributeItemPrefab());
 			detail.gameObject.AddComponent<UIInventoryItemDetailPanel>();
 
 			Transform character = Under(t, "CharacterDetailPanel").transform;
@@ -124,6 +124,8 @@ namespace Host
 			Under<UIProgressBar>(character, "BasicInfo/EXP/XPProgress");
 			Under<UIListContainer>(character, "AttributeListGroup/AttributeList");
 			character.gameObject.AddComponent<UIInventoryCharacterDetailPanel>();
+			// The power score opens the character's panel, its close button hides it.
+			Buttons(t, screen, "BottomButtons/CharacterInfo", "CharacterDetailPanel/CloseCharacterInfo");
 
 			UICheckVIPPanel check = Under<UICheckVIPPanel>(t, "CheckVIPPanel");
 			check.titleLabel = Under<UILabel>(check.transform, "Title");

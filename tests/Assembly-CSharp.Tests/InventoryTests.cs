@@ -192,16 +192,11 @@ public class InventoryTests : System.IDisposable
 	[Fact]
 	public void AReforgePreviewCostsItsPriceAndSavingPutsItOnTheGear()
 	{
-		Resources.RegisterPrefab("Assets/UI/ScriptObjects/UIAttributeOrderList.asset", ScriptableObject.CreateInstance<UIAttributeOrderList>());
-		UIReforge reforge = null;
-		RoleInfo role = Role(screens: root =>
-		{
-			reforge = WorldKit.Screen<UIReforge>("UIReforge");
-			reforge.transform.parent = root;
-		});
+		RoleInfo role = Role();
+		UIReforge reforge = EconomyKit.Screen<UIReforge>("UIReforge");
 		UIReforge.OpenNode(2);
 		Assert.Equal("5/2", reforge.costItemCountLabel.text);
-		reforge.SendMessage("Message_ReforgeButton");
+		reforge.Message(reforge.reforgeButton.gameObject);
 		Hashtable sent = Assert.Single(EconomyKit.Requests("equipment.equipment_reforge"));
 		Assert.Equal("preview", sent["action"]);
 		Assert.Equal(900, role.sc);
@@ -210,7 +205,7 @@ public class InventoryTests : System.IDisposable
 		int preview = int.Parse(reforge.newStatBoard.psLabel.text);
 		Assert.InRange(preview, 50, 120);
 
-		reforge.SendMessage("Message_SaveButton");
+		reforge.Message(reforge.saveButton.gameObject);
 		EconomyKit.Settle();
 		Assert.Equal(preview, role.inventoryDict[2].powerScore);
 		Assert.Equal(preview.ToString(), reforge.currentStatBoard.psLabel.text);

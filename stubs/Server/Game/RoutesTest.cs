@@ -48,7 +48,8 @@ namespace StandInServer
 			On("test.add_item", call =>
 			{
 				JsonObject reply = new JsonObject();
-				AddItem(RoleProfile(call), call.Str("item_id"), call.Body["num"] == null ? 1 : call.Long("num"), reply);
+				// as a drop gives it: new gear with its attributes rolled
+				new Items(this, RoleProfile(call), reply).Give(call.Str("item_id"), call.Body["num"] == null ? 1 : call.Long("num"));
 				return reply;
 			});
 			On("test.clear_login_reward", call =>
