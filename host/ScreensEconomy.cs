@@ -112,7 +112,7 @@ namespace Host
 			Transform detail = Under(t, "ItemDetailPanel").transform;
 			foreach (string path in new[] { "Name", "SignGS/CurrentGS", "RequiresLevelContainer/RequiresLevel", "DesLabel" })
 				Under<UILabel>(detail, path);
-			List(detail, "DescListGroup/DescList", "Grid", AttributeItemPrefab());
+			List(detail, "DescListGroup/DescList", "Grid", AttributeItemPrefab<UIInventoryAttributeItem>());
 			detail.gameObject.AddComponent<UIInventoryItemDetailPanel>();
 
 			Transform character = Under(t, "CharacterDetailPanel").transform;

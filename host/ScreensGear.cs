@@ -18,14 +18,15 @@ namespace Host
 			BuildGearSetDetail(nodes);
 		}
 
-		/// <summary>A row of an attribute list: its label and the line that parts base from extra attributes.</summary>
-		static GameObject AttributeItemPrefab()
+		/// <summary>A row of an attribute list: its label and the line that parts base from extra attributes
+		/// (UIInventoryAttributeItem), or its label alone (T: UILabelItemAttrItem, a set piece's maxima).</summary>
+		static GameObject AttributeItemPrefab<T>() where T : UIListItemBase
 		{
 			GameObject prefab = EngineHost.CreatePrefab("AttributeItem");
 			prefab.AddComponent<UIWidget>().height = 30;
 			Under<UILabel>(prefab.transform, "AttributeLabel");
 			Under<UISprite>(prefab.transform, "Sprite");
-			prefab.AddComponent<UIInventoryAttributeItem>();
+			prefab.AddComponent<T>();
 			return prefab;
 		}
 
@@ -128,7 +129,7 @@ namespace Host
 			Under<UITexture>(t, "Frame/Gear");
 			Under<UISprite>(t, "Frame/Gear/Bg");
 			Under<UISprite>(t, "Frame/Gear/Check");
-			List(t, "Frame/Desc", "Grid", AttributeItemPrefab());
+			List(t, "Frame/Desc", "Grid", AttributeItemPrefab<UILabelItemAttrItem>());
 			Under<UILabel>(t, "Frame/Buy/Text");
 			Under<UITexture>(t, "Frame/Buy/Text/Mat");
 			UIGearSetItemDetailTemplate piece = prefab.AddComponent<UIGearSetItemDetailTemplate>();

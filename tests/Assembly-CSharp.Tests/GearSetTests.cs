@@ -57,6 +57,38 @@ public class GearSetTests : System.IDisposable
 		Assert.Null(new InventoryStorage(RoleInfo.ItemTypes.ItemMaterial).GetMat("shard_a"));
 	}
 
+	static string Text(Transform t, string path)
+	{
+		return t.FindChild(path).GetComponent<UILabel>().text;
+	}
+
+	// The set screens of the town with the shipped shop (set_bronze): a tap on the set opens its pieces
+	// (the warrior's helm and chest, not the mage's robe); buying the helm takes its two shards, checks
+	// it and counts it owned.
+	[Fact]
+	public void TheSetScreensBuyAPieceOfTheShippedShop()
+	{
+		EconomyKit.Start();
+		RoleInfo role = EconomyKit.SignIn(null, "{\"inventory\":{\"item\":{\"1\":{\"id\":\"shard_bronze\",\"num\":3}}}}");
+		UIManager.Instance.OpenUINode("UIGearSet");
+		Transform shop = EconomyKit.Screen<UIGearSet>("UIGearSet").transform.FindChild("Frame/ListPanel/grid/set_bronze");
+		Assert.Equal("IDS_SET_BRONZE(0/7)", Text(shop, "Frame/Title/Text"));
+		shop.SendMessage("OnClick");
+		Transform detail = EconomyKit.Screen<UIGearSetDetail>("UIGearSetDetail").transform;
+		Assert.True(detail.gameObject.activeSelf);
+		UIGearSetItemDetailTemplate[] pieces = detail.GetComponentsInChildren<UIGearSetItemDetailTemplate>();
+		Assert.Equal(new[] { "IDS_HELM_BRONZE_SET", "IDS_CHEST_BRONZE_SET" }, System.Array.ConvertAll(pieces, p => Text(p.transform, "Frame/Title")));
+
+		pieces[0].transform.FindChild("Frame/Buy/BuyRed").SendMessage("OnClick");
+		EconomyKit.Settle();
+		Assert.Equal(1, new InventoryStorage(RoleInfo.ItemTypes.ItemMaterial).GetMat("shard_bronze").count);
+		Assert.Contains(role.inventoryDict.Values, item => item.ItemID == "helm_bronze_set");
+		Assert.True(pieces[0].transform.FindChild("Frame/Gear/Check").gameObject.activeSelf);
+		Assert.True(pieces[0].transform.FindChild("Frame/Buy/BuyBlue").gameObject.activeSelf);
+		Assert.Equal("IDS_SET_BRONZE(1/2)", Text(detail, "Frame/Title/name"));
+		Assert.Null(EngineHost.LastException);
+	}
+
 	[Fact]
 	public void AnEventShopOpensOnlyWhileItsLiveOpRuns()
 	{

@@ -213,6 +213,30 @@ public class InventoryTests : System.IDisposable
 		Assert.Null(EngineHost.LastException);
 	}
 
+	// Gear better than what is worn (the bag's sword_b), got once the third mission's step is done, opens the
+	// new gear's popup when the town HUD opens (TutorialManager); its button wears the best of each part
+	// (store.inventory). New items with nothing better than what is worn open no popup.
+	[Fact]
+	public void NewGearOpensThePopupOverTheTownHudThatWearsTheBest()
+	{
+		InventoryScene();
+		RoleInfo role = EconomyKit.Restate(null, "{\"role_info\":{\"tutorial\":{\"EnterMission1_3\":true}}}");
+		UIManager.Instance.OpenUINode("TownHUD");
+		UIGotNewGear popup = EconomyKit.Screen<UIGotNewGear>("UIGotNewGear");
+		Assert.True(popup.gameObject.activeSelf);
+
+		popup.Message(popup.transform.FindChild("equip_all_button").gameObject);
+		Hashtable sent = Assert.Single(EconomyKit.Requests("store.inventory"));
+		Assert.Equal(new ArrayList { "2" }, sent["new_equip"] as ArrayList);
+		Assert.Equal(2, role.equipmentDict[RoleInfo.EquipmentPartTypes.FirstWeapon]);
+		Assert.False(popup.gameObject.activeSelf);
+
+		// As the cheat menu's item button hands on the reply: an item, but the best is worn.
+		List<int> slots = null;
+		role.ParseCgsResultForItem(EconomyKit.Send(CGSGenerator.TestAddItem("ore", 1)).GetRecvReturnData(), ref slots);
+		Assert.False(popup.gameObject.activeSelf);
+	}
+
 	// The material shop's dialog (UIBuyMaterial) on the UI root, as the town holds it.
 	static UIBuyMaterial BuyMaterialScene(int hc)
 	{

@@ -307,8 +307,9 @@ namespace StandInServer
 			JsonObject role = RoleProfile(call);
 			JsonObject reply = new JsonObject();
 			Items items = new Items(this, role, reply);
-			items.Take(Text(shop, "ShardType"), (long)Number(prices, itemId));
+			// the piece first, in a slot of its own: a stack of shards emptied here must not lend it its slot
 			items.Give(itemId, 1);
+			items.Take(Text(shop, "ShardType"), (long)Number(prices, itemId));
 			JsonObject bought = Section(Section(RoleInfo(role), "gear_set_info"), setId);
 			bought[itemId] = Num(bought, itemId) + 1;
 			Section(Section(reply, "role_info"), "gear_set_info")[setId] = bought.DeepClone();
