@@ -198,6 +198,7 @@ namespace Host
 			BuildTownScreens(nodes);
 			BuildPvPScreens(nodes);
 			BuildShopScreens(nodes);
+			BuildGearScreens(nodes);
 
 			BuildMessageBoxCamera(manager.transform);
 			return nodes;

@@ -192,16 +192,11 @@ public class InventoryTests : System.IDisposable
 	[Fact]
 	public void AReforgePreviewCostsItsPriceAndSavingPutsItOnTheGear()
 	{
-		Resources.RegisterPrefab("Assets/UI/ScriptObjects/UIAttributeOrderList.asset", ScriptableObject.CreateInstance<UIAttributeOrderList>());
-		UIReforge reforge = null;
-		RoleInfo role = Role(screens: root =>
-		{
-			reforge = WorldKit.Screen<UIReforge>("UIReforge");
-			reforge.transform.parent = root;
-		});
+		RoleInfo role = Role();
+		UIReforge reforge = EconomyKit.Screen<UIReforge>("UIReforge");
 		UIReforge.OpenNode(2);
 		Assert.Equal("5/2", reforge.costItemCountLabel.text);
-		reforge.SendMessage("Message_ReforgeButton");
+		reforge.Message(reforge.reforgeButton.gameObject);
 		Hashtable sent = Assert.Single(EconomyKit.Requests("equipment.equipment_reforge"));
 		Assert.Equal("preview", sent["action"]);
 		Assert.Equal(900, role.sc);
@@ -210,12 +205,36 @@ public class InventoryTests : System.IDisposable
 		int preview = int.Parse(reforge.newStatBoard.psLabel.text);
 		Assert.InRange(preview, 50, 120);
 
-		reforge.SendMessage("Message_SaveButton");
+		reforge.Message(reforge.saveButton.gameObject);
 		EconomyKit.Settle();
 		Assert.Equal(preview, role.inventoryDict[2].powerScore);
 		Assert.Equal(preview.ToString(), reforge.currentStatBoard.psLabel.text);
 		Assert.False(reforge.saveButton.gameObject.activeSelf);
 		Assert.Null(EngineHost.LastException);
+	}
+
+	// Gear better than what is worn (the bag's sword_b), got once the third mission's step is done, opens the
+	// new gear's popup when the town HUD opens (TutorialManager); its button wears the best of each part
+	// (store.inventory). New items with nothing better than what is worn open no popup.
+	[Fact]
+	public void NewGearOpensThePopupOverTheTownHudThatWearsTheBest()
+	{
+		InventoryScene();
+		RoleInfo role = EconomyKit.Restate(null, "{\"role_info\":{\"tutorial\":{\"EnterMission1_3\":true}}}");
+		UIManager.Instance.OpenUINode("TownHUD");
+		UIGotNewGear popup = EconomyKit.Screen<UIGotNewGear>("UIGotNewGear");
+		Assert.True(popup.gameObject.activeSelf);
+
+		popup.Message(popup.transform.FindChild("equip_all_button").gameObject);
+		Hashtable sent = Assert.Single(EconomyKit.Requests("store.inventory"));
+		Assert.Equal(new ArrayList { "2" }, sent["new_equip"] as ArrayList);
+		Assert.Equal(2, role.equipmentDict[RoleInfo.EquipmentPartTypes.FirstWeapon]);
+		Assert.False(popup.gameObject.activeSelf);
+
+		// As the cheat menu's item button hands on the reply: an item, but the best is worn.
+		List<int> slots = null;
+		role.ParseCgsResultForItem(EconomyKit.Send(CGSGenerator.TestAddItem("ore", 1)).GetRecvReturnData(), ref slots);
+		Assert.False(popup.gameObject.activeSelf);
 	}
 
 	// The material shop's dialog (UIBuyMaterial), the host's.
