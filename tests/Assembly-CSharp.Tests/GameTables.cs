@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
+using System.Text.Json.Nodes;
 using StandInServer;
 
 /// <summary>
@@ -26,6 +28,12 @@ internal static class GameTables
 			string json;
 			return s_tables.TryGetValue(path, out json) ? json : files(path);
 		};
+	}
+
+	/// <summary>The program's own table (src/Resources/JsonData/&lt;name&gt;), for a test to read a row or change one value of.</summary>
+	public static JsonObject Shipped(string name)
+	{
+		return (JsonObject)JsonNode.Parse(File.ReadAllText(Path.Combine(UnityEngine.Resources.RootPath, "JsonData", name + ".json")));
 	}
 
 	/// <summary>After a test: the program's own tables again.</summary>

@@ -16,25 +16,20 @@ public class TrainingTests : System.IDisposable
 
 	static UITraining s_training;
 
-	// Level 2 -> 3 costs 200 coins and 3 ore; level 4 -> 5 costs 400 coins and 6 ore (the role has 5 ore); 6 is the cap.
-	const string Costs = "{\"2\":{\"CostSc\":200,\"Items\":[{\"item_id\":\"ore\",\"count\":3}]}," +
-		"\"3\":{\"CostSc\":300,\"Items\":[]},\"4\":{\"CostSc\":400,\"Items\":[{\"item_id\":\"ore\",\"count\":6}]},\"5\":{\"CostSc\":0,\"Items\":[]},\"6\":{\"CostSc\":0,\"Items\":[]}}";
-	const string Attributes = "{" +
-		"\"a2\":{\"TrainingLevel\":2,\"1stweapon\":{\"Attack\":20,\"Defence\":0,\"Hp\":0},\"helm\":{\"Attack\":0,\"Defence\":8,\"Hp\":40}}," +
-		"\"a3\":{\"TrainingLevel\":3,\"1stweapon\":{\"Attack\":30,\"Defence\":0,\"Hp\":0},\"helm\":{\"Attack\":0,\"Defence\":12,\"Hp\":60}}," +
-		"\"a4\":{\"TrainingLevel\":4,\"1stweapon\":{\"Attack\":40,\"Defence\":0,\"Hp\":0},\"helm\":{\"Attack\":0,\"Defence\":16,\"Hp\":80}}," +
-		"\"a5\":{\"TrainingLevel\":5,\"1stweapon\":{\"Attack\":50,\"Defence\":0,\"Hp\":0},\"helm\":{\"Attack\":0,\"Defence\":20,\"Hp\":100}}," +
-		"\"a6\":{\"TrainingLevel\":6,\"1stweapon\":{\"Attack\":60,\"Defence\":0,\"Hp\":0},\"helm\":{\"Attack\":0,\"Defence\":24,\"Hp\":120}}}";
-
-	/// <summary>The town (HUD and training screen under the UI root) for a level 5 warrior with 5 ore,
-	/// whose weapon is trained to level 2 and helm to 4; parts train up to level 6.</summary>
-	static void Town()
+	/// <summary>The town (HUD and training screen under the UI root) for a level 5 warrior with 1000 coins
+	/// and 2 ore, whose weapon is trained to level 2 and helm to 4. The shipped cost table: 2 -> 3 costs
+	/// 300 coins and 1 ore, 3 -> 4 400 and 2 ore, 4 -> 5 500 and 3 ore; the attributes: the weapon's attack
+	/// 10 a level.</summary>
+	static void Town(int cap = 0)
 	{
-		InventoryTests.Tables();
-		EconomyKit.Table("TrainingCostData", Costs);
-		EconomyKit.Table("TrainingAttributesData", Attributes);
-		EconomyKit.Table("PlayerBasicData", "{\"level_limit\":{\"Value\":6}}");
-		EconomyKit.SignIn(null, InventoryTests.Warrior());
+		EconomyKit.Start();
+		if (cap > 0)
+		{
+			System.Text.Json.Nodes.JsonObject basic = GameTables.Shipped("PlayerBasicData");
+			basic["level_limit"]["Value"] = cap;
+			EconomyKit.Table("PlayerBasicData", basic.ToJsonString());
+		}
+		EconomyKit.SignIn(null, "{\"role_info\":{\"level\":5,\"sc\":1000},\"inventory\":{\"item\":{\"1\":{\"id\":\"ore\",\"num\":2}}}}");
 		s_training = EconomyKit.Screen<UITraining>("UITraining");
 		// Only these parts trained so far.
 		EconomyKit.Set((System.Text.Json.Nodes.JsonObject)EconomyKit.Profile()["role_info"], "training_level", "{\"1stweapon\":2,\"helm\":4}");
@@ -63,26 +58,24 @@ public class TrainingTests : System.IDisposable
 		Assert.Equal("4/5", Part("helm").FindChild("Label").GetComponent<UILabel>().text);
 		Assert.Equal("comm_btn_arrow_red", Part("helm").FindChild("Label/Green").GetComponent<UISprite>().spriteName);
 		Assert.EndsWith("2/5", Text("Content/Progress/ProgressLabel"));
-		Assert.Equal("200", Text("Content/ButtonBottom/TrainingButton/PriceLabel"));
+		Assert.Equal("300", Text("Content/ButtonBottom/TrainingButton/PriceLabel"));
 		Assert.Equal("20", Text("Content/TrainingAttributes/Attribute1/CurAttr"));
 		Assert.Equal("30", Text("Content/TrainingAttributes/Attribute1/NextAttr"));
 		Assert.False(s_training.transform.FindChild("Content/TrainingAttributes/Attribute2").gameObject.activeSelf);
-		Assert.Equal("5/3", Text("Content/Materials/Mat1/Count"));
+		Assert.Equal("2/1", Text("Content/Materials/Mat1/Count"));
 		Assert.False(s_training.transform.FindChild("Content/Materials/Mat2").gameObject.activeSelf);
 
 		s_training.SendMessage("Message_TrainingButton");
 		Assert.Equal("1stweapon", Assert.Single(EconomyKit.Requests("training.upgrade"))["equipment_part"]);
-		Assert.Equal(800, PlayerAccountManager.Instance.accountInfo.curRoleInfo.sc);
-		Assert.Equal(2, new InventoryStorage(RoleInfo.ItemTypes.ItemMaterial).GetMat("ore").count);
+		Assert.Equal(700, PlayerAccountManager.Instance.accountInfo.curRoleInfo.sc);
+		Assert.Equal(1, new InventoryStorage(RoleInfo.ItemTypes.ItemMaterial).GetMat("ore").count);
 
 		Assert.Equal(3, PlayerAccountManager.Instance.accountInfo.curRoleInfo.trainingLevel[RoleInfo.EquipmentPartTypes.FirstWeapon]);
 		Assert.Equal("3/5", Part("1stweapon").FindChild("Label").GetComponent<UILabel>().text);
 		Assert.Equal("30", Text("Content/TrainingAttributes/Attribute1/CurAttr"));
 		Assert.Equal("40", Text("Content/TrainingAttributes/Attribute1/NextAttr"));
-		Assert.Equal("300", Text("Content/ButtonBottom/TrainingButton/PriceLabel"));
-		// Level 3 needs no material: the slots hide and the description shows.
-		Assert.False(s_training.transform.FindChild("Content/Materials/Mat1").gameObject.activeSelf);
-		Assert.True(s_training.transform.FindChild("Content/DescLabel").GetComponent<UILabel>().enabled);
+		Assert.Equal("400", Text("Content/ButtonBottom/TrainingButton/PriceLabel"));
+		Assert.Equal("1/2", Text("Content/Materials/Mat1/Count"));
 		Assert.Null(EngineHost.LastException);
 	}
 
@@ -102,11 +95,12 @@ public class TrainingTests : System.IDisposable
 	}
 
 	// The checks before a request: the training cap, the role's level, the coins, then the materials
-	// (a shortage opens the buy-all offer for what is missing instead).
+	// (a shortage opens the buy-all offer for what is missing instead). The cap is the game's level_limit,
+	// above any level the shipped tables reach: here it is 6.
 	[Fact]
 	public void TrainingIsRefusedAtTheCapAtTheRolesLevelOrShortOfCoinsAndMaterialsAreOffered()
 	{
-		Town();
+		Town(6);
 		EconomyKit.TellHud("enchantress");
 		Train("helm");
 		Assert.Empty(EconomyKit.Requests("training.upgrade"));
@@ -115,7 +109,7 @@ public class TrainingTests : System.IDisposable
 		Assert.Equal("ore", missing.matId);
 		Assert.Equal(1, missing.needBuyMatCount);
 
-		Again("{\"role_info\":{\"sc\":199}}");
+		Again("{\"role_info\":{\"sc\":299}}");
 		Train("1stweapon");
 		Assert.Empty(EconomyKit.Requests("training.upgrade"));
 		Assert.Equal(new List<string> { "IDS_SC_NOT_ENOUGH" }, EconomyKit.Boxes());
@@ -132,12 +126,12 @@ public class TrainingTests : System.IDisposable
 		Assert.Equal(new List<string> { "IDS_TRAINING_REACHED_MAX_LEVEL" }, EconomyKit.Boxes());
 	}
 
-	// The ore went elsewhere meanwhile: the server refuses the training the screen allowed.
+	// The coins went elsewhere meanwhile: the server refuses the training the screen allowed.
 	[Fact]
 	public void AFailedTrainingShowsTheServersErrorAndKeepsTheLevel()
 	{
 		Town();
-		EconomyKit.Profile()["inventory"]["item"]["3"]["num"] = 2;
+		EconomyKit.Profile()["role_info"]["sc"] = 299;
 		EconomyKit.TellHud("enchantress");
 		Train("1stweapon");
 		EconomyKit.Settle();
