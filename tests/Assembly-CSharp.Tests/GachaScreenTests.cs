@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -19,18 +20,13 @@ public class GachaScreenTests : System.IDisposable
 	static UIGachaDetailPage s_detail;
 	static UIGachaResultPage s_result;
 
-	// g_hc: 30 HC a draw, 270 for ten, three free draws a day 10 minutes apart, the warrior's sword
-	// drawn; a gold item is guaranteed at the 10th draw. The role's counters are gachaInfo.
+	// The shipped g_hc: 30 HC a draw, 270 for ten, three free draws a day FreeDrawInterval minutes apart,
+	// a warrior's sword or ore drawn; a gold item is guaranteed at the 10th draw. The role (bag empty) has
+	// hc HC and the counters gachaInfo.
 	static void Town(string gachaInfo = "{}", int hc = 300)
 	{
-		InventoryTests.Tables();
-		EconomyKit.Table("GachaGroupData", "{\"grp_gold\":{\"GroupQuality\":5}}");
-		EconomyKit.Table("GachaGuaranteeData", "{\"r1\":{\"GachaId\":\"g_hc\",\"Round\":10,\"Interval\":10,\"RewardOnce\":0,\"HitGroup\":\"grp_gold\"}}");
-		EconomyKit.Table("GachaItemData", "{\"g_hc\":{\"chaseitem_list\":[{\"item\":\"sword_b\",\"class\":\"warrior\"}],\"NameIDS\":\"IDS_G_HC\",\"DescriptionIDS\":\"IDS_G_HC_DESC\",\"IconPath\":\"Assets/UI/Gacha/g_hc.png\"," +
-			"\"Order\":1,\"IsEnable\":1,\"IsSpecial\":0,\"VisibleLevelMin\":1,\"VisibleLevelMax\":99,\"HCPrice1\":30,\"HCPrice10\":270,\"FreeDrawMax\":3,\"FreeDrawInterval\":10}}");
-		foreach (string table in new[] { "LiveOpsData", "GachaDiscountData", "GachaWeightData" })
-			EconomyKit.Table(table, "{}");
-		EconomyKit.SignIn("{\"hc\":" + hc + ",\"vip\":0,\"bagsize\":40}", InventoryTests.Warrior(",\"gacha\":{\"gacha_info\":" + gachaInfo + "}"), root => new GameObject("level_root"));
+		EconomyKit.Start();
+		EconomyKit.SignIn("{\"hc\":" + hc + ",\"vip\":0,\"bagsize\":40}", "{\"role_info\":{\"level\":5},\"gacha\":{\"gacha_info\":" + gachaInfo + "}}", root => new GameObject("level_root"));
 		Transform nodes = UIManager.Instance._uiNodeRoot;
 		s_cover = nodes.FindChild("UIGachaCoverPage").GetComponent<UIGachaCoverPage>();
 		s_detail = nodes.FindChild("UIGachaDetailPage").GetComponent<UIGachaDetailPage>();
@@ -73,8 +69,8 @@ public class GachaScreenTests : System.IDisposable
 		Hashtable sent = Assert.Single(EconomyKit.Requests("gacha.buy_gacha"));
 		Assert.Equal("g_hc", sent["gacha_id"]);
 		Assert.Equal("free", sent["cost_type"]);
-		// The drawn sword lands in the bag.
-		Assert.Equal(2, new InventoryStorage(RoleInfo.ItemTypes.Gear).GetAllItemsByType(RoleInfo.ItemTypes.Gear).FindAll(i => i.itemID == "sword_b").Count);
+		// The drawn item lands in the bag.
+		InventoryItem drawn = Assert.Single(new InventoryStorage().GetAllItemsByType());
 
 		// The result page opens over the detail page and plays the gate; the card shows when it ends.
 		Assert.True(s_result.gameObject.activeSelf);
@@ -86,12 +82,12 @@ public class GachaScreenTests : System.IDisposable
 			EngineHost.Step(0.05f);
 		Transform slot = s_result.transform.FindChild("Frame/Items/Slot0");
 		Assert.True(slot.gameObject.activeSelf);
-		Assert.Equal(UIUtils.GetItemBgSpriteName(2), slot.GetComponent<UISprite>().spriteName);
+		Assert.Equal(UIUtils.GetItemBgSpriteName(drawn.rareLevel), slot.GetComponent<UISprite>().spriteName);
 		Assert.False(s_result.transform.FindChild("Frame/Items/Slot1").gameObject.activeSelf);
 		Assert.True(s_result.transform.FindChild("Frame/ContinueButton").gameObject.activeSelf);
 		Assert.Null(EngineHost.LastException);
 
-		// Back on the detail page: the next free draw is 10 minutes away, so the draw costs 30 HC.
+		// Back on the detail page: the next free draw is FreeDrawInterval minutes away, so the draw costs 30 HC.
 		s_result.SendMessage("Message_ContinueButton");
 		Assert.False(s_result.gameObject.activeSelf);
 		Assert.Equal("30", Text(s_detail, "BottomPart/BuyButton/CostLabel"));
@@ -106,7 +102,7 @@ public class GachaScreenTests : System.IDisposable
 		EngineHost.RealtimeFromSteps = true;
 		try
 		{
-			Town("{\"g_hc\":{\"free_count\":[" + (Now - 570) + ",1]}}");
+			Town("{\"g_hc\":{\"free_count\":[" + (Now - (long)GameTables.Shipped("GachaItemData")["g_hc"]["FreeDrawInterval"] * 60 + 30) + ",1]}}");
 			EconomyKit.TellHud("goddess");
 			Transform card = s_cover.transform.FindChild("CardList/ScrollView/Grid").GetChild(1);
 			Assert.False(card.FindChild("Normal/BottomPart/NowFreeLabel").GetComponent<UILabel>().enabled);
@@ -168,7 +164,8 @@ public class GachaScreenTests : System.IDisposable
 		for (int i = 0; i < 200; i++)
 			EngineHost.Step(0.05f);
 		Transform gift = s_detail.transform.FindChild("GuaranteePanel/TargetPosition/Grid").GetChild(0);
-		Assert.Equal(UIUtils.GetItemBgSpriteName(2), gift.GetComponent<UISprite>().spriteName);
+		// The gift: the item the server gave last.
+		Assert.Equal(UIUtils.GetItemBgSpriteName(new InventoryStorage().GetAllItemsByType().OrderBy(i => i.slot).Last().rareLevel), gift.GetComponent<UISprite>().spriteName);
 		Assert.Equal("10", Text(s_detail, "GuaranteePanel/Guarantee/NTimes"));
 		Assert.Equal("0/10", Text(s_detail, "GuaranteePanel/Guarantee/ProgressLabel"));
 		Assert.Null(EngineHost.LastException);
