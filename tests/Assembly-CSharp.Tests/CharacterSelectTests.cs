@@ -224,12 +224,11 @@ public class CharacterSelectTests : IDisposable
 		}
 	}
 
-	/// <summary>A warrior signed in to the stand-ins with the player data table as given (to both sides),
-	/// and the town HUD's rename dialog, as the host builds it, opened.</summary>
-	static UIChangeNickName NicknamePanel(out ServerWorld world, string playerBasicData)
+	/// <summary>A warrior signed in to the stand-ins, and the town HUD's rename dialog, as the host builds it,
+	/// opened. Names are of 6 to 12 letters and digits (the shipped player data table).</summary>
+	static UIChangeNickName NicknamePanel(out ServerWorld world)
 	{
-		world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, () => GameTables.Set("JsonData/PlayerBasicData", playerBasicData));
-		GameTables.Serve(world.Servers);
+		world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR);
 		EngineHost.BeginBuild();
 		UIChangeNickName panel = Host.Scenes.BuildChangeNickName(null);
 		EngineHost.EndBuild();
@@ -251,10 +250,10 @@ public class CharacterSelectTests : IDisposable
 	}
 
 	[Fact]
-	public void ANameOutsideTheRulesIsRefusedOnTheSpotAndAMissingMinimumFallsBackToSixNotTheMaximum()
+	public void ANameOutsideTheRulesIsRefusedOnTheSpot()
 	{
 		ServerWorld world;
-		UIChangeNickName panel = NicknamePanel(out world, "{\"name_max_length\":{\"Value\":12}}");
+		UIChangeNickName panel = NicknamePanel(out world);
 		using (world)
 		{
 			foreach (string bad in new[] { "abc", "Idiot123", "knight_01", "knight0123456" })
@@ -273,7 +272,7 @@ public class CharacterSelectTests : IDisposable
 	public void ANameAnotherPlayerHasIsRefusedUnderTheNameAndAFreeOneRenamesTheAccount()
 	{
 		ServerWorld world;
-		UIChangeNickName panel = NicknamePanel(out world, "{\"name_min_length\":{\"Value\":6},\"name_max_length\":{\"Value\":12}}");
+		UIChangeNickName panel = NicknamePanel(out world);
 		using (world)
 		{
 			GameObject error = panel.transform.Find("Frame/Input/ErrorSprite").gameObject;

@@ -39,12 +39,10 @@ public class CheatTests : IDisposable
 	[Fact]
 	public void ThePlayerPanelsExpRaisesTheLevelByTheLevelTableAndItsHcAndEnergyComeFromTheServer()
 	{
-		TownTests.SignIn(1, new Hashtable(), null, () =>
-		{
-			WorldKit.Tutorials();
-			GameTables.Set("JsonData/PlayerLevelAttributesData", "{\"1\":{\"xp\":60},\"2\":{\"xp\":100},\"3\":{\"xp\":200}}");
-			WorldKit.Table("JsonData/SetGearData", "{}");
-		});
+		// 60 XP short of level 2 (the XP of level 1 in the shipped level table)
+		ServerWorld world = TownTests.SignIn(1, new Hashtable(), null, () => WorldKit.Tutorials());
+		world.Player["roles"]["warrior"]["role_info"]["exp"] = N(GameTables.Shipped("PlayerLevelAttributesData")["1"]["XP"]) - 60;
+		world.SignInAs(EW_CONST.ROLETYPE.WARRIOR);
 		RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
 		int hc = PlayerAccountManager.Instance.accountInfo.HCCount;
 		int stamina = role.stamina.curCount;
@@ -52,7 +50,7 @@ public class CheatTests : IDisposable
 		OpenMenu();
 		Assert.Contains("Show Me Exp", GUI.drawnButtons);
 
-		// 100 XP at level 1 (60 to go): level 2 and 40 of its 100
+		// 100 XP: level 2 and 40 XP into it
 		Assert.True(Press("Show Me Exp", () => role.level == 2));
 		Assert.Equal(40, role.exp);
 		Assert.True(Press("Show Me HC", () => PlayerAccountManager.Instance.accountInfo.HCCount == hc + 10000));
