@@ -191,7 +191,7 @@ public class AchievementTests : System.IDisposable
 				w.Role()["pvp_info"]["tournament_data"]["progress"]["PVPWinCount"] = 1;
 			}, out screen))
 		{
-			UIAchievementItem win = Shown(screen).Single();
+			UIAchievementItem win = Shown(screen)[0];
 			Assert.Equal("1/1 claim", Title(win));
 			long hc = PlayerAccountManager.Instance.accountInfo.HCCount;
 

@@ -78,67 +78,12 @@ internal static class BattleKit
 	/// <summary>The managers that the world map reaches beside the host's (VIPManager: auto fight).</summary>
 	static readonly string[] PlayManagers = { "VIPManager" };
 
-	/// <summary>The game's tables of these tests (JsonData name -> JSON): two chapters, story
-	/// chapter_1_5 opening the bonus missions, a daily dungeon, a boss event of two bosses running, the
-	/// arena from level 15, the levels 5 .. 20 (the missions' levels are the shipped QuestData).</summary>
-	public static Dictionary<string, string> Tables()
-	{
-		string energy = "{\"EnergyIcon\":\"\",\"EnergyNameIDS\":\"\",\"RecoverAmount\":1,\"RecoverInterval\":5}";
-		string levels = string.Join(",", Enumerable.Range(5, 16).Select(l => "\"" + l + "\":{\"XP\":" + l * 200 + ",\"warrior\":{\"Attack\":" + l * 10 + ",\"Defence\":" + l + ",\"Hp\":" + l * 100 + "}}"));
-		return new Dictionary<string, string>
-		{
-			{ "EnergyData", "{\"stamina\":" + energy + ",\"bp\":" + energy + ",\"ap\":" + energy + "}" },
-			{ "PlayerLevelAttributesData", "{" + levels + "}" },
-			{ "MissionData", "{" +
-				"\"m_1_1\":{\"IntroMenuBgPath\":\"Assets/UI/Chapters/bg_1.png\",\"MissionNameIDS\":\"IDS_M11\",\"KontagentId\":11,\"RewardExp\":100,\"RewardSC\":50,\"EnergyCost\":6,\"chaseloot\":[{\"loot\":\"gem_red\",\"class\":\"all\"}]}," +
-				"\"m_1_2\":{\"IntroMenuBgPath\":\"Assets/UI/Chapters/bg_1.png\",\"MissionNameIDS\":\"IDS_M12\",\"KontagentId\":12,\"RewardExp\":120,\"RewardSC\":60,\"EnergyCost\":6,\"chaseloot\":[]}," +
-				"\"m_2_1\":{\"IntroMenuBgPath\":\"Assets/UI/Chapters/bg_1.png\",\"MissionNameIDS\":\"IDS_M21\",\"KontagentId\":21,\"RewardExp\":200,\"RewardSC\":80,\"EnergyCost\":8,\"RequestPS\":500,\"SuggestPS\":900,\"chaseloot\":[]}," +
-				"\"m_daily_exp\":{\"IntroMenuBgPath\":\"Assets/UI/Chapters/bg_1.png\",\"MissionNameIDS\":\"IDS_DEXP\",\"RewardExp\":300,\"EnergyCost\":10,\"chaseloot\":[]}," +
-				"\"m_boss_1\":{\"IntroMenuBgPath\":\"Assets/UI/Chapters/bg_1.png\",\"MissionNameIDS\":\"IDS_B1\",\"EnergyCost\":0,\"chaseloot\":[]}}" },
-			{ "StoryData", "{" +
-				"\"chapter_1_1\":{\"Chapter\":\"chapter_1\",\"Order\":1,\"MissionId\":\"m_1_1\"}," +
-				"\"chapter_1_5\":{\"Chapter\":\"chapter_1\",\"Order\":2,\"MissionId\":\"m_1_2\",\"UnlockStory\":\"chapter_1_1\"}," +
-				"\"chapter_2_1\":{\"Chapter\":\"chapter_2\",\"Order\":1,\"MissionId\":\"m_2_1\",\"UnlockStory\":\"chapter_1_5\"}}" },
-			{ "ChapterData", "{" +
-				"\"chapter_2\":{\"ChapterOrder\":2,\"ChapterIDS\":\"IDS_CH2\",\"RefreshHC\":20,\"ChapterPrefab\":\"" + Host.Scenes.ChapterPrefabPath + "\"}," +
-				"\"chapter_1\":{\"ChapterOrder\":1,\"ChapterIDS\":\"IDS_CH1\",\"RefreshHC\":10,\"ChapterPrefab\":\"" + Host.Scenes.ChapterPrefabPath + "\"}}" },
-			{ "DailyDungeonData", "{" +
-				"\"daily_exp\":{\"Type\":\"Exp\",\"MissionId\":\"m_daily_exp\",\"EnableLevel\":10,\"DailyLimits\":2,\"CooldownTime\":600,\"CooldownHc\":5,\"BgPath\":\"Assets/UI/Chapters/bg_d.png\",\"PrefabPath\":\"Assets/UI/ChapterNodes/daily.prefab\"}," +
-				"\"daily_gem\":{\"Type\":\"Gem\",\"MissionId\":\"m_daily_exp\",\"EnableLevel\":18,\"DailyLimits\":2,\"CooldownHc\":5,\"BgPath\":\"Assets/UI/Chapters/bg_d.png\",\"PrefabPath\":\"Assets/UI/ChapterNodes/daily.prefab\"}}" },
-			{ "EventData", "{" +
-				"\"boss_1\":{\"Order\":1,\"MissionId\":\"m_boss_1\",\"EventId\":\"ev_1\",\"VPReward\":5,\"BPCost\":2,\"BgPath\":\"Assets/UI/Chapters/bg_b.png\",\"FgPath\":\"Assets/UI/Chapters/boss_1.png\"}," +
-				"\"boss_2\":{\"Order\":2,\"MissionId\":\"m_1_2\",\"EventId\":\"ev_1\",\"UnlockEventID\":\"boss_1\",\"VPReward\":9,\"BPCost\":3,\"BgPath\":\"Assets/UI/Chapters/bg_b.png\",\"FgPath\":\"Assets/UI/Chapters/boss_2.png\"}}" },
-			{ "LiveOpsData", "{\"ev_1\":{\"LiveOpId\":\"ev_1\",\"LiveOpType\":\"Event\",\"StartTime\":\"2020,1,1,0,0,0\",\"EndTime\":\"2100,1,1,0,0,0\",\"IsEnable\":1,\"Title\":\"IDS_EV1\"}}" },
-			{ "EventAchievementData", "{" +
-				AchievementTests.Achievement("vp_5", "EventVPScore", 1, 5, null) + "," +
-				AchievementTests.Achievement("vp_40", "EventVPScore", 2, 40, "vp_5") + "," +
-				AchievementTests.Achievement("vp_100", "EventVPScore", 3, 100, "vp_40") + "," +
-				AchievementTests.Achievement("kills_2", "EventKills", 4, 2, null) + "}" },
-			{ "PVPAchievementData", "{\"win_1\":{\"AchievementId\":\"win_1\",\"AchievementType\":\"PVPWinCount\",\"Order\":1,\"ScoreRequired\":1,\"reward_list\":[{\"item_id\":\"hc\",\"class\":\"all\",\"count\":20}]}}" },
-			{ "GlobalConfigData", "{\"unlock_daily_dungeon_level\":{\"type\":\"int\",\"value\":10}}" },
-			{ "PlayerBasicData", "{\"pvp_unlock_level\":{\"Value\":15}}" },
-			{ "MaterialData", "{\"gem_red\":{\"Type\":\"material\",\"Icon\":\"Assets/UI/Icons/gem_red.png\",\"Filter\":\"other\",\"RareLevel\":2,\"NameIds\":\"IDS_GEM\"}}" },
-			{ "CurrencyData", "{\"hc\":{\"Type\":\"currency\",\"Icon\":\"Assets/UI/Icons/hc.png\"}}" },
-			{ "VIPData", "{\"0\":{\"HCCost\":0,\"UnlockAutoCombat\":1}}" },
-			{ "AIBroData", "{}" },
-			{ "SkillData", "{}" },
-			{ "ConstellationData", "{}" },
-			{ "DailyDungeonBonusData", "{}" },
-		};
-	}
-
 	/// <summary>
 	/// A warrior of the level and story progress (as mission_progress holds it) signed in to the
-	/// stand-ins in the host's world, with these screens, the tables (Tables, then these name/JSON
-	/// pairs) read by the client and served to the edge stand-in.
+	/// stand-ins in the host's world, with these screens; both sides read the shipped tables.
 	/// </summary>
-	public static ServerWorld Play(int level, string progress, Func<UINodeDelegate[]> screens, params string[] tables)
+	public static ServerWorld Play(int level, string progress, Func<UINodeDelegate[]> screens)
 	{
-		Dictionary<string, string> all = Tables();
-		for (int i = 0; i < tables.Length; i += 2)
-			all[tables[i]] = tables[i + 1];
-		foreach (KeyValuePair<string, string> table in all)
-			GameTables.Set("JsonData/" + table.Key, table.Value);
 		ServerWorld world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, () =>
 		{
 			// no tutorial step

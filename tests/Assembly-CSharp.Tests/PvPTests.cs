@@ -71,7 +71,8 @@ public class PvPTests : System.IDisposable
 			Rival(world, "Ivy");
 			Singleton<CommonDataManager>.Instance.OpenUIPvPIntro();
 			BattleKit.Until(() => intro.gameObject.activeSelf, "the opponents");
-			Assert.Equal(new[] { "Ivy" }, Singleton<CommonDataManager>.Instance.curPvPPlayerList.Select(p => p.roleNickName));
+			// the server's players first, then AI bros (AIBroData)
+			Assert.Equal("Ivy", Singleton<CommonDataManager>.Instance.curPvPPlayerList[0].roleNickName);
 
 			intro.SendMessage("Message_Fight");
 			UntilInArena();

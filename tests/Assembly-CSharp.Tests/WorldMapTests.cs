@@ -309,6 +309,10 @@ public class WorldMapTests : System.IDisposable
 		UIWorldMap map = null;
 		using (ServerWorld world = BattleKit.Play(5, "{\"chapter_1_1\":4,\"chapter_1_5\":0}", () => new UINodeDelegate[] { map = WorldMapOpenTests.MapScreen() }))
 		{
+			// auto combat is a perk of VIP 2
+			world.Player["game_info"]["vip"] = 2;
+			PlayerAccountManager.Instance.TryRetrieveAccountRoleData(world.Send(new Hashtable { { "messageType", "account.get_user_info" } }).GetRecvReturnData());
+			world.SignInAs(EW_CONST.ROLETYPE.WARRIOR);
 			UIManager.Instance.OpenUINode("UIWorldMap");
 			map.OpenQuestDetailMenu(LevelManager.Categorys.PlayerStory, "chapter_1", "chapter_1_1", "m_1_1");
 
