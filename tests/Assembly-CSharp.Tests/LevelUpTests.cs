@@ -38,11 +38,11 @@ public class LevelUpTests : System.IDisposable
 		BattleKit.Begin(() => new UINodeDelegate[] { s_result = MissionTests.ResultScreen(), s_levelUp = LevelUpScreen() });
 		WorldKit.Table("language_resources/en", "IDS_LV = Lv.{0}");
 		Localization.instance.Reset();
-		MissionTests.PlayStory("story_1_1", "m_1_1");
+		MissionTests.PlayStory("chapter_1_1", "m_1_1");
 		ActionController player = ActionControllerManager.Instance.GetSelfPlayer();
 		GameObject.Find("triggerRoot").transform.FindChild("exit").gameObject.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
 		BattleKit.Steps(5);
-		Hashtable end = MissionTests.BattleEnd(4, true, 0, "story_1_1", new ArrayList());
+		Hashtable end = MissionTests.BattleEnd(4, true, 0, "chapter_1_1", new ArrayList());
 		end["role_info"] = roleInfo;
 		WorldKit.Reply(WorldKit.Request("mission.battle_end"), 0, end);
 		BattleKit.Steps(65);

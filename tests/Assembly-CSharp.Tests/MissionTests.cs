@@ -26,7 +26,7 @@ public class MissionTests : System.IDisposable
 	{
 		WorldKit.Tutorials();
 		WorldKit.Table("JsonData/MaterialData", "{\"gem_red\":{\"Type\":\"material\",\"Filter\":\"other\",\"RareLevel\":2,\"NameIds\":\"IDS_GEM\"}}");
-		WorldMapTests.SignIn(5, WorldKit.H("story_1_1", 0));
+		WorldMapTests.SignIn(5, WorldKit.H("chapter_1_1", 0));
 		GameObject global = GameObject.Find("GlobalManager");
 		global.AddComponent<CacheObjectPoolManager>();
 		global.AddComponent<InteractiveElementsManager>();

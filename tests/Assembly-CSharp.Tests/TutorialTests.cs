@@ -125,11 +125,7 @@ public class TutorialTests : System.IDisposable
 				Step("StoryTutorial", TutorialTypes.NormalType, "EnterMission1_1", false),
 				Step("EnterMission1_1", TutorialTypes.NormalType, "Equip", true, true, "chapter_1_1"),
 				Step("Equip", TutorialTypes.NormalType, string.Empty) },
-			() =>
-			{
-				WorldMapOpenTests.Tables();
-				Timer.TrySyncServerTime(WorldKit.H("server_time", (double)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds()));
-			}, WorldKit.H("chapter_1_1", 0));
+			() => Timer.TrySyncServerTime(WorldKit.H("server_time", (double)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds())), WorldKit.H("chapter_1_1", 0));
 		TownTests.Arrive();
 		UIWorldMap map = UIManager.Instance._uiNodeRoot.Find("UIWorldMap").GetComponent<UIWorldMap>();
 

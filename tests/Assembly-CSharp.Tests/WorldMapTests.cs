@@ -193,12 +193,11 @@ public class WorldMapTests : System.IDisposable
 		"TutorialManager", "LevelManager", "SoundManager", "IAPManager",
 	};
 
-	/// <summary>The managers, the tables, and a warrior signed in with the given level, story progress
-	/// (story id -> -1 unlocked, 0 new, 1..4 rating C..S) and finished tutorials, without servers;
-	/// tables, when given, registers further or other tables after these.</summary>
+	/// <summary>The managers and a warrior signed in with the given level, story progress (story id ->
+	/// -1 unlocked, 0 new, 1..4 rating C..S) and finished tutorials, without servers; tables, when given,
+	/// registers other tables over the shipped ones.</summary>
 	internal static RoleInfo SignIn(int level, Hashtable progress, Hashtable tutorial = null, System.Action tables = null)
 	{
-		StoryTables();
 		if (tables != null)
 			tables();
 		WorldKit.Begin(Managers);
@@ -210,27 +209,6 @@ public class WorldMapTests : System.IDisposable
 		role.Retrieve(WorldKit.H("role_info", WorldKit.H("level", level, "tutorial", tutorial),
 			"mission", WorldKit.H("mission_progress", progress)));
 		return role;
-	}
-
-	/// <summary>Two chapters of two stories each, a daily dungeon and no events, as the data tables hold them.</summary>
-	internal static void StoryTables()
-	{
-		WorldKit.Table("JsonData/MissionData", "{" +
-			"\"m_1_1\":{\"MissionNameIDS\":\"IDS_M11\",\"IntroMenuBgPath\":\"Assets/UI/Chapters/bg_1.png\",\"RewardExp\":100,\"RewardSC\":50,\"EnergyCost\":6,\"RequestPS\":0,\"SuggestPS\":0,\"chaseloot\":[]}," +
-			"\"m_1_2\":{\"MissionNameIDS\":\"IDS_M12\",\"IntroMenuBgPath\":\"Assets/UI/Chapters/bg_1.png\",\"RewardExp\":120,\"RewardSC\":60,\"EnergyCost\":6,\"RequestPS\":0,\"SuggestPS\":0,\"chaseloot\":[]}," +
-			"\"m_2_1\":{\"MissionNameIDS\":\"IDS_M21\",\"IntroMenuBgPath\":\"Assets/UI/Chapters/bg_2.png\",\"RewardExp\":200,\"RewardSC\":80,\"EnergyCost\":8,\"RequestPS\":500,\"SuggestPS\":900,\"chaseloot\":[]}," +
-			"\"m_2_2\":{\"MissionNameIDS\":\"IDS_M22\",\"IntroMenuBgPath\":\"Assets/UI/Chapters/bg_2.png\",\"RewardExp\":220,\"RewardSC\":90,\"EnergyCost\":8,\"RequestPS\":600,\"SuggestPS\":900,\"chaseloot\":[]}," +
-			"\"m_daily_exp\":{\"MissionNameIDS\":\"IDS_DEXP\",\"IntroMenuBgPath\":\"Assets/UI/Chapters/bg_d.png\",\"RewardExp\":300,\"EnergyCost\":10,\"chaseloot\":[]}}");
-		WorldKit.Table("JsonData/StoryData", "{" +
-			"\"story_1_1\":{\"Chapter\":\"chapter_1\",\"Order\":1,\"MissionId\":\"m_1_1\"}," +
-			"\"story_1_2\":{\"Chapter\":\"chapter_1\",\"Order\":2,\"MissionId\":\"m_1_2\",\"UnlockStory\":\"story_1_1\"}," +
-			"\"story_2_1\":{\"Chapter\":\"chapter_2\",\"Order\":1,\"MissionId\":\"m_2_1\",\"UnlockStory\":\"story_1_2\"}," +
-			"\"story_2_2\":{\"Chapter\":\"chapter_2\",\"Order\":2,\"MissionId\":\"m_2_2\",\"UnlockStory\":\"story_2_1\"}}");
-		WorldKit.Table("JsonData/ChapterData", "{" +
-			"\"chapter_2\":{\"ChapterOrder\":2,\"ChapterIDS\":\"IDS_CH2\",\"RefreshHC\":20}," +
-			"\"chapter_1\":{\"ChapterOrder\":1,\"ChapterIDS\":\"IDS_CH1\",\"RefreshHC\":10}}");
-		WorldKit.Table("JsonData/DailyDungeonData", "{\"daily_exp\":{\"Type\":\"Exp\",\"MissionId\":\"m_daily_exp\",\"EnableLevel\":10,\"DailyLimits\":3,\"CooldownHc\":5}}");
-		WorldKit.Table("JsonData/EventData", "{}");
 	}
 
 	/// <summary>The world map screen (and its prefabs) as the host builds it.</summary>
@@ -246,7 +224,7 @@ public class WorldMapTests : System.IDisposable
 	public void TheQuestPanelShowsTheRatingOfAPlayedStoryAndOffersAutoFightOnlyAtS()
 	{
 		WorldKit.Tutorials();
-		SignIn(5, WorldKit.H("story_1_1", 4, "story_1_2", 1, "story_2_1", 0));
+		SignIn(5, WorldKit.H("chapter_1_1", 4, "chapter_1_5", 1, "chapter_2_1", 0));
 		Texture2D[] ranks = new Texture2D[4];
 		string[] names = { "a", "b", "c", "d" };
 		for (int i = 0; i < 4; i++)
@@ -257,16 +235,16 @@ public class WorldMapTests : System.IDisposable
 		UIWorldMap map = WorldMapScreen();
 		WorldKit.UIRoot(WorldKit.CurrencyBar(), map);
 
-		map.OpenQuestDetailMenu(LevelManager.Categorys.PlayerStory, "chapter_1", "story_1_1", "m_1_1");
+		map.OpenQuestDetailMenu(LevelManager.Categorys.PlayerStory, "chapter_1", "chapter_1_1", "m_1_1");
 		Assert.Same(ranks[0], map._rankTexture.mainTexture);
 		Assert.True(map._autoFightButtonObj.activeSelf);
 		Assert.Equal("6", map._questNextEnergyLabel.text);
 
-		map.OpenQuestDetailMenu(LevelManager.Categorys.PlayerStory, "chapter_1", "story_1_2", "m_1_2");
+		map.OpenQuestDetailMenu(LevelManager.Categorys.PlayerStory, "chapter_1", "chapter_1_5", "m_1_2");
 		Assert.Same(ranks[3], map._rankTexture.mainTexture);
 		Assert.False(map._autoFightButtonObj.activeSelf);
 
-		map.OpenQuestDetailMenu(LevelManager.Categorys.PlayerStory, "chapter_2", "story_2_1", "m_2_1");
+		map.OpenQuestDetailMenu(LevelManager.Categorys.PlayerStory, "chapter_2", "chapter_2_1", "m_2_1");
 		Assert.False(map._rankTexture.gameObject.activeSelf);
 		Assert.False(map._autoFightButtonObj.activeSelf);
 		Assert.Equal(Color.red, map._requestedGsLabel.color);
