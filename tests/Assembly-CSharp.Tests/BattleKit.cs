@@ -22,8 +22,6 @@ internal static class BattleKit
 	public static Transform Begin(System.Func<UINodeDelegate[]> screens)
 	{
 		MissionTests.Battle();
-		WorldKit.Table("JsonData/PlayerLevelAttributesData", "{\"5\":{\"XP\":1000},\"6\":{\"XP\":2000}}");
-		WorldKit.Table("JsonData/SkillData", "{}");
 		GameObject global = GameObject.Find("GlobalManager");
 		global.AddComponent<MaterialManager>();
 		global.AddComponent<GeneralTipsManager>();

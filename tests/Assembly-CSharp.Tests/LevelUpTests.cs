@@ -31,6 +31,12 @@ public class LevelUpTests : System.IDisposable
 		return screen;
 	}
 
+	/// <summary>The XP of a level in the shipped level table.</summary>
+	static float XP(int level)
+	{
+		return (float)GameTables.Shipped("PlayerLevelAttributesData")[level.ToString()]["XP"];
+	}
+
 	/// <summary>A story mission played to its exit and ended; the server answers with this role_info.</summary>
 	static void EndMission(Hashtable roleInfo)
 	{
@@ -63,24 +69,24 @@ public class LevelUpTests : System.IDisposable
 		Assert.True(s_levelUp.transform.FindChild("Frame").gameObject.activeSelf);
 		Assert.Equal("Lv.6", s_result._levelLabel.text);
 		BattleKit.Steps(20);
-		Assert.Equal(0.15f, s_result._expProgressBar.value, 3);
+		Assert.Equal(300f / XP(6), s_result._expProgressBar.value, 3);
 		// The tween has ended: the level up screen is closed, the result stays.
 		Assert.False(s_levelUp.gameObject.activeSelf);
 		Assert.True(s_result.gameObject.activeSelf);
 		Assert.Null(EngineHost.LastException);
 	}
 
-	// Without a level in role_info the bar runs from before the mission's XP (700 - 100 of 1000) to
-	// the role's XP against its own level's threshold, and no level up shows.
+	// Without a level in role_info the bar runs from before the mission's XP (700 - 100) to the role's
+	// XP against its own level's threshold (the shipped level table's), and no level up shows.
 	[Fact]
 	public void WithoutALevelTheBarFillsAgainstTheRolesLevelAndNoLevelUpShows()
 	{
 		EndMission(WorldKit.H("exp", 700));
 		Assert.False(s_levelUp.gameObject.activeSelf);
 		Assert.Equal("Lv.5", s_result._levelLabel.text);
-		Assert.Equal(0.6f, s_result._expProgressBar.value, 3);
+		Assert.Equal(600f / XP(5), s_result._expProgressBar.value, 3);
 		BattleKit.Steps(60);
-		Assert.Equal(0.7f, s_result._expProgressBar.value, 3);
+		Assert.Equal(700f / XP(5), s_result._expProgressBar.value, 3);
 		Assert.False(s_levelUp.gameObject.activeSelf);
 		Assert.Null(EngineHost.LastException);
 	}
