@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
+using System.Text.Json.Nodes;
 using StandInServer;
 
 /// <summary>
-/// Data tables that a test gives both sides in place of the program's own (src/Resources): the client
-/// reads them by path (Resources, EWDataManager), the edge stand-in through its TableText (on its own
-/// threads, so from a copy of its own); any other table both read from the program's files.
+/// The game's data tables in a test: both sides read the program's own (src/Resources/JsonData), which a
+/// test reads through Shipped; a test that reaches a state no shipped row shows (an event that has
+/// ended, the training cap) gives both sides a changed copy through Set: the client reads it by path
+/// (Resources, EWDataManager), the edge stand-in through its TableText (on its own threads, so from a
+/// copy of its own).
 /// </summary>
 internal static class GameTables
 {
@@ -26,6 +30,12 @@ internal static class GameTables
 			string json;
 			return s_tables.TryGetValue(path, out json) ? json : files(path);
 		};
+	}
+
+	/// <summary>The program's own table (src/Resources/JsonData/&lt;name&gt;), for a test to read a row or change one value of.</summary>
+	public static JsonObject Shipped(string name)
+	{
+		return (JsonObject)JsonNode.Parse(File.ReadAllText(Path.Combine(UnityEngine.Resources.RootPath, "JsonData", name + ".json")));
 	}
 
 	/// <summary>After a test: the program's own tables again.</summary>
