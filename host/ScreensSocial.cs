@@ -300,10 +300,29 @@ namespace Host
 			SocialFields(member);
 			// The kick button's sprite, whose anchors UpdateBtn moves.
 			member.kickButton.gameObject.AddComponent<UISprite>();
+			// The row's manage buttons call the page with their row, and the intro's return key sends it, as the prefab's On Click / On Submit entries do.
+			SocialClick(member.kickButton, page, "KickMember", member.gameObject);
+			SocialClick(member.promoteOfficerButton, page, "PromoteMember", member.gameObject);
+			SocialClick(member.promoteMemberButton, page, "PromoteMember", member.gameObject);
+			SocialClick(member.demoteButton, page, "DemoteMember", member.gameObject);
+			page.guildMessageInput.onSubmit.Add(new EventDelegate(page, "SubmitGuildMessage"));
+			member.gameObject.AddComponent<RowName>().label = member.nameLabel;
 			foreach (string button in new[] { "Close", "CloseApplication", "CloseMember", "ChatButton", "ApplicationsButton", "MemberButton", "RejectAllButton", "QuitButton" })
 				Under<UIButton>(go.transform, "Buttons/" + button);
 			SocialTaps(page);
 			return page;
+		}
+
+		/// <summary>Names a cloned row after the player its label shows, so that a typed path tells the rows of a list apart.</summary>
+		public class RowName : MonoBehaviour
+		{
+			public UILabel label;
+
+			void Update()
+			{
+				if (label != null && label.text.Length > 0)
+					gameObject.name = label.text;
+			}
 		}
 
 		// ---- UIChat ----

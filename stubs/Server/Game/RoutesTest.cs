@@ -49,6 +49,14 @@ namespace StandInServer
 			{
 				JsonObject reply = new JsonObject();
 				AddItem(RoleProfile(call), call.Str("item_id"), call.Body["num"] == null ? 1 : call.Long("num"), reply);
+				// new gear rolls its attributes and power score, as a drop's does
+				JsonObject items = Section(Section(RoleProfile(call), "inventory"), "item");
+				foreach (KeyValuePair<string, JsonNode> added in (reply["add"]?["items"] as JsonObject ?? new JsonObject()).ToList())
+					if (Column(ItemRow(call.Str("item_id")), "Type")?.ToString().ToLowerInvariant() == "gear")
+					{
+						Roll(ItemRow(call.Str("item_id")), (JsonObject)items[added.Key]);
+						reply["add"]["items"][added.Key] = items[added.Key].DeepClone();
+					}
 				return reply;
 			});
 			On("test.clear_login_reward", call =>
