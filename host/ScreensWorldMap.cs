@@ -73,6 +73,7 @@ namespace Host
 			foreach (string name in new[] { "story_button", "left_button", "right_button" })
 				Button(name, map.transform, map);
 			Button("quest_close_button", map._uiQuestDetial.transform, map);
+			Button("leaderboard_button", map._bossEvent_Root.transform, map);
 			Button("auto_fight_back_button", map._autoFightMenu.transform, map);
 			Button("daily_buy_cd_button", map._dailyDungeonMessageboxNotReady.transform, map);
 			Button("daily_not_ready_close_button", map._dailyDungeonMessageboxNotReady.transform, map);

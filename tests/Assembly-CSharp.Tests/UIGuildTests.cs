@@ -147,6 +147,10 @@ public class UIGuildTests
 			Assert.Equal(1000, PlayerAccountManager.Instance.accountInfo.curRoleInfo.sc);
 			string id = PlayerAccountManager.Instance.accountInfo.guildId;
 			SocialScreens.Until(() => world.Servers.Chat.Members(id).Contains(SocialScreens.Me), "the guild's room");
+			// the intro's return key sends it
+			page.guildMessageInput.value = "Hoot hoot";
+			page.guildMessageInput.Submit();
+			SocialScreens.Until(() => { lock (world.Servers.Data.Lock) return (string)world.Player["guild"]["info"]["intro"] == "Hoot hoot"; }, "the new intro");
 			Assert.Null(EngineHost.LastException);
 		}
 	}
@@ -257,7 +261,8 @@ public class UIGuildTests
 			Assert.False(rows[0].buttonsFiled.activeSelf);
 			Assert.Equal("DemoteButton,PromoteOfficerButton", shown(rows[2]));
 
-			page.KickMember(rows[1].gameObject);
+			page.Message(rows[1].visitButton.gameObject);
+			rows[1].kickButton.SendMessage("OnClick");
 			SocialScreens.Until(() => Rows<UIGuildMemberItem>(page.guildMemberGrid).Count == 3, "the kick");
 			lock (world.Servers.Data.Lock)
 				Assert.Equal(string.Empty, (string)mem["game_info"]["guild_id"]);
