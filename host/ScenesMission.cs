@@ -51,7 +51,8 @@ namespace Host
 			}
 		}
 
-		/// <summary>A battle actor: its model (collider, ActionController) and logic (AI, hurt, effects-over-time, death).</summary>
+		/// <summary>A battle actor: its model (collider, ActionController) and logic (AI with its states: idle, run, attack,
+		/// hurt, death; hurt, effects-over-time, the keys of the local player or an enemy's sight).</summary>
 		public static ActorInfo BattleActor(string id, EW_AC_FACTIOH_TYPE faction, AC_BASECONF_TYPE type)
 		{
 			GameObject model = EngineHost.CreatePrefab(id);
@@ -59,14 +60,21 @@ namespace Host
 			model.AddComponent<ActionController>();
 			model.AddComponent<NavMeshAgent>();
 			GameObject logic = EngineHost.CreatePrefab(id + "_logic");
-			logic.AddComponent<AINormalWarrior>();
+			// an enemy runs to its target until this near, then attacks
+			logic.AddComponent<AINormalWarrior>()._attackRangeDistance = type == AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL ? 0f : 1.5f;
 			logic.AddComponent<HurtAgentNormal>();
 			logic.AddComponent<EotAgent>();
 			logic.AddComponent<EWStateDead_meleeNormal>();
+			logic.AddComponent<EWStateIdle_meleeNormal>();
+			logic.AddComponent<EWStateRun_meleeNormal>();
+			logic.AddComponent<EWStateAttack_meleeNormal>();
+			logic.AddComponent<EWStateHurt_meleeNormal>();
 			logic.AddComponent<MoveAgent>();
 			logic.AddComponent<CountAgent>();
 			if (type == AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL)
 				logic.AddComponent<KeyAgent>();
+			else
+				logic.AddComponent<DiscoverAgent>();
 			Resources.RegisterPrefab("Assets/Actor/" + id + ".prefab", model);
 			Resources.RegisterPrefab("Assets/Actor/" + id + "_logic.prefab", logic);
 			ACDataConfig config = ScriptableObject.CreateInstance<ACDataConfig>();

@@ -1009,7 +1009,10 @@ public class AIAgent : EWObject, EWAgent
 			}
 			if (_state.CurrentStateID != STATE.ATTACK)
 			{
-				SetNextState(STATE.RUN);
+				if (_state.CurrentStateID != STATE.RUN)
+				{
+					SetNextState(STATE.RUN);
+				}
 				MoveByDirection(direction, _owner._attrMoveSpeed.DefaultCurValue, 9999f);
 			}
 			return;

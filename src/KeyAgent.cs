@@ -154,6 +154,7 @@ public class KeyAgent : MonoBehaviour, EWAgent
 		if (press)
 		{
 			SetKeyPress(key, true);
+			HandOn(key);
 		}
 		else
 		{
@@ -178,7 +179,22 @@ public class KeyAgent : MonoBehaviour, EWAgent
 		Vector2 dir = (Vector2)options[0];
 		_directionWanted = new Vector3(dir.x, 0f, dir.y).normalized;
 		_keyPress[(int)EW_KEY_BIND.DIRECTION] = _directionWanted != Vector3.zero;
+		if (_directionWanted != Vector3.zero)
+		{
+			HandOn(EW_KEY_BIND.DIRECTION);
+		}
 		return null;
+	}
+
+	/// <summary>
+	/// A key pressed (the direction: each frame it is held) goes to the AI, which runs or attacks.
+	/// </summary>
+	protected void HandOn(EW_KEY_BIND key)
+	{
+		if (_owner != null && _owner.agtAI != null && _owner.IsSpawned)
+		{
+			_owner.agtAI.HandleKeyPress((int)key, _directionWanted);
+		}
 	}
 
 	protected object[] OnInputDirectionStop(params object[] options)

@@ -1096,6 +1096,7 @@ public class LevelManager : MonoBehaviour
                 // The player and follower survive scene loads, which multi-stage missions rely on.
                 DontDestroyOnLoad(ac.ThisObject);
                 _curLocalPlayerAC = ac;
+                ManagerEventDispatcher.SendCommonMsg("ON_PLAYER_BORN", ac);
             }
             else if (actorID.EndsWith("_ai_follower"))
             {

@@ -84,7 +84,7 @@ internal static class BattleKit
 	public static Dictionary<string, string> Tables()
 	{
 		string energy = "{\"EnergyIcon\":\"\",\"EnergyNameIDS\":\"\",\"RecoverAmount\":1,\"RecoverInterval\":5}";
-		string levels = string.Join(",", Enumerable.Range(5, 16).Select(l => "\"" + l + "\":{\"XP\":" + l * 200 + ",\"warrior\":{\"Attack\":" + l * 10 + ",\"Defence\":" + l + ",\"Hp\":" + l * 100 + "}}"));
+		string levels = string.Join(",", Enumerable.Range(5, 16).Select(l => "\"" + l + "\":{\"XP\":" + l * 200 + ",\"warrior\":{\"Attack\":" + l * 10 + ",\"Defence\":" + l + ",\"Hp\":" + l * 100 + ",\"RunSpeed\":5,\"AngleSpeed\":720}}"));
 		return new Dictionary<string, string>
 		{
 			{ "EnergyData", "{\"stamina\":" + energy + ",\"bp\":" + energy + ",\"ap\":" + energy + "}" },

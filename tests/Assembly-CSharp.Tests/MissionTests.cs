@@ -229,6 +229,38 @@ public class MissionTests : System.IDisposable
 		}
 	}
 
+	/// <summary>Typed lines run as the host runs them, each with its frames (the finger's, the wait's).</summary>
+	static void Type(params string[] lines)
+	{
+		Host.TypedInput input = new Host.TypedInput(0.05f);
+		foreach (string line in lines)
+		{
+			input.Run(line);
+			while (input.Pending)
+			{
+				input.BeforeFrame();
+				EngineHost.Step(0.05f);
+				input.AfterFrame();
+			}
+		}
+	}
+
+	[Fact]
+	public void ThePadsStickWalksThePlayerInTheHostsBattleScene()
+	{
+		using (ServerWorld world = BattleKit.Play(5, "{\"chapter_1_1\":0}", null))
+		{
+			ActionController player = Enter();
+			// the stick pressed at the left of the screen and the finger drawn right: the player runs along +x, then stops
+			Type("touch 300 300 0.1", "press battleui/Camera/Pad/JoystickZone", "touch 400 300 1", "release battleui/Camera/Pad/JoystickZone", "wait 0.5");
+			float x = player.ThisTransform.position.x;
+			Assert.InRange(x, 3f, 6f);
+			Assert.Equal(0f, player.ThisTransform.position.z, 1);
+			BattleKit.Steps(5);
+			Assert.Equal(x, player.ThisTransform.position.x);
+		}
+	}
+
 	[Fact]
 	public void QuittingEndsTheLevelOnceAndAnEndTheServerRefusesShowsTheErrorAndStaysOutOfTown()
 	{
