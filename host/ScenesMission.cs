@@ -24,7 +24,7 @@ namespace Host
 		}
 
 		/// <summary>What a battle loads by path beside its actors: the loot chests and coins that a killed enemy drops
-		/// (LootManager), each a collider the player walks into.</summary>
+		/// (LootManager), each a collider the player walks into, and the hit effects' table.</summary>
 		static void RegisterBattleAssets()
 		{
 			foreach (string chest in new[] { "box_c", "box_r", "box_uc", "sc_c", "sc_r", "sc_uc" })
@@ -34,20 +34,21 @@ namespace Host
 				loot.AddComponent<LootObject>();
 				Resources.RegisterPrefab("Assets/Prefab/LootChest/lootitem_" + chest + ".prefab", loot);
 			}
+			// the hit effects' table (GlobalEffectManager): no effect for any hit
+			HitEffectList hitEffects = ScriptableObject.CreateInstance<HitEffectList>();
+			hitEffects._effectQuickIDTable = new HitEffectList.EffectList[0];
+			Resources.RegisterPrefab("Assets/Data/Effect/HitEffectList.asset", hitEffects);
 		}
 
 		/// <summary>The battle's actors, for the actor list: enemies (the goblin of the waves, the classes as
-		/// arena opponents) and the local player of each class, whose attacks have the pad's two skill maps.</summary>
+		/// arena opponents) and the local player of each class.</summary>
 		static IEnumerable<ActorInfo> BattleActors()
 		{
 			yield return BattleActor("goblin", Enemies, AC_BASECONF_TYPE.BATTLE_AI_ENEMY_MC);
 			foreach (string cls in Classes)
 			{
 				yield return BattleActor(cls + "_pvp", Enemies, AC_BASECONF_TYPE.BATTLE_AI_ENEMY_MC);
-				ActorInfo player = BattleActor(cls + "_player", Friends, AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL);
-				GameObject logic = (GameObject)Resources.Load("Assets/Actor/" + cls + "_player_logic.prefab");
-				logic.AddComponent<AttackAgent>()._skillMaps = new[] { new EWSkillMap { _skillConfigs = new EWSkillConfig[0] }, new EWSkillMap { _skillConfigs = new EWSkillConfig[0] } };
-				yield return player;
+				yield return BattleActor(cls + "_player", Friends, AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL);
 			}
 		}
 
@@ -71,10 +72,15 @@ namespace Host
 			logic.AddComponent<EWStateHurt_meleeNormal>();
 			logic.AddComponent<MoveAgent>();
 			logic.AddComponent<CountAgent>();
-			if (type == AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL)
-				logic.AddComponent<KeyAgent>();
-			else
+			// every fighter's attacks read its keys (only the local player's listen to the pad)
+			logic.AddComponent<KeyAgent>();
+			if (type != AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL)
 				logic.AddComponent<DiscoverAgent>();
+			logic.GetComponent<EWStateIdle_meleeNormal>()._animation = "idle1_normal_loop";
+			logic.GetComponent<EWStateRun_meleeNormal>()._animation = "run1_normal_loop";
+			Attack(logic, id + "_attack", type == AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL ? EW_KEY_BIND.ATTACK_1 : EW_KEY_BIND.NONE);
+			Animate(model);
+			Arm(model);
 			Resources.RegisterPrefab("Assets/Actor/" + id + ".prefab", model);
 			Resources.RegisterPrefab("Assets/Actor/" + id + "_logic.prefab", logic);
 			ACDataConfig config = ScriptableObject.CreateInstance<ACDataConfig>();
@@ -85,7 +91,56 @@ namespace Host
 			config._basicConfig._logicPath = "Assets/Actor/" + id + "_logic.prefab";
 			config._despawnConfig = ScriptableObject.CreateInstance<ACDespawnConfig>();
 			config._attributeConfig = ScriptableObject.CreateInstance<ACAttributeConfig>();
+			config._animConfig = new ACAnimConfig();
 			return new ActorInfo { _actorID = id, _acConfig = config };
+		}
+
+		/// <summary>An actor's one skill (the first skill map), bound to key (the pad's first attack button, of the first of the
+		/// pad's two skill maps; NONE: the AI's own): one hit that plays the attack clip once (the loop count ends it).</summary>
+		static void Attack(GameObject logic, string skill, EW_KEY_BIND key)
+		{
+			EWSkillMap map = new EWSkillMap { _skillConfigs = new[] { new EWSkillConfig { _skillName = skill, _keyBind = key } } };
+			logic.AddComponent<AttackAgent>()._skillMaps = key == EW_KEY_BIND.NONE ? new[] { map } : new[] { map, new EWSkillMap { _skillConfigs = new EWSkillConfig[0] } };
+			AttackNormal hit = Node<AttackNormal>(skill, logic.transform);
+			hit._attackAnimation = AttackClip;
+			hit._animationCount = 1;
+			hit._isFirstAttack = hit._isFinalAttack = true;
+		}
+
+		const string AttackClip = "attack1";
+
+		/// <summary>The actor's weapon as its gear holds it (the gear agent's node, beside the avatar): its hurt trigger
+		/// stands before the actor, off until the attack's clip turns the weapon on.</summary>
+		static void Arm(GameObject model)
+		{
+			model.AddComponent<AvatarController>();
+			EquipmentsAgent gear = model.AddComponent<EquipmentsAgent>();
+			gear._equipmentsAgent = Node("gear", model.transform);
+			EWWeapon weapon = Node<EWWeapon>("weapon", gear._equipmentsAgent.transform);
+			weapon._equipmentSlots = new EWEquipmentsBase.EquipmentSlot[0];
+			BoxCollider edge = Node<BoxCollider>("edge", weapon.transform);
+			edge.transform.localPosition = new Vector3(0f, 0f, 1f);
+			edge.size = new Vector3(1.5f, 2f, 1.5f);
+			edge.enabled = false;
+			edge.gameObject.AddComponent<MessageReciever>()._parent = weapon;
+		}
+
+		/// <summary>
+		/// The model's Animator and its controller's clips, as the actor's animation asset holds them: idle and run
+		/// (loops), and the attack, whose events the actor's EWAniController (beside the Animator) takes: the weapon
+		/// turned on for the swing, off after it, then the attack may switch.
+		/// </summary>
+		static void Animate(GameObject model)
+		{
+			AnimationClip idle = new AnimationClip { name = "idle1_normal_loop", wrapMode = WrapMode.Loop };
+			AnimationClip run = new AnimationClip { name = "run1_normal_loop", wrapMode = WrapMode.Loop, length = 0.8f };
+			AnimationClip attack = new AnimationClip { name = AttackClip, length = 0.6f };
+			attack.AddEvent(new AnimationEvent { functionName = "WeaponActive", time = 0.15f });
+			attack.AddEvent(new AnimationEvent { functionName = "WeaponDeactive", time = 0.35f });
+			attack.AddEvent(new AnimationEvent { functionName = "CanSwitch", time = 0.4f });
+			RuntimeAnimatorController controller = new RuntimeAnimatorController { animationClips = new[] { idle, run, attack } };
+			model.AddComponent<Animator>().runtimeAnimatorController = controller;
+			model.AddComponent<EWAniController>();
 		}
 
 		/// <summary>The rank textures of a mission's result, S to C (UIMissionResult._ratingTextures), and its loot page.</summary>

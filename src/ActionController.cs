@@ -574,6 +574,8 @@ public class ActionController : EWObject
 				agent.InitAgent(this);
 			}
 		}
+		// the gear (its weapons) the actor is built with
+		ToEquipAllEquipments();
 		_colliders = GetComponentsInChildren<Collider>(true);
 		_cacheCreated = true;
 	}

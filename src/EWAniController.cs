@@ -171,7 +171,7 @@ public class EWAniController:MonoBehaviour, EWAgent, ObjectLog
 		// The owner must be an ActionController. Its ActionController members are used right
 		// below.
 		_owner = owner as ActionController;
-		_animator = owner.ThisObject.GetComponent<Animator>();
+		_animator = owner.gameObject.GetComponent<Animator>();
 		if (_animator == null)
 		{
 			// A missing Animator is created and given the avatar and controller from the owner's

@@ -16,6 +16,17 @@ namespace UnityEngine
 			name = string.Empty;
 		}
 
+		/// <summary>Adds an event (a call by name at its time of the clip).</summary>
+		public void AddEvent(AnimationEvent evt)
+		{
+			_events.Add(evt);
+		}
+
+		public AnimationEvent[] events
+		{
+			get { return _events.ToArray(); }
+		}
+
 		public bool isLooping
 		{
 			get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong; }

@@ -9,6 +9,13 @@ namespace UnityEngine
 
 		internal const string LayerName = "Base";
 
+		/// <summary>The controller's clips (set by whoever builds the controller, as its asset would hold them).</summary>
+		public AnimationClip[] animationClips
+		{
+			get { return _clips; }
+			set { _clips = value ?? new AnimationClip[0]; }
+		}
+
 		/// <summary>The clip of the state with that hash, or null.</summary>
 		internal AnimationClip FindClip(int stateHash)
 		{

@@ -196,14 +196,10 @@ internal static class BattleKit
 			throw new Xunit.Sdk.XunitException("not in time: " + what);
 	}
 
-	/// <summary>The warrior as the actor list holds it: its attacks have the two skill maps of the pad.</summary>
+	/// <summary>The warrior as the host's actor list holds it.</summary>
 	static ActorInfo Player()
 	{
-		ActorInfo info = MissionTests.Actor("warrior_player", Friends);
-		info._acConfig._basicConfig._configType = AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL;
-		GameObject logic = (GameObject)Resources.Load("Assets/Actor/warrior_player_logic.prefab");
-		logic.AddComponent<AttackAgent>()._skillMaps = new[] { new EWSkillMap { _skillConfigs = new EWSkillConfig[0] }, new EWSkillMap { _skillConfigs = new EWSkillConfig[0] } };
-		return info;
+		return Host.Scenes.BattleActor("warrior_player", Friends, AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL);
 	}
 
 	/// <summary>A battle_start reply: the quest with one scene, an enemy wave of one goblin at a trigger

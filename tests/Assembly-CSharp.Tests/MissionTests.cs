@@ -246,11 +246,19 @@ public class MissionTests : System.IDisposable
 	}
 
 	[Fact]
-	public void ThePadsStickWalksThePlayerInTheHostsBattleScene()
+	public void ThePadsAttackButtonHitsTheGoblinsWhoHurtThePlayerAndItsStickWalksThePlayer()
 	{
 		using (ServerWorld world = BattleKit.Play(5, "{\"chapter_1_1\":0}", null))
 		{
 			ActionController player = Enter();
+			BattleKit.Until(() => Alive("goblin").Count == 2, "the wave");
+			// the goblins run to the player and strike: the player's HP falls
+			int hp = player.HP;
+			BattleKit.Until(() => player.HP < hp, "the goblins' blows");
+			// the first attack button, pressed and let go: the swing's weapon hits both goblins before the player
+			Type("press battleui/Camera/Pad/button0", "release battleui/Camera/Pad/button0", "wait 1");
+			Assert.All(Alive("goblin"), g => Assert.True(g.HP < 150));
+
 			// the stick pressed at the left of the screen and the finger drawn right: the player runs along +x, then stops
 			Type("touch 300 300 0.1", "press battleui/Camera/Pad/JoystickZone", "touch 400 300 1", "release battleui/Camera/Pad/JoystickZone", "wait 0.5");
 			float x = player.ThisTransform.position.x;
@@ -258,6 +266,7 @@ public class MissionTests : System.IDisposable
 			Assert.Equal(0f, player.ThisTransform.position.z, 1);
 			BattleKit.Steps(5);
 			Assert.Equal(x, player.ThisTransform.position.x);
+			Assert.Equal(0, EngineHost.ExceptionCount);
 		}
 	}
 
