@@ -45,10 +45,7 @@ namespace Host
 		static void Buttons(Transform t, UINodeDelegate screen, params string[] paths)
 		{
 			foreach (string path in paths)
-			{
-				int slash = path.LastIndexOf('/');
-				Button(path.Substring(slash + 1), slash < 0 ? t : Under(t, path.Substring(0, slash)).transform, screen);
-			}
+				Clickable(t, path, screen);
 		}
 
 		/// <summary>
@@ -141,17 +138,6 @@ namespace Host
 			screen._allButtons = new BoxCollider[0];
 		}
 
-		/// <summary>Objects at the paths made tappable: a collider, and a click that sends the screen the object's name.</summary>
-		static void Tappable(UINodeDelegate screen, params string[] paths)
-		{
-			foreach (string path in paths)
-			{
-				UIButton button = Under<UIButton>(screen.transform, path);
-				button.gameObject.AddComponent<BoxCollider>();
-				button.onClick.Add(new EventDelegate(screen, "Message") { parameters = new[] { new EventDelegate.Parameter(button.gameObject, null) } });
-			}
-		}
-
 		/// <summary>The gate animation the result page plays (UIGachaAnim with its gate and mask).</summary>
 		static GameObject GachaAnimPrefab()
 		{
@@ -229,8 +215,7 @@ namespace Host
 			}
 			UIGachaDetailPage detail = node.AddComponent<UIGachaDetailPage>();
 			detail._allButtons = new BoxCollider[0];
-			Tappable(detail, "BottomPart/BuyButton", "BottomPart/BatchBuyButton");
-			Buttons(t, detail, "Close");
+			Buttons(t, detail, "BottomPart/BuyButton", "BottomPart/BatchBuyButton", "Close");
 			return detail;
 		}
 
@@ -253,7 +238,7 @@ namespace Host
 			Under<UIButton>(t, "Frame/ContinueButton");
 			Under<UILabel>(t, "Frame/SkipButton");
 			UIGachaResultPage result = node.AddComponent<UIGachaResultPage>();
-			Tappable(result, "Frame/ContinueButton", "Frame/SkipButton");
+			Buttons(t, result, "Frame/ContinueButton", "Frame/SkipButton");
 			return result;
 		}
 	}

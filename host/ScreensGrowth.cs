@@ -78,7 +78,12 @@ namespace Host
 		/// <summary>The object at the path made a button (with its collider) that sends the screen its name.</summary>
 		static BoxCollider Clickable(Transform parent, string path, UINodeDelegate screen)
 		{
-			GameObject go = Under(parent, path);
+			return Clickable(Under(parent, path), screen);
+		}
+
+		/// <summary>The object made a button (with its collider) that sends the screen its name.</summary>
+		static BoxCollider Clickable(GameObject go, UINodeDelegate screen)
+		{
 			UIButton button = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();
 			button.onClick.Add(new EventDelegate(screen, "Message") { parameters = new[] { new EventDelegate.Parameter(go, null) } });
 			return go.GetComponent<BoxCollider>() ?? go.AddComponent<BoxCollider>();

@@ -84,10 +84,7 @@ namespace Host
 		static void ScreenButton(GameObject go, string name, UINodeDelegate screen)
 		{
 			go.name = name;
-			UIButton button = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();
-			if (go.GetComponent<BoxCollider>() == null)
-				go.AddComponent<BoxCollider>();
-			button.onClick.Add(new EventDelegate(screen, "Message") { parameters = new[] { new EventDelegate.Parameter(go, null) } });
+			Clickable(go, screen);
 		}
 
 		static void RegisterWorldMapAssets()
