@@ -27,8 +27,9 @@ internal static class SocialScreens
 			EngineHost.EndBuild();
 		});
 		// The chat service (started with the account's data) in the world room, as in town; the frames
-		// at the game's pace, since the chat client counts frames between its connection checks.
-		System.DateTime until = System.DateTime.Now.AddSeconds(20);
+		// at the game's pace, since the chat client counts frames between its connection checks: a
+		// first connection that fails is tried again only after 300, then 600 more frames.
+		System.DateTime until = System.DateTime.Now.AddSeconds(60);
 		while (!world.Servers.Chat.Members(PlayerAccountManager.Instance.accountInfo.curWorldChatRoom).Contains(Me))
 		{
 			if (System.DateTime.Now > until)
