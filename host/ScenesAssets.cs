@@ -90,7 +90,7 @@ namespace Host
 		/// What TownManager loads: the town's config (the paths below; up to ten other players shown,
 		/// swapped every 30 s, asked for every 120 s), the camera, the texture builder, the NPCs and the
 		/// actors: for each class the local player in town (class_town) and another player (class_townai).
-		/// The trigger table (hero, NPC and path points) is src/Resources/Assets/Town/town_trigger.txt.
+		/// The trigger table (hero, NPC and path points, a story trigger, the shop's music area) is src/Resources/Assets/Town/town_trigger.txt.
 		/// </summary>
 		static void RegisterTownAssets()
 		{

@@ -34,6 +34,9 @@ namespace Host
 			map._pageDotPrefabPath = PageDotPath;
 			map._questRewardItemPrefabPath = "Assets/UI/QuestReward.prefab";
 			map._autoFightLootItemPrefabPath = "Assets/UI/AutoLoot.prefab";
+			// the quest panel's rank stamps, A (S) to D (C), at the paths the screen keeps
+			foreach (string path in map._ratingTextures)
+				Resources.RegisterPrefab(path, new Texture2D(2, 2));
 			foreach (GameObject button in new[] { map._dailyDungeonButtonObj, map._challengeButtonObj, map._eventButtonObj })
 			{
 				Node("unlock_tip", button.transform);

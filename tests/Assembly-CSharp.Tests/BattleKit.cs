@@ -7,18 +7,14 @@ using UnityEngine;
 
 /// <summary>
 /// What the world map, mission, PvP and achievement tests share: a warrior signed in to the stand-ins
-/// of stubs/Server (Play), the game's tables that both the client and the edge stand-in read, the scenes
-/// a battle loads (loadingLevel with LoadingLevel, the mission scene, the additive battleui scene with
-/// the battle HUD, the pad, the indicators and the task tips) and the prefabs DoLoadLevel loads (camera,
-/// actors). Begin is the same world without servers (for the tests that still answer by hand).
+/// of stubs/Server (Play) in the host's world, past the host's tutorial, the game's tables that both the
+/// client and the edge stand-in read. Begin is the same world without servers (for the tests that still
+/// answer by hand): the host's assets and scenes (MissionTests.Battle).
 /// </summary>
 internal static class BattleKit
 {
-	const EW_AC_FACTIOH_TYPE Friends = (EW_AC_FACTIOH_TYPE)EW_CONST.LAYER_FRIENT;
-	const EW_AC_FACTIOH_TYPE Enemies = (EW_AC_FACTIOH_TYPE)EW_CONST.LAYER_ENEMY;
-
 	/// <summary>The managers and tables of a signed-in warrior (level 5, story_1_1 new), the UI root
-	/// with these screens, and the scenes a battle loads.</summary>
+	/// with these screens, and the host's scenes.</summary>
 	public static Transform Begin(System.Func<UINodeDelegate[]> screens)
 	{
 		MissionTests.Battle();
@@ -27,48 +23,22 @@ internal static class BattleKit
 		global.AddComponent<GeneralTipsManager>();
 		global.AddComponent<TownManager>();
 		global.AddComponent<CommonDataManager>();
-		Prefabs();
 
 		List<UINodeDelegate> nodes = new List<UINodeDelegate>(screens());
 		nodes.Insert(0, WorldKit.CurrencyBar());
 		Transform camera = WorldKit.UIRoot(nodes.ToArray());
 		camera.gameObject.AddComponent<Camera>();
 		camera.gameObject.AddComponent<UICamera>();
-
-		EngineHost.SceneBuilder = BuildScene;
 		return camera;
 	}
 
-	/// <summary>What DoLoadLevel and the town load by path: the actors (the goblin, the warrior, the
-	/// classes as arena opponents), the camera, the texture builder, the loading page.</summary>
-	static void Prefabs()
+	/// <summary>Every step of the host's tutorial (its TutorialDataObject.asset), done: the role's tutorial record of a player past it.</summary>
+	internal static Hashtable TutorialsDone()
 	{
-		Resources.RegisterPrefab("Assets/Town/town_config.asset", ScriptableObject.CreateInstance<TownConfig>());
-		ActorList actors = ScriptableObject.CreateInstance<ActorList>();
-		List<ActorInfo> list = new List<ActorInfo> { MissionTests.Actor("goblin", Enemies), Player() };
-		foreach (string role in new[] { "warrior", "assassin", "mage", "paladin" })
-			list.Add(MissionTests.Actor(role + "_pvp", Enemies));
-		actors._actors = list.ToArray();
-		Resources.RegisterPrefab("Assets/Data/Actor/ActorList.asset", actors);
-		Resources.RegisterPrefab("Assets/Camera/CameraController.prefab", EngineHost.CreatePrefab("CameraController"));
-		Resources.RegisterPrefab("TexBuilder/TexBuilder2", EngineHost.CreatePrefab("TexBuilder"));
-		Resources.RegisterPrefab("Assets/UI/UINodes/LoadingPref.prefab", EngineHost.CreatePrefab("LoadingPref"));
-	}
-
-	/// <summary>The scenes of a battle, as the host builds them.</summary>
-	static void BuildScene(string name)
-	{
-		if (name == "loadingLevel" || name == "loadinglevel")
-			new GameObject("LoadingLevel").AddComponent<LoadingLevel>();
-		else if (name == "battleui" || name.StartsWith("Level_"))
-		{
-			EngineHost.BeginBuild();
-			if (name == "battleui")
-				Host.Scenes.BuildBattleUI();
-			else
-				Host.Scenes.BuildMissionLevel();
-			EngineHost.EndBuild();
-		}
+		Hashtable done = new Hashtable();
+		foreach (TutorialData step in ((TutorialDataList)Resources.Load("Assets/Data/TutorialDataObject.asset"))._dataList)
+			done[step._name] = true;
+		return done;
 	}
 
 	// ---- a player of the stand-ins ----
@@ -84,8 +54,6 @@ internal static class BattleKit
 	{
 		ServerWorld world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, () =>
 		{
-			// no tutorial step
-			WorldKit.Tutorials();
 			GameObject global = GameObject.Find("GlobalManager");
 			foreach (string manager in PlayManagers)
 				global.AddComponent(manager);
@@ -109,6 +77,8 @@ internal static class BattleKit
 		GameTables.Serve(world.Servers);
 		JsonObject role = (JsonObject)world.Player["roles"]["warrior"];
 		role["role_info"]["level"] = level;
+		// past the tutorial
+		role["role_info"]["tutorial"] = JsonNode.Parse(SydanoJson.jsonEncode(TutorialsDone()));
 		role["mission"]["mission_progress"] = JsonNode.Parse(progress);
 		world.SignInAs(EW_CONST.ROLETYPE.WARRIOR);
 		// the loot chests, as BundleLoader makes them once its download is done (ServerWorld skips it)
@@ -137,12 +107,6 @@ internal static class BattleKit
 	{
 		if (!ServerWorld.StepUntil(done))
 			throw new Xunit.Sdk.XunitException("not in time: " + what);
-	}
-
-	/// <summary>The warrior as the host's actor list holds it.</summary>
-	static ActorInfo Player()
-	{
-		return Host.Scenes.BattleActor("warrior_player", Friends, AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL);
 	}
 
 	/// <summary>A battle_start reply: the quest with one scene, an enemy wave of one goblin at a trigger

@@ -18,10 +18,6 @@ public class CharUpdateTests : System.IDisposable
 	/// <summary>The town (the host's character and star map screens) for a warrior of that level.</summary>
 	static void Town(int level, string starmap)
 	{
-		// No actor to preview: the screen shows the role without the model.
-		ActorList actors = ScriptableObject.CreateInstance<ActorList>();
-		actors._actors = new ActorInfo[0];
-		Resources.RegisterPrefab("Assets/Data/Actor/ActorList.asset", actors);
 		ConstellationTests.Role(level, starmap, new[] { "10:c_red_1:1" },
 			new[] { new TutorialData { _name = "ProficiencyUpdate", _type = TutorialTypes.TriggerType, _nextTutorialName = string.Empty } },
 			"{\"nickname\":\"Aria\",\"vip\":1,\"bagsize\":40}");

@@ -20,39 +20,20 @@ public class MissionTests : System.IDisposable
 	const EW_AC_FACTIOH_TYPE Friends = (EW_AC_FACTIOH_TYPE)EW_CONST.LAYER_FRIENT;
 	const EW_AC_FACTIOH_TYPE Enemies = (EW_AC_FACTIOH_TYPE)EW_CONST.LAYER_ENEMY;
 
-	/// <summary>The managers of a battle and an actor list with the enemy "goblin" (model and logic
-	/// prefabs as the asset bundle holds them).</summary>
+	/// <summary>The managers of a battle for a warrior past the tutorial, without servers, in the host's
+	/// world: its assets (the actor list with the goblin, the loot chests, the camera ...) and scenes.</summary>
 	internal static void Battle()
 	{
-		WorldKit.Tutorials();
-		WorldKit.Table("JsonData/MaterialData", "{\"gem_red\":{\"Type\":\"material\",\"Filter\":\"other\",\"RareLevel\":2,\"NameIds\":\"IDS_GEM\"}}");
-		WorldMapTests.SignIn(5, WorldKit.H("chapter_1_1", 0));
+		Host.Scenes.RegisterAssets();
+		WorldMapTests.SignIn(5, WorldKit.H("chapter_1_1", 0), BattleKit.TutorialsDone());
 		GameObject global = GameObject.Find("GlobalManager");
 		global.AddComponent<CacheObjectPoolManager>();
 		global.AddComponent<InteractiveElementsManager>();
 		GraphicQualityManager.graphicQuality = GraphicsQuality.Low;
-		// the mission scene
-		EngineHost.SceneBuilder = name =>
-		{
-			new GameObject("GlobalEffectManager").AddComponent<GlobalEffectManager>();
-			new GameObject("level_root");
-			new GameObject("TriggerAnalyse").AddComponent<TriggerAnalyse>();
-		};
-
-		ActorList actors = ScriptableObject.CreateInstance<ActorList>();
-		actors._actors = new[] { Actor("goblin", Enemies) };
-		Resources.RegisterPrefab("Assets/Data/Actor/ActorList.asset", actors);
-		GameObject chest = EngineHost.CreatePrefab("lootitem_box_c");
-		chest.AddComponent<BoxCollider>();
-		chest.AddComponent<LootObject>();
-		Resources.RegisterPrefab("Assets/Prefab/LootChest/lootitem_box_c.prefab", chest);
+		Host.Scenes scenes = new Host.Scenes();
+		EngineHost.SceneBuilder = scenes.Build;
 		EngineHost.Step(0.02f);
 		LootManager.Instance.OnBundleDownloaded();
-	}
-
-	internal static ActorInfo Actor(string id, EW_AC_FACTIOH_TYPE faction)
-	{
-		return Host.Scenes.BattleActor(id, faction, AC_BASECONF_TYPE.BATTLE_AI_ENEMY_MC);
 	}
 
 	/// <summary>An actor as CombatTests builds it (crits always: the 1.2 floor); the hero walks into triggers.</summary>
@@ -105,7 +86,9 @@ public class MissionTests : System.IDisposable
 		return list;
 	}
 
-	/// <summary>A hero whose skill "fire_slash" (one hit, an AttackNormal) is learnt at the given level.</summary>
+	/// <summary>A hero whose skill "mage_fireball" (the shipped skill: one hit, an AttackNormal) is learnt at the given level.</summary>
+	const string Skill = "mage_fireball";
+
 	static ActionController SkilledHero(int level)
 	{
 		ActionController hero = Hero();
@@ -113,12 +96,12 @@ public class MissionTests : System.IDisposable
 		GameObject attacks = new GameObject("attacks");
 		attacks.transform.parent = hero.transform;
 		AttackAgent agent = attacks.AddComponent<AttackAgent>();
-		agent._skillMaps = new[] { new EWSkillMap { _skillConfigs = new[] { new EWSkillConfig { _skillName = "fire_slash", _keyBind = EW_KEY_BIND.NONE } } } };
-		GameObject skill = new GameObject("fire_slash");
+		agent._skillMaps = new[] { new EWSkillMap { _skillConfigs = new[] { new EWSkillConfig { _skillName = Skill, _keyBind = EW_KEY_BIND.NONE } } } };
+		GameObject skill = new GameObject(Skill);
 		skill.transform.parent = attacks.transform;
 		skill.AddComponent<AttackNormal>();
 		EngineHost.EndBuild();
-		hero.ACDataConfig._skillDataList.Add(new RoleInfo.SkillInfo { skillId = "fire_slash", skillLv = level });
+		hero.ACDataConfig._skillDataList.Add(new RoleInfo.SkillInfo { skillId = Skill, skillLv = level });
 		hero.ACCreateCache();
 		return hero;
 	}
@@ -127,11 +110,10 @@ public class MissionTests : System.IDisposable
 	public void InALevelASkillsLevelScalesItsAttacksDamageAndGivesItsElement()
 	{
 		Battle();
-		WorldKit.Table("JsonData/SkillData", "{\"fire_slash\":{\"SkillType\":1}}");
-		WorldKit.Table("JsonData/SkillLevelData", "{" +
-			"\"fire_slash_level1\":{\"SkillId\":\"fire_slash\",\"Level\":1,\"DamageScale\":1.0,\"SuperArmorDestroyScale\":1.0}," +
-			"\"fire_slash_level2\":{\"SkillId\":\"fire_slash\",\"Level\":2,\"DamageScale\":1.5,\"ElementalType\":\"Fire\",\"SuperArmorDestroyScale\":3.0}}");
-		new GameObject("GlobalEffectManager").AddComponent<GlobalEffectManager>();
+		// the level's scene, as the host builds it
+		EngineHost.BeginBuild();
+		Host.Scenes.BuildMissionLevel();
+		EngineHost.EndBuild();
 		LevelManager.Instance.StartLevel();
 		try
 		{
@@ -141,7 +123,7 @@ public class MissionTests : System.IDisposable
 			EWBullet blade = new GameObject("blade").AddComponent<EWBullet>();
 			blade._hitInfo = new BulletHitInfo[] { new BulletHitInfo() };
 
-			// the blade hits with the slash's info, as AIAgent.WeaponHitTarget does: (100 - 30) * 1.2 * 1.5
+			// the blade hits with the skill's info, as AIAgent.WeaponHitTarget does: (100 - 30) * 1.2 * the level's 1.5
 			hero.ResolveAttack(blade, slash._attackInfo, ogre, slash, null, null, EWCommand.CMD.HURT_HEAD);
 
 			Assert.Equal(1000 - 126, ogre.HP);

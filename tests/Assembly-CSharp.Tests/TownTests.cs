@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -108,49 +107,33 @@ public class TownTests : System.IDisposable
 	/// <summary>
 	/// A signed-in warrior entering the town from the loading scene, as after the character select, in
 	/// the host's world: the managers GlobalManager adds, the assets the town loads (config, actors,
-	/// camera, NPCs, tutorial highlight), the UI root with its screens (the currency bar, the town HUD),
-	/// and the scenes loadinglevel and Town_Castle. The trigger table is the town's own (TownTriggers).
+	/// camera, NPCs, tutorial highlight, the trigger table), the UI root with its screens (the currency
+	/// bar, the town HUD), and the scenes loadinglevel and Town_Castle.
 	/// </summary>
 	internal static UITownHUD EnterTown(Hashtable tutorial, params TutorialData[] steps)
 	{
-		return EnterTown(TownTriggers(), tutorial, steps);
+		return EnterTown(tutorial, LoadingLevel.LoadType.LoadTown, null, steps);
 	}
 
-	/// <summary>The town's trigger table (src/Resources/Assets/Town/town_trigger.txt): the hero point, the
-	/// NPC point (goddess) and a path point.</summary>
-	internal static Hashtable TownTriggers()
-	{
-		return (Hashtable)SydanoJson.jsonDecode(File.ReadAllText(Path.Combine(Resources.RootPath, TriggerPath)));
-	}
-
-	const string TriggerPath = "Assets/Town/town_trigger.txt";
-
-	static UITownHUD EnterTown(Hashtable triggers, Hashtable tutorial, params TutorialData[] steps)
-	{
-		return EnterTown(triggers, tutorial, LoadingLevel.LoadType.LoadTown, null, steps);
-	}
-
-	/// <summary>triggers: the trigger table the town loads (the town's own, or with more triggers);
-	/// load: what the loading scene is asked to do; screen: one more screen of the UI root; steps: the
+	/// <summary>load: what the loading scene is asked to do; screen: one more screen of the UI root; steps: the
 	/// tutorial's steps; tables: further tables, registered over the program's own.</summary>
-	internal static UITownHUD EnterTown(Hashtable triggers, Hashtable tutorial, LoadingLevel.LoadType load, System.Func<UINodeDelegate> screen, TutorialData[] steps,
+	internal static UITownHUD EnterTown(Hashtable tutorial, LoadingLevel.LoadType load, System.Func<UINodeDelegate> screen, TutorialData[] steps,
 		System.Action tables = null, Hashtable progress = null)
 	{
-		UITownHUD hud = SignInForTown(triggers, tutorial, screen, steps, tables, progress);
+		UITownHUD hud = SignInForTown(tutorial, screen, steps, tables, progress);
 		Load(load);
 		return hud;
 	}
 
-	/// <summary>EnterTown up to the loading scene: the sign-in, with the town's trigger table, the steps
-	/// and tables, and the UI root again with the extra screen.</summary>
-	static UITownHUD SignInForTown(Hashtable triggers, Hashtable tutorial, System.Func<UINodeDelegate> screen, TutorialData[] steps, System.Action tables, Hashtable progress)
+	/// <summary>EnterTown up to the loading scene: the sign-in, with the steps and tables, and the UI root
+	/// again with the extra screen.</summary>
+	static UITownHUD SignInForTown(Hashtable tutorial, System.Func<UINodeDelegate> screen, TutorialData[] steps, System.Action tables, Hashtable progress)
 	{
 		SignIn(12, progress ?? new Hashtable(), tutorial, () =>
 		{
 			WorldKit.Tutorials(steps);
 			if (tables != null)
 				tables();
-			WorldKit.Table(TriggerPath, SydanoJson.jsonEncode(triggers));
 			if (screen != null)
 			{
 				Object.DestroyImmediate(UIManager.Instance.gameObject);
@@ -182,7 +165,7 @@ public class TownTests : System.IDisposable
 	/// town shows shown at a time (0: as many as the town's config), and frames until the town is loaded.</summary>
 	static string[] InTown(out UITownHUD hud, int n, int shown = 0)
 	{
-		hud = SignInForTown(TownTriggers(), WorldKit.H(), null, new TutorialData[0], null, null);
+		hud = SignInForTown(WorldKit.H(), null, new TutorialData[0], null, null);
 		string[] others = Others(n);
 		if (shown > 0)
 			((TownConfig)Resources.Load("Assets/Town/town_config.asset"))._playerMaxCount = shown;
@@ -254,11 +237,8 @@ public class TownTests : System.IDisposable
 	[Fact]
 	public void TheLocalPlayerWalkingIntoAStoryTriggerPlaysItsStoryOnceAndOthersDoNot()
 	{
-		Hashtable triggers = TownTriggers();
-		triggers["TRST"] = WorldKit.A(WorldKit.H("name", "intro", "pos", WorldKit.A(3.0, 0.0, 3.0), "rot", WorldKit.A(0.0, 0.0, 0.0, 1.0),
-			"scale", WorldKit.A(1.0, 1.0, 1.0), "center", WorldKit.A(0.0, 0.0, 0.0), "size", WorldKit.A(4.0, 2.0, 4.0),
-			"disabledAfterTriggered", true, "story", WorldKit.H("type", "ForceStory")));
-		SignInForTown(triggers, WorldKit.H(), null, new TutorialData[0], null, null);
+		// the town's story trigger (the shipped trigger table's)
+		SignInForTown(WorldKit.H(), null, new TutorialData[0], null, null);
 		string other = Others(1)[0];
 		Load(LoadingLevel.LoadType.LoadTown);
 		Arrive();
@@ -277,18 +257,9 @@ public class TownTests : System.IDisposable
 	[Fact]
 	public void AnAreaWithItsOwnMusicPlaysItWhileThePlayerStandsInItThenGivesTheTownMusicBack()
 	{
-		// an interactive element as the level editor exports it: a trigger on the player entering
-		// and leaving (persist mode, 2) that plays the shop's music
-		Hashtable triggers = TownTriggers();
-		triggers["TRIE"] = WorldKit.A(WorldKit.H("name", "shop_area", "TPos", WorldKit.A(2.0, 0.0, 2.0), "TRot", 0.0,
-			"TBCCenter", WorldKit.A(0.0, 0.0, 0.0), "TBCSize", WorldKit.A(3.0, 2.0, 3.0), "IESpawnData", new ArrayList(),
-			"IEData", WorldKit.H("_ID", "shop", "_type", "Trap", "_faction", "NEUTRAL_2", "_modelPrefabPath", "", "_logicPrefabPath", "", "_HP", "0", "_acitveCount", "1",
-				"_triggerList", WorldKit.A(WorldKit.H("_name", "music", "_isEnable", "True",
-					"_conditionList", WorldKit.A(WorldKit.H("_conditionType", "TriggerMySelf", "_intA", "2", "_intB", "0", "_floatA", "0", "_compare", "AtLeast",
-						"_idOfWho", new ArrayList(), "_stateOfWho", new ArrayList(), "_switchDataList", new ArrayList(), "_tips", "")),
-					"_actionList", WorldKit.A(WorldKit.H("_actionType", "PlayMusic", "_strA", "bgm_shop", "_intA", "0", "_floatA", "0", "_isPreserve", "False", "_tips", "",
-						"_switchDataList", new ArrayList())))))));
-		EnterTown(triggers, WorldKit.H());
+		// the shop's area in the shipped trigger table: an interactive element on the player entering and
+		// leaving (persist mode, 2) that plays the shop's music
+		EnterTown(WorldKit.H());
 		Arrive();
 		Assert.Equal("bgm_town", SoundManager.Instance.CurrentPlayingMusicName);
 		InteractiveElementTrigger area = Object.FindObjectOfType<InteractiveElementTrigger>();
@@ -308,14 +279,14 @@ public class TownTests : System.IDisposable
 	[Fact]
 	public void BackFromAMissionForTheInventoryTheTownOpensItUnlessATutorialNeedsTheHud()
 	{
-		UITownHUD hud = EnterTown(TownTriggers(), WorldKit.H(), LoadingLevel.LoadType.LoadTownForInventory,
+		UITownHUD hud = EnterTown(WorldKit.H(), LoadingLevel.LoadType.LoadTownForInventory,
 			null, new TutorialData[0]);
 		Arrive();
 		Assert.Equal("UIInventory", UIManager.Instance.GetCurrentOpenNodeName());
 		Assert.False(hud.gameObject.activeSelf);
 
 		TutorialData equip = new TutorialData { _name = "Equip", _isEnable = true, _needCheckTownUI = true, _nextTutorialName = string.Empty };
-		hud = EnterTown(TownTriggers(), WorldKit.H(), LoadingLevel.LoadType.LoadTownForInventory,
+		hud = EnterTown(WorldKit.H(), LoadingLevel.LoadType.LoadTownForInventory,
 			null, new[] { equip });
 		Arrive();
 		Assert.Equal("TownHUD", UIManager.Instance.GetCurrentOpenNodeName());
@@ -346,7 +317,7 @@ public class TownTests : System.IDisposable
 	public void WithEveryTutorialDoneTheTownShowsTheDaysLoginRewardWhichIsClaimedOnce()
 	{
 		// the shipped table's first day of each month gives 20 HC
-		EnterTown(TownTriggers(), WorldKit.H(), LoadingLevel.LoadType.LoadTown, null, new TutorialData[0]);
+		EnterTown(WorldKit.H(), LoadingLevel.LoadType.LoadTown, null, new TutorialData[0]);
 		Arrive();
 		UILoginRewards screen = UIManager.Instance._uiNodeRoot.Find("UILoginRewards").GetComponent<UILoginRewards>();
 		Assert.True(ServerWorld.StepUntil(() => screen.gameObject.activeSelf));

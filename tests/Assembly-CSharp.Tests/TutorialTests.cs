@@ -120,7 +120,7 @@ public class TutorialTests : System.IDisposable
 	[Fact]
 	public void AfterTheTutorialMissionTheTownAndThenTheMapLetOnlyTheWayToTheNextStoryBeTappedAndPointAtIt()
 	{
-		UITownHUD hud = TownTests.EnterTown(TownTests.TownTriggers(), WorldKit.H("StoryTutorial", true), LoadingLevel.LoadType.LoadTown, null,
+		UITownHUD hud = TownTests.EnterTown(WorldKit.H("StoryTutorial", true), LoadingLevel.LoadType.LoadTown, null,
 			new[] {
 				Step("StoryTutorial", TutorialTypes.NormalType, "EnterMission1_1", false),
 				Step("EnterMission1_1", TutorialTypes.NormalType, "Equip", true, true, "chapter_1_1"),

@@ -194,12 +194,9 @@ public class WorldMapTests : System.IDisposable
 	};
 
 	/// <summary>The managers and a warrior signed in with the given level, story progress (story id ->
-	/// -1 unlocked, 0 new, 1..4 rating C..S) and finished tutorials, without servers; tables, when given,
-	/// registers other tables over the shipped ones.</summary>
-	internal static RoleInfo SignIn(int level, Hashtable progress, Hashtable tutorial = null, System.Action tables = null)
+	/// -1 unlocked, 0 new, 1..4 rating C..S) and finished tutorials, without servers.</summary>
+	internal static RoleInfo SignIn(int level, Hashtable progress, Hashtable tutorial = null)
 	{
-		if (tables != null)
-			tables();
 		WorldKit.Begin(Managers);
 		EngineHost.Step(0.02f);
 		if (tutorial == null)
@@ -223,32 +220,26 @@ public class WorldMapTests : System.IDisposable
 	[Fact]
 	public void TheQuestPanelShowsTheRatingOfAPlayedStoryAndOffersAutoFightOnlyAtS()
 	{
-		WorldKit.Tutorials();
-		SignIn(5, WorldKit.H("chapter_1_1", 4, "chapter_1_5", 1, "chapter_2_1", 0));
-		Texture2D[] ranks = new Texture2D[4];
-		string[] names = { "a", "b", "c", "d" };
-		for (int i = 0; i < 4; i++)
+		using (ServerWorld world = BattleKit.Play(5, "{\"chapter_1_1\":4,\"chapter_1_5\":1,\"chapter_2_1\":0}", null))
 		{
-			ranks[i] = new Texture2D(2, 2);
-			Resources.RegisterPrefab("Assets/UI/Simple/rank_" + names[i] + ".png", ranks[i]);
+			UIWorldMap map = UIManager.Instance._uiNodeRoot.Find("UIWorldMap").GetComponent<UIWorldMap>();
+
+			// the stamps A to D of the ratings S to C
+			map.OpenQuestDetailMenu(LevelManager.Categorys.PlayerStory, "chapter_1", "chapter_1_1", "m_1_1");
+			Assert.Same(Resources.Load(map._ratingTextures[0]), map._rankTexture.mainTexture);
+			Assert.True(map._autoFightButtonObj.activeSelf);
+			Assert.Equal("6", map._questNextEnergyLabel.text);
+
+			map.OpenQuestDetailMenu(LevelManager.Categorys.PlayerStory, "chapter_1", "chapter_1_5", "m_1_2");
+			Assert.Same(Resources.Load(map._ratingTextures[3]), map._rankTexture.mainTexture);
+			Assert.False(map._autoFightButtonObj.activeSelf);
+
+			map.OpenQuestDetailMenu(LevelManager.Categorys.PlayerStory, "chapter_2", "chapter_2_1", "m_2_1");
+			Assert.False(map._rankTexture.gameObject.activeSelf);
+			Assert.False(map._autoFightButtonObj.activeSelf);
+			Assert.Equal(Color.red, map._requestedGsLabel.color);
+			Assert.Equal(LevelManager.Categorys.PlayerStory, LevelManager.Instance.CurrentGameCategorys);
 		}
-		UIWorldMap map = WorldMapScreen();
-		WorldKit.UIRoot(WorldKit.CurrencyBar(), map);
-
-		map.OpenQuestDetailMenu(LevelManager.Categorys.PlayerStory, "chapter_1", "chapter_1_1", "m_1_1");
-		Assert.Same(ranks[0], map._rankTexture.mainTexture);
-		Assert.True(map._autoFightButtonObj.activeSelf);
-		Assert.Equal("6", map._questNextEnergyLabel.text);
-
-		map.OpenQuestDetailMenu(LevelManager.Categorys.PlayerStory, "chapter_1", "chapter_1_5", "m_1_2");
-		Assert.Same(ranks[3], map._rankTexture.mainTexture);
-		Assert.False(map._autoFightButtonObj.activeSelf);
-
-		map.OpenQuestDetailMenu(LevelManager.Categorys.PlayerStory, "chapter_2", "chapter_2_1", "m_2_1");
-		Assert.False(map._rankTexture.gameObject.activeSelf);
-		Assert.False(map._autoFightButtonObj.activeSelf);
-		Assert.Equal(Color.red, map._requestedGsLabel.color);
-		Assert.Equal(LevelManager.Categorys.PlayerStory, LevelManager.Instance.CurrentGameCategorys);
 	}
 
 	[Fact]
