@@ -116,7 +116,7 @@ public class TownTests : System.IDisposable
 	}
 
 	/// <summary>load: what the loading scene is asked to do; screen: one more screen of the UI root; steps: the
-	/// tutorial's steps; tables: further tables, registered over the program's own.</summary>
+	/// tutorial's steps (null: the host's); tables: further tables, registered over the program's own.</summary>
 	internal static UITownHUD EnterTown(Hashtable tutorial, LoadingLevel.LoadType load, System.Func<UINodeDelegate> screen, TutorialData[] steps,
 		System.Action tables = null, Hashtable progress = null)
 	{
@@ -125,13 +125,14 @@ public class TownTests : System.IDisposable
 		return hud;
 	}
 
-	/// <summary>EnterTown up to the loading scene: the sign-in, with the steps and tables, and the UI root
-	/// again with the extra screen.</summary>
+	/// <summary>EnterTown up to the loading scene: the sign-in, with the finished tutorials (null: past the
+	/// tutorial), steps and tables, and the UI root again with the extra screen.</summary>
 	static UITownHUD SignInForTown(Hashtable tutorial, System.Func<UINodeDelegate> screen, TutorialData[] steps, System.Action tables, Hashtable progress)
 	{
-		SignIn(12, progress ?? new Hashtable(), tutorial, () =>
+		SignIn(12, progress ?? new Hashtable(), tutorial ?? new Hashtable(), () =>
 		{
-			WorldKit.Tutorials(steps);
+			if (steps != null)
+				WorldKit.Tutorials(steps);
 			if (tables != null)
 				tables();
 			if (screen != null)
@@ -148,6 +149,8 @@ public class TownTests : System.IDisposable
 				EngineHost.EndBuild();
 			}
 		});
+		if (tutorial == null)
+			World.Change(role => role["role_info"]["tutorial"] = JsonNode.Parse(SydanoJson.jsonEncode(BattleKit.TutorialsDone())));
 		return UIManager.Instance._uiNodeRoot.Find("TownHUD").GetComponent<UITownHUD>();
 	}
 
@@ -165,7 +168,7 @@ public class TownTests : System.IDisposable
 	/// town shows shown at a time (0: as many as the town's config), and frames until the town is loaded.</summary>
 	static string[] InTown(out UITownHUD hud, int n, int shown = 0)
 	{
-		hud = SignInForTown(WorldKit.H(), null, new TutorialData[0], null, null);
+		hud = SignInForTown(null, null, null, null, null);
 		string[] others = Others(n);
 		if (shown > 0)
 			((TownConfig)Resources.Load("Assets/Town/town_config.asset"))._playerMaxCount = shown;
@@ -238,7 +241,7 @@ public class TownTests : System.IDisposable
 	public void TheLocalPlayerWalkingIntoAStoryTriggerPlaysItsStoryOnceAndOthersDoNot()
 	{
 		// the town's story trigger (the shipped trigger table's)
-		SignInForTown(WorldKit.H(), null, new TutorialData[0], null, null);
+		SignInForTown(null, null, null, null, null);
 		string other = Others(1)[0];
 		Load(LoadingLevel.LoadType.LoadTown);
 		Arrive();
@@ -259,7 +262,7 @@ public class TownTests : System.IDisposable
 	{
 		// the shop's area in the shipped trigger table: an interactive element on the player entering and
 		// leaving (persist mode, 2) that plays the shop's music
-		EnterTown(WorldKit.H());
+		EnterTown(null, LoadingLevel.LoadType.LoadTown, null, null);
 		Arrive();
 		Assert.Equal("bgm_town", SoundManager.Instance.CurrentPlayingMusicName);
 		InteractiveElementTrigger area = Object.FindObjectOfType<InteractiveElementTrigger>();
@@ -279,15 +282,13 @@ public class TownTests : System.IDisposable
 	[Fact]
 	public void BackFromAMissionForTheInventoryTheTownOpensItUnlessATutorialNeedsTheHud()
 	{
-		UITownHUD hud = EnterTown(WorldKit.H(), LoadingLevel.LoadType.LoadTownForInventory,
-			null, new TutorialData[0]);
+		UITownHUD hud = EnterTown(null, LoadingLevel.LoadType.LoadTownForInventory, null, null);
 		Arrive();
 		Assert.Equal("UIInventory", UIManager.Instance.GetCurrentOpenNodeName());
 		Assert.False(hud.gameObject.activeSelf);
 
-		TutorialData equip = new TutorialData { _name = "Equip", _isEnable = true, _needCheckTownUI = true, _nextTutorialName = string.Empty };
-		hud = EnterTown(WorldKit.H(), LoadingLevel.LoadType.LoadTownForInventory,
-			null, new[] { equip });
+		// the first mission played: the equip step is next
+		hud = EnterTown(WorldKit.H("EnterMission1_1", true), LoadingLevel.LoadType.LoadTownForInventory, null, null);
 		Arrive();
 		Assert.Equal("TownHUD", UIManager.Instance.GetCurrentOpenNodeName());
 		Assert.True(hud.gameObject.activeSelf);
@@ -317,7 +318,7 @@ public class TownTests : System.IDisposable
 	public void WithEveryTutorialDoneTheTownShowsTheDaysLoginRewardWhichIsClaimedOnce()
 	{
 		// the shipped table's first day of each month gives 20 HC
-		EnterTown(WorldKit.H(), LoadingLevel.LoadType.LoadTown, null, new TutorialData[0]);
+		EnterTown(null, LoadingLevel.LoadType.LoadTown, null, null);
 		Arrive();
 		UILoginRewards screen = UIManager.Instance._uiNodeRoot.Find("UILoginRewards").GetComponent<UILoginRewards>();
 		Assert.True(ServerWorld.StepUntil(() => screen.gameObject.activeSelf));
