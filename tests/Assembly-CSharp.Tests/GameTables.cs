@@ -6,8 +6,8 @@ using StandInServer;
 
 /// <summary>
 /// The game's data tables in a test: both sides read the program's own (src/Resources/JsonData), which a
-/// test reads through Shipped; a test that reaches a state no shipped row shows (an event that has
-/// ended, the training cap) gives both sides a changed copy through Set: the client reads it by path
+/// test reads through Shipped; a test that reaches a state no shipped row shows (the training cap)
+/// gives both sides a changed copy through Set: the client reads it by path
 /// (Resources, EWDataManager), the edge stand-in through its TableText (on its own threads, so from a
 /// copy of its own).
 /// </summary>
