@@ -81,6 +81,8 @@ namespace Host
 			{
 				UIPVPCombatLogItem row = Screen<UIPVPCombatLogItem>("row" + i, log.wrapContent.transform);
 				Button("revenge_button", row.revengeContainer.transform, row, "RevengeButtonClicked");
+				// the countdown shows with the button and hides with it
+				row.revengeCDTimeLabel.transform.parent = row.revengeContainer.transform;
 			}
 			Clickable(log.transform, "CloseButton", log);
 			return log;

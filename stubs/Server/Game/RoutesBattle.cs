@@ -517,7 +517,8 @@ namespace StandInServer
 			JsonObject level = QuestConfig(ArenaQuest, null);
 			SpendEnergy(RoleProfile(call), "ap", ArenaApCost);
 
-			JsonObject group = new JsonObject { ["Amount"] = 1, ["DelayMin"] = 0.0, ["DelayMax"] = 0.0, ["BornPoint"] = 0, ["Loot"] = new JsonArray() };
+			// one opponent, who drops nothing (the level reads one loot entry per enemy)
+			JsonObject group = new JsonObject { ["Amount"] = 1, ["DelayMin"] = 0.0, ["DelayMax"] = 0.0, ["BornPoint"] = 0, ["Loot"] = new JsonArray(new JsonObject()) };
 			JsonObject attrs;
 			if (oppo != null)
 			{
