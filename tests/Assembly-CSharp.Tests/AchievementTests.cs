@@ -188,7 +188,7 @@ public class AchievementTests : System.IDisposable
 			{
 				// one fight won this season
 				w.Send(CGSGenerator.GetPVPInfoAndConfig());
-				w.Role()["pvp_info"]["tournament_data"]["progress"]["PVPWinCount"] = 1;
+				w.Role()["pvp_info"]["tournament_data"]["progress"]["PVPWinMatch"] = 1;
 			}, out screen))
 		{
 			UIAchievementItem win = Shown(screen)[0];

@@ -131,6 +131,8 @@ public class PvPTests : System.IDisposable
 			BattleKit.Until(() => result.gameObject.activeSelf, "the result");
 			Assert.True(result.revengeHintLabel.enabled);
 			Assert.Contains(((JsonObject)world.Player["pvp_records"]["warrior"]).Select(r => r.Value), r => (string)r["oppo_nickname"] == "Zed" && (int)r["revenged"] == 1);
+			// the revenge counts toward the arena's revenge achievement
+			Assert.Equal(1, PlayerAccountManager.Instance.accountInfo.curRoleInfo.pvpInfo.progress["PVPRevenge"]);
 			Assert.Equal(0, EngineHost.ExceptionCount);
 		}
 	}

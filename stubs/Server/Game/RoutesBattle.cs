@@ -455,10 +455,7 @@ namespace StandInServer
 					.Where(r => Num(r.Value?["role_info"] as JsonObject, "level") >= unlock && r.Value?["role_info"] != null)
 					.Select(r => new { Player = p, Role = r.Key })).OrderBy(c => _battleRandom.Next()).Take(ArenaOpponents).ToList();
 				foreach (var c in candidates)
-				{
-					long score = Num(ArenaData(c.Player, c.Role), "score");
-					players.Add(Opponent((string)c.Player["player_id"], c.Role, c.Player["game_info"] as JsonObject, Num(c.Player["roles"][c.Role]["role_info"] as JsonObject, "ps"), score, ArenaRank(call.Server, score)));
-				}
+					players.Add(PlayerOffer(call.Server, c.Player, c.Role));
 				List<KeyValuePair<string, JsonNode>> bros = Table("JsonData/AIBroData").ToList();
 				string[] classes = { "warrior", "assassin", "mage", "paladin" };
 				for (int i = players.Count; i < ArenaOpponents && bros.Count > 0; i++)
@@ -477,10 +474,27 @@ namespace StandInServer
 			return new JsonObject
 			{
 				["pvp_config"] = season,
-				["players"] = new JsonArray(((JsonArray)match["players"]).Select(p => (JsonNode)new JsonObject { ["owner_id"] = p["owner_id"].DeepClone(), ["extra_data"] = p["extra_data"].DeepClone() }).ToArray()),
+				["players"] = new JsonArray(((JsonArray)match["players"]).OfType<JsonObject>().Select(p => (JsonNode)new JsonObject { ["owner_id"] = p["owner_id"].DeepClone(), ["extra_data"] = OfferNow(call.Server, p)["extra_data"].DeepClone() }).ToArray()),
 				["rank_info"] = new JsonObject { ["score"] = Num(mine, "score"), ["score_rank"] = ArenaRank(call.Server, Num(mine, "score")) },
 				["next_refresh_time"] = Num(match, "next_refresh_time"),
 			};
+		}
+
+		/// <summary>A player's role as an opponent: its power, score and rank now.</summary>
+		JsonObject PlayerOffer(string server, JsonObject player, string role)
+		{
+			long score = Num(ArenaData(player, role), "score");
+			return Opponent((string)player["player_id"], role, player["game_info"] as JsonObject, Num(player["roles"][role]["role_info"] as JsonObject, "ps"), score, ArenaRank(server, score));
+		}
+
+		/// <summary>An opponent kept offered, as it stands now: a player's role after the fights since (a revenge moves its
+		/// score), an AI bro as it was offered.</summary>
+		JsonObject OfferNow(string server, JsonObject offer)
+		{
+			string owner = (string)offer["owner_id"];
+			int cut = owner.LastIndexOf('_');
+			JsonObject player = offer["ratio"] == null ? Data.Player(server, owner.Substring(0, cut)) : null;
+			return player?["roles"]?[owner.Substring(cut + 1)] != null ? PlayerOffer(server, player, owner.Substring(cut + 1)) : offer;
 		}
 
 		static JsonObject Opponent(string playerId, string role, JsonObject gameInfo, long ps, long score, long rank)
@@ -554,8 +568,8 @@ namespace StandInServer
 
 		/// <summary>
 		/// battle_end of the arena: the attacker's and a real defender's scores move by Elo, both get a
-		/// record in their combat log (the defender's may be revenged), a revenge marks its record;
-		/// pvp_result shows both sides before and after.
+		/// record in their combat log (the defender's may be revenged), a revenge marks its record and counts
+		/// toward the revenge achievement (PVPRevenge); pvp_result shows both sides before and after.
 		/// </summary>
 		JsonNode ArenaEnd(Call call, JsonObject battle, bool won)
 		{
@@ -571,7 +585,7 @@ namespace StandInServer
 			mine["total_count"] = Num(mine, "total_count") + 1;
 			mine["win_count"] = Num(mine, "win_count") + (won ? 1 : 0);
 			JsonObject progress = Section(mine, "progress");
-			progress["PVPWinCount"] = Num(mine, "win_count");
+			progress["PVPWinMatch"] = Num(mine, "win_count");
 			progress["PVPScore"] = Num(mine, "score");
 			if (oppo != null)
 				theirs["score"] = Math.Max(0, theirScore - delta);
@@ -582,7 +596,10 @@ namespace StandInServer
 			if (oppo != null)
 				AddRecord(oppo, oppoRole, (string)call.Player["player_id"], (string)me["nickname"], call.Role, myPs, !won, theirScore, Num(theirs, "score"), theirRank, ArenaRank(call.Server, Num(theirs, "score")), false, now);
 			if (Num(battle, "is_revenge") != 0 && ArenaRecords(call.Player, call.Role)[(string)battle["pvp_event_id"]] is JsonObject revenged)
+			{
 				revenged["revenged"] = 1;
+				progress["PVPRevenge"] = Num(progress, "PVPRevenge") + 1;
+			}
 
 			return new JsonObject
 			{
