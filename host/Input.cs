@@ -10,7 +10,8 @@
 //   wait SECONDS        frames for SECONDS of game time before the next command
 //   show                the scene, the open screens and message boxes with their labels, inputs and
 //                       buttons, and the IMGUI buttons drawn; in a battle also its HUD, the actors with
-//                       their HP and place, the loot lying and the loot picked up
+//                       their HP and place, the loot lying and the loot picked up, the level's triggers
+//                       that are on, its story triggers and the camera's place
 // PATH is a slash path of active objects' names: from a root object, else below UIManager's _uiNodeRoot,
 // else below any root object.
 using System;
@@ -249,14 +250,28 @@ namespace Host
 			foreach (ActionController ac in GameObject.FindObjectsOfType<ActionController>())
 				if (ac.ACDataConfig != null && ac.gameObject.activeInHierarchy && ac.IsSpawned)
 					Console.WriteLine("actor " + ac.ACDataConfig.typeName + (ac.IsLocalPlayer ? " (player)" : ac.Faction == (EW_AC_FACTIOH_TYPE)EW_CONST.LAYER_ENEMY ? " (enemy)" : string.Empty)
-						+ ": HP " + ac.HP + (ac.IsAlive ? string.Empty : " dead") + " at " + ac.transform.position.x.ToString("0.0", CultureInfo.InvariantCulture)
-						+ "," + ac.transform.position.z.ToString("0.0", CultureInfo.InvariantCulture));
+						+ ": HP " + ac.HP + (ac.IsAlive ? string.Empty : " dead") + " at " + Place(ac.transform.position));
+			foreach (TriggerDetector trigger in GameObject.FindObjectsOfType<TriggerDetector>())
+				if (trigger.gameObject.activeInHierarchy)
+					Console.WriteLine("trigger " + trigger.name + " (" + trigger._callbackType + ") at " + Place(trigger.transform.position));
+			// a story trigger that fired (its box turned off) plays while StoryManager is in story mode
+			foreach (StoryTrigger story in GameObject.FindObjectsOfType<StoryTrigger>())
+				Console.WriteLine("story " + story.name + " (" + story.GetComponent<ForceStory>().GetType().Name + ") at " + Place(story.transform.position)
+					+ (story.GetComponent<Collider>().enabled ? ": waiting" : StoryManager.Instance != null && StoryManager.Instance._inStoryMode ? ": playing" : ": played"));
+			if (CameraController.Instance != null)
+				Console.WriteLine("camera at " + Place(CameraController.Instance.transform.position) + ", height " + CameraController.Instance.transform.position.y.ToString("0.0", CultureInfo.InvariantCulture));
 			foreach (LootObject loot in GameObject.FindObjectsOfType<LootObject>())
 				if (loot.gameObject.activeInHierarchy)
 					Console.WriteLine("loot lying: " + loot.ItemID);
 			if (LootManager.Instance != null)
 				foreach (System.Collections.DictionaryEntry item in LootManager.Instance.GetLootHashtable())
 					Console.WriteLine("loot picked: " + item.Key + " x" + item.Value);
+		}
+
+		/// <summary>A place on the ground: x,z.</summary>
+		static string Place(Vector3 p)
+		{
+			return p.x.ToString("0.0", CultureInfo.InvariantCulture) + "," + p.z.ToString("0.0", CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>A screen or box, then each active object under it that shows text or takes a tap or text.</summary>

@@ -13,14 +13,16 @@ namespace Host
 		const EW_AC_FACTIOH_TYPE Friends = (EW_AC_FACTIOH_TYPE)EW_CONST.LAYER_FRIENT, Enemies = (EW_AC_FACTIOH_TYPE)EW_CONST.LAYER_ENEMY;
 
 		/// <summary>A level scene: the objects LevelManager and TriggerAnalyse look up (the level's root,
-		/// TriggerAnalyse, which builds the hero point, triggers and camera triggers from the level's data,
-		/// and the effects' manager).</summary>
+		/// TriggerAnalyse, which builds the hero point, triggers, camera and story triggers from the level's data,
+		/// the effects' manager and StoryManager).</summary>
 		public static void BuildMissionLevel()
 		{
 			Node<GlobalEffectManager>("GlobalEffectManager", null);
 			Node("level_root", null);
 			Node<TriggerAnalyse>("TriggerAnalyse", null);
 			Node<TriggerContacts>("TriggerContacts", null);
+			// plays the stories of the level's story triggers
+			Node<StoryManager>("StoryManager", null);
 		}
 
 		/// <summary>What a battle loads by path beside its actors: the loot chests and coins that a killed enemy drops

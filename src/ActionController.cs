@@ -708,6 +708,11 @@ public class ActionController : EWObject
 			_agtAI.ActiveAI();
 		}
 		ACUpdateHUD();
+		// the camera's target 0 is the local player (CameraController)
+		if (IsLocalPlayer)
+		{
+			ManagerEventDispatcher.SendCommonMsg("CAMERA_SETTARGET", 0, ThisTransform);
+		}
 	}
 
 	/// <summary>
