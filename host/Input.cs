@@ -10,7 +10,7 @@
 //   wait SECONDS        frames for SECONDS of game time before the next command
 //   show                the scene, the open screens and message boxes with their labels, inputs and
 //                       buttons, and the IMGUI buttons drawn; in a battle also its HUD, the actors with
-//                       their HP and place, the loot lying and the loot picked up, the level's triggers
+//                       their HP, place and buffs, the loot lying and the loot picked up, the level's triggers
 //                       that are on, its story triggers and the camera's place
 // PATH is a slash path of active objects' names: from a root object, else below UIManager's _uiNodeRoot,
 // else below any root object.
@@ -250,7 +250,8 @@ namespace Host
 			foreach (ActionController ac in GameObject.FindObjectsOfType<ActionController>())
 				if (ac.ACDataConfig != null && ac.gameObject.activeInHierarchy && ac.IsSpawned)
 					Console.WriteLine("actor " + ac.ACDataConfig.typeName + (ac.IsLocalPlayer ? " (player)" : ac.Faction == (EW_AC_FACTIOH_TYPE)EW_CONST.LAYER_ENEMY ? " (enemy)" : string.Empty)
-						+ ": HP " + ac.HP + (ac.IsAlive ? string.Empty : " dead") + " at " + Place(ac.transform.position));
+						+ ": HP " + ac.HP + (ac.IsAlive ? string.Empty : " dead") + " at " + Place(ac.transform.position)
+						+ (ac.agtAI != null && ac.agtAI.HasActionSwitchFlag(EW_ACTION_SWITCH_FLAG.IN_GOD) ? ", buff: god time (no harm)" : string.Empty));
 			foreach (TriggerDetector trigger in GameObject.FindObjectsOfType<TriggerDetector>())
 				if (trigger.gameObject.activeInHierarchy)
 					Console.WriteLine("trigger " + trigger.name + " (" + trigger._callbackType + ") at " + Place(trigger.transform.position));

@@ -81,6 +81,8 @@ namespace Host
 			logic.GetComponent<EWStateIdle_meleeNormal>()._animation = "idle1_normal_loop";
 			logic.GetComponent<EWStateRun_meleeNormal>()._animation = "run1_normal_loop";
 			Attack(logic, id + "_attack", type == AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL ? EW_KEY_BIND.ATTACK_1 : EW_KEY_BIND.NONE);
+			if (type == AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL && id == "warrior_player")
+				GodTimeSkill(logic, "warrior_whirl", EW_KEY_BIND.ATTACK_2);
 			Animate(model);
 			Arm(model);
 			Resources.RegisterPrefab("Assets/Actor/" + id + ".prefab", model);
@@ -103,13 +105,33 @@ namespace Host
 		{
 			EWSkillMap map = new EWSkillMap { _skillConfigs = new[] { new EWSkillConfig { _skillName = skill, _keyBind = key } } };
 			logic.AddComponent<AttackAgent>()._skillMaps = key == EW_KEY_BIND.NONE ? new[] { map } : new[] { map, new EWSkillMap { _skillConfigs = new EWSkillConfig[0] } };
-			AttackNormal hit = Node<AttackNormal>(skill, logic.transform);
+			Hit<AttackNormal>(logic, skill);
+		}
+
+		/// <summary>A skill's one hit (the node named after the skill): it plays the attack clip once (the loop count ends it).</summary>
+		static T Hit<T>(GameObject logic, string skill) where T : AttackNormal
+		{
+			T hit = Node<T>(skill, logic.transform);
 			hit._attackAnimation = AttackClip;
 			hit._animationCount = 1;
 			hit._isFirstAttack = hit._isFinalAttack = true;
+			return hit;
 		}
 
 		const string AttackClip = "attack1";
+
+		/// <summary>A skill of the player, beside the attack in the first skill map, bound to key (the pad's second
+		/// button): three spins, the actor kept from harm (god time) while they last, two seconds at most, as the prefab sets it (once the
+		/// skill tables are in use, from the second level on, its level's Para1Value and DamageScale, SkillLevelData).</summary>
+		static void GodTimeSkill(GameObject logic, string skill, EW_KEY_BIND key)
+		{
+			EWSkillMap map = logic.GetComponent<AttackAgent>()._skillMaps[0];
+			map._skillConfigs = new[] { map._skillConfigs[0], new EWSkillConfig { _skillName = skill, _keyBind = key } };
+			AttackNormalGodTime whirl = Hit<AttackNormalGodTime>(logic, skill);
+			whirl._godTime = 2f;
+			// the whirl spins three times (its clip thrice, a hit each)
+			whirl._animationCount = 3;
+		}
 
 		/// <summary>The actor's weapon as its gear holds it (the gear agent's node, beside the avatar): its hurt trigger
 		/// stands before the actor, off until the attack's clip turns the weapon on.</summary>
@@ -226,7 +248,14 @@ namespace Host
 			// the HP bars over the actors: an elite's or MC enemy's shows in the HUD's target bar, in these colours
 			Screen<HPBarManager>("HPBars", camera, m => m._targetHpBarColors = new[] { Color.red, Color.yellow, Color.green });
 			// the pad as in town (the joystick, the seven action buttons)
-			BuildPad(camera);
+			PadManager pad = BuildPad(camera);
+			// in a battle the attack and skill buttons (keys 1..5) show their skill's icon and cooldown (PadManager.InitSkillIcons)
+			pad._skillButtonCdAgents = new PadManager.SkillButtonCdAgent[5];
+			for (int i = 0; i < pad._skillButtonCdAgents.Length; i++)
+			{
+				Transform button = pad._buttons[i].transform;
+				pad._skillButtonCdAgents[i] = new PadManager.SkillButtonCdAgent { _buttonCollider = button.GetComponent<BoxCollider>(), _icon = Node<UITexture>("icon", button), _label = Node<UILabel>("cooldown", button), _root = button.gameObject };
+			}
 			Screen<UIIndicatorManager>("Indicators", camera, i =>
 			{
 				i._enemyIndicatorPrefab = EngineHost.CreatePrefab("arrow");
