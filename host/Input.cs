@@ -263,7 +263,7 @@ namespace Host
 				Console.WriteLine("camera at " + Place(CameraController.Instance.transform.position) + ", height " + CameraController.Instance.transform.position.y.ToString("0.0", CultureInfo.InvariantCulture));
 			foreach (LootObject loot in GameObject.FindObjectsOfType<LootObject>())
 				if (loot.gameObject.activeInHierarchy)
-					Console.WriteLine("loot lying: " + loot.ItemID);
+					Console.WriteLine("loot lying: " + loot.ItemID + " at " + Place(loot.transform.position));
 			if (LootManager.Instance != null)
 				foreach (System.Collections.DictionaryEntry item in LootManager.Instance.GetLootHashtable())
 					Console.WriteLine("loot picked: " + item.Key + " x" + item.Value);
