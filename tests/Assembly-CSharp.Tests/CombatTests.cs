@@ -17,7 +17,7 @@ public class CombatTests
 
 	/// <summary>An actor as a level spawns it: model with ActionController, logic child with the AI and hurt agent,
 	/// stats parsed from its attribute table row.</summary>
-	static ActionController MakeActor(string name, EW_AC_FACTIOH_TYPE faction, Hashtable row, bool superArmor = false)
+	static ActionController MakeActor(string name, EW_AC_FACTIOH_TYPE faction, Hashtable row, bool superArmor = false, AC_BASECONF_TYPE type = AC_BASECONF_TYPE.BATTLE_AI_ENEMY_MC)
 	{
 		EngineHost.BeginBuild();
 		GameObject go = new GameObject(name);
@@ -38,6 +38,7 @@ public class CombatTests
 		ACDataConfig config = ScriptableObject.CreateInstance<ACDataConfig>();
 		config._basicConfig = new ACBasicConfig();
 		config._basicConfig._faction = faction;
+		config._basicConfig._configType = type;
 		config._attributeConfig = ScriptableObject.CreateInstance<ACAttributeConfig>();
 		config._attributeConfig.ParseData(row);
 		ac.DataConfig = config;
@@ -177,6 +178,49 @@ public class CombatTests
 		Assert.Equal(AIAgent.STATE.HURT, ai.AIStateAgent.CurrentStateID);
 		Assert.NotEqual(EW_HIT_TYPE.NONE, ai.agtHurt.CurHitType);
 		Assert.Equal(AnimHash.HURT_NOMAL, ai.agtHurt.CurHurtAnimHash);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	[Fact]
+	public void ASkillsGodTimeKeepsItsActorFromHarmUntilTheSkillEnds()
+	{
+		MakeScene();
+		ActionController hero = MakeActor("hero", Friends, Row(1000, 100, 10));
+		ActionController goblin = MakeActor("goblin", Enemies, Row(1000, 50, 30));
+		AttackNormalGodTime whirl = new GameObject("warrior_whirl").AddComponent<AttackNormalGodTime>();
+		whirl._godTime = 2f;
+		whirl.InitAgent(hero.agtAI);
+
+		whirl.AttackEnter();
+		Shoot(goblin, hero);
+		Assert.Equal(1000, hero.HP);
+
+		// the skill's end ends its god time: (attack 50 - defense 10) * crit floor 1.2
+		whirl.AttackQuit();
+		Shoot(goblin, hero);
+		Assert.Equal(1000 - 48, hero.HP);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	[Fact]
+	public void MissionOnesStoryTriggerStandsAtTheHeroPointAndThePlayerThereStartsItsStoryOnce()
+	{
+		// the host's level scene (its root, TriggerAnalyse, StoryManager), the level's triggers from the shipped row
+		EngineHost.Reset();
+		GraphicQualityManager.graphicQuality = GraphicsQuality.Low;
+		Host.Scenes.BuildMissionLevel();
+		Hashtable quests = (Hashtable)SydanoJson.jsonDecode(System.IO.File.ReadAllText(System.IO.Path.Combine(Resources.RootPath, "JsonData", "QuestData.json")));
+		Hashtable scene = (Hashtable)((ArrayList)((Hashtable)quests["m_1_1"])["MissionConfigID"])[0];
+		TriggerAnalyse.Instance.UnzipData((Hashtable)((Hashtable)scene["TriggerGroupID"])["TriggerConfig"]);
+		ActionController hero = MakeActor("hero", Friends, Row(1000, 100, 10), false, AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL);
+		StoryTrigger story = Object.FindObjectOfType<StoryTrigger>();
+		Assert.Equal(TriggerAnalyse.Instance.GetHeroPoint(0).position, story.transform.position);
+		Assert.False(StoryManager.Instance._inStoryMode);
+
+		story.SendMessage("OnTriggerEnter", hero.GetComponent<Collider>());
+
+		Assert.True(StoryManager.Instance._inStoryMode);
+		Assert.False(story.GetComponent<Collider>().enabled);
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 }
