@@ -18,13 +18,6 @@ public class AchievementTests : System.IDisposable
 		BattleKit.End();
 	}
 
-	internal static string Achievement(string id, string type, int order, int required, string previous)
-	{
-		return "\"" + id + "\":{\"AchievementId\":\"" + id + "\",\"AchievementType\":\"" + type + "\",\"Order\":" + order +
-			",\"ScoreRequired\":" + required + ",\"EventId\":\"ev_1\"" + (previous == null ? "" : ",\"PreviousAchievement\":\"" + previous + "\"") +
-			",\"reward_list\":[{\"item_id\":\"hc\",\"class\":\"all\",\"count\":10}]}";
-	}
-
 	/// <summary>The boss event as the role data carries it: progress per type, rewards claimed so far.</summary>
 	internal static Hashtable BossEvent(Hashtable progress, Hashtable claimed)
 	{
@@ -37,23 +30,21 @@ public class AchievementTests : System.IDisposable
 	[Fact]
 	public void ReachedUnclaimedAchievementsOfTheRunningEventAreCountedUntilClaimed()
 	{
-		WorldKit.Table("JsonData/EventAchievementData", "{" +
-			Achievement("vp_10", "EventVPScore", 1, 10, null) + "," +
-			Achievement("vp_40", "EventVPScore", 2, 40, "vp_10") + "," +
-			Achievement("vp_100", "EventVPScore", 3, 100, "vp_40") + "," +
-			Achievement("kills_5", "EventKills", 4, 5, null) + "}");
+		// The shipped achievements of ev_1: vp_5, then vp_40 and vp_100 one after another; kills_2.
+		int vp = GameTables.Number("EventAchievementData", "vp_40", "ScoreRequired"), kills = GameTables.Number("EventAchievementData", "kills_2", "ScoreRequired");
 		WorldKit.Tutorials();
 		RoleInfo role = WorldMapTests.SignIn(12, new Hashtable());
 
-		role.Retrieve(WorldKit.H("eventboss", BossEvent(WorldKit.H("EventVPScore", 40), new Hashtable())));
+		// vp_5 and vp_40 reached, vp_100 not.
+		role.Retrieve(WorldKit.H("eventboss", BossEvent(WorldKit.H("EventVPScore", vp), new Hashtable())));
 		Assert.Equal(2, role.GetAvailableBossEventAchievement());
-		Assert.Equal(40, role.bossEvent.GetCurrentScore("EventVPScore"));
+		Assert.Equal(vp, role.bossEvent.GetCurrentScore("EventVPScore"));
 		Assert.Equal(0, role.bossEvent.GetCurrentScore("EventKills"));
 
-		// A claim reply carries the event again with the reward recorded.
-		role.ParseCgsResultForEvent(WorldKit.H("eventboss", BossEvent(WorldKit.H("EventVPScore", 40, "EventKills", 5), WorldKit.H("vp_10", 1700000000))));
+		// A claim reply carries the event again with the reward recorded: vp_40 and kills_2 are left.
+		role.ParseCgsResultForEvent(WorldKit.H("eventboss", BossEvent(WorldKit.H("EventVPScore", vp, "EventKills", kills), WorldKit.H("vp_5", 1700000000))));
 		Assert.Equal(2, role.GetAvailableBossEventAchievement());
-		Assert.True(role.bossEvent.achievedRewards.ContainsKey("vp_10"));
+		Assert.True(role.bossEvent.achievedRewards.ContainsKey("vp_5"));
 
 		// No running event: nothing to claim.
 		role.ParseCgsResultForEvent(WorldKit.H("eventboss", WorldKit.H("event_id", string.Empty)));

@@ -17,17 +17,8 @@ public class ConstellationTests : System.IDisposable
 
 	static UIConstellation s_screen;
 
-	// Starmap_1: an attack socket open from level 1, an hp socket from level 15. Starmap_2: one attack socket.
-	const string Stars = "{" +
-		"\"Starmap_1\":{\"NameIds\":\"IDS_SM1\",\"DescriptionIds\":\"IDS_SM1_DESC\",\"ShortDescIds\":\"IDS_SM1_SHORT\",\"Image\":\"Assets/UI/sm1.png\"," +
-		"\"StarPrefab\":\"Assets/UI/Constellations/Page.prefab\",\"LockIds\":\"IDS_SM1_LOCK\",\"Sockets\":{\"Attack1\":{\"level\":1,\"type\":2},\"Hp1\":{\"level\":15,\"type\":3}}}," +
-		"\"Starmap_2\":{\"NameIds\":\"IDS_SM2\",\"DescriptionIds\":\"IDS_SM2_DESC\",\"ShortDescIds\":\"IDS_SM2_SHORT\",\"Image\":\"Assets/UI/sm2.png\"," +
-		"\"StarPrefab\":\"Assets/UI/Constellations/Page.prefab\",\"LockIds\":\"IDS_SM2_LOCK\",\"Sockets\":{\"Attack1\":{\"level\":1,\"type\":2}}}}";
-	// Three level 1 red crystals merge into one of level 2.
-	const string Crystals = "{" +
-		"\"c_red_1\":{\"Type\":\"crystal\",\"Filter\":\"crystal\",\"Level\":1,\"SocketType\":2,\"AttributeId\":\"Attack\",\"AttributeNumber\":5,\"CompoundNum\":3,\"CompoundResult\":\"c_red_2\",\"Icon\":\"Assets/UI/Icons/c1.png\"}," +
-		"\"c_red_2\":{\"Type\":\"crystal\",\"Filter\":\"crystal\",\"Level\":2,\"SocketType\":2,\"AttributeId\":\"Attack\",\"AttributeNumber\":12.2,\"Icon\":\"Assets/UI/Icons/c2.png\"}," +
-		"\"c_blue_1\":{\"Type\":\"crystal\",\"Filter\":\"crystal\",\"Level\":1,\"SocketType\":3,\"AttributeId\":\"Hp\",\"AttributeNumber\":50,\"Icon\":\"Assets/UI/Icons/b1.png\"}}";
+	// The shipped tables: Starmap_1 has an attack socket open from level 1 and an hp socket from level 15,
+	// Starmap_2 one attack socket; three c_red_1 merge into a c_red_2.
 
 	/// <summary>The town with the star map screen for a warrior of that level holding these crystals
 	/// (slot -> "id:count") and this starmap_data.</summary>
@@ -38,12 +29,12 @@ public class ConstellationTests : System.IDisposable
 		EngineHost.Step(0.02f);
 	}
 
-	/// <summary>The role and the tables that the star map reads (its page prefab and attribute list are the host's).</summary>
+	/// <summary>The role that the star map reads (its page prefab and attribute list are the host's).</summary>
 	internal static void Role(int level, string starmap, string[] crystals, TutorialData[] tutorials = null,
 		string account = "{\"hc\":50,\"vip\":0,\"bagsize\":40}")
 	{
-		InventoryTests.Tables(Crystals, tutorials);
-		EconomyKit.Table("ConstellationData", Stars);
+		EconomyKit.Start();
+		EconomyKit.Tutorials = tutorials ?? new TutorialData[0];
 		EconomyKit.SignIn(account, InventoryTests.Warrior(",\"constellation\":{\"starmap_data\":" + starmap + "}", level));
 		foreach (string c in crystals)
 		{
@@ -79,6 +70,12 @@ public class ConstellationTests : System.IDisposable
 	const string Detail = "UIConstellationDetailPanel/Container/";
 	const string Panel = "UIConstellationCrystals/Container/";
 
+	/// <summary>How many red crystals of level 1 merge into one of level 2.</summary>
+	static int Merged
+	{
+		get { return GameTables.Number("CrystalData", "c_red_1", "CompoundNum"); }
+	}
+
 	[Fact]
 	public void EmbeddingACrystalFromTownSendsItAndTheReplyShowsTheAttributeGained()
 	{
@@ -88,7 +85,7 @@ public class ConstellationTests : System.IDisposable
 		// The role's power score: its worn sword's.
 		Assert.Equal("100", Text("TopMask/PS/Label"));
 		// The first page is centered: its detail lists the empty attack socket with the crystals owned
-		// of its type, and the hp socket locked until level 15.
+		// of its type, and the hp socket locked until its level.
 		Assert.Equal("IDS_SM1", Text(Detail + "NameLabel"));
 		Assert.Equal("IDS_ATTACK(2)", Text(Detail + "Table/Row0/AttrLabel"));
 		Assert.Equal("IDS_UNLOCK_LEVEL", Text(Detail + "Table/Row1/AttrLabel"));
@@ -99,17 +96,17 @@ public class ConstellationTests : System.IDisposable
 		ClickSocket("Starmap_1", "Attack1");
 		Assert.Equal("2", s_screen.transform.FindChild(Panel + "Crystals/Table/c_red_1/CountLabel").GetComponent<UILabel>().text);
 		Assert.True(s_screen.transform.FindChild(Panel + "EmbedButton").GetComponent<UIButton>().isEnabled);
-		Assert.Equal("2/3", Text(Panel + "UpgradeCrystalButton/CountLabel"));
+		Assert.Equal("2/" + Merged, Text(Panel + "UpgradeCrystalButton/CountLabel"));
 
 		s_screen.SendMessage("Message_EmbedButton");
 		Hashtable sent = Assert.Single(EconomyKit.Requests("constellation.embed"));
 		Assert.Equal(new object[] { "Starmap_1", "Attack1", "c_red_1" }, new[] { sent["starmap_id"], sent["socket_id"], sent["item_id"] });
 
 		Assert.Equal("IDS_ATTACK", Text(Detail + "Table/Row0/AttrLabel"));
-		Assert.Equal("+5", Text(Detail + "Table/Row0/ValueLabel"));
+		Assert.Equal("+" + GameTables.Number("CrystalData", "c_red_1", "AttributeNumber"), Text(Detail + "Table/Row0/ValueLabel"));
 		// The socketed crystal cannot go in again; with the one left it counts 2 of the 3 to merge.
 		Assert.False(s_screen.transform.FindChild(Panel + "EmbedButton").GetComponent<UIButton>().isEnabled);
-		Assert.Equal("2/3", Text(Panel + "UpgradeCrystalButton/CountLabel"));
+		Assert.Equal("2/" + Merged, Text(Panel + "UpgradeCrystalButton/CountLabel"));
 		Assert.Null(EngineHost.LastException);
 	}
 
@@ -152,16 +149,16 @@ public class ConstellationTests : System.IDisposable
 	{
 		Town(10, "{\"Starmap_1\":{\"Attack1\":\"c_red_1\"}}", "10:c_red_1:2");
 		Open();
-		Assert.Equal("+5", Text(Detail + "Table/Row0/ValueLabel"));
+		Assert.Equal("+" + GameTables.Number("CrystalData", "c_red_1", "AttributeNumber"), Text(Detail + "Table/Row0/ValueLabel"));
 		ClickSocket("Starmap_1", "Attack1");
-		Assert.Equal("3/3", Text(Panel + "UpgradeCrystalButton/CountLabel"));
+		Assert.Equal("3/" + Merged, Text(Panel + "UpgradeCrystalButton/CountLabel"));
 		Assert.True(At(Panel + "UpgradeCrystalButton").GetComponent<UIButton>().isEnabled);
 
 		s_screen.SendMessage("Message_UpgradeCrystalButton");
 		Hashtable sent = Assert.Single(EconomyKit.Requests("constellation.convert"));
 		Assert.Equal(new object[] { "c_red_1", "Starmap_1", "Attack1" }, new[] { sent["item_id"], sent["starmap_id"], sent["socket_id"] });
-		// 12.2 attack shows rounded up.
-		Assert.Equal("+13", Text(Detail + "Table/Row0/ValueLabel"));
+		Assert.Equal("c_red_2", (string)GameTables.Shipped("CrystalData")["c_red_1"]["CompoundResult"]);
+		Assert.Equal("+" + GameTables.Number("CrystalData", "c_red_2", "AttributeNumber"), Text(Detail + "Table/Row0/ValueLabel"));
 		Assert.Equal("IDS_MAX", Text(Panel + "UpgradeCrystalButton/CountLabel"));
 
 		EconomyKit.Set((System.Text.Json.Nodes.JsonObject)EconomyKit.Profile()["constellation"], "starmap_data", "{\"Starmap_1\":{}}");

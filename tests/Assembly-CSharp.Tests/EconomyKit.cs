@@ -6,8 +6,8 @@ using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
 
-// What the economy tests (inventory, growth, gacha, shop) share: the game's data tables as the test
-// gives them to the client and the edge stand-in (GameTables); the stand-ins of stubs/Server with a
+// What the economy tests (inventory, growth, gacha, shop) share: the program's data tables, read by
+// the client and the edge stand-in (GameTables); the stand-ins of stubs/Server with a
 // player signed in through the client in the host's world (ServerWorld), whose state the test names and
 // changes on the server; the test's screens among the host's; and the requests over the client's socket.
 static class EconomyKit
@@ -20,7 +20,7 @@ static class EconomyKit
 	/// <summary>How many requests had reached the edge stand-in at the last sign-in or Restate.</summary>
 	static int s_seen;
 
-	/// <summary>A fresh start: no world, the program's own tables until the test gives its own, no tutorial step.</summary>
+	/// <summary>A fresh start: no world, the program's own tables, no tutorial step.</summary>
 	public static void Start()
 	{
 		End();
@@ -205,12 +205,6 @@ static class EconomyKit
 		GameObject go = Child(parent, path);
 		T c = go.GetComponent<T>();
 		return c != null ? c : go.AddComponent<T>();
-	}
-
-	/// <summary>A data table (JsonData/&lt;name&gt;) in place of the program's, for the client and the edge stand-in.</summary>
-	public static void Table(string name, string json)
-	{
-		GameTables.Set("JsonData/" + name, json);
 	}
 
 	/// <summary>The texts of the message boxes on screen.</summary>

@@ -38,6 +38,12 @@ internal static class GameTables
 		return (JsonObject)JsonNode.Parse(File.ReadAllText(Path.Combine(UnityEngine.Resources.RootPath, "JsonData", name + ".json")));
 	}
 
+	/// <summary>A whole number of a row of the program's own table (JsonData/&lt;name&gt;: row, then field).</summary>
+	public static int Number(string name, string row, string field)
+	{
+		return (int)Shipped(name)[row][field];
+	}
+
 	/// <summary>After a test: the program's own tables again.</summary>
 	public static void Clear()
 	{

@@ -14,18 +14,28 @@ public class GearSetTests : System.IDisposable
 		EconomyKit.End();
 	}
 
-	/// <summary>The warrior with shards of shop_a's kind in the bag (slot 7).</summary>
+	/// <summary>The warrior with bronze shards in the bag (slot 7).</summary>
 	static void Scene(int shards)
 	{
-		InventoryTests.Tables();
-		EconomyKit.Table("SetGearShopData", "{" +
-			"\"shop_a\":{\"ShopId\":\"shop_a\",\"SetAttribId\":\"shop_a\",\"IsVisible\":1,\"VisibleLevel\":1,\"RareLevel\":3,\"ShardType\":\"shard_a\",\"gearsets\":{\"set_helm_w\":10,\"set_helm_m\":2}}," +
-			"\"shop_event\":{\"ShopId\":\"shop_event\",\"IsVisible\":0,\"VisibleLevel\":1,\"RareLevel\":3,\"ShardType\":\"shard_a\",\"gearsets\":{\"set_helm_w\":3}}}");
-		EconomyKit.Table("LiveOpsData", "{\"ev1\":{\"LiveOpId\":\"ev1\",\"LiveOpType\":\"Event\",\"StartTime\":\"2030,1,1,0,0,0\",\"EndTime\":\"2030,2,1,0,0,0\",\"IsEnable\":1}}");
-		EconomyKit.Table("EventSetGearShopData", "{\"e1\":{\"EventId\":\"ev1\",\"ShopId\":\"shop_event\",\"IsVisible\":1}}");
+		EconomyKit.Start();
 		EconomyKit.SignIn(null, InventoryTests.Warrior());
-		EconomyKit.Merge(EconomyKit.Profile(), "{\"inventory\":{\"item\":{\"7\":{\"id\":\"shard_a\",\"num\":" + shards + "}}}}");
+		EconomyKit.Merge(EconomyKit.Profile(), "{\"inventory\":{\"item\":{\"7\":{\"id\":\"shard_bronze\",\"num\":" + shards + "}}}}");
 		EconomyKit.Reload();
+	}
+
+	/// <summary>The client's clock this many seconds from the start of the shipped event (ev_1), whose
+	/// event shop (set_bronze_event) the shop table hides (a sign-in sets the clock to the server's).</summary>
+	static void FromEventStart(long seconds)
+	{
+		int[] t = System.Array.ConvertAll(((string)GameTables.Shipped("LiveOpsData")["ev_1"]["StartTime"]).Split(','), int.Parse);
+		long start = new System.DateTimeOffset(t[0], t[1], t[2], t[3], t[4], t[5], System.TimeSpan.Zero).ToUnixTimeSeconds();
+		Timer.TrySyncServerTime(new Hashtable { { "server_time", (double)(start + seconds) } });
+	}
+
+	/// <summary>The shard price of a piece in a set shop of the shipped table.</summary>
+	static int Price(string shop, string piece)
+	{
+		return (int)GameTables.Shipped("SetGearShopData")[shop]["gearsets"][piece];
 	}
 
 	static List<string> Buyable()
@@ -40,21 +50,32 @@ public class GearSetTests : System.IDisposable
 	[Fact]
 	public void ASetPieceIsBuyableWithEnoughShardsUntilItIsBought()
 	{
-		// A day before the event (2030-01-01).
-		Timer.TrySyncServerTime(new Hashtable { { "server_time", 1893456000.0 - 86400 } });
-		// The mage's piece is cheap, but the warrior can only buy the warrior's.
-		Scene(9);
+		int helm = Price("set_bronze", "helm_bronze_set"), chest = Price("set_bronze", "chest_bronze_set"), robe = Price("set_bronze", "robe_bronze_set");
+		// Too few shards for the warrior's cheapest piece; before the event, whose shop sells the helm cheaper.
+		Scene(System.Math.Min(helm, chest) - 1);
+		FromEventStart(-86400);
 		Assert.Empty(Buyable());
 
-		EconomyKit.Restate(null, "{\"inventory\":{\"item\":{\"7\":{\"num\":10}}}}");
-		Assert.Equal(new List<string> { "shop_a:set_helm_w" }, Buyable());
+		// Shards for the warrior's two pieces and the mage's robe: one piece at a time is offered; each
+		// purchase takes its shards and records the piece.
+		EconomyKit.Restate(null, "{\"inventory\":{\"item\":{\"7\":{\"num\":" + (helm + chest + robe) + "}}}}");
+		List<string> bought = new List<string>();
+		for (int i = 0; i < 2; i++)
+		{
+			FromEventStart(-86400);
+			string piece = Assert.Single(Buyable()).Substring("set_bronze:".Length);
+			bought.Add(piece);
+			EconomyKit.Send(CGSGenerator.BuyGearSet("set_bronze", piece));
+			EconomyKit.Reload();
+		}
+		bought.Sort();
+		Assert.Equal(new List<string> { "chest_bronze_set", "helm_bronze_set" }, bought);
 
-		// The purchase takes the shards and records the piece: nothing is left to buy.
-		EconomyKit.Send(CGSGenerator.BuyGearSet("shop_a", "set_helm_w"));
-		EconomyKit.Reload();
+		// What is left pays for the robe or a piece again: nothing is offered.
+		FromEventStart(-86400);
 		Assert.Empty(Buyable());
-		Assert.Equal(1, GearSetDataManager.Instance.GetGearSetPartCnt(GearSetDataManager.Instance.GetGearShopDataList()[0].GearShopData));
-		Assert.Null(new InventoryStorage(RoleInfo.ItemTypes.ItemMaterial).GetMat("shard_a"));
+		Assert.Equal(2, GearSetDataManager.Instance.GetGearSetPartCnt(GearSetDataManager.Instance.GetGearShopDataList()[0].GearShopData));
+		Assert.Equal(robe, new InventoryStorage(RoleInfo.ItemTypes.ItemMaterial).GetMat("shard_bronze").count);
 	}
 
 	static string Text(Transform t, string path)
@@ -92,13 +113,14 @@ public class GearSetTests : System.IDisposable
 	[Fact]
 	public void AnEventShopOpensOnlyWhileItsLiveOpRuns()
 	{
-		Scene(5);
-		Timer.TrySyncServerTime(new Hashtable { { "server_time", 1893456000.0 - 60 } });
-		Assert.False(LiveOpsManager.Instance.IsShopInCurEvent("shop_event"));
+		// Shards for the event shop's helm, too few for the set shop's.
+		Scene(Price("set_bronze_event", "helm_bronze_set"));
+		FromEventStart(-60);
+		Assert.False(LiveOpsManager.Instance.IsShopInCurEvent("set_bronze_event"));
 		Assert.Empty(Buyable());
 
-		Timer.TrySyncServerTime(new Hashtable { { "server_time", 1893456000.0 + 60 } });
-		Assert.True(LiveOpsManager.Instance.IsShopInCurEvent("shop_event"));
-		Assert.Equal(new List<string> { "shop_event:set_helm_w" }, Buyable());
+		FromEventStart(60);
+		Assert.True(LiveOpsManager.Instance.IsShopInCurEvent("set_bronze_event"));
+		Assert.Equal(new List<string> { "set_bronze_event:helm_bronze_set" }, Buyable());
 	}
 }

@@ -14,42 +14,14 @@ public class InventoryTests : System.IDisposable
 		EconomyKit.End();
 	}
 
-	// sword_a (slot 1, worn), sword_b (slot 2, better: reforged for 100 coins and 2 ore, broken down into
-	// 2 ore), ore (slot 3, a stack of 5), staff (slot 4, the mage's).
-	const string Gear = "{" +
-		"\"sword_a\":{\"Type\":\"gear\",\"Filter\":\"weapons\",\"Part\":\"1stweapon\",\"Class\":\"warrior\",\"RequireLevel\":1,\"RareLevel\":1,\"ScSellPrice\":40,\"NameIds\":\"IDS_SWORD_A\",\"IconWarrior\":\"Assets/UI/Icons/sword_a.png\"}," +
-		"\"sword_b\":{\"Type\":\"gear\",\"Filter\":\"weapons\",\"Part\":\"1stweapon\",\"Class\":\"warrior\",\"RequireLevel\":1,\"RareLevel\":2,\"ScSellPrice\":60,\"NameIds\":\"IDS_SWORD_B\",\"IconWarrior\":\"Assets/UI/Icons/sword_b.png\"," +
-		"\"BreakDownRule\":\"rule_sword\",\"CanBeReforge\":1,\"ReforgeCostItem\":\"ore\",\"Count\":2,\"ReforgeCostSc\":100,\"MaxAttack\":100,\"MaxPs\":120}," +
-		"\"set_helm_w\":{\"Type\":\"gear\",\"Filter\":\"helm\",\"Part\":\"helm\",\"Class\":\"warrior\",\"SetGear\":\"shop_a\",\"IconWarrior\":\"Assets/UI/Icons/h.png\"}," +
-		"\"set_helm_m\":{\"Type\":\"gear\",\"Filter\":\"helm\",\"Part\":\"helm\",\"Class\":\"mage\",\"SetGear\":\"shop_a\",\"IconWarrior\":\"Assets/UI/Icons/h.png\"}," +
-		"\"staff\":{\"Type\":\"gear\",\"Filter\":\"weapons\",\"Part\":\"1stweapon\",\"Class\":\"mage\",\"RequireLevel\":1,\"RareLevel\":1,\"ScSellPrice\":30,\"NameIds\":\"IDS_STAFF\",\"IconWarrior\":\"Assets/UI/Icons/staff.png\"}}";
-	const string Materials = "{\"ore\":{\"Type\":\"material\",\"Filter\":\"other\",\"RareLevel\":1,\"ScSellPrice\":10,\"HcBuyPrice\":3,\"NameIds\":\"IDS_ORE\",\"Icon\":\"Assets/UI/Icons/ore.png\"}," +
-		"\"shard_a\":{\"Type\":\"material\",\"Filter\":\"other\",\"RareLevel\":1,\"NameIds\":\"IDS_SHARD\",\"Icon\":\"Assets/UI/Icons/s.png\"}," +
-		"\"gem\":{\"Type\":\"material\",\"Filter\":\"other\",\"RareLevel\":1,\"ScSellPrice\":5,\"HcBuyPrice\":7,\"NameIds\":\"IDS_GEM\",\"Icon\":\"Assets/UI/Icons/gem.png\"}}";
+	// Of the shipped tables: sword_bronze (slot 1, worn), sword_iron (slot 2, better: reforged for coins and
+	// ore, broken down by its rule into ore), ore (slot 3, a stack of 5), robe_bronze_set (slot 4, the mage's).
 	const string Bag = "{\"item\":{" +
-		"\"1\":{\"id\":\"sword_a\",\"num\":1,\"Part\":\"1stweapon\",\"ps\":100,\"Attrs\":{\"Attack\":50,\"Defence\":0,\"Hp\":0},\"Extra_Attrs\":{}}," +
-		"\"2\":{\"id\":\"sword_b\",\"num\":1,\"Part\":\"1stweapon\",\"ps\":150,\"Attrs\":{\"Attack\":80,\"Defence\":0,\"Hp\":0},\"Extra_Attrs\":{}}," +
+		"\"1\":{\"id\":\"sword_bronze\",\"num\":1,\"Part\":\"1stweapon\",\"ps\":100,\"Attrs\":{\"Attack\":50,\"Defence\":0,\"Hp\":0},\"Extra_Attrs\":{}}," +
+		"\"2\":{\"id\":\"sword_iron\",\"num\":1,\"Part\":\"1stweapon\",\"ps\":150,\"Attrs\":{\"Attack\":80,\"Defence\":0,\"Hp\":0},\"Extra_Attrs\":{}}," +
 		"\"3\":{\"id\":\"ore\",\"num\":5}," +
-		"\"4\":{\"id\":\"staff\",\"num\":1,\"Part\":\"1stweapon\",\"ps\":300}}," +
+		"\"4\":{\"id\":\"robe_bronze_set\",\"num\":1,\"Part\":\"chest\",\"ps\":300}}," +
 		"\"equipment\":{\"1stweapon\":1}}";
-
-	/// <summary>A fresh start with the tables of the bag's items (crystals, when given, is the crystal table
-	/// instead of the three crystals here; tutorials the tutorial steps).</summary>
-	public static void Tables(string crystals = null, TutorialData[] tutorials = null)
-	{
-		EconomyKit.Start();
-		EconomyKit.Table("GearData", Gear);
-		EconomyKit.Table("MaterialData", Materials);
-		EconomyKit.Table("CrystalData", crystals ?? "{" +
-			"\"c_red_1\":{\"Type\":\"crystal\",\"Filter\":\"crystal\",\"Level\":1,\"SocketType\":2,\"AttributeId\":\"Attack\",\"AttributeNumber\":5,\"Icon\":\"Assets/UI/Icons/c1.png\"}," +
-			"\"c_red_2\":{\"Type\":\"crystal\",\"Filter\":\"crystal\",\"Level\":2,\"SocketType\":2,\"AttributeId\":\"Attack\",\"AttributeNumber\":9,\"Icon\":\"Assets/UI/Icons/c2.png\"}," +
-			"\"c_blue_1\":{\"Type\":\"crystal\",\"Filter\":\"crystal\",\"Level\":1,\"SocketType\":3,\"AttributeId\":\"Hp\",\"AttributeNumber\":50,\"Icon\":\"Assets/UI/Icons/b1.png\"}}");
-		EconomyKit.Table("SetGearData", "{}");
-		EconomyKit.Table("BreakDownRuleData", "{\"rule_sword\":{\"item\":[{\"Item\":\"ore\",\"Rate\":1,\"CountMin\":2,\"CountMax\":2}]}}");
-		EconomyKit.Table("AttributesValueData", "{\"Attack\":1}");
-		EconomyKit.Table("VIPData", "{\"0\":{\"HCCost\":0,\"MaxInventory\":40},\"1\":{\"HCCost\":100,\"MaxInventory\":40},\"2\":{\"HCCost\":300,\"MaxInventory\":60}}");
-		EconomyKit.Tutorials = tutorials ?? new TutorialData[0];
-	}
 
 	/// <summary>A warrior (level 5 with 1000 coins unless named) whose bag is <see cref="Bag"/>, as sections of role_profile (and more of them: ",\"skill\":{...}").</summary>
 	public static string Warrior(string more = "", int level = 5, int sc = 1000)
@@ -57,11 +29,13 @@ public class InventoryTests : System.IDisposable
 		return "{\"role_info\":{\"level\":" + level + ",\"sc\":" + sc + "},\"inventory\":" + Bag + more + "}";
 	}
 
-	/// <summary>A player with the <see cref="Warrior"/>, signed in (account: keys of its game_info; screens: as EconomyKit.SignIn).</summary>
-	public static RoleInfo Role(string account = "{\"hc\":50,\"vip\":0,\"bagsize\":40}", string crystals = null,
+	/// <summary>A player with the <see cref="Warrior"/>, signed in (account: keys of its game_info; tutorials the
+	/// tutorial steps; screens: as EconomyKit.SignIn).</summary>
+	public static RoleInfo Role(string account = "{\"hc\":50,\"vip\":0,\"bagsize\":40}",
 		TutorialData[] tutorials = null, System.Action<Transform> screens = null)
 	{
-		Tables(crystals, tutorials);
+		EconomyKit.Start();
+		EconomyKit.Tutorials = tutorials ?? new TutorialData[0];
 		return EconomyKit.SignIn(account, Warrior(), screens);
 	}
 
@@ -122,11 +96,12 @@ public class InventoryTests : System.IDisposable
 		Assert.False(At<UIButton>("BottomButtons/Sell").isEnabled);
 
 		// The old sword, no longer worn, is sold: its coins show at once.
+		int price = GameTables.Number("GearData", "sword_bronze", "ScSellPrice");
 		s_inventory.OnSelectItemCallback(Cell(1));
 		Assert.True(At<UIButton>("BottomButtons/Sell").isEnabled);
-		Assert.Equal("40", At<UILabel>("BottomButtons/Sell/PriceLabel").text);
+		Assert.Equal(price.ToString(), At<UILabel>("BottomButtons/Sell/PriceLabel").text);
 		Press("Sell");
-		Assert.Equal(1040, role.sc);
+		Assert.Equal(1000 + price, role.sc);
 		Assert.Equal("3/40", At<UILabel>("Package/InventoryCountLabel").text);
 		Assert.Empty(EconomyKit.Requests("store.inventory"));
 
@@ -138,13 +113,13 @@ public class InventoryTests : System.IDisposable
 		Assert.True(closed);
 		Assert.Equal(2, role.equipmentDict[RoleInfo.EquipmentPartTypes.FirstWeapon]);
 		Assert.False(role.inventoryDict.ContainsKey(1));
-		Assert.Equal(1040, role.sc);
+		Assert.Equal(1000 + price, role.sc);
 		// The server keeps them: the next login shows the same.
 		EconomyKit.Reload();
 		role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
 		Assert.Equal(2, role.equipmentDict[RoleInfo.EquipmentPartTypes.FirstWeapon]);
 		Assert.Equal(new[] { 2, 3, 4 }, new SortedSet<int>(role.inventoryDict.Keys));
-		Assert.Equal(1040, role.sc);
+		Assert.Equal(1000 + price, role.sc);
 	}
 
 	// The server refuses a change the client allowed (the sword went elsewhere meanwhile).
@@ -155,7 +130,7 @@ public class InventoryTests : System.IDisposable
 		RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
 		((System.Text.Json.Nodes.JsonObject)EconomyKit.Profile()["inventory"]["item"]).Remove("2");
 		UIManager.Instance.OpenUINode("UIInventory");
-		// The mage's staff cannot be worn by the warrior.
+		// The mage's robe cannot be worn by the warrior.
 		s_inventory.OnSelectItemCallback(Cell(4));
 		Assert.False(At<UIButton>("BottomButtons/Equip").isEnabled);
 		s_inventory.OnSelectItemCallback(Cell(2));
@@ -180,10 +155,14 @@ public class InventoryTests : System.IDisposable
 		Press("BreakDown");
 		LoginWorld.OpenBox().OnClickOK();
 		Assert.Equal("2", Assert.Single(EconomyKit.Requests("equipment.equipment_breakdown"))["item_pos"]);
+		// sword_iron's rule gives a fixed count of ore.
+		System.Text.Json.Nodes.JsonNode ore = GameTables.Shipped("BreakDownRuleData")[(string)GameTables.Shipped("GearData")["sword_iron"]["BreakDownRule"]]["item"][0];
+		Assert.Equal("ore", (string)ore["Item"]);
+		Assert.Equal((int)ore["CountMin"], (int)ore["CountMax"]);
 		Assert.False(role.inventoryDict.ContainsKey(2));
-		Assert.Equal(7, role.inventoryDict[3].ItemCount);
+		Assert.Equal(5 + (int)ore["CountMin"], role.inventoryDict[3].ItemCount);
 		Assert.True(At<UIGearBreakDownPanel>("GearBreakDownPanel").gameObject.activeSelf);
-		Assert.Equal("2", At<UILabel>("GearBreakDownPanel/Grid/Cell/ItemCountLabel").text);
+		Assert.Equal(ore["CountMin"].ToString(), At<UILabel>("GearBreakDownPanel/Grid/Cell/ItemCountLabel").text);
 		Assert.Null(EngineHost.LastException);
 	}
 
@@ -195,15 +174,18 @@ public class InventoryTests : System.IDisposable
 		RoleInfo role = Role();
 		UIReforge reforge = EconomyKit.Screen<UIReforge>("UIReforge");
 		UIReforge.OpenNode(2);
-		Assert.Equal("5/2", reforge.costItemCountLabel.text);
+		// sword_iron's price: coins and ore (the bag holds 5).
+		int ore = GameTables.Number("GearData", "sword_iron", "Count");
+		Assert.Equal("5/" + ore, reforge.costItemCountLabel.text);
 		reforge.Message(reforge.reforgeButton.gameObject);
 		Hashtable sent = Assert.Single(EconomyKit.Requests("equipment.equipment_reforge"));
 		Assert.Equal("preview", sent["action"]);
-		Assert.Equal(900, role.sc);
-		Assert.Equal("3/2", reforge.costItemCountLabel.text);
+		Assert.Equal(1000 - GameTables.Number("GearData", "sword_iron", "ReforgeCostSc"), role.sc);
+		Assert.Equal((5 - ore) + "/" + ore, reforge.costItemCountLabel.text);
 		Assert.True(reforge.saveButton.gameObject.activeSelf);
+		// The new attack is half to all of the sword's most (an attack point weighs 1).
 		int preview = int.Parse(reforge.newStatBoard.psLabel.text);
-		Assert.InRange(preview, 50, 120);
+		Assert.InRange(preview, GameTables.Number("GearData", "sword_iron", "MaxAttack") / 2, GameTables.Number("GearData", "sword_iron", "MaxPs"));
 
 		reforge.Message(reforge.saveButton.gameObject);
 		EconomyKit.Settle();
@@ -213,7 +195,7 @@ public class InventoryTests : System.IDisposable
 		Assert.Null(EngineHost.LastException);
 	}
 
-	// Gear better than what is worn (the bag's sword_b), got once the third mission's step is done, opens the
+	// Gear better than what is worn (the bag's sword_iron), got once the third mission's step is done, opens the
 	// new gear's popup when the town HUD opens (TutorialManager); its button wears the best of each part
 	// (store.inventory). New items with nothing better than what is worn open no popup.
 	[Fact]
@@ -254,12 +236,13 @@ public class InventoryTests : System.IDisposable
 		RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
 		BuyMaterialManager.Instance.BuyOneTypeMaterial("ore", 4);
 		Assert.True(dialog.gameObject.activeSelf);
-		Assert.Equal("12", dialog.transform.FindChild("BuyItem/Mat/BuyMaterialButton/LabelPrice").GetComponent<UILabel>().text);
+		int price = 4 * GameTables.Number("MaterialData", "ore", "HcBuyPrice");
+		Assert.Equal(price.ToString(), dialog.transform.FindChild("BuyItem/Mat/BuyMaterialButton/LabelPrice").GetComponent<UILabel>().text);
 
 		dialog.Message(dialog.transform.FindChild("BuyItem/Mat/BuyMaterialButton").gameObject);
 		Hashtable request = Assert.Single(EconomyKit.Requests("store.buy_material"));
 		Assert.Equal(4.0, System.Convert.ToDouble((request["item_to_buy"] as Hashtable)["ore"]));
-		Assert.Equal(38, PlayerAccountManager.Instance.accountInfo.HCCount);
+		Assert.Equal(50 - price, PlayerAccountManager.Instance.accountInfo.HCCount);
 		Assert.Equal(9, role.inventoryDict[3].ItemCount);
 		// The bag the screens read follows the reply, and the dialog closes.
 		Assert.Equal(9, new InventoryStorage(RoleInfo.ItemTypes.ItemMaterial).GetMat("ore").count);
@@ -269,20 +252,21 @@ public class InventoryTests : System.IDisposable
 	[Fact]
 	public void AMaterialBuyBeyondTheHcOrRefusedByTheServerChangesNothing()
 	{
-		UIBuyMaterial dialog = BuyMaterialScene(11);
-		RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
+		// 4 ore cost 4 of the ore's HC price; the player has one HC less.
+		int price = 4 * GameTables.Number("MaterialData", "ore", "HcBuyPrice");
+		UIBuyMaterial dialog = BuyMaterialScene(price - 1);
 		BuyMaterialManager.Instance.BuyOneTypeMaterial("ore", 4);
 		dialog.Message(dialog.transform.FindChild("BuyItem/Mat/BuyMaterialButton").gameObject);
 		Assert.Empty(EconomyKit.Requests("store.buy_material"));
 		Assert.Equal(new List<string> { "IDS_HC_NOT_ENOUGH" }, EconomyKit.Boxes());
 
-		// The client counts 12 HC, the server (spent elsewhere) 11: the server refuses.
-		EconomyKit.Restate("{\"hc\":12}");
-		EconomyKit.Player["game_info"]["hc"] = 11;
+		// The client counts the price, the server (spent elsewhere) one HC less: the server refuses.
+		EconomyKit.Restate("{\"hc\":" + price + "}");
+		EconomyKit.Player["game_info"]["hc"] = price - 1;
 		BuyMaterialManager.Instance.BuyOneTypeMaterial("ore", 4);
 		dialog.Message(dialog.transform.FindChild("BuyItem/Mat/BuyMaterialButton").gameObject);
 		EconomyKit.Settle();
-		Assert.Equal(12, PlayerAccountManager.Instance.accountInfo.HCCount);
+		Assert.Equal(price, PlayerAccountManager.Instance.accountInfo.HCCount);
 		Assert.Equal(5, PlayerAccountManager.Instance.accountInfo.curRoleInfo.inventoryDict[3].ItemCount);
 		Assert.Equal(new List<string> { "IDS_CGS_ERROR_UNKNOWN" }, EconomyKit.Boxes());
 		Assert.True(dialog.gameObject.activeSelf);

@@ -14,9 +14,6 @@ public class LevelUpTests : System.IDisposable
 	public void Dispose()
 	{
 		BattleKit.End();
-		// The language table registered here would outlive the test.
-		Resources.RegisterPrefab("language_resources/en", null);
-		Localization.instance.Reset();
 	}
 
 	static UIMissionResult s_result;
@@ -42,8 +39,6 @@ public class LevelUpTests : System.IDisposable
 	{
 		UIMissionResult.PreExpProgValue = 0;
 		BattleKit.Begin(() => new UINodeDelegate[] { s_result = MissionTests.ResultScreen(), s_levelUp = LevelUpScreen() });
-		WorldKit.Table("language_resources/en", "IDS_LV = Lv.{0}");
-		Localization.instance.Reset();
 		MissionTests.PlayStory("chapter_1_1", "m_1_1");
 		ActionController player = ActionControllerManager.Instance.GetSelfPlayer();
 		GameObject.Find("triggerRoot").transform.FindChild("exit").gameObject.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
@@ -62,12 +57,12 @@ public class LevelUpTests : System.IDisposable
 		Assert.True(s_result.gameObject.activeSelf);
 		Assert.True(s_levelUp.gameObject.activeSelf);
 		Assert.False(s_levelUp.transform.FindChild("Frame").gameObject.activeSelf);
-		Assert.Equal("Lv.5", s_result._levelLabel.text);
+		// The program ships no text for the level's label: it shows its key.
+		Assert.Equal("IDS_LV", s_result._levelLabel.text);
 
 		for (int i = 0; i < 100 && !s_levelUp.transform.FindChild("Frame").gameObject.activeSelf; i++)
 			EngineHost.Step(0.1f);
 		Assert.True(s_levelUp.transform.FindChild("Frame").gameObject.activeSelf);
-		Assert.Equal("Lv.6", s_result._levelLabel.text);
 		BattleKit.Steps(20);
 		Assert.Equal(300f / XP(6), s_result._expProgressBar.value, 3);
 		// The tween has ended: the level up screen is closed, the result stays.
@@ -83,7 +78,6 @@ public class LevelUpTests : System.IDisposable
 	{
 		EndMission(WorldKit.H("exp", 700));
 		Assert.False(s_levelUp.gameObject.activeSelf);
-		Assert.Equal("Lv.5", s_result._levelLabel.text);
 		Assert.Equal(600f / XP(5), s_result._expProgressBar.value, 3);
 		BattleKit.Steps(60);
 		Assert.Equal(700f / XP(5), s_result._expProgressBar.value, 3);

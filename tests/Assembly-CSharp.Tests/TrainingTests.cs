@@ -27,7 +27,7 @@ public class TrainingTests : System.IDisposable
 		{
 			System.Text.Json.Nodes.JsonObject basic = GameTables.Shipped("PlayerBasicData");
 			basic["level_limit"]["Value"] = cap;
-			EconomyKit.Table("PlayerBasicData", basic.ToJsonString());
+			GameTables.Set("JsonData/PlayerBasicData", basic.ToJsonString());
 		}
 		EconomyKit.SignIn(null, "{\"role_info\":{\"level\":5,\"sc\":1000},\"inventory\":{\"item\":{\"1\":{\"id\":\"ore\",\"num\":2}}}}");
 		s_training = EconomyKit.Screen<UITraining>("UITraining");

@@ -3,11 +3,15 @@ using UnityEngine;
 using Xunit;
 
 // VIP: the levels, their HC thresholds and benefits come from the VIP table (VIPManager, the shipped
-// VIPData); the host's VIP
-// screen shows the player's progress and each level's benefits against the level below; the bag's
+// VIPData); the host's VIP screen shows the player's progress and each level's benefits against the level below; the bag's
 // VIP button points at the next level that enlarges the bag.
-public class VIPTests
+public class VIPTests : System.IDisposable
 {
+	public void Dispose()
+	{
+		EconomyKit.End();
+	}
+
 	static UIVIP s_vip;
 
 	// A player of the VIP level who has paid totalIap, with the host's VIP screen and bag (the shipped
@@ -17,19 +21,6 @@ public class VIPTests
 		EconomyKit.Start();
 		EconomyKit.SignIn("{\"hc\":50,\"vip\":" + vip + ",\"total_iap\":" + totalIap + ",\"bagsize\":40}");
 		s_vip = EconomyKit.Screen<UIVIP>("UIVIP");
-		// Texts with the numbers in them, as the game's language table has them.
-		WorldKit.Table("language_resources/en",
-			"IDS_VIP_TIPS = {0} more to VIP {1}\nIDS_VIP_MAX_INVENTORY = Bag {0}\nIDS_VIP_MAX_FRIEND = Friends {0}\n" +
-			"IDS_VIP_MAX_SC = Coin trades {0}\nIDS_VIP_AUTOCOMBAT = Auto combat\n");
-		Localization.instance.Reset();
-	}
-
-	static void End()
-	{
-		EconomyKit.End();
-		// The language table registered here would outlive the test.
-		Resources.RegisterPrefab("language_resources/en", null);
-		Localization.instance.Reset();
 	}
 
 	/// <summary>The component at the path under the host's bag.</summary>
@@ -56,32 +47,28 @@ public class VIPTests
 	public void TheVIPScreenShowsTheProgressAndWhatEachLevelAdds()
 	{
 		Scene(1, 160);
-		try
-		{
-			UIManager.Instance.OpenNodeOnTop("UIVIP");
-			Assert.Equal("VIP 1", Text("Top/VipLevelLabel"));
-			Assert.Equal(160f / 300f, s_vip.transform.FindChild("Top/ProgressBar").GetComponent<UIProgressBar>().value, 3);
-			Assert.Equal("140 more to VIP 2", Text("Top/TipsLabel"));
+		UIManager.Instance.OpenNodeOnTop("UIVIP");
+		Assert.Equal("VIP 1", Text("Top/VipLevelLabel"));
+		// VIP 2 costs the shipped HC.
+		int cost = GameTables.Number("VIPData", "2", "HCCost");
+		Assert.Equal(160f / cost, s_vip.transform.FindChild("Top/ProgressBar").GetComponent<UIProgressBar>().value, 3);
+		// The program ships no texts for the VIP screen: its labels show their keys.
+		Assert.Equal("IDS_VIP_TIPS", Text("Top/TipsLabel"));
 
-			// The next level's page: only what changed from level 1, the new benefit first.
-			Assert.Equal("VIP 2", Text("Page/TitleLabel"));
-			Assert.Equal("300", Text("Page/CostLabel"));
-			Assert.Equal(new List<string> { "Auto combat (new)" }, Benefits());
-			Assert.True(s_vip.transform.FindChild("Page/PreviousTip").gameObject.activeSelf);
+		// The next level's page: only what changed from level 1, the new benefit first.
+		Assert.Equal("VIP 2", Text("Page/TitleLabel"));
+		Assert.Equal(cost.ToString(), Text("Page/CostLabel"));
+		Assert.Equal(new List<string> { "IDS_VIP_AUTOCOMBAT (new)" }, Benefits());
+		Assert.True(s_vip.transform.FindChild("Page/PreviousTip").gameObject.activeSelf);
 
-			s_vip.SendMessage("Message_button_right");
-			Assert.Equal(new List<string> { "Bag 100", "Friends 40" }, Benefits());
-			Assert.False(s_vip.transform.FindChild("Page/button_right").GetComponent<UIButton>().isEnabled);
-			s_vip.SendMessage("Message_button_left");
-			s_vip.SendMessage("Message_button_left");
-			Assert.Equal("VIP 1", Text("Page/TitleLabel"));
-			Assert.Equal(new List<string> { "Bag 80" }, Benefits());
-			Assert.False(s_vip.transform.FindChild("Page/button_left").GetComponent<UIButton>().isEnabled);
-		}
-		finally
-		{
-			End();
-		}
+		s_vip.SendMessage("Message_button_right");
+		Assert.Equal(new List<string> { "IDS_VIP_MAX_INVENTORY", "IDS_VIP_MAX_FRIEND" }, Benefits());
+		Assert.False(s_vip.transform.FindChild("Page/button_right").GetComponent<UIButton>().isEnabled);
+		s_vip.SendMessage("Message_button_left");
+		s_vip.SendMessage("Message_button_left");
+		Assert.Equal("VIP 1", Text("Page/TitleLabel"));
+		Assert.Equal(new List<string> { "IDS_VIP_MAX_INVENTORY" }, Benefits());
+		Assert.False(s_vip.transform.FindChild("Page/button_left").GetComponent<UIButton>().isEnabled);
 	}
 
 	// The bag's VIP button: shown while a higher level enlarges the bag, it names the first such level
@@ -90,29 +77,22 @@ public class VIPTests
 	public void TheBagsVIPButtonLeadsToTheFirstLevelWithABiggerBag()
 	{
 		Scene(1, 160);
-		try
-		{
-			UIManager.Instance.OpenUINode("UIInventory");
-			Assert.True(Bag<UIButton>("Package/VIPButton").gameObject.activeSelf);
-			UIInventory inventory = (UIInventory)Object.FindObjectOfType(typeof(UIInventory));
-			inventory.Message(Bag<UIButton>("Package/VIPButton").gameObject);
-			UICheckVIPPanel check = Bag<UICheckVIPPanel>("CheckVIPPanel");
-			Assert.True(check.gameObject.activeSelf);
-			Assert.Equal("VIP3: Bag 100", check.contentLabel.text);
+		UIManager.Instance.OpenUINode("UIInventory");
+		Assert.True(Bag<UIButton>("Package/VIPButton").gameObject.activeSelf);
+		UIInventory inventory = (UIInventory)Object.FindObjectOfType(typeof(UIInventory));
+		inventory.Message(Bag<UIButton>("Package/VIPButton").gameObject);
+		UICheckVIPPanel check = Bag<UICheckVIPPanel>("CheckVIPPanel");
+		Assert.True(check.gameObject.activeSelf);
+		Assert.Equal("VIP3: IDS_VIP_MAX_INVENTORY", check.contentLabel.text);
 
-			check.CheckButtonClicked();
-			Assert.False(check.gameObject.activeSelf);
-			Assert.True(s_vip.gameObject.activeSelf);
-			Assert.Equal("VIP 3", Text("Page/TitleLabel"));
+		check.CheckButtonClicked();
+		Assert.False(check.gameObject.activeSelf);
+		Assert.True(s_vip.gameObject.activeSelf);
+		Assert.Equal("VIP 3", Text("Page/TitleLabel"));
 
-			// At the level with the biggest bag there is no button.
-			EconomyKit.Restate("{\"vip\":3,\"total_iap\":700}");
-			UIManager.Instance.OpenUINode("UIInventory");
-			Assert.False(Bag<UIButton>("Package/VIPButton").gameObject.activeSelf);
-		}
-		finally
-		{
-			End();
-		}
+		// At the level with the biggest bag there is no button.
+		EconomyKit.Restate("{\"vip\":3,\"total_iap\":700}");
+		UIManager.Instance.OpenUINode("UIInventory");
+		Assert.False(Bag<UIButton>("Package/VIPButton").gameObject.activeSelf);
 	}
 }
