@@ -24,7 +24,7 @@ public class GearSetTests : System.IDisposable
 	}
 
 	/// <summary>The client's clock this many seconds from the start of the shipped event (ev_1), whose
-	/// event shop (set_bronze_event) the shop table hides (a sign-in sets the clock to the server's).</summary>
+	/// set's shop (set_event) the shop table hides (a sign-in sets the clock to the server's).</summary>
 	static void FromEventStart(long seconds)
 	{
 		int[] t = System.Array.ConvertAll(((string)GameTables.Shipped("LiveOpsData")["ev_1"]["StartTime"]).Split(','), int.Parse);
@@ -51,7 +51,7 @@ public class GearSetTests : System.IDisposable
 	public void ASetPieceIsBuyableWithEnoughShardsUntilItIsBought()
 	{
 		int helm = Price("set_bronze", "helm_bronze_set"), chest = Price("set_bronze", "chest_bronze_set"), robe = Price("set_bronze", "robe_bronze_set");
-		// Too few shards for the warrior's cheapest piece; before the event, whose shop sells the helm cheaper.
+		// Too few shards for the warrior's cheapest piece; before the event, whose set's shop asks fewer.
 		Scene(System.Math.Min(helm, chest) - 1);
 		FromEventStart(-86400);
 		Assert.Empty(Buyable());
@@ -113,14 +113,14 @@ public class GearSetTests : System.IDisposable
 	[Fact]
 	public void AnEventShopOpensOnlyWhileItsLiveOpRuns()
 	{
-		// Shards for the event shop's helm, too few for the set shop's.
-		Scene(Price("set_bronze_event", "helm_bronze_set"));
+		// Shards for the event set's helm, too few for the bronze set's pieces.
+		Scene(Price("set_event", "helm_event_set"));
 		FromEventStart(-60);
-		Assert.False(LiveOpsManager.Instance.IsShopInCurEvent("set_bronze_event"));
+		Assert.False(LiveOpsManager.Instance.IsShopInCurEvent("set_event"));
 		Assert.Empty(Buyable());
 
 		FromEventStart(60);
-		Assert.True(LiveOpsManager.Instance.IsShopInCurEvent("set_bronze_event"));
-		Assert.Equal(new List<string> { "set_bronze_event:helm_bronze_set" }, Buyable());
+		Assert.True(LiveOpsManager.Instance.IsShopInCurEvent("set_event"));
+		Assert.Equal(new List<string> { "set_event:helm_event_set" }, Buyable());
 	}
 }
