@@ -28,7 +28,7 @@ public class GrowthTests : System.IDisposable
 	[Fact]
 	public void TheNextSkillUpgradeFollowsLevelCoinsAndMaxLevel()
 	{
-		int first = Row("warrior_whirl_0", "CostSc"), second = Row("warrior_whirl_1", "CostSc"), guardLevel = Row("warrior_guard_0", "UnlockLevel");
+		int first = Row("warrior_whirl_level0", "CostSc"), second = Row("warrior_whirl_level1", "CostSc"), guardLevel = Row("warrior_guard_level0", "UnlockLevel");
 		// Coins for the first upgrade and one short of the second.
 		SkillUpgradeManager skills = Skills(guardLevel - 1, first + second - 1);
 		Assert.Equal("warrior_whirl", skills.curUpgradableActive._skillId);
@@ -42,7 +42,7 @@ public class GrowthTests : System.IDisposable
 		Assert.Null(skills.curUpgradableActive);
 		Assert.False(skills.CheckUpgradableSkill());
 
-		EconomyKit.Merge(EconomyKit.Profile(), "{\"role_info\":{\"level\":" + guardLevel + ",\"sc\":" + System.Math.Max(second, Row("warrior_guard_0", "CostSc")) + "}}");
+		EconomyKit.Merge(EconomyKit.Profile(), "{\"role_info\":{\"level\":" + guardLevel + ",\"sc\":" + System.Math.Max(second, Row("warrior_guard_level0", "CostSc")) + "}}");
 		EconomyKit.Reload();
 		Assert.Equal(1, skills.curUpgradableActive._level);
 		Assert.Equal("warrior_guard", skills.curUpgradablePassive._skillId);
