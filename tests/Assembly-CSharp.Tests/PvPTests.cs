@@ -62,15 +62,22 @@ public class PvPTests : System.IDisposable
 		Assert.True(GameManager.Instance.IsPVPMode);
 	}
 
+	/// <summary>The opponents screen (UIPvPIntro) opened with the rival Ivy, a player of the server, offered.</summary>
+	static UIPvPIntro OpponentsWithIvy(ServerWorld world)
+	{
+		UIPvPIntro intro = HostScreen<UIPvPIntro>("UIPvPIntro");
+		Rival(world, "Ivy");
+		Singleton<CommonDataManager>.Instance.OpenUIPvPIntro();
+		BattleKit.Until(() => intro.gameObject.activeSelf, "the opponents");
+		return intro;
+	}
+
 	[Fact]
 	public void FightingTheChosenOpponentPlaysAPvPBattleAndTheServersScoresShowThenGoBackToTown()
 	{
 		using (ServerWorld world = BattleKit.Play(20, "{}", null))
 		{
-			UIPvPIntro intro = HostScreen<UIPvPIntro>("UIPvPIntro");
-			Rival(world, "Ivy");
-			Singleton<CommonDataManager>.Instance.OpenUIPvPIntro();
-			BattleKit.Until(() => intro.gameObject.activeSelf, "the opponents");
+			UIPvPIntro intro = OpponentsWithIvy(world);
 			// the server's players first, then AI bros (AIBroData)
 			Assert.Equal("Ivy", Singleton<CommonDataManager>.Instance.curPvPPlayerList[0].roleNickName);
 
@@ -98,6 +105,35 @@ public class PvPTests : System.IDisposable
 
 			result.ContinueButtonClicked();
 			BattleKit.Until(() => LoginWorld.LoadedScenes.Contains("Town_Castle"), "the town");
+		}
+	}
+
+	[Fact]
+	public void WhenTheArenasTimeIsUpTheFightIsLostAndTheServerScoresTheDefeat()
+	{
+		using (ServerWorld world = BattleKit.Play(20, "{}", null))
+		{
+			UIPvPIntro intro = OpponentsWithIvy(world);
+			intro.SendMessage("Message_Fight");
+			UntilInArena();
+
+			// the level's time-up element (QuestData pvp_arena): 125 seconds, counted down on the HUD
+			BattleKit.Steps(10, 1f);
+			Assert.Equal(UIUtils.GetBattleTimerString(125 - LevelManager.Instance.ElapsedTime), BattleHudManager.Instance._countDownTimerLabel.text);
+			Assert.NotEqual("00:00", BattleHudManager.Instance._countDownTimerLabel.text);
+			BattleKit.Steps(120, 1f);
+			UIPVPCombatResult result = BattleHudManager.Instance._pvpResult;
+			BattleKit.Until(() => result.gameObject.activeSelf, "the result");
+			BattleKit.Steps(45);
+
+			// its Defeated action: the attacker loses half the Elo factor to the defender
+			Assert.Equal("00:00", BattleHudManager.Instance._countDownTimerLabel.text);
+			Assert.True(LevelManager.Instance.ElapsedTime >= 125);
+			Assert.False(result.victoryObj.activeSelf);
+			Assert.Equal("(-16)", result.myInfo.scoreDeltaLabel.text);
+			Assert.Equal("(+16)", result.oppoInfo.scoreDeltaLabel.text);
+			Assert.Equal(984, PlayerAccountManager.Instance.accountInfo.curRoleInfo.pvpInfo.curScore);
+			Assert.Equal(0, EngineHost.ExceptionCount);
 		}
 	}
 
