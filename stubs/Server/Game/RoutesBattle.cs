@@ -544,7 +544,7 @@ namespace StandInServer
 			else
 			{
 				// An AI bro: the player's own attributes for the bro's class, scaled by its PSRatio.
-				attrs = FightAttrs(call.Player, oppoRole, AsDouble(offer["ratio"]));
+				attrs = FightAttrs(call.Player, call.Role, AsDouble(offer["ratio"]), oppoRole);
 			}
 			attrs["ActorId"] = oppoRole + "_pvp";
 			group["Attrs"] = attrs;
@@ -741,10 +741,10 @@ namespace StandInServer
 
 		// ---- the role's attributes, energy, currencies and items ----
 
-		/// <summary>A role's fighting attributes as a battle spawns it (CombatAttrs: its level's for its class and its gear's), times scale.</summary>
-		JsonObject FightAttrs(JsonObject player, string role, double scale = 1)
+		/// <summary>A role's fighting attributes as a battle spawns it (CombatAttrs: its level's for its class, or for cls where given, and its gear's), times scale.</summary>
+		JsonObject FightAttrs(JsonObject player, string role, double scale = 1, string cls = null)
 		{
-			JsonObject attrs = CombatAttrs((player?["roles"]?[role ?? string.Empty] as JsonObject) ?? new JsonObject(), role ?? string.Empty);
+			JsonObject attrs = CombatAttrs((player?["roles"]?[role ?? string.Empty] as JsonObject) ?? new JsonObject(), cls ?? role ?? string.Empty);
 			foreach (string name in attrs.Select(a => a.Key).ToList())
 				attrs[name] = Math.Round(AsDouble(attrs[name]) * scale);
 			return attrs;
