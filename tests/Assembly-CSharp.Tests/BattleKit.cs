@@ -74,7 +74,6 @@ internal static class BattleKit
 				EngineHost.EndBuild();
 			}
 		});
-		GameTables.Serve(world.Servers);
 		JsonObject role = (JsonObject)world.Player["roles"]["warrior"];
 		role["role_info"]["level"] = level;
 		// past the tutorial

@@ -17,7 +17,6 @@ public class CharacterSelectTests : IDisposable
 	public void Dispose()
 	{
 		LoginWorld.Clean();
-		GameTables.Clear();
 		// The next test starts from a network client that never connected, as a fresh start has.
 		typeof(SydanoCore).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 	}
@@ -28,7 +27,6 @@ public class CharacterSelectTests : IDisposable
 		LoginWorld.Reset(servers.Login.Port);
 		LoginWorld.AddServer("s1", "normal");
 		LoginWorld.Build();
-		GameTables.Serve(servers);
 		UILogin ui = LoginWorld.OpenLogin();
 		LoginWorld.Tap(ui, "ButtonGroup/PlayAsGuest");
 		LoginWorld.Tap(LoginWorld.OpenBox(), "Panel/Button(Cancel)");

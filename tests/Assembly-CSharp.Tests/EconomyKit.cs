@@ -39,7 +39,6 @@ static class EconomyKit
 		if (s_world != null)
 			s_world.Dispose();
 		s_world = null;
-		GameTables.Clear();
 	}
 
 	/// <summary>
@@ -62,7 +61,6 @@ static class EconomyKit
 				EngineHost.EndBuild();
 			}
 		});
-		GameTables.Serve(s_world.Servers);
 		return Restate(gameInfo, role);
 	}
 

@@ -23,7 +23,6 @@ public class TownTests : System.IDisposable
 		if (World != null)
 			World.Dispose();
 		World = null;
-		GameTables.Clear();
 		BattleKit.End();
 	}
 
@@ -39,7 +38,6 @@ public class TownTests : System.IDisposable
 		EWCheat._enableTraceEvent = false;
 		new UIEventManager();
 		World = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, prepare);
-		GameTables.Serve(World.Servers);
 		JsonObject role = (JsonObject)World.Player["roles"]["warrior"];
 		role["role_info"]["level"] = level;
 		role["role_info"]["tutorial"] = JsonNode.Parse(SydanoJson.jsonEncode(tutorial ?? new Hashtable()));

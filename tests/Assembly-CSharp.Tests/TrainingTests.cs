@@ -20,15 +20,9 @@ public class TrainingTests : System.IDisposable
 	/// and 2 ore, whose weapon is trained to level 2 and helm to 4. The shipped cost table: 2 -> 3 costs
 	/// 300 coins and 1 ore, 3 -> 4 400 and 2 ore, 4 -> 5 500 and 3 ore; the attributes: the weapon's attack
 	/// 10 a level.</summary>
-	static void Town(int cap = 0)
+	static void Town()
 	{
 		EconomyKit.Start();
-		if (cap > 0)
-		{
-			System.Text.Json.Nodes.JsonObject basic = GameTables.Shipped("PlayerBasicData");
-			basic["level_limit"]["Value"] = cap;
-			GameTables.Set("JsonData/PlayerBasicData", basic.ToJsonString());
-		}
 		EconomyKit.SignIn(null, "{\"role_info\":{\"level\":5,\"sc\":1000},\"inventory\":{\"item\":{\"1\":{\"id\":\"ore\",\"num\":2}}}}");
 		s_training = EconomyKit.Screen<UITraining>("UITraining");
 		// Only these parts trained so far.
@@ -96,11 +90,11 @@ public class TrainingTests : System.IDisposable
 
 	// The checks before a request: the training cap, the role's level, the coins, then the materials
 	// (a shortage opens the buy-all offer for what is missing instead). The cap is the game's level_limit,
-	// above any level the shipped tables reach: here it is 6.
+	// the last level of the shipped cost table.
 	[Fact]
 	public void TrainingIsRefusedAtTheCapAtTheRolesLevelOrShortOfCoinsAndMaterialsAreOffered()
 	{
-		Town(6);
+		Town();
 		EconomyKit.TellHud("enchantress");
 		Train("helm");
 		Assert.Empty(EconomyKit.Requests("training.upgrade"));
@@ -119,7 +113,8 @@ public class TrainingTests : System.IDisposable
 		Assert.Empty(EconomyKit.Requests("training.upgrade"));
 		Assert.Equal(new List<string> { "IDS_CGS_ERROR_5000" }, EconomyKit.Boxes());
 
-		Again("{\"role_info\":{\"training_level\":{\"helm\":6}}}");
+		int cap = GameTables.Number("PlayerBasicData", "level_limit", "Value");
+		Again("{\"role_info\":{\"level\":" + (cap + 2) + ",\"training_level\":{\"helm\":" + cap + "}}}");
 		Train("helm");
 		Assert.Equal("IDS_MAX", Text("Content/TrainingAttributes/Attribute1/NextAttr"));
 		Assert.Empty(EconomyKit.Requests("training.upgrade"));

@@ -56,12 +56,6 @@ internal static class WorldKit
 		return (List<BnMessage>)typeof(SydanoCore).GetField("_sendingUserMessageBuffer", Private).GetValue(SydanoCore.Instance());
 	}
 
-	/// <summary>A table under Resources (JsonData/...): what EWDataManager.LoadDataFromLocal reads.</summary>
-	public static void Table(string path, string json)
-	{
-		Resources.RegisterPrefab(path, new TextAsset(json));
-	}
-
 	/// <summary>The UI root as the ui scene holds it: UIManager with its screens under "Camera".</summary>
 	public static Transform UIRoot(params UINodeDelegate[] nodes)
 	{
