@@ -58,9 +58,14 @@ namespace Host
 		{
 			UIInventory screen = Node<UIInventory>("UIInventory", nodes);
 			Transform t = screen.transform;
+			// the filter's tab opens the panel of kinds, each of which filters the bag
 			Under(t, "SubTypePanel");
-			foreach (string name in new[] { "All", "Weapons", "Other" })
+			Buttons(t, screen, "Package/Filter", "SubTypePanel/CloseSubType");
+			foreach (string name in new[] { "All", "Weapons", "Crystal", "Other" })
+			{
 				Under<UILabel>(t, "SubTypePanel/Container/" + name + "/Label");
+				Clickable(t, "SubTypePanel/Container/" + name, screen);
+			}
 			Under<UILabel>(t, "SubTypePanel/Container/Select/LabelTemplate");
 			Under<UILabel>(t, "Package/InventoryCountLabel");
 			Under<UIProgressBar>(t, "Package/InventoryProgress");
