@@ -69,15 +69,16 @@ namespace Host
 			Under<UILabel>(t, "BottomButtons/Sell/PriceLabel");
 			Under<UILabel>(t, "BottomButtons/CharacterPS/Label");
 
-			// The bag's grid: a clipped scroll view with two rows of four cells; a cell selects its item.
+			// The bag's grid: a clipped scroll view showing three rows of four cells (the tutorial's Equip step
+			// points at the tenth item), a fourth row to wrap; a cell selects its item.
 			GameObject scroll = Under(t, "Package/ItemsPanel/ScrollView");
 			UIPanel panel = scroll.AddComponent<UIPanel>();
-			panel.baseClipRegion = new Vector4(0, 0, 400, 200);
+			panel.baseClipRegion = new Vector4(0, 0, 400, 300);
 			UIScrollView scrollView = scroll.AddComponent<UIScrollView>();
 			scrollView.movement = UIScrollView.Movement.Vertical;
 			SpringPanel spring = scroll.AddComponent<SpringPanel>();
 			UIWrapContent wrapContent = Under<UIWrapContent>(scroll.transform, "Wrap");
-			for (int row = 0; row < 2; row++)
+			for (int row = 0; row < 4; row++)
 			{
 				GameObject set = Under(wrapContent.transform, "Set" + row);
 				set.AddComponent<UIWidget>().height = 100;
@@ -138,15 +139,41 @@ namespace Host
 			screen._allButtons = new BoxCollider[0];
 		}
 
-		/// <summary>The gate animation the result page plays (UIGachaAnim with its gate and mask).</summary>
+		/// <summary>The gate animation the result page plays (UIGachaAnim with its gate and mask), its timeline
+		/// playing by itself: the sound at the start, the gate opening after a second, the end after two.</summary>
 		static GameObject GachaAnimPrefab()
 		{
 			GameObject prefab = EngineHost.CreatePrefab("UIGachaAnim");
 			UIGachaAnim anim = prefab.AddComponent<UIGachaAnim>();
-			anim._gate = prefab.AddComponent<Animation>();
+			AnimationClip timeline = new AnimationClip { name = "gacha_timeline", length = 2f };
+			timeline.AddEvent(new AnimationEvent { functionName = "OnTimeLineStart", time = 0.01f });
+			timeline.AddEvent(new AnimationEvent { functionName = "OnGateOpenStart", time = 1f });
+			timeline.AddEvent(new AnimationEvent { functionName = "OnTimeLineFinish", time = 2f });
+			prefab.AddComponent<Animation>().clip = timeline;
+			prefab.AddComponent<PlayAutomatically>();
+			anim._gate = Under<Animation>(prefab.transform, "Gate");
 			anim.mask = Under<MeshRenderer>(prefab.transform, "Mask");
 			anim.mask.sharedMaterial = new Material("gacha_mask");
 			return prefab;
+		}
+
+		/// <summary>
+		/// Unity's part for an Animation that plays by itself (its playAutomatically): its default clip plays
+		/// when the object starts, and the clip's events reach the object's scripts as its time runs.
+		/// </summary>
+		public class PlayAutomatically : MonoBehaviour
+		{
+			void Start()
+			{
+				GetComponent<Animation>().Play();
+			}
+
+			void Update()
+			{
+				// reading a state brings its time up to now, firing the events passed
+				foreach (AnimationState state in GetComponent<Animation>())
+					_ = state.enabled;
+			}
 		}
 
 		/// <summary>The cover page: the scroll view's grid with the card template it copies per offer.</summary>

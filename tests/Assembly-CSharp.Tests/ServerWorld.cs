@@ -17,10 +17,17 @@ public sealed class ServerWorld : IDisposable
 
 	public readonly StandIns Servers;
 
+	/// <summary>A new role's bag as the program gives it (server.json's newPlayer.role.inventory).</summary>
+	public JsonNode StartingBag;
+
 	/// <summary>prepare: what the test puts over the host's world (its tables and assets, more screens) before the sign-in.</summary>
 	public ServerWorld(EW_CONST.ROLETYPE role = EW_CONST.ROLETYPE.WARRIOR, Action prepare = null)
 	{
 		Servers = new StandIns(GameServer.DefaultContentRoot, null, 0, null);
+		// A test's new role starts with an empty bag, each test giving it what it needs; the program's new
+		// role wears server.json's starting outfit (StartingBag).
+		StartingBag = Servers.Game.NewPlayerTemplate["role"]["inventory"].DeepClone();
+		Servers.Game.NewPlayerTemplate["role"]["inventory"] = JsonNode.Parse("{\"item\":{},\"equipment\":{}}");
 		Servers.Trust();
 		LoginWorld.Reset(Servers.Login.Port);
 		SydanoChatConfigs.SydaNoChatHostDefault = "127.0.0.1";

@@ -205,6 +205,10 @@ namespace StandInServer
 					if (slot > 0)
 						looted.Add(new JsonObject { ["item_pos"] = slot, ["count"] = AsLong(item.Value) });
 				}
+			// the battle of a tutorial's story (the client's flag) also gives the level's TutorialLoot (QuestData)
+			if (Flag(call.Body["tutorial"]) && Row("QuestData", Text(mission, "QuestConfigID") ?? missionId)?["TutorialLoot"] is JsonObject tutorialLoot)
+				foreach (KeyValuePair<string, JsonNode> item in tutorialLoot)
+					looted.Add(new JsonObject { ["item_pos"] = GiveItem(call, item.Key, AsLong(item.Value), reply), ["count"] = AsLong(item.Value) });
 			reply["loot_items"] = looted;
 
 			if (type == "PlayerStory")
