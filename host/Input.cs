@@ -233,6 +233,20 @@ namespace Host
 						Tell("screen ", child, nodes);
 			foreach (UIMessageBox box in GameObject.FindObjectsOfType<UIMessageBox>())
 				Tell("message box ", box.transform, nodes);
+			// the tips line beside the screens (UITips), while it shows
+			UILabel tips = UITips.Instance != null ? UITips.Instance.transform.Find("tips_label").GetComponent<UILabel>() : null;
+			if (tips != null && tips.gameObject.activeInHierarchy && tips.alpha > 0f)
+				Console.WriteLine("tips: \"" + tips.text + "\"");
+			// the tutorial's highlight (TutorialManager.HighlightTarget): the object it stands on, its arrow and tip
+			foreach (UIPanel highlight in GameObject.FindObjectsOfType<UIPanel>())
+				if (highlight.name.StartsWith("TutorialHighlight") && highlight.gameObject.activeInHierarchy && highlight.transform.parent != null)
+				{
+					string marks = string.Empty;
+					foreach (string part in new[] { "Arrows", "tips" })
+						foreach (Transform mark in highlight.transform.FindChild(part))
+							marks += mark.gameObject.activeInHierarchy ? " " + mark.name : string.Empty;
+					Console.WriteLine("tutorial points at " + PathOf(highlight.transform.parent, nodes) + ":" + marks);
+				}
 			ShowBattle();
 			if (GUI.drawnButtons.Length > 0)
 				Console.WriteLine("gui buttons: " + string.Join(" | ", Array.ConvertAll(GUI.drawnButtons, Plain)));

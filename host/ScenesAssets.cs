@@ -59,7 +59,8 @@ namespace Host
 				Node(arrow, arrows);
 			Node("Highlight", highlight.transform);
 			Transform tips = Node("tips", highlight.transform).transform;
-			foreach (string tip in new[] { "EnterMission1_1_1", "Equip_1", "Gacha_1", "StarMap_1", "StartMap_2", "StarMap_3" })
+			foreach (string tip in new[] { "EnterMission1_1_1", "EnterMission1_2_1", "EnterMission1_5_1", "Equip_1", "Equip_2", "Gacha_1", "Gacha_2", "SkillUpdate_1",
+				"ProficiencyUpdate_1", "ProficiencyUpdate_2", "ProficiencyAdvance_1", "StarMap_1", "StartMap_2", "StarMap_3", "DailyExp", "DailySC", "DailyMaterial" })
 				Node(tip, tips);
 			Resources.RegisterPrefab("Assets/UI/UINodes/TutorialHighlight.prefab", highlight);
 			// TutorialManager.ShowTips: a text box with its modal mask, which fades out after a while.

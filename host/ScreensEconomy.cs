@@ -42,10 +42,9 @@ namespace Host
 		}
 
 		/// <summary>Buttons at the paths below a screen, each sending it its name (Message).</summary>
-		static void Buttons(Transform t, UINodeDelegate screen, params string[] paths)
+		static BoxCollider[] Buttons(Transform t, UINodeDelegate screen, params string[] paths)
 		{
-			foreach (string path in paths)
-				Clickable(t, path, screen);
+			return System.Array.ConvertAll(paths, path => Clickable(t, path, screen));
 		}
 
 		/// <summary>
@@ -65,7 +64,7 @@ namespace Host
 			Under<UILabel>(t, "Package/InventoryCountLabel");
 			Under<UIProgressBar>(t, "Package/InventoryProgress");
 			Under<UILabel>(t, "Package/AllType/Label");
-			Buttons(t, screen, "Package/VIPButton", "BottomButtons/Equip", "BottomButtons/Sell", "BottomButtons/BreakDown", "BottomButtons/Reforge", "Close");
+			BoxCollider[] buttons = Buttons(t, screen, "Package/VIPButton", "BottomButtons/Equip", "BottomButtons/Sell", "BottomButtons/BreakDown", "BottomButtons/Reforge", "Close");
 			Under<UILabel>(t, "BottomButtons/Sell/PriceLabel");
 			Under<UILabel>(t, "BottomButtons/CharacterPS/Label");
 
@@ -136,7 +135,8 @@ namespace Host
 			Under<UILabel>(result, "ItemNameLabel");
 			Under<UILabel>(result, "ItemCountLabel");
 			Under<UIPreview>(t, "PreviewAnchor/PlayerPerviewCtrl");
-			screen._allButtons = new BoxCollider[0];
+			// the buttons the tutorial locks but one (LockButtons)
+			screen._allButtons = buttons;
 		}
 
 		/// <summary>The gate animation the result page plays (UIGachaAnim with its gate and mask), its timeline
@@ -241,8 +241,7 @@ namespace Host
 				Under<UISprite>(b, "CurrencySprite");
 			}
 			UIGachaDetailPage detail = node.AddComponent<UIGachaDetailPage>();
-			detail._allButtons = new BoxCollider[0];
-			Buttons(t, detail, "BottomPart/BuyButton", "BottomPart/BatchBuyButton", "Close");
+			detail._allButtons = Buttons(t, detail, "BottomPart/BuyButton", "BottomPart/BatchBuyButton", "Close");
 			return detail;
 		}
 
