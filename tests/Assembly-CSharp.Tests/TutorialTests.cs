@@ -219,4 +219,37 @@ public class TutorialTests : System.IDisposable
 		Assert.Single(Sent("tutorial.start_tutorial"));
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
+
+	[Fact]
+	public void TheEquipStepPointsAtTheGearWonInTheFirstMissionBehindTheStartingOutfitAndEquippingItEndsTheStep()
+	{
+		UITownHUD hud = TownTests.EnterTown(WorldKit.H("EnterMission1_1", true),
+			Step("EnterMission1_1", TutorialTypes.NormalType, "Equip", true, true, "chapter_1_1"),
+			Step("Equip", TutorialTypes.NormalType, string.Empty));
+		TownTests.Arrive();
+		Assert.Equal("inventory_button Down Equip_1", Highlighted());
+		// the program's new role, its outfit worn, and the gloves the tutorial's win of mission 1_1 gives (QuestData's TutorialLoot)
+		TownTests.World.Change(role =>
+		{
+			role["inventory"] = TownTests.World.StartingBag.DeepClone();
+			role["inventory"]["item"]["110"] = System.Text.Json.Nodes.JsonNode.Parse("{\"id\":\"gloves_leather\",\"num\":1,\"Part\":\"gloves\",\"new\":1}");
+		});
+
+		// the tenth item of the bag, behind the nine worn parts, is the only one to tap, then only Equip
+		hud.Message(hud.transform.FindChild("inventory_button").gameObject);
+		UIInventory inventory = TutorialManager.Instance.GetUIInventory();
+		Assert.True(ServerWorld.StepUntil(() => inventory.gameObject.activeSelf));
+		Transform cell = inventory.transform.FindChild("Package/ItemsPanel/ScrollView/Wrap/2/Cell1");
+		Assert.Equal("Cell1 Down", Highlighted());
+		Assert.Equal("gloves_leather", cell.GetComponent<UIInventoryItem>().curItemData.itemID);
+		Assert.Equal(1, inventory.GetComponentsInChildren<UIInventoryItem>().Count(i => i.collider.enabled));
+		cell.gameObject.SendMessage("OnClick");
+		Assert.Equal("Equip Down Equip_2", Highlighted());
+		inventory.Message(inventory.transform.FindChild("BottomButtons/Equip").gameObject);
+
+		Assert.True(ServerWorld.StepUntil(() => TutorialManager.Instance.IsCompleteTutorial("Equip")));
+		Assert.Equal(new[] { "Equip" }, Sent("tutorial.complete_tutorial"));
+		Assert.Equal(110L, (long)TownTests.World.Role()["inventory"]["equipment"]["gloves"]);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
 }
