@@ -14,18 +14,21 @@ namespace Host
 		public const string TownNpcAction = "gacha";
 
 		/// <summary>The steps of the tutorial in town (TutorialManager: the town screen's steps), a chain
-		/// of normal steps that each start when the town HUD opens, then the rename after the gacha. The
-		/// first step of the game's chain, the tutorial mission (StoryTutorial), is a battle and is left out.</summary>
+		/// of normal steps that each start when the town HUD opens (the first mission, the gear, a skill, a
+		/// training, the gacha), then the rename after the gacha. The first step of the game's chain, the
+		/// tutorial mission (StoryTutorial), is a battle and is left out, and so are the missions 1_2 to 1_4
+		/// that the game's chain has between the town's steps.</summary>
 		static TutorialData[] TutorialSteps()
 		{
 			return new[]
 			{
 				new TutorialData { _name = "EnterMission1_1", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "Equip", _storyId = "chapter_1_1" },
-				new TutorialData { _name = "Equip", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "Gacha" },
+				new TutorialData { _name = "Equip", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "SkillUpdate" },
+				new TutorialData { _name = "SkillUpdate", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "ProficiencyUpdate" },
+				// the training button of the character screen shows once this step has started (UICharUpdate)
+				new TutorialData { _name = "ProficiencyUpdate", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "Gacha" },
 				new TutorialData { _name = "Gacha", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = string.Empty },
 				new TutorialData { _name = "NickName", _type = TutorialTypes.TriggerType, _isEnable = true, _nextTutorialName = string.Empty },
-				// the training button of the character screen shows once this step has started (UICharUpdate)
-				new TutorialData { _name = "ProficiencyUpdate", _type = TutorialTypes.TriggerType, _nextTutorialName = string.Empty },
 				// the third mission's step, done before the new gear's popup (UIGotNewGear) opens in town
 				new TutorialData { _name = "EnterMission1_3", _type = TutorialTypes.TriggerType, _nextTutorialName = string.Empty },
 			};

@@ -154,7 +154,7 @@ namespace Host
 			Under(t, "Content/Progress/ProgressMaxLabel");
 			BoxCollider trainButton = Clickable(t, "Content/ButtonBottom/TrainingButton", training);
 			Clickable(t, "Content/ButtonBottom/BuyAllMaterialsButton", training);
-			Clickable(t, "Close", training);
+			BoxCollider close = Clickable(t, "Close", training);
 			foreach (string attr in new[] { "Attribute1", "Attribute2" })
 				foreach (string label in new[] { "CurAttr", "NextAttr", "TypeLabel" })
 					Under<UILabel>(t, "Content/TrainingAttributes/" + attr + "/" + label);
@@ -173,7 +173,7 @@ namespace Host
 			grid.AddComponent<UIGrid>().cellWidth = 150;
 			grid.AddComponent<UICenterOnChild>();
 			training.gameObject.AddComponent<UITrainingFlowViewer>();
-			training._allButtons = new[] { trainButton };
+			training._allButtons = new[] { trainButton, close };
 			return training;
 		}
 
@@ -213,8 +213,7 @@ namespace Host
 			Clickable(t, "Frame/Material/icon", screen);
 			Under<UISprite>(t, "Frame/Material/icon/bg");
 			Under<UISprite>(t, "Frame/Material/icon/AddSprite");
-			Clickable(t, "Frame/Upgrade", screen);
-			Clickable(t, "Frame/Close", screen);
+			BoxCollider[] buttons = { Clickable(t, "Frame/Upgrade", screen), Clickable(t, "Frame/Close", screen) };
 			GameObject list = Under(t, "Frame/ListPanel");
 			list.AddComponent<UIPanel>().baseClipRegion = new Vector4(0, 0, 200, 600);
 			list.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
@@ -222,7 +221,8 @@ namespace Host
 			grid.AddComponent<UIGrid>().cellHeight = 120;
 			grid.AddComponent<UICenterOnChild>();
 			list.AddComponent<UIListContainer>().template = SkillItemPrefab();
-			screen._allButtons = new BoxCollider[0];
+			// the buttons the tutorial locks but one (LockButtons)
+			screen._allButtons = buttons;
 			return screen;
 		}
 
