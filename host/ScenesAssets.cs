@@ -29,6 +29,8 @@ namespace Host
 				new TutorialData { _name = "ProficiencyUpdate", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "Gacha" },
 				new TutorialData { _name = "Gacha", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = string.Empty },
 				new TutorialData { _name = "NickName", _type = TutorialTypes.TriggerType, _isEnable = true, _nextTutorialName = string.Empty },
+				// after the chain, from level 6, the world map points at the daily dungeon of XP until one is entered
+				new TutorialData { _name = "DailyExp", _type = TutorialTypes.TriggerType, _isEnable = true, _nextTutorialName = string.Empty, _preconditionTutorialName = "Gacha" },
 				// the third mission's step, done before the new gear's popup (UIGotNewGear) opens in town
 				new TutorialData { _name = "EnterMission1_3", _type = TutorialTypes.TriggerType, _nextTutorialName = string.Empty },
 			};

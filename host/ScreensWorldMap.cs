@@ -44,6 +44,10 @@ namespace Host
 			// (the side buttons, the quest panel's), the others beside them
 			ScreenButton(map._refreshButtonObj, "refresh_button", map);
 			ScreenButton(map._dailyDungeonButtonObj, "daily_button", map);
+			// where the daily dungeons' tutorial finds it (TutorialManager.CheckDailyDungeonDataFromServer)
+			map._dailyDungeonButtonObj.transform.parent = Node("buttons_panel", map.transform).transform;
+			// the dungeons' grid inside their scroll view, where the tutorial looks for a dungeon (IndicateDailyDungeonItem)
+			map._dailyDungeonGrid.transform.parent = map._dailyDungeonScrollView.transform;
 			ScreenButton(map._challengeButtonObj, "challenge_button", map);
 			ScreenButton(map._eventButtonObj, "event_button", map);
 			ScreenButton(map._closeButtonObj, "close_button", map);
