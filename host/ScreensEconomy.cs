@@ -42,10 +42,9 @@ namespace Host
 		}
 
 		/// <summary>Buttons at the paths below a screen, each sending it its name (Message).</summary>
-		static void Buttons(Transform t, UINodeDelegate screen, params string[] paths)
+		static BoxCollider[] Buttons(Transform t, UINodeDelegate screen, params string[] paths)
 		{
-			foreach (string path in paths)
-				Clickable(t, path, screen);
+			return System.Array.ConvertAll(paths, path => Clickable(t, path, screen));
 		}
 
 		/// <summary>
@@ -70,19 +69,20 @@ namespace Host
 			Under<UILabel>(t, "Package/InventoryCountLabel");
 			Under<UIProgressBar>(t, "Package/InventoryProgress");
 			Under<UILabel>(t, "Package/AllType/Label");
-			Buttons(t, screen, "Package/VIPButton", "BottomButtons/Equip", "BottomButtons/Sell", "BottomButtons/BreakDown", "BottomButtons/Reforge", "Close");
+			BoxCollider[] buttons = Buttons(t, screen, "Package/VIPButton", "BottomButtons/Equip", "BottomButtons/Sell", "BottomButtons/BreakDown", "BottomButtons/Reforge", "Close");
 			Under<UILabel>(t, "BottomButtons/Sell/PriceLabel");
 			Under<UILabel>(t, "BottomButtons/CharacterPS/Label");
 
-			// The bag's grid: a clipped scroll view with two rows of four cells; a cell selects its item.
+			// The bag's grid: a clipped scroll view showing three rows of four cells (the tutorial's Equip step
+			// points at the tenth item), a fourth row to wrap; a cell selects its item.
 			GameObject scroll = Under(t, "Package/ItemsPanel/ScrollView");
 			UIPanel panel = scroll.AddComponent<UIPanel>();
-			panel.baseClipRegion = new Vector4(0, 0, 400, 200);
+			panel.baseClipRegion = new Vector4(0, 0, 400, 300);
 			UIScrollView scrollView = scroll.AddComponent<UIScrollView>();
 			scrollView.movement = UIScrollView.Movement.Vertical;
 			SpringPanel spring = scroll.AddComponent<SpringPanel>();
 			UIWrapContent wrapContent = Under<UIWrapContent>(scroll.transform, "Wrap");
-			for (int row = 0; row < 2; row++)
+			for (int row = 0; row < 4; row++)
 			{
 				GameObject set = Under(wrapContent.transform, "Set" + row);
 				set.AddComponent<UIWidget>().height = 100;
@@ -140,18 +140,45 @@ namespace Host
 			Under<UILabel>(result, "ItemNameLabel");
 			Under<UILabel>(result, "ItemCountLabel");
 			Under<UIPreview>(t, "PreviewAnchor/PlayerPerviewCtrl");
-			screen._allButtons = new BoxCollider[0];
+			// the buttons the tutorial locks but one (LockButtons)
+			screen._allButtons = buttons;
 		}
 
-		/// <summary>The gate animation the result page plays (UIGachaAnim with its gate and mask).</summary>
+		/// <summary>The gate animation the result page plays (UIGachaAnim with its gate and mask), its timeline
+		/// playing by itself: the sound at the start, the gate opening after a second, the end after two.</summary>
 		static GameObject GachaAnimPrefab()
 		{
 			GameObject prefab = EngineHost.CreatePrefab("UIGachaAnim");
 			UIGachaAnim anim = prefab.AddComponent<UIGachaAnim>();
-			anim._gate = prefab.AddComponent<Animation>();
+			AnimationClip timeline = new AnimationClip { name = "gacha_timeline", length = 2f };
+			timeline.AddEvent(new AnimationEvent { functionName = "OnTimeLineStart", time = 0.01f });
+			timeline.AddEvent(new AnimationEvent { functionName = "OnGateOpenStart", time = 1f });
+			timeline.AddEvent(new AnimationEvent { functionName = "OnTimeLineFinish", time = 2f });
+			prefab.AddComponent<Animation>().clip = timeline;
+			prefab.AddComponent<PlayAutomatically>();
+			anim._gate = Under<Animation>(prefab.transform, "Gate");
 			anim.mask = Under<MeshRenderer>(prefab.transform, "Mask");
 			anim.mask.sharedMaterial = new Material("gacha_mask");
 			return prefab;
+		}
+
+		/// <summary>
+		/// Unity's part for an Animation that plays by itself (its playAutomatically): its default clip plays
+		/// when the object starts, and the clip's events reach the object's scripts as its time runs.
+		/// </summary>
+		public class PlayAutomatically : MonoBehaviour
+		{
+			void Start()
+			{
+				GetComponent<Animation>().Play();
+			}
+
+			void Update()
+			{
+				// reading a state brings its time up to now, firing the events passed
+				foreach (AnimationState state in GetComponent<Animation>())
+					_ = state.enabled;
+			}
 		}
 
 		/// <summary>The cover page: the scroll view's grid with the card template it copies per offer.</summary>
@@ -219,8 +246,7 @@ namespace Host
 				Under<UISprite>(b, "CurrencySprite");
 			}
 			UIGachaDetailPage detail = node.AddComponent<UIGachaDetailPage>();
-			detail._allButtons = new BoxCollider[0];
-			Buttons(t, detail, "BottomPart/BuyButton", "BottomPart/BatchBuyButton", "Close");
+			detail._allButtons = Buttons(t, detail, "BottomPart/BuyButton", "BottomPart/BatchBuyButton", "Close");
 			return detail;
 		}
 
