@@ -32,8 +32,7 @@ public class AchievementTests : System.IDisposable
 	{
 		// The shipped achievements of ev_1: vp_5, then vp_40 and vp_100 one after another; kills_2.
 		int vp = GameTables.Number("EventAchievementData", "vp_40", "ScoreRequired"), kills = GameTables.Number("EventAchievementData", "kills_2", "ScoreRequired");
-		WorldKit.Tutorials();
-		RoleInfo role = WorldMapTests.SignIn(12, new Hashtable());
+		RoleInfo role = WorldMapTests.SignIn(12, new Hashtable(), BattleKit.TutorialsDone());
 
 		// vp_5 and vp_40 reached, vp_100 not.
 		role.Retrieve(WorldKit.H("eventboss", BossEvent(WorldKit.H("EventVPScore", vp), new Hashtable())));

@@ -32,12 +32,27 @@ internal static class BattleKit
 		return camera;
 	}
 
-	/// <summary>Every step of the host's tutorial (its TutorialDataObject.asset), done: the role's tutorial record of a player past it.</summary>
-	internal static Hashtable TutorialsDone()
+	/// <summary>The steps of the host's tutorial, as its TutorialDataObject.asset lists them (the host's assets
+	/// registered first when no world has registered them yet).</summary>
+	internal static List<TutorialData> TutorialSteps()
+	{
+		TutorialDataList asset = Resources.Load("Assets/Data/TutorialDataObject.asset") as TutorialDataList;
+		if (asset == null)
+		{
+			Host.Scenes.RegisterAssets();
+			asset = (TutorialDataList)Resources.Load("Assets/Data/TutorialDataObject.asset");
+		}
+		return asset._dataList;
+	}
+
+	/// <summary>Every step of the host's tutorial done but the ones named: the role's tutorial record of a
+	/// player past it, or of one whom those steps are still ahead of.</summary>
+	internal static Hashtable TutorialsDone(params string[] ahead)
 	{
 		Hashtable done = new Hashtable();
-		foreach (TutorialData step in ((TutorialDataList)Resources.Load("Assets/Data/TutorialDataObject.asset"))._dataList)
-			done[step._name] = true;
+		foreach (TutorialData step in TutorialSteps())
+			if (Array.IndexOf(ahead, step._name) < 0)
+				done[step._name] = true;
 		return done;
 	}
 

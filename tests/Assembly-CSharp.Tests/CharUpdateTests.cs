@@ -19,7 +19,6 @@ public class CharUpdateTests : System.IDisposable
 	static void Town(int level, string starmap)
 	{
 		ConstellationTests.Role(level, starmap, new[] { "10:c_red_1:1" },
-			new[] { new TutorialData { _name = "ProficiencyUpdate", _type = TutorialTypes.TriggerType, _nextTutorialName = string.Empty } },
 			"{\"nickname\":\"Aria\",\"vip\":1,\"bagsize\":40}");
 		s_char = EconomyKit.Screen<UICharUpdate>("UICharUpdate");
 		s_stars = EconomyKit.Screen<UIConstellation>("UIConstellation");

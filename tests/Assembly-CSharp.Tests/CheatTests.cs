@@ -40,7 +40,7 @@ public class CheatTests : IDisposable
 	public void ThePlayerPanelsExpRaisesTheLevelByTheLevelTableAndItsHcAndEnergyComeFromTheServer()
 	{
 		// 60 XP short of level 2 (the XP of level 1 in the shipped level table)
-		ServerWorld world = TownTests.SignIn(1, new Hashtable(), null, () => WorldKit.Tutorials());
+		ServerWorld world = TownTests.SignIn(1, new Hashtable(), BattleKit.TutorialsDone(), null);
 		world.Player["roles"]["warrior"]["role_info"]["exp"] = N(GameTables.Shipped("PlayerLevelAttributesData")["1"]["XP"]) - 60;
 		world.SignInAs(EW_CONST.ROLETYPE.WARRIOR);
 		RoleInfo role = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
@@ -68,7 +68,7 @@ public class CheatTests : IDisposable
 	public void AddVpBeatsTheBossTheRoleFightsNowInTheRunningEventAndItsVpCountsForTheAchievements()
 	{
 		// the shipped event: boss_1 (5 VP) opens boss_2 (9 VP)
-		ServerWorld world = TownTests.SignIn(1, new Hashtable(), null, () => WorldKit.Tutorials());
+		ServerWorld world = TownTests.SignIn(1, new Hashtable(), BattleKit.TutorialsDone(), null);
 		Func<JsonNode> ev = () => world.Player["roles"]["warrior"]["eventboss"]?["event_list"]?["ev_1"];
 		OpenMenu();
 

@@ -30,11 +30,9 @@ public class ConstellationTests : System.IDisposable
 	}
 
 	/// <summary>The role that the star map reads (its page prefab and attribute list are the host's).</summary>
-	internal static void Role(int level, string starmap, string[] crystals, TutorialData[] tutorials = null,
-		string account = "{\"hc\":50,\"vip\":0,\"bagsize\":40}")
+	internal static void Role(int level, string starmap, string[] crystals, string account = "{\"hc\":50,\"vip\":0,\"bagsize\":40}")
 	{
 		EconomyKit.Start();
-		EconomyKit.Tutorials = tutorials ?? new TutorialData[0];
 		EconomyKit.SignIn(account, InventoryTests.Warrior(",\"constellation\":{\"starmap_data\":" + starmap + "}", level));
 		foreach (string c in crystals)
 		{

@@ -20,18 +20,14 @@ static class EconomyKit
 	/// <summary>How many requests had reached the edge stand-in at the last sign-in or Restate.</summary>
 	static int s_seen;
 
-	/// <summary>A fresh start: no world, the program's own tables, no tutorial step.</summary>
+	/// <summary>A fresh start: no world, the program's own tables.</summary>
 	public static void Start()
 	{
 		End();
 		EngineHost.Reset();
 		// A new start: no screen of an earlier scene still listens for UI events.
 		typeof(SingletonPtr<UIEventManager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		Tutorials = new TutorialData[0];
 	}
-
-	/// <summary>The steps of the tutorial for the next sign-in (none unless the test names them).</summary>
-	public static TutorialData[] Tutorials;
 
 	/// <summary>After a test: the world's stand-ins stopped, the client disconnected, the program's own tables again.</summary>
 	public static void End()
@@ -43,7 +39,7 @@ static class EconomyKit
 
 	/// <summary>
 	/// The stand-ins up and a player signed in through the client in the host's world: a new player's
-	/// values with gameInfo (keys of game_info) and role (sections of role_profile) merged in, loaded by the
+	/// values, past the host's tutorial, with gameInfo (keys of game_info) and role (sections of role_profile) merged in, loaded by the
 	/// client as a login loads them. screens: the test's screens, built under the host's UI root among its
 	/// own. Returns the role as the client has it.
 	/// </summary>
@@ -51,7 +47,6 @@ static class EconomyKit
 	{
 		s_world = new ServerWorld(EW_CONST.ROLETYPE.WARRIOR, () =>
 		{
-			WorldKit.Tutorials(Tutorials);
 			// The host's UI root again, with these screens among its own (UIManager knows the nodes it wakes with).
 			if (screens != null)
 			{
@@ -61,6 +56,8 @@ static class EconomyKit
 				EngineHost.EndBuild();
 			}
 		});
+		// past the host's tutorial
+		Profile()["role_info"]["tutorial"] = JsonNode.Parse(SydanoJson.jsonEncode(BattleKit.TutorialsDone()));
 		return Restate(gameInfo, role);
 	}
 

@@ -29,13 +29,10 @@ public class InventoryTests : System.IDisposable
 		return "{\"role_info\":{\"level\":" + level + ",\"sc\":" + sc + "},\"inventory\":" + Bag + more + "}";
 	}
 
-	/// <summary>A player with the <see cref="Warrior"/>, signed in (account: keys of its game_info; tutorials the
-	/// tutorial steps; screens: as EconomyKit.SignIn).</summary>
-	public static RoleInfo Role(string account = "{\"hc\":50,\"vip\":0,\"bagsize\":40}",
-		TutorialData[] tutorials = null, System.Action<Transform> screens = null)
+	/// <summary>A player with the <see cref="Warrior"/>, signed in (account: keys of its game_info; screens: as EconomyKit.SignIn).</summary>
+	public static RoleInfo Role(string account = "{\"hc\":50,\"vip\":0,\"bagsize\":40}", System.Action<Transform> screens = null)
 	{
 		EconomyKit.Start();
-		EconomyKit.Tutorials = tutorials ?? new TutorialData[0];
 		return EconomyKit.SignIn(account, Warrior(), screens);
 	}
 

@@ -29,7 +29,7 @@ public class TownTests : System.IDisposable
 	/// <summary>
 	/// A warrior signed in to the stand-ins (World) in the host's world; its level, story progress (story
 	/// id -> -1 unlocked, 0 new, 1..4 rating C..S) and finished tutorials as the server keeps them.
-	/// prepare: what the test puts over the host's world before the sign-in (tables, tutorial steps, screens).
+	/// prepare: what the test puts over the host's world before the sign-in (tables, screens).
 	/// </summary>
 	internal static ServerWorld SignIn(int level, Hashtable progress, Hashtable tutorial, System.Action prepare)
 	{
@@ -108,29 +108,27 @@ public class TownTests : System.IDisposable
 	/// camera, NPCs, tutorial highlight, the trigger table), the UI root with its screens (the currency
 	/// bar, the town HUD), and the scenes loadinglevel and Town_Castle.
 	/// </summary>
-	internal static UITownHUD EnterTown(Hashtable tutorial, params TutorialData[] steps)
+	internal static UITownHUD EnterTown(Hashtable tutorial)
 	{
-		return EnterTown(tutorial, LoadingLevel.LoadType.LoadTown, null, steps);
+		return EnterTown(tutorial, LoadingLevel.LoadType.LoadTown, null);
 	}
 
-	/// <summary>load: what the loading scene is asked to do; screen: one more screen of the UI root; steps: the
-	/// tutorial's steps (null: the host's); tables: further tables, registered over the program's own.</summary>
-	internal static UITownHUD EnterTown(Hashtable tutorial, LoadingLevel.LoadType load, System.Func<UINodeDelegate> screen, TutorialData[] steps,
+	/// <summary>load: what the loading scene is asked to do; screen: one more screen of the UI root; tables:
+	/// further tables, registered over the program's own.</summary>
+	internal static UITownHUD EnterTown(Hashtable tutorial, LoadingLevel.LoadType load, System.Func<UINodeDelegate> screen,
 		System.Action tables = null, Hashtable progress = null)
 	{
-		UITownHUD hud = SignInForTown(tutorial, screen, steps, tables, progress);
+		UITownHUD hud = SignInForTown(tutorial, screen, tables, progress);
 		Load(load);
 		return hud;
 	}
 
-	/// <summary>EnterTown up to the loading scene: the sign-in, with the finished tutorials (null: past the
-	/// tutorial), steps and tables, and the UI root again with the extra screen.</summary>
-	static UITownHUD SignInForTown(Hashtable tutorial, System.Func<UINodeDelegate> screen, TutorialData[] steps, System.Action tables, Hashtable progress)
+	/// <summary>EnterTown up to the loading scene: the sign-in, with the finished tutorials (null: past the host's
+	/// tutorial) and tables, and the UI root again with the extra screen.</summary>
+	static UITownHUD SignInForTown(Hashtable tutorial, System.Func<UINodeDelegate> screen, System.Action tables, Hashtable progress)
 	{
-		SignIn(12, progress ?? new Hashtable(), tutorial ?? new Hashtable(), () =>
+		SignIn(12, progress ?? new Hashtable(), tutorial ?? BattleKit.TutorialsDone(), () =>
 		{
-			if (steps != null)
-				WorldKit.Tutorials(steps);
 			if (tables != null)
 				tables();
 			if (screen != null)
@@ -147,8 +145,6 @@ public class TownTests : System.IDisposable
 				EngineHost.EndBuild();
 			}
 		});
-		if (tutorial == null)
-			World.Change(role => role["role_info"]["tutorial"] = JsonNode.Parse(SydanoJson.jsonEncode(BattleKit.TutorialsDone())));
 		return UIManager.Instance._uiNodeRoot.Find("TownHUD").GetComponent<UITownHUD>();
 	}
 
@@ -166,7 +162,7 @@ public class TownTests : System.IDisposable
 	/// town shows shown at a time (0: as many as the town's config), and frames until the town is loaded.</summary>
 	static string[] InTown(out UITownHUD hud, int n, int shown = 0)
 	{
-		hud = SignInForTown(null, null, null, null, null);
+		hud = SignInForTown(null, null, null, null);
 		string[] others = Others(n);
 		if (shown > 0)
 			((TownConfig)Resources.Load("Assets/Town/town_config.asset"))._playerMaxCount = shown;
@@ -239,7 +235,7 @@ public class TownTests : System.IDisposable
 	public void TheLocalPlayerWalkingIntoAStoryTriggerPlaysItsStoryOnceAndOthersDoNot()
 	{
 		// the town's story trigger (the shipped trigger table's)
-		SignInForTown(null, null, null, null, null);
+		SignInForTown(null, null, null, null);
 		string other = Others(1)[0];
 		Load(LoadingLevel.LoadType.LoadTown);
 		Arrive();
@@ -260,7 +256,7 @@ public class TownTests : System.IDisposable
 	{
 		// the shop's area in the shipped trigger table: an interactive element on the player entering and
 		// leaving (persist mode, 2) that plays the shop's music
-		EnterTown(null, LoadingLevel.LoadType.LoadTown, null, null);
+		EnterTown(null);
 		Arrive();
 		Assert.Equal("bgm_town", SoundManager.Instance.CurrentPlayingMusicName);
 		InteractiveElementTrigger area = Object.FindObjectOfType<InteractiveElementTrigger>();
@@ -280,13 +276,13 @@ public class TownTests : System.IDisposable
 	[Fact]
 	public void BackFromAMissionForTheInventoryTheTownOpensItUnlessATutorialNeedsTheHud()
 	{
-		UITownHUD hud = EnterTown(null, LoadingLevel.LoadType.LoadTownForInventory, null, null);
+		UITownHUD hud = EnterTown(null, LoadingLevel.LoadType.LoadTownForInventory, null);
 		Arrive();
 		Assert.Equal("UIInventory", UIManager.Instance.GetCurrentOpenNodeName());
 		Assert.False(hud.gameObject.activeSelf);
 
 		// the first mission played: the equip step is next
-		hud = EnterTown(WorldKit.H("EnterMission1_1", true), LoadingLevel.LoadType.LoadTownForInventory, null, null);
+		hud = EnterTown(BattleKit.TutorialsDone("Equip"), LoadingLevel.LoadType.LoadTownForInventory, null);
 		Arrive();
 		Assert.Equal("TownHUD", UIManager.Instance.GetCurrentOpenNodeName());
 		Assert.True(hud.gameObject.activeSelf);
@@ -316,7 +312,7 @@ public class TownTests : System.IDisposable
 	public void WithEveryTutorialDoneTheTownShowsTheDaysLoginRewardWhichIsClaimedOnce()
 	{
 		// the shipped table's first day of each month gives 20 HC
-		EnterTown(null, LoadingLevel.LoadType.LoadTown, null, null);
+		EnterTown(null);
 		Arrive();
 		UILoginRewards screen = UIManager.Instance._uiNodeRoot.Find("UILoginRewards").GetComponent<UILoginRewards>();
 		Assert.True(ServerWorld.StepUntil(() => screen.gameObject.activeSelf));

@@ -4,9 +4,9 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The tutorials: their steps' progress kept by the edge stand-in (stubs/Server) in the role's tutorial
-// record, which tutorial.start_tutorial and tutorial.complete_tutorial write, and what each step lets
-// the player tap in town and on the world map.
+// The host's tutorial (its TutorialDataObject.asset): its steps' progress kept by the edge stand-in
+// (stubs/Server) in the role's tutorial record, which tutorial.start_tutorial and
+// tutorial.complete_tutorial write, and what each step lets the player tap in town and on the world map.
 public class TutorialTests : System.IDisposable
 {
 	public void Dispose()
@@ -14,38 +14,24 @@ public class TutorialTests : System.IDisposable
 		TownTests.Leave();
 	}
 
-	static TutorialData Step(string name, TutorialTypes type, string next, bool needTownUI = true, bool enabled = true, string storyId = "")
+	/// <summary>The host's tutorial chain (its asset's): from its head, the first normal step, each step's next.</summary>
+	static List<TutorialData> Chain()
 	{
-		TutorialData td = Step(name, type, next, needTownUI, enabled);
-		td._storyId = storyId;
-		return td;
+		List<TutorialData> steps = BattleKit.TutorialSteps();
+		List<TutorialData> chain = new List<TutorialData>();
+		for (TutorialData step = steps.First(s => s._type == default(TutorialTypes)); step != null; )
+		{
+			chain.Add(step);
+			string next = step._nextTutorialName;
+			step = steps.FirstOrDefault(s => s._name == next);
+		}
+		return chain;
 	}
 
-	static TutorialData Step(string name, TutorialTypes type, string next, bool needTownUI, bool enabled)
-	{
-		TutorialData td = new TutorialData();
-		td._name = name;
-		td._type = type;
-		td._nextTutorialName = next;
-		td._needCheckTownUI = needTownUI;
-		td._isEnable = enabled;
-		return td;
-	}
-
-	/// <summary>A trigger tutorial listed first, then the chain Welcome -> Tour -> Farewell (Tour switched off).</summary>
-	static void Chain()
-	{
-		WorldKit.Tutorials(
-			Step("Move", TutorialTypes.TriggerType, string.Empty, false),
-			Step("Welcome", TutorialTypes.NormalType, "Tour"),
-			Step("Tour", TutorialTypes.NormalType, "Farewell", true, false),
-			Step("Farewell", TutorialTypes.NormalType, string.Empty));
-	}
-
-	/// <summary>A warrior of level 3 signed in with the chain's tutorials finished as given.</summary>
+	/// <summary>A warrior of level 3 signed in with the host's tutorial finished as given.</summary>
 	static void SignIn(Hashtable tutorial)
 	{
-		TownTests.SignIn(3, new Hashtable(), tutorial, Chain);
+		TownTests.SignIn(3, new Hashtable(), tutorial, null);
 	}
 
 	/// <summary>The tutorials named in the requests of a route that reached the edge stand-in.</summary>
@@ -57,35 +43,41 @@ public class TutorialTests : System.IDisposable
 	[Fact]
 	public void OpeningTownStartsTheCurrentTutorialOnTheServerOnce()
 	{
-		SignIn(null);
+		// the chain's first step ahead, every other step done
+		string head = Chain()[0]._name;
+		TownTests.EnterTown(BattleKit.TutorialsDone(head));
 		TutorialManager tutorials = TutorialManager.Instance;
-		Assert.Equal("Welcome", tutorials.CurrentTutorialName);
+		Assert.Equal(head, tutorials.CurrentTutorialName);
 
-		tutorials.CheckCondition(TriggerConditions.OnOpenTownUI);
-		Assert.True(tutorials.IsTutorialActive("Welcome"));
-		Assert.True(ServerWorld.StepUntil(() => tutorials.SaveData.ContainsKey("Welcome")));
-		Assert.False(tutorials.IsCompleteTutorial("Welcome"));
+		TownTests.Arrive();
+		Assert.True(tutorials.IsTutorialActive(head));
+		Assert.True(ServerWorld.StepUntil(() => tutorials.SaveData.ContainsKey(head)));
+		Assert.False(tutorials.IsCompleteTutorial(head));
 
+		// the town UI opened again
 		tutorials.CheckCondition(TriggerConditions.OnOpenTownUI);
 		EngineHost.Step(0.02f);
-		Assert.Equal(new[] { "Welcome" }, Sent("tutorial.start_tutorial"));
-		Assert.Equal("Welcome", tutorials.CurrentTutorialName);
+		Assert.Equal(new[] { head }, Sent("tutorial.start_tutorial"));
+		Assert.Equal(head, tutorials.CurrentTutorialName);
 	}
 
 	[Fact]
-	public void SavedProgressMovesTheChainPastDoneAndSwitchedOffSteps()
+	public void SavedProgressMovesTheChainPastDoneSteps()
 	{
-		// Tour was started but is switched off in the data: it counts as done.
-		SignIn(WorldKit.H("Welcome", true, "Tour", false));
+		// the chain's last step and a step of its own trigger (not on the chain) ahead, every other step done
+		List<TutorialData> chain = Chain();
+		string head = chain[0]._name, last = chain[chain.Count - 1]._name;
+		string trigger = BattleKit.TutorialSteps().First(s => s._type == TutorialTypes.TriggerType)._name;
+		SignIn(BattleKit.TutorialsDone(last, trigger));
 		TutorialManager tutorials = TutorialManager.Instance;
-		Assert.Equal("Farewell", tutorials.CurrentTutorialName);
+		Assert.Equal(last, tutorials.CurrentTutorialName);
 		Assert.False(tutorials.IsCompleteAllNormalTutorial());
-		Assert.True(tutorials.CanStart("Farewell"));
-		Assert.False(tutorials.CanStart("Welcome"));
-		Assert.True(tutorials.CanStart("Move"));
+		Assert.True(tutorials.CanStart(last));
+		Assert.False(tutorials.CanStart(head));
+		Assert.True(tutorials.CanStart(trigger));
 
 		// The cheat panel finishes the last step on the server; the role's info brings it back.
-		TownTests.World.Send(CGSGenerator.TestCompleteTutorial("Farewell"));
+		TownTests.World.Send(CGSGenerator.TestCompleteTutorial(last));
 		TownTests.World.SignInAs(EW_CONST.ROLETYPE.WARRIOR);
 		Assert.True(TutorialManager.Instance.IsCompleteAllNormalTutorial());
 		Assert.Equal(string.Empty, TutorialManager.Instance.CurrentTutorialName);
@@ -117,16 +109,19 @@ public class TutorialTests : System.IDisposable
 		return names.ToArray();
 	}
 
+	/// <summary>In town (its clock set by the server's) with the tutorial as given, the first mission's story new.</summary>
+	static UITownHUD AtTheFirstMission(Hashtable tutorial)
+	{
+		UITownHUD hud = TownTests.EnterTown(tutorial, LoadingLevel.LoadType.LoadTown, null,
+			() => Timer.TrySyncServerTime(WorldKit.H("server_time", (double)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds())), WorldKit.H("chapter_1_1", 0));
+		TownTests.Arrive();
+		return hud;
+	}
+
 	[Fact]
 	public void AfterTheTutorialMissionTheTownAndThenTheMapLetOnlyTheWayToTheNextStoryBeTappedAndPointAtIt()
 	{
-		UITownHUD hud = TownTests.EnterTown(WorldKit.H("StoryTutorial", true), LoadingLevel.LoadType.LoadTown, null,
-			new[] {
-				Step("StoryTutorial", TutorialTypes.NormalType, "EnterMission1_1", false),
-				Step("EnterMission1_1", TutorialTypes.NormalType, "Equip", true, true, "chapter_1_1"),
-				Step("Equip", TutorialTypes.NormalType, string.Empty) },
-			() => Timer.TrySyncServerTime(WorldKit.H("server_time", (double)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds())), WorldKit.H("chapter_1_1", 0));
-		TownTests.Arrive();
+		UITownHUD hud = AtTheFirstMission(BattleKit.TutorialsDone("EnterMission1_1"));
 		UIWorldMap map = UIManager.Instance._uiNodeRoot.Find("UIWorldMap").GetComponent<UIWorldMap>();
 
 		Assert.True(ServerWorld.StepUntil(() => TutorialManager.Instance.SaveData.ContainsKey("EnterMission1_1")));
@@ -150,32 +145,46 @@ public class TutorialTests : System.IDisposable
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 
+	/// <summary>In town with the first mission's step ahead (started in an earlier session when started is
+	/// true) and the step after it, every other step done: the map opened from the HUD, the step's story
+	/// chosen and its helpers' menu asked for, then the fight started as UIWorldMap.Fight tells it.</summary>
+	static UITownHUD ToTheFirstMission(bool started)
+	{
+		Hashtable tutorial = BattleKit.TutorialsDone("EnterMission1_1", "Equip");
+		if (started)
+			tutorial["EnterMission1_1"] = false;
+		UITownHUD hud = AtTheFirstMission(tutorial);
+		UIWorldMap map = UIManager.Instance._uiNodeRoot.Find("UIWorldMap").GetComponent<UIWorldMap>();
+		hud.Message(hud.transform.FindChild("world_map_button").gameObject);
+		Assert.True(ServerWorld.StepUntil(() => map.gameObject.activeSelf));
+		UIWorldMapItem chapter = map._uiQuestGrid.GetComponentInChildren<UIWorldMapItem>();
+		chapter.OnClickButton(chapter.transform.FindChild("1").gameObject);
+		map.Message(map._uiQuestDetial.transform.FindChild("quest_next_button").gameObject);
+		// the helpers' list comes from the edge stand-in; the menu then shows and points at the solo fight
+		Assert.True(ServerWorld.StepUntil(() => Highlighted() == "solo_fight_button Down"), "the helpers' menu: " + Highlighted());
+		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionStart, LevelManager.Categorys.PlayerStory, "chapter_1_1");
+		EngineHost.Step(0.02f);
+		Assert.Null(Highlighted());
+		return hud;
+	}
+
 	[Fact]
 	public void WinningTheStepsStorySendsItsCompletionAndBackInTownTheEquipStepLeadsToTheInventory()
 	{
-		UITownHUD hud = TownTests.EnterTown(WorldKit.H("StoryTutorial", true),
-			Step("StoryTutorial", TutorialTypes.NormalType, "EnterMission1_3", false),
-			Step("EnterMission1_3", TutorialTypes.NormalType, "Equip", true, true, "story_1_1"),
-			Step("Equip", TutorialTypes.NormalType, string.Empty));
-		TownTests.Arrive();
-		Assert.True(ServerWorld.StepUntil(() => TutorialManager.Instance.SaveData.ContainsKey("EnterMission1_3")));
-		// This step only points at the map: every button stays usable.
-		Assert.Equal("world_map_button Right", Highlighted());
-		Assert.Contains("inventory_button", Tappable(hud));
+		UITownHUD hud = ToTheFirstMission(false);
 
-		// the battle_end reply of a won story_1_1, as LevelManager hands it on
-		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionComplete, LevelManager.Categorys.PlayerStory, "story_1_1");
+		// the battle_end reply of a won chapter_1_1, as LevelManager hands it on
+		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionComplete, LevelManager.Categorys.PlayerStory, "chapter_1_1");
 		EngineHost.Step(0.02f);
-		Assert.Null(Highlighted());
 		Assert.True(ServerWorld.StepUntil(() => TutorialManager.Instance.CurrentTutorialName == "Equip"));
-		Assert.Equal(new[] { "EnterMission1_3" }, Sent("tutorial.complete_tutorial"));
+		Assert.Equal(new[] { "EnterMission1_1" }, Sent("tutorial.complete_tutorial"));
 
 		// Back to town for the world map: the tutorial's town screen comes first.
 		LevelManager.Instance.ClearAndGoToTownForNode(LoadingLevel.LoadType.LoadTownForWorldmap);
 		Assert.True(ServerWorld.StepUntil(() => TutorialManager.Instance.SaveData.ContainsKey("Equip")));
 		EngineHost.Step(0.02f);
 		Assert.Equal("TownHUD", UIManager.Instance.GetCurrentOpenNodeName());
-		Assert.Equal(new[] { "EnterMission1_3", "Equip" }, Sent("tutorial.start_tutorial"));
+		Assert.Equal(new[] { "EnterMission1_1", "Equip" }, Sent("tutorial.start_tutorial"));
 		Assert.Equal(new[] { "inventory_button" }, Tappable(hud));
 		Assert.Equal("inventory_button Down Equip_1", Highlighted());
 		Assert.Equal(0, EngineHost.ExceptionCount);
@@ -184,25 +193,24 @@ public class TutorialTests : System.IDisposable
 	[Fact]
 	public void OnlyTheStepsOwnStoryEndsItAndAStepStartedInAnEarlierSessionIsNotStartedAgain()
 	{
-		TownTests.EnterTown(WorldKit.H("StoryTutorial", true, "EnterMission1_3", false),
-			Step("StoryTutorial", TutorialTypes.NormalType, "EnterMission1_3", false),
-			Step("EnterMission1_3", TutorialTypes.NormalType, "Equip", true, true, "story_1_1"),
-			Step("Equip", TutorialTypes.NormalType, string.Empty));
-		TownTests.Arrive();
+		ToTheFirstMission(true);
 
-		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionComplete, LevelManager.Categorys.PlayerStory, "story_1_2");
-		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionComplete, LevelManager.Categorys.DailyDungeon, "story_1_1");
-		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionComplete, LevelManager.Categorys.PlayerStory, "story_1_1");
+		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionComplete, LevelManager.Categorys.PlayerStory, "chapter_1_2");
+		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionComplete, LevelManager.Categorys.DailyDungeon, "chapter_1_1");
+		EngineHost.Step(0.02f);
+		Assert.Equal("EnterMission1_1", TutorialManager.Instance.CurrentTutorialName);
+		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionComplete, LevelManager.Categorys.PlayerStory, "chapter_1_1");
 		Assert.True(ServerWorld.StepUntil(() => TutorialManager.Instance.CurrentTutorialName == "Equip"));
 		Assert.Empty(Sent("tutorial.start_tutorial"));
-		Assert.Equal(new[] { "EnterMission1_3" }, Sent("tutorial.complete_tutorial"));
+		Assert.Equal(new[] { "EnterMission1_1" }, Sent("tutorial.complete_tutorial"));
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 
 	[Fact]
 	public void AfterTheGachaStepTheTownAsksForANicknameAndTheServerRecordsThatStepAsDone()
 	{
-		UITownHUD hud = TownTests.EnterTown(WorldKit.H("Gacha", true), Step("Gacha", TutorialTypes.NormalType, string.Empty));
+		// the chain done, the nickname's step ahead
+		UITownHUD hud = TownTests.EnterTown(BattleKit.TutorialsDone("NickName"));
 		TownTests.Arrive();
 		Assert.True(hud.changeNickname.gameObject.activeSelf);
 
@@ -223,9 +231,7 @@ public class TutorialTests : System.IDisposable
 	[Fact]
 	public void TheEquipStepPointsAtTheGearWonInTheFirstMissionBehindTheStartingOutfitAndEquippingItEndsTheStep()
 	{
-		UITownHUD hud = TownTests.EnterTown(WorldKit.H("EnterMission1_1", true),
-			Step("EnterMission1_1", TutorialTypes.NormalType, "Equip", true, true, "chapter_1_1"),
-			Step("Equip", TutorialTypes.NormalType, string.Empty));
+		UITownHUD hud = TownTests.EnterTown(BattleKit.TutorialsDone("Equip"));
 		TownTests.Arrive();
 		Assert.Equal("inventory_button Down Equip_1", Highlighted());
 		// the program's new role, its outfit worn, and the gloves the tutorial's win of mission 1_1 gives (QuestData's TutorialLoot)

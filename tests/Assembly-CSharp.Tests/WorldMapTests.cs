@@ -146,14 +146,6 @@ internal static class WorldKit
 		typeof(SydanoCore).GetMethod("UpdateSentMessage", Private).Invoke(SydanoCore.Instance(), null);
 	}
 
-	/// <summary>The tutorial asset (Assets/Data/TutorialDataObject.asset) with the given steps.</summary>
-	public static void Tutorials(params TutorialData[] steps)
-	{
-		TutorialDataList list = ScriptableObject.CreateInstance<TutorialDataList>();
-		list._dataList.AddRange(steps);
-		Resources.RegisterPrefab("Assets/Data/TutorialDataObject.asset", list);
-	}
-
 	public static Hashtable H(params object[] pairs)
 	{
 		Hashtable table = new Hashtable();
