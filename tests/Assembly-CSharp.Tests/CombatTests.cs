@@ -2,49 +2,61 @@ using System.Collections;
 using UnityEngine;
 using Xunit;
 
-public class CombatTests
+/// <summary>
+/// The battle's rules on the host's actors (its actor list: warrior_player, goblin), spawned as a level spawns
+/// them with the attributes of a level's enemy table: the damage formula, factions, death, super armor, the hurt
+/// state, a skill's god time, and mission 1_1's story trigger.
+/// </summary>
+public class CombatTests : System.IDisposable
 {
-	const EW_AC_FACTIOH_TYPE Friends = (EW_AC_FACTIOH_TYPE)EW_CONST.LAYER_FRIENT;
-	const EW_AC_FACTIOH_TYPE Enemies = (EW_AC_FACTIOH_TYPE)EW_CONST.LAYER_ENEMY;
-
-	/// <summary>The battle scene's effect manager, on low graphics quality (hit effects are skipped).</summary>
-	static void MakeScene()
+	public void Dispose()
 	{
-		EngineHost.Reset();
-		GraphicQualityManager.graphicQuality = GraphicsQuality.Low;
-		new GameObject("GlobalEffectManager").AddComponent<GlobalEffectManager>();
+		BattleKit.End();
 	}
 
-	/// <summary>An actor as a level spawns it: model with ActionController, logic child with the AI and hurt agent,
-	/// stats parsed from its attribute table row.</summary>
-	static ActionController MakeActor(string name, EW_AC_FACTIOH_TYPE faction, Hashtable row, bool superArmor = false, AC_BASECONF_TYPE type = AC_BASECONF_TYPE.BATTLE_AI_ENEMY_MC)
+	/// <summary>The host's world of a battle (MissionTests.Battle: its assets, managers, actor pools) and its level
+	/// scene with one hero point, where the player is born (triggers: none).</summary>
+	static void MakeScene()
 	{
+		MissionTests.Battle();
+		s_goblins = 0;
 		EngineHost.BeginBuild();
-		GameObject go = new GameObject(name);
-		go.AddComponent<BoxCollider>();
-		ActionController ac = go.AddComponent<ActionController>();
-		GameObject logic = new GameObject(name + "_logic");
-		logic.transform.parent = go.transform;
-		AINormalWarrior ai = logic.AddComponent<AINormalWarrior>();
-		logic.AddComponent<HurtAgentNormal>();
-		logic.AddComponent<EotAgent>();
-		logic.AddComponent<EWStateHurt_meleeNormal>();
-		if (superArmor)
-		{
-			ai._hasSuperArmor = true;
-			ai._superArmorValue = 1000;
-			ai._superArmorAbsorb = 0.5f;
-		}
-		ACDataConfig config = ScriptableObject.CreateInstance<ACDataConfig>();
-		config._basicConfig = new ACBasicConfig();
-		config._basicConfig._faction = faction;
-		config._basicConfig._configType = type;
-		config._attributeConfig = ScriptableObject.CreateInstance<ACAttributeConfig>();
-		config._attributeConfig.ParseData(row);
-		ac.DataConfig = config;
+		Host.Scenes.BuildMissionLevel();
 		EngineHost.EndBuild();
-		ac.ACToSpawn();
-		return ac;
+		TriggerAnalyse.Instance.UnzipData(HeroPointOnly());
+	}
+
+	/// <summary>A level's trigger table with only its hero point, at the origin.</summary>
+	internal static Hashtable HeroPointOnly()
+	{
+		return WorldKit.H("TRHPD", WorldKit.A(WorldKit.H("HPPos", WorldKit.A(0.0, 0.0, 0.0), "HPRot", 0.0)), "TRCT", new ArrayList(), "TRTD", new ArrayList());
+	}
+
+	/// <summary>
+	/// An actor of the host's actor list as a level spawns it: the pool of its kind made from its prefabs and
+	/// config (LevelManager.CreateACObjectWithSkillAndGear, as for the level's enemy table, with the skill levels
+	/// of its SkillList), then one taken from the pool (SpawnAC) with its attributes, those of a level's enemy Attrs
+	/// (Hp, Attack, Defence ...). A "_player" is born at the level's hero point, the others at x.
+	/// </summary>
+	internal static ActionController Spawn(string actorId, Hashtable attrs, float x = 0f, Hashtable skills = null)
+	{
+		LevelManager level = LevelManager.Instance;
+		if (!CacheObjectPoolManager.Inst.CheckHasPool(actorId))
+			CacheObjectPoolManager.Inst.CreatePoolForObject<CacheACInfo>(actorId, 3, level.CreateACObjectWithSkillAndGear(actorId, attrs, skills, null).ThisObject);
+		return level.SpawnAC(actorId, new Vector3(x, 0f, 0f), 0f, attrs, null, false);
+	}
+
+	/// <summary>The host's local warrior (a friend) and goblins (enemies), each with its row's stats.</summary>
+	static ActionController Hero(Hashtable row)
+	{
+		return Spawn("warrior_player", row);
+	}
+
+	static int s_goblins;
+
+	static ActionController Goblin(Hashtable row)
+	{
+		return Spawn("goblin", row, 10f * ++s_goblins);
 	}
 
 	/// <summary>Every hit rolls a crit at least 5% of the time (the mission's random), so the attackers here
@@ -84,8 +96,8 @@ public class CombatTests
 	public void BulletHitLowersTargetHPByFormulaDamage()
 	{
 		MakeScene();
-		ActionController hero = MakeActor("hero", Friends, Row(1000, 100, 10));
-		ActionController goblin = MakeActor("goblin", Enemies, Row(1000, 50, 30));
+		ActionController hero = Hero(Row(1000, 100, 10));
+		ActionController goblin = Goblin(Row(1000, 50, 30));
 
 		Shoot(hero, goblin);
 
@@ -99,10 +111,11 @@ public class CombatTests
 	public void SameFactionIsNotHurt()
 	{
 		MakeScene();
-		ActionController hero = MakeActor("hero", Friends, Row(1000, 100, 10));
-		ActionController friend = MakeActor("friend", Friends, Row(1000, 50, 30));
+		// two goblins: the one's bullet passes through the other
+		ActionController goblin = Goblin(Row(1000, 100, 10));
+		ActionController friend = Goblin(Row(1000, 50, 30));
 
-		Assert.False(Shoot(hero, friend).IsDead);
+		Assert.False(Shoot(goblin, friend).IsDead);
 		Assert.Equal(1000, friend.HP);
 	}
 
@@ -113,12 +126,13 @@ public class CombatTests
 		Hashtable heroRow = Row(1000, 100, 10);
 		heroRow["CritValue"] = 2.0;
 		heroRow["FireDamageBoost"] = 0.5;
-		ActionController hero = MakeActor("hero", Friends, heroRow);
+		ActionController hero = Hero(heroRow);
 		Hashtable ogreRow = Row(1000, 50, 30);
 		ogreRow["ResilienceValue"] = 0.5;
 		ogreRow["FireDamageReduce"] = 0.1;
-		ActionController ogre = MakeActor("ogre", Enemies, ogreRow);
-		ActionController golem = MakeActor("golem", Enemies, Row(1000, 50, 200));
+		ActionController ogre = Goblin(ogreRow);
+		// an enemy of another kind (its own pool: a pool's actors keep the stats of its first)
+		ActionController golem = Spawn("warrior_pvp", Row(1000, 50, 200), 30f);
 
 		// crit: 70 * (2.0 - 0.5)
 		Shoot(hero, ogre);
@@ -137,8 +151,8 @@ public class CombatTests
 	public void TargetDiesAtZeroHPAndTakesNoMoreHits()
 	{
 		MakeScene();
-		ActionController hero = MakeActor("hero", Friends, Row(1000, 100, 10));
-		ActionController goblin = MakeActor("goblin", Enemies, Row(50, 50, 30));
+		ActionController hero = Hero(Row(1000, 100, 10));
+		ActionController goblin = Goblin(Row(50, 50, 30));
 
 		Assert.True(Shoot(hero, goblin).IsDead);
 		Assert.Equal(0, goblin.HP);
@@ -153,8 +167,13 @@ public class CombatTests
 	public void SuperArmorAbsorbsHalfTheDamage()
 	{
 		MakeScene();
-		ActionController hero = MakeActor("hero", Friends, Row(1000, 100, 10));
-		ActionController knight = MakeActor("knight", Enemies, Row(1000, 50, 30), true);
+		ActionController hero = Hero(Row(1000, 100, 10));
+		// the goblin in a knight's armor: its logic prefab's AI with super armor, as a knight's prefab sets it
+		AINormalWarrior armor = ((GameObject)Resources.Load("Assets/Actor/goblin_logic.prefab")).GetComponent<AINormalWarrior>();
+		armor._hasSuperArmor = true;
+		armor._superArmorValue = 1000;
+		armor._superArmorAbsorb = 0.5f;
+		ActionController knight = Goblin(Row(1000, 50, 30));
 
 		Shoot(hero, knight);
 
@@ -166,10 +185,10 @@ public class CombatTests
 	public void AHitPutsTheTargetInItsHurtStatePlayingTheHitsReaction()
 	{
 		MakeScene();
-		ActionController hero = MakeActor("hero", Friends, Row(1000, 100, 10));
-		ActionController goblin = MakeActor("goblin", Enemies, Row(1000, 50, 30));
-		AIAgent ai = goblin.GetComponentInChildren<AIAgent>();
-		ai.ActiveAI();
+		ActionController hero = Hero(Row(1000, 100, 10));
+		ActionController goblin = Goblin(Row(1000, 50, 30));
+		// its AI started as it was spawned
+		AIAgent ai = goblin.agtAI;
 
 		Shoot(hero, goblin, ELEMENT_TYPE.NONE, EW_HIT_TYPE.NORMAL);
 		EngineHost.Step(0.02f);
@@ -185,10 +204,10 @@ public class CombatTests
 	public void ASkillsGodTimeKeepsItsActorFromHarmUntilTheSkillEnds()
 	{
 		MakeScene();
-		ActionController hero = MakeActor("hero", Friends, Row(1000, 100, 10));
-		ActionController goblin = MakeActor("goblin", Enemies, Row(1000, 50, 30));
-		AttackNormalGodTime whirl = new GameObject("warrior_whirl").AddComponent<AttackNormalGodTime>();
-		whirl._godTime = 2f;
+		ActionController hero = Hero(Row(1000, 100, 10));
+		ActionController goblin = Goblin(Row(1000, 50, 30));
+		// the warrior's whirl (two seconds of god time)
+		AttackNormalGodTime whirl = hero.GetComponentInChildren<AttackNormalGodTime>(true);
 		whirl.InitAgent(hero.agtAI);
 
 		whirl.AttackEnter();
@@ -206,13 +225,12 @@ public class CombatTests
 	public void MissionOnesStoryTriggerStandsAtTheHeroPointAndThePlayerThereStartsItsStoryOnce()
 	{
 		// the host's level scene (its root, TriggerAnalyse, StoryManager), the level's triggers from the shipped row
-		EngineHost.Reset();
-		GraphicQualityManager.graphicQuality = GraphicsQuality.Low;
+		MissionTests.Battle();
 		Host.Scenes.BuildMissionLevel();
 		Hashtable quests = (Hashtable)SydanoJson.jsonDecode(System.IO.File.ReadAllText(System.IO.Path.Combine(Resources.RootPath, "JsonData", "QuestData.json")));
 		Hashtable scene = (Hashtable)((ArrayList)((Hashtable)quests["m_1_1"])["MissionConfigID"])[0];
 		TriggerAnalyse.Instance.UnzipData((Hashtable)((Hashtable)scene["TriggerGroupID"])["TriggerConfig"]);
-		ActionController hero = MakeActor("hero", Friends, Row(1000, 100, 10), false, AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL);
+		ActionController hero = Hero(Row(1000, 100, 10));
 		StoryTrigger story = Object.FindObjectOfType<StoryTrigger>();
 		Assert.Equal(TriggerAnalyse.Instance.GetHeroPoint(0).position, story.transform.position);
 		Assert.False(StoryManager.Instance._inStoryMode);

@@ -17,9 +17,6 @@ public class MissionTests : System.IDisposable
 		BattleKit.End();
 	}
 
-	const EW_AC_FACTIOH_TYPE Friends = (EW_AC_FACTIOH_TYPE)EW_CONST.LAYER_FRIENT;
-	const EW_AC_FACTIOH_TYPE Enemies = (EW_AC_FACTIOH_TYPE)EW_CONST.LAYER_ENEMY;
-
 	/// <summary>The managers of a battle for a warrior past the tutorial, without servers, in the host's
 	/// world: its assets (the actor list with the goblin, the loot chests, the camera ...) and scenes.</summary>
 	internal static void Battle()
@@ -36,33 +33,10 @@ public class MissionTests : System.IDisposable
 		LootManager.Instance.OnBundleDownloaded();
 	}
 
-	/// <summary>An actor as CombatTests builds it (crits always: the 1.2 floor); the hero walks into triggers.</summary>
-	static ActionController Fighter(string name, EW_AC_FACTIOH_TYPE faction, AC_BASECONF_TYPE type, int defense)
+	/// <summary>A level's enemy attributes (Hp, Attack, Defence ...): these crit always (the 1.2 floor).</summary>
+	static Hashtable Attrs(int defense)
 	{
-		EngineHost.BeginBuild();
-		GameObject go = new GameObject(name);
-		go.AddComponent<BoxCollider>();
-		ActionController ac = go.AddComponent<ActionController>();
-		GameObject logic = new GameObject(name + "_logic");
-		logic.transform.parent = go.transform;
-		logic.AddComponent<AINormalWarrior>();
-		logic.AddComponent<HurtAgentNormal>();
-		logic.AddComponent<EotAgent>();
-		ACDataConfig config = ScriptableObject.CreateInstance<ACDataConfig>();
-		config._basicConfig = new ACBasicConfig();
-		config._basicConfig._faction = faction;
-		config._basicConfig._configType = type;
-		config._attributeConfig = ScriptableObject.CreateInstance<ACAttributeConfig>();
-		config._attributeConfig.ParseData(WorldKit.H("Hp", 1000, "Attack", 100.0, "Defence", (double)defense, "CritRate", 1.0, "CritValue", 1.0));
-		ac.DataConfig = config;
-		EngineHost.EndBuild();
-		ac.ACToSpawn();
-		return ac;
-	}
-
-	static ActionController Hero()
-	{
-		return Fighter("hero", Friends, AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL, 10);
+		return WorldKit.H("Hp", 1000, "Attack", 100.0, "Defence", (double)defense, "CritRate", 1.0, "CritValue", 1.0);
 	}
 
 	static ArrayList V(double x, double y, double z)
@@ -86,23 +60,23 @@ public class MissionTests : System.IDisposable
 		return list;
 	}
 
-	/// <summary>A hero whose skill "mage_fireball" (the shipped skill: one hit, an AttackNormal) is learnt at the given level.</summary>
+	/// <summary>The shipped skill "mage_fireball" (one hit, an AttackNormal), with its level rows.</summary>
 	const string Skill = "mage_fireball";
 
+	/// <summary>The host's mage at the level's hero point, its skill "mage_fireball" learnt at the given level as a
+	/// level's SkillList gives it. The host's mage strikes with its one attack, so its attack agent is handed the
+	/// skill's node and config (its prefab's, once the mage's skills are in the host).</summary>
 	static ActionController SkilledHero(int level)
 	{
-		ActionController hero = Hero();
+		TriggerAnalyse.Instance.UnzipData(CombatTests.HeroPointOnly());
+		ActionController hero = CombatTests.Spawn("mage_player", Attrs(10), 0f, WorldKit.H(Skill, level));
+		AttackAgent agent = hero.GetComponentInChildren<AttackAgent>(true);
+		EWSkillMap map = agent._skillMaps[0];
+		map._skillConfigs = new[] { map._skillConfigs[0], new EWSkillConfig { _skillName = Skill, _keyBind = EW_KEY_BIND.NONE } };
 		EngineHost.BeginBuild();
-		GameObject attacks = new GameObject("attacks");
-		attacks.transform.parent = hero.transform;
-		AttackAgent agent = attacks.AddComponent<AttackAgent>();
-		agent._skillMaps = new[] { new EWSkillMap { _skillConfigs = new[] { new EWSkillConfig { _skillName = Skill, _keyBind = EW_KEY_BIND.NONE } } } };
-		GameObject skill = new GameObject(Skill);
-		skill.transform.parent = attacks.transform;
-		skill.AddComponent<AttackNormal>();
+		new GameObject(Skill).AddComponent<AttackNormal>().transform.parent = agent.transform;
 		EngineHost.EndBuild();
-		hero.ACDataConfig._skillDataList.Add(new RoleInfo.SkillInfo { skillId = Skill, skillLv = level });
-		hero.ACCreateCache();
+		agent.InitAgent(hero);
 		return hero;
 	}
 
@@ -118,13 +92,12 @@ public class MissionTests : System.IDisposable
 		try
 		{
 			ActionController hero = SkilledHero(2);
-			ActionController ogre = Fighter("ogre", Enemies, AC_BASECONF_TYPE.BATTLE_AI_ENEMY_MC, 30);
-			AttackBase slash = hero.GetComponentInChildren<AttackNormal>(true);
-			EWBullet blade = new GameObject("blade").AddComponent<EWBullet>();
-			blade._hitInfo = new BulletHitInfo[] { new BulletHitInfo() };
+			ActionController ogre = CombatTests.Spawn("goblin", Attrs(30), 10f);
+			AttackBase slash = hero.agtAttack.GetSkill(Skill)._attacks[0];
+			EWWeapon weapon = hero.GetComponentInChildren<EWWeapon>(true);
 
-			// the blade hits with the skill's info, as AIAgent.WeaponHitTarget does: (100 - 30) * 1.2 * the level's 1.5
-			hero.ResolveAttack(blade, slash._attackInfo, ogre, slash, null, null, EWCommand.CMD.HURT_HEAD);
+			// the mage's weapon hits with the skill's info, as AIAgent.WeaponHitTarget does: (100 - 30) * 1.2 * the level's 1.5
+			hero.ResolveAttack(weapon, slash._attackInfo, ogre, slash, null, null, EWCommand.CMD.HURT_HEAD);
 
 			Assert.Equal(1000 - 126, ogre.HP);
 			Assert.Equal(ELEMENT_TYPE.FIRE, slash._attackInfo._elemType);
@@ -283,8 +256,9 @@ public class MissionTests : System.IDisposable
 	/// <summary>A level with one trigger, the way out (PassLevel), that the player stands before.</summary>
 	static Hashtable ExitOnly()
 	{
-		return WorldKit.H("TRHPD", WorldKit.A(WorldKit.H("HPPos", V(0, 0, 0), "HPRot", 0.0)), "TRCT", new ArrayList(),
-			"TRTD", WorldKit.A(Trigger(1, "exit", true, (int)TriggerDetector.TriggerCallback.PassLevel, new ArrayList())));
+		Hashtable level = CombatTests.HeroPointOnly();
+		((ArrayList)level["TRTD"]).Add(Trigger(1, "exit", true, (int)TriggerDetector.TriggerCallback.PassLevel, new ArrayList()));
+		return level;
 	}
 
 	/// <summary>The story's battle_start, answered, and frames until the player stands in the level.</summary>
