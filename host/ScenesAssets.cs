@@ -27,10 +27,17 @@ namespace Host
 				new TutorialData { _name = "SkillUpdate", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "ProficiencyUpdate" },
 				// the training button of the character screen shows once this step has started (UICharUpdate)
 				new TutorialData { _name = "ProficiencyUpdate", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "Gacha" },
-				new TutorialData { _name = "Gacha", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = string.Empty },
+				new TutorialData { _name = "Gacha", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "ProficiencyAdvance" },
+				// the town points at the training button again until a part's training reaches level 3
+				new TutorialData { _name = "ProficiencyAdvance", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = string.Empty },
 				new TutorialData { _name = "NickName", _type = TutorialTypes.TriggerType, _isEnable = true, _nextTutorialName = string.Empty },
 				// after the chain, from level 6, the world map points at the daily dungeon of XP until one is entered
 				new TutorialData { _name = "DailyExp", _type = TutorialTypes.TriggerType, _isEnable = true, _nextTutorialName = string.Empty, _preconditionTutorialName = "Gacha" },
+				// the daily dungeons of SC (from level 7) and of materials (from level 8), each after the one before
+				new TutorialData { _name = "DailySC", _type = TutorialTypes.TriggerType, _isEnable = true, _nextTutorialName = string.Empty, _preconditionTutorialName = "DailyExp" },
+				new TutorialData { _name = "DailyMaterial", _type = TutorialTypes.TriggerType, _isEnable = true, _nextTutorialName = string.Empty, _preconditionTutorialName = "DailySC" },
+				// after the chain, from level 10, the star map's first socket and a crystal in it
+				new TutorialData { _name = "StarMap", _type = TutorialTypes.TriggerType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = string.Empty },
 				// the third mission's step, done before the new gear's popup (UIGotNewGear) opens in town
 				new TutorialData { _name = "EnterMission1_3", _type = TutorialTypes.TriggerType, _nextTutorialName = string.Empty },
 			};

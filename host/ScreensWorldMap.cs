@@ -115,7 +115,9 @@ namespace Host
 			GameObject dot = EngineHost.CreatePrefab("page_dot");
 			dot.AddComponent<UIToggle>().group = 3;
 			Resources.RegisterPrefab(PageDotPath, dot);
-			Prefab<DailyDungeonItem>(DailyPrefabPath, d => d.gameObject.AddComponent<BoxCollider>());
+			// a daily dungeon's item, one prefab per dungeon (DailyDungeonData's PrefabPath), so each is found by its name
+			foreach (string daily in new[] { DailyPrefabPath, "Assets/UI/ChapterNodes/daily_sc.prefab", "Assets/UI/ChapterNodes/daily_material.prefab" })
+				Prefab<DailyDungeonItem>(daily, d => d.gameObject.AddComponent<BoxCollider>());
 			Prefab<UIBossEventItem>("Assets/UI/ChapterNodes/UIBossEventItem.prefab", b => b.gameObject.AddComponent<BoxCollider>());
 			GameObject reward = EngineHost.CreatePrefab("QuestReward");
 			reward.AddComponent<UISprite>();

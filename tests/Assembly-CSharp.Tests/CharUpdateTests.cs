@@ -86,7 +86,7 @@ public class CharUpdateTests : System.IDisposable
 	{
 		Run(() =>
 		{
-			Town(9, "{\"Starmap_1\":{\"Attack1\":\"c_red_1\"}}");
+			Town(9, "{\"Starmap_1\":{\"SocketType1\":\"c_red_1\"}}");
 			Hud("Message_charinfo_button");
 			Assert.False(s_char._constellationButton.isEnabled);
 			Assert.True(s_char._constellationUnlockTip.gameObject.activeSelf);

@@ -89,18 +89,18 @@ public class ConstellationTests : System.IDisposable
 		Assert.Equal("IDS_SM1", Text(Detail + "NameLabel"));
 		Assert.Equal("IDS_ATTACK(2)", Text(Detail + "Table/Row0/AttrLabel"));
 		Assert.Equal("IDS_UNLOCK_LEVEL", Text(Detail + "Table/Row1/AttrLabel"));
-		Assert.True(Page("Starmap_1").FindChild("Sockets/Hp1/LockSprite").GetComponent<UISprite>().enabled);
-		Assert.Equal("socket_type_2", Page("Starmap_1").FindChild("Sockets/Attack1/TypeSprite").GetComponent<UISprite>().spriteName);
+		Assert.True(Page("Starmap_1").FindChild("Sockets/SocketType2/LockSprite").GetComponent<UISprite>().enabled);
+		Assert.Equal("socket_type_2", Page("Starmap_1").FindChild("Sockets/SocketType1/TypeSprite").GetComponent<UISprite>().spriteName);
 
 		// The socket opens the crystals of its type, the first one chosen.
-		ClickSocket("Starmap_1", "Attack1");
+		ClickSocket("Starmap_1", "SocketType1");
 		Assert.Equal("2", s_screen.transform.FindChild(Panel + "Crystals/Table/c_red_1/CountLabel").GetComponent<UILabel>().text);
 		Assert.True(s_screen.transform.FindChild(Panel + "EmbedButton").GetComponent<UIButton>().isEnabled);
 		Assert.Equal("2/" + Merged, Text(Panel + "UpgradeCrystalButton/CountLabel"));
 
 		s_screen.SendMessage("Message_EmbedButton");
 		Hashtable sent = Assert.Single(EconomyKit.Requests("constellation.embed"));
-		Assert.Equal(new object[] { "Starmap_1", "Attack1", "c_red_1" }, new[] { sent["starmap_id"], sent["socket_id"], sent["item_id"] });
+		Assert.Equal(new object[] { "Starmap_1", "SocketType1", "c_red_1" }, new[] { sent["starmap_id"], sent["socket_id"], sent["item_id"] });
 
 		Assert.Equal("IDS_ATTACK", Text(Detail + "Table/Row0/AttrLabel"));
 		Assert.Equal("+" + GameTables.Number("CrystalData", "c_red_1", "AttributeNumber"), Text(Detail + "Table/Row0/ValueLabel"));
@@ -127,7 +127,7 @@ public class ConstellationTests : System.IDisposable
 		Assert.True(Page("Starmap_2").FindChild("LockHintPanel").gameObject.activeSelf);
 		Assert.Equal("IDS_SM2_LOCK", Page("Starmap_2").FindChild("LockHintPanel/LockHintLabel").GetComponent<UILabel>().text);
 
-		ClickSocket("Starmap_1", "Hp1");
+		ClickSocket("Starmap_1", "SocketType2");
 		Assert.False(At(Panel + "Crystals/CrystalShopButton").activeSelf);
 		Assert.False(At(Panel + "Crystals/Table/Crystal").activeSelf);
 		Assert.Equal("IDS_SOCKET_UNLOCK_LEVEL", Text(Panel + "Crystals/HintLabel"));
@@ -147,16 +147,16 @@ public class ConstellationTests : System.IDisposable
 	[Fact]
 	public void MergingCountsTheSocketedCrystalAndTooFewAreRefused()
 	{
-		Town(10, "{\"Starmap_1\":{\"Attack1\":\"c_red_1\"}}", "10:c_red_1:2");
+		Town(10, "{\"Starmap_1\":{\"SocketType1\":\"c_red_1\"}}", "10:c_red_1:2");
 		Open();
 		Assert.Equal("+" + GameTables.Number("CrystalData", "c_red_1", "AttributeNumber"), Text(Detail + "Table/Row0/ValueLabel"));
-		ClickSocket("Starmap_1", "Attack1");
+		ClickSocket("Starmap_1", "SocketType1");
 		Assert.Equal("3/" + Merged, Text(Panel + "UpgradeCrystalButton/CountLabel"));
 		Assert.True(At(Panel + "UpgradeCrystalButton").GetComponent<UIButton>().isEnabled);
 
 		s_screen.SendMessage("Message_UpgradeCrystalButton");
 		Hashtable sent = Assert.Single(EconomyKit.Requests("constellation.convert"));
-		Assert.Equal(new object[] { "c_red_1", "Starmap_1", "Attack1" }, new[] { sent["item_id"], sent["starmap_id"], sent["socket_id"] });
+		Assert.Equal(new object[] { "c_red_1", "Starmap_1", "SocketType1" }, new[] { sent["item_id"], sent["starmap_id"], sent["socket_id"] });
 		Assert.Equal("c_red_2", (string)GameTables.Shipped("CrystalData")["c_red_1"]["CompoundResult"]);
 		Assert.Equal("+" + GameTables.Number("CrystalData", "c_red_2", "AttributeNumber"), Text(Detail + "Table/Row0/ValueLabel"));
 		Assert.Equal("IDS_MAX", Text(Panel + "UpgradeCrystalButton/CountLabel"));
@@ -164,7 +164,7 @@ public class ConstellationTests : System.IDisposable
 		EconomyKit.Set((System.Text.Json.Nodes.JsonObject)EconomyKit.Profile()["constellation"], "starmap_data", "{\"Starmap_1\":{}}");
 		EconomyKit.Restate(null, "{\"inventory\":{\"item\":{\"10\":{\"id\":\"c_red_1\",\"num\":2}}}}");
 		Open();
-		ClickSocket("Starmap_1", "Attack1");
+		ClickSocket("Starmap_1", "SocketType1");
 		s_screen.SendMessage("Message_UpgradeCrystalButton");
 		Assert.Empty(EconomyKit.Requests("constellation.convert"));
 		Assert.Equal(new List<string> { "IDS_CRYSTAL_INSUFFICIENT" }, EconomyKit.Boxes());
@@ -178,12 +178,12 @@ public class ConstellationTests : System.IDisposable
 		Town(10, "{\"Starmap_1\":{}}", "10:c_red_1:2");
 		((System.Text.Json.Nodes.JsonObject)EconomyKit.Profile()["inventory"]["item"]).Remove("10");
 		Open();
-		ClickSocket("Starmap_1", "Attack1");
+		ClickSocket("Starmap_1", "SocketType1");
 		s_screen.SendMessage("Message_EmbedButton");
 		EconomyKit.Settle();
 		Assert.Equal(new List<string> { "IDS_CGS_ERROR_UNKNOWN" }, EconomyKit.Boxes());
 		Assert.Equal("IDS_ATTACK(2)", Text(Detail + "Table/Row0/AttrLabel"));
-		Assert.True(string.IsNullOrEmpty(ConstellationManager.Instance.configMap["Starmap_1"].GetSocket("Attack1").socketedId));
+		Assert.True(string.IsNullOrEmpty(ConstellationManager.Instance.configMap["Starmap_1"].GetSocket("SocketType1").socketedId));
 		Assert.Null(EngineHost.LastException);
 	}
 }
