@@ -40,10 +40,11 @@ internal static class SocialScreens
 		return world;
 	}
 
-	/// <summary>Steps frames until done() holds, failing the test after the time limit.</summary>
+	/// <summary>Steps frames until done() holds, failing the test after a minute (a chat room joined
+	/// after a failed first connection waits for the client's second connection check).</summary>
 	public static void Until(System.Func<bool> done, string what)
 	{
-		if (!ServerWorld.StepUntil(done))
+		if (!ServerWorld.StepUntil(done, 60000))
 			throw new Xunit.Sdk.XunitException("not in time: " + what);
 	}
 
