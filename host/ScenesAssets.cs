@@ -14,19 +14,23 @@ namespace Host
 		public const string TownNpcAction = "gacha";
 
 		/// <summary>The steps of the tutorial in town (TutorialManager: the town screen's steps), a chain
-		/// of normal steps that each start when the town HUD opens (the first mission, the gear, a skill, a
-		/// training, the gacha), then the rename after the gacha. The first step of the game's chain, the
-		/// tutorial mission (StoryTutorial), is a battle and is left out, and so are the missions 1_2 to 1_4
-		/// that the game's chain has between the town's steps.</summary>
+		/// of normal steps that each start when the town HUD opens (the missions 1_1 to 1_4 between the
+		/// gear, a skill, a training and the gacha, in the order of the steps' analytics), then the rename
+		/// after the gacha. The first step of the game's chain, the tutorial mission (StoryTutorial), is a
+		/// battle and is left out.</summary>
 		static TutorialData[] TutorialSteps()
 		{
 			return new[]
 			{
 				new TutorialData { _name = "EnterMission1_1", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "Equip", _storyId = "chapter_1_1" },
-				new TutorialData { _name = "Equip", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "SkillUpdate" },
-				new TutorialData { _name = "SkillUpdate", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "ProficiencyUpdate" },
+				new TutorialData { _name = "Equip", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "EnterMission1_2" },
+				new TutorialData { _name = "EnterMission1_2", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "SkillUpdate", _storyId = "chapter_1_2" },
+				new TutorialData { _name = "SkillUpdate", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "EnterMission1_3" },
+				new TutorialData { _name = "EnterMission1_3", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "ProficiencyUpdate", _storyId = "chapter_1_3" },
 				// the training button of the character screen shows once this step has started (UICharUpdate)
-				new TutorialData { _name = "ProficiencyUpdate", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "Gacha" },
+				new TutorialData { _name = "ProficiencyUpdate", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "EnterMission1_4" },
+				// the mission with a friend (AI bro) of the highest power
+				new TutorialData { _name = "EnterMission1_4", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "Gacha", _storyId = "chapter_1_4" },
 				new TutorialData { _name = "Gacha", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = "ProficiencyAdvance" },
 				// the town points at the training button again until a part's training reaches level 3
 				new TutorialData { _name = "ProficiencyAdvance", _type = TutorialTypes.NormalType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = string.Empty },
@@ -38,8 +42,6 @@ namespace Host
 				new TutorialData { _name = "DailyMaterial", _type = TutorialTypes.TriggerType, _isEnable = true, _nextTutorialName = string.Empty, _preconditionTutorialName = "DailySC" },
 				// after the chain, from level 10, the star map's first socket and a crystal in it
 				new TutorialData { _name = "StarMap", _type = TutorialTypes.TriggerType, _isEnable = true, _needCheckTownUI = true, _nextTutorialName = string.Empty },
-				// the third mission's step, done before the new gear's popup (UIGotNewGear) opens in town
-				new TutorialData { _name = "EnterMission1_3", _type = TutorialTypes.TriggerType, _nextTutorialName = string.Empty },
 			};
 		}
 

@@ -43,7 +43,7 @@ namespace Host
 		}
 
 		/// <summary>The battle's actors, for the actor list: enemies (the goblin of the waves, the classes as
-		/// arena opponents) and the local player of each class.</summary>
+		/// arena opponents), the local player of each class and its helper of a story (AI bro, led by its AI).</summary>
 		static IEnumerable<ActorInfo> BattleActors()
 		{
 			yield return BattleActor("goblin", Enemies, AC_BASECONF_TYPE.BATTLE_AI_ENEMY_MC);
@@ -51,6 +51,7 @@ namespace Host
 			{
 				yield return BattleActor(cls + "_pvp", Enemies, AC_BASECONF_TYPE.BATTLE_AI_ENEMY_MC);
 				yield return BattleActor(cls + "_player", Friends, AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL);
+				yield return BattleActor(RoleInfo.ConvertToFollowerActorId(cls), Friends, AC_BASECONF_TYPE.BATTLE_AI_ENEMY_MC);
 			}
 		}
 
@@ -64,7 +65,11 @@ namespace Host
 			model.AddComponent<NavMeshAgent>();
 			GameObject logic = EngineHost.CreatePrefab(id + "_logic");
 			// an enemy runs to its target until this near, then attacks
-			logic.AddComponent<AINormalWarrior>()._attackRangeDistance = type == AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL ? 0f : 1.5f;
+			// (a helper's AI keeps it near the player between fights; its brain picks the attack or the wait)
+			AINormalWarrior ai = id.EndsWith("_ai_follower") ? logic.AddComponent<AiNormalFollower>() : logic.AddComponent<AINormalWarrior>();
+			if (ai is AiNormalFollower)
+				logic.AddComponent<Brain_normalInteractive>();
+			ai._attackRangeDistance = type == AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL ? 0f : 1.5f;
 			logic.AddComponent<HurtAgentNormal>();
 			logic.AddComponent<EotAgent>();
 			logic.AddComponent<EWStateDead_meleeNormal>();

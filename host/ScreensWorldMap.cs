@@ -75,6 +75,10 @@ namespace Host
 			{
 				bros._aiBroItemCards[i] = Node<UIAiBroItem>("card" + i, bros.transform);
 				bros._aiBroItemCards[i].gameObject.AddComponent<BoxCollider>();
+				// one helper at a time; choosing one tells the menu (and the tutorial)
+				UIToggle toggle = bros._aiBroItemCards[i].gameObject.AddComponent<UIToggle>();
+				toggle.group = 4;
+				toggle.onChange.Add(new EventDelegate(bros, "OnClickAiBroCard") { parameters = new[] { new EventDelegate.Parameter(toggle, null) } });
 				Fill(bros._aiBroItemCards[i], 1);
 			}
 			foreach (string name in new[] { "story_button", "left_button", "right_button" })
@@ -99,7 +103,7 @@ namespace Host
 			// a chapter page: a title, story buttons named by their order, one bonus slot
 			GameObject page = EngineHost.CreatePrefab("chapter");
 			Node<UILabel>("title", page.transform);
-			foreach (string slot in new[] { "1", "2", "3", "r1" })
+			foreach (string slot in new[] { "1", "2", "3", "4", "5", "r1" })
 			{
 				UITexture story = Node<UITexture>(slot, page.transform);
 				story.gameObject.AddComponent<UIButton>();

@@ -114,7 +114,7 @@ public class AiNormalFollower : AINormalWarrior {
         {
             GoNextStateForIdle();
             // Manual movement stays on only when the next state is RUN again.
-            if (_state._nextState.CurrentStateID != AIAgent.STATE.RUN) {
+            if (_state._nextState == null || _state._nextState.CurrentStateID != AIAgent.STATE.RUN) {
                 _owner.ACSetMoveMode(MoveAgent.MOVE_MODE.BY_ANIMATION);
             }
         }

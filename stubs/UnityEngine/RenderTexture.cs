@@ -79,11 +79,17 @@ namespace UnityEngine
 		/// <summary>Nearest-pixel copy of a source (Texture2D or RenderTexture) scaled to this size.</summary>
 		internal void CopyFrom(Texture source)
 		{
-			EnsurePixels();
+			RenderTexture rt = source as RenderTexture;
 			_created = true;
+			// a source without contents leaves none here (reads give clear, as a copy of it would)
+			if (rt != null && rt._pixels == null)
+			{
+				_pixels = null;
+				return;
+			}
+			EnsurePixels();
 			if (source == null || source.width <= 0 || source.height <= 0) return;
 			Texture2D tex = source as Texture2D;
-			RenderTexture rt = source as RenderTexture;
 			if (tex != null && !tex.isReadable) return;
 			Color[] copy = rt == this ? (Color[])_pixels.Clone() : null;
 			for (int y = 0; y < _height; y++)

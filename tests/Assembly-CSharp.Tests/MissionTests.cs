@@ -176,7 +176,7 @@ public class MissionTests : System.IDisposable
 			Assert.Equal(2050, role.sc);
 			Assert.Equal(2, role.inventoryDict.Values.Single(i => i.ItemID == "gem_red").ItemCount);
 			Assert.Single(result._lootsGrid.transform.Cast<Transform>());
-			Assert.Equal("{\"chapter_1_1\":4,\"chapter_1_5\":0}", world.Role()["mission"]["mission_progress"].ToJsonString());
+			Assert.Equal("{\"chapter_1_1\":4,\"chapter_1_2\":0}", world.Role()["mission"]["mission_progress"].ToJsonString());
 			Assert.Equal(0, EngineHost.ExceptionCount);
 
 			result.SendMessage("Message_next_button");

@@ -207,6 +207,40 @@ public class TutorialTests : System.IDisposable
 	}
 
 	[Fact]
+	public void TheFourthMissionsStepPointsAtTheStrongestHelperWhoThenFightsBesideThePlayer()
+	{
+		UITownHUD hud = TownTests.EnterTown(BattleKit.TutorialsDone("EnterMission1_4", "Gacha"), LoadingLevel.LoadType.LoadTown, null,
+			() => Timer.TrySyncServerTime(WorldKit.H("server_time", (double)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds())),
+			WorldKit.H("chapter_1_1", 4, "chapter_1_2", 4, "chapter_1_3", 4, "chapter_1_4", 0));
+		TownTests.Arrive();
+		// two other players of the server, whom the edge stand-in offers as helpers
+		SocialScreens.Other(TownTests.World, "Weak", "mage", 5, 10);
+		string strong = (string)SocialScreens.Other(TownTests.World, "Strong", "warrior", 5, 90)["player_id"];
+		UIWorldMap map = UIManager.Instance._uiNodeRoot.Find("UIWorldMap").GetComponent<UIWorldMap>();
+		Assert.True(ServerWorld.StepUntil(() => Highlighted() == "world_map_button Right"), "the town: " + Highlighted());
+
+		hud.Message(hud.transform.FindChild("world_map_button").gameObject);
+		Assert.True(ServerWorld.StepUntil(() => map.gameObject.activeSelf));
+		Assert.Equal("4 Left", Highlighted());
+		UIWorldMapItem chapter = map._uiQuestGrid.GetComponentInChildren<UIWorldMapItem>();
+		chapter.OnClickButton(chapter.transform.FindChild("4").gameObject);
+		map.Message(map._uiQuestDetial.transform.FindChild("quest_next_button").gameObject);
+		Assert.True(ServerWorld.StepUntil(() => (Highlighted() ?? string.Empty).EndsWith(" Left EnterMission1_5_1")), "the helpers' menu: " + Highlighted());
+		UIAiBroItem card = map._uiAiBroMenu.transform.FindChild(Highlighted().Split(' ')[0]).GetComponent<UIAiBroItem>();
+		Assert.Equal("Strong", card._playerNameLabel.text);
+
+		// the card tapped, then the fight with the helper
+		card.GetComponent<UIToggle>().value = true;
+		Assert.Equal("fight_button Down", Highlighted());
+		map._uiAiBroMenu.OnFight();
+		BattleKit.UntilInLevel();
+		Assert.Equal(strong, (string)Assert.Single(TownTests.Received("mission.battle_start"))["aibro_id"]);
+		// the helper (a warrior) fights beside the player
+		Assert.Contains(Object.FindObjectsOfType<ActionController>(), a => a.gameObject.activeInHierarchy && a.name.Contains("warrior_ai_follower"));
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	[Fact]
 	public void AfterTheGachaStepTheTownAsksForANicknameAndTheServerRecordsThatStepAsDone()
 	{
 		// the chain done, the nickname's step ahead

@@ -305,7 +305,7 @@ public class WorldMapTests : System.IDisposable
 			Assert.Equal(hc - 10, PlayerAccountManager.Instance.accountInfo.HCCount);
 			Assert.Equal(hc - 10, (long)world.Player["game_info"]["hc"]);
 			JsonArray offered = (JsonArray)world.Role()["mission"]["random_story"]["chapter_1"];
-			Assert.Contains((string)offered[0], new[] { "m_1_1", "m_1_2" });
+			Assert.Contains((string)offered[0], new[] { "m_1_1", "m_1_2", "m_1_3", "m_1_4" });
 		}
 	}
 }

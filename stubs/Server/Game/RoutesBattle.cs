@@ -33,8 +33,6 @@ namespace StandInServer
 			On("mission.battle_end", BattleEnd);
 			On("mission.auto_battle", AutoBattle);
 			On("mission.refresh_random_story", RefreshRandomStory);
-			// the helpers a story may be fought with: the stand-in keeps no friends' helper cooldowns, so none are offered
-			On("friend.recommend_aibro", call => new JsonObject());
 			On("dungeon.daily_dungeon", DailyDungeons);
 			On("dungeon.clear_cooldown", ClearDungeonCooldown);
 			On("pvp.get_pvp_data", call => new JsonObject { ["pvp_info"] = ArenaInfo(call.Player, call.Role).DeepClone(), ["pvp_config"] = Season(Now()) });
@@ -124,7 +122,11 @@ namespace StandInServer
 			string broId = call.Str("aibro_id"), broRole = call.Str("aibro_role_id");
 			JsonObject bro = string.IsNullOrEmpty(broId) ? null : Data.Player(call.Server, broId);
 			if (bro != null && bro["roles"]?[broRole ?? string.Empty] != null)
-				reply["aibro_data"] = new JsonObject { ["aibro_attrs"] = FightAttrs(bro, broRole) };
+				reply["aibro_data"] = new JsonObject
+				{
+					["aibro_attrs"] = FightAttrs(bro, broRole),
+					["equipment"] = new JsonArray(Worn(bro["roles"][broRole] as JsonObject).Select(w => w.Value["id"]?.DeepClone()).ToArray()),
+				};
 			return reply;
 		}
 
