@@ -233,10 +233,10 @@ public class TutorialTests : System.IDisposable
 		card.GetComponent<UIToggle>().value = true;
 		Assert.Equal("fight_button Down", Highlighted());
 		map._uiAiBroMenu.OnFight();
-		BattleKit.UntilInLevel();
+		// the helper (a warrior) comes into the level beside the player
+		Assert.True(ServerWorld.StepUntil(() => Object.FindObjectsOfType<ActionController>().Any(a => a.gameObject.activeInHierarchy && a.name.Contains("warrior_ai_follower"))),
+			"the helper: " + LevelManager.Instance.LevelState);
 		Assert.Equal(strong, (string)Assert.Single(TownTests.Received("mission.battle_start"))["aibro_id"]);
-		// the helper (a warrior) fights beside the player
-		Assert.Contains(Object.FindObjectsOfType<ActionController>(), a => a.gameObject.activeInHierarchy && a.name.Contains("warrior_ai_follower"));
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 
