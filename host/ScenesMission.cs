@@ -66,8 +66,9 @@ namespace Host
 			GameObject logic = EngineHost.CreatePrefab(id + "_logic");
 			// an enemy runs to its target until this near, then attacks
 			// (a helper's AI keeps it near the player between fights; its brain picks the attack or the wait)
-			AINormalWarrior ai = id.EndsWith("_ai_follower") ? logic.AddComponent<AiNormalFollower>() : logic.AddComponent<AINormalWarrior>();
-			if (ai is AiNormalFollower)
+			bool helper = id.EndsWith("_ai_follower");
+			AINormalWarrior ai = helper ? logic.AddComponent<AiNormalFollower>() : logic.AddComponent<AINormalWarrior>();
+			if (helper)
 				logic.AddComponent<Brain_normalInteractive>();
 			ai._attackRangeDistance = type == AC_BASECONF_TYPE.BATTLE_PLAYER_LOCAL ? 0f : 1.5f;
 			logic.AddComponent<HurtAgentNormal>();

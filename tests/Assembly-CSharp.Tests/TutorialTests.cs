@@ -112,8 +112,14 @@ public class TutorialTests : System.IDisposable
 	/// <summary>In town (its clock set by the server's) with the tutorial as given, the first mission's story new.</summary>
 	static UITownHUD AtTheFirstMission(Hashtable tutorial)
 	{
+		return InTown(tutorial, WorldKit.H("chapter_1_1", 0));
+	}
+
+	/// <summary>In town (its clock set by the server's) with the tutorial and the stories' progress as given.</summary>
+	static UITownHUD InTown(Hashtable tutorial, Hashtable progress)
+	{
 		UITownHUD hud = TownTests.EnterTown(tutorial, LoadingLevel.LoadType.LoadTown, null,
-			() => Timer.TrySyncServerTime(WorldKit.H("server_time", (double)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds())), WorldKit.H("chapter_1_1", 0));
+			() => Timer.TrySyncServerTime(WorldKit.H("server_time", (double)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds())), progress);
 		TownTests.Arrive();
 		return hud;
 	}
@@ -209,10 +215,7 @@ public class TutorialTests : System.IDisposable
 	[Fact]
 	public void TheFourthMissionsStepPointsAtTheStrongestHelperWhoThenFightsBesideThePlayer()
 	{
-		UITownHUD hud = TownTests.EnterTown(BattleKit.TutorialsDone("EnterMission1_4", "Gacha"), LoadingLevel.LoadType.LoadTown, null,
-			() => Timer.TrySyncServerTime(WorldKit.H("server_time", (double)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds())),
-			WorldKit.H("chapter_1_1", 4, "chapter_1_2", 4, "chapter_1_3", 4, "chapter_1_4", 0));
-		TownTests.Arrive();
+		UITownHUD hud = InTown(BattleKit.TutorialsDone("EnterMission1_4", "Gacha"), WorldKit.H("chapter_1_1", 4, "chapter_1_2", 4, "chapter_1_3", 4, "chapter_1_4", 0));
 		// two other players of the server, whom the edge stand-in offers as helpers
 		SocialScreens.Other(TownTests.World, "Weak", "mage", 5, 10);
 		string strong = (string)SocialScreens.Other(TownTests.World, "Strong", "warrior", 5, 90)["player_id"];

@@ -201,7 +201,7 @@ namespace StandInServer
 					["role_type"] = role,
 					["vip"] = Num(info, "vip"),
 					["guild_name"] = info["guild_name"]?.DeepClone() ?? string.Empty,
-					["equipment"] = new JsonArray(Worn(player["roles"]?[role] as JsonObject).Select(w => w.Value["id"]?.DeepClone()).ToArray()),
+					["equipment"] = WornIds(player["roles"]?[role] as JsonObject),
 				});
 			}
 			return around;
@@ -385,6 +385,12 @@ namespace StandInServer
 				if (item != null)
 					yield return new KeyValuePair<string, JsonObject>(part.Key, item);
 			}
+		}
+
+		/// <summary>The ids of the gear a role wears (a list, as the replies that show a role's gear give it).</summary>
+		static JsonArray WornIds(JsonObject role)
+		{
+			return new JsonArray(Worn(role).Select(w => w.Value["id"]?.DeepClone()).ToArray());
 		}
 
 		/// <summary>A role's power score: that of the gear it wears.</summary>

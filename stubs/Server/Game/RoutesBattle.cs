@@ -125,7 +125,7 @@ namespace StandInServer
 				reply["aibro_data"] = new JsonObject
 				{
 					["aibro_attrs"] = FightAttrs(bro, broRole),
-					["equipment"] = new JsonArray(Worn(bro["roles"][broRole] as JsonObject).Select(w => w.Value["id"]?.DeepClone()).ToArray()),
+					["equipment"] = WornIds(bro["roles"][broRole] as JsonObject),
 				};
 			return reply;
 		}
@@ -545,7 +545,7 @@ namespace StandInServer
 				attrs = FightAttrs(oppo, oppoRole);
 				JsonObject profile = (JsonObject)oppo["roles"][oppoRole];
 				group["SkillList"] = (profile["skill"]?["skill_data"] as JsonObject)?.DeepClone() ?? new JsonObject();
-				group["Equipment"] = new JsonArray(Worn(profile).Select(w => w.Value["id"]?.DeepClone()).ToArray());
+				group["Equipment"] = WornIds(profile);
 			}
 			else
 			{
