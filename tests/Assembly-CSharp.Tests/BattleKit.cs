@@ -99,7 +99,7 @@ internal static class BattleKit
 		LootManager.Instance.OnBundleDownloaded();
 		// as the town shows it, its clock set by a reply of the server (the login rewards')
 		UIManager.Instance.OpenCurrencyBar();
-		Timer.TrySyncServerTime(WorldKit.H("server_time", (double)DateTimeOffset.UtcNow.ToUnixTimeSeconds()));
+		Timer.TrySyncServerTime(WorldKit.H("server_time", (double)StandInServer.EdgeGame.Now()));
 		return world;
 	}
 

@@ -15,6 +15,16 @@ public class PvPTests : System.IDisposable
 	public void Dispose()
 	{
 		BattleKit.End();
+		StandInServer.EdgeGame.ClockBehind = 0;
+	}
+
+	/// <summary>A warrior of level 20 in the arena's world, the server's clock set an hour before the season's
+	/// end while the machine's is past it (the arena is closed from then until the next season).</summary>
+	static ServerWorld Arena()
+	{
+		long now = StandInServer.EdgeGame.Now(), end = (long)StandInServer.EdgeGame.Season(now)["end_time"];
+		StandInServer.EdgeGame.ClockBehind = now >= end ? now - end + 3600 : 0;
+		return BattleKit.Play(20, "{}", null);
 	}
 
 	/// <summary>A screen of the host's UI root.</summary>
@@ -75,7 +85,7 @@ public class PvPTests : System.IDisposable
 	[Fact]
 	public void FightingTheChosenOpponentPlaysAPvPBattleAndTheServersScoresShowThenGoBackToTown()
 	{
-		using (ServerWorld world = BattleKit.Play(20, "{}", null))
+		using (ServerWorld world = Arena())
 		{
 			UIPvPIntro intro = OpponentsWithIvy(world);
 			// the server's players first, then AI bros (AIBroData)
@@ -111,7 +121,7 @@ public class PvPTests : System.IDisposable
 	[Fact]
 	public void WhenTheArenasTimeIsUpTheFightIsLostAndTheServerScoresTheDefeat()
 	{
-		using (ServerWorld world = BattleKit.Play(20, "{}", null))
+		using (ServerWorld world = Arena())
 		{
 			UIPvPIntro intro = OpponentsWithIvy(world);
 			intro.SendMessage("Message_Fight");
@@ -140,7 +150,7 @@ public class PvPTests : System.IDisposable
 	[Fact]
 	public void TheCombatLogOffersRevengeOnlyForALostDefenceAndTheRevengeIsFoughtAndMarked()
 	{
-		using (ServerWorld world = BattleKit.Play(20, "{}", null))
+		using (ServerWorld world = Arena())
 		{
 			UIPvPIntro intro = HostScreen<UIPvPIntro>("UIPvPIntro");
 			UIPVPCombatLog log = HostScreen<UIPVPCombatLog>("UIPVPCombatLog");

@@ -132,7 +132,7 @@ namespace StandInServer
 				AfterRoute(call);
 				// the server's clock, by which the client keeps its timers and days (Timer.TrySyncServerTime)
 				call.Extra = call.Extra ?? new JsonObject();
-				call.Extra["server_time"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0;
+				call.Extra["server_time"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0 - ClockBehind;
 				reply["extra_data"] = call.Extra;
 				Data.Save();
 				if (Log != null)
@@ -190,10 +190,13 @@ namespace StandInServer
 			return Section(Section(call.Player, "roles"), role ?? call.Role);
 		}
 
+		/// <summary>Seconds by which the server's clock runs behind the machine's (0; a test may set its server at an earlier hour).</summary>
+		public static long ClockBehind;
+
 		/// <summary>The server's clock (seconds since 1970, UTC).</summary>
-		static long Now()
+		public static long Now()
 		{
-			return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			return DateTimeOffset.UtcNow.ToUnixTimeSeconds() - ClockBehind;
 		}
 
 		/// <summary>o[key] as an object, made empty where it is missing.</summary>

@@ -387,7 +387,7 @@ namespace StandInServer
 		// ---- the arena ----
 
 		/// <summary>The arena's season now: a week from Monday 00:00 UTC, fought until two hours before the next begins.</summary>
-		static JsonObject Season(long now)
+		public static JsonObject Season(long now)
 		{
 			DateTime day = DateTimeOffset.FromUnixTimeSeconds(now).UtcDateTime.Date;
 			long start = new DateTimeOffset(day.AddDays(-(((int)day.DayOfWeek + 6) % 7)), TimeSpan.Zero).ToUnixTimeSeconds();
