@@ -20,7 +20,8 @@ public class SoundManager : Singleton<SoundManager>
 	private Object _currentMusic;
 	private byte[] _currentMusicData;
 	private bool _currentMusicLoop;
-	private HashSet<string> _remoteMusic = new HashSet<string>();
+	// The music host's files (with their extension) by name without it, as PlayBGM names them.
+	private Dictionary<string, string> _remoteMusic = new Dictionary<string, string>();
 	private Dictionary<string, Object> _effects = new Dictionary<string, Object>();
 
 	public bool EnableBGM
@@ -71,8 +72,8 @@ public class SoundManager : Singleton<SoundManager>
 		_currentMusicLoop = loop;
 		_currentMusic = null;
 		_currentMusicData = null;
-		string fileName = Path.GetFileName(musicName);
-		if (_remoteMusic.Contains(fileName))
+		string fileName;
+		if (_remoteMusic.TryGetValue(Path.GetFileNameWithoutExtension(musicName), out fileName))
 		{
 			StartCoroutine(DownloadMusic(musicName, fileName));
 		}
@@ -120,6 +121,11 @@ public class SoundManager : Singleton<SoundManager>
 
 	private IEnumerator DownloadMusicIndex()
 	{
+		// The music host's address comes with the serverpost reply.
+		while (string.IsNullOrEmpty(AssetBundlesConfig.PublicServerRoot))
+		{
+			yield return null;
+		}
 		WWW www = new WWW(AssetBundlesConfig.MusicAddress + "/" + MUSIC_INDEX_NAME);
 		yield return www;
 		if (!string.IsNullOrEmpty(www.error))
@@ -132,7 +138,7 @@ public class SoundManager : Singleton<SoundManager>
 		{
 			foreach (object name in names)
 			{
-				_remoteMusic.Add(name.ToString());
+				_remoteMusic[Path.GetFileNameWithoutExtension(name.ToString())] = name.ToString();
 			}
 		}
 	}

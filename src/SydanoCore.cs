@@ -767,15 +767,16 @@ public class SydanoCore
 		}
 		lock (_sendLock)
 		{
+			// The socket first: the pending read's callback then finds it closed (see ReadHeaderCallback).
+			if (_socket != null && _socket.Connected)
+			{
+				_socket.Close();
+			}
+			
 			if (_sslStream != null)
 			{
 				_sslStream.Close();
 				_sslStream = null;
-			}
-			
-			if (_socket != null && _socket.Connected)
-			{
-				_socket.Close();
 			}
 		}
 		SydanoLogger.SydanoLogInfo (callerName, "Clean Connection Finished");

@@ -148,7 +148,9 @@ namespace StandInServer
 				}
 				lock (_clients)
 					_clients.Add(client);
-				_ = Task.Run(() => Serve(client));
+				// A thread of its own, not the pool's: the handshake and reads block for as long as the
+				// connection lives, and the client's callbacks need the pool.
+				new Thread(() => Serve(client)) { IsBackground = true, Name = "EdgeStandIn" }.Start();
 			}
 		}
 

@@ -114,7 +114,8 @@ namespace StandInServer
 				{
 					return;
 				}
-				Task.Run(() => Serve(client));
+				// A thread of its own, not the pool's (see EdgeStandIn.AcceptLoop).
+				new Thread(() => Serve(client)) { IsBackground = true, Name = "StandInServer" }.Start();
 			}
 		}
 

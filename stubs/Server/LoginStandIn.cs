@@ -5,7 +5,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
+using System.Threading;
 
 namespace StandInServer
 {
@@ -38,17 +38,18 @@ namespace StandInServer
 			probe.Stop();
 			_listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
 			_listener.Start();
-			Task.Run(Loop);
+			// A thread of its own, not the pool's: the client's callbacks need the pool.
+			new Thread(Loop) { IsBackground = true, Name = "LoginStandIn" }.Start();
 		}
 
-		async Task Loop()
+		void Loop()
 		{
 			while (_listener.IsListening)
 			{
 				HttpListenerContext ctx;
 				try
 				{
-					ctx = await _listener.GetContextAsync();
+					ctx = _listener.GetContext();
 				}
 				catch (Exception)
 				{

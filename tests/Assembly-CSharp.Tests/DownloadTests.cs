@@ -132,6 +132,7 @@ public class DownloadTests : IDisposable
 				splash._loadingProgress = new GameObject("Progress").AddComponent<UILabel>();
 			}
 		};
+		AssetBundlesConfig.PublicServerRoot = string.Empty; // as a new start has it
 		EngineHost.LoadScene("boot");
 
 		Assert.True(LoopbackServer.StepUntil(() => scenes.Contains("login")), "scenes: " + string.Join(",", scenes) + "; asked: " + string.Join(" ", _server.Requests));
@@ -144,6 +145,8 @@ public class DownloadTests : IDisposable
 		// The serverpost reply pointed the game's servers at this machine.
 		Assert.Equal("http://127.0.0.1", SydanoConfigs.SydaNoLoginHostDefault);
 		Assert.Equal(_server.Port, SydanoConfigs.SydaNoLoginPortDefault);
+		// The music index is asked for once the serverpost reply has given the music host's address.
+		Assert.Contains(_server.Requests, p => p == "/ew4/music/index.json");
 	}
 
 	[Fact]

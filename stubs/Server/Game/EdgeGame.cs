@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
@@ -154,7 +155,7 @@ namespace StandInServer
 			JsonArray visited = account["servers"] as JsonArray;
 			if (visited == null)
 				account["servers"] = visited = new JsonArray();
-			if (!visited.Contains(server))
+			if (!visited.Any(s => (string)s == server))
 				visited.Add(server);
 			Data.Save();
 			return new EdgeReply { Type = "ssrp", Payload = new JsonObject { ["return_data"] = new JsonObject { ["sname"] = server } }.ToJsonString() };
