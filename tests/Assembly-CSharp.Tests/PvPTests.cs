@@ -83,7 +83,7 @@ public class PvPTests : System.IDisposable
 	}
 
 	[Fact]
-	public void FightingTheChosenOpponentPlaysAPvPBattleAndTheServersScoresShowThenGoBackToTown()
+	public void FightingTheChosenOpponentPlaysAPvPBattleWonByKillingItAndTheServersScoresShowThenGoBackToTown()
 	{
 		using (ServerWorld world = Arena())
 		{
@@ -95,8 +95,12 @@ public class PvPTests : System.IDisposable
 			UntilInArena();
 			Assert.Equal(4, PlayerAccountManager.Instance.accountInfo.curRoleInfo.ap.curCount);
 
-			// the opponent is down: the level's Victory action
-			LevelManager.Instance.EndLevel(LevelManager.EndLevelResult.Victory);
+			// the opponent killed: its trigger done, the level's Victory action ends the fight (QuestData pvp_arena)
+			ActionController player = ActionControllerManager.Instance.GetSelfPlayer();
+			System.Func<ActionController> opponent = () => Object.FindObjectsOfType<ActionController>().FirstOrDefault(a => a.IsAlive && a.gameObject.activeInHierarchy && a.name.Contains("mage_pvp"));
+			BattleKit.Until(() => opponent() != null, "the opponent");
+			for (int i = 0; i < 100 && opponent() != null; i++)
+				CombatTests.Shoot(player, opponent());
 			UIPVPCombatResult result = BattleHudManager.Instance._pvpResult;
 			BattleKit.Until(() => result.gameObject.activeSelf, "the result");
 			BattleKit.Steps(45);

@@ -240,6 +240,8 @@ public class TutorialTests : System.IDisposable
 		Assert.True(ServerWorld.StepUntil(() => Object.FindObjectsOfType<ActionController>().Any(a => a.gameObject.activeInHierarchy && a.name.Contains("warrior_ai_follower"))),
 			"the helper: " + LevelManager.Instance.LevelState);
 		Assert.Equal(strong, (string)Assert.Single(TownTests.Received("mission.battle_start"))["aibro_id"]);
+		// the level's wave before its exit (QuestData m_1_4): two goblins to fight
+		Assert.True(ServerWorld.StepUntil(() => Object.FindObjectsOfType<ActionController>().Count(a => a.IsAlive && a.gameObject.activeInHierarchy && a.name.Contains("goblin")) == 2), "the wave");
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 
