@@ -231,7 +231,15 @@ namespace Host
 			roles.gameObject.AddComponent<UIPlayerRolesPanel>();
 			Transform gears = Under<UIPanel>(prefab.transform, "GearsPanel").transform;
 			Under<UIWidget>(gears, "Container");
-			Under(gears, "Container/ContentBG/Grid");
+			// A slot per part that can be worn: a sprite with the gear's icon and a highlight, tapped for its details.
+			Transform grid = Under(gears, "Container/ContentBG/Grid").transform;
+			for (int i = 0; i < RoleInfo.equipmentPartNames.Length - 1; i++)
+			{
+				Transform slot = Under<UISprite>(grid, "Gear" + i).transform;
+				slot.gameObject.AddComponent<BoxCollider>();
+				Under<UITexture>(slot, "Icon");
+				Under(slot, "Highlight");
+			}
 			Under<UIPanel>(gears, "Container/GearDetailPanel");
 			Under<UIWidget>(gears, "Container/GearDetailPanel/Container");
 			Under<UILabel>(gears, "Container/GearDetailPanel/Container/NameLabel");
@@ -382,7 +390,7 @@ namespace Host
 			return screen;
 		}
 
-		/// <summary>The boards' prefab (a scroll view and grid per kind of board, the player's rank and
+		/// <summary>The boards' prefab (a scroll view and grid per kind of board, the player's and the guild's rank and
 		/// value, the class filter's label) and the player row prefab it loads.</summary>
 		static void RegisterLeaderBoardPrefabs()
 		{
@@ -416,6 +424,8 @@ namespace Host
 			board._myPSPlayerRank = Under<UILabel>(t, "MyRank");
 			board._myPSPlayerValue = Under<UILabel>(t, "MyValue");
 			board._player_ClassLabel = Under<UILabel>(t, "ClassLabel");
+			board._myPSGuildRank = Under<UILabel>(t, "PSGuild/MyRank");
+			board._myPSGuildValue = Under<UILabel>(t, "PSGuild/MyValue");
 			Resources.RegisterPrefab("Assets/UI/UINodes/LeaderBoard/LeaderBoards.prefab", boards);
 		}
 

@@ -45,6 +45,26 @@ public class LeaderboardTests
 		}
 	}
 
+	// The guild tab ranks the server's guilds by their members' power and shows the player's guild's rank.
+	[Fact]
+	public void TheGuildTabListsTheGuildsByPowerWithMyGuildsRank()
+	{
+		using (ServerWorld world = SocialScreens.World())
+		{
+			SocialScreens.Guild(world, SocialScreens.Other(world, "Ace", "mage", 30, 3000, 5000), "Aerie");
+			SocialScreens.LeadGuild(world, "Owlery");
+			LeaderBoardComponent board = Board();
+			UIManager.Instance._uiNodeRoot.FindChild("UILeaderBoardCommon").SendMessage("Message_guild_unselect");
+			SocialScreens.Until(() => board._gridPSGuild.GetComponentsInChildren<LeaderboardItemGuild>().Length == 2 && board._myPSGuildRank.text == "2", "the guild board");
+
+			Assert.Equal("1000", board._myPSGuildValue.text);
+			LeaderboardItemGuild[] rows = board._gridPSGuild.GetComponentsInChildren<LeaderboardItemGuild>();
+			Assert.Equal(new[] { "Aerie", "Owlery" }, new[] { rows[0]._guildName.text, rows[1]._guildName.text });
+			Assert.True(rows[1]._highlight.activeSelf);
+			Assert.Null(EngineHost.LastException);
+		}
+	}
+
 	// The event board keeps a row per role, owned by "<player id>_<class>": the client takes the player
 	// id's two parts and the class from the third, so the stand-in's ids are of that shape.
 	[Fact]

@@ -79,7 +79,9 @@ public class UIFriendsTests
 	{
 		using (ServerWorld world = SocialScreens.World())
 		{
-			JsonObject ann = SocialScreens.Other(world, "Ann", "mage", 30);
+			JsonObject ann = SocialScreens.Other(world, "Ann", "mage", 30, 8);
+			lock (world.Servers.Data.Lock)
+				ann["roles"]["mage"]["inventory"]["item"]["1"]["id"] = "blade_wood";
 			SocialScreens.Befriend(world, ann);
 			SocialScreens.Befriend(world, SocialScreens.Other(world, "Bob"));
 			UIFriends friends = Open();
@@ -91,6 +93,8 @@ public class UIFriendsTests
 			Transform buttons = detail.transform.FindChild("RolesPanel/Container/Buttons");
 			Assert.Equal("Ann", detail.transform.FindChild("RolesPanel/Container/BG/Top/PlayerNameLabel").GetComponent<UILabel>().text);
 			Assert.True(buttons.FindChild("DeleteFriendButton").gameObject.activeSelf);
+			// The gear Ann wears fills a slot of the gears panel, named after it.
+			Assert.NotNull(detail.transform.FindChild("GearsPanel/Container/ContentBG/Grid/blade_wood"));
 
 			detail.Message(buttons.FindChild("DeleteFriendButton").gameObject);
 			SocialScreens.Until(() => buttons.FindChild("AddFriendButton").gameObject.activeSelf, "the deletion");
