@@ -180,16 +180,16 @@ public class SydanoChatCore
 	{
         try
         {
-            // Close up the SSL stream first
-            if(_sslStream != null)
-            {
-                _sslStream.Close();
-            }
-            
-            // Now close the socket
+            // Close the socket first: the pending read's callback then finds it closed
             if(_socket != null)
             {
                 _socket.Close();
+            }
+            
+            // Now close up the SSL stream
+            if(_sslStream != null)
+            {
+                _sslStream.Close();
             }
             
             _sslStream = null;
