@@ -11,7 +11,8 @@
 //   show                the scene, the open screens and message boxes with their labels, inputs and
 //                       buttons, and the IMGUI buttons drawn; in a battle also its HUD, the actors with
 //                       their HP, place and buffs, the loot lying and the loot picked up, the level's triggers
-//                       that are on, its story triggers and the camera's place
+//                       that are on, its story triggers and the camera's place; in town the actors and
+//                       NPCs with their places and the pixels they stand at
 // PATH is a slash path of active objects' names: from a root object, else below UIManager's _uiNodeRoot,
 // else below any root object.
 using System;
@@ -249,6 +250,7 @@ namespace Host
 					Console.WriteLine("tutorial points at " + PathOf(highlight.transform.parent, nodes) + ":" + marks);
 				}
 			ShowBattle();
+			ShowTown();
 			if (GUI.drawnButtons.Length > 0)
 				Console.WriteLine("gui buttons: " + string.Join(" | ", Array.ConvertAll(GUI.drawnButtons, Plain)));
 		}
@@ -281,6 +283,30 @@ namespace Host
 			if (LootManager.Instance != null)
 				foreach (System.Collections.DictionaryEntry item in LootManager.Instance.GetLootHashtable())
 					Console.WriteLine("loot picked: " + item.Key + " x" + item.Value);
+		}
+
+		/// <summary>In town: the player, the other players (by name) and the NPCs, each with its place and the pixel it
+		/// stands at (`touch X Y 0.1` there taps it).</summary>
+		static void ShowTown()
+		{
+			if (!TownManager.initialized || TownManager.Inst == null)
+				return;
+			Camera camera = CameraController.Instance._coreCamera;
+			foreach (ActionController ac in GameObject.FindObjectsOfType<ActionController>())
+				if (ac.ACDataConfig != null && ac.gameObject.activeInHierarchy)
+				{
+					TownPlayerInfo other = TownManager.Inst.GetPlayerInfo(ac);
+					Console.WriteLine("actor " + ac.name + (ac.IsLocalPlayer ? " (player)" : other != null ? " (" + other._nickname + ")" : string.Empty)
+						+ " at " + Place(ac.transform.position) + ", pixel " + Pixel(camera, ac.transform.position));
+				}
+			foreach (ActorTown npc in GameObject.FindObjectsOfType<ActorTown>())
+				Console.WriteLine("npc " + npc.name + " at " + Place(npc.transform.position) + ", pixel " + Pixel(camera, npc.transform.position));
+		}
+
+		static string Pixel(Camera camera, Vector3 p)
+		{
+			Vector3 screen = camera.WorldToScreenPoint(p);
+			return Mathf.RoundToInt(screen.x) + " " + Mathf.RoundToInt(screen.y);
 		}
 
 		/// <summary>A place on the ground: x,z.</summary>

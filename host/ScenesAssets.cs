@@ -48,6 +48,9 @@ namespace Host
 		/// <summary>Makes the assets loadable by their paths (fresh ones on each call).</summary>
 		public static void RegisterAssets()
 		{
+			// the project's layers that the code's rays name (UITownHUD: other players; the blink attacks: enemies)
+			EngineHost.LayerNames[EW_CONST.LAYER_NEUTRAL_1] = "NEUTRAL_1";
+			EngineHost.LayerNames[EW_CONST.LAYER_NEUTRAL_2] = "NEUTRAL_2";
 			// LevelManager._cameraControllerPath: the camera that the character stage uses.
 			Resources.RegisterPrefab("Assets/Camera/CameraController.prefab", CameraPrefab("CameraController"));
 			// Player3dStage._player3dModelsPath: a preview model per class, which plays its select animation.
@@ -105,7 +108,7 @@ namespace Host
 		/// What TownManager loads: the town's config (the paths below; up to ten other players shown,
 		/// swapped every 30 s, asked for every 120 s), the camera, the texture builder, the NPCs and the
 		/// actors: for each class the local player in town (class_town) and another player (class_townai).
-		/// The trigger table (hero, NPC and path points, a story trigger, the shop's music area) is src/Resources/Assets/Town/town_trigger.txt.
+		/// The trigger table (hero, NPC and path points, the camera that follows the player, a story trigger, the shop's music area) is src/Resources/Assets/Town/town_trigger.txt.
 		/// </summary>
 		static void RegisterTownAssets()
 		{
@@ -145,23 +148,33 @@ namespace Host
 		}
 
 		/// <summary>
-		/// An actor of the town as the actor list holds it: its config (a friend; spawn, despawn, debug and
-		/// attribute settings) and its two prefabs: the model (collider, ActionController, nav agent) and the
-		/// logic (AI, hurt, effects-over-time, death state, moving; another player walks as AITownPlayer).
+		/// An actor of the town as the actor list holds it: its config (a friend; spawn, despawn, debug,
+		/// attribute settings and the avatar's flash when tapped) and its two prefabs: the model (collider,
+		/// ActionController, nav agent, avatar) and the logic (AI, hurt, effects-over-time, death state,
+		/// moving; another player walks as AITownPlayer).
 		/// </summary>
 		static ActorInfo TownActor(string id, AC_BASECONF_TYPE type)
 		{
 			string modelPath = "Assets/Actor/" + id + ".prefab";
 			string logicPath = "Assets/Actor/" + id + "_logic.prefab";
 			GameObject model = EngineHost.CreatePrefab(id);
+			// a town actor stands on the layer that a tap's ray looks for (UITownHUD.UpdateSelectPlayer)
+			model.layer = EW_CONST.LAYER_NEUTRAL_1;
 			model.AddComponent<BoxCollider>();
 			model.AddComponent<ActionController>();
 			model.AddComponent<NavMeshAgent>();
+			model.AddComponent<AvatarController>();
 			GameObject logic = EngineHost.CreatePrefab(id + "_logic");
 			if (type == AC_BASECONF_TYPE.TOWN_AI_PLAYER)
 				logic.AddComponent<AITownPlayer>();
 			else
+			{
+				// the player walks with the pad's stick (its keys: idle, then run)
 				logic.AddComponent<AINormalWarrior>();
+				logic.AddComponent<EWStateIdle_meleeNormal>();
+				logic.AddComponent<EWStateRun_meleeNormal>();
+				logic.AddComponent<KeyAgent>();
+			}
 			logic.AddComponent<HurtAgentNormal>();
 			logic.AddComponent<EotAgent>();
 			logic.AddComponent<EWStateDead_meleeNormal>();
@@ -176,10 +189,14 @@ namespace Host
 			config._basicConfig._modelPath = modelPath;
 			config._basicConfig._logicPath = logicPath;
 			config._debugConfig = new ACDebugConfig();
+			// the avatar's flash when tapped (AvatarController.SelectFlash)
+			config._matModConfig = ScriptableObject.CreateInstance<ACMaterialModeConfig>();
+			config._matModConfig._matModConfigList.Add(new MaterialModConfig { _name = "select", _type = MAT_MOD_TYPE.SELECT });
 			config._spawnConfig = ScriptableObject.CreateInstance<ACSpawnConfig>();
 			config._despawnConfig = ScriptableObject.CreateInstance<ACDespawnConfig>();
 			config._attributeConfig = ScriptableObject.CreateInstance<ACAttributeConfig>();
-			config._attributeConfig.ParseData(new System.Collections.Hashtable { { "Hp", 100 } });
+			// they walk at the classes' run speed (PlayerLevelAttributesData: RunSpeed 5, AngleSpeed 720)
+			config._attributeConfig.ParseData(new System.Collections.Hashtable { { "Hp", 100 }, { "RunSpeed", 5 }, { "AngleSpeed", 720 } });
 			return new ActorInfo { _actorID = id, _acConfig = config };
 		}
 	}

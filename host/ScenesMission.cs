@@ -279,7 +279,8 @@ namespace Host
 		/// <summary>
 		/// Unity's trigger physics, as far as a level needs it: each frame, a collider that is no actor's (a
 		/// level trigger, a loot chest, a weapon's or bullet's receiver) that has come to overlap an actor's
-		/// collider is sent OnTriggerEnter with it, and OnTriggerExit once they are apart.
+		/// collider is sent OnTriggerEnter with it, and OnTriggerExit once they are apart. An actor counts once
+		/// it has spawned at its place (before, its pooled object waits at the origin).
 		/// </summary>
 		public class TriggerContacts : MonoBehaviour
 		{
@@ -289,8 +290,11 @@ namespace Host
 			{
 				List<Collider> bodies = new List<Collider>(), triggers = new List<Collider>();
 				foreach (Collider c in FindObjectsOfType<Collider>())
-					if (c.enabled && c.gameObject.activeInHierarchy)
-						(c.GetComponent<ActionController>() != null ? bodies : triggers).Add(c);
+				{
+					ActionController ac = c.GetComponent<ActionController>();
+					if (c.enabled && c.gameObject.activeInHierarchy && (ac == null || ac.IsSpawned))
+						(ac != null ? bodies : triggers).Add(c);
+				}
 				HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
 				foreach (Collider trigger in triggers)
 					foreach (Collider body in bodies)

@@ -16,14 +16,16 @@ namespace Host
 
 		/// <summary>
 		/// Town_Castle: the objects a level holds: level_root, TriggerAnalyse (TownManager has it build
-		/// the hero, NPC and path points from the trigger table), StoryManager (the story triggers) and
-		/// ShadowRenderMgr (the characters' shadows, which the cheat menu's LOD buttons switch; with no
-		/// directional light in the scene it turns itself off).
+		/// the hero, NPC and path points from the trigger table), the trigger contacts (an NPC's bar, the
+		/// music area), StoryManager (the story triggers) and ShadowRenderMgr (the characters' shadows,
+		/// which the cheat menu's LOD buttons switch; with no directional light in the scene it turns
+		/// itself off).
 		/// </summary>
 		void BuildTownCastle()
 		{
 			Node("level_root", null);
 			Node<TriggerAnalyse>("TriggerAnalyse", null);
+			Node<TriggerContacts>("TriggerContacts", null);
 			Node<StoryManager>("StoryManager", null);
 			Node<ShadowRenderMgr>("ShadowRenderMgr", null);
 		}

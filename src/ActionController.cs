@@ -708,10 +708,15 @@ public class ActionController : EWObject
 			_agtAI.ActiveAI();
 		}
 		ACUpdateHUD();
-		// the camera's target 0 is the local player (CameraController)
+		// the camera's target 0 is the local player (CameraController); in town the pad's stick
+		// follows the player born (LevelManager tells it of a battle's player)
 		if (IsLocalPlayer)
 		{
 			ManagerEventDispatcher.SendCommonMsg("CAMERA_SETTARGET", 0, ThisTransform);
+			if (InTown)
+			{
+				ManagerEventDispatcher.SendCommonMsg("ON_PLAYER_BORN", this);
+			}
 		}
 	}
 

@@ -42,6 +42,10 @@ namespace UnityEngine
 		/// <summary>The scenes in build order, for Application.LoadLevel(int) and Application.loadedLevel.</summary>
 		public static readonly List<string> SceneNames = new List<string>();
 
+		/// <summary>The layers' names by index, as the project's settings hold them: the host names the project's own
+		/// layers, LayerMask Unity's built-in ones.</summary>
+		public static readonly string[] LayerNames = new string[32];
+
 		/// <summary>When set, Time.realtimeSinceStartup follows the stepped (unscaled) time instead of the wall clock.</summary>
 		public static bool RealtimeFromSteps;
 

@@ -1,10 +1,10 @@
 // Stand-in for the Unity engine's LayerMask: a bit mask of layers, and the table of layer names.
-// Unity reads user layer names from the project's settings; here only Unity's built-in layers are named.
+// Unity reads user layer names from the project's settings; here the host names them (EngineHost.LayerNames).
 namespace UnityEngine
 {
 	public struct LayerMask
 	{
-		private static readonly string[] s_names = new string[32];
+		private static readonly string[] s_names = EngineHost.LayerNames;
 
 		static LayerMask()
 		{

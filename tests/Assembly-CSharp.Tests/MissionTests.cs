@@ -185,7 +185,7 @@ public class MissionTests : System.IDisposable
 	}
 
 	/// <summary>Typed lines run as the host runs them, each with its frames (the finger's, the wait's).</summary>
-	static void Type(params string[] lines)
+	internal static void Type(params string[] lines)
 	{
 		Host.TypedInput input = new Host.TypedInput(0.05f);
 		foreach (string line in lines)

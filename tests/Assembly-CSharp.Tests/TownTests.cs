@@ -309,6 +309,35 @@ public class TownTests : System.IDisposable
 	}
 
 	[Fact]
+	public void ThePadsStickWalksThePlayerFromTheHeroPointToTheNpcWhoseBarOpens()
+	{
+		UITownHUD hud = EnterTown(null);
+		Arrive();
+		// the finger drawn down-left: toward the goddess at 1,1 from 5,7
+		MissionTests.Type("touch 200 200 0.1", "press TownHUD/Pad/JoystickZone", "touch 160 140 0.1", "wait 1.3", "release TownHUD/Pad/JoystickZone");
+		Vector3 at = ActionControllerManager.Instance.GetSelfPlayer().transform.position;
+		Assert.InRange(at.x, 0f, 2f);
+		Assert.InRange(at.z, 0f, 2f);
+		Assert.True(hud._npcBarInfos[0]._npcBar.activeSelf);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	[Fact]
+	public void ATouchOnAnotherPlayerOpensHisInfoAndOneAsideNothing()
+	{
+		UITownHUD hud;
+		string other = InTown(out hud, 1)[0];
+		Vector3 at = CameraController.Instance._coreCamera.WorldToScreenPoint(TownManager.Inst.GetPlayerInfo(other)._ac.transform.position);
+
+		MissionTests.Type("touch " + Mathf.RoundToInt(at.x + 300f) + " " + Mathf.RoundToInt(at.y) + " 0.1");
+		Assert.False(hud._playerInfoPop.activeSelf);
+		MissionTests.Type("touch " + Mathf.RoundToInt(at.x) + " " + Mathf.RoundToInt(at.y) + " 0.1");
+		Assert.True(hud._playerInfoPop.activeSelf);
+		Assert.Equal(TownManager.Inst.GetPlayerInfo(other)._nickname, hud._playerInfoTitle.text);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	[Fact]
 	public void WithEveryTutorialDoneTheTownShowsTheDaysLoginRewardWhichIsClaimedOnce()
 	{
 		// the shipped table's first day of each month gives 20 HC
