@@ -5,7 +5,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
+using System.Threading.Tasks;
 
 namespace StandInServer
 {
@@ -38,18 +38,17 @@ namespace StandInServer
 			probe.Stop();
 			_listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
 			_listener.Start();
-			// A thread of its own, not the pool's: the client's callbacks need the pool.
-			new Thread(Loop) { IsBackground = true, Name = "LoginStandIn" }.Start();
+			Task.Run(Loop);
 		}
 
-		void Loop()
+		async Task Loop()
 		{
 			while (_listener.IsListening)
 			{
 				HttpListenerContext ctx;
 				try
 				{
-					ctx = _listener.GetContext();
+					ctx = await _listener.GetContextAsync();
 				}
 				catch (Exception)
 				{
