@@ -194,6 +194,12 @@ public class SydanoChatCore
             
             _sslStream = null;
             _socket = null;
+            // The send thread ends when it next wakes (signalled, not joined), as SydanoCore's does:
+            // two of them would take each other's buffers.
+            if(_sendThread != null)
+            {
+                _exitEvent.Set();
+            }
             _sendThread = null;
         }
         catch(System.Exception ex)
@@ -231,6 +237,7 @@ public class SydanoChatCore
         try { _sslStream.EndAuthenticateAsClient(ar); }
         catch (Exception e) { SydanoLogger.SydanoLogInfo("ChatCore", "SSL Stream is stopped: " + e.Message); return; }
         // start our send thread
+        _exitEvent.Reset();
         _sendThread = new Thread(new ThreadStart(SendThreadProc));
         _sendThread.Name = "ChatSendThread";
         _sendThread.Start();

@@ -59,4 +59,29 @@ public class ChatTests
 			Assert.Equal(2, heard.Count);
 		}
 	}
+
+	[Fact]
+	public void AfterTheChatConnectsAgainThePlayersLinesEachReachTheServerOnceInOrder()
+	{
+		using (ServerWorld world = SocialScreens.World())
+		{
+			string room = PlayerAccountManager.Instance.accountInfo.curWorldChatRoom;
+			string said = SocialScreens.Me + ": NORMAL " + room + " ";
+			System.Func<int> identities = () => world.Servers.Chat.Received.Count(l => l.Contains(": IDENTITY "));
+			// A new sign-in starts the chat again: the connection is dropped and made anew (twice here).
+			for (int i = 0; i < 2; i++)
+			{
+				int before = identities();
+				SydanoChat.Instance().StartChatService();
+				SocialScreens.Until(() => identities() > before && world.Servers.Chat.Members(room).Contains(SocialScreens.Me), "the chat again");
+			}
+			for (int i = 0; i < 30; i++)
+				UIChatManager.Instance.SendWorldMessage("line " + i);
+			SocialScreens.Until(() => world.Servers.Chat.Received.Count(l => l.StartsWith(said)) >= 30, "the lines");
+			ServerWorld.StepUntil(() => false, 200);
+
+			Assert.Equal(Enumerable.Range(0, 30).Select(i => "line " + i), world.Servers.Chat.Received.Where(l => l.StartsWith(said))
+				.Select(l => UIChatMessage.UnpackJsonMessage(l.Substring(said.Length)).content));
+		}
+	}
 }
