@@ -141,8 +141,8 @@ namespace Host
 						break;
 					if (!step())
 						break;
-					// While nothing is typed the game runs in real time.
-					Thread.Sleep(input.FramesDue > 0 ? 2 : (int)(dt * 1000));
+					// The game runs in real time, so a wait lets its seconds pass for the servers too.
+					Thread.Sleep((int)(dt * 1000));
 				}
 			}
 

@@ -181,7 +181,8 @@ namespace Host
 		/// A mission's result (UIMissionResult, opened by LevelManager after the end's reply) as its prefab
 		/// holds it: its tweens, nine rating tweens (the last, the stamp, a texture), the reward rows (each
 		/// label in a row the screen shows or hides), the rank textures and a loot page of two slots by path,
-		/// and its buttons named after its messages (next goes on to the town, fight again, continue).
+		/// its buttons named after its messages (next goes on to the town, fight again, continue) and the
+		/// helpers' menu that fight again opens.
 		/// </summary>
 		public static UIMissionResult BuildMissionResult(Transform nodes)
 		{
@@ -199,6 +200,7 @@ namespace Host
 				foreach (UILabel label in new[] { r._scLabel, r._expLabel, r._hcLabel, r._energyLabel })
 					label.transform.parent = Node(label.name + "Row", r.transform).transform;
 				r._lootsPageObjPath = LootPagePath;
+				AiBroMenu(r._uiAiBroMenu);
 			});
 			ScreenButton(result._nextButton.gameObject, "next_button", result);
 			ScreenButton(result._fightAgainButton, "fight_again_button", result);

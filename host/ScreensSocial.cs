@@ -421,9 +421,9 @@ namespace Host
 			board._eventGuild = t.Find("EventGuild").gameObject;
 			board._pvp = t.Find("PVP").gameObject;
 			board._fame = t.Find("Fame").gameObject;
-			board._myPSPlayerRank = Under<UILabel>(t, "MyRank");
-			board._myPSPlayerValue = Under<UILabel>(t, "MyValue");
-			board._player_ClassLabel = Under<UILabel>(t, "ClassLabel");
+			board._myPSPlayerRank = Under<UILabel>(t, "PSPlayer/MyRank");
+			board._myPSPlayerValue = Under<UILabel>(t, "PSPlayer/MyValue");
+			board._player_ClassLabel = Under<UILabel>(t, "PSPlayer/ClassLabel");
 			board._myPSGuildRank = Under<UILabel>(t, "PSGuild/MyRank");
 			board._myPSGuildValue = Under<UILabel>(t, "PSGuild/MyValue");
 			Resources.RegisterPrefab("Assets/UI/UINodes/LeaderBoard/LeaderBoards.prefab", boards);

@@ -24,7 +24,7 @@ namespace Host
 			{
 				m._uiQuestDetial.AddComponent<TweenPosition>();
 				m._questFightButtonObj.AddComponent<UIButton>();
-				m._uiAiBroMenu._showAnim = Node<TweenPosition>("_showAnim", m._uiAiBroMenu.transform);
+				AiBroMenu(m._uiAiBroMenu);
 				Node<UILabel>("msg", m._downloadHudPrefab.transform);
 				Node<UILabel>("Label", Node<UIProgressBar>("progress", m._downloadHudPrefab.transform).transform);
 			});
@@ -60,8 +60,24 @@ namespace Host
 			ScreenButton(map._questFightButtonObj, "fight_button", map);
 			foreach (GameObject go in new[] { map._questNextButton.gameObject, map._autoFightButtonObj, map._questFightButtonObj })
 				go.transform.parent = map._uiQuestDetial.transform;
-			// the helpers' menu: fight alone, with the helper chosen, or close
-			UISelectAiBro bros = map._uiAiBroMenu;
+			foreach (string name in new[] { "story_button", "left_button", "right_button" })
+				Button(name, map.transform, map);
+			Button("quest_close_button", map._uiQuestDetial.transform, map);
+			Button("leaderboard_button", map._bossEvent_Root.transform, map);
+			Button("auto_fight_back_button", map._autoFightMenu.transform, map);
+			Button("daily_buy_cd_button", map._dailyDungeonMessageboxNotReady.transform, map);
+			Button("daily_not_ready_close_button", map._dailyDungeonMessageboxNotReady.transform, map);
+			return map;
+		}
+
+		/// <summary>The helpers' menu (the world map's, the mission result's): it shows and hides as a whole
+		/// (its _uiAiBroMenuObj is its own object, hidden until Init), fights alone, with the helper chosen,
+		/// or closes.</summary>
+		static void AiBroMenu(UISelectAiBro bros)
+		{
+			bros._uiAiBroMenuObj = bros.gameObject;
+			bros.gameObject.SetActive(false);
+			bros._showAnim = Node<TweenPosition>("_showAnim", bros.transform);
 			foreach (KeyValuePair<UIButton, string> b in new Dictionary<UIButton, string> { { bros._soloFightButton, "OnSoloFight" }, { bros._fightButton, "OnFight" }, { bros._closeButton, "OnClose" } })
 			{
 				// named as the tutorial finds them (UIWorldMap.LockAiBroMenu)
@@ -81,14 +97,6 @@ namespace Host
 				toggle.onChange.Add(new EventDelegate(bros, "OnClickAiBroCard") { parameters = new[] { new EventDelegate.Parameter(toggle, null) } });
 				Fill(bros._aiBroItemCards[i], 1);
 			}
-			foreach (string name in new[] { "story_button", "left_button", "right_button" })
-				Button(name, map.transform, map);
-			Button("quest_close_button", map._uiQuestDetial.transform, map);
-			Button("leaderboard_button", map._bossEvent_Root.transform, map);
-			Button("auto_fight_back_button", map._autoFightMenu.transform, map);
-			Button("daily_buy_cd_button", map._dailyDungeonMessageboxNotReady.transform, map);
-			Button("daily_not_ready_close_button", map._dailyDungeonMessageboxNotReady.transform, map);
-			return map;
 		}
 
 		/// <summary>An object of the screen made its button of that name: a click sends the screen Message_name.</summary>

@@ -58,6 +58,8 @@ public class LeaderboardTests
 			SocialScreens.Until(() => board._gridPSGuild.GetComponentsInChildren<LeaderboardItemGuild>().Length == 2 && board._myPSGuildRank.text == "2", "the guild board");
 
 			Assert.Equal("1000", board._myPSGuildValue.text);
+			// the power tab's own rank hides with its tab
+			Assert.False(board._myPSPlayerRank.gameObject.activeInHierarchy);
 			LeaderboardItemGuild[] rows = board._gridPSGuild.GetComponentsInChildren<LeaderboardItemGuild>();
 			Assert.Equal(new[] { "Aerie", "Owlery" }, new[] { rows[0]._guildName.text, rows[1]._guildName.text });
 			Assert.True(rows[1]._highlight.activeSelf);

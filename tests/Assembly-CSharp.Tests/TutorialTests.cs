@@ -163,11 +163,13 @@ public class TutorialTests : System.IDisposable
 		UIWorldMap map = UIManager.Instance._uiNodeRoot.Find("UIWorldMap").GetComponent<UIWorldMap>();
 		hud.Message(hud.transform.FindChild("world_map_button").gameObject);
 		Assert.True(ServerWorld.StepUntil(() => map.gameObject.activeSelf));
+		Assert.False(map._uiAiBroMenu.gameObject.activeInHierarchy);
 		UIWorldMapItem chapter = map._uiQuestGrid.GetComponentInChildren<UIWorldMapItem>();
 		chapter.OnClickButton(chapter.transform.FindChild("1").gameObject);
 		map.Message(map._uiQuestDetial.transform.FindChild("quest_next_button").gameObject);
 		// the helpers' list comes from the edge stand-in; the menu then shows and points at the solo fight
 		Assert.True(ServerWorld.StepUntil(() => Highlighted() == "solo_fight_button Down"), "the helpers' menu: " + Highlighted());
+		Assert.True(map._uiAiBroMenu.gameObject.activeInHierarchy);
 		TutorialManager.Instance.CheckCondition(TriggerConditions.MissionStart, LevelManager.Categorys.PlayerStory, "chapter_1_1");
 		EngineHost.Step(0.02f);
 		Assert.Null(Highlighted());
@@ -232,7 +234,8 @@ public class TutorialTests : System.IDisposable
 		UIAiBroItem card = map._uiAiBroMenu.transform.FindChild(Highlighted().Split(' ')[0]).GetComponent<UIAiBroItem>();
 		Assert.Equal("Strong", card._playerNameLabel.text);
 
-		// the card tapped, then the fight with the helper
+		// the card tapped a frame after the menu opened, then the fight with the helper
+		EngineHost.Step(0.02f);
 		card.GetComponent<UIToggle>().value = true;
 		Assert.Equal("fight_button Down", Highlighted());
 		map._uiAiBroMenu.OnFight();
