@@ -50,7 +50,8 @@ public class ChatTests
 			List<UIChatMessage> history = null;
 			chat.RegChatMessageListener(chat, room, null, true, msgs => history = new List<UIChatMessage>(msgs));
 			SocialScreens.Until(() => history != null, "the history");
-			Assert.Equal(2, history.Count);
+			// (the manager keeps its rooms' history across sign-ins, so an earlier test's lines may stand before these)
+			Assert.Equal(new[] { "hi all", "hey" }, history.Skip(history.Count - 2).Select(m => m.content));
 
 			// A screen that closes stops listening.
 			chat.UnRegListener(chat);
