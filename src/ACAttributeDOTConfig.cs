@@ -92,8 +92,16 @@ public class ACAttributeDOTConfig
 				_timer -= Time.deltaTime;
 			}
 
-			// Applies the rate scaled by frame time so the change does not depend on frame rate.
-			_attribute.CurValueInternal += _deltaPerSec * Time.deltaTime;
+			if (_endCondition == ACAttributeDOTEndCondition.COUNT)
+			{
+				_attribute.CurValueInternal += _deltaEachTime;
+				_count++;
+			}
+			else
+			{
+				// Applies the rate scaled by frame time so the change does not depend on frame rate.
+				_attribute.CurValueInternal += _deltaPerSec * Time.deltaTime;
+			}
 		}
 	}
 }
