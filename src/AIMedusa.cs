@@ -1071,6 +1071,10 @@ public class AIMedusa : AiNormalBoss
             // Past the last pillar config, the next threshold is _enterFinalPhaseHPPerc. When that
             // is reached, CurHPPercMinReached switches to the final phase.
             _curPillarPhaseIndex++;
+            if (_alwaysPillar && _curPillarPhaseIndex >= _pillarPhaseConfigs.Length)
+            {
+                _curPillarPhaseIndex = 0;
+            }
             if (_curPillarPhaseIndex < _pillarPhaseConfigs.Length)
             {
                 _curHPMin = Mathf.RoundToInt(_curPillarPhaseConfig._HPPercToClimb * this._owner._attrHP.CurMaxValue);
