@@ -169,6 +169,10 @@ public class AINormalMC : AINormalWarrior
             // band.
             CFPCondition lastCondition = _curCFPCondition;
             _curCFPCondition = GetCurCFPCondition();
+            if (_curCFPCondition == null)
+            {
+                return;
+            }
 
             float r = UnityEngine.Random.Range(0f, 1f);
             if (r < _curCFPCondition._chanceTrigger)
