@@ -226,6 +226,7 @@ public class AccountInfo
             foreach (Hashtable one in roleInfoList)
             {
                 EW_CONST.ROLETYPE roleType = RoleInfo.ConvertRoleTypeFromStrToEnum(one["role_id"].ToString());
+                if (roleType == EW_CONST.ROLETYPE.NONE) continue;
                 roleInfoDict[roleType].level = int.Parse(one["level"].ToString());
             }
         }
