@@ -150,6 +150,11 @@ public class AdvanceEffectMgr : Singleton<AdvanceEffectMgr>
         rtAccum = RenderTexture.GetTemporary(Screen.width, Screen.height, 0, RenderTextureFormat.ARGB32);
         rtAccum.filterMode = FilterMode.Bilinear;
         rtAccum.name = "rtAccum";
+        if (!_isBloomAll && RTDebug == null)
+        {
+            RTDebug = new RenderTexture(Screen.width, Screen.height, 16, RenderTextureFormat.RGB565);
+            RTDebug.filterMode = FilterMode.Bilinear;
+        }
 
         _isInitialized = true;
     }
@@ -340,8 +345,17 @@ public class AdvanceEffectMgr : Singleton<AdvanceEffectMgr>
     {
         yield return new WaitForSeconds(0.5f);
         _isRageModeEffectEnabled = false;
-        Shader.EnableKeyword("BLOOM_OFF");
-        Shader.DisableKeyword("BLOOM_ON");
+        IsBloomEnabled = GraphicQualityManager.qualityConfig._isBloomEnabled;
+        if(IsBloomEnabled)
+        {
+            Shader.EnableKeyword("BLOOM_ON");
+            Shader.DisableKeyword("BLOOM_OFF");
+        }
+        else
+        {
+            Shader.EnableKeyword("BLOOM_OFF");
+            Shader.DisableKeyword("BLOOM_ON");
+        }
 
         Shader.EnableKeyword("RAGEMODE_OFF");
         Shader.DisableKeyword("RAGEMODE_ON");
@@ -471,8 +485,11 @@ public class AdvanceEffectMgr : Singleton<AdvanceEffectMgr>
         AddCameraCullingMask(_camClone, EW_CAMERA_LAYER.ADVANCE_EFFECT_MASK);
         UpdateRT(rt2);
         _composeMat.SetTexture("_ComposeTex", rt2);
+        RenderTexture tmpCompose = RenderTexture.GetTemporary(rt.width, rt.height, 0, rt.format);
+        Graphics.Blit(rt, tmpCompose, _composeMat);
         rt.DiscardContents();
-        Graphics.Blit(rt, rt, _composeMat);
+        Graphics.Blit(tmpCompose, rt);
+        RenderTexture.ReleaseTemporary(tmpCompose);
     }
 
     void UpdateBlurRender()
@@ -539,9 +556,12 @@ public class AdvanceEffectMgr : Singleton<AdvanceEffectMgr>
             }
             //产生bloom效果
             _blurMat.SetTexture("_Bloom", buffer);
-            rt.DiscardContents();
+            RenderTexture tmpBloom = RenderTexture.GetTemporary(rt.width, rt.height, 0, rt.format);
             // Pass 1 composites the blurred _Bloom texture onto rt.
-            Graphics.Blit(rt, rt, _blurMat, 1);
+            Graphics.Blit(rt, tmpBloom, _blurMat, 1);
+            rt.DiscardContents();
+            Graphics.Blit(tmpBloom, rt);
+            RenderTexture.ReleaseTemporary(tmpBloom);
 
             RenderTexture.ReleaseTemporary(buffer);
         
