@@ -399,7 +399,7 @@ public class AiEpicBoss : AINormalWarrior
             if (targetlvl != _aiSkillLevel)
             {
                 _aiSkillLevel = targetlvl;
-                if (_levelUpInfo[_aiSkillLevel - 1]._needNewSkinColor)
+                if (_aiSkillLevel > 0 && _levelUpInfo[_aiSkillLevel - 1]._needNewSkinColor)
                 {
                     _owner.agtAvatar.HurtFlashLoop(true);
                 }
@@ -440,7 +440,7 @@ public class AiEpicBoss : AINormalWarrior
             _info.TimeCounter += Time.deltaTime;
             // Thresholds come only from the current level's entry; HP checks take precedence over
             // the time checks below.
-            while (_info._hpUpValue >= _owner.HPPerc && _newAiLevel < _levelUpInfo.Length)
+            if (_info._hpUpValue >= _owner.HPPerc && _newAiLevel < _levelUpInfo.Length)
             {
                 _newAiLevel++;
                 _forceUpdate = true;
