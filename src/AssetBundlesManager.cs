@@ -202,7 +202,7 @@ public class AssetBundlesManager : MonoBehaviour
 
 
 	/// <summary>
-	/// Where the auto download task was done or require download bundle list is empty then return 100 otherwise return now downloaded task.
+	/// Where the auto download task was done or require download bundle list is empty then return 1 otherwise return now downloaded task.
 	/// </summary>
 	/// <returns>The auto download progress.</returns>
 	/// <param name="taskId">Task identifier.</param>
@@ -214,7 +214,7 @@ public class AssetBundlesManager : MonoBehaviour
 		}
 		else
 		{
-			return IsAutoDownloadTaskDone(taskId) ? 100f : 0f;
+			return IsAutoDownloadTaskDone(taskId) ? 1f : 0f;
 		}
 	}
 
@@ -383,9 +383,12 @@ public class AssetBundlesManager : MonoBehaviour
 			}
 
 
+			DownloadTask task = curTask;
 			foreach (string bundleName in curTask.downloadArray)
 			{
-				AddDownloadBundle(bundleName, OnBundleSuccess, OnBundleFailed);
+				AddDownloadBundle(bundleName,
+				                  delegate(string n) { if (curTask == task) OnBundleSuccess(n); },
+				                  delegate(string n) { if (curTask == task) OnBundleFailed(n); });
 			}
 		}
 	}
