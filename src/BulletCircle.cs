@@ -40,7 +40,7 @@ public class BulletCircle : MonoBehaviour
 		if(toZeroPoint)
 		{
 			_rotateTransform.localRotation = Quaternion.identity;
-			_childTransform.transform.position = Vector3.zero;
+			_childTransform.transform.position = _thisTransform.position;
 		}
 	}
 
