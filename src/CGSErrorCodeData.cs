@@ -86,7 +86,7 @@ public class CGSErrorCodeDataList : DataObject
 			if (attrib.ToLower() == "errorcode") {
 				data.ErrorCode = (int)(double.Parse(attributes[attrib].ToString()));
 			}
-			else if (attrib.ToLower() == "nameids") {
+			else if (attrib.ToLowerInvariant() == "nameids") {
                 data.nameIds = attributes[attrib].ToString();
             }
 		}
