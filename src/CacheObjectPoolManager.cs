@@ -87,6 +87,7 @@ public class CacheObjectPoolManager : MonoBehaviour
             {
                 int addCount = count - pool._cacheCount;
                 pool.AddCacheObjectInfo<T>(addCount);
+                pool._cacheCount = count;
 
                 Logger.Debug("object pool " + objTypeName + " add cache object count: " + addCount);
             }
