@@ -117,7 +117,7 @@ public class CameraPathCurve : MonoBehaviour {
 				_thisTransform.localPosition = finalPath;
 			}
 
-			if( cpcd._beLoop && cpcd._loopMod == CameraPathCurveData.LOOP_MOD.pingpang ) {
+			if( cpcd._beLoop && cpcd._loopMod == CameraPathCurveData.LOOP_MOD.pingpang && timeLast == timeLastOrg ) {
 				timeLast = 0;
 				blendInTime = 0;
 			}
@@ -133,11 +133,11 @@ public class CameraPathCurve : MonoBehaviour {
 					if( angleRotateTotal > cpcd._angleRotateTotal ) {
 						angleRotateTotal = cpcd._angleRotateTotal;
 					}
-					Vector3 vr2 = _thisTransform.position - _cameraController.FocusLastFrame;
-					Quaternion qt;
-					qt = Quaternion.Euler(0, af, 0);
-					_thisTransform.position = qt * vr2 + _cameraController.FocusLastFrame;
 				}
+				Vector3 vr2 = _thisTransform.position - _cameraController.FocusLastFrame;
+				Quaternion qt;
+				qt = Quaternion.Euler(0, angleRotateTotal, 0);
+				_thisTransform.position = qt * vr2 + _cameraController.FocusLastFrame;
             }
             
 			// Non-looping curves end after the frame evaluated at the final time.
