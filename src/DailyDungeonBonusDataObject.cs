@@ -66,7 +66,7 @@ public class DailyDungeonBonusDataObject : DataObject
         Hashtable root = SydanoJson.jsonDecode(EWDataManager.Instance.CurDataModJson) as Hashtable;
         // When the mod JSON has no section for this table, the rows already loaded stay as they
         // are.
-        if (!root.ContainsKey("DailyDungeonBonusData"))
+        if (root == null || !root.ContainsKey("DailyDungeonBonusData"))
         {
             return;
         }
