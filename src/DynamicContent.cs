@@ -143,6 +143,7 @@ public class DynamicContent : MonoBehaviour
 			_indexInfo = newIndex;
 
             var assetbundles = newIndex.assetBundleVersion;
+            _assetBundles.Clear();
             foreach (var abv in assetbundles)
             {
                 AssetBundleDownload abd = new AssetBundleDownload();
