@@ -219,7 +219,7 @@ public class EWAniController:MonoBehaviour, EWAgent, ObjectLog
 		{
 			PlayNextAnim();
 		}
-		if(_loopCountEnabled)
+		if(_loopCountEnabled && frameCountAfterAnimChanged == -1)
 		{
 	        UpdateLoopCount();
 		}
