@@ -195,7 +195,7 @@ public class EWDataManager : MonoBehaviour
 			this.LoadDataToCache (path, typeof(T));
 		}
 
-		return	_cacheAll [path] as T;
+		return	_cacheAll.ContainsKey (path) ? _cacheAll [path] as T : null;
 	}
 
 	public System.Object GetDataFromCache (string path, string objType)
