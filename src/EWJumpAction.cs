@@ -142,14 +142,14 @@ public class EWJumpAction : MonoBehaviour, EWAgent
         maxLen = _jumpDirection.magnitude;
         float fitDistance = Mathf.Clamp(maxLen, _jumpMinDistance, _jumpMaxDistance);
         // Equal or inverted ranges fall back to the minimum speed, which avoids dividing by zero.
-        // With speeds 4..10 and distances 2..8, a distance of 5 gives 4 + 6 * 5/6 = 9.
+        // With speeds 4..10 and distances 2..8, a distance of 5 gives 4 + 6 * 3/6 = 7.
         if(_jumpMaxDistance <= _jumpMinDistance || _jumpMaxSpeed <=_jumpMinSpeed)
         {
             _jumpSpeed = _jumpMinSpeed;
         }
         else
         {
-            _jumpSpeed = _jumpMinSpeed + (_jumpMaxSpeed-_jumpMinSpeed) * (fitDistance/(_jumpMaxDistance-_jumpMinDistance));
+            _jumpSpeed = _jumpMinSpeed + (_jumpMaxSpeed-_jumpMinSpeed) * ((fitDistance-_jumpMinDistance)/(_jumpMaxDistance-_jumpMinDistance));
         }
         
         _jumpDirection.Normalize();
@@ -194,7 +194,7 @@ public class EWJumpAction : MonoBehaviour, EWAgent
             Vector3 posNow = _path.transform.position;
             // Read before the time advances, so progress lags one frame and reaches 1 only after
             // the snap to the target.
-            float rp = lifetime/_trackTime;
+            float rp = _trackTime > 0 ? lifetime/_trackTime : 1.0f;
 
             lifetime+=Time.deltaTime;
             
