@@ -39,6 +39,7 @@ public class EWStateArmor1Break_epic : EWStateAgent
 	
 	public override void OnFireBullet()
 	{
+		if (_mmEffectMap == null) return;
 		switch (_stateOwner.BrokenPart)
 		{
 		case EW_BODY_PART.head:
