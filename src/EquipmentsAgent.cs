@@ -241,9 +241,11 @@ public class EquipmentsAgent : EWObject, EWAgent {
             if(_curSlotGearMapList[i] != null) {
                 // Deactivated and unparented first, because Destroy is deferred and the old model
                 // would stay visible until the end of the frame.
-                _curSlotGearMapList[i].SetActive(false);
-                _curSlotGearMapList[i].transform.parent = null;
-                GameObject.Destroy(_curSlotGearMapList[i]);
+                if(_owner.IsPrefabAC) {
+                    _curSlotGearMapList[i].SetActive(false);
+                    _curSlotGearMapList[i].transform.parent = null;
+                    GameObject.Destroy(_curSlotGearMapList[i]);
+                }
                 _curSlotGearMapList[i] = null;
             }
         }
