@@ -76,7 +76,7 @@ public class GachaWeightDataObject : DataObject
     {
         Hashtable root = SydanoJson.jsonDecode(EWDataManager.Instance.CurDataModJson) as Hashtable;
         // A mod JSON without this section leaves the loaded rows unchanged.
-        if (!root.ContainsKey("GachaWeightData"))
+        if (root == null || !root.ContainsKey("GachaWeightData"))
         {
             return;
         }
