@@ -31,7 +31,7 @@ public class GearBreakDownRule
 
 public class GearBreakDownRuleList: DataObject
 {
-    Dictionary<string, GearBreakDownRule> rulesMap;
+    Dictionary<string, GearBreakDownRule> rulesMap = new Dictionary<string, GearBreakDownRule>();
     public GearBreakDownRule GetBreakDownRule(string ruleId){
         if(rulesMap.ContainsKey(ruleId))
             return rulesMap[ruleId];
@@ -40,13 +40,11 @@ public class GearBreakDownRuleList: DataObject
     }
 
     /// <summary>
-    /// rulesMap is rebuilt here, so AppendData, which calls this, replaces all earlier rules
-    /// instead of adding to them.
+    /// Rules are added to rulesMap by id, so AppendData, which calls this, keeps the earlier rules
+    /// and replaces only those with the same id.
     /// </summary>
     public override void LoadBasicData(object normalData){
         
-        rulesMap = new Dictionary<string, GearBreakDownRule>();
-
         TextAsset jsonFile = normalData as TextAsset;
         Hashtable root = SydanoJson.jsonDecode(jsonFile.text) as Hashtable;
         foreach (DictionaryEntry de in root)
