@@ -148,7 +148,8 @@ public class GlobalEffectManager : MonoBehaviour
     {
         if (!EWCheat._playEffect || GraphicQualityManager.graphicQuality == GraphicsQuality.Low)
             return null;
-        return PlayEffect(effId, effPos, Quaternion.identity, lifeTime).ID;
+        EffectInstance _effect = PlayEffect(effId, effPos, Quaternion.identity, lifeTime);
+        return _effect != null ? _effect.ID : null;
     }
     public EW_EFFECT_ID PlayEffect(EW_EFFECT_ID effId, Transform effAnchor, float lifeTime = -1f)
     {
@@ -162,7 +163,7 @@ public class GlobalEffectManager : MonoBehaviour
             _effect.myTransform.localPosition = Vector3.zero;
             _effect.myTransform.localRotation = Quaternion.identity;
         }
-        return _effect.ID;
+        return _effect != null ? _effect.ID : null;
     }
 
     /// <summary>
@@ -302,7 +303,7 @@ public class GlobalEffectManager : MonoBehaviour
         else
         {
             FXPool _curPool = GetFXList(effId.SelfHashCode);
-            List<EffectInstance> _curPoolList = _curPool._poolList;
+            List<EffectInstance> _curPoolList = _curPool != null ? _curPool._poolList : new List<EffectInstance>();
             for (int i = 0; i < _curPoolList.Count; i++)
             {
                 EffectInstance _curInst = _curPoolList[i];
@@ -322,6 +323,7 @@ public class GlobalEffectManager : MonoBehaviour
             if (inst == null)
             {
                 Debug.LogError("Wrong instance id of effect!");
+                return null;
             }
         }
 
@@ -337,7 +339,8 @@ public class GlobalEffectManager : MonoBehaviour
         tf.position = effPos;
         tf.rotation = effRot;
         // Only effects in this list are counted down and recycled by Update.
-        _livingEffects.Add(inst);
+        if (!_livingEffects.Contains(inst))
+            _livingEffects.Add(inst);
         inst.BeginEffect();
 
         return inst;
@@ -351,8 +354,8 @@ public class GlobalEffectManager : MonoBehaviour
         for (int i = 0; i < _allFXList.Count; i++)
         {
             List<EffectInstance> _temp = _allFXList[i]._poolList;
-            if (_temp == null)
-                _allFXList.RemoveAt(i);
+            if (_temp != null)
+                _temp.RemoveAll(e => e == null);
         }
     }
     /// <summary>
