@@ -19,6 +19,7 @@ public class GlobalManager : MonoBehaviour
     /// </summary>
     private void Awake()
     {
+        _instance = this;
         _gameObject = gameObject;
         DontDestroyOnLoad(this);
         foreach(string managerName in _managerNames)
