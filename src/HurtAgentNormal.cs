@@ -247,7 +247,7 @@ public class HurtAgentNormal : EWHurtAgent
             // except PARRYATT or when the current one is FORCE_BACK. During KNOCK only KNOCK or UP
             // get through, and a standing body ignores UP.
             if (hitType == EW_HIT_TYPE.NONE
-                || (_ownerAI.HasActionSwitchFlag(EW_ACTION_SWITCH_FLAG.IN_RIGIDBODY) && hitType == EW_HIT_TYPE.NORMAL)
+                || (_ownerAI.HasActionSwitchFlag(EW_ACTION_SWITCH_FLAG.IN_RIGIDBODY) && hitType == EW_HIT_TYPE.HURT_NORMAL)
                 || _ownerAI.HasActionSwitchFlag(EW_ACTION_SWITCH_FLAG.IN_RIGIDBODY2)
                 || (hitType < curHitType && hitType != EW_HIT_TYPE.PARRYATT && curHitType != EW_HIT_TYPE.FORCE_BACK)
                 || (hitType == EW_HIT_TYPE.DIZZY && curHitType == EW_HIT_TYPE.DIZZY)
