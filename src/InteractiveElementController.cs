@@ -14,6 +14,7 @@ public class InteractiveElementController : MonoBehaviour
 	/* private members */
 	InteractiveElementTrigger _myTrigger;
 	InteractiveElementStates _state = InteractiveElementStates.Ready;
+	bool _started = false;
 
 
 
@@ -43,9 +44,18 @@ public class InteractiveElementController : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-		// Registration happens only in Start, but OnDisable unregisters, so a controller that is
-		// disabled and re-enabled stays unregistered.
+		// The first registration happens in Start. OnDisable unregisters, and OnEnable registers
+		// again after Start has run.
 		InteractiveElementsManager.Instance.Register( this );
+		_started = true;
+	}
+	
+	void OnEnable ()
+	{
+		if( _started )
+		{
+			InteractiveElementsManager.Instance.Register( this );
+		}
 	}
 	
 	// Update is called once per frame
@@ -246,7 +256,9 @@ public class InteractiveElementController : MonoBehaviour
 							break;
 
 						case ConditionData.ConditionTypes.EndLevelCondition:
-							// don't need to check level condition here.
+							// Time-up is checked every frame in CheckCondition; other end-level conditions are checked here.
+							ConditionData.EndLevelConditions eventElc = (ConditionData.EndLevelConditions)options[0];
+							shouldDoActions = (eventElc != ConditionData.EndLevelConditions.TimeUp && (int)eventElc == cd._intA);
 							break;
 							
 						// Any other condition type that matches ct fires without further checks.
@@ -326,6 +338,10 @@ public class InteractiveElementController : MonoBehaviour
 			break;
 			
 		case ConditionData.ConditionTypes.CheckHP:
+			if( MyActionController == null )
+			{
+				break;
+			}
 			switch (cd._compare) {
 			case ConditionData.CompareTypes.AtLeast:
 				// This needs MyActionController, which is set only after Spawn.
