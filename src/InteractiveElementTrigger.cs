@@ -347,6 +347,10 @@ public class InteractiveElementTrigger : MonoBehaviour
         {
             foreach(AirWallConfig aw in _airWallConfigList)
             {
+                if (aw == null)
+                {
+                    continue;
+                }
                 Hashtable map = new Hashtable();
                 map[IESpawnDataPosKey] = EWCamera.Vector3ToArrayList(aw._spawnPos.position);
                 map[IESpawnDataRotKey] = EWCamera.Vector3ToArrayList(aw._spawnPos.rotation.eulerAngles);
