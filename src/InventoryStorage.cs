@@ -106,6 +106,8 @@ public class InventoryStorage {
                         // The indexer, unlike Load's Add, lets a part be re-pointed at a different
                         // slot.
                         mEquipedItems[equipType] = inventoryItem.slot;
+                    } else if (IsEquipped(inventoryItem)) {
+                        mEquipedItems.Remove(inventoryItem.itemPart);
                     }
                 } else if (itemdata.itemType == ItemTypes.ItemMaterial) {
                     ProcessMaterialItemData(inventoryItem as InventoryItemMaterial, new KeyValuePair<int, InventoryItemConfig>(slot, itemInfo));
@@ -543,7 +545,7 @@ public class InventoryStorage {
 
         // When rarity differs, the rarer item sorts first.
         int item1rareLevel = item1.rareLevel > item2.rareLevel ? 1 : 0;
-        int item2rareLevel = item1.rareLevel > item2.rareLevel ? 0 : 1;
+        int item2rareLevel = item2.rareLevel > item1.rareLevel ? 1 : 0;
         if (item1rareLevel != item2rareLevel) {
             return item2rareLevel.CompareTo(item1rareLevel);
         }
@@ -560,7 +562,7 @@ public class InventoryStorage {
         Dictionary<string, int> curSetGearTypeCountDic = new Dictionary<string, int>();
         foreach (int itemIndex in mEquipedItems.Values) {
             InventoryItemGear itemGear = GetItemWithSlot(itemIndex) as InventoryItemGear;
-            if (itemGear.IsSetGear) {
+            if (itemGear != null && itemGear.IsSetGear) {
                 if (curSetGearTypeCountDic.ContainsKey(itemGear.setGearId)) {
                     curSetGearTypeCountDic[itemGear.setGearId]++;
                 } else {
@@ -666,7 +668,8 @@ public class InventoryStorage {
         attr.hp = (int)curRoleInfo.GetRoleDisplayProperty(roleHpName).propertyValue;
 
         foreach (int iItemIndex in mEquipedItems.Values) {
-            InventoryItemGear itemGear = (InventoryItemGear)GetItemWithSlot(iItemIndex);
+            InventoryItemGear itemGear = GetItemWithSlot(iItemIndex) as InventoryItemGear;
+            if (itemGear == null) continue;
             attr.attack += itemGear.CurTotalAttack;
             attr.defence += itemGear.CurTotalDefence;
             attr.hp += itemGear.CurTotalHP;
