@@ -1246,6 +1246,7 @@ public class LeaderBoardComponent : MonoBehaviour
 
         // The fame board name carries no event id, so this list loads without _eventID.
         string name = "player_pvp_fame_lb";
+        _myRankList.Clear();
 
         SydanoClient.Instance().SendBnMessage(CGSGenerator.RequestLeaderboard(name, _startRank, _endRank), delegate (BnMessage msg) {
 
@@ -1360,7 +1361,7 @@ public class LeaderBoardComponent : MonoBehaviour
 
         if (oldEnd < newEnd)
         {
-            ModifyList(true, oldEnd + 1, newEnd);
+            ModifyList(true, Math.Max(oldEnd + 1, newStart), newEnd);
             willSend = true;
         }
         else if (oldEnd > newEnd)
