@@ -80,12 +80,12 @@ public class MailBase
 	}
     
     /// <summary>
-    /// An expiry of 0 means no expiry. Days are truncated toward zero, so 1.9 days left gives 1,
-    /// less than a day gives 0, and a past expiry gives a negative number.
+    /// An expiry of 0 or the unset default means no expiry. Days are truncated toward zero, so 1.9
+    /// days left gives 1, less than a day gives 0, and a past expiry gives a negative number.
     /// </summary>
     public int ExpireRemainDate()
     {
-        if (_expireAt == 0)
+        if (_expireAt == 0 || _expireAt == double.MaxValue)
         {
             return int.MaxValue;
         }
