@@ -281,7 +281,7 @@ public class MaterialManager : Singleton<MaterialManager> {
     public static Mesh CopyMesh(Mesh mesh) {
         // Initializers run in order, so vertices are set before triangles, which Unity checks
         // against the vertex count.
-        return new Mesh() {
+        var copy = new Mesh() {
             vertices = mesh.vertices,
             uv = mesh.uv,
             uv2 = mesh.uv2,
@@ -295,6 +295,11 @@ public class MaterialManager : Singleton<MaterialManager> {
             boneWeights = mesh.boneWeights,
             bindposes = mesh.bindposes
         };
+        for (int i = 0; i < mesh.subMeshCount; i++) {
+            copy.SetTriangles(mesh.GetTriangles(i), i);
+        }
+        copy.bounds = mesh.bounds;
+        return copy;
 	}
 
     #region Logger

@@ -79,6 +79,13 @@ namespace UnityEngine
 			return (int[])_subMeshes[submesh].Clone();
 		}
 
+		public void SetTriangles(int[] triangles, int submesh)
+		{
+			if (submesh < 0 || submesh >= _subMeshes.Count) throw new IndexOutOfRangeException("Failed setting triangles. Submesh index is out of bounds.");
+			CheckIndices(triangles);
+			_subMeshes[submesh] = triangles != null ? (int[])triangles.Clone() : new int[0];
+		}
+
 		public void Clear()
 		{
 			_vertices = new Vector3[0];
