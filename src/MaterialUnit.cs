@@ -49,7 +49,7 @@ public class MaterialUnit {
         // One parameter config per valid property of the type; with none, the count stays zero and
         // Update and Stop do nothing.
         _paramConfigList = new List<MaterialParamConfig>();
-        if (_matTypeConfig._validProperties != null) {
+        if (_matTypeConfig != null && _matTypeConfig._validProperties != null) {
             var count = _matTypeConfig._validProperties.Length;
             for (int i = 0; i < count; i++) {
                 var matParamConfig = new MaterialParamConfig();
