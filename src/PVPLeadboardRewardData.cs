@@ -83,7 +83,7 @@ public class PVPLeadboardRewardDataObject : DataObject
 		Hashtable des = SydanoJson.jsonDecode(EWDataManager.Instance.CurDataModJson) as Hashtable;
 
 		// A patch with no such section leaves the loaded bands untouched.
-		if (!des.ContainsKey("PVPLeadboardRewardData"))
+		if (des == null || !des.ContainsKey("PVPLeadboardRewardData"))
 		{
 			return;
 		}
