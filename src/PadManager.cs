@@ -145,7 +145,7 @@ public class PadManager : MonoBehaviour {
 
                 // Normal skills skip the learnt check. Other skills missing from
                 // curRoleInfo.skillsDict get a dimmed button with its collider off.
-                if (sc.SkillModule._isNormalSkill)
+                if (sc.SkillModule._isNormalSkill || skillIndex >= _skillButtonCdAgents.Length)
                     continue;
 
                 RoleInfo.SkillInfo info = null;
