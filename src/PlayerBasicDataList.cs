@@ -60,9 +60,8 @@ public class PlayerBasicDataList : DataObject
 				{
 					string strVal = value["Value"].ToString();
 					basicData.configStrVal = strVal;
-					// Every "Value" must be numeric text, because float.Parse throws
-					// FormatException otherwise.
-					basicData.configVal = float.Parse(strVal);
+					// A "Value" that is not numeric text leaves configVal at 0.
+					float.TryParse(strVal, out basicData.configVal);
 				}
 			}
 
@@ -101,7 +100,7 @@ public class PlayerBasicDataList : DataObject
                 {
                     string strVal = value["Value"].ToString();
                     basicData.configStrVal = strVal;
-                    basicData.configVal = float.Parse(strVal);
+                    float.TryParse(strVal, out basicData.configVal);
                 }
             }
 
