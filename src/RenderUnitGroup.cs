@@ -85,8 +85,9 @@ public class RenderUnitGroup {
 
     public void StopMaterialModConfig(MaterialModConfig config = null) {
         // No config, no current config, or a matching type stops every unit; another type leaves
-        // them running. _curMatModConfig is kept either way.
+        // them running. _curMatModConfig is cleared only when the units stop.
         if (config == null || _curMatModConfig==null || config._type == _curMatModConfig._type) {
+            _curMatModConfig = null;
             // GUN 5907 : reset all sub material
             var count = _renderUnitList.Count;
             for (int i = 0; i < count; i++) {
