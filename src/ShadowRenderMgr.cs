@@ -186,6 +186,10 @@ public class ShadowRenderMgr : Singleton<ShadowRenderMgr>
 
     public void SetTargetPosAndDLight(Vector3 targetPosition, Transform newDLightTransform, ShadowLOD _shadowLOD)
     {
+        if(!_isInitialized)
+        {
+            return;
+        }
         _targetPos = targetPosition;
         // The current direction is saved so RevertDefaultTarget can restore it.
         dLightForwardLast = dLightForward;
@@ -197,6 +201,10 @@ public class ShadowRenderMgr : Singleton<ShadowRenderMgr>
 
     public void RevertDefaultTarget()
     {
+        if(!_isInitialized || !isPreview)
+        {
+            return;
+        }
         isPreview = false;
         _targetPos = CameraController.Instance.FocusLastFrame;
         dLightForward = dLightForwardLast;
