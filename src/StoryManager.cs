@@ -68,5 +68,6 @@ public class StoryManager : MonoBehaviour
     void OnDestroy()
     {
         ManagerEventDispatcher.UnRegCommon("STORY_START", OnEvent);
+        ManagerEventDispatcher.UnRegCommon("STORY_TIME_STOP", OnCallEvent);
     }
 }
