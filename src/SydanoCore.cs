@@ -507,7 +507,10 @@ public class SydanoCore
 					message.OnResponseDelegate(message);
 				}
 				UnregisterFromMessage (message);
-				CloseBlock ();
+				if (CloseBlock != null)
+				{
+					CloseBlock ();
+				}
 			}
 		}
 		_updateBuff.Clear();
