@@ -89,8 +89,15 @@ public class SydanoStateConnecting : SydanoStateBase
         }
         catch (Exception)
         {
-            IPHostEntry ipHostInfo = Dns.GetHostEntry(SydanoUtils.GetEdgeServerAddress());
-            if (ipHostInfo.AddressList != null)
+            IPHostEntry ipHostInfo = null;
+            try
+            {
+                ipHostInfo = Dns.GetHostEntry(SydanoUtils.GetEdgeServerAddress());
+            }
+            catch (Exception)
+            {
+            }
+            if (ipHostInfo != null && ipHostInfo.AddressList != null)
             {
                 foreach (var addr in ipHostInfo.AddressList)
                 {
@@ -124,6 +131,13 @@ public class SydanoStateConnecting : SydanoStateBase
             _canChangeState = true;
             _nextState = SydanoCore.SydanoStates.GS_Error;
         }
+        catch (Exception)
+        {
+            SydanoCore.Instance().CleanConnection(StateName);
+            SydanoStateBase._lastErrorCode = 601;
+            _canChangeState = true;
+            _nextState = SydanoCore.SydanoStates.GS_Error;
+        }
     }
 
     /// <summary>
@@ -132,12 +146,12 @@ public class SydanoStateConnecting : SydanoStateBase
     /// </summary>
     void ConnectedAndTLS(IAsyncResult ar)
     {
-        SydanoCore.Instance().Socket.EndConnect(ar);
-        SydanoLogger.SydanoLogInfo(StateName, "TLS Connect is complete!");
 
         //Begin TLS 
         try
         {
+            SydanoCore.Instance().Socket.EndConnect(ar);
+            SydanoLogger.SydanoLogInfo(StateName, "TLS Connect is complete!");
             SydanoLogger.SydanoLogInfo(StateName, "SSL Stream is start!");
             SydanoCore.Instance().Stream = new SslStream(SydanoCore.Instance().Socket.GetStream(), false);
             SydanoCore.Instance().Stream.BeginAuthenticateAsClient(SydanoUtils.GetEdgeServerAddress(), new AsyncCallback(ConnectCallback), this);
@@ -161,7 +175,18 @@ public class SydanoStateConnecting : SydanoStateBase
     /// </summary>
     void ConnectCallback(IAsyncResult ar)
     {
-        SydanoCore.Instance().Stream.EndAuthenticateAsClient(ar);
+        try
+        {
+            SydanoCore.Instance().Stream.EndAuthenticateAsClient(ar);
+        }
+        catch (Exception)
+        {
+            SydanoCore.Instance().CleanConnection(StateName);
+            SydanoStateBase._lastErrorCode = 601;
+            _canChangeState = true;
+            _nextState = SydanoCore.SydanoStates.GS_Error;
+            return;
+        }
 
         SydanoCore.Instance().SendThread = new Thread(SydanoCore.Instance().SendThreadProc);
         SydanoCore.Instance().SendThread.Name = "SendThread";
