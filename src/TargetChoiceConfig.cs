@@ -572,7 +572,7 @@ public class TargetChoiceConfig : ObjectLog
     }
     
     /// <summary>
-    /// The first candidate becomes the pick without being scored. Each later candidate replaces it
+    /// The first candidate becomes the pick and seeds every preference. Each later candidate replaces it
     /// when any preference, in priority order, reports a win; the first winning preference ends
     /// that candidate's check. Consecutive entries for the picked fighter are skipped. An empty
     /// list returns null.
@@ -590,6 +590,10 @@ public class TargetChoiceConfig : ObjectLog
             if (preferedTarget == null)
             {
                 preferedTarget = candidate;
+                for (int j = 0; j < prefs.Count; ++j)
+                {
+                    prefs[j].CheckPref(candidate);
+                }
             }
             else
             {
