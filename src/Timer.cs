@@ -215,9 +215,9 @@ public class Timer {
 	/// </summary>
 	public void Init() {
 		LogDebug("start: " + this.StartTime + " end: " + this.EndTime + " cur: " + Timer.ServerTime + " valid: " + this.IsValid);
-		// A timer outside its window at Init, whether ended or not yet started, never fires
+		// A timer already ended at Init, against a synced server time, never fires
 		// CallbackEnd.
-		this.callbackEndInvoked = !this.IsValid;
+		this.callbackEndInvoked = serverTimeSynced && this.IsEnd;
 	}
 	
 	/// <summary>
