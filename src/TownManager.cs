@@ -654,6 +654,17 @@ public class TownManager : MonoBehaviour
 	{
 		if (msg.IsMessageSuccess ()) 
 		{
+			bool hadAvatars = false;
+			for (int i = 0; i < _playerInfoList.Count; i++) 
+			{
+				if (_playerInfoList [i]._ac != null) 
+				{
+					Destroy (_playerInfoList [i]._ac.gameObject);
+					_playerInfoList [i]._ac = null;
+					hadAvatars = true;
+				}
+			}
+			
 			_playerInfoList.Clear ();
 			
 			Hashtable data = msg.GetRecvPayloadHash ();
@@ -671,6 +682,12 @@ public class TownManager : MonoBehaviour
 				info.ParseBasicData ();
 				
 				_playerInfoList.Add (info);
+			}
+			
+			// Rebuilds the shown window from the new list, which also resets its indices.
+			if (hadAvatars) 
+			{
+				CreateTownPlayers ();
 			}
 		}
 		else
