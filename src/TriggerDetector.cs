@@ -170,6 +170,10 @@ public class TriggerDetector : MonoBehaviour
 			for (int i = 0; i < nextTriggers.Length; i++)
 			{
 				TriggerDetector triggerDetector = nextTriggers[i];
+				if (triggerDetector == null)
+				{
+					continue;
+				}
 				triggerDetector.gameObject.SetActive(true);
 				if (Singleton<UIIndicatorManager>.Instance != null)
 				{
