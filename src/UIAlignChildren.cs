@@ -61,6 +61,7 @@ public class UIAlignChildren : MonoBehaviour {
             case AlignType.center: {
                 float totalWidth = 0;
                 foreach (UIWidget w in childWidgets) {
+                    if (w == null) continue;
                     totalWidth += GetWidth(w);
                 }
                 // Example: widths 20 and 40 with gap 3 give a total of 63. The centres are then
@@ -69,6 +70,7 @@ public class UIAlignChildren : MonoBehaviour {
 
                 float x = -totalWidth * 0.5f;
                 foreach (UIWidget w in childWidgets) {
+                    if (w == null) continue;
                     float frameWidth = GetWidth(w);
 
                     x += frameWidth * 0.5f; // the frame half width
@@ -88,6 +90,7 @@ public class UIAlignChildren : MonoBehaviour {
                 float x = -parent.width * 0.5f + edgeWidth;
 
                 foreach (UIWidget w in childWidgets) {
+                    if (w == null) continue;
                     float frameWidth = GetWidth(w);
 
                     x += frameWidth * 0.5f; // the frame half width
@@ -103,6 +106,7 @@ public class UIAlignChildren : MonoBehaviour {
             case AlignType.right: {
                 float totalWidth = 0;
                 foreach (UIWidget w in childWidgets) {
+                    if (w == null) continue;
                     totalWidth += GetWidth(w);
                 }
                 totalWidth += gap * (childWidgets.Length - 1);
@@ -110,6 +114,7 @@ public class UIAlignChildren : MonoBehaviour {
                 // Places the last widget's right edge edgeWidth inside the parent's right edge.
                 float x = parent.width * 0.5f - totalWidth - edgeWidth;
                 foreach (UIWidget w in childWidgets) {
+                    if (w == null) continue;
                     float frameWidth = GetWidth(w);
 
                     x += frameWidth * 0.5f; // the frame half width
