@@ -140,7 +140,7 @@ public class UIBuyMaterial : UINodeDelegate {
 			
 			// No drop stages means the Obtain button is hidden and Buy moves to center. A null
 			// list still shows Obtain.
-			if (itemData.storys != null && itemData.storys.Count == 0)
+			if (itemData == null || (itemData.storys != null && itemData.storys.Count == 0))
 			{
 				NGUITools.SetActive(_obtainButton.gameObject, false);
 				Vector3 buyButtonPos = _buyMaterialButton.transform.localPosition;
