@@ -400,6 +400,7 @@ public class UIChat : UINodeDelegate
                     int code = bnMessage.ErrorCode;
                     UIMessageBoxManager.Instance.ShowCGSErrorMessageBox(code);
                     this.playerDetail.CloseNode();
+                    this.chatRoot.SetActive(true);
                 }
             });
         }
