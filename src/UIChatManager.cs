@@ -338,10 +338,10 @@ public class UIChatManager : Singleton<UIChatManager>
 
     private void DispatchMessage(UIChatMessage msg)
     {
-        listenerList.ForEach(curListener =>
+        new List<UIChatListener>(listenerList).ForEach(curListener =>
         {
             // Listeners registered without a callback only ever get the buffered delivery.
-            if(curListener.callback != null && curListener.roomName == msg.destName)
+            if(curListener.callback != null && curListener.roomName == msg.destName && listenerList.Contains(curListener))
             {
                 curListener.callback(msg);
             }
