@@ -344,7 +344,8 @@ public class UIConstellation : UINodeDelegate
 
         // The socketed copy counts toward the merge. For example, 2 loose crystals plus 1 in the
         // socket meets a compoundNum of 3.
-        int upgradingCrystalCount = myStorage.GetCrystal(upgradingCrystalId).count;
+        InventoryItemCrystal upgradingCrystal = myStorage.GetCrystal(upgradingCrystalId);
+        int upgradingCrystalCount = upgradingCrystal != null ? upgradingCrystal.count : 0;
         bool isSocketedCrystal = socketedCrystalId == upgradingCrystalId;
         if (isSocketedCrystal)
         {
@@ -495,7 +496,6 @@ public class UIConstellation : UINodeDelegate
 			UIManager.Instance.OpenTownhudUINode("Constellation");
 		}
 
-        UIManager.Instance.OpenPreviousUINode();
     }
 
     private BoxCollider[] _needLockColliders;
