@@ -63,6 +63,10 @@ public class UIConstellationDetail : UIConstellationBaseAnimPanel
 
 	private void UpdateSocketAttributes(InventoryStorage storage, ConstellationConfig config)
 	{
+		for(int i=config.sockets.Count; i<attributes.Count; i++)
+		{
+			attributes[i].SetActive(false);
+		}
 		for(int i=0; i<config.sockets.Count; i++)
 		{
 			// Sockets beyond the number of prefab rows are not shown.
