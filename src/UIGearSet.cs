@@ -198,6 +198,10 @@ public class UIGearSet : UINodeDelegate
 		{
 			ReadyFilterRefresh();
 		}
+		else if (this.curState == StateEnum.STATE_EVENT)
+		{
+			EventFilterRefresh();
+		}
 	}
 	
 	/// <summary>
