@@ -20,7 +20,7 @@ public class UIGearSetItemDetailTemplate : UIListItemBase
     int shardOwnCnt = 0;
 
 
-    void OnDestoy()
+    void OnDestroy()
     {
         UIUtils.RemoveIconTouchCallbacks(this);
     }
