@@ -72,12 +72,12 @@ public class UIGearSetItemTemplate : UIListItemBase
         }
 
         SetGearShopData setGearData = data.GearShopData;
-        this.transform.name = setGearData.SetGearShopId;
 
         InventoryStorage inv = Singleton<GearSetDataManager>.Instance.CurInventory;
 
         if (setGearData != null)
         {
+            this.transform.name = setGearData.SetGearShopId;
             int curGearPartCnt = Singleton<GearSetDataManager>.Instance.GetGearSetPartCnt(setGearData);
             SetGearDataList setGearList = EWDataManager.Instance.GetDataFromCache<SetGearDataList>("JsonData/SetGearData");
             SetGearData attribData = setGearList.GetSetGearData(setGearData.AttribSetGearId);
