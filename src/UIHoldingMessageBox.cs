@@ -703,10 +703,19 @@ public class UIUtils
             char c = text[i];
 
             // The last character closes the open run, which is filed under the category of the
-            // letter before it.
-            if (i == charCount - 1 && prev != -1)
+            // last letter in it.
+            if (i == charCount - 1)
             {
-                categoryGroup[prev].Add(text.Substring(prevStart, charCount - prevStart));
+                int last = char.IsLower(c) ? 0 : (char.IsLetter(c) ? 1 : prev);
+                if (prev != -1 && last != prev)
+                {
+                    categoryGroup[prev].Add(text.Substring(prevStart, i - prevStart));
+                    prevStart = i;
+                }
+                if (last != -1)
+                {
+                    categoryGroup[last].Add(text.Substring(prevStart, charCount - prevStart));
+                }
             }
             else
             {
