@@ -129,6 +129,8 @@ public class UIInventory : UINodeDelegate {
 
     public override void OnCloseNode() {
         curSelectFilter = RoleInfo.ItemFilters.All;
+        _tabFilterLabel.text = Localization.instance.Get("IDS_FILTER_ALL");
+        SetTypeSelectLight(transform.FindChild("SubTypePanel/Container/All").gameObject);
 
         _playerPreview.ResetPlayerOffset();
         itemsPanel.CloseNode();
