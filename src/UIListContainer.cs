@@ -118,6 +118,7 @@ public class UIListContainer : MonoBehaviour
 		}
 		
 		_itemList.Clear();
+		activeItemsCount = 0;
 	}
 	
 	public void ScrollListItems(UIListItemBase indexItem, Vector3 indexPos, float duration)
