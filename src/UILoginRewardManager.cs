@@ -33,7 +33,7 @@ public class UILoginRewardManager : Singleton<UILoginRewardManager>
 		get { return _isClaimed; }
 	}
 	
-	private void RequestData()
+	private void RequestData(bool forcePop = false)
 	{
 		SydanoClient.Instance().SendBnMessage(
 			CGSGenerator.RequestLoginRewardData(),
@@ -53,7 +53,7 @@ public class UILoginRewardManager : Singleton<UILoginRewardManager>
 					// the shifted day changes.
 					_lastRequestDate = LoginRewardFixedNow();
 					UIManager.Instance.CloseConnectionUI();
-					if (!_isPopped)
+					if (forcePop || !_isPopped)
 					{
 						DoPop();
 					}
@@ -99,7 +99,7 @@ public class UILoginRewardManager : Singleton<UILoginRewardManager>
 	{
 		if (_lastRequestDate.Date != LoginRewardFixedNow().Date)
 		{
-			RequestData();
+			RequestData(true);
 		}
 		else
 		{
