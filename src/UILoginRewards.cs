@@ -84,7 +84,8 @@ public class UILoginRewards : UINodeDelegate
 				rareLevel = cd._rareLevel;
 				itemId = cd._id;
 				grooveIcon = String.Empty;
-				Singleton<UILoginRewardManager>.Instance.CurIsClaimCurrency = true;
+				if (i == _curIndex - 1)
+					Singleton<UILoginRewardManager>.Instance.CurIsClaimCurrency = true;
 			}
 			else if (itd != null)
 			{
@@ -92,9 +93,12 @@ public class UILoginRewards : UINodeDelegate
 				grooveIcon = itd.grooveIcon;
 				rareLevel = itd.itemRareLevel;
 				itemId = itd.itemId;
-				Singleton<UILoginRewardManager>.Instance.CurClaimItemId = itemId;
-				Singleton<UILoginRewardManager>.Instance.CurClaimItemCnt = lrd._count;
-				Singleton<UILoginRewardManager>.Instance.CurIsClaimCurrency = false;
+				if (i == _curIndex - 1)
+				{
+					Singleton<UILoginRewardManager>.Instance.CurClaimItemId = itemId;
+					Singleton<UILoginRewardManager>.Instance.CurClaimItemCnt = lrd._count;
+					Singleton<UILoginRewardManager>.Instance.CurIsClaimCurrency = false;
+				}
 			}
 			else
 			{
