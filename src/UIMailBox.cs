@@ -41,6 +41,8 @@ public class UIMailBox : UIMailHandler
 
     private Vector3 tweenItemPositon = Vector3.zero;
 
+    private bool handledInviteAccepted = true;
+
     private void Awake()
     {
         bgDecoration = transform.FindChild("BG/Circle").gameObject;
@@ -181,6 +183,7 @@ public class UIMailBox : UIMailHandler
         UIMailListItem mailItem = go.GetComponent<UIMailListItem>();
 
         handledItem = go;
+        handledInviteAccepted = true;
         // The flag is true for accept and false for reject. Both replies use the same callback.
         Singleton<MailManager>.Instance.HandlMailWithCallback(mailItem.mail._id, true, new SydanoDelegateType.void_delegate_BnMessage(HandleMailCallback));
     }
@@ -190,6 +193,7 @@ public class UIMailBox : UIMailHandler
         UIMailListItem mailItem = go.GetComponent<UIMailListItem>();
 
         handledItem = go;
+        handledInviteAccepted = false;
         Singleton<MailManager>.Instance.HandlMailWithCallback(mailItem.mail._id, false, new SydanoDelegateType.void_delegate_BnMessage(HandleMailCallback));
     }
 
@@ -257,7 +261,10 @@ public class UIMailBox : UIMailHandler
             }
             else if (handledMail._type == MailBase.MailType.GuildInvitation)
             {
-                Singleton<GuildManager>.Instance.AcceptInviteGuild();
+                if (handledInviteAccepted)
+                {
+                    Singleton<GuildManager>.Instance.AcceptInviteGuild();
+                }
                 DoItemTweenAction();
             }
             else if (handledMail._type == MailBase.MailType.Notice)
