@@ -14,6 +14,9 @@ public class UIMailDetail : UIMailHandler
     private static int giftTypeBottomPadding = 160;
     private static int normalTypeBottomPadding = 120;
 
+    // True when the pending invitation request was an accept.
+    private bool invitationAccepted = false;
+
     #region NGUI
     private UIPanel contentPanel;
     private UISprite contentBG;
@@ -267,11 +270,13 @@ public class UIMailDetail : UIMailHandler
     private void Message_RejectButton()
     {
         // The flag is false for reject and true for accept.
+        invitationAccepted = false;
         Singleton<MailManager>.Instance.HandlMailWithCallback(UIMailBox.SelectedMail._id, false, new SydanoDelegateType.void_delegate_BnMessage(HandleMailCallback));
     }
 
     private void Message_AcceptButton()
     {
+        invitationAccepted = true;
         Singleton<MailManager>.Instance.HandlMailWithCallback(UIMailBox.SelectedMail._id, true, new SydanoDelegateType.void_delegate_BnMessage(HandleMailCallback));
     }
 
@@ -324,7 +329,7 @@ public class UIMailDetail : UIMailHandler
                 Singleton<UIChatManager>.Instance.JoinGuildRoom(true);
             }
         }
-        else if (UIMailBox.SelectedMail._type == MailBase.MailType.GuildInvitation)
+        else if (UIMailBox.SelectedMail._type == MailBase.MailType.GuildInvitation && invitationAccepted)
         {
             Singleton<GuildManager>.Instance.AcceptInviteGuild();
         }
