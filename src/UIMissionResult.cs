@@ -769,7 +769,6 @@ public class UIMissionResult : UINodeDelegate
     private void OnRatingAnimationTweenFinished()
     {
         MissionDisplayData displayData = PlayerTaskManager.Instance.CurrentMission._displayData;
-        _expLabel.text = "+" + displayData._exp.ToString();
         _expLabel.transform.parent.gameObject.SetActive ( displayData._exp > 0 );
 
         RoleInfo playerRole = PlayerAccountManager.Instance.accountInfo.curRoleInfo;
