@@ -863,9 +863,10 @@ public class UISkillManage : UINodeDelegate {
                 }
             }
 
-            // _lastItemCollidersStates is sized when the node opens, so the item list must not
-            // grow between opening and a lock. A later list item overwrites trButton, so an
+            // _lastItemCollidersStates is sized again here, as the item list grows when a tab with
+            // more items is shown. A later list item overwrites trButton, so an
             // unlocked item wins over a button.
+            _lastItemCollidersStates = new bool[listContainer._itemList.Count];
             for (int i = 0; i < listContainer._itemList.Count; i++)
             {
                 BoxCollider boxCollider = listContainer._itemList[i].GetComponent<BoxCollider>();
