@@ -590,6 +590,9 @@ public class UITraining : UINodeDelegate
             {
                 _materials[i]._matTexture.cachedGameObject.SetActive(false);
                 _materials[i]._matTexture.mainTexture = null;
+                _materials[i].requiredMatCount = 0;
+                _materials[i].owndMatCount = 0;
+                _materials[i].HcCount = 0;
             }
         }
 
