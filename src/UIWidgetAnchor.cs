@@ -55,7 +55,9 @@ public class UIWidgetAnchor : MonoBehaviour
         // target centred at 0 gives an offset of +20.
         Vector2 finalCenter = new Vector2(childExtent.x + (childExtent.z - childExtent.x) / 2, childExtent.y + (childExtent.w - childExtent.y) / 2);
 
-        return new Vector2(_targetWidget.worldCenter.x - finalCenter.x, _targetWidget.worldCenter.y - finalCenter.y);
+        Vector3 targetCenter = transform.InverseTransformPoint(_targetWidget.worldCenter);
+
+        return new Vector2(targetCenter.x - finalCenter.x, targetCenter.y - finalCenter.y);
     }
 
     private void AdjustChildrenPosition()
