@@ -533,6 +533,11 @@ public class UIWorldMap : UINodeDelegate
 
     void Message_event_button()
     {
+        if (_bossEvent_None)
+        {
+            return;
+        }
+
         PluginManager.Instance.TraceOnEvent("ENTERED_EVENT", "NAV", "ENTERED_EVENT", string.Empty, true, PluginManagerConst.MissionID, null, new string[] { "origin", "UIWorldMap", "destination", "BossEvent" });
         RefreshAndShowBossEvent();
     }
