@@ -127,16 +127,15 @@ namespace Zenmetor.StorageManagerInternals {
 			
 			Directory.CreateDirectory(saveDirectory);
 			
-			SaveFileInfo[] infos					= ReadSaveFileInfo(from);
-
 			for (int i=0; i <= backupsCount; i++)
 			{
-				if (infos[i].loaded)
+				SaveFileInfo	info				= GetSaveFileInfo(GetSaveFileName(from, i));
+				if (info.loaded)
 				{
 					File.Copy(GetSaveFileName(from, i),GetSaveFileName(to,i));
 					
 					// Write a copy of the save info for the "to" file
-					SaveFileInfo	toInfo			= new SaveFileInfo(GetSaveFileName(to, i), infos[i].hash, infos[i].count);					
+					SaveFileInfo	toInfo			= new SaveFileInfo(GetSaveFileName(to, i), info.hash, info.count);					
 					WriteSaveFileInfo(toInfo);
 				}
 			}
