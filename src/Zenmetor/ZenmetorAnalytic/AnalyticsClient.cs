@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text;
 
@@ -59,6 +60,7 @@ namespace Zenmetor.ZenmetorAnalytic {
             // userData goes in first, so the fixed keys below (hc, sc, mid and so on) overwrite
             // any caller keys with the same names.
             lock (_lock) {
+                _data.Clear();
                 if (userData != null) {
                     foreach (KeyValuePair<string, object> pair in userData) {
                         _data.Add(pair.Key, pair.Value);
@@ -93,6 +95,7 @@ namespace Zenmetor.ZenmetorAnalytic {
                 throw new System.ArgumentNullException("stepName");
             }
             lock (_lock) {
+                _data.Clear();
                 if (userData != null) {
                     foreach (KeyValuePair<string, object> pair in userData) {
                         _data.Add(pair.Key, pair.Value);
@@ -124,6 +127,7 @@ namespace Zenmetor.ZenmetorAnalytic {
                 throw new System.ArgumentNullException("failureReason");
             }
             lock (_lock) {
+                _data.Clear();
                 if (userData != null) {
                     foreach (KeyValuePair<string, object> pair in userData) {
                         _data.Add(pair.Key, pair.Value);
@@ -164,6 +168,7 @@ namespace Zenmetor.ZenmetorAnalytic {
                 throw new System.ArgumentNullException("thirdCurrencyName");
             }
             lock (_lock) {
+                _data.Clear();
                 if (userData != null) {
                     foreach (KeyValuePair<string, object> pair in userData) {
                         _data.Add(pair.Key, pair.Value);
@@ -208,6 +213,7 @@ namespace Zenmetor.ZenmetorAnalytic {
                 throw new System.ArgumentNullException("thirdCurrencyName");
             }
             lock (_lock) {
+                _data.Clear();
                 if (userData != null) {
                     foreach (KeyValuePair<string, object> pair in userData) {
                         _data.Add(pair.Key, pair.Value);
@@ -252,8 +258,8 @@ namespace Zenmetor.ZenmetorAnalytic {
 
             [DllImport(DLLIMPORT_NAME, EntryPoint = "ZenmetorAnalytic_logEvent", CharSet = CharSet.Ansi)]
             private static extern void ZenmetorAnalytic_logEvent(string name, string st1, string st2, string st3, int level, int val,
-                                                            [Out] StringBuilder stringKeys, [Out] StringBuilder stringValues, uint stringPairsCount,
-                                                            [Out] StringBuilder numKeys, double[] values, uint numPairsCount);
+                                                            StringBuilder stringKeys, StringBuilder stringValues, uint stringPairsCount,
+                                                            StringBuilder numKeys, double[] values, uint numPairsCount);
 
             [DllImport(DLLIMPORT_NAME, EntryPoint = "ZenmetorAnalytic_getUserID")]
             private static extern System.IntPtr ZenmetorAnalytic_getUserID();
@@ -279,10 +285,15 @@ namespace Zenmetor.ZenmetorAnalytic {
 
             /* Serializes a dictionary of values that can be convert.ToDouble'd or that can be string'd.
              */
+            [MethodImpl(MethodImplOptions.Synchronized)]
             public static void LogEvent(string name, string st1, string st2, string st3, int level, int val, Dictionary<string, object> data) {
                 // Splits the payload into numeric pairs and string pairs, which the native call
                 // takes as separate arrays.
                 if (data != null) {
+                    _numKeys.Remove(0, _numKeys.Length);
+                    _numValues.Clear();
+                    _stringKeys.Remove(0, _stringKeys.Length);
+                    _stringValues.Remove(0, _stringValues.Length);
                     uint strPairsCount = 0;
                     foreach (KeyValuePair<string, object> pair in data) {
                         // Every value must be non-null, because GetType is called on it.
