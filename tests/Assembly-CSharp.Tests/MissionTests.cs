@@ -253,6 +253,24 @@ public class MissionTests : System.IDisposable
 
 	// ---- answered by hand (LevelUpTests) ----
 
+	[Fact]
+	public void ATriggerWhoseNextListNamesNoTriggerOfTheLevelStillOpensTheOneAfter()
+	{
+		BattleKit.Begin(() => new UINodeDelegate[0]);
+		// the gate's next list names 9, which the level lacks, before the exit
+		Hashtable level = CombatTests.HeroPointOnly();
+		((ArrayList)level["TRTD"]).Add(Trigger(1, "gate", true, (int)TriggerDetector.TriggerCallback.GoThrough, new ArrayList(), 9, 2));
+		((ArrayList)level["TRTD"]).Add(Trigger(2, "exit", false, (int)TriggerDetector.TriggerCallback.PassLevel, new ArrayList()));
+		PlayStory("chapter_1_1", "m_1_1", level);
+		ActionController player = ActionControllerManager.Instance.GetSelfPlayer();
+		Transform triggers = GameObject.Find("triggerRoot").transform;
+
+		triggers.FindChild("gate").gameObject.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+		BattleKit.Steps(2);
+
+		Assert.True(triggers.FindChild("exit").gameObject.activeSelf);
+	}
+
 	/// <summary>A level with one trigger, the way out (PassLevel), that the player stands before.</summary>
 	static Hashtable ExitOnly()
 	{
@@ -261,13 +279,14 @@ public class MissionTests : System.IDisposable
 		return level;
 	}
 
-	/// <summary>The story's battle_start, answered, and frames until the player stands in the level.</summary>
-	internal static void PlayStory(string storyId, string missionId)
+	/// <summary>The story's battle_start, answered with this level (the exit only when none), and frames until the
+	/// player stands in the level.</summary>
+	internal static void PlayStory(string storyId, string missionId, Hashtable level = null)
 	{
 		UIWorldMap.Fight(LevelManager.Categorys.PlayerStory, "chapter_1", storyId, missionId, string.Empty, string.Empty);
 		Hashtable start = BattleKit.BattleStart(missionId, "Level_1_1");
 		((Hashtable)((ArrayList)((Hashtable)start["quest_data"])["MissionConfigID"])[0])["TriggerGroupID"] =
-			WorldKit.H("TriggerConfig", ExitOnly(), "EnemyTrigger", new Hashtable(), "EnableFollower", "0");
+			WorldKit.H("TriggerConfig", level ?? ExitOnly(), "EnemyTrigger", new Hashtable(), "EnableFollower", "0");
 		WorldKit.Reply(WorldKit.Request("mission.battle_start"), 0, start);
 		BattleKit.UntilInLevel();
 	}
