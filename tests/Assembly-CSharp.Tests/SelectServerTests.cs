@@ -92,6 +92,26 @@ public class SelectServerTests : IDisposable
 	}
 
 	[Fact]
+	public void AnEdgeServerThatRefusesTheConnectionShowsTheConnectionError()
+	{
+		// A port nobody listens on: the connect is refused.
+		System.Net.Sockets.TcpListener closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		closed.Start();
+		int port = ((System.Net.IPEndPoint)closed.LocalEndpoint).Port;
+		closed.Stop();
+		using (LoginStandIn login = new LoginStandIn(r => Tuple.Create(200, LoginWorld.LoginReply("tok", "sess", "email", new[] { "east" }, port))))
+		{
+			LoginWorld.Reset(login.Port);
+			LoginWorld.AddServer("east", "normal");
+			LoginWorld.Build();
+			SydanoClient.Instance().StartSydanoByEmailLogin((ok, info) => { }, "knight01", "pw");
+
+			Assert.True(LoginWorld.StepUntil(() => LoginWorld.OpenBox() != null));
+			Assert.Equal(CGSErrorCodeManager.GetString(601), LoginWorld.OpenBox()._text.text);
+		}
+	}
+
+	[Fact]
 	public void TheDefaultServerIsTheLastUsedThenTheFirstLoggedInThenTheNewest()
 	{
 		LoginWorld.Reset(0);
