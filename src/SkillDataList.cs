@@ -44,7 +44,7 @@ public class SkillDataList : DataObject
 					{
 						sd._class = item_param[param].ToString();
 					}
-					else if (param.ToLower() == "nameids")
+					else if (param.ToLowerInvariant() == "nameids")
 					{
 						sd._nameIds = item_param[param].ToString();
 					}
@@ -55,11 +55,11 @@ public class SkillDataList : DataObject
 						int type = (int)((double)item_param[param]);
 						sd._isPassive = type == 2 ? true : false;
 					}
-					else if (param.ToLower() == "icon")
+					else if (param.ToLowerInvariant() == "icon")
 					{
 						sd._iconName = item_param[param].ToString();
 					}
-					else if (param.ToLower() == "isvisible")
+					else if (param.ToLowerInvariant() == "isvisible")
 					{
 						// Goes through ToString and double.Parse, so both strings and numbers are
 						// accepted.
@@ -112,11 +112,11 @@ public class SkillDataList : DataObject
 					{
 						sd._class = item_param[param].ToString();
 					}
-					else if (param.ToLower() == "nameids")
+					else if (param.ToLowerInvariant() == "nameids")
 					{
 						sd._nameIds = item_param[param].ToString();
 					}
-					else if (param.ToLower() == "isvisible")
+					else if (param.ToLowerInvariant() == "isvisible")
 					{
 						sd._isVisible = (int)(double.Parse(item_param[param].ToString()));
 					}
@@ -125,7 +125,7 @@ public class SkillDataList : DataObject
 						int type = (int)((double)item_param[param]);
 						sd._isPassive = type == 2 ? true : false;
 					}
-					else if (param.ToLower() == "icon")
+					else if (param.ToLowerInvariant() == "icon")
 					{
 						sd._iconName = item_param[param].ToString();
 					}
