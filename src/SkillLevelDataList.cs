@@ -88,17 +88,17 @@ public class SkillLevelDataList : DataObject
             foreach (string k in hash.Keys)
             {
                 // Field names are matched case-insensitively. Unknown names are ignored.
-                if (k.ToLower() == "skilllevelid")
+                if (k.ToLowerInvariant() == "skilllevelid")
                     data._skillLevelId = hash[k] as string;
-                else if (k.ToLower() == "skillid")
+                else if (k.ToLowerInvariant() == "skillid")
                     data._skillId = hash[k] as string;
                 else if (k.ToLower() == "level")
                     data._level = (int)((double)(hash[k]));
                 else if (k.ToLower() == "costsc")
                     data._costSc = (int)((double)(hash[k]));
-                else if (k.ToLower() == "costitem")
+                else if (k.ToLowerInvariant() == "costitem")
                     data._costItem = hash[k] as string;
-                else if (k.ToLower() == "costitemcount")
+                else if (k.ToLowerInvariant() == "costitemcount")
                     data._costItemCount = (int)((double)(hash[k]));
                 else if (k.ToLower() == "unlocklevel")
                     data._unlockLevel = int.Parse(hash[k].ToString());
@@ -144,7 +144,7 @@ public class SkillLevelDataList : DataObject
                     data._para2Value = (float)((double)(hash[k]));
                 else if (k.ToLower() == "para3value")
                     data._para3Value = (float)((double)(hash[k]));
-                else if (k.ToLower() == "descriptionids")
+                else if (k.ToLowerInvariant() == "descriptionids")
                     data._descriptionIds = hash[k] as string;
             }
             // The first load of a key wins. Later files via AppendData cannot replace an existing
@@ -184,17 +184,17 @@ public class SkillLevelDataList : DataObject
         {
             Hashtable hash = datalist[key] as Hashtable;
             SkillLevelData data = new SkillLevelData();
-            if (key.ToLower() == "skilllevelid")
+            if (key.ToLowerInvariant() == "skilllevelid")
                 data._skillLevelId = hash[key] as string;
-            else if (key.ToLower() == "skillid")
+            else if (key.ToLowerInvariant() == "skillid")
                 data._skillId = hash[key] as string;
             else if (key.ToLower() == "level")
                 data._level = (int)((double)hash[key]);
             else if (key.ToLower() == "costsc")
                 data._costSc = (int)((double)hash[key]);
-            else if (key.ToLower() == "costitem")
+            else if (key.ToLowerInvariant() == "costitem")
                 data._costItem = hash[key] as string;
-            else if (key.ToLower() == "costitemcount")
+            else if (key.ToLowerInvariant() == "costitemcount")
                 data._costItemCount = (int)((double)hash[key]);
             else if (key.ToLower() == "unlocklevel")
                 data._unlockLevel = int.Parse(hash[key].ToString());
@@ -239,7 +239,7 @@ public class SkillLevelDataList : DataObject
                 data._para2Value = (float)((double)hash[key]);
             else if (key.ToLower() == "para3value")
                 data._para3Value = (float)((double)hash[key]);
-            else if (key.ToLower() == "descriptionids")
+            else if (key.ToLowerInvariant() == "descriptionids")
                 data._descriptionIds = hash[key] as string;
             // Mod rows overwrite existing keys, unlike LoadBasicData.
             _dataList[key] = data;
