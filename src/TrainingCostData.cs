@@ -86,7 +86,7 @@ public class TrainingCostDataList : DataObject
                 // Numbers arrive as boxed doubles and must be unboxed as double first.
                 tdata._costSc = (int)(double)hash[sk];
             }
-            else if (sk.ToLower() == "items")
+            else if (sk.ToLowerInvariant() == "items")
             {
                 ArrayList list = hash[sk] as ArrayList;
                 
