@@ -60,7 +60,7 @@ public class ConstellationDataList : DataObject
         foreach (DictionaryEntry entry in attributes)
         {
             // Attribute names are lowercased, so their case in the JSON does not matter.
-            string key = entry.Key.ToString().ToLower();
+            string key = entry.Key.ToString().ToLowerInvariant();
             if (key == "descriptionids")
             {
                 data.descIds = entry.Value as string;
