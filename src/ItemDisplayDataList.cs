@@ -119,7 +119,7 @@ public class ItemDisplayDataList : DataObject
 		
 		foreach(DictionaryEntry itemDe in itemTable)
 		{
-			string itemKey = itemDe.Key.ToString().ToLower();
+			string itemKey = itemDe.Key.ToString().ToLowerInvariant();
 			object value = itemDe.Value;
 			if(itemKey == "type")
 			{
