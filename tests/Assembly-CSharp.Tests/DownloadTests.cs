@@ -192,4 +192,30 @@ public class DownloadTests : IDisposable
 		string cache = Path.Combine(Application.temporaryCachePath, "AssetBundles");
 		Assert.DoesNotContain(Directory.Exists(cache) ? Directory.GetFiles(cache) : new string[0], f => f.EndsWith("bad.unity3d"));
 	}
+
+	[Fact]
+	public void ABundleThatArrivesAfterAnotherOfItsTaskFailedIsNoLongerCounted()
+	{
+		_bundles["slow"] = LoopbackServer.Bundle("Slow/a.txt", "a");
+		_bundles["gone"] = LoopbackServer.Bundle("Gone/b.txt", "b");
+		_groups["base"] = new[] { "slow", "gone" };
+		// The host no longer has "gone", and is slow to send "slow".
+		LoopbackServer.Handler host = Reply;
+		_server.Dispose();
+		_server = new LoopbackServer(path =>
+		{
+			if (path.EndsWith("/gone.unity3d"))
+				return null;
+			if (path.EndsWith("/slow.unity3d"))
+				System.Threading.Thread.Sleep(500);
+			return host(path);
+		});
+
+		string failed;
+		Assert.False(DownloadDefault(out failed));
+		Assert.Equal("DefaultName", failed);
+		LoopbackServer.StepUntil(() => BundleRequests("slow") == 1 && Zenmetor.AssetBundles.AssetBundles.Load("Slow/a") != null);
+		EngineHost.Step(0.033f);
+		Assert.True(EngineHost.ExceptionCount == 0, "" + EngineHost.LastException);
+	}
 }
