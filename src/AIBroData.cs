@@ -67,7 +67,7 @@ public class AIBroDataObject : DataObject
     public override void LoadModData()
     {
 		Hashtable allData = SydanoJson.jsonDecode(EWDataManager.Instance.CurDataModJson) as Hashtable;
-		if (!allData.ContainsKey("AIBroData")) {
+		if (allData == null || !allData.ContainsKey("AIBroData")) {
 			return;
 		}
 		Hashtable dataTable = allData["AIBroData"] as Hashtable;
