@@ -164,7 +164,7 @@ public class EventAchievementDataList : AchievementDataList
         }
 
 		Hashtable allData = SydanoJson.jsonDecode(EWDataManager.Instance.CurDataModJson) as Hashtable;
-		if (!allData.ContainsKey("EventAchievementData")) {
+		if (allData == null || !allData.ContainsKey("EventAchievementData")) {
 			return;
 		}
 		Hashtable dataTable = allData["EventAchievementData"] as Hashtable;
