@@ -78,7 +78,7 @@ public class EventLbRewardGuildDataObject : DataObject
     public override void LoadModData()
     {
         Hashtable modJson = SydanoJson.jsonDecode(EWDataManager.Instance.CurDataModJson) as Hashtable;
-        if(!modJson.ContainsKey("EventLbRewardGuildData")){
+        if(modJson == null || !modJson.ContainsKey("EventLbRewardGuildData")){
             return;
         }
         Hashtable root = modJson["EventLbRewardGuildData"] as Hashtable;
