@@ -83,7 +83,7 @@ public class EventLbRewardPlayerDataObject : DataObject
     public override void LoadModData()
     {
         Hashtable modJson = SydanoJson.jsonDecode(EWDataManager.Instance.CurDataModJson) as Hashtable;
-        if(!modJson.ContainsKey("EventLbRewardPlayerData")){
+        if(modJson == null || !modJson.ContainsKey("EventLbRewardPlayerData")){
             return;
         }
         Hashtable root = modJson["EventLbRewardPlayerData"] as Hashtable;
