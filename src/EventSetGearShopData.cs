@@ -55,7 +55,7 @@ public class EventSetGearShopDataObject : DataObject
     {
         Hashtable root = SydanoJson.jsonDecode(EWDataManager.Instance.CurDataModJson) as Hashtable;
         // A mod JSON without this section leaves the loaded rows unchanged.
-        if (!root.ContainsKey("EventSetGearShopData"))
+        if (root == null || !root.ContainsKey("EventSetGearShopData"))
         {
             return;
         }
