@@ -106,7 +106,7 @@ public class GachaDiscountDataObject : DataObject
     {
         Hashtable root = SydanoJson.jsonDecode(EWDataManager.Instance.CurDataModJson) as Hashtable;
         // When the mod JSON has no GachaDiscountData section, the loaded rows stay as they are.
-        if (!root.ContainsKey("GachaDiscountData"))
+        if (root == null || !root.ContainsKey("GachaDiscountData"))
         {
             return;
         }
