@@ -35,7 +35,7 @@ public class GlobalConfigDataObject : DataObject
 	/// </summary>
 	public override void LoadModData(){
 		Hashtable modJson = SydanoJson.jsonDecode(EWDataManager.Instance.CurDataModJson) as Hashtable;
-		if(!modJson.ContainsKey("GlobalConfigData")){
+		if(modJson == null || !modJson.ContainsKey("GlobalConfigData")){
 			return;
 		}
 		Hashtable root = modJson["GlobalConfigData"] as Hashtable;
