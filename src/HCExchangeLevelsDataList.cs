@@ -94,7 +94,7 @@ public class HCExchangeLevelsDataList: DataObject
             return;
         }
         Hashtable hash = SydanoJson.jsonDecode(EWDataManager.Instance.CurDataModJson) as Hashtable;
-        if (!hash.ContainsKey("ExchangeLevelData"))
+        if (hash == null || !hash.ContainsKey("ExchangeLevelData"))
         {
             return;
         }
