@@ -66,7 +66,7 @@ public class HCExchangeTimesDataList: DataObject
             return;
         }
         Hashtable hash = SydanoJson.jsonDecode(EWDataManager.Instance.CurDataModJson) as Hashtable;
-        if (!hash.ContainsKey("ExchangeTimesData"))
+        if (hash == null || !hash.ContainsKey("ExchangeTimesData"))
         {
             return;
         }
