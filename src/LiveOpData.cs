@@ -104,7 +104,7 @@ public class LiveOpsDataObject : DataObject
     {
         Hashtable root = SydanoJson.jsonDecode(EWDataManager.Instance.CurDataModJson) as Hashtable;
         // A mod JSON without a LiveOpsData section leaves the loaded ops unchanged.
-        if (!root.ContainsKey("LiveOpsData"))
+        if (root == null || !root.ContainsKey("LiveOpsData"))
         {
             return;
         }
