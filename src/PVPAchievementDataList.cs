@@ -68,7 +68,7 @@ public class PVPAchievementDataList : AchievementDataList
             return;
         }
 		Hashtable data = SydanoJson.jsonDecode(EWDataManager.Instance.CurDataModJson) as Hashtable;
-		if(!data.ContainsKey("PVPAchievementData"))
+		if(data == null || !data.ContainsKey("PVPAchievementData"))
 			return;
 		Hashtable achievementDataHash = data["PVPAchievementData"] as Hashtable;
 		
