@@ -94,7 +94,7 @@ public class SkillDataList : DataObject
 		}
 
 		Hashtable hashTable = SydanoJson.jsonDecode(EWDataManager.Instance.CurDataModJson) as Hashtable;
-		if (!hashTable.ContainsKey("SkillData"))
+		if (hashTable == null || !hashTable.ContainsKey("SkillData"))
 		{
 			return ;
 		}
