@@ -177,7 +177,7 @@ public class SkillLevelDataList : DataObject
         if (EWDataManager.Instance.CurDataModJson == null)
             return;
         Hashtable normalHash = SydanoJson.jsonDecode(EWDataManager.Instance.CurDataModJson) as Hashtable;
-        if (!normalHash.ContainsKey("SkillLevelData"))
+        if (normalHash == null || !normalHash.ContainsKey("SkillLevelData"))
             return;
         Hashtable datalist = normalHash["SkillLevelData"] as Hashtable;
         foreach (string key in datalist.Keys)
