@@ -48,7 +48,7 @@ public class IAPSalesDataObject : DataObject
 		
 
 		// Mod JSON without an IAPSalesData section leaves the loaded sales untouched.
-		if(!dataList.ContainsKey("IAPSalesData"))
+		if(dataList == null || !dataList.ContainsKey("IAPSalesData"))
 		{	
 			return;
 		}
