@@ -42,4 +42,14 @@ public class DataTests : IDisposable
 		// The same key gives the cached object.
 		Assert.Same(items, EWDataManager.Instance.GetDataFromCache<ItemDisplayDataList>(Items));
 	}
+
+	[Fact]
+	public void AnEmptyModificationLeavesTheShippedRewards()
+	{
+		File.WriteAllText(Path.Combine(_folder, "modification.json"), "");
+
+		PVPLeadboardRewardDataObject rewards = new GameObject("GlobalManager").AddComponent<EWDataManager>().GetDataFromCache<PVPLeadboardRewardDataObject>(EWDataManagerConfig.CACHE_KEY_PVPLeadboardRewardData);
+
+		Assert.Equal(GameTables.Shipped("PVPLeadboardRewardData").Count, rewards._dataList.Count);
+	}
 }
