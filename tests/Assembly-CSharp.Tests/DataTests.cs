@@ -52,4 +52,15 @@ public class DataTests : IDisposable
 
 		Assert.Equal(GameTables.Shipped("PVPLeadboardRewardData").Count, rewards._dataList.Count);
 	}
+
+	[Fact]
+	public void AModifiedSettingWithTextKeepsItsTextAndTheOtherSettings()
+	{
+		File.WriteAllText(Path.Combine(_folder, "modification.json"), "{\"PlayerBasicData\":{\"news_page\":{\"Value\":\"news/today\"}}}");
+
+		PlayerBasicDataList settings = new GameObject("GlobalManager").AddComponent<EWDataManager>().GetDataFromCache<PlayerBasicDataList>("JsonData/PlayerBasicData");
+
+		Assert.Equal("news/today", settings.GetPlayerBasicData("news_page").configStrVal);
+		Assert.Equal(GameTables.Number("PlayerBasicData", "pvp_unlock_level", "Value"), (int)settings.GetPlayerBasicData("pvp_unlock_level").configVal);
+	}
 }
