@@ -47,6 +47,31 @@ public class UIChatTests
 		}
 	}
 
+	// A sender whose account is gone meanwhile: the details lookup is refused, and the chat comes back.
+	[Fact]
+	public void ARefusedDetailsLookupShowsTheErrorAndTheChatAgain()
+	{
+		using (ServerWorld world = SocialScreens.World())
+		using (TcpClient socket = new TcpClient())
+		{
+			UIChat chat = Open();
+			string room = PlayerAccountManager.Instance.accountInfo.curWorldChatRoom;
+			JsonObject bob = SocialScreens.Other(world, "Bob");
+			StreamWriter bobSays = world.Servers.Chat.Connect(socket, (string)bob["session"]);
+			bobSays.WriteLine("JOIN " + room + " reason");
+			bobSays.WriteLine("NORMAL " + room + " " + Said("hi there", (string)bob["player_id"], "Bob"));
+			SocialScreens.Until(() => SocialScreens.ChatLines(chat, "TownListPanel").Count == 1, "Bob's line");
+			lock (world.Servers.Data.Lock)
+				world.Servers.Data.Accounts.Remove(world.Servers.Data.Accounts.First(a => a["players"]?[ServerWorld.ServerName] == bob));
+
+			chat.GetComponentsInChildren<UIChatItem>().First(i => i.name != "Item").SendMessage("OnClick");
+			SocialScreens.Press(chat, "About");
+			SocialScreens.Until(() => SocialScreens.Boxes().Count == 1, "the refusal");
+			Assert.True(chat.transform.FindChild("Container").gameObject.activeSelf);
+			Assert.Null(EngineHost.LastException);
+		}
+	}
+
 	[Fact]
 	public void TextThatBreaksTheRulesIsNotSentAndWithoutAGuildTheGuildTabDropsIt()
 	{
