@@ -95,6 +95,7 @@ public class UIHCExchangeSC : UINodeDelegate {
             UIMessageBoxManager.Instance.ShowMessageBox(strHint, null, MB_TYPE.MB_OKCANCEL, (ID_BUTTON buttonID) => {
                 if (buttonID == ID_BUTTON.ID_OK) {
                     UIManager.Instance.CloseTopNode(this.gameObject.name);
+                    ManagerEventDispatcher.SendCommonMsg("UIWORLDMAP_UPDATE_FIRE", true);
                     UIManager.Instance.OpenNodeOnTop(UIManagerConsts.UINodeNameConst.UINODE_NAME_UIVIP);
                 }
             }, true);
