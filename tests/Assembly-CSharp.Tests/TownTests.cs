@@ -362,4 +362,19 @@ public class TownTests : System.IDisposable
 		Assert.Single(Received("login.get_reward"));
 		Assert.True(EngineHost.ExceptionCount == 0, "" + EngineHost.LastException);
 	}
+
+	[Fact]
+	public void AfterABackToLoginTheRewardsButtonShowsTheDaysRewardThatTheServerHasShownAlready()
+	{
+		UITownHUD hud = EnterTown(null);
+		Arrive();
+		UILoginRewards screen = UIManager.Instance._uiNodeRoot.Find("UILoginRewards").GetComponent<UILoginRewards>();
+		Assert.True(ServerWorld.StepUntil(() => screen.gameObject.activeSelf));
+		UILoginRewardManager.Instance.CloseLoginRewards();
+
+		// the session's reward data forgotten, as the way back to the login screen does
+		UILoginRewardManager.Instance.ResetManager();
+		hud.SendMessage("Message_rewards_button");
+		Assert.True(ServerWorld.StepUntil(() => screen.gameObject.activeSelf));
+	}
 }
