@@ -99,20 +99,19 @@ public class HPBarInfo : MonoBehaviour
 	public void Refresh(float percentage)
 	{
 		this.ShowTime = 0f;
-		// Clamping to Length-1 keeps num4 a valid colour index even at full HP. With 3 bars and
-		// 50% HP: segment 1/3, num3 = 1.5, foreground colour[1] at value 0.5, background
+		// Clamping to Length-1 keeps barIndex a valid colour index even at full HP. With 3 bars and
+		// 50% HP: segment 1/3, barLevel = 1.5, foreground colour[1] at value 0.5, background
 		// colour[0].
-		int num = Mathf.Clamp(this.TargetAc.ACDataConfig._attributeConfig._hpBarNumber, 1, HPBarManager.Instance._targetHpBarColors.Length - 1);
-		float num2 = 1f / (float)num;
-		float num3 = percentage / num2;
-		int num4 = Mathf.FloorToInt(num3);
-		float value = num3 - (float)num4;
-		this._progressBar.value = value;
-		this._progressBar.foregroundWidget.color = HPBarManager.Instance._targetHpBarColors[num4];
-		int num5 = num4 - 1;
-		if (num5 >= 0)
+		int barCount = Mathf.Clamp(this.TargetAc.ACDataConfig._attributeConfig._hpBarNumber, 1, HPBarManager.Instance._targetHpBarColors.Length - 1);
+		float segment = 1f / barCount;
+		float barLevel = percentage / segment;
+		int barIndex = Mathf.FloorToInt(barLevel);
+		this._progressBar.value = barLevel - barIndex;
+		this._progressBar.foregroundWidget.color = HPBarManager.Instance._targetHpBarColors[barIndex];
+		int lowerIndex = barIndex - 1;
+		if (lowerIndex >= 0)
 		{
-			this._progressBar.backgroundWidget.color = HPBarManager.Instance._targetHpBarColors[num5];
+			this._progressBar.backgroundWidget.color = HPBarManager.Instance._targetHpBarColors[lowerIndex];
 		}
 		else
 		{
