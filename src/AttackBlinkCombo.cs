@@ -52,22 +52,22 @@ public class AttackBlinkCombo : AttackNormal
 	/// </summary>
 	private ActionController AutoSelectEnemy()
 	{
-		int num = 0;
+		int checkedCount = 0;
 		ActionController result = null;
-		int num2 = _owner.CurSelectTargetIndex;
-		while (num < _ownerAINormal.BlinkValidTargetList.Count)
+		int index = _owner.CurSelectTargetIndex;
+		while (checkedCount < _ownerAINormal.BlinkValidTargetList.Count)
 		{
-			ActionController actionController = _ownerAINormal.BlinkValidTargetList[num2];
+			ActionController actionController = _ownerAINormal.BlinkValidTargetList[index];
 			if (actionController.IsAlive)
 			{
 				result = actionController;
-				_owner.CurSelectTargetIndex = (num2 + 1) % _ownerAINormal.BlinkValidTargetList.Count;
+				_owner.CurSelectTargetIndex = (index + 1) % _ownerAINormal.BlinkValidTargetList.Count;
 				break;
 			}
-			num2++;
-			num2 %= _ownerAINormal.BlinkValidTargetList.Count;
-			_owner.CurSelectTargetIndex = num2;
-			num++;
+			index++;
+			index %= _ownerAINormal.BlinkValidTargetList.Count;
+			_owner.CurSelectTargetIndex = index;
+			checkedCount++;
 		}
 		return result;
 	}
@@ -162,18 +162,18 @@ public class AttackBlinkCombo : AttackNormal
 	{
 		if (_curState == AttackBlinkCombo.STATE.DASH)
 		{
-			float num = Vector3.Distance(_targetPos, _owner.ACOwner.ThisTransform.position);
+			float distance = Vector3.Distance(_targetPos, _owner.ACOwner.ThisTransform.position);
 			// The dash stops on reaching _reachDist, or as soon as the distance stops shrinking
 			// after an overshoot. _prevDist starts at 10000 so the first frame does not count as
 			// an overshoot.
-			if (num <= _reachDist || num >= _prevDist)
+			if (distance <= _reachDist || distance >= _prevDist)
 			{
 				_owner.ACOwner.ACSetMoveMode(MoveAgent.MOVE_MODE.BY_ANIMATION);
 				_owner.ACOwner.ACPlayAnimation(RandomAttackAnimHash, 0f);
 				_mmEffectMap.PlayEffect(_strikeFX, _owner.ACOwner, _baseTimeCounter, string.Empty);
 				_curState = AttackBlinkCombo.STATE.STRIKE;
 			}
-			_prevDist = num;
+			_prevDist = distance;
 		}
 		else if (_curState == AttackBlinkCombo.STATE.STRIKE && (_attackCanSwitch || _canSwitchToOtherState))
 		{
