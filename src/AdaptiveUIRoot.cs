@@ -33,9 +33,9 @@ public class AdaptiveUIRoot : MonoBehaviour
 		{
 			return;
 		}
-		float num = (float)this.manualWidth / (float)this.manualHeight;
-		float num2 = (float)Screen.width / (float)Screen.height;
-		if (num2 < num)
+		float designAspect = (float)this.manualWidth / (float)this.manualHeight;
+		float screenAspect = (float)Screen.width / (float)Screen.height;
+		if (screenAspect < designAspect)
 		{
 			this._uiRoot.manualHeight = Mathf.RoundToInt(Convert.ToSingle(this.manualWidth) / (float)Screen.width * (float)Screen.height);
 		}
