@@ -724,8 +724,8 @@ public class TutorialManager : Singleton<TutorialManager>
 		case 3:
 			if (condition == TriggerConditions.OnOpenSelectStory)
 			{
-				string text = args[0] as string;
-				if (needActiveTutorial._storyId == text)
+				string storyId = args[0] as string;
+				if (needActiveTutorial._storyId == storyId)
 				{
 					this.GetUIWorldMap().LockMapButtons(false, string.Empty);
 					Transform t2 = this.GetUIWorldMap().LockQuestDetialMenu(true, "quest_next_button");
@@ -765,8 +765,8 @@ public class TutorialManager : Singleton<TutorialManager>
 				LevelManager.Categorys categorys = (LevelManager.Categorys)((int)args[0]);
 				if (categorys == LevelManager.Categorys.PlayerStory)
 				{
-					string text2 = args[1] as string;
-					if (needActiveTutorial._storyId == text2)
+					string storyId = args[1] as string;
+					if (needActiveTutorial._storyId == storyId)
 					{
 						this.HighlightTarget(false, null, "Down", string.Empty, 0f, true, 2000, default(Vector3));
 						this.GetUICurrencyBar().LockButtons(false, string.Empty);
@@ -798,8 +798,8 @@ public class TutorialManager : Singleton<TutorialManager>
 				LevelManager.Categorys categorys = (LevelManager.Categorys)((int)args[0]);
 				if (categorys == LevelManager.Categorys.PlayerStory)
 				{
-					string text3 = args[1] as string;
-					if (needActiveTutorial._storyId == text3)
+					string storyId = args[1] as string;
+					if (needActiveTutorial._storyId == storyId)
 					{
 						// SubStep returns to 0 at once, but the chain moves on only when the
 						// server confirms completion.
@@ -1402,32 +1402,32 @@ public class TutorialManager : Singleton<TutorialManager>
 		case 5:
 		{
 			this.GetUITraining().LockButtons(false, string.Empty);
-			Transform transform = this.GetUITraining().LockButtons(true, "TrainingButton");
+			Transform trainingButton = this.GetUITraining().LockButtons(true, "TrainingButton");
 			// At level 4 or more, the tip shows now and SubStep jumps to 7, skipping step 6 and
 			// the trailing increment. Example: level 4 at step 5 goes 5 → 7, while level 2 goes 5
 			// → 6.
 			if (level >= 4)
 			{
-				this.HighlightTarget(true, transform, "Down", "ProficiencyAdvance_1", 0f, true, 2000, default(Vector3));
+				this.HighlightTarget(true, trainingButton, "Down", "ProficiencyAdvance_1", 0f, true, 2000, default(Vector3));
 				tutorialDataByName.SubStep = 7;
 				return;
 			}
-			this.HighlightTarget(true, transform, "Down", string.Empty, 0f, true, 2000, default(Vector3));
+			this.HighlightTarget(true, trainingButton, "Down", string.Empty, 0f, true, 2000, default(Vector3));
 			break;
 		}
 		case 6:
 		{
 			this.GetUITraining().LockButtons(false, string.Empty);
-			Transform transform2 = this.GetUITraining().LockButtons(true, "TrainingButton");
+			Transform trainingButton = this.GetUITraining().LockButtons(true, "TrainingButton");
 			// Below level 3 the step repeats without advancing, so each further event
 			// re-highlights the button until level reaches 3. Calls with level 0 from the town or
 			// character screens also stay here.
 			if (level < 3)
 			{
-				this.HighlightTarget(true, transform2, "Down", string.Empty, 0f, true, 2000, default(Vector3));
+				this.HighlightTarget(true, trainingButton, "Down", string.Empty, 0f, true, 2000, default(Vector3));
 				return;
 			}
-			this.HighlightTarget(true, transform2, "Down", "ProficiencyAdvance_1", 0f, true, 2000, default(Vector3));
+			this.HighlightTarget(true, trainingButton, "Down", "ProficiencyAdvance_1", 0f, true, 2000, default(Vector3));
 			break;
 		}
 		case 7:
@@ -1589,14 +1589,14 @@ public class TutorialManager : Singleton<TutorialManager>
 			{
 				// Numbers in this server hashtable arrive boxed as double, so they are unboxed as
 				// double first and then converted. Unboxing straight to int would throw.
-				int num = (int)((double)hashtable["remain_count"]);
-				if (num > 0)
+				int remainCount = (int)((double)hashtable["remain_count"]);
+				if (remainCount > 0)
 				{
-					double num2 = (double)hashtable["cooldown_time"];
+					double cooldownTime = (double)hashtable["cooldown_time"];
 					// If both reads of Timer.ServerTime give the same moment, this holds only when
 					// cooldown_time is zero or less. A cooldown of 30 puts the left side 30
 					// seconds later, and the hint is skipped.
-					if (Timer.ServerTime.AddSeconds(num2) <= Timer.ServerTime)
+					if (Timer.ServerTime.AddSeconds(cooldownTime) <= Timer.ServerTime)
 					{
 						this.StartTutorial(tdName, null);
 						Transform t = this.GetUIWorldMap().transform.FindChild("buttons_panel/daily_button");
@@ -1612,25 +1612,25 @@ public class TutorialManager : Singleton<TutorialManager>
 	/// </summary>
 	public bool IsNeedCheckTownUI()
 	{
-		bool flag = false;
+		bool needCheck = false;
 		TutorialData needActiveTutorial = this.GetNeedActiveTutorial();
 		if (needActiveTutorial != null && needActiveTutorial._needCheckTownUI)
 		{
-			flag = true;
+			needCheck = true;
 		}
-		if (!flag)
+		if (!needCheck)
 		{
-			foreach (string text in this._currentActiveTutorials)
+			foreach (string tutorialName in this._currentActiveTutorials)
 			{
-				needActiveTutorial = this.GetTutorialDataByName(text);
+				needActiveTutorial = this.GetTutorialDataByName(tutorialName);
 				if (needActiveTutorial._needCheckTownUI)
 				{
-					flag = true;
+					needCheck = true;
 					break;
 				}
 			}
 		}
-		return flag;
+		return needCheck;
 	}
 
 	/// <summary>
@@ -1967,11 +1967,11 @@ public class TutorialManager : Singleton<TutorialManager>
 	/// </summary>
 	public object[] OnPlayerBorn(object[] options)
 	{
-		bool flag = this.IsCompleteTutorial("RageMode");
+		bool rageEnabled = this.IsCompleteTutorial("RageMode");
 		((ActionController)options[0]).agtAI.SetParam(new object[]
 		{
 			"RAGE_ENABLE",
-			flag
+			rageEnabled
 		});
 		return null;
 	}
@@ -2063,8 +2063,8 @@ public class TutorialManager : Singleton<TutorialManager>
 		LevelManager.Categorys categorys = (LevelManager.Categorys)((int)args[0]);
 		if (categorys == LevelManager.Categorys.PlayerStory)
 		{
-			string text = args[1] as string;
-			string[] array = new string[]
+			string storyId = args[1] as string;
+			string[] battleTutorials = new string[]
 			{
 				"Attack",
 				"DamageSkill",
@@ -2073,21 +2073,21 @@ public class TutorialManager : Singleton<TutorialManager>
 				"Move",
 				"Defence"
 			};
-			foreach (string text2 in array)
+			foreach (string tutorialName in battleTutorials)
 			{
-				TutorialData tutorialDataByName = this.GetTutorialDataByName(text2);
-				if (tutorialDataByName != null && !(tutorialDataByName._storyId != text) && !this.IsCompleteTutorial(tutorialDataByName))
+				TutorialData tutorialDataByName = this.GetTutorialDataByName(tutorialName);
+				if (tutorialDataByName != null && !(tutorialDataByName._storyId != storyId) && !this.IsCompleteTutorial(tutorialDataByName))
 				{
-					if (!this.IsTutorialActive(text2))
+					if (!this.IsTutorialActive(tutorialName))
 					{
-						this.StartTutorial(text2, delegate(string sTn)
+						this.StartTutorial(tutorialName, delegate(string sTn)
 						{
 							this.CompleteTutorial(sTn, null);
 						});
 					}
 					else
 					{
-						this.CompleteTutorial(text2, null);
+						this.CompleteTutorial(tutorialName, null);
 					}
 				}
 			}
@@ -2106,29 +2106,29 @@ public class TutorialManager : Singleton<TutorialManager>
 			GameObject original = EWDataManager.Instance.LoadData("Assets/UI/UINodes/MessageBox/MessageBox(Text).prefab") as GameObject;
 			this._battleUITips = NGUITools.AddChild(this.GetBattleUICamera(), original);
 		}
-		UIMessageBox component = this._battleUITips.GetComponent<UIMessageBox>();
-		component._text.width = 330;
-		component.SetParams(Localization.instance.Get(ids), string.Empty, null, true);
-		UIPanel component2 = this._battleUITips.GetComponent<UIPanel>();
-		component2.depth = 600;
-		GameObject gameObject = this._battleUITips.transform.FindChild("ModalMask").gameObject;
-		gameObject.SetActive(false);
+		UIMessageBox messageBox = this._battleUITips.GetComponent<UIMessageBox>();
+		messageBox._text.width = 330;
+		messageBox.SetParams(Localization.instance.Get(ids), string.Empty, null, true);
+		UIPanel panel = this._battleUITips.GetComponent<UIPanel>();
+		panel.depth = 600;
+		GameObject modalMask = this._battleUITips.transform.FindChild("ModalMask").gameObject;
+		modalMask.SetActive(false);
 		Vector3 localPosition = this._battleUITips.transform.localPosition;
 		localPosition.y = -150f;
 		this._battleUITips.transform.localPosition = localPosition;
-		TweenAlpha component3 = this._battleUITips.GetComponent<TweenAlpha>();
+		TweenAlpha tweenAlpha = this._battleUITips.GetComponent<TweenAlpha>();
 		if (lastTime > 0.001f)
 		{
-			component3.ResetToBeginning();
+			tweenAlpha.ResetToBeginning();
 			// EventDelegate.Set replaces any earlier onFinished handler, so repeated calls do not
 			// stack callbacks.
-			EventDelegate.Set(component3.onFinished, new EventDelegate.Callback(this.OnBattleTipFinished));
-			component3.delay = lastTime;
-			component3.enabled = true;
+			EventDelegate.Set(tweenAlpha.onFinished, new EventDelegate.Callback(this.OnBattleTipFinished));
+			tweenAlpha.delay = lastTime;
+			tweenAlpha.enabled = true;
 		}
 		else
 		{
-			component3.enabled = false;
+			tweenAlpha.enabled = false;
 		}
 	}
 
@@ -2156,27 +2156,27 @@ public class TutorialManager : Singleton<TutorialManager>
 			GameObject original = EWDataManager.Instance.LoadData("Assets/UI/UINodes/MessageBox/MessageBox(Text).prefab") as GameObject;
 			this._uiTips = NGUITools.AddChild(this.GetUICamera(), original);
 		}
-		UIMessageBox component = this._uiTips.GetComponent<UIMessageBox>();
-		component._text.width = 330;
-		component.SetParams(Localization.instance.Get(ids), string.Empty, null, true);
-		UIPanel component2 = this._uiTips.GetComponent<UIPanel>();
-		component2.depth = 600;
-		GameObject gameObject = this._uiTips.transform.FindChild("ModalMask").gameObject;
-		gameObject.SetActive(false);
+		UIMessageBox messageBox = this._uiTips.GetComponent<UIMessageBox>();
+		messageBox._text.width = 330;
+		messageBox.SetParams(Localization.instance.Get(ids), string.Empty, null, true);
+		UIPanel panel = this._uiTips.GetComponent<UIPanel>();
+		panel.depth = 600;
+		GameObject modalMask = this._uiTips.transform.FindChild("ModalMask").gameObject;
+		modalMask.SetActive(false);
 		Vector3 localPosition = this._uiTips.transform.localPosition;
 		localPosition.y = -150f;
 		this._uiTips.transform.localPosition = localPosition;
-		TweenAlpha component3 = this._uiTips.GetComponent<TweenAlpha>();
+		TweenAlpha tweenAlpha = this._uiTips.GetComponent<TweenAlpha>();
 		if (lastTime > 0.001f)
 		{
-			component3.ResetToBeginning();
-			EventDelegate.Set(component3.onFinished, new EventDelegate.Callback(this.OnTipFinished));
-			component3.delay = lastTime;
-			component3.enabled = true;
+			tweenAlpha.ResetToBeginning();
+			EventDelegate.Set(tweenAlpha.onFinished, new EventDelegate.Callback(this.OnTipFinished));
+			tweenAlpha.delay = lastTime;
+			tweenAlpha.enabled = true;
 		}
 		else
 		{
-			component3.enabled = false;
+			tweenAlpha.enabled = false;
 		}
 	}
 
@@ -2220,24 +2220,24 @@ public class TutorialManager : Singleton<TutorialManager>
 			this._highlight.SetActive(true);
 			this._highlight.GetComponent<UIPanel>().enabled = true;
 			this._highlight.GetComponent<UIPanel>().depth = depth;
-			Transform transform = this._highlight.transform.FindChild("Arrows");
-			bool flag = !string.IsNullOrEmpty(arrowName);
-			transform.gameObject.SetActive(flag);
-			if (flag)
+			Transform arrows = this._highlight.transform.FindChild("Arrows");
+			bool showArrows = !string.IsNullOrEmpty(arrowName);
+			arrows.gameObject.SetActive(showArrows);
+			if (showArrows)
 			{
-				for (int i = 0; i < transform.childCount; i++)
+				for (int i = 0; i < arrows.childCount; i++)
 				{
-					Transform child = transform.GetChild(i);
+					Transform child = arrows.GetChild(i);
 					child.gameObject.SetActive(child.name == arrowName);
 				}
 			}
 			this._highlight.transform.FindChild("Highlight").gameObject.SetActive(needEffect);
-			Transform transform2 = this._highlight.transform.FindChild("tips");
-			bool flag2 = !string.IsNullOrEmpty(tipsName);
-			transform2.gameObject.SetActive(flag2);
-			for (int j = 0; j < transform2.childCount; j++)
+			Transform tips = this._highlight.transform.FindChild("tips");
+			bool showTips = !string.IsNullOrEmpty(tipsName);
+			tips.gameObject.SetActive(showTips);
+			for (int j = 0; j < tips.childCount; j++)
 			{
-				Transform child2 = transform2.GetChild(j);
+				Transform child2 = tips.GetChild(j);
 				child2.gameObject.SetActive(child2.name == tipsName);
 			}
 			// A duration above 0.01 s schedules AutoHighlightOff. Otherwise any pending auto-off
