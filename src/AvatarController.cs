@@ -86,18 +86,18 @@ public class AvatarController : MonoBehaviour, EWAgent {
 		this._petrifyMatMod._name = "petrify";
 		this._petrifyMatMod._type = MAT_MOD_TYPE.PETRIFY;
 		this._petrifyMatMod.priority = 10;
-		MaterialParamConfig item = new MaterialParamConfig();
-		item._name = "_PetrifyProgress";
-		item._type = MAT_PARAM_TYPE.FLOAT_INSTANT;
-		this._petrifyMatMod._paramConfigList.Add(item);
+		MaterialParamConfig petrifyParam = new MaterialParamConfig();
+		petrifyParam._name = "_PetrifyProgress";
+		petrifyParam._type = MAT_PARAM_TYPE.FLOAT_INSTANT;
+		this._petrifyMatMod._paramConfigList.Add(petrifyParam);
 		this._stoneCrackMatMod = new MaterialModConfig();
 		this._stoneCrackMatMod._name = "stonecrack";
 		this._stoneCrackMatMod._type = MAT_MOD_TYPE.CRACK;
 		this._stoneCrackMatMod.priority = 10;
-		MaterialParamConfig item2 = new MaterialParamConfig();
-		item2._name = "_CrackProgress";
-		item2._type = MAT_PARAM_TYPE.FLOAT_INSTANT;
-		this._stoneCrackMatMod._paramConfigList.Add(item2);
+		MaterialParamConfig crackParam = new MaterialParamConfig();
+		crackParam._name = "_CrackProgress";
+		crackParam._type = MAT_PARAM_TYPE.FLOAT_INSTANT;
+		this._stoneCrackMatMod._paramConfigList.Add(crackParam);
 	}
 	private void Awake() {
 		this._thisTransform = base.transform;
@@ -152,38 +152,38 @@ public class AvatarController : MonoBehaviour, EWAgent {
 		// Bones are matched by name against every transform under the root bone. The first
 		// transform with that name wins, and a name with no match adds nothing.
 		Transform[] componentsInChildren = this._rootBone.GetComponentsInChildren<Transform>();
-		int num = 0;
+		int materialIndex = 0;
 		for (int i = 0; i < skinnedObjDataList.Count; i++) {
 			SkinnedObjectData skinnedObjectData = skinnedObjDataList[i];
-			GameObject gameObject2 = EWDataManager.Instance.LoadData(skinnedObjectData._skinnedMeshData._prefabAssetPath) as GameObject;
-			SkinnedMeshRenderer component = gameObject2.GetComponent<SkinnedMeshRenderer>();
+			GameObject meshPrefab = EWDataManager.Instance.LoadData(skinnedObjectData._skinnedMeshData._prefabAssetPath) as GameObject;
+			SkinnedMeshRenderer skinnedRenderer = meshPrefab.GetComponent<SkinnedMeshRenderer>();
 			Mesh mesh = EWDataManager.Instance.LoadData(skinnedObjectData._skinnedMeshData._meshAssetPath) as Mesh;
-			Mesh mesh2 = MaterialManager.CopyMesh(mesh);
-			CombineInstance item = default(CombineInstance);
-			item.mesh = mesh2;
-			item.subMeshIndex = 0;
-			this._combineInstances.Add(item);
+			Mesh meshCopy = MaterialManager.CopyMesh(mesh);
+			CombineInstance combineInstance = default(CombineInstance);
+			combineInstance.mesh = meshCopy;
+			combineInstance.subMeshIndex = 0;
+			this._combineInstances.Add(combineInstance);
 			for (int j = 0; j < skinnedObjectData._skinnedMeshData._boneNameList.Length; j++) {
-				string text = skinnedObjectData._skinnedMeshData._boneNameList[j];
+				string boneName = skinnedObjectData._skinnedMeshData._boneNameList[j];
 				for (int k = 0; k < componentsInChildren.Length; k++) {
-					Transform transform = componentsInChildren[k];
-					if (transform.name == text) {
-						this._bones.Add(transform);
+					Transform bone = componentsInChildren[k];
+					if (bone.name == boneName) {
+						this._bones.Add(bone);
 						break;
 					}
 				}
 			}
-			for (int l = 0; l < component.sharedMaterials.Length; l++) {
-				// num runs across all meshes, not per mesh. Two meshes with 2 and 1 materials give
+			for (int l = 0; l < skinnedRenderer.sharedMaterials.Length; l++) {
+				// materialIndex runs across all meshes, not per mesh. Two meshes with 2 and 1 materials give
 				// IDs "_skinned_0", "_skinned_1" and "_skinned_2".
-				string matID = this._owner.LogName + "_skinned_" + num;
+				string matID = this._owner.LogName + "_skinned_" + materialIndex;
 				Material material = Singleton<MaterialManager>.Instance.CreateMaterial(matID, this._owner.ACSpawnConfig._defaultMaterialType);
 				material.mainTexture = skinnedObjectData._texture;
 				this._newMatList.Add(material);
-				num++;
+				materialIndex++;
 			}
-			this._rendererList.Add(component);
-			this._meshList.Add(mesh2);
+			this._rendererList.Add(skinnedRenderer);
+			this._meshList.Add(meshCopy);
 			this._texureList.Add(skinnedObjectData._texture);
 		}
 		// An atlas is used only when the global switch and this character's config both allow it
@@ -287,12 +287,12 @@ public class AvatarController : MonoBehaviour, EWAgent {
 		if (createAtlas) {
 			for (int j = 0; j < this._gearObjList.Count; j++) {
 				GameObject gameObject = this._gearObjList[j];
-				Renderer component = gameObject.GetComponent<Renderer>();
-				MeshFilter component2 = gameObject.GetComponent<MeshFilter>();
-				if (component) {
-					component.gameObject.layer = LayerMask.NameToLayer("UNSTATIC_OBJ");
-					this._grearRendererList.Add(component);
-					this._gearMeshList.Add(component2.mesh);
+				Renderer gearRenderer = gameObject.GetComponent<Renderer>();
+				MeshFilter meshFilter = gameObject.GetComponent<MeshFilter>();
+				if (gearRenderer) {
+					gearRenderer.gameObject.layer = LayerMask.NameToLayer("UNSTATIC_OBJ");
+					this._grearRendererList.Add(gearRenderer);
+					this._gearMeshList.Add(meshFilter.mesh);
 				}
 			}
 			// Any group other than armour uses the weapon atlas ID.
@@ -300,8 +300,8 @@ public class AvatarController : MonoBehaviour, EWAgent {
 			if (!this._owner.IsPrefabAC) {
 				// For non-prefab characters, the material of the first gear's first object is
 				// copied into one unit shared by every gathered renderer.
-				Renderer component3 = (gearList[0] as EWEquipmentsBase)._gearObjList[0].GetComponentInChildren<Renderer>();
-				Material sharedMaterial = component3.sharedMaterial;
+				Renderer firstRenderer = (gearList[0] as EWEquipmentsBase)._gearObjList[0].GetComponentInChildren<Renderer>();
+				Material sharedMaterial = firstRenderer.sharedMaterial;
 				MaterialUnit materialCopy = Singleton<MaterialManager>.Instance.GetMaterialCopy(matID, this._owner.ACSpawnConfig._defaultMaterialType, sharedMaterial, false);
 				string renderUnitName = (renderUnitType != RENDER_GROUP_TYPE.AC_ARMOR) ? "_weapon" : "_armor";
 				RenderUnit renderUnit = new RenderUnit(this._owner.LogName + renderUnitName, this._grearRendererList, materialCopy);
