@@ -160,27 +160,26 @@ public class TriggerAnalyse : MonoBehaviour
 	/// </summary>
 	public void UnzipData(Hashtable dataOfTrigger)
 	{
-		Hashtable hashtable = dataOfTrigger;
 		this._root = new GameObject("triggerRoot").transform;
 		this._bornPointTable = new Dictionary<int, TriggerAnalyse.BornPoint[]>();
-		ArrayList arrayList = hashtable[TriggerAnalyse.TRHeroPointDataKey] as ArrayList;
-		this._heroPoints = new Transform[arrayList.Count];
-		int num = 0;
-		foreach (Hashtable hashtable2 in arrayList)
+		ArrayList heroPointList = dataOfTrigger[TriggerAnalyse.TRHeroPointDataKey] as ArrayList;
+		this._heroPoints = new Transform[heroPointList.Count];
+		int heroIndex = 0;
+		foreach (Hashtable heroPointData in heroPointList)
 		{
 			GameObject gameObject = new GameObject("heroPoint");
-			Transform transform = gameObject.transform;
-			transform.parent = this._root;
-			transform.position = TriggerAnalyse.ArrayListToVector3(hashtable2[TriggerAnalyse.HPPosKey] as ArrayList);
+			Transform heroPoint = gameObject.transform;
+			heroPoint.parent = this._root;
+			heroPoint.position = TriggerAnalyse.ArrayListToVector3(heroPointData[TriggerAnalyse.HPPosKey] as ArrayList);
 			// An unboxing cast, so HPRot must be stored as a double.
-			transform.eulerAngles = new Vector3(0f, (float)((double)hashtable2[TriggerAnalyse.HPRotKey]), 0f);
-			this._heroPoints[num] = transform;
-			num++;
+			heroPoint.eulerAngles = new Vector3(0f, (float)((double)heroPointData[TriggerAnalyse.HPRotKey]), 0f);
+			this._heroPoints[heroIndex] = heroPoint;
+			heroIndex++;
 		}
-		ArrayList arrayList2 = hashtable[TriggerAnalyse.TRTriggersDataKey] as ArrayList;
+		ArrayList triggerList = dataOfTrigger[TriggerAnalyse.TRTriggersDataKey] as ArrayList;
 		int triggerIdMint = 0;
-		List<TriggerDetector> list = new List<TriggerDetector>();
-		foreach (Hashtable hashtable3 in arrayList2)
+		List<TriggerDetector> detectors = new List<TriggerDetector>();
+		foreach (Hashtable triggerData in triggerList)
 		{
 			GameObject gameObject = new GameObject("triger" + triggerIdMint);
 			Transform tempTrigger = gameObject.transform;
@@ -188,27 +187,27 @@ public class TriggerAnalyse : MonoBehaviour
 			// AddComponent runs Awake at once, so the detector has cached its transform and
 			// GameObject before Init uses them below.
 			TriggerDetector triggerDetector = gameObject.AddComponent<TriggerDetector>();
-			gameObject.name = (hashtable3[TriggerAnalyse.TNameKey] as string);
+			gameObject.name = (triggerData[TriggerAnalyse.TNameKey] as string);
 			this._currentTrigger = gameObject.name;
 			// Init may deactivate this trigger. Its born points are still created under it.
-			triggerDetector.Init(hashtable3);
-			ArrayList arrayList3 = hashtable3[TriggerAnalyse.TBornPointListKey] as ArrayList;
-			TriggerAnalyse.BornPoint[] array = new TriggerAnalyse.BornPoint[arrayList3.Count];
-			int num2 = 0;
-			foreach (Hashtable hashtable4 in arrayList3)
+			triggerDetector.Init(triggerData);
+			ArrayList bornPointList = triggerData[TriggerAnalyse.TBornPointListKey] as ArrayList;
+			TriggerAnalyse.BornPoint[] bornPoints = new TriggerAnalyse.BornPoint[bornPointList.Count];
+			int bornIndex = 0;
+			foreach (Hashtable bornPointData in bornPointList)
 			{
-				GameObject gameObject2 = new GameObject("bornPoint" + num2);
-				Transform transform2 = gameObject2.transform;
-				transform2.parent = tempTrigger;
-				transform2.position = TriggerAnalyse.ArrayListToVector3(hashtable4[TriggerAnalyse.BPPosKey] as ArrayList);
-				transform2.eulerAngles = new Vector3(0f, (float)((double)hashtable4[TriggerAnalyse.BPRotKey]), 0f);
+				GameObject bornPointObject = new GameObject("bornPoint" + bornIndex);
+				Transform bornPoint = bornPointObject.transform;
+				bornPoint.parent = tempTrigger;
+				bornPoint.position = TriggerAnalyse.ArrayListToVector3(bornPointData[TriggerAnalyse.BPPosKey] as ArrayList);
+				bornPoint.eulerAngles = new Vector3(0f, (float)((double)bornPointData[TriggerAnalyse.BPRotKey]), 0f);
 				// Levels are stored as doubles and truncated toward zero, so 2.9 becomes 2.
-				array[num2] = new TriggerAnalyse.BornPoint(transform2, (int)((double)hashtable4[TriggerAnalyse.BPLevelKey]));
-				num2++;
+				bornPoints[bornIndex] = new TriggerAnalyse.BornPoint(bornPoint, (int)((double)bornPointData[TriggerAnalyse.BPLevelKey]));
+				bornIndex++;
 			}
 			// Sorts born points by ascending level. Array.Sort is unstable, so points with equal
 			// levels may come out in any order.
-			Array.Sort<TriggerAnalyse.BornPoint>(array, delegate(TriggerAnalyse.BornPoint x, TriggerAnalyse.BornPoint y)
+			Array.Sort<TriggerAnalyse.BornPoint>(bornPoints, delegate(TriggerAnalyse.BornPoint x, TriggerAnalyse.BornPoint y)
 			{
 				if (x._level < y._level)
 				{
@@ -221,75 +220,75 @@ public class TriggerAnalyse : MonoBehaviour
 				return 1;
 			});
 			// A duplicate trigger id throws ArgumentException here.
-			this._bornPointTable.Add(triggerDetector._id, array);
-			list.Add(triggerDetector);
+			this._bornPointTable.Add(triggerDetector._id, bornPoints);
+			detectors.Add(triggerDetector);
 		}
 		// Next-trigger links are resolved in a second pass so a trigger can name one listed after
-		// it. list[i] matches arrayList2[i] because each entry added exactly one detector.
-		for (int i = 0; i < list.Count; i++)
+		// it. detectors[i] matches triggerList[i] because each entry added exactly one detector.
+		for (int i = 0; i < detectors.Count; i++)
 		{
-			Hashtable hashtable5 = arrayList2[i] as Hashtable;
-			if (hashtable5.ContainsKey(TriggerAnalyse.TNextTriggerNameKey))
+			Hashtable triggerData = triggerList[i] as Hashtable;
+			if (triggerData.ContainsKey(TriggerAnalyse.TNextTriggerNameKey))
 			{
-				ArrayList nextTriggers = hashtable5[TriggerAnalyse.TNextTriggerNameKey] as ArrayList;
-				list[i].SetNextTriggers(nextTriggers, list);
+				ArrayList nextTriggers = triggerData[TriggerAnalyse.TNextTriggerNameKey] as ArrayList;
+				detectors[i].SetNextTriggers(nextTriggers, detectors);
 			}
 		}
 		// The Hashtable indexer returns null for a missing key, so an absent section is skipped.
-		if (hashtable[TriggerAnalyse.TRNpcPointDataKey] != null)
+		if (dataOfTrigger[TriggerAnalyse.TRNpcPointDataKey] != null)
 		{
-			ArrayList arrayList4 = hashtable[TriggerAnalyse.TRNpcPointDataKey] as ArrayList;
-			for (int j = 0; j < arrayList4.Count; j++)
+			ArrayList npcPointList = dataOfTrigger[TriggerAnalyse.TRNpcPointDataKey] as ArrayList;
+			for (int j = 0; j < npcPointList.Count; j++)
 			{
-				Hashtable hashtable6 = arrayList4[j] as Hashtable;
+				Hashtable npcPointData = npcPointList[j] as Hashtable;
 				GameObject gameObject = Utils.NewGameObjectWithParent("temp", this._root).gameObject;
-				Transform transform3 = gameObject.transform;
-				transform3.position = TriggerAnalyse.ArrayListToVector3(hashtable6[TriggerAnalyse.NPPosKey] as ArrayList);
-				transform3.eulerAngles = new Vector3(0f, (float)((double)hashtable6[TriggerAnalyse.NPRotKey]), 0f);
-				transform3.name = hashtable6[TriggerAnalyse.NPKey].ToString();
+				Transform npcPoint = gameObject.transform;
+				npcPoint.position = TriggerAnalyse.ArrayListToVector3(npcPointData[TriggerAnalyse.NPPosKey] as ArrayList);
+				npcPoint.eulerAngles = new Vector3(0f, (float)((double)npcPointData[TriggerAnalyse.NPRotKey]), 0f);
+				npcPoint.name = npcPointData[TriggerAnalyse.NPKey].ToString();
 				ManagerEventDispatcher.SendCommonMsg("AddNpc", new object[]
 				{
-					transform3.name,
-					transform3.transform
+					npcPoint.name,
+					npcPoint.transform
 				});
 			}
 		}
-		if (hashtable[TriggerAnalyse.TRPathPointDataKey] != null)
+		if (dataOfTrigger[TriggerAnalyse.TRPathPointDataKey] != null)
 		{
-			ArrayList arrayList5 = hashtable[TriggerAnalyse.TRPathPointDataKey] as ArrayList;
-			GameObject gameObject = Utils.NewGameObjectWithParent("node_pathpoint", this._root).gameObject;
-			for (int k = 0; k < arrayList5.Count; k++)
+			ArrayList pathPointList = dataOfTrigger[TriggerAnalyse.TRPathPointDataKey] as ArrayList;
+			GameObject pathPointRoot = Utils.NewGameObjectWithParent("node_pathpoint", this._root).gameObject;
+			for (int k = 0; k < pathPointList.Count; k++)
 			{
-				Hashtable hashtable7 = arrayList5[k] as Hashtable;
-				GameObject gameObject2 = Utils.NewGameObjectWithParent("temp", gameObject.transform).gameObject;
-				Transform transform4 = gameObject2.transform;
-				transform4.position = TriggerAnalyse.ArrayListToVector3(hashtable7[TriggerAnalyse.PPPosKey] as ArrayList);
-				transform4.eulerAngles = new Vector3(0f, (float)((double)hashtable7[TriggerAnalyse.PPRotKey]), 0f);
-				transform4.name = hashtable7[TriggerAnalyse.PPNameKey].ToString();
+				Hashtable pathPointData = pathPointList[k] as Hashtable;
+				GameObject pathPointObject = Utils.NewGameObjectWithParent("temp", pathPointRoot.transform).gameObject;
+				Transform pathPoint = pathPointObject.transform;
+				pathPoint.position = TriggerAnalyse.ArrayListToVector3(pathPointData[TriggerAnalyse.PPPosKey] as ArrayList);
+				pathPoint.eulerAngles = new Vector3(0f, (float)((double)pathPointData[TriggerAnalyse.PPRotKey]), 0f);
+				pathPoint.name = pathPointData[TriggerAnalyse.PPNameKey].ToString();
 				ManagerEventDispatcher.SendCommonMsg("AddPathPoint", new object[]
 				{
-					transform4.transform
+					pathPoint.transform
 				});
 			}
 		}
 		// This section is not null-checked; if it is missing, the foreach throws
 		// NullReferenceException.
-		ArrayList arrayList6 = hashtable[TriggerAnalyse.TRCameraTriggerKey] as ArrayList;
-		foreach (Hashtable data in arrayList6)
+		ArrayList cameraTriggerList = dataOfTrigger[TriggerAnalyse.TRCameraTriggerKey] as ArrayList;
+		foreach (Hashtable data in cameraTriggerList)
 		{
 			CameraTrigger cameraTrigger = CameraTrigger.Create(this._root.gameObject);
 			cameraTrigger.Import(data);
 		}
-		ArrayList arrayList7 = hashtable[TriggerAnalyse.TRCameraExTriggerKey] as ArrayList;
-		if (arrayList7 != null)
+		ArrayList cameraExTriggerList = dataOfTrigger[TriggerAnalyse.TRCameraExTriggerKey] as ArrayList;
+		if (cameraExTriggerList != null)
 		{
-			foreach (Hashtable data2 in arrayList7)
+			foreach (Hashtable data2 in cameraExTriggerList)
 			{
 				CameraExternalTrigger cameraExternalTrigger = CameraExternalTrigger.Create(this._root.gameObject);
 				cameraExternalTrigger.Import(data2);
 			}
 		}
-		ArrayList arrayList8 = hashtable[TriggerAnalyse.TRInteractiveElementTriggerKey] as ArrayList;
+		ArrayList interactiveTriggerList = dataOfTrigger[TriggerAnalyse.TRInteractiveElementTriggerKey] as ArrayList;
 		// When the static debug flag is set, a readable file at the debug path replaces the
 		// level's interactive triggers entirely.
 		if (TriggerAnalyse._debugIETrigger)
@@ -297,56 +296,56 @@ public class TriggerAnalyse : MonoBehaviour
 			TextAsset textAsset = EWDataManager.Instance.LoadData(TriggerAnalyse._debugIETriggerJsonPath) as TextAsset;
 			if (textAsset != null)
 			{
-				arrayList8 = (SydanoJson.jsonDecode(textAsset.text) as ArrayList);
+				interactiveTriggerList = (SydanoJson.jsonDecode(textAsset.text) as ArrayList);
 			}
 		}
-		if (arrayList8 != null)
+		if (interactiveTriggerList != null)
 		{
-			foreach (Hashtable data3 in arrayList8)
+			foreach (Hashtable data3 in interactiveTriggerList)
 			{
 				InteractiveElementTrigger interactiveElementTrigger = InteractiveElementTrigger.Create(this._root.gameObject);
 				interactiveElementTrigger.Import(data3);
 			}
 		}
-		ArrayList arrayList9 = hashtable[TriggerAnalyse.TRStoryTriggerKey] as ArrayList;
-		if (arrayList9 != null)
+		ArrayList storyTriggerList = dataOfTrigger[TriggerAnalyse.TRStoryTriggerKey] as ArrayList;
+		if (storyTriggerList != null)
 		{
-			foreach (Hashtable data4 in arrayList9)
+			foreach (Hashtable data4 in storyTriggerList)
 			{
 				StoryTrigger storyTrigger = StoryTrigger.Create(this._root.gameObject);
 				storyTrigger.Import(data4);
 			}
 		}
-		ArrayList arrayList10 = hashtable[TriggerAnalyse.TRTutorialTriggerKey] as ArrayList;
-		if (arrayList10 != null)
+		ArrayList tutorialTriggerList = dataOfTrigger[TriggerAnalyse.TRTutorialTriggerKey] as ArrayList;
+		if (tutorialTriggerList != null)
 		{
-			foreach (Hashtable data5 in arrayList10)
+			foreach (Hashtable data5 in tutorialTriggerList)
 			{
 				TutorialTrigger tutorialTrigger = TutorialTrigger.Create(this._root.gameObject);
 				tutorialTrigger.Import(data5);
 			}
 		}
-		ArrayList arrayList11 = hashtable[TriggerAnalyse.DefaultCameraPointName] as ArrayList;
-		if (arrayList11 != null)
+		ArrayList cameraPointList = dataOfTrigger[TriggerAnalyse.DefaultCameraPointName] as ArrayList;
+		if (cameraPointList != null)
 		{
 			// Only the first camera entry is used.
-			Hashtable hashtable8 = arrayList11[0] as Hashtable;
+			Hashtable cameraPointData = cameraPointList[0] as Hashtable;
 			GameObject gameObject = Utils.NewGameObjectWithParent("camerapoint", this._root).gameObject;
-			Transform transform3 = gameObject.transform;
-			transform3.position = TriggerAnalyse.ArrayListToVector3(hashtable8[TriggerAnalyse.CameraPosKey] as ArrayList);
+			Transform cameraPoint = gameObject.transform;
+			cameraPoint.position = TriggerAnalyse.ArrayListToVector3(cameraPointData[TriggerAnalyse.CameraPosKey] as ArrayList);
 			// The camera keeps all three rotation axes; every other point here keeps yaw only.
-			transform3.eulerAngles = TriggerAnalyse.ArrayListToVector3(hashtable8[TriggerAnalyse.CameraRotKey] as ArrayList);
+			cameraPoint.eulerAngles = TriggerAnalyse.ArrayListToVector3(cameraPointData[TriggerAnalyse.CameraRotKey] as ArrayList);
 			ManagerEventDispatcher.SendCommonMsg("MoveCameraTo", new object[]
 			{
-				transform3.transform,
-				(float)((double)hashtable8[TriggerAnalyse.CameraViewAngle])
+				cameraPoint.transform,
+				(float)((double)cameraPointData[TriggerAnalyse.CameraViewAngle])
 			});
 		}
 		// Runs last on purpose: children were placed at world positions, and the root sits at the
 		// origin, so copying level_root's scale also scales those positions about the origin.
 		// level_root must exist.
-		GameObject gameObject3 = GameObject.Find("level_root");
-		this._root.localScale = gameObject3.transform.localScale;
+		GameObject levelRoot = GameObject.Find("level_root");
+		this._root.localScale = levelRoot.transform.localScale;
 	}
 
 	public void UnzipData(TextAsset dataOfTrigger)
