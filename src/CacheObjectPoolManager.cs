@@ -68,11 +68,11 @@ public class CacheObjectPoolManager : MonoBehaviour
             // its pooled objects across scene loads.
             if(_objectPoolNode == null)
             {
-                GameObject obj2 = new GameObject("objectpool");
+                GameObject poolNode = new GameObject("objectpool");
                 // This parks the node at (1000, 1000, 1000).
-                obj2.transform.localPosition = Vector3.one * 1000f; // set to other usless position
-                DontDestroyOnLoad(obj2);
-                _objectPoolNode = obj2.transform;
+                poolNode.transform.localPosition = Vector3.one * 1000f; // set to other usless position
+                DontDestroyOnLoad(poolNode);
+                _objectPoolNode = poolNode.transform;
             }                        
             pool.Init<T>(objTypeName, count, obj, _objectPoolNode);
             _poolList.Add(pool);
