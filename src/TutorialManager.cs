@@ -1790,7 +1790,7 @@ public class TutorialManager : Singleton<TutorialManager>
 	private object[] TryToActive(object[] options)
 	{
 		this._activeRet[0] = false;
-		string text = (string)options[0];
+		string tutorialName = (string)options[0];
 		ActionController actionController = null;
 		if (options[2] != null)
 		{
@@ -1809,9 +1809,9 @@ public class TutorialManager : Singleton<TutorialManager>
 		// them. _activeRet can be true even when none starts.
 		if ((bool)this._activeRet[0] && !this.IsCompleteAllNormalTutorial())
 		{
-			if (text == "Move" && this.CanStart(text))
+			if (tutorialName == "Move" && this.CanStart(tutorialName))
 			{
-				this.StartTutorial(text, null);
+				this.StartTutorial(tutorialName, null);
 				ManagerEventDispatcher.RegCommon("INPUT_DIRECTION", new ManagerEventDispatcher.DelegateCommonMsg(this.OnFinishJoyStick));
 				this.HighlightTarget(true, (Transform)options[3], "Down", string.Empty, 0f, true, 2000, default(Vector3));
 				this.ShowBattleTips("IDS_TUTORIAL_MOVE_PRESS", 5f);
@@ -1821,9 +1821,9 @@ public class TutorialManager : Singleton<TutorialManager>
 					"0"
 				});
 			}
-			else if (text == "Attack" && this.CanStart(text))
+			else if (tutorialName == "Attack" && this.CanStart(tutorialName))
 			{
-				this.StartTutorial(text, null);
+				this.StartTutorial(tutorialName, null);
 				// ENABLE_BUTTON takes a button index, 0 and an enable flag, and returns the
 				// button's transform in slot 0. The handlers below treat 0 as attack, 2 as
 				// defence, 3 as floating skill and 4 as damage skill.
@@ -1868,9 +1868,9 @@ public class TutorialManager : Singleton<TutorialManager>
 					"0"
 				});
 			}
-			else if (text == "DamageSkill" && this.CanStart(text))
+			else if (tutorialName == "DamageSkill" && this.CanStart(tutorialName))
 			{
-				this.StartTutorial(text, null);
+				this.StartTutorial(tutorialName, null);
 				// The INPUT_ATTACK listener is swapped, so pressing the damage skill button, not a
 				// plain attack, clears this hint.
 				ManagerEventDispatcher.UnRegCommon("INPUT_ATTACK", new ManagerEventDispatcher.DelegateCommonMsg(this.OnFinishTTAttack));
@@ -1889,9 +1889,9 @@ public class TutorialManager : Singleton<TutorialManager>
 					"0"
 				});
 			}
-			else if (text == "FloatingSkill" && this.CanStart(text))
+			else if (tutorialName == "FloatingSkill" && this.CanStart(tutorialName))
 			{
-				this.StartTutorial(text, null);
+				this.StartTutorial(tutorialName, null);
 				ManagerEventDispatcher.UnRegCommon("INPUT_ATTACK", new ManagerEventDispatcher.DelegateCommonMsg(this.OnFinishTTAttack));
 				ManagerEventDispatcher.RegCommon("INPUT_ATTACK", new ManagerEventDispatcher.DelegateCommonMsg(this.OnFinishTTFloatingSkill));
 				this.ShowBattleTips("IDS_TUTORIAL_FLOATINGSKILL_PRESS", 5f);
@@ -1908,9 +1908,9 @@ public class TutorialManager : Singleton<TutorialManager>
 					"0"
 				});
 			}
-			else if (text == "RageMode" && this.CanStart(text))
+			else if (tutorialName == "RageMode" && this.CanStart(tutorialName))
 			{
-				this.StartTutorial(text, null);
+				this.StartTutorial(tutorialName, null);
 				this.ShowBattleTips("IDS_TUTORIAL_RAGEMODE_PRESS", 5f);
 				ManagerEventDispatcher.UnRegCommon("INPUT_ATTACK", new ManagerEventDispatcher.DelegateCommonMsg(this.OnFinishTTAttack));
 				ManagerEventDispatcher.UnRegCommon("INPUT_ATTACK", new ManagerEventDispatcher.DelegateCommonMsg(this.OnFinishTTDamageSkill));
@@ -1937,9 +1937,9 @@ public class TutorialManager : Singleton<TutorialManager>
 					"0"
 				});
 			}
-			else if (text == "Defence" && this.CanStart(text))
+			else if (tutorialName == "Defence" && this.CanStart(tutorialName))
 			{
-				this.StartTutorial(text, null);
+				this.StartTutorial(tutorialName, null);
 				ManagerEventDispatcher.UnRegCommon("INPUT_ATTACK", new ManagerEventDispatcher.DelegateCommonMsg(this.OnFinishTTAttack));
 				ManagerEventDispatcher.UnRegCommon("INPUT_ATTACK", new ManagerEventDispatcher.DelegateCommonMsg(this.OnFinishTTDamageSkill));
 				ManagerEventDispatcher.UnRegCommon("INPUT_ATTACK", new ManagerEventDispatcher.DelegateCommonMsg(this.OnFinishTTFloatingSkill));
