@@ -24,11 +24,11 @@ public class AspectRatioAnchor : MonoBehaviour
 	/// </summary>
 	private void Update()
 	{
-		float num = (float)Screen.width / (float)Screen.height;
+		float screenAspect = (float)Screen.width / (float)Screen.height;
 		Vector3 one = Vector3.one;
-		if (num < this.aspectRatio)
+		if (screenAspect < this.aspectRatio)
 		{
-			one.x = (one.y = num / this.aspectRatio);
+			one.x = (one.y = screenAspect / this.aspectRatio);
 		}
 		this.trans.localScale = one;
 	}

@@ -1494,13 +1494,13 @@ public class RoleInfo
 
     public int NewItemsCount()
     {
-        int num = 0;
+        int count = 0;
         foreach (var item in inventoryDict)
         {
-            if (item.Value.IsNew) num ++;
+            if (item.Value.IsNew) count ++;
         }
 
-        return num;
+        return count;
     }
 
     public void FlagAllItemsToOld()

@@ -101,14 +101,14 @@ public class TriggerDetector : MonoBehaviour
 		Vector3 arrayListToVector = TriggerAnalyse.ArrayListToVector3(info[TriggerAnalyse.TBoxColliderSizeKey] as ArrayList);
 		// This is an unboxing cast, so the stored value must be a double; a boxed int throws
 		// InvalidCastException.
-		float num = (float)((double)info[TriggerAnalyse.TRotKey]);
+		float rotationY = (float)((double)info[TriggerAnalyse.TRotKey]);
 		this._transform.position = localPosition;
 		BoxCollider boxCollider = this._gameObject.AddComponent<BoxCollider>();
 		boxCollider.size = arrayListToVector;
 		boxCollider.isTrigger = true;
 		this._collider = boxCollider;
 		this._gameObject.layer = LayerMask.NameToLayer("Trigger");
-		this._transform.eulerAngles = new Vector3(0f, num, 0f);
+		this._transform.eulerAngles = new Vector3(0f, rotationY, 0f);
 		if (info.ContainsKey(TriggerAnalyse.TDelayTimeKey))
 		{
 			this._delayTime = (float)Convert.ToDouble(info[TriggerAnalyse.TDelayTimeKey]);
@@ -148,10 +148,10 @@ public class TriggerDetector : MonoBehaviour
 		this._nextTriggers = new TriggerDetector[nextTriggers.Count];
 		for (int i = 0; i < nextTriggers.Count; i++)
 		{
-			int num = Convert.ToInt32(nextTriggers[i]);
+			int nextId = Convert.ToInt32(nextTriggers[i]);
 			foreach (TriggerDetector current in triggers)
 			{
-				if (current._id == num)
+				if (current._id == nextId)
 				{
 					this._nextTriggers[i] = current;
 					break;

@@ -154,8 +154,8 @@ public class VIPManager : Singleton<VIPManager>
         FieldInfo fieldInfo = typeof(VIPItem).GetField(attrName);
         if(fieldInfo.FieldType == typeof(int))
         {
-            int num = (int)(fieldInfo.GetValue(item));
-            if (num == 0)
+            int value = (int)(fieldInfo.GetValue(item));
+            if (value == 0)
                 return null;
 
             VIPItem.Benefit benefit = new VIPItem.Benefit();
@@ -164,7 +164,7 @@ public class VIPManager : Singleton<VIPManager>
             benefit.isNew = IsNew(item, attrName);
             benefit.iconPath = attrToConfigMap[attrName].iconPath;
             benefit.order = VIPItem.GetAttrOrder(attrName);
-            benefit.desc = string.Format(Localization.instance.Get(attrToConfigMap[attrName].descIds), num);
+            benefit.desc = string.Format(Localization.instance.Get(attrToConfigMap[attrName].descIds), value);
             benefit.highlight = false;
             return benefit;
         }
@@ -194,8 +194,8 @@ public class VIPManager : Singleton<VIPManager>
     /// </summary>
     bool Changed(VIPItem item, string attrName)
     {
-        bool flag = !vipItems.ContainsKey(item._level - 1);
-        VIPItem vipItem = flag ? initItem : vipItems[item._level - 1];
+        bool noLevelBelow = !vipItems.ContainsKey(item._level - 1);
+        VIPItem vipItem = noLevelBelow ? initItem : vipItems[item._level - 1];
         if (vipItem == null)
             return false;
 
@@ -210,8 +210,8 @@ public class VIPManager : Singleton<VIPManager>
     bool IsNew(VIPItem item, string attrName)
     {
         bool isNew = true;
-        bool flag = !vipItems.ContainsKey(item._level - 1);
-        VIPItem vipItem = flag ? initItem : vipItems[item._level - 1];
+        bool noLevelBelow = !vipItems.ContainsKey(item._level - 1);
+        VIPItem vipItem = noLevelBelow ? initItem : vipItems[item._level - 1];
         if (vipItem == null)
             return false;
 
