@@ -216,7 +216,7 @@ public class AvatarController : MonoBehaviour, EWAgent {
 	public void ProcessSkinnedMesh() {
 		if (!this._owner.IsPrefabAC) {
 			this._skinnedMeshRenderer = this._owner.ThisObject.GetComponentInChildren<SkinnedMeshRenderer>();
-			this._skinnedMeshRenderer.gameObject.layer = 9;
+			this._skinnedMeshRenderer.gameObject.layer = EW_CONST.LAYER_UNSTATIC_OBJ;
 			// Players and AI followers use the atlas ID, and every other character uses the plain
 			// skinned ID.
 			string matID = (!this._owner.IsPlayer && !this._owner.IsAIFollower) ? this.MatIDSkinned : this.MatIDSkinnedAtlas;
@@ -230,7 +230,7 @@ public class AvatarController : MonoBehaviour, EWAgent {
 				MaterialUnit materialCopyMainTex = Singleton<MaterialManager>.Instance.GetMaterialCopyMainTex(this.MatIDSkinned, this._owner.ACSpawnConfig._defaultMaterialType, this._skinnedMeshRenderer.sharedMaterial.mainTexture, false);
 				RenderUnit renderUnit2 = new RenderUnit(this._owner.LogName + "_skinned", this._skinnedMeshRenderer, materialCopyMainTex);
 				this._renderUnitGroupDict[RENDER_GROUP_TYPE.AC_SKINNED].AddRenderUnit(renderUnit2);
-				this._skinnedMeshRenderer.gameObject.layer = 9;
+				this._skinnedMeshRenderer.gameObject.layer = EW_CONST.LAYER_UNSTATIC_OBJ;
 			}
 		}
 	}

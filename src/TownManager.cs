@@ -454,13 +454,13 @@ public class TownManager : MonoBehaviour
 				MeshRenderer[] rendererArray = npcObj.GetComponentsInChildren<MeshRenderer> ();
 				for (int j = 0; j < rendererArray.Length; j++) 
 				{
-					rendererArray[j].gameObject.layer = 9;
+					rendererArray[j].gameObject.layer = EW_CONST.LAYER_UNSTATIC_OBJ;
 				}
 
 				SkinnedMeshRenderer[] skinRendererArray = npcObj.GetComponentsInChildren<SkinnedMeshRenderer> ();
 				for (int j = 0; j < skinRendererArray.Length; j++) 
 				{
-					skinRendererArray[j].gameObject.layer = 9;
+					skinRendererArray[j].gameObject.layer = EW_CONST.LAYER_UNSTATIC_OBJ;
 				}
 			}
 			
