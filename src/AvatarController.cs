@@ -300,7 +300,7 @@ public class AvatarController : MonoBehaviour, EWAgent {
 			if (!this._owner.IsPrefabAC) {
 				// For non-prefab characters, the material of the first gear's first object is
 				// copied into one unit shared by every gathered renderer.
-				Renderer firstRenderer = (gearList[0] as EWEquipmentsBase)._gearObjList[0].GetComponentInChildren<Renderer>();
+				Renderer firstRenderer = gearList[0]._gearObjList[0].GetComponentInChildren<Renderer>();
 				Material sharedMaterial = firstRenderer.sharedMaterial;
 				MaterialUnit materialCopy = Singleton<MaterialManager>.Instance.GetMaterialCopy(matID, this._owner.ACSpawnConfig._defaultMaterialType, sharedMaterial, false);
 				string renderUnitName = (renderUnitType != RENDER_GROUP_TYPE.AC_ARMOR) ? "_weapon" : "_armor";

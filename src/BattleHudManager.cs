@@ -522,7 +522,7 @@ public class BattleHudManager : UINodeDelegate
             // Count labels are placed 1 unit from the UI camera, against 2 for the indicators.
             Vector3 uiLocalPos = UICamera.mainCamera.ScreenToWorldPoint(new Vector3(uiWorldPos.x, uiWorldPos.y, 1f));
             go.transform.position = uiLocalPos;
-            UILabel label = go.GetComponent<UILabel>() as UILabel;
+            UILabel label = go.GetComponent<UILabel>();
             label.text = "1";
             _selectCountList.Add(go);
             _selectCountDict[ac.gameObject.name] = label;

@@ -26,7 +26,7 @@ public class CacheObjectPool
         _poolNode = node;
         // The base entry wraps the passed object itself rather than a clone, and Init leaves it
         // inactive.
-        _baseObjInfo = (CacheObjectInfo)Activator.CreateInstance<T>();
+        _baseObjInfo = Activator.CreateInstance<T>();
         _baseObjInfo.Init(obj, this);
         UnityEngine.Object.DontDestroyOnLoad(_baseObjInfo._cachedObject);
         _cachedObjectList = new List<CacheObjectInfo>();

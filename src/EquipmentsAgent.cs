@@ -150,7 +150,7 @@ public class EquipmentsAgent : EWObject, EWAgent {
         ClearOldGear();
         for (int i = 0; i < _equipmentsAgent.transform.childCount; ++i) {
             Transform tEquip = _equipmentsAgent.transform.GetChild(i);
-            EWEquipmentsBase equipment = tEquip.GetComponent<EWEquipmentsBase>() as EWEquipmentsBase;
+            EWEquipmentsBase equipment = tEquip.GetComponent<EWEquipmentsBase>();
             _curGearList.Add(equipment);
             // Skinned armor is tested first, so it lands only in the skinned list. Every piece
             // also stays in _curGearList.

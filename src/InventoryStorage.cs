@@ -159,7 +159,7 @@ public class InventoryStorage {
         foreach (KeyValuePair<int, InventoryItemConfig> kv in dic) {
             ItemDisplayData itemdata = itemdataList.GetItemDisplayData(kv.Value.ItemID);
             // Any flag other than All keeps exactly one item type.
-            if (itemFlag == ItemTypes.All || itemdata.itemType == (ItemTypes)itemFlag) {
+            if (itemFlag == ItemTypes.All || itemdata.itemType == itemFlag) {
                 InventoryItem inventoryItem = null;
                 if (itemdata.itemType == ItemTypes.Gear) {
                     //create new item gear

@@ -1304,7 +1304,7 @@ public class LevelManager : MonoBehaviour
                 List<string> satisfySkillList = new List<string>(abd.GetSkills(followerRoleType).Split(','));
                 
                 //判断是否开启怒气，开启则在添加到SkillList必须 在后面
-                AiNormalFollower anf = (AiNormalFollower)followerAC._agent.GetComponent<AiNormalFollower>();
+                AiNormalFollower anf = followerAC._agent.GetComponent<AiNormalFollower>();
                 anf._changeFormConfig._enabled = abd._rageMode;
 
                 followerAC.ACDataConfig._skillDataList = new List<RoleInfo.SkillInfo>();

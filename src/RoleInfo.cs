@@ -418,7 +418,7 @@ public class RoleInfo
     {
         if (skillsDict != null && skillsDict.ContainsKey(id))
         {
-            return (SkillInfo) skillsDict[id];
+            return skillsDict[id];
         }
         return null;
     }

@@ -138,7 +138,7 @@ public class SydanoDefaultDelegates
 		}
 
 		System.Collections.Hashtable responseHashTable = message.GetRecvExtraData();
-		if (responseHashTable != (System.Collections.Hashtable)null)
+		if (responseHashTable != null)
 		{
 			Timer.TrySyncServerTime(responseHashTable);
 			MailManager.Instance.CheckNewmailMessage(responseHashTable);
@@ -166,7 +166,7 @@ public class SydanoDefaultDelegates
 
 		ServerpostUtil.LoggedInServers.Clear();
 
-		if (hashTable != (System.Collections.Hashtable)null
+		if (hashTable != null
 			&& hashTable.ContainsKey(SydanoConfigs.SydaNo_ClientResponse_ServerName))
 		{
 			// The server-name value is itself a JSON string and is decoded a second time.

@@ -29,12 +29,12 @@ public class UIRecieveItems : UINodeDelegate
     void Init()
     {
         Transform parent = transform;
-        itemBg = parent.FindChild("Frame/icon/bg").GetComponent<UISprite>() as UISprite;
-        itemIcon = parent.FindChild("Frame/icon").GetComponent<UITexture>() as UITexture;
-        extraSprite = parent.FindChild("Frame/icon/extra_sprite").GetComponent<UISprite>() as UISprite;
-        itemNameCount = parent.FindChild("Frame/namecount").GetComponent<UILabel>() as UILabel;
-        frameContent = parent.FindChild("Frame").GetComponent<TweenAlpha>() as TweenAlpha;
-        frameScale = parent.FindChild("Frame").GetComponent<TweenScale>() as TweenScale;
+        itemBg = parent.FindChild("Frame/icon/bg").GetComponent<UISprite>();
+        itemIcon = parent.FindChild("Frame/icon").GetComponent<UITexture>();
+        extraSprite = parent.FindChild("Frame/icon/extra_sprite").GetComponent<UISprite>();
+        itemNameCount = parent.FindChild("Frame/namecount").GetComponent<UILabel>();
+        frameContent = parent.FindChild("Frame").GetComponent<TweenAlpha>();
+        frameScale = parent.FindChild("Frame").GetComponent<TweenScale>();
     }
 
     void Refresh()

@@ -177,7 +177,7 @@ public class UISkillManage : UINodeDelegate {
             = PlayerAccountManager.Instance.accountInfo.curRoleInfo.skillsDict;
         if(skillDict.ContainsKey(skillId))
         {
-            return skillDict[skillId] as RoleInfo.SkillInfo;
+            return skillDict[skillId];
         }
         return null;
     }
