@@ -195,7 +195,7 @@ public class AttackMinionLifeDrain : AttackBase
                         {
                             // Drains a share of max HP, truncated: 1000 * 0.1 = 100; 15 * 0.1 =
                             // 1.5 becomes 1.
-                            int hpDrain = (int)((float)minion._attrHP.CurMaxValue * _drainHPPerc);
+                            int hpDrain = (int)(minion._attrHP.CurMaxValue * _drainHPPerc);
                             minion.ACReduceHP(hpDrain, true, false, false, false, false);
                             // A minion killed by the drain is sent to death here.
                             if (!minion.IsAlive)

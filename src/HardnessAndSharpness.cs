@@ -32,7 +32,7 @@ public class HardnessAndSharpness
 
             // The difference is clamped to -1..1; sharpness 50 against hardness 100 gives -0.5, so
             // minSpeed 45, maxSpeed 52.5, both play times 0.075.
-            float F_dValue = (float)(sharpness - hardness);
+            float F_dValue = sharpness - hardness;
             F_dValue = Mathf.Clamp(F_dValue, -100.0f, 100.0f);
             F_dValue /= 100.0f;
 

@@ -240,9 +240,9 @@ public class LevelManager : MonoBehaviour
         ActionController summAC = summACObj.GetComponent<ActionController>();
         
         // set some attr
-        summAC.ACAttrConfig._hitPoint = (int)((float)ac.ACAttrConfig._hitPoint * acInfo._HPPerc);
-        summAC.ACAttrConfig._attack = (int)((float)ac.ACAttrConfig._attack * acInfo._attackPerc);
-        summAC.ACAttrConfig._defense = (int)((float)ac.ACAttrConfig._defense * acInfo._defensePerc);
+        summAC.ACAttrConfig._hitPoint = (int)(ac.ACAttrConfig._hitPoint * acInfo._HPPerc);
+        summAC.ACAttrConfig._attack = (int)(ac.ACAttrConfig._attack * acInfo._attackPerc);
+        summAC.ACAttrConfig._defense = (int)(ac.ACAttrConfig._defense * acInfo._defensePerc);
 
         yield return null;
         summAC.agtAI.SummonMaster = ac;

@@ -195,10 +195,10 @@ public class UILoginRewardManager : Singleton<UILoginRewardManager>
 		if(_cheatTime != DateTime.MinValue)
 		{
 			int rapTimeBP = GlobalConfigManager.Instance.GetInt("time_break_point");
-			return _cheatTime.AddMinutes((double)(60*24-rapTimeBP));
+			return _cheatTime.AddMinutes(60*24-rapTimeBP);
 		}
 		int timeBP = GlobalConfigManager.Instance.GetInt("time_break_point");
-		return Timer.ServerTime.AddMinutes((double)(60*24-timeBP));
+		return Timer.ServerTime.AddMinutes(60*24-timeBP);
 	}
 
 	public void ResetData()
