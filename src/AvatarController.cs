@@ -316,8 +316,8 @@ public class AvatarController : MonoBehaviour, EWAgent {
 		}
 		else {
 			for (int k = 0; k < this._gearObjList.Count; k++) {
-				GameObject gameObject2 = this._gearObjList[k];
-				Renderer componentInChildren = gameObject2.GetComponentInChildren<Renderer>();
+				GameObject gearObject = this._gearObjList[k];
+				Renderer componentInChildren = gearObject.GetComponentInChildren<Renderer>();
 				if (componentInChildren == null) {
 					continue;
 				}

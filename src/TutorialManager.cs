@@ -910,12 +910,12 @@ public class TutorialManager : Singleton<TutorialManager>
 		}
 		if (condition == TriggerConditions.OnOpenAiBroMenu)
 		{
-			string b2 = args[0] as string;
+			string storyId = args[0] as string;
 			if (needActiveTutorial._name == "EnterMission1_4")
 			{
 				// For the matching story the menu is locked to its fight button and the highest
 				// card is highlighted. Opening the menu for any other story removes the highlight.
-				if (b2 == needActiveTutorial._storyId)
+				if (storyId == needActiveTutorial._storyId)
 				{
 					this.GetUIWorldMap().LockAiBroMenu(true, "fight_button");
 					Transform transform = this.GetUIWorldMap().IndicateHighestCardAiBroMenu();
@@ -932,8 +932,8 @@ public class TutorialManager : Singleton<TutorialManager>
 		}
 		if (condition == TriggerConditions.OnSelectAiBroCard)
 		{
-			string b3 = args[0] as string;
-			if (needActiveTutorial._name == "EnterMission1_4" && b3 == needActiveTutorial._storyId)
+			string storyId = args[0] as string;
+			if (needActiveTutorial._name == "EnterMission1_4" && storyId == needActiveTutorial._storyId)
 			{
 				Transform t3 = this.GetUIWorldMap().IndicateAiBroMenu("fight_button");
 				this.HighlightTarget(true, t3, "Down", string.Empty, 0f, false, 511, default(Vector3));

@@ -508,8 +508,8 @@ public class UITraining : UINodeDelegate
 
         // Visibility follows the next level's value. An attribute at 0 now that rises next level
         // is shown, e.g. "0" → "5".
-        bool b1 = nextAttr != null ? (nextAttr._attack != 0) : (curAttr._attack != 0);
-        if (b1)
+        bool showAttack = nextAttr != null ? (nextAttr._attack != 0) : (curAttr._attack != 0);
+        if (showAttack)
         {
             string cur = curAttr._attack.ToString();
             string next = (nextAttr != null) ? nextAttr._attack.ToString() : Localization.instance.Get("IDS_MAX");
@@ -517,8 +517,8 @@ public class UITraining : UINodeDelegate
             attrIndex++;
         }
 
-        bool b2 = nextAttr != null ? (nextAttr._defence != 0) : (curAttr._defence != 0);
-        if (b2)
+        bool showDefence = nextAttr != null ? (nextAttr._defence != 0) : (curAttr._defence != 0);
+        if (showDefence)
         {
             AttributeInfo tmp = infos[attrIndex];
             string cur = curAttr._defence.ToString();
@@ -527,8 +527,8 @@ public class UITraining : UINodeDelegate
             attrIndex++;
         }
 
-        bool b3 = attrIndex < infos.Length && (nextAttr != null ? (nextAttr._hp != 0) : (curAttr._hp != 0));
-        if (b3)
+        bool showHp = attrIndex < infos.Length && (nextAttr != null ? (nextAttr._hp != 0) : (curAttr._hp != 0));
+        if (showHp)
         {
             string cur = curAttr._hp.ToString();
             string next = (nextAttr != null) ? nextAttr._hp.ToString() : Localization.instance.Get("IDS_MAX");
