@@ -150,11 +150,7 @@ public class AdvanceEffectMgr : Singleton<AdvanceEffectMgr>
         rtAccum = RenderTexture.GetTemporary(Screen.width, Screen.height, 0, RenderTextureFormat.ARGB32);
         rtAccum.filterMode = FilterMode.Bilinear;
         rtAccum.name = "rtAccum";
-        if (!_isBloomAll && RTDebug == null)
-        {
-            RTDebug = new RenderTexture(Screen.width, Screen.height, 16, RenderTextureFormat.RGB565);
-            RTDebug.filterMode = FilterMode.Bilinear;
-        }
+        SetBloomAllEnabled(_isBloomAll);
 
         _isInitialized = true;
     }
