@@ -16,6 +16,17 @@ public class UIChatTests
 		return SydanoJson.jsonEncode(new System.Collections.Hashtable { { "text", text }, { "level", 5 }, { "vip", 1 }, { "playerId", playerId }, { "senderNick", nick }, { "senderTime", "0" } });
 	}
 
+	/// <summary>Another player, Bob, joins the world chat room and says "hi there".</summary>
+	static JsonObject BobSaysHiInTheWorldRoom(ServerWorld world, TcpClient socket)
+	{
+		string room = PlayerAccountManager.Instance.accountInfo.curWorldChatRoom;
+		JsonObject bob = SocialScreens.Other(world, "Bob");
+		StreamWriter bobSays = world.Servers.Chat.Connect(socket, (string)bob["session"]);
+		bobSays.WriteLine("JOIN " + room + " reason");
+		bobSays.WriteLine("NORMAL " + room + " " + Said("hi there", (string)bob["player_id"], "Bob"));
+		return bob;
+	}
+
 	static UIChat Open()
 	{
 		UIManager.Instance._uiNodeRoot.FindChild("TownHUD").GetComponent<UITownHUD>().OnChatBgTap();
@@ -36,11 +47,7 @@ public class UIChatTests
 			Assert.Equal(string.Empty, input.value);
 			SocialScreens.Until(() => SocialScreens.ChatLines(chat, "TownListPanel").Count == 1, "the echo");
 
-			string room = PlayerAccountManager.Instance.accountInfo.curWorldChatRoom;
-			JsonObject bob = SocialScreens.Other(world, "Bob");
-			StreamWriter bobSays = world.Servers.Chat.Connect(socket, (string)bob["session"]);
-			bobSays.WriteLine("JOIN " + room + " reason");
-			bobSays.WriteLine("NORMAL " + room + " " + Said("hi there", (string)bob["player_id"], "Bob"));
+			BobSaysHiInTheWorldRoom(world, socket);
 			SocialScreens.Until(() => SocialScreens.ChatLines(chat, "TownListPanel").Count == 2, "Bob's line");
 			Assert.Equal(new[] { PlayerAccountManager.Instance.accountInfo.nickName + ": hello all", "Bob: hi there" }, SocialScreens.ChatLines(chat, "TownListPanel"));
 			Assert.Null(EngineHost.LastException);
@@ -55,11 +62,7 @@ public class UIChatTests
 		using (TcpClient socket = new TcpClient())
 		{
 			UIChat chat = Open();
-			string room = PlayerAccountManager.Instance.accountInfo.curWorldChatRoom;
-			JsonObject bob = SocialScreens.Other(world, "Bob");
-			StreamWriter bobSays = world.Servers.Chat.Connect(socket, (string)bob["session"]);
-			bobSays.WriteLine("JOIN " + room + " reason");
-			bobSays.WriteLine("NORMAL " + room + " " + Said("hi there", (string)bob["player_id"], "Bob"));
+			JsonObject bob = BobSaysHiInTheWorldRoom(world, socket);
 			SocialScreens.Until(() => SocialScreens.ChatLines(chat, "TownListPanel").Count == 1, "Bob's line");
 			lock (world.Servers.Data.Lock)
 				world.Servers.Data.Accounts.Remove(world.Servers.Data.Accounts.First(a => a["players"]?[ServerWorld.ServerName] == bob));
