@@ -150,9 +150,9 @@ public class BlurRenderer : MonoBehaviour {
 			even = !even;
 		}
 		if(even){
-			Graphics.Blit(rtTemp2, MainTexture);
-		}else{
 			Graphics.Blit(rtTemp1, MainTexture);
+		}else{
+			Graphics.Blit(rtTemp2, MainTexture);
 		}
 	
 	    // Both temporaries go back to the pool every frame.
