@@ -95,9 +95,9 @@ public class CameraController : MonoBehaviour {
 		ManagerEventDispatcher.RegCommon("CAM_MEDUSA", OnEventMedusa);
 
 		if (_coreCamera != null) {
-            _cameraAnimation = new CameraAnimation();
             Animation anim = _coreCamera.GetComponent<Animation>();
             if( anim != null ) {
+                _cameraAnimation = new CameraAnimation();
                 // The default clip's name becomes the idle clip that StopShake returns to.
                 _cameraAnimation.SetAnim(anim, anim.clip.name);
             }
@@ -598,7 +598,9 @@ public class CameraController : MonoBehaviour {
 
 	public void StopCameraAnimation()
 	{
-		_cameraAnimation.StopShake();
+		if( _cameraAnimation != null ) {
+			_cameraAnimation.StopShake();
+		}
 	}
 	
 	string _shakeId = "0";

@@ -241,4 +241,17 @@ public class CombatTests : System.IDisposable
 		Assert.False(story.GetComponent<Collider>().enabled);
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
+
+	[Fact]
+	public void ALevelsCameraShakeOnACameraWithoutAnimationsPlaysAndStopsWithoutError()
+	{
+		MakeScene();
+		LevelManager.Instance.CreateCamera();
+
+		// a camera effect as an asset holds it (a shake, no path curve) for 0.2 s, then its stop
+		new MMediaEffectInfoCemara { _lastTime = 0.2f, _cameraAnimation = CameraController.EnumCameraAnimation.shake1, _pathCurveName = string.Empty }.PlayEffect();
+		BattleKit.Steps(5);
+
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
 }
