@@ -129,16 +129,17 @@ public class GearSetDataManager : Singleton<GearSetDataManager>
         foreach (SetGearShopData setGearShopData in allGearShopDataDict.Values)
         {
             EventSetGearShopData eventData = LiveOpsManager.Instance.GetCurEventSetGearShopDataByShopId(setGearShopData.SetGearShopId);
-            // An active event sets IsVisible on the cached SetGearShopData entry itself, so the
-            // change remains for later reads.
+            // An active event overrides the table's IsVisible for this build only; the cached
+            // SetGearShopData entry is left as the table has it.
+            int isVisible = setGearShopData.IsVisible;
             if (eventData != null)
             {
                 ///if has event
-                setGearShopData.IsVisible = eventData._isVisible ? 1 : 0;
+                isVisible = eventData._isVisible ? 1 : 0;
             }
             // Hidden shops are left out of the list entirely. Shops above the role's level stay
             // in, with IsVisible false.
-            if(setGearShopData.IsVisible == 0){
+            if(isVisible == 0){
                 continue;
             }
             BuyInfoGearSetData resultData = new BuyInfoGearSetData();

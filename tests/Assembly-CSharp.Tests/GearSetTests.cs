@@ -123,4 +123,17 @@ public class GearSetTests : System.IDisposable
 		Assert.True(LiveOpsManager.Instance.IsShopInCurEvent("set_event"));
 		Assert.Equal(new List<string> { "set_event:helm_event_set" }, Buyable());
 	}
+
+	[Fact]
+	public void AnEventShopIsHiddenAgainOnceItsLiveOpNoLongerRuns()
+	{
+		// The event shows the shop the table hides; with the clock outside the event, the table decides again.
+		Scene(Price("set_event", "helm_event_set"));
+		FromEventStart(60);
+		Assert.Equal(new List<string> { "set_event:helm_event_set" }, Buyable());
+
+		FromEventStart(-60);
+		Assert.False(LiveOpsManager.Instance.IsShopInCurEvent("set_event"));
+		Assert.Empty(Buyable());
+	}
 }
