@@ -81,7 +81,7 @@ namespace LZ4Sharp
             // equal to or past the array length throws here.
             fixed (byte* src = &compressedBuffer[compressedPosition])
             fixed (byte* dst = &decompressedBuffer[decompressedPosition])
-                return Decompress(src, dst, compressedSize, decompressedBuffer.Length);
+                return Decompress(src, dst, compressedSize, decompressedBuffer.Length - decompressedPosition);
         }
 
         /// <summary>
