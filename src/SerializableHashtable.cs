@@ -21,11 +21,11 @@ public abstract class SerializableHashtable
 
         Type objType = obj.GetType();
 
-        // Color is the only struct saved field by field. Other value types save as their ToString
-        // text, for example 5 becomes "5" and an enum becomes its member name.
+        // Structs such as Color and Vector3 are saved field by field. Other value types save as
+        // their ToString text, for example 5 becomes "5" and an enum becomes its member name.
         if (objType.IsPrimitive || objType.IsValueType || objType.IsEnum || objType.Equals(typeof(string)))
         {
-            if (objType == typeof(Color))
+            if (!(obj is IConvertible))
             {
                 return EncodeHashtable(obj, obj.GetType());
             }
@@ -33,12 +33,12 @@ public abstract class SerializableHashtable
             return obj.ToString();
         }
 
-        // Arrays become an ArrayList of serialized elements. Other reference types become a nested
-        // Hashtable.
-        if (objType.IsArray)
+        // Arrays and lists become an ArrayList of serialized elements. Other reference types become
+        // a nested Hashtable.
+        if (obj is IList)
         {
             ArrayList arrayList = new ArrayList();
-            Array objArray = obj as Array;
+            IList objArray = obj as IList;
 
             foreach (var objValue in objArray)
             {
@@ -72,8 +72,8 @@ public abstract class SerializableHashtable
 
     private static object DeserializeValue(System.Type type, System.Object valueObj, Hashtable table = null)
     {
-        // Check order matters. Enums and Color are value types and would otherwise reach
-        // Convert.ChangeType.
+        // Check order matters. Enums and structs such as Color are value types and would otherwise
+        // reach Convert.ChangeType.
         if (type.Equals(typeof(string)))
         {
             // System.String;
@@ -86,7 +86,7 @@ public abstract class SerializableHashtable
             return Enum.Parse(type, valueObj.ToString());
         }
         
-        if (type.Equals(typeof(Color)))
+        if (type.IsValueType && !typeof(IConvertible).IsAssignableFrom(type))
         {
             return DecodeHashtable(valueObj as Hashtable, type);
         }
@@ -133,8 +133,9 @@ public abstract class SerializableHashtable
 
         // Here table maps each element field to a key in the source element. "this" means the
         // whole element. With {_id:"this"}, ["a","b"] gives two items with _id "a" and "b". With
-        // {_id:"Name"}, [{Name:"a"}] gives _id "a". The table must not be null. A value that is
-        // not an array returns an empty list.
+        // {_id:"Name"}, [{Name:"a"}] gives _id "a". Without a table each element is decoded as
+        // the list's element type, as for arrays. A value that is not an array returns an empty
+        // list.
         if (type.IsGenericType && type.ToString().Contains("List"))
         {
             object objList = System.Activator.CreateInstance(type);
@@ -157,6 +158,11 @@ public abstract class SerializableHashtable
                 int count = theArray.Length;
                 for (int i = 0; i < count; ++i)
                 {
+                    if (table == null)
+                    {
+                        theList.Add(DeserializeValue(typeList[0], theArray.GetValue(i)));
+                        continue;
+                    }
                     object objFirst = System.Activator.CreateInstance(typeList[0]);
 
                     FieldInfo[] firstFieldInfoList = typeList[0].GetFields(BindingFlags.Public | BindingFlags.Instance);
