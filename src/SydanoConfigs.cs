@@ -99,9 +99,6 @@ public class SydanoConfigs
         get { return "LGToken"; }
     }
 
-	public static string EdgeHost = SydaNoEdgeHostLocalDev;
-	public static int EdgePort = SydaNoEdgePortLocalDev;
-
 	/////////////////
 	//dev servers
 	////////////
@@ -110,6 +107,10 @@ public class SydanoConfigs
 
 	public static string SydaNoEdgeHostLocalDev = "devhost1.example";
 	public static int SydaNoEdgePortLocalDev = 9008;
+
+	// Static fields start in the order written, so these come after the values they copy.
+	public static string EdgeHost = SydaNoEdgeHostLocalDev;
+	public static int EdgePort = SydaNoEdgePortLocalDev;
 
 
 	/////////////////
