@@ -120,8 +120,8 @@ public class SydanoStateLoginFacebook : SydanoStateBase
         SydanoLogger.SydanoLogInfo(StateName, "Send Facebook User Login Request to " + url);
 
         // Login and registration send the same Facebook user id and access token, but to different
-        // endpoints.
-        var postData = SydanoUtils.GenerateRegisterParam(FB.UserId,SydanoConfigs.SydaNo_Client_LoginType_Facebook,FB.AccessToken);
+        // endpoints, each with its own parameters.
+        var postData = SydanoUtils.GenerateLoginParam(FB.UserId,SydanoConfigs.SydaNo_Client_LoginType_Facebook,FB.AccessToken);
 
         _curRequest = SydanoHttplib.Request(url, postData, OnRequestFinished, 10);
     }
