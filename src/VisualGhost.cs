@@ -249,6 +249,7 @@ public class VisualGhost : MonoBehaviour
         
         // The instance ID makes the material key unique per ghost.
         MaterialUnit mat = Singleton<MaterialManager>.Instance.GetMaterial( _typeName + GetInstanceID(), _matType, false );
+        _mat            = mat._material;
         _renderUnit     = new RenderUnit( _typeName, _renderers, mat );
 
         _initialized = true;
