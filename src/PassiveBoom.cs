@@ -98,6 +98,18 @@ public class PassiveBoom : PassiveSkillBase
     }
 
     /// <summary>
+    /// 注销OnInit注册的事件
+    /// </summary>
+    void OnDestroy()
+    {
+        ManagerEventDispatcher.UnRegUI(MSGTYPE_UI.AC_HP_CHANGE, OnACHPChanged);
+        if (_ownerConfig != null)
+        {
+            _ownerConfig.ACOwner._onSkillQuit -= OnSkillQuit;
+        }
+    }
+
+    /// <summary>
     /// ac hp改变的事件
     /// </summary>
     void OnACHPChanged(ActionController ac, params float[] args)
