@@ -1674,8 +1674,8 @@ public class LevelManager : MonoBehaviour
         bornEnd = bornStart + 1;
         for (int j = bornStart; j < bornpnts.Length; ++j)
         {
-            bornEnd =j+1;
             if (bornpnts[j]._level < bornpnts[bornStart]._level) break;
+            bornEnd =j+1;
         }
 
         // delay before spawn
