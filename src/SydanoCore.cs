@@ -724,7 +724,7 @@ public class SydanoCore
 	{
 		SydanoLogger.SydanoLogInfo (callerName, "Clean Core");
 		// Credentials are cleared on every call. Queued and sent messages are failed only when
-		// cleanMessage is set.
+		// cleanMessage is set; UpdateSentMessage then runs their response callbacks.
 		SydanoConfigs.Username = string.Empty;
 		SydanoConfigs.Password = string.Empty;
 		SydanoConfigs.Email = string.Empty;
@@ -735,6 +735,7 @@ public class SydanoCore
 			for (int i=0; i<_sendingInternalMessageBuffer.Count; i++)
 			{
 				BnMessage message = _sendingInternalMessageBuffer[i];
+				RegisterForMessage (message);
 				message.CompleteRequest (errorCode);
 			}
 			_sendingInternalMessageBuffer.Clear();
@@ -742,6 +743,7 @@ public class SydanoCore
 			for (int i=0; i<_sendingUserMessageBuffer.Count; i++)
 			{
 				BnMessage message = _sendingUserMessageBuffer[i];
+				RegisterForMessage (message);
 				message.CompleteRequest (errorCode);
 			}
 			_sendingUserMessageBuffer.Clear();
@@ -752,7 +754,6 @@ public class SydanoCore
 				BnMessage message = _sentMessageBuff[i];
 				message.CompleteRequest (errorCode);
 			}
-			_sentMessageBuff.Clear();
 		}
 	
 		SydanoLogger.SydanoLogInfo (callerName, "Clean Core Finished");
