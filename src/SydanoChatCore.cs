@@ -280,6 +280,7 @@ public class SydanoChatCore
         {
             // the socket has been disconnected
             SydanoLogger.SydanoLogInfo("ChatCore", "0 bytes read on the socket in ReadHeaderCallback - this implies that the backend shutdown/closed the socket");
+            StopChatService();
             return;
         }
         
@@ -327,6 +328,7 @@ public class SydanoChatCore
         {
             LoggerSingleton<Logger>.Error(e.ToString());
             SydanoLogger.SydanoLogInfo("ChatCore", "Get Exception while recive message head");
+            StopChatService();
         }
     }
     
@@ -350,6 +352,7 @@ public class SydanoChatCore
         {
             // the socket has been disconnected
             SydanoLogger.SydanoLogInfo("ChatCore", "0 bytes read on the socket in ReadHeaderCallback - this implies that the backend shutdown/closed the socket");
+            StopChatService();
             return;
         }
 
@@ -382,6 +385,7 @@ public class SydanoChatCore
         } catch(Exception e)
         {
              SydanoLogger.SydanoLogInfo("ChatCore", "Exception on recv message : " + e.Message);
+             StopChatService();
         }
 
     }

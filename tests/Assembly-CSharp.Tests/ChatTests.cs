@@ -85,4 +85,23 @@ public class ChatTests
 				.Select(l => UIChatMessage.UnpackJsonMessage(l.Substring(said.Length)).content));
 		}
 	}
+
+	[Fact]
+	public void AConnectionTheChatServerClosesIsMadeAgain()
+	{
+		using (ServerWorld world = SocialScreens.World())
+		{
+			string room = PlayerAccountManager.Instance.accountInfo.curWorldChatRoom;
+			string session = SydanoConfigs.SessionId;
+			System.Func<int> identities = () => world.Servers.Chat.Received.Count(l => l.Contains(": IDENTITY "));
+			int before = identities();
+			// a session the chat server doesn't know: it closes the connection
+			SydanoConfigs.SessionId = "unknown";
+			SydanoChat.Instance().StartChatService();
+			SocialScreens.Until(() => identities() > before, "the refused identity");
+			SydanoConfigs.SessionId = session;
+
+			SocialScreens.Until(() => world.Servers.Chat.Members(room).Contains(SocialScreens.Me), "the chat again");
+		}
+	}
 }
