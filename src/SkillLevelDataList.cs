@@ -58,7 +58,8 @@ public class SkillLevelDataList : DataObject
             
             SkillLevelData data = GetDataWithIdLevel(skillId, maxLevel);
             
-            data._isMaxLevel = true;
+            if (data != null)
+                data._isMaxLevel = true;
         }
     }
     
@@ -184,63 +185,66 @@ public class SkillLevelDataList : DataObject
         {
             Hashtable hash = datalist[key] as Hashtable;
             SkillLevelData data = new SkillLevelData();
-            if (key.ToLowerInvariant() == "skilllevelid")
-                data._skillLevelId = hash[key] as string;
-            else if (key.ToLowerInvariant() == "skillid")
-                data._skillId = hash[key] as string;
-            else if (key.ToLower() == "level")
-                data._level = (int)((double)hash[key]);
-            else if (key.ToLower() == "costsc")
-                data._costSc = (int)((double)hash[key]);
-            else if (key.ToLowerInvariant() == "costitem")
-                data._costItem = hash[key] as string;
-            else if (key.ToLowerInvariant() == "costitemcount")
-                data._costItemCount = (int)((double)hash[key]);
-            else if (key.ToLower() == "unlocklevel")
-                data._unlockLevel = int.Parse(hash[key].ToString());
-            else if (key.ToLower() == "cooldowntime")
-                data._CD = (float)((double)hash[key]);
-            else if (key.ToLower() == "damagescale")
-                data._skillDamageScale = (float)((double)hash[key]);
-            else if (key.ToLower() == "elementaltype")
+            foreach (string k in hash.Keys)
             {
-                ELEMENT_TYPE type = ELEMENT_TYPE.NONE;
-                string typeString = hash[key].ToString();
-                if (typeString.ToLower() == "fire")
-                    type = ELEMENT_TYPE.FIRE;
-                else if (typeString.ToLower() == "ice")
-                    type = ELEMENT_TYPE.ICE;
-                else if (typeString.ToLower() == "lightning")
-                    type = ELEMENT_TYPE.LIGHTNING;
-                else if (typeString.ToLower() == "poison")
-                    type = ELEMENT_TYPE.POISON;
+                if (k.ToLowerInvariant() == "skilllevelid")
+                    data._skillLevelId = hash[k] as string;
+                else if (k.ToLowerInvariant() == "skillid")
+                    data._skillId = hash[k] as string;
+                else if (k.ToLower() == "level")
+                    data._level = (int)((double)hash[k]);
+                else if (k.ToLower() == "costsc")
+                    data._costSc = (int)((double)hash[k]);
+                else if (k.ToLowerInvariant() == "costitem")
+                    data._costItem = hash[k] as string;
+                else if (k.ToLowerInvariant() == "costitemcount")
+                    data._costItemCount = (int)((double)hash[k]);
+                else if (k.ToLower() == "unlocklevel")
+                    data._unlockLevel = int.Parse(hash[k].ToString());
+                else if (k.ToLower() == "cooldowntime")
+                    data._CD = (float)((double)hash[k]);
+                else if (k.ToLower() == "damagescale")
+                    data._skillDamageScale = (float)((double)hash[k]);
+                else if (k.ToLower() == "elementaltype")
+                {
+                    ELEMENT_TYPE type = ELEMENT_TYPE.NONE;
+                    string typeString = hash[k].ToString();
+                    if (typeString.ToLower() == "fire")
+                        type = ELEMENT_TYPE.FIRE;
+                    else if (typeString.ToLower() == "ice")
+                        type = ELEMENT_TYPE.ICE;
+                    else if (typeString.ToLower() == "lightning")
+                        type = ELEMENT_TYPE.LIGHTNING;
+                    else if (typeString.ToLower() == "poison")
+                        type = ELEMENT_TYPE.POISON;
                 
-                data._elementType = type;
+                    data._elementType = type;
+                }
+                else if (k.ToLower() == "ragescale")
+                    data._changeFormPointScale = (float)((double)hash[k]);
+                else if (k.ToLower() == "l2sascale")
+                    data._lv2SAPointHPPerc = (float)((double)hash[k]);
+                else if (k.ToLower() == "l2sadamagereducescale")
+                    data._lv2SADamageReduce = (float)((double)hash[k]);
+                else if (k.ToLower() == "superarmordestroyscale")
+                    data._superArmorDestroyScale = (float)((double)hash[k]);
+                else if (k.ToLower() == "ragecost")
+                    data._rageCost = (int)((double)hash[k]);
+                else if (k.ToLower() == "bulletcount")
+                    data._bulletCount = (int)((double)hash[k]);
+                else if (k.ToLower() == "bulletdamagescale")
+                    data._bulletDamageScale = (float)((double)hash[k]);
+                else if (k.ToLower() == "bulletradiusscale")
+                    data._bulletRadiusScale = (float)((double)hash[k]);
+                else if (k.ToLower() == "para1value")
+                    data._para1Value = (float)((double)hash[k]);
+                else if (k.ToLower() == "para2value")
+                    data._para2Value = (float)((double)hash[k]);
+                else if (k.ToLower() == "para3value")
+                    data._para3Value = (float)((double)hash[k]);
+                else if (k.ToLowerInvariant() == "descriptionids")
+                    data._descriptionIds = hash[k] as string;
             }
-            else if (key.ToLower() == "ragescale")
-                data._changeFormPointScale = (float)((double)hash[key]);
-            else if (key.ToLower() == "l2sascale")
-                data._lv2SAPointHPPerc = (float)((double)hash[key]);
-            else if (key.ToLower() == "l2sadamagereducescale")
-                data._lv2SADamageReduce = (float)((double)hash[key]);
-            else if (key.ToLower() == "superarmordestroyscale")
-                data._superArmorDestroyScale = (float)((double)hash[key]);
-            else if (key.ToLower() == "ragecost")
-                data._rageCost = (int)((double)hash[key]);
-            else if (key.ToLower() == "bulletcount")
-                data._bulletCount = (int)((double)hash[key]);
-            else if (key.ToLower() == "bulletdamagescale")
-                data._bulletDamageScale = (float)((double)hash[key]);
-            else if (key.ToLower() == "bulletradiusscale")
-                data._bulletRadiusScale = (float)((double)hash[key]);
-            else if (key.ToLower() == "para1value")
-                data._para1Value = (float)((double)hash[key]);
-            else if (key.ToLower() == "para2value")
-                data._para2Value = (float)((double)hash[key]);
-            else if (key.ToLower() == "para3value")
-                data._para3Value = (float)((double)hash[key]);
-            else if (key.ToLowerInvariant() == "descriptionids")
-                data._descriptionIds = hash[key] as string;
             // Mod rows overwrite existing keys, unlike LoadBasicData.
             _dataList[key] = data;
         }

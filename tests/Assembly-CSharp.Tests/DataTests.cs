@@ -63,4 +63,20 @@ public class DataTests : IDisposable
 		Assert.Equal("news/today", settings.GetPlayerBasicData("news_page").configStrVal);
 		Assert.Equal(GameTables.Number("PlayerBasicData", "pvp_unlock_level", "Value"), (int)settings.GetPlayerBasicData("pvp_unlock_level").configVal);
 	}
+
+	[Fact]
+	public void AModifiedTopSkillLevelKeepsItsNewLevelCostAndCoolDown()
+	{
+		int level = GameTables.Number("SkillLevelData", "warrior_whirl_level3", "Level") + 1;
+		File.WriteAllText(Path.Combine(_folder, "modification.json"), "{\"SkillLevelData\":{\"warrior_whirl_level3\":{\"SkillLevelId\":\"warrior_whirl_level3\",\"SkillId\":\"warrior_whirl\",\"Level\":" + level + ",\"CostSc\":900,\"CooldownTime\":5.5}}}");
+
+		SkillLevelDataList levels = new GameObject("GlobalManager").AddComponent<EWDataManager>().GetDataFromCache<SkillLevelDataList>(EWDataManagerConfig.CACHE_KEY_SkillLevelData);
+
+		SkillLevelData top = levels.GetConfig("warrior_whirl_level3");
+		Assert.Equal("warrior_whirl", top._skillId);
+		Assert.Equal(level, top._level);
+		Assert.Equal(900, top._costSc);
+		Assert.Equal(5.5f, top._CD);
+		Assert.Equal(GameTables.Number("SkillLevelData", "warrior_whirl_level2", "CostSc"), levels.GetConfig("warrior_whirl_level2")._costSc);
+	}
 }
