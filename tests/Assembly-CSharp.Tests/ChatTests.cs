@@ -15,6 +15,12 @@ public class ChatTests
 		return SydanoJson.jsonEncode(new System.Collections.Hashtable { { "text", text }, { "level", 12 }, { "vip", "2.0" }, { "playerId", playerId }, { "senderNick", nick }, { "senderTime", "100" } });
 	}
 
+	/// <summary>How many IDENTITY lines the chat server has read (one a connection the game made).</summary>
+	static int Identities(ServerWorld world)
+	{
+		return world.Servers.Chat.Received.Count(l => l.Contains(": IDENTITY "));
+	}
+
 	[Fact]
 	public void RoomMessagesReachThatRoomsListenersAndLateListenersGetTheHistory()
 	{
@@ -68,13 +74,12 @@ public class ChatTests
 		{
 			string room = PlayerAccountManager.Instance.accountInfo.curWorldChatRoom;
 			string said = SocialScreens.Me + ": NORMAL " + room + " ";
-			System.Func<int> identities = () => world.Servers.Chat.Received.Count(l => l.Contains(": IDENTITY "));
 			// A new sign-in starts the chat again: the connection is dropped and made anew (twice here).
 			for (int i = 0; i < 2; i++)
 			{
-				int before = identities();
+				int before = Identities(world);
 				SydanoChat.Instance().StartChatService();
-				SocialScreens.Until(() => identities() > before && world.Servers.Chat.Members(room).Contains(SocialScreens.Me), "the chat again");
+				SocialScreens.Until(() => Identities(world) > before && world.Servers.Chat.Members(room).Contains(SocialScreens.Me), "the chat again");
 			}
 			for (int i = 0; i < 30; i++)
 				UIChatManager.Instance.SendWorldMessage("line " + i);
@@ -93,12 +98,11 @@ public class ChatTests
 		{
 			string room = PlayerAccountManager.Instance.accountInfo.curWorldChatRoom;
 			string session = SydanoConfigs.SessionId;
-			System.Func<int> identities = () => world.Servers.Chat.Received.Count(l => l.Contains(": IDENTITY "));
-			int before = identities();
+			int before = Identities(world);
 			// a session the chat server doesn't know: it closes the connection
 			SydanoConfigs.SessionId = "unknown";
 			SydanoChat.Instance().StartChatService();
-			SocialScreens.Until(() => identities() > before, "the refused identity");
+			SocialScreens.Until(() => Identities(world) > before, "the refused identity");
 			SydanoConfigs.SessionId = session;
 
 			SocialScreens.Until(() => world.Servers.Chat.Members(room).Contains(SocialScreens.Me), "the chat again");
